@@ -1,0 +1,17 @@
+using Astrolords.Datatypes;
+using AstroLords.Common;
+using AstroLords.Services;
+using AstroLords.Types;
+
+namespace AstroLords.Commands.OortCloud
+{
+    /// <summary>
+    /// Requests objects in sectors with no parameters.
+    /// </summary>
+    public class OortGetObjectsCommand : TimeoutCommand
+    {
+        public OortGetObjectsCommand() : base((int)ServerCommand.OortCloudGetObjectsInSectors)
+        {
+        }
+    }
+}

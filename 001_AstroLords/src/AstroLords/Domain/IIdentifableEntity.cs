@@ -1,0 +1,8 @@
+namespace AstroLords.Domain
+{
+	public interface IIdentifableEntity
+	{
+		string GetLocalizationDescription { get; }
+		string GetLocalizationIcon { get; }
+	}
+}

@@ -1,0 +1,11 @@
+namespace AstroLords.Domain
+{
+	[global::Beebyte.Obfuscator.Skip]
+	public enum TreeScienceType
+	{
+		ATTACK,
+		PROTECTION,
+		CONSTRUCTION,
+		LEADERSHIP
+	}
+}

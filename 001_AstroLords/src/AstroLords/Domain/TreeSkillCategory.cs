@@ -1,0 +1,10 @@
+namespace AstroLords.Domain
+{
+	[global::Beebyte.Obfuscator.Skip]
+	public enum TreeSkillCategory
+	{
+		WEAPON,
+		LEADERSHIP,
+		PILOT
+	}
+}

@@ -1,0 +1,21 @@
+namespace AstroLords.Tutorial
+{
+	public class ClickableWithName : UnityEngine.MonoBehaviour
+	{
+		/// <summary>
+		/// Passes the name on to a TutorialButtonControl on the same object, if there is one.
+		/// </summary>
+		public void Init(string name)
+		{
+			TutorialButtonControl component = base.GetComponent<TutorialButtonControl>();
+			bool flag = component != null;
+			if (flag)
+			{
+				component.Name = name;
+			}
+		}
+		public void OnClick()
+		{
+		}
+	}
+}

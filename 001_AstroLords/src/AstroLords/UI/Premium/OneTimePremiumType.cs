@@ -1,0 +1,16 @@
+namespace AstroLords.UI.Premium
+{
+	/// <summary>
+	/// ACCELERATE_MISSION is 0 and is the default for an unset field.
+	/// </summary>
+	public enum OneTimePremiumType
+	{
+		ACCELERATE_MISSION,
+		ACCELERATE_STARBASE_DISABLING,
+		EXPIRE_SECONDARY_ASTEROID,
+		ACCELERATE_MANEUVER,
+		INCREASE_EXTRA_WAR_SLOTS,
+		ACCELERATE_TRANSPORTATION_CYBORGS,
+		ACCELERATE_TRANSPORTATION_RESOURCES
+	}
+}

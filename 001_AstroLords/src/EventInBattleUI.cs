@@ -1,0 +1,24 @@
+using UnityEngine;
+
+/// <summary>
+/// One line of battle text in the message table.
+/// </summary>
+public class EventInBattleUI : MonoBehaviour {
+	[SerializeField]
+	private UILabel _name;
+	//--------------------------------------------------------------------
+	public static EventInBattleUI CreateEventUI(string body, GameObject prefab, GameObject parent, Color color)
+	{
+		// The template prefab is inactive, so the copy must be activated before it shows.
+		GameObject list = NGUITools.AddChild(parent, prefab);
+		list.SetActive(true);
+        list.GetComponent<EventInBattleUI>()._name.text = body;
+        list.GetComponent<EventInBattleUI>()._name.color = color;
+        return list.GetComponent<EventInBattleUI>();
+	}
+	public void Show(string message)
+	{
+        _name.text = message;
+	}
+	//--------------------------------------------------------------------
+}

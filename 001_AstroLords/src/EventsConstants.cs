@@ -1,0 +1,44 @@
+public static class EventsConstants
+{
+	/// <summary>
+	/// Values equal their field names. Each of the seven BRIEF_FORMAT keys has a full FORMAT
+	/// counterpart below with the same prefix.
+	/// </summary>
+	public const string SCIENCE_MESSAGE_BRIEF_FORMAT = "SCIENCE_MESSAGE_BRIEF_FORMAT";
+
+	public const string AUCTION_OUTBID_MESSAGE_BRIEF_FORMAT = "AUCTION_OUTBID_MESSAGE_BRIEF_FORMAT";
+
+	public const string AUCTION_WIN_MESSAGE_BRIEF_FORMAT = "AUCTION_WIN_MESSAGE_BRIEF_FORMAT";
+
+	public const string UNION_OFFER_MESSAGE_BRIEF_FORMAT = "UNION_OFFER_MESSAGE_BRIEF_FORMAT";
+
+	public const string UNION_BREAK_MESSAGE_BRIEF_FORMAT = "UNION_BREAK_MESSAGE_BRIEF_FORMAT";
+
+	public const string START_SABOTAGE_MESSAGE_BRIEF_FORMAT = "START_SABOTAGE_MESSAGE_BRIEF_FORMAT";
+
+	public const string INCOMING_ESPIONAGE_MESSAGE_BRIEF_FORMAT = "INCOMING_ESPIONAGE_MESSAGE_BRIEF_FORMAT";
+
+	public const string SCIENCE_MESSAGE_FORMAT = "SCIENCE_MESSAGE_FORMAT";
+
+	public const string AUCTION_OUTBID_MESSAGE_FORMAT = "AUCTION_OUTBID_MESSAGE_FORMAT";
+
+	public const string AUCTION_WIN_MESSAGE_FORMAT = "AUCTION_WIN_MESSAGE_FORMAT";
+
+	public const string UNION_OFFER_MESSAGE_FORMAT = "UNION_OFFER_MESSAGE_FORMAT";
+
+	public const string UNION_BREAK_MESSAGE_FORMAT = "UNION_BREAK_MESSAGE_FORMAT";
+
+	public const string START_SABOTAGE_MESSAGE_FORMAT = "START_SABOTAGE_MESSAGE_FORMAT";
+
+	public const string INCOMING_ESPIONAGE_MESSAGE_FORMAT = "INCOMING_ESPIONAGE_MESSAGE_FORMAT";
+
+	/// <summary>
+	/// The three incoming-espionage outcome keys have no brief variant, and only the known-success
+	/// one is a format.
+	/// </summary>
+	public const string INCOMING_ESPIONAGE_SUCCESS_UNKNOWN_MESSAGE = "INCOMING_ESPIONAGE_SUCCESS_UNKNOWN_MESSAGE";
+
+	public const string INCOMING_ESPIONAGE_FAIL_MESSAGE = "INCOMING_ESPIONAGE_FAIL_MESSAGE";
+
+	public const string INCOMING_ESPIONAGE_SUCCESS_KNOWN_MESSAGE_FORMAT = "INCOMING_ESPIONAGE_SUCCESS_KNOWN_MESSAGE_FORMAT";
+}

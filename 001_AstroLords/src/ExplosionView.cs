@@ -1,0 +1,52 @@
+using UnityEngine;
+
+public class ExplosionView : TimeoutPoolItemDestructor
+{
+	[SerializeField]
+	private Transform _colliderTransform;
+
+	/// <summary>
+	/// Parks the collider before the base activation so a reused explosion never keeps a stale
+	/// collider position.
+	/// </summary>
+	public override void Activate()
+	{
+		if ((Object)_colliderTransform != (Object)null)
+		{
+			DisableCollider();
+		}
+		base.Activate();
+	}
+
+	public void Init(Vector2 pos, bool nearObjExists, Vector2 nearObjPos)
+	{
+		base.transform.position = pos;
+		if ((Object)_colliderTransform == (Object)null)
+		{
+			return;
+		}
+		if (!nearObjExists)
+		{
+			DisableCollider();
+			return;
+		}
+		Vector2 normalized = (nearObjPos - pos).normalized;
+		// Places the collider 5 units from the centre toward the nearby object, with its up vector
+		// pointing back at the explosion.
+		_colliderTransform.position = pos + normalized * 5f;
+		SetUpVector(-normalized);
+	}
+
+	private void SetUpVector(Vector2 up)
+	{
+		Vector2 vector = up.Rotate90();
+		_colliderTransform.LookAt(_colliderTransform.position + (Vector3)vector, up);
+	}
+
+	private void DisableCollider()
+	{
+		// Moves the collider far out of play instead of disabling the component.
+		_colliderTransform.position = -Vector3.one * 1000f;
+		SetUpVector(base.transform.position);
+	}
+}

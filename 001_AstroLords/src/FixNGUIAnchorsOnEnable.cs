@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class FixNGUIAnchorsOnEnable : MonoBehaviour 
+{
+	void OnEnable () 
+    {
+        // Runs every time the object is enabled, not only on first start.
+        AppUtils.StartFixingNGUIAnchors(transform);
+	}
+	
+}

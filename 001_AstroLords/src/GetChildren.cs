@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class GetChildren
+{
+    /// <summary>
+    /// Depth-first: the object itself comes first, then each child subtree in order. Inactive
+    /// objects are included.
+    /// </summary>
+    private static void ProcessChild<T>(
+        Transform aObj, ref List<T> aList)
+        where T : Component
+    {
+        var temp = aObj.GetComponent<T>();
+
+        if (temp != null)
+        {
+            // Only the first component of type T on each object is collected.
+            aList.Add(temp);
+        }
+
+        foreach (Transform transform in aObj)
+        {
+            // The recursion depth equals the depth of the hierarchy.
+            ProcessChild<T>(transform, ref aList);
+        }
+    }
+
+    public static T[] GetAllChilds<T>(this Transform aObj) 
+        where T : Component
+    {
+        var arr = new List<T>();
+
+        ProcessChild(aObj, ref arr);
+
+        return arr.ToArray();
+    }
+
+    public static T[] GetAllChilds<T>(this GameObject aObj) 
+        where T : Component
+    {
+        var arr = new List<T>();
+
+        // Works the same as the Transform overload, starting at the GameObject's transform.
+        ProcessChild(aObj.transform, ref arr);
+
+        return arr.ToArray();
+    }
+}

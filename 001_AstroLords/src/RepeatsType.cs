@@ -1,0 +1,8 @@
+public enum RepeatsType
+{
+    /// <summary>
+    /// The default value of this type is Last.
+    /// </summary>
+    Last,
+    Saved
+}

@@ -1,0 +1,84 @@
+using UnityEngine;
+using System.Collections;
+public class ShipFlight : MonoBehaviour {
+    public Transform[] path;
+    private Transform[] _CurPath;
+    public GameObject[] blowtorches;
+    public GameObject flash;
+
+    public float percentsPerSecond = 0.07f;
+
+    private float currentPathPercent;
+
+    public bool moving = true;
+
+    private Camera _currentCamera;
+
+    public Color mycolor;
+
+    void Start () {
+        // Throws if no object named "Main Camera" exists, before the null check below is reached.
+        _currentCamera = GameObject.Find("Main Camera").camera;
+
+        if (_currentCamera == null) {
+            Debug.LogError("Cannot find main camera in scene.");
+        }
+
+        SetPath();
+
+        currentPathPercent = 0f ;
+
+        foreach (GameObject go in blowtorches) {
+            if (go) {
+                go.gameObject.SetActive(true);
+            }
+        }
+    }
+
+    // Update is called once per frame
+	void Update () {
+        if (moving ) {
+            // At 0.07 per second a full pass takes about 14 seconds before the speed-ups.
+            currentPathPercent += percentsPerSecond * Time.deltaTime;
+            iTween.PutOnPath(gameObject, _CurPath, currentPathPercent);
+            // Looks 1% ahead along the path so the ship faces its direction of travel.
+            iTween.LookUpdate(gameObject, iTween.PointOnPath(path, currentPathPercent + 0.01f), 1f);
+        }
+
+        // Restarts a camera punch every frame while the ship is within 5 units.
+        if (Vector3.Distance(transform.position, _currentCamera.transform.position) < 5) {
+            iTween.PunchPosition(_currentCamera.gameObject, iTween.Hash("time", 2, "amount", new Vector3(3f, 3f, 3f)));
+        }
+
+        if (currentPathPercent > 0.8) {
+            percentsPerSecond = 0.08f;
+        }
+
+        // Past 85% a Flash coroutine starts every frame until the coroutine resets progress one
+        // second later.
+        if (currentPathPercent > 0.85) {
+            percentsPerSecond = 0.18f;
+            StartCoroutine(Flash());
+        }
+	}
+
+    void OnDrawGizmos() {
+        iTween.DrawPath(path, mycolor);
+    }
+
+    void SetPath() {
+        _CurPath = path;
+    }
+
+    private IEnumerator Flash() {
+        flash.SetActive(true);
+        flash.GetComponent<ParticleSystem>().Play();
+        yield return new WaitForSeconds(1f);
+        // Progress resets to the path start; the ship waits ten seconds before moving again.
+        currentPathPercent = 0f;
+        moving = false;
+        yield return new WaitForSeconds(10f);
+        moving = true;
+        StopCoroutine("Flash");
+    }
+}

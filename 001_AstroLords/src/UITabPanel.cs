@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class UITabPanel : MonoBehaviour 
+{
+	void Start () 
+    {
+	
+	}
+	
+	void Update () 
+    {
+	
+	}
+}
