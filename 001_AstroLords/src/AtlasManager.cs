@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.AstroLords.Config;
-using AstroLords.Domain.ShipsConfig;
+using static AstroLords.Domain.ShipsConfig;
 using Assets.Scripts.Clean.Configuration;
 using AstroLords.Domain;
 using AstroLords.Domain.Improves;

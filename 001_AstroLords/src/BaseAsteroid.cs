@@ -11,7 +11,7 @@ using Astrolords.Datatypes;
 using AstroLords.Common;
 using AstroLords;
 using Assets.Scripts.Base;
-using Assets.Scripts.Clean.Configuration.BasesConfig;
+using static Assets.Scripts.Clean.Configuration.BasesConfig;
 using Assets.Scripts.Configuration;
  
 /// <summary>

@@ -1,7 +1,7 @@
 using System.IO;
 using AstroLords.Base.Buildings;
 using Assets.Scripts.Base;
-using Assets.Scripts.Clean.Configuration.BasesConfig;
+using static Assets.Scripts.Clean.Configuration.BasesConfig;
 using UnityEngine;
 
 /// <summary>

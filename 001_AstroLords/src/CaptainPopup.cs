@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using AstroLords.Domain;
-using AstroLords.Domain.ShipsConfig;
+using static AstroLords.Domain.ShipsConfig;
 using AstroLords.Generals;
 using AstroLords.Hangar;
 using AstroLords.Player;

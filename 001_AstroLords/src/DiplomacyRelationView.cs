@@ -10,7 +10,7 @@ using AstroLords.Domain.Profile;
 using AstroLords.Player;
 using AstroLords.Premium;
 using AstroLords.Services;
-using AstroLords.Services.AppService;
+using static AstroLords.Services.AppService;
 using AstroLords.UI.InternalMail;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-using NetworkCommands;
+using static NetworkCommands;
 using Astrolords.Datatypes;
 using Astrolords.Enums;
 using Astrolords.Expressions;

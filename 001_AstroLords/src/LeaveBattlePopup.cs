@@ -7,7 +7,7 @@ using AstroLords.UI;
 using Battle;
 using Battle.BattleInventory;
 using UnityEngine;
-using AppFacade;
+using static AppFacade;
 using AstroLords.Domain;
 using Arena;
 using AstroLords.UI.InternalMail;

@@ -3,7 +3,7 @@ using AstroLords.Player;
 using Assets.Scripts.AstroLords.Net;
 using Battle;
 using UnityEngine;
-using AppFacade;
+using static AppFacade;
 using AstroLords.UI;
 
 /// <summary>

@@ -6,7 +6,7 @@ using AstroLords.Player;
 using AstroLords.Premium;
 using AstroLords.Services;
 using Assets.Scripts.AstroLords.Config;
-using Assets.Scripts.Base.Logic.BaseModel;
+using static Assets.Scripts.Base.Logic.BaseModel;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -5,7 +5,7 @@ using Astrolords.ConfigMisc;
 using UnityEngine;
 using AstroLords.Domain;
 using AstroLords.Tutorial;
-using AstroLords.Tutorial.TutorialControl;
+using static AstroLords.Tutorial.TutorialControl;
 
 /// <summary>
 /// Once-shown tutorial chapters keyed by control id and name, built by InitWithTutorialVersion;

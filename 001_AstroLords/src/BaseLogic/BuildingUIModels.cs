@@ -1,4 +1,4 @@
-using Assets.Scripts.Clean.Configuration.BasesConfig;
+using static Assets.Scripts.Clean.Configuration.BasesConfig;
 using Astrolords.Datatypes;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Assets.Scripts.Clean.Configuration.BasesConfig;
+using static Assets.Scripts.Clean.Configuration.BasesConfig;
 using AstroLords.Buffs;
 using AstroLords.Configs;
 using AstroLords.Domain;

@@ -10,7 +10,7 @@ using AstroLords.OortCloud;
 using AstroLords.Commands;
 using AstroLords.Datatypes;
 using Assets.Scripts.AstroLords.Services;
-using Assets.Scripts.Clean.Configuration.BasesConfig;
+using static Assets.Scripts.Clean.Configuration.BasesConfig;
 using Assets.Scripts.Clean.Configuration.BuffsLimitsConfig;
 
 namespace AstroLords.Base

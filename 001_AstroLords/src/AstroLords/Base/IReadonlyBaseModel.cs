@@ -11,7 +11,7 @@ using AstroLords.Commands;
 using AstroLords.Domain.Base;
 using AstroLords.Domain.Missions.Result;
 using Assets.Scripts.AstroLords.Services;
-using Assets.Scripts.Clean.Configuration.BasesConfig;
+using static Assets.Scripts.Clean.Configuration.BasesConfig;
 
 namespace AstroLords.Base
 {

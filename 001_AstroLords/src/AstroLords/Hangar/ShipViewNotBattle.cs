@@ -3,7 +3,7 @@ using AstroLords.Domain;
 using System.Collections;
 using System.Collections.Generic;
 using Astrolords.Datatypes;
-using AstroLords.Domain.ShipsConfig;
+using static AstroLords.Domain.ShipsConfig;
 using AstroLords.Shop;
 using UnityEngine;
 using System;

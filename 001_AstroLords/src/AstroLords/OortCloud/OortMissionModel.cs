@@ -1,7 +1,7 @@
 using AstroLords.Domain.Missions;
 using AstroLords.Player;
 using Astrolords.Datatypes;
-using ListUtils;
+using static ListUtils;
 using UnityEngine;
 
 namespace AstroLords.OortCloud

@@ -3,7 +3,7 @@ using AstroLords.Base;
 using AstroLords.Configs;
 using AstroLords.Domain;
 using AstroLords.Domain.OortCloud;
-using ListUtils;
+using static ListUtils;
 using UnityEngine;
 
 namespace AstroLords.OortCloud

@@ -1,6 +1,6 @@
 using Astrolords.Datatypes;
 using AstroLords.Domain.OortCloud;
-using ListUtils;
+using static ListUtils;
 using Assets.Scripts.AstroLords.Config;
 
 namespace AstroLords.OortCloud

@@ -17,7 +17,7 @@ namespace AstroLords.OortCloud
     using AstroLords.UI.Oort;
 
     using Assets.Scripts.AstroLords.Config;
-    using Assets.Scripts.Clean.Configuration.BasesConfig;
+    using static Assets.Scripts.Clean.Configuration.BasesConfig;
     using Assets.Scripts.Utils;
 
     using UnityEngine;

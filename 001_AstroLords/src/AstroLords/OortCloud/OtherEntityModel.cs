@@ -1,4 +1,4 @@
-using ListUtils;
+using static ListUtils;
 namespace AstroLords.OortCloud
 {
     /// <summary>

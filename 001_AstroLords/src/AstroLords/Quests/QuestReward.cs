@@ -1,7 +1,7 @@
 using System;
 using Astrolords.Datatypes;
 using AstroLords.Domain;
-using Assets.Scripts.Clean.Configuration.BasesConfig;
+using static Assets.Scripts.Clean.Configuration.BasesConfig;
 
 namespace AstroLords.Quests
 {

@@ -6,12 +6,12 @@ using AstroLords.Buffs;
 using AstroLords.Commands;
 using AstroLords.Commands.Science;
 using AstroLords.Observers;
-using BaseLogic.ProductConfig;
+using static BaseLogic.ProductConfig;
 using System.Collections.Generic;
 using AstroLords.Notifications;
 using AstroLords.Configs;
 using Assets.Scripts.AstroLords.Net;
-using NetworkCommands;
+using static NetworkCommands;
 using Astrolords.Datatypes;
 using Assets.Scripts.AstroLords.Extensions;
 

@@ -5,7 +5,7 @@ using AstroLords.Domain;
 using AstroLords.Domain.OortCloud;
 using AstroLords.Commands.Trade;
 using AstroLords.Notifications;
-using BaseLogic.ProductConfig;
+using static BaseLogic.ProductConfig;
 using AstroLords.Domain.Guild;
 using AstroLords.Configs;
 using Assets.Scripts.AstroLords.Player;

@@ -1,7 +1,7 @@
 using AstroLords.Domain;
 using AstroLords.Domain.OortCloud;
 using AstroLords.Quests;
-using AstroLords.Quests.Advisors;
+using static AstroLords.Quests.Advisors;
 using Astrolords.Datatypes;
 using Assets.Scripts.AstroLords;
 using Assets.Scripts.AstroLords.Battle;

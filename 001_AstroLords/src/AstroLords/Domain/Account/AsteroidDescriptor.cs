@@ -1,6 +1,6 @@
 using System.Collections;
 using Assets.Scripts.Clean.Configuration;
-using Assets.Scripts.Clean.Configuration.BasesConfig;
+using static Assets.Scripts.Clean.Configuration.BasesConfig;
 
 namespace AstroLords.Domain.Account
 {

@@ -1,4 +1,4 @@
-using Assets.Scripts.Clean.Configuration.BasesConfig;
+using static Assets.Scripts.Clean.Configuration.BasesConfig;
 using Assets.Scripts.Clean.Configuration.BuildingsConfig;
 
 namespace AstroLords.Domain.Base

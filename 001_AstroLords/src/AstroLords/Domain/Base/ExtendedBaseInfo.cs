@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Assets.Scripts.Clean.Configuration.BasesConfig;
+using static Assets.Scripts.Clean.Configuration.BasesConfig;
 using Astrolords.Datatypes;
 using AstroLords.Base;
 using AstroLords.Base.Buildings;

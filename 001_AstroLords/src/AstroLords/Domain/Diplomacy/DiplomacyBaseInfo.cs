@@ -10,7 +10,7 @@ using AstroLords.Domain.OortCloud;
 using AstroLords.OortCloud;
 using AstroLords.Player;
 using AstroLords.Services;
-using Assets.Scripts.Clean.Configuration.BasesConfig;
+using static Assets.Scripts.Clean.Configuration.BasesConfig;
 
 namespace AstroLords.Domain.Diplomacy
 {

@@ -13,7 +13,7 @@ using AstroLords.Player;
 using AstroLords.Services;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Base;
-using Assets.Scripts.Clean.Configuration.BasesConfig;
+using static Assets.Scripts.Clean.Configuration.BasesConfig;
 using Assets.Scripts.UI.ObserverValues;
 using Assets.Scripts.Utilities;
 using UnityCommons.Services;

@@ -9,7 +9,7 @@ using AstroLords.Domain.OortCloud;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain.Missions;
 using Assets.Scripts.Base;
-using Assets.Scripts.Clean.Configuration.BasesConfig;
+using static Assets.Scripts.Clean.Configuration.BasesConfig;
 using AstroLords.Domain.Tutorial;
 using AstroLords.Domain.Hangar.Cannons;
 using AstroLords.Base.Techs;

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using AstroLords.Base.Buildings;
-using AstroLords.Services.AppService;
+using static AstroLords.Services.AppService;
 using AstroLords.Player;
 
 namespace AstroLords.UI.Oort{

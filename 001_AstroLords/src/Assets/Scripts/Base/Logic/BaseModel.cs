@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Clean;
 using Assets.Scripts.Clean.Configuration;
-using Assets.Scripts.Clean.Configuration.BasesConfig;
+using static Assets.Scripts.Clean.Configuration.BasesConfig;
 using Assets.Scripts.Clean.Configuration.BuildingsConfig;
 using Assets.Scripts.Clean.GameData.Building;
 using Assets.Scripts.Datatypes;
