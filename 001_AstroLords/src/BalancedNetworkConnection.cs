@@ -51,7 +51,7 @@ public class BalancedNetworkConnection
 
 		// Each balancer gets 30 restore tries one second apart before it is marked failed and
 		// another is tried.
-		_currBalancerConnection = new NetworkConnection(restoreConnectionSleepPeriod:1.0f, restoreConnectionTriesCount:30, zip:zip, logging:logging);
+		_currBalancerConnection = new NetworkConnection(connectionTimeout:1.0f, restoreConnectionTriesCount:30, zip:zip, logging:logging);
 		_currBalancerConnection.OnConnectionRestored += OnConnectionRestored;
 		_currBalancerConnection.OnRestoringFailed += OnCurrBalancerRestoringFailed;
 

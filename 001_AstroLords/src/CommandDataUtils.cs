@@ -4,13 +4,13 @@ using AstroLords.Domain;
 
 public static class CommandDataUtils
 {
-	public static string getStringOrNull(CommandData data, string key)
+	public static string getStringOrNull(this CommandData data, string key)
 	{
 		// Returns null for a key that is absent. A key that is present is read by GetString.
 		return data.ContainsKey(key) ? data.GetString(key) : null;
 	}
 
-	public static T getTypeOrNull<T>(CommandData data, string key)
+	public static T getTypeOrNull<T>(this CommandData data, string key)
 		where T : DomainObject
 	{
 		// T must have a public constructor that takes a CommandData.

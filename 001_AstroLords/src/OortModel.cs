@@ -6,7 +6,6 @@ using UnityEngine;
 
 using AstroLords.UI;
 using AstroLords.Domain.OortCloud;
-using AstroLords.ServerCommand;
 using Astrolords.Datatypes;
 using AstroLords.Utils;
 using AstroLords.Buffs;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Assets.Scripts.ServerCommand;
 using AstroLords.Base;
 using AstroLords.Domain.OortCloud;
 using AstroLords.Domain;

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 using AstroLords.Domain.OortCloud;
 
-using Assets.Scripts.AstroLords.ServerCommand;
-using AstroLords.ServerCommand;
 using AstroLords.Player;
 using AstroLords.Buildings.View;
 using AstroLords.UI.Base;

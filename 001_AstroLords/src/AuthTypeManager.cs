@@ -1,0 +1,112 @@
+using System;
+using Assets.Scripts.AstroLords.Config;
+using Astrolords.Datatypes;
+
+/// <summary>
+/// Signs the connection in to the game server by one sign-in method. ALNetwork starts it once the
+/// TCP connection is up; the subclass gets what its method needs (a token, a login and
+/// password...) and calls SendLogin, which sends the login command with what AddLoginCommandData
+/// writes into it. The answer comes to OnLoginResponse, which reports to the callback given to
+/// StartAuthenticate. After a dropped connection is restored, RestoreAuthSession signs in again
+/// with the session the server gave at the first sign-in.
+/// </summary>
+public abstract class AuthTypeManager
+{
+    /// <summary>
+    /// The callback of the current sign-in: called once, with success and the server's error.
+    /// </summary>
+    protected Action<bool, string> _onResponse;
+
+    public abstract AuthType Type { get; }
+
+    public bool IsAuthenticated { get; private set; }
+
+    /// <summary>
+    /// True from RestoreAuthSession until the next StartAuthenticate, so that a subclass still
+    /// sees it when it handles the answer.
+    /// </summary>
+    public bool IsRestoringAuthSession { get; private set; }
+
+    /// <summary>
+    /// Set when a registration made a new account.
+    /// </summary>
+    public bool HasLoginCreatedAccount { get; protected set; }
+
+    /// <summary>
+    /// Whether a failed login leaves the sign-in open for another try (the player types the
+    /// password again) instead of ending it with a failure.
+    /// </summary>
+    protected virtual bool MultipleTriesForSendingLoginCommand
+    {
+        get { return false; }
+    }
+
+    /// <summary>
+    /// Returns false, after reporting the failure, when there is no connection to sign in on.
+    /// </summary>
+    public virtual bool StartAuthenticate(Action<bool, string> onResponse)
+    {
+        IsAuthenticated = false;
+        IsRestoringAuthSession = false;
+        _onResponse = onResponse;
+
+        if (!ALNetwork.IsTCPConnected)
+        {
+            Respond(false, "NOT_CONNECTED");
+            return false;
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Signs in with the server's session of this client (AppGlobalVariables.ClientId).
+    /// </summary>
+    public void RestoreAuthSession(Action<bool, string> onResponse)
+    {
+        IsAuthenticated = false;
+        IsRestoringAuthSession = true;
+        _onResponse = onResponse;
+
+        var data = new CommandData(ServerCommand.LoginBasedOnWebSessionId);
+        data.SetString("siteClientId", AppGlobalVariables.ClientId);
+        ALNetwork.Send(data, OnLoginResponse);
+    }
+
+    protected void SendLogin()
+    {
+        var data = new CommandData(ServerCommand.Login);
+        data.SetInt("type", (int)Type);
+        data.SetString("platform", UnityEngine.Application.platform.ToString());
+        AddLoginCommandData(data);
+        ALNetwork.Send(data, OnLoginResponse);
+    }
+
+    /// <summary>
+    /// Writes the method's own fields into the login command; it may also change the command.
+    /// </summary>
+    protected abstract void AddLoginCommandData(CommandData data);
+
+    protected virtual void OnLoginResponse(CommandData responseData, CommandData requestData)
+    {
+        bool success = responseData.GetBool("success", false);
+        string error = responseData.GetString("error", string.Empty);
+
+        if (success)
+        {
+            IsAuthenticated = true;
+            Respond(true, string.Empty);
+        }
+        else if (IsRestoringAuthSession || !MultipleTriesForSendingLoginCommand)
+        {
+            Respond(false, error);
+        }
+    }
+
+    void Respond(bool success, string error)
+    {
+        var onResponse = _onResponse;
+        _onResponse = null;
+        if (onResponse != null)
+            onResponse(success, error);
+    }
+}
