@@ -1,0 +1,565 @@
+// Stands in for the Unity engine's drawing, physics, sound and animation components: a plain stand-in,
+// not the engine. They hold what is set on them and draw, collide and play nothing.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Camera : Behaviour
+    {
+        static readonly List<Camera> cameras = new List<Camera>();
+
+        public Camera()
+        {
+            cameras.Add(this);
+            fieldOfView = 60f;
+            orthographicSize = 5f;
+            nearClipPlane = 0.3f;
+            farClipPlane = 1000f;
+            cullingMask = -1;
+            rect = new Rect(0f, 0f, 1f, 1f);
+        }
+
+        // The first live, enabled camera tagged MainCamera.
+        public static Camera main
+        {
+            get
+            {
+                foreach (var c in cameras.ToArray())
+                {
+                    if (c.isDestroyed) { cameras.Remove(c); continue; }
+                    if (c.isActiveAndEnabled && c.CompareTag("MainCamera") && c.gameObject.inScene) return c;
+                }
+                return null;
+            }
+        }
+
+        public static Camera current
+        {
+            get { return main; }
+        }
+
+        public static Camera[] allCameras
+        {
+            get
+            {
+                var list = new List<Camera>();
+                foreach (var c in cameras)
+                    if (!c.isDestroyed && c.isActiveAndEnabled && c.gameObject.inScene) list.Add(c);
+                return list.ToArray();
+            }
+        }
+
+        public float fieldOfView { get; set; }
+        public float orthographicSize { get; set; }
+        public bool orthographic { get; set; }
+        public float nearClipPlane { get; set; }
+        public float farClipPlane { get; set; }
+        public float depth { get; set; }
+        public int cullingMask { get; set; }
+        public CameraClearFlags clearFlags { get; set; }
+        public DepthTextureMode depthTextureMode { get; set; }
+        public Color backgroundColor { get; set; }
+        public Rect rect { get; set; }
+        public RenderTexture targetTexture { get; set; }
+
+        public Rect pixelRect
+        {
+            get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); }
+        }
+
+        public float pixelWidth { get { return pixelRect.width; } }
+        public float pixelHeight { get { return pixelRect.height; } }
+
+        public float aspect
+        {
+            get { return pixelHeight == 0f ? 1f : pixelWidth / pixelHeight; }
+        }
+
+        // Screen point = pixels from the bottom left, z = distance from the camera.
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            var v = WorldToViewportPoint(position);
+            var r = pixelRect;
+            return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z);
+        }
+
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            var r = pixelRect;
+            return ViewportToWorldPoint(new Vector3(r.width == 0f ? 0f : (position.x - r.x) / r.width, r.height == 0f ? 0f : (position.y - r.y) / r.height, position.z));
+        }
+
+        public Vector3 WorldToViewportPoint(Vector3 position)
+        {
+            var local = transform.InverseTransformPoint(position);
+            float hh = HalfHeight(local.z);
+            float hw = hh * aspect;
+            return new Vector3(hw == 0f ? 0.5f : 0.5f + local.x / (2f * hw), hh == 0f ? 0.5f : 0.5f + local.y / (2f * hh), local.z);
+        }
+
+        public Vector3 ViewportToWorldPoint(Vector3 position)
+        {
+            float hh = HalfHeight(position.z);
+            float hw = hh * aspect;
+            return transform.TransformPoint(new Vector3((position.x - 0.5f) * 2f * hw, (position.y - 0.5f) * 2f * hh, position.z));
+        }
+
+        public Vector3 ScreenToViewportPoint(Vector3 position)
+        {
+            var r = pixelRect;
+            return new Vector3(r.width == 0f ? 0f : (position.x - r.x) / r.width, r.height == 0f ? 0f : (position.y - r.y) / r.height, position.z);
+        }
+
+        public Vector3 ViewportToScreenPoint(Vector3 position)
+        {
+            var r = pixelRect;
+            return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
+        }
+
+        float HalfHeight(float distance)
+        {
+            return orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * distance;
+        }
+
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            var near = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
+            var far = ScreenToWorldPoint(new Vector3(position.x, position.y, farClipPlane));
+            return new Ray(near, far - near);
+        }
+
+        public void Render()
+        {
+        }
+    }
+
+    public enum CameraClearFlags
+    {
+        Skybox = 1,
+        Color = 2,
+        SolidColor = 2,
+        Depth = 3,
+        Nothing = 4
+    }
+
+    public enum DepthTextureMode
+    {
+        None = 0,
+        Depth = 1,
+        DepthNormals = 2
+    }
+
+    public class Renderer : Component
+    {
+        Material[] materials = new Material[0];
+        bool on = true;
+
+        public bool enabled
+        {
+            get { return on; }
+            set { on = value; }
+        }
+
+        public bool isVisible
+        {
+            get { return on && gameObject != null && gameObject.activeInHierarchy; }
+        }
+
+        public Material sharedMaterial
+        {
+            get { return materials.Length > 0 ? materials[0] : null; }
+            set { materials = new[] { value }; }
+        }
+
+        // Each renderer has its own copy of its first material, as the engine gives.
+        public Material material
+        {
+            get
+            {
+                if (materials.Length == 0 || materials[0] == null) materials = new[] { new Material((Shader)null) };
+                return materials[0];
+            }
+            set { materials = new[] { value }; }
+        }
+
+        public Material[] sharedMaterials
+        {
+            get { return materials; }
+            set { materials = value ?? new Material[0]; }
+        }
+
+        public Bounds bounds
+        {
+            get { return new Bounds(transform.position, Vector3.zero); }
+        }
+
+        public int sortingOrder { get; set; }
+        public bool castShadows { get; set; }
+        public bool receiveShadows { get; set; }
+    }
+
+    public class MeshRenderer : Renderer
+    {
+    }
+
+    public class LineRenderer : Renderer
+    {
+        readonly List<Vector3> points = new List<Vector3>();
+
+        public bool useWorldSpace { get; set; }
+
+        public void SetVertexCount(int count)
+        {
+            while (points.Count < count) points.Add(Vector3.zero);
+            if (points.Count > count) points.RemoveRange(count, points.Count - count);
+        }
+
+        public void SetPosition(int index, Vector3 position)
+        {
+            if (index >= 0 && index < points.Count) points[index] = position;
+        }
+
+        public void SetWidth(float start, float end)
+        {
+            startWidth = start;
+            endWidth = end;
+        }
+
+        public void SetColors(Color start, Color end)
+        {
+            startColor = start;
+            endColor = end;
+        }
+
+        public float startWidth { get; set; }
+        public float endWidth { get; set; }
+        public Color startColor { get; set; }
+        public Color endColor { get; set; }
+    }
+
+    public class Collider : Component
+    {
+        bool on = true;
+
+        public bool enabled
+        {
+            get { return on; }
+            set { on = value; }
+        }
+
+        public bool isTrigger { get; set; }
+
+        public virtual Bounds bounds
+        {
+            get { return new Bounds(transform.position, Vector3.zero); }
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public BoxCollider()
+        {
+            size = Vector3.one;
+        }
+
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; }
+
+        public override Bounds bounds
+        {
+            get
+            {
+                var b = new Bounds(transform.TransformPoint(center), Vector3.zero);
+                var e = size * 0.5f;
+                for (int i = 0; i < 8; i++)
+                    b.Encapsulate(transform.TransformPoint(center + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z)));
+                return b;
+            }
+        }
+    }
+
+    public class SphereCollider : Collider
+    {
+        public SphereCollider()
+        {
+            radius = 0.5f;
+        }
+
+        public Vector3 center { get; set; }
+        public float radius { get; set; }
+    }
+
+    public class MeshCollider : Collider
+    {
+        public Mesh sharedMesh { get; set; }
+    }
+
+    public class Rigidbody : Component
+    {
+        public bool freezeRotation { get; set; }
+        public bool isKinematic { get; set; }
+        public bool useGravity { get; set; }
+        public Vector3 velocity { get; set; }
+    }
+
+    public class Animation : Behaviour, IEnumerable
+    {
+        readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+        AnimationState playing;
+
+        public AnimationClip clip { get; set; }
+        public bool playAutomatically { get; set; }
+        public WrapMode wrapMode { get; set; }
+
+        public AnimationState this[string name]
+        {
+            get
+            {
+                AnimationState s;
+                return states.TryGetValue(name, out s) ? s : null;
+            }
+        }
+
+        public void AddClip(AnimationClip clip, string newName)
+        {
+            states[newName] = new AnimationState { name = newName, clip = clip, length = clip == null ? 0f : clip.length };
+        }
+
+        public AnimationClip GetClip(string name)
+        {
+            var s = this[name];
+            return s == null ? null : s.clip;
+        }
+
+        // Nothing is animated: a clip that is asked to play counts as playing until Stop.
+        public bool Play()
+        {
+            if (clip == null) return false;
+            return Play(clip.name);
+        }
+
+        public bool Play(string animation)
+        {
+            var s = this[animation];
+            if (s == null)
+            {
+                if (clip == null || clip.name != animation) return false;
+                AddClip(clip, animation);
+                s = this[animation];
+            }
+            playing = s;
+            s.enabled = true;
+            return true;
+        }
+
+        public bool Play(string animation, PlayMode mode)
+        {
+            return Play(animation);
+        }
+
+        public void CrossFade(string animation)
+        {
+            Play(animation);
+        }
+
+        public void Stop()
+        {
+            if (playing != null) playing.enabled = false;
+            playing = null;
+        }
+
+        public void Stop(string name)
+        {
+            if (playing != null && playing.name == name) Stop();
+        }
+
+        public bool isPlaying
+        {
+            get { return playing != null; }
+        }
+
+        public bool IsPlaying(string name)
+        {
+            return playing != null && playing.name == name;
+        }
+
+        public void Sample()
+        {
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return new List<AnimationState>(states.Values).GetEnumerator();
+        }
+    }
+
+    public class AnimationState
+    {
+        public string name { get; set; }
+        public AnimationClip clip { get; internal set; }
+        public bool enabled { get; set; }
+        public float time { get; set; }
+        public float normalizedTime { get; set; }
+        public float speed { get; set; }
+        public float length { get; internal set; }
+        public float weight { get; set; }
+        public WrapMode wrapMode { get; set; }
+        public int layer { get; set; }
+    }
+
+    public enum PlayMode
+    {
+        StopSameLayer = 0,
+        StopAll = 4
+    }
+
+    public class ParticleSystem : Component
+    {
+        bool playing;
+
+        public float startSize { get; set; }
+        public float startSpeed { get; set; }
+        public float startLifetime { get; set; }
+        public Color startColor { get; set; }
+        public float duration { get; set; }
+        public bool loop { get; set; }
+        public bool enableEmission { get; set; }
+        public float emissionRate { get; set; }
+        public float playbackSpeed { get; set; }
+        public int particleCount { get { return 0; } }
+
+        public bool isPlaying
+        {
+            get { return playing; }
+        }
+
+        public bool isStopped
+        {
+            get { return !playing; }
+        }
+
+        public void Play()
+        {
+            playing = true;
+        }
+
+        public void Play(bool withChildren)
+        {
+            playing = true;
+        }
+
+        public void Stop()
+        {
+            playing = false;
+        }
+
+        public void Pause()
+        {
+            playing = false;
+        }
+
+        public void Clear()
+        {
+        }
+
+        public void Simulate(float t)
+        {
+        }
+
+        public void Emit(int count)
+        {
+        }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        bool playing;
+
+        public AudioSource()
+        {
+            volume = 1f;
+            pitch = 1f;
+        }
+
+        public AudioClip clip { get; set; }
+        public float volume { get; set; }
+        public float pitch { get; set; }
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public bool playOnAwake { get; set; }
+        public float time { get; set; }
+
+        public bool isPlaying
+        {
+            get { return playing; }
+        }
+
+        public void Play()
+        {
+            playing = clip != null;
+        }
+
+        public void Stop()
+        {
+            playing = false;
+        }
+
+        public void Pause()
+        {
+            playing = false;
+        }
+
+        public void PlayOneShot(AudioClip clip)
+        {
+        }
+
+        public void PlayOneShot(AudioClip clip, float volumeScale)
+        {
+        }
+    }
+
+    public class AudioListener : Behaviour
+    {
+        public static float volume { get; set; }
+        public static bool pause { get; set; }
+    }
+
+    public class Light : Behaviour
+    {
+        public Color color { get; set; }
+        public float intensity { get; set; }
+        public float range { get; set; }
+    }
+
+    public class Skybox : Behaviour
+    {
+        public Material material { get; set; }
+    }
+
+    public class TextMesh : Component
+    {
+        public string text { get; set; }
+        public Color color { get; set; }
+        public float characterSize { get; set; }
+        public int fontSize { get; set; }
+    }
+
+    public class GUIElement : Behaviour
+    {
+    }
+
+    public class GUIText : GUIElement
+    {
+        public string text { get; set; }
+        public Color color { get; set; }
+        public Material material { get; set; }
+    }
+
+    public class GUITexture : GUIElement
+    {
+        public Texture texture { get; set; }
+        public Color color { get; set; }
+        public Rect pixelInset { get; set; }
+    }
+}

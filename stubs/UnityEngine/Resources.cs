@@ -1,0 +1,148 @@
+// Stands in for the Unity engine's Resources and AssetBundle: a plain stand-in, not the engine.
+// A load gives a blank placeholder of the asked type (a GameObject for a prefab), the same one for the
+// same path; a text file under Application.dataPath/Resources is read into its TextAsset.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+
+        internal static void Forget()
+        {
+            loaded.Clear();
+        }
+
+        public static Object Load(string path)
+        {
+            return Load(path, GuessType(path));
+        }
+
+        public static T Load<T>(string path) where T : Object
+        {
+            return Load(path, typeof(T)) as T;
+        }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            var key = systemTypeInstance.FullName + ":" + path;
+            Object o;
+            if (loaded.TryGetValue(key, out o) && o) return o;
+            o = Placeholders.Blank(systemTypeInstance, Path.GetFileName(path), FindFile(path));
+            if (o != null) loaded[key] = o;
+            return o;
+        }
+
+        public static Object[] LoadAll(string path)
+        {
+            return new Object[0];
+        }
+
+        public static Object[] LoadAll(string path, Type systemTypeInstance)
+        {
+            return new Object[0];
+        }
+
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            var op = new AsyncOperation();
+            op.finished = true;
+            return op;
+        }
+
+        public static void UnloadAsset(Object assetToUnload)
+        {
+        }
+
+        static string FindFile(string path)
+        {
+            var dir = Path.Combine(Path.Combine(Application.dataPath, "Resources"), Path.GetDirectoryName(path) ?? "");
+            if (!Directory.Exists(dir)) return null;
+            foreach (var f in Directory.GetFiles(dir, Path.GetFileName(path) + ".*"))
+                return f;
+            return null;
+        }
+
+        // An untyped load is a prefab unless its folder says it holds textures.
+        static Type GuessType(string path)
+        {
+            var file = FindFile(path);
+            var ext = file == null ? "" : Path.GetExtension(file).ToLowerInvariant();
+            if (ext == ".txt" || ext == ".json" || ext == ".xml" || ext == ".bytes") return typeof(TextAsset);
+            if (ext == ".png" || ext == ".jpg" || path.StartsWith("Textures/", StringComparison.OrdinalIgnoreCase)) return typeof(Texture2D);
+            return typeof(GameObject);
+        }
+    }
+
+    public class AssetBundle : Object
+    {
+        readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+        Object main;
+
+        internal AssetBundle() { }
+
+        public Object mainAsset
+        {
+            get
+            {
+                if (main == null) main = Placeholders.Blank(typeof(GameObject), name, null);
+                return main;
+            }
+        }
+
+        public static AssetBundle CreateFromMemoryImmediate(byte[] binary)
+        {
+            return new AssetBundle();
+        }
+
+        public static AssetBundle LoadFromMemory(byte[] binary)
+        {
+            return new AssetBundle();
+        }
+
+        public Object Load(string name)
+        {
+            return Load(name, typeof(GameObject));
+        }
+
+        public Object Load(string name, Type type)
+        {
+            var key = type.FullName + ":" + name;
+            Object o;
+            if (!assets.TryGetValue(key, out o))
+            {
+                o = Placeholders.Blank(type, name, null);
+                assets[key] = o;
+            }
+            return o;
+        }
+
+        public Object LoadAsset(string name)
+        {
+            return Load(name);
+        }
+
+        public Object LoadAsset(string name, Type type)
+        {
+            return Load(name, type);
+        }
+
+        public T LoadAsset<T>(string name) where T : Object
+        {
+            return Load(name, typeof(T)) as T;
+        }
+
+        public bool Contains(string name)
+        {
+            return true;
+        }
+
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+            assets.Clear();
+        }
+    }
+}
