@@ -78,7 +78,7 @@ public class ALNetwork
     /// <summary>
     /// Makes this the connection that the static members use.
     /// </summary>
-    public ALNetwork(List<string> balancers, int port, int policyPort, bool logging)
+    public ALNetwork(IEnumerable<string> balancers, int port, int policyPort, bool logging)
     {
         _connection = new BalancedNetworkConnection(balancers, port, policyPort, BalancerOffTimeout, AppGlobalVariables.ZIP_TRAFFIC, logging);
         _commands = new NetworkCommands(_connection, WaitingCommandsTimeout, CommandsWithoutResending, 0f, logging);
@@ -112,7 +112,7 @@ public class ALNetwork
     /// <summary>
     /// Returns true only when this call made the connection; later calls keep the first one.
     /// </summary>
-    public static bool InitIfNeeded(List<string> balancers, int port, int policyPort, bool logging)
+    public static bool InitIfNeeded(IEnumerable<string> balancers, int port, int policyPort, bool logging)
     {
         if (IsInited)
             return false;

@@ -196,7 +196,7 @@ public class BalancedNetworkConnection
 	}
 
 	// ============================================================================
-	public void ChangeBalancer( int balancerInd, Action<bool> onResponse )
+	public void ChangeBalancer( int balancerInd, Action<bool> onResponse = null )
 	{
 		// Asking for the current balancer succeeds at once without reconnecting.
 		if( balancerInd == CurrBalancerInd )

@@ -109,7 +109,7 @@ public class BattlePresetConfig
         // In a non-null preset the aims, teamForming and initiatorTeam keys are read without
         // presence checks.
         var commandDataArray = commandData.GetArray("aims");
-        foreach (var command in commandDataArray)
+        foreach (CommandData command in commandDataArray)
         {
             AimsList.Add(BattleAim.ParseAim(command));
         }

@@ -4,6 +4,7 @@ using AstroLords.Domain;
 using Assets.Scripts.Datatypes;
 using Assets.Scripts.Clean.Configuration;
 using UnityEngine;
+using Astrolords.Datatypes;
 
 namespace BaseLogic
 {

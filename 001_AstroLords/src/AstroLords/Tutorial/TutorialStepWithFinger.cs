@@ -1,5 +1,6 @@
 using UnityEngine;
 using AstroLords.Quests;
+using Astrolords.Datatypes;
 
 namespace AstroLords.Tutorial
 {

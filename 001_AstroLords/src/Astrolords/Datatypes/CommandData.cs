@@ -35,6 +35,14 @@ namespace Astrolords.Datatypes
             SetCommand(command);
         }
 
+        /// <summary>
+        /// Parses JSON text; see CommandDataConverter.FromJsonStringToCommandData.
+        /// </summary>
+        public static CommandData FromString(string json, string errorMessage)
+        {
+            return CommandDataConverter.FromJsonStringToCommandData(json, errorMessage);
+        }
+
         #region Command
 
         public ServerCommand GetServerCommand()
@@ -50,6 +58,14 @@ namespace Astrolords.Datatypes
         public void SetCommand(ServerCommand command)
         {
             SetInt(CommandKey, (int)command);
+        }
+
+        /// <summary>
+        /// The answer's "success"; false when it is missing.
+        /// </summary>
+        public bool GetSuccess()
+        {
+            return GetBool("success", false);
         }
 
         #endregion

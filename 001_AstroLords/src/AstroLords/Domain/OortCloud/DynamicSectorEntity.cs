@@ -1,6 +1,7 @@
 using AstroLords.Data;
 using AstroLords.Domain.Base;
 using AstroLords.UI.Oort;
+using Astrolords.Datatypes;
 
 namespace AstroLords.Domain.OortCloud
 {

@@ -24,6 +24,8 @@ namespace Assets.Scripts.AstroLords.Config
         /// them.
         /// </summary>
         RALMETEC = 15,
-        WEBSESSION = 16
+        WEBSESSION = 16,
+        EVVITRA = 17,
+        LAUNCHER = 18
     }
 }

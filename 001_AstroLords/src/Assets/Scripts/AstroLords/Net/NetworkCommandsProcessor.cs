@@ -15,7 +15,7 @@ namespace Assets.Scripts.AstroLords.Net
     using Assets.Scripts.Utils.Chat;
     using Astrolords.Commands;
     using Astrolords.Datatypes;
-    using Battle;
+    using global::Battle;
     using Managment;
     using PushNotifications;
     using Server;
@@ -175,7 +175,7 @@ namespace Assets.Scripts.AstroLords.Net
         public event Action<CommandData> OnQuestStateChanged;
         public event Action<CommandData> OnAutoEspionagePerformed;
         public event Action<CommandData> OnAutoExplorationPerformed;
-        public event Action<Shop.Shop> OnGetShop;
+        public event Action<global::Shop.Shop> OnGetShop;
         public event Action<CommandData> OnDataReceived;
         public event Action<CommandData> OnGetRatingPageResponse;
         public event Action<CommandData> OnGetDailyBonusRerollResponse;
@@ -764,7 +764,7 @@ namespace Assets.Scripts.AstroLords.Net
             if (OnGetShop == null)
                 Debug.LogWarning("No handler for OnGetShop");
             else
-                OnGetShop(new Shop.Shop(data.GetCommandData("shop")));
+                OnGetShop(new global::Shop.Shop(data.GetCommandData("shop")));
         }
 
         private void OnBuildHandler(CommandData data)
@@ -1586,7 +1586,7 @@ namespace Assets.Scripts.AstroLords.Net
             return command;
         }
 
-        public void SendLeaveBattleFromBattleScene(long lordId, string battleId, Action<bool> onResponse)
+        public void SendLeaveBattleFromBattleScene(long lordId, string battleId, Action<bool> onResponse = null)
         {
             CommandData command = new CommandData(ServerCommand.ExitFromBattle);
             command.SetString("battleId", battleId);

@@ -106,13 +106,13 @@ namespace AstroLords.Domain.Hangar.Starbase {
             if (data.ContainsKey("officers")) {
                 _officers = new List<OfficerModel>();
                 var officersData = data.GetCommandData("officers");
-                foreach (var officerData in officersData.GetArray("data")) {
+                foreach (CommandData officerData in officersData.GetArray("data")) {
                     _officers.Add(new OfficerModel(officerData, true));
                 }
                 
                 _artefacts = new List<ArtefactModel>();
                 officersData = data.GetCommandData("artifacts");
-                foreach (var artefactData in officersData.GetArray("data")) {
+                foreach (CommandData artefactData in officersData.GetArray("data")) {
                     // Goes through the artefacts property, which adds to _artefacts only when no
                     // live model is resolved; otherwise the new list is discarded.
                     artefacts.Add(new ArtefactModel(artefactData));
@@ -120,7 +120,7 @@ namespace AstroLords.Domain.Hangar.Starbase {
                 
                 _improves = new List<ImproveModel>();
                 officersData = data.GetCommandData("improves");
-                foreach (var improveData in officersData.GetArray("data")) {
+                foreach (CommandData improveData in officersData.GetArray("data")) {
                     improves.Add(new ImproveModel(improveData, true));
                 }
                 // cards slots init
