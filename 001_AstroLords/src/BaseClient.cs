@@ -7,7 +7,7 @@ using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.Base;
 using Assets.Scripts.Base.Logic;
-using static Assets.Scripts.Clean.Configuration.BasesConfig;
+using Assets.Scripts.Clean.Configuration;
 using Assets.Scripts.Client;
 using Assets.Scripts.Common;
 using Assets.Scripts.Datatypes;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AstroLords.Assets;
 using AstroLords.Base.Buildings;
 using AstroLords.Buffs;
 using AstroLords.Configs;

@@ -1,4 +1,3 @@
-using AstroLords.Assets;
 using AstroLords.Base;
 using AstroLords.Base.Buildings;
 using AstroLords.Buffs;

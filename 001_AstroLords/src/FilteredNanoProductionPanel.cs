@@ -1,5 +1,4 @@
 using System;
-using AstroLords.Assets;
 using AstroLords.Base.Buildings;
 using AstroLords.Buffs;
 using AstroLords.Configs;

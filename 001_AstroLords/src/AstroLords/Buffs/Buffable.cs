@@ -15,7 +15,6 @@ using UnityEngine;
 
 namespace AstroLords.Buffs
 {
-    using DockType = Assets.Scripts.Controls.DockController.ShipWeaponInfo.DockType;
 
     /// <summary>
     /// Base for a player-bound value recalculated from buffs that match its predicates. Subclasses

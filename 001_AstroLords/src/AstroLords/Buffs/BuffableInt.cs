@@ -5,7 +5,6 @@ using UnityEngine;
 namespace AstroLords.Buffs
 {
     using AstroLords.Configs;
-    using DockType = Assets.Scripts.Controls.DockController.ShipWeaponInfo.DockType;
 
     /// <summary>
     /// Buffable int. Additions are truncated to int and results floored at each stage.

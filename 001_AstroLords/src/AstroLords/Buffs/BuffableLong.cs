@@ -5,7 +5,6 @@ using UnityEngine;
 namespace AstroLords.Buffs
 {
     using AstroLords.Configs;
-    using DockType = Assets.Scripts.Controls.DockController.ShipWeaponInfo.DockType;
     /// <summary>
     /// Buffable long. The formula is evaluated in double to avoid overflow; limits in float.
     /// </summary>

@@ -5,7 +5,6 @@ using Assets.Scripts.Base.Logic;
 using Assets.Scripts.Clean;
 using static Assets.Scripts.Clean.Configuration.BasesConfig;
 using Assets.Scripts.Datatypes;
-using AstroLords.Assets.Scripts.Clean.Configuration.BasesConfig;
 using Astrolords.Datatypes;
 using AstroLords.Base;
 using AstroLords.Base.Buildings;

@@ -4,7 +4,7 @@ namespace Assets.Scripts.Base
     using global::AstroLords.Base.Buildings.Starbase;
     using global::AstroLords.Domain;
     using global::AstroLords.UI.Oort;
-    using AstroLords.Core.View;
+    using global::AstroLords.Core.View;
     using UnityEngine;
     using System.Collections.Generic;
     using Assets.Scripts.Clean.Configuration;

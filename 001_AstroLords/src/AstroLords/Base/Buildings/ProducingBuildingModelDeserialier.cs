@@ -3,7 +3,6 @@ using Astrolords.Datatypes;
 using Assets.Scripts.Datatypes;
 using BaseLogic;
 using Assets.Scripts.Clean.Player;
-using AstroLords.Base.BaseLogic;
 using BaseLogic.BuildingsLogics;
 
 namespace AstroLords.Base.Buildings

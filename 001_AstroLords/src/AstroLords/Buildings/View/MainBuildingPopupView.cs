@@ -4,7 +4,6 @@ using System.Linq;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Base.Logic;
 using Assets.Scripts.Clean.Configuration;
-using AstroLords.Assets.Scripts.UI.Views.ModalViews.ModelChangingViews;
 using AstroLords.Base;
 using AstroLords.Base.Buildings;
 using AstroLords.Buffs;
