@@ -8,7 +8,7 @@ using UnityEngine;
 
 public class EventAskForRespawn : BattleEvent
 {
-	[CommandDeserializableAttribute("shipId")]
+	[CommandDeserializable("shipId")]
 	readonly int _shipId;
 
     [CommandDeserializable("minibotCurrent")]

@@ -536,7 +536,6 @@ namespace ModelBuffs { }
 namespace MonoBehaviours.Scenes.Battle { }
 namespace Payments.Exceptions { }
 namespace Player { }
-namespace Pool { }
 namespace Prime31 { }
 namespace Purchasing { }
 namespace PushNotifications { }

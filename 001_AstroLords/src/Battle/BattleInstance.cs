@@ -13,9 +13,8 @@ using Assets.Scripts.AstroLords.Scene;
 using Astrolords.Battle.Weapons;
 using Common;
 using UnityEngine;
-using BattleView = Assets.Scripts.AstroLords.Config.BattleView;
+using BattleView = Battle.BattleView;
 using NetworkCommandsProcessor = Assets.Scripts.AstroLords.Net.NetworkCommandsProcessor;
-using EffectView = Battle.Weapons.EffectView;
 using Object = UnityEngine.Object;
 
 namespace Battle

@@ -9,7 +9,7 @@ namespace Battle.BattleEvents
 	public class EventConstructionDestroyed : BattleEvent
 	{
 		
-		[CommandDeserializableAttribute("constructionId")]
+		[CommandDeserializable("constructionId")]
 		private int _constructionId;
 		
 		public EventConstructionDestroyed (CommandData data, long battleServerTime) : base (data, battleServerTime)

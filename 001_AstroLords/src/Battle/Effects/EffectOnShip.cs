@@ -4,7 +4,7 @@ namespace Battle.Effects
 
 	using Battle.Effects.View;
 
-	using Pool;
+	using static Pool;
 
 	using UnityEngine;
 

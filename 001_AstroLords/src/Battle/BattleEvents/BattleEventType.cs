@@ -1,0 +1,39 @@
+namespace Battle.BattleEvents
+{
+	/// <summary>
+	/// Kinds of battle events; the values are the ids the server sends as "type".
+	/// </summary>
+	public enum BattleEventType
+	{
+		SHIP_SHOOT = 0,
+		SHELL_CREATE = 1,
+		SHELL_DESTROY = 2,
+		ASTEROID_CREATE = 3,
+		ASTEROID_DESTROY = 4,
+		SHIP_MOVE = 5,
+		SHIPS_HIT = 6,
+		SHIELDS_RELOAD = 7,
+		GAME_OVER = 8,
+		SHELL_UPDATE = 9,
+		MEGA_NUKE = 10,
+		CENTER_NUKE = 11,
+		ADD_EFFECT = 12,
+		RESPAWN = 13,
+		ASK_FOR_RESPAWN = 14,
+		RANDOM_LOOT = 15,
+		CONTRUCTION_DEPLOYED = 16,
+		STAR_BASE_INIT = 17,
+		CONTRUCTION_DESTROYED = 18,
+		HEAL = 19,
+		SHELLS_COLLIDE = 20,
+		SHIP_JOIN = 21,
+		TELEPORT_OPEN = 22,
+		SHIP_TELEPORTED = 23,
+		START_UNLIMITED_HEALTH = 24,
+		START_UNLIMITED_ENERGY = 25,
+		DRAW_DEBUG_GEOMERTY = 26,
+		DISPELL = 27,
+		AUTOPILOT_ENABLED = 28,
+		REMOVE_EFFECT_FROM_SHIP = 29
+	}
+}
