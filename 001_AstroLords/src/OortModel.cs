@@ -6,7 +6,7 @@ using UnityEngine;
 
 using AstroLords.UI;
 using AstroLords.Domain.OortCloud;
-using AstroLords.ServerCommand;
+using AstroLords.UI.Oort;
 using Astrolords.Datatypes;
 using AstroLords.Utils;
 using AstroLords.Buffs;
@@ -17,8 +17,8 @@ using AstroLords.Domain.Resources;
 using AstroLords.Domain.Maintenance;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Base;
-using AstroLordsLocalization = AstroLords.Utils.Local.LocalizationManager;
-using AstroLordsLocalizationGeneral = AstroLords.Utils.Local.LocalizationManagerGeneral;
+using AstroLordsLocalization = global::AstroLordsLocalization;
+using AstroLordsLocalizationGeneral = global::AstroLordsLocalization;
 
 
 [System.Serializable]

@@ -9,7 +9,7 @@ using UnityEngine;
 /// <summary>
 /// Sabotage popup: picks one of four target types and sends the sabotage.
 /// </summary>
-public class SabotagePopUpObserver : AstroLords.BaseRecursiveDataTypeObserverBehaviour<SabotagePopUpData>
+public class SabotagePopUpObserver : BaseRecursiveDataTypeObserverBehaviour<SabotagePopUpData>
 {
     SabotageType _currentType;
 

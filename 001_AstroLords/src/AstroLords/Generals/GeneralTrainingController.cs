@@ -6,7 +6,7 @@ using Astrolords.Datatypes;
 
 namespace AstroLords.Generals
 {
-    using Assets.Scripts.AstroLords.Net;
+    using global::Assets.Scripts.AstroLords.Net;
 
     /// <summary>
     /// Обработчик тренировки генералов

@@ -154,7 +154,7 @@ namespace AstroLords.OortCloud
 					                                                            stringId,
 					                                                            new DiplomacyRelationInfo(ownerName, PlayerType.NONE, DiplomacyRelationship.NEUTRAL),
 					                                                            photoOriginLocation,
-					                                                            Assets.Scripts.Clean.Configuration.BasesConfig.BaseType.EMPTY);
+					                                                            global::Assets.Scripts.Clean.Configuration.BasesConfig.BaseType.EMPTY);
                     OortModel2.Instance.CreateOrUpdateBase(ownerName, asteroidId, stringId, ephemeralAsteroid);
                     break;
                 case OortEntityType.ALIEN_ASTEROID:
@@ -166,7 +166,7 @@ namespace AstroLords.OortCloud
 					                                                        stringId,
 					                                                        new DiplomacyRelationInfo(ownerName, PlayerType.ALIEN, DiplomacyRelationship.AI),
 					                                                        photoOriginLocation,
-					                                                        Assets.Scripts.Clean.Configuration.BasesConfig.BaseType.ALIEN);
+					                                                        global::Assets.Scripts.Clean.Configuration.BasesConfig.BaseType.ALIEN);
                     OortModel2.Instance.CreateOrUpdateBase(ownerName, asteroidId, stringId, alienAsteroid);
                     break;
 
@@ -362,7 +362,7 @@ namespace AstroLords.OortCloud
         /// </summary>
 		public void UpdateActualBaseState()
 		{
-			LastUpdateActualStateTime = Assets.Scripts.AstroLords.Config.AppGlobalVariables.ServerTick;
+			LastUpdateActualStateTime = global::Assets.Scripts.AstroLords.Config.AppGlobalVariables.ServerTick;
 		}
     }
 }

@@ -3,7 +3,7 @@ using UnityEngine;
 using Astrolords.Datatypes;
 using AstroLords.Observers;
 using AstroLords.Domain.OortCloud;
-using Time = AstroLords.Services.Time;
+using Time = UnityEngine.Time;
 
 namespace AstroLords.OortCloud
 {
@@ -21,7 +21,7 @@ namespace AstroLords.OortCloud
         #endregion
 
         #region Public
-        abstract public IReadonlyOortLocationModel Coo { get; }
+        abstract public Base.IReadonlyOortLocationModel Coo { get; }
 
         public OortEntityType Type
         {

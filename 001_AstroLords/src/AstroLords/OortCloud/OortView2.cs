@@ -16,9 +16,9 @@ namespace AstroLords.OortCloud
     using AstroLords.Services;
     using AstroLords.UI.Oort;
 
-    using Assets.Scripts.AstroLords.Config;
-    using static Assets.Scripts.Clean.Configuration.BasesConfig;
-    using Assets.Scripts.Utils;
+    using global::Assets.Scripts.AstroLords.Config;
+    using static global::Assets.Scripts.Clean.Configuration.BasesConfig;
+    using global::Assets.Scripts.Utils;
 
     using UnityEngine;
 

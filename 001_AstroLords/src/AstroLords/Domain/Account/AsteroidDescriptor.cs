@@ -21,7 +21,7 @@ namespace AstroLords.Domain.Account
             _baseType = (BaseType) System.Enum.Parse(typeof(BaseType), baseTypeString);
         }
 
-        public AsteroidDescriptor(string name, BaseType baseType, AstroLords.Configs.EntityType descriptorType)
+        public AsteroidDescriptor(string name, BaseType baseType, EntityType descriptorType)
             : base(descriptorType)
         {
             _baseName = name;

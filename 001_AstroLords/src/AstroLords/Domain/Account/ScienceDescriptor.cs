@@ -17,7 +17,7 @@ namespace AstroLords.Domain.Account
             this.Source = new ScienceInfo(name, level);
         }
 
-        public ScienceDescriptor(AstroLords.Configs.EntityType descriptorType, ScienceInfo source)
+        public ScienceDescriptor(EntityType descriptorType, ScienceInfo source)
             : base(descriptorType)
         {
             this.Source = source;

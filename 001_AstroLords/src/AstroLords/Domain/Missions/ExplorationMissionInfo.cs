@@ -174,7 +174,7 @@ namespace AstroLords.Domain.Missions
             get { return false; }
         }
 
-        public override Base.IReadonlyOortLocationModel DestinationLocation
+        public override AstroLords.Base.IReadonlyOortLocationModel DestinationLocation
         {
             get { return new Base.OortLocationModel(destination.location);  }
         }

@@ -196,7 +196,7 @@ namespace AstroLords.Domain.Missions
     /**
  * Base class for mission destination info.
  */
-    public class MissionDestinationInfo : DomainObject, ICommandAdapter
+    public class MissionDestinationInfo : DomainObject, AstroLords.Commands.ICommandAdapter
     {
 
         protected MissionDestinationInfo()

@@ -97,7 +97,7 @@ namespace AstroLords.Domain.OortCloud
         /// </summary>
         public static int GetAgeInd(long startTime, string nebulaType)
         {
-            float fillRatio = (float)(Assets.Scripts.AstroLords.Config.AppGlobalVariables.ServerTick - startTime) / OortCloudConfig.Instance.nebulasMapConfig[nebulaType].MinLifeTime;
+            float fillRatio = (float)(global::Assets.Scripts.AstroLords.Config.AppGlobalVariables.ServerTick - startTime) / OortCloudConfig.Instance.nebulasMapConfig[nebulaType].MinLifeTime;
             // Clamping keeps ages beyond the lifetime at stage 3 and a future start at 0.
             var intValue = (int)(fillRatio * 3);
             return Mathf.Clamp(intValue, 0, 3);

@@ -31,7 +31,7 @@ public sealed class MakeSalePopUpObserver : MonoBehaviour {
         var popup = PopUpController.Instance.showPopUp("Market/MarketSellPopup").GetComponent<MakeSalePopUpObserver>();
         popup.Init(data);
         // On mobile the resource picker opens right away.
-        if(Assets.Scripts.AstroLords.Config.AppGlobalVariables.MobileUI) {
+        if(global::Assets.Scripts.AstroLords.Config.AppGlobalVariables.MobileUI) {
             popup.OpenResourceSelectionWindow();
         }
     }

@@ -50,7 +50,7 @@ namespace AstroLords.UI.Oort
             Instance = this;
 
             base.Init();
-            SunView = (Instantiate(Assets.Scripts.Base.CommonResourceContainer.GetSunPrefab()) as GameObject).GetComponent<AstroLords.OortCloud.OortEntityView>();
+            SunView = (Instantiate(global::Assets.Scripts.Base.CommonResourceContainer.GetSunPrefab()) as GameObject).GetComponent<AstroLords.OortCloud.OortEntityView>();
             // The sun is parented under _sunParent and then reset to unit scale and zero local
             // position so it sits at the parent's origin whatever the prefab carries.
             SunView.transform.parent = _sunParent;

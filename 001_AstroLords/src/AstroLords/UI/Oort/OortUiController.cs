@@ -5,12 +5,11 @@ using System.Collections.Generic;
 using AstroLords.Domain.OortCloud;
 
 using Assets.Scripts.AstroLords.ServerCommand;
-using AstroLords.ServerCommand;
 using AstroLords.Player;
 using AstroLords.Buildings.View;
 using AstroLords.UI.Base;
 using AstroLords.UI.Base.Domain;
-using AstroLordsLocalization = AstroLords.Utils.Local.LocalizationManager;
+using AstroLordsLocalization = global::AstroLordsLocalization;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain.Missions;
 using AstroLords.Base.Buildings;

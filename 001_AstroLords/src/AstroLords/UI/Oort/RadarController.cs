@@ -143,7 +143,7 @@ namespace AstroLords.UI.Oort
 
 		public void registerNotifications()
 		{
-            Assets.Scripts.Utilities.SingleTimer.Instance.OnceASecond += OnceASecond;
+            global::Assets.Scripts.Utilities.SingleTimer.Instance.OnceASecond += OnceASecond;
             _observedPlayer = PlayerModel.CurrPlayer;
             _observedPlayer.Missions.OnExplorationArrived += OnExplorationArrived;
             _observedPlayer.Missions.OnCreateExploration += OnCreateExploration;
@@ -155,7 +155,7 @@ namespace AstroLords.UI.Oort
 
 		public void unRegisterNotifications()
 		{
-            Assets.Scripts.Utilities.SingleTimer.Instance.OnceASecond -= OnceASecond;
+            global::Assets.Scripts.Utilities.SingleTimer.Instance.OnceASecond -= OnceASecond;
             _observedPlayer.Missions.OnExplorationArrived -= OnExplorationArrived;
             _observedPlayer.Missions.OnCreateExploration -= OnCreateExploration;
             _observedPlayer.Missions.OnEspionageArrived -= OnEspionageArrived;

@@ -82,7 +82,7 @@ namespace AstroLords.Domain.Missions.Result
 				case MissionAccessory.UNION:
 					foreach (var item in attackers)
 					{
-						if (item.username.Equals(Assets.Scripts.AstroLords.Config.AppGlobalVariables.getUIStrategy.getShowedUserName))
+						if (item.username.Equals(global::Assets.Scripts.AstroLords.Config.AppGlobalVariables.getUIStrategy.getShowedUserName))
 						{
 							CalculateForAttacker(item);
 							return;
