@@ -8,7 +8,7 @@ using AstroLords.Player;
 using AstroLords.Buildings.View;
 using AstroLords.UI.Base;
 using AstroLords.UI.Base.Domain;
-using AstroLordsLocalization = AstroLords.Utils.Local.LocalizationManager;
+using AstroLordsLocalization = global::AstroLordsLocalization;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain.Missions;
 using AstroLords.Base.Buildings;
