@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using Assets.Scripts.AstroLords.Config;
 using Astrolords.Datatypes;
 
@@ -49,7 +48,7 @@ public class ALNetwork
         ServerCommand.SwitchToUserByItsLogin,
     };
 
-    static readonly Stopwatch Clock = Stopwatch.StartNew();
+    static float _realtimeSinceStartup;
     static ALNetwork _instance;
     static AuthTypeManager _authTypeManager;
 
@@ -100,6 +99,7 @@ public class ALNetwork
         if (_instance != null)
             _instance.Destroy();
         _instance = this;
+        _realtimeSinceStartup = UnityEngine.Time.realtimeSinceStartup;
     }
 
     #region Initialisation
@@ -133,12 +133,12 @@ public class ALNetwork
     #region Connection
 
     /// <summary>
-    /// Seconds since the program started. Unlike the engine's clock it may be read from any
-    /// thread, as the connecting threads do.
+    /// The engine's Time.realtimeSinceStartup as of this frame. Unlike the engine's clock it may
+    /// be read from any thread, as the connecting threads do.
     /// </summary>
     public static float RealtimeSinceStartup
     {
-        get { return (float)Clock.Elapsed.TotalSeconds; }
+        get { return _realtimeSinceStartup; }
     }
 
     public static bool IsTCPConnected
@@ -293,6 +293,7 @@ public class ALNetwork
     /// </summary>
     public static void Update()
     {
+        _realtimeSinceStartup = UnityEngine.Time.realtimeSinceStartup;
         if (!IsInited)
             return;
 
@@ -305,11 +306,17 @@ public class ALNetwork
         _instance._heartbeat.Update();
     }
 
+    /// <summary>
+    /// The connection came back after a drop or a change of balancer: the server knows nothing of
+    /// this client on the new connection, so a session that was signed in is signed in again.
+    /// </summary>
     void OnConnectionRestored()
     {
-        if (!_restoreAuthAfterReconnect || string.IsNullOrEmpty(AppGlobalVariables.ClientId))
-            return;
+        bool hadSession = _authenticated || _restoreAuthAfterReconnect;
+        _authenticated = false;
         _restoreAuthAfterReconnect = false;
+        if (!hadSession || string.IsNullOrEmpty(AppGlobalVariables.ClientId))
+            return;
 
         Action<bool, string> onRestored = (success, error) =>
         {
