@@ -1,0 +1,23 @@
+// Stands in for the UI kit's button: a plain stand-in, a button colour that can be switched off; an
+// off button's collider is off, so it takes no clicks, and its widget shows the disabled colour.
+using UnityEngine;
+
+public class UIButton : UIButtonColor
+{
+	public Color disabledColor = Color.grey;
+
+	public bool isEnabled
+	{
+		get
+		{
+			Collider col = GetComponent<Collider>();
+			return enabled && col != null && col.enabled;
+		}
+		set
+		{
+			Collider col = GetComponent<Collider>();
+			if (col != null) col.enabled = value;
+			SetColor(value ? defaultColor : disabledColor);
+		}
+	}
+}
