@@ -187,5 +187,10 @@ namespace AstroLords.Domain.Missions
     {
       get { return status == SupportStatus.WAITING_FOR_BATTLE_RESULTS; }
     }
+
+    protected override bool isAttackerWin
+    {
+      get { return result != null && result.attacker != null && result.attacker.isWin; }
+    }
   }
 }
