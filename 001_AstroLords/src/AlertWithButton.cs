@@ -1,11 +1,9 @@
 using UnityEngine;
-using Assets.Scripts.AstroLords.Base;
 using Assets.Scripts.Client;
 using Assets.Scripts.Base.Logic;
 using AstroLords;
 using AstroLords.Client;
 using AstroLords.Observers;
-using AstroLords.Data;
 using AstroLords.Base;
 using Random = System.Random;
 

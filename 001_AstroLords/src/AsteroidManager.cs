@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Assets.Scripts.AstroLords.Battle;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Connection.API;
 using Assets.Scripts.AstroLords.Level;

@@ -11,7 +11,6 @@ using AstroLords.Domain.Diplomacy;
 using AstroLords.Base;
 using AstroLords.Player.DynamicModels.Mail;
 using AstroLords.Domain.Missions;
-using AstroLords.Domain.Shop;
 
 
 using Assets.Scripts.Utilities;

@@ -12,7 +12,6 @@ using Assets.Scripts.AstroLords.Server.Requests;
 
 using AstroLords.UI;
 using AstroLords.Base;
-using AstroLords.Time;
 using AstroLords.Config;
 using AstroLords.Common.Configs;
 

@@ -5,7 +5,6 @@ using Arena;
 using Arena.UI;
 using AstroLords.Domain;
 using AstroLords.Player;
-using AstroLords.Resources;
 using AstroLords.Tutorial;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Client;

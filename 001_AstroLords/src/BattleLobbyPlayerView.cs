@@ -3,7 +3,6 @@ using Assets.Scripts.AstroLords.Config;
 using AstroLords.Domain;
 using AstroLords.Player;
 using DG.Tweening;
-using MLFramework.Common.Data.QuestApi;
 using System;
 using System.Linq;
 using UnityEngine;

@@ -3,7 +3,6 @@ using Astrolords.Datatypes;
 using Astrolords.Enums;
 using Astrolords.Expressions;
 using AstroLords.Beans;
-using AstroLords.Debug;
 using AstroLords.Domain;
 using AstroLords.Domain.Battles;
 using AstroLords.Domain.Charts;

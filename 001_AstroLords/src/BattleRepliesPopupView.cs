@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using Assets.Scripts.Common.Performance;
 using System.Text;
-using Assets.Scripts.Battle;
 using System.Linq;
 
 using Failures = Astrolords.Datatypes.CommandResponse.FailureReasons;

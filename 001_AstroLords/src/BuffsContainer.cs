@@ -1,6 +1,5 @@
 using System;
 using AstroLords.Buffs;
-using AstroLords.Client.Battle.Ships;
 using AstroLords.Client.Buildings;
 using AstroLords.Domain.Account;
 using Astrolords.Datatypes;

@@ -4,7 +4,6 @@ using AstroLords.Cards;
 using AstroLords.Domain;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Generals;
-using AstroLords.Invite.Screen;
 using AstroLords.Shop;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using LinqTools;
 using Astrolords.Datatypes;
-using AstroLords.Localization;
 using AstroLords.Player;
 using AstroLords.UI.SocialMediaWindows;
 using Assets.Scripts.AstroLords.Config;

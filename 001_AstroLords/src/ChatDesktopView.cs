@@ -1,6 +1,5 @@
 using UnityEngine;
 using Assets.Scripts.AstroLords.Config;
-using AstroLords.Localization;
 
 /// <summary>
 /// Drives a draggable desktop chat panel through three modes; the panel's local y decides which

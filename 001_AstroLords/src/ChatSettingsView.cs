@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using AstroLords.Localization;
 
 using UnityEngine;
 using Assets.Scripts.AstroLords.Config;

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using AstroLords.Localization;
 using AstroLords.Observers;
 using Assets.Scripts.AstroLords.Config;
 using UnityEngine;

@@ -8,7 +8,6 @@ using System.Text;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.BattleContent.GroundCarousel.Common;
 using Assets.Scripts.BattleContent.ProcessConstructor;
-using Assets.Scripts.BattleContent.ProcessConstructor.Base;
 using Assets.Scripts.BattleContent.ProcessConstructor.BonusProcessesForBuildings;
 using Assets.Scripts.Common;
 using Assets.Scripts.Loading;

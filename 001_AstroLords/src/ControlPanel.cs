@@ -2,7 +2,6 @@ using Assets.Scripts.AstroLords.Config;
 
 using Assets.Scripts.GUI.Popups.DeuteriumExchangeGUIScripts;
 using Assets.Scripts.Quests;
-using Assets.Scripts.UI.GUI.Popups.Auction;
 using UnityEngine;
 
 using AstroLords.AccountSettings;

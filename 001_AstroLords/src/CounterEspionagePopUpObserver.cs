@@ -9,13 +9,11 @@ using Assets.Scripts.Utilities;
 using AstroLords.Domain.Missions;
 using AstroLords.Players;
 using AstroLords.Services;
-using Assets.Scripts.Scenes.Map.Asteroid;
 using AstroLords.Ui.Tooltip;
 using AstroLords.Buffs;
 using AstroLords.Configs;
 using System.Linq;
 using Assets.Scripts.MessageSystem;
-using AstroLords.Messages;
 
 public class CounterEspionagePopUpObserver : BaseRecursiveDataTypeObserverBehaviour<CounterEspionagePopUpData>
 {

@@ -19,7 +19,6 @@ using AstroLords.Configs;
 using System;
 using AstroLords.Premium;
 using AstroLords.Ui.Tooltip;
-using Assets.Scripts.Scenes.Map.Asteroid;
 using AstroLords.Domain.OortCloud;
 using System.Linq;
 

@@ -1,5 +1,4 @@
 using System;
-using Assets.Scripts.Common.Utils;
 using UnityEngine;
 
 public class ElementSelectionPopupItem : MonoBehaviour

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using AstroLords.Shop;
-using AstroLords.Data;
 using AstroLords.Domain;
 
 

@@ -1,7 +1,6 @@
 using AstroLords.Domain.Missions;
 using UnityEngine;
 using AstroLords.Domain.OortCloud;
-using Scripts.Base;
 using Assets.Scripts.Base;
 using Assets.Scripts.Clean.Configuration;
 using AstroLords.Shop;

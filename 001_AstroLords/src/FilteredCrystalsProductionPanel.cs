@@ -4,7 +4,6 @@ using System.Linq;
 using AstroLords.Base.Buildings;
 using AstroLords.Buffs;
 using AstroLords.Configs;
-using AstroLords.Data;
 using AstroLords.Domain;
 using AstroLords.Player;
 using AstroLords.Services;

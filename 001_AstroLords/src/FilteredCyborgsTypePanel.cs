@@ -2,7 +2,6 @@ using AstroLords.Base;
 using AstroLords.Base.Buildings;
 using AstroLords.Buffs;
 using AstroLords.Configs;
-using AstroLords.Data;
 using AstroLords.Domain;
 using AstroLords.Player;
 using AstroLords.Services;

@@ -8,7 +8,6 @@ using AstroLords.Buffs;
 using AstroLords.Buildings.View;
 using AstroLords.Buildings.DataManager;
 using AstroLords.Garage.View;
-using AstroLords.Garage.Data;
 using AstroLords.World;
 using AstroLords.Base;
 using AstroLords.Base.Buildings;

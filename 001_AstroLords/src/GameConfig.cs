@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using AstroLords.Data;
 using AstroLords.Domain;
-using Astrolords.Battle.Weapons;
-using Assets.Scripts.AstroLords.Scene;
 using Common;
 using Battle;
 using Battle.Weapons;

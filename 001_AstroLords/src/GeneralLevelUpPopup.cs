@@ -3,7 +3,6 @@ using UnityEngine;
 using AstroLords.Domain;
 using AstroLords.Database;
 using AstroLords.UI;
-using AstroLords.Garage.Data;
 
 /// <summary>
 /// Level-up popup for a lord. It fills the icons, level, experience and name from the LordInfo it

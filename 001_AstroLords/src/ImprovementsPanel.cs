@@ -6,7 +6,6 @@ using AstroLords.Domain;
 using AstroLords.Player;
 using AstroLords.Services;
 using AstroLords.Shop;
-using AstroLords.Utils;
 
 /// <summary>
 /// Lists every card, leadership skill and studied science whose buffs affect the base being shown,

@@ -5,7 +5,6 @@ using Assets.Scripts.AstroLords.Config;
 using UnityEngine;
 using AstroLords.Player;
 using AstroLords.Base;
-using AstroLords.Domain.Shop;
 using AstroLords.Player.DynamicModels.Logs;
 using Assets.Scripts.AstroLords;
 using Assets.Scripts.UI.Action;

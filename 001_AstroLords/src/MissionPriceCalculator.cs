@@ -2,7 +2,6 @@ using AstroLords.Base;
 using AstroLords.Base.DynamicModels;
 using AstroLords.Domain;
 using AstroLords.Domain.Missions;
-using AstroLords.Domain.Shop;
 using AstroLords.Player;
 using Assets.Scripts.AstroLords.Config;
 using UnityEngine;

@@ -23,9 +23,7 @@ using UnityEngine;
 using Panel = Assets.Scripts.Base.Buildings.Panel;
 using Timer = System.Timers.Timer;
 using Assets.Scripts.AstroLords.Config;
-using Assets.Scripts.AstroLords.Utils;
 using Assets.Scripts.Base.Ships;
-using Astrolords.Datatypes.Results.Battle;
 
 /// <summary>
 /// Singleton that lives across scene loads and drives the per-frame update of the static

@@ -6,7 +6,6 @@ using AstroLords.Domain;
 using AstroLords.Player;
 using AstroLords.Services;
 using AstroLords.ServersAssignment;
-using AstroLords.Utils;
 
 /// <summary>
 /// Routes mission events from the current player's model into pop-ups; SubscribeEvents needs Init

@@ -1,6 +1,5 @@
 using AstroLords.Configs;
 using AstroLords.Player;
-using Assets.Scripts.Battle.PlayerModel;
 using UnityEngine;
 
 /// <summary>

@@ -1,9 +1,7 @@
-using Aratog.Analytics.AstroLords.Beans;
 using Astrolords.Datatypes;
 using Astrolords.Enums;
 using Astrolords.Expressions;
 using AstroLords.Beans;
-using AstroLords.Debug;
 using AstroLords.Domain;
 using AstroLords.Domain.Artefacts;
 using AstroLords.Domain.Battles;

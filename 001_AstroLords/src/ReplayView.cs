@@ -1,7 +1,5 @@
-using Assets.Scripts.Battle;
 using UnityEngine;
 using Battle;
-using Assets.Scripts.Battle.BattleVisualization;
 using Astrolords.Datatypes;
 using Failures = Astrolords.Datatypes.CommandResponse.FailureReasons;
 

@@ -1,7 +1,6 @@
 using AstroLords.Cards;
 using AstroLords.Domain;
 using Assets.Scripts.AstroLords.Config;
-using Assets.Clean.Dialog;
 using UnityEngine;
 
 /// <summary>

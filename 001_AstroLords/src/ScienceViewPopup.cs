@@ -1,6 +1,5 @@
 using AstroLords.Base;
 using AstroLords.Buffs;
-using AstroLords.Data;
 using AstroLords.Observers;
 using AstroLords.Player;
 using AstroLords.Premium;

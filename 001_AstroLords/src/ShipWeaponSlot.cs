@@ -1,4 +1,3 @@
-using Aratog.Analytics.AstroLords.Beans;
 using Astrolords.Datatypes;
 using Astrolords.Enums;
 using Astrolords.Expressions;

@@ -2,7 +2,6 @@ using AstroLords.Observers;
 using Assets.Scripts.AstroLords.Config;
 using AstroLords.Quests;
 using Assets.Scripts.AstroLords.Managers;
-using Assets.Source.AstroLords;
 using System.Collections.Generic;
 using UnityEngine;
 using System;

@@ -1,4 +1,3 @@
-using Assets.Scripts.AstroLords.Base;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Clean.Configuration;
 using AstroLords.Base;

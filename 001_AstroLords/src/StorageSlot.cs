@@ -3,7 +3,6 @@ using AstroLords.Domain;
 using AstroLords.Site.Datatypes;
 using Astrolords.Datatypes;
 using AstroLords.Base.Buildings;
-using Astrolords.Datatypes.Entities.Types;
 
 /// <summary>
 /// A weapon stack in storage. The quantity is fixed when the slot is built.

@@ -3,7 +3,6 @@ using UnityEngine;
 using AstroLords;
 using AstroLords.Client;
 using AstroLords.Observers;
-using AstroLords.Data;
 using AstroLords.Base;
 using Random = System.Random;
 

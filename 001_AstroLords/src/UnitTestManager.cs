@@ -1,5 +1,4 @@
 using AstroLords.Beans;
-using Astrolords.Data.Server;
 using Assets.Scripts.AstroLords.Client;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Locale;
-using Assets.Scripts.Clean.Battle;
 using Assets.Scripts.Clean.Configuration;
 using AstroLords;
 using AstroLords.Domain;

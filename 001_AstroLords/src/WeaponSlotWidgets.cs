@@ -3,7 +3,6 @@ using Assets.Scripts.AstroLords.Tutorial.Tips;
 using Battle.Weapons;
 using UnityEngine;
 using Battle;
-using Battle.Restrictions;
 
 /// <summary>
 /// Holds references to the widgets of one weapon slot for other code to drive.

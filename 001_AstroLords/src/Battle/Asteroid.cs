@@ -1,4 +1,3 @@
-using Assets.Scripts.AstroLords.Battle;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Connection.API;
 using Assets.Scripts.AstroLords.Resource;

@@ -1,6 +1,5 @@
 using System;
 using Astrolords.Datatypes;
-using Assets.Scripts.AstroLords.Scene;
 using NetworkCommandsProcessor = Assets.Scripts.AstroLords.Net.NetworkCommandsProcessor;
 
 namespace Battle

@@ -3,7 +3,6 @@ using UnityEngine;
 using Assets.Scripts.AstroLords.Config;
 using Astrolords.Datatypes;
 using Assets.Scripts.Base.Logic;
-using Astrolords.Datatypes.Battle;
 using Assets.Scripts.Utilities;
 using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.Base.Database;

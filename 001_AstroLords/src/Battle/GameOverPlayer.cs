@@ -1,5 +1,4 @@
 using Astrolords.Datatypes;
-using Astrolords.Datatypes.Battle;
 
 namespace Battle
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Assets.Scripts.Clean.Configuration;
 using Assets.Scripts.Clean.Controllers;
-using Astrolords.Messages;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
 using AstroLords.Player;

@@ -12,7 +12,6 @@ using AstroLords.Player;
 using Assets.Scripts.Brains.Ai.Factions;
 using AstroLords.Domain.Missions.Result;
 using Assets.Scripts.AstroLords.Net;
-using Assets.Scripts.Base.Indicators.Base.PricePanel;
 
 namespace AstroLords.Base {
     internal static class BaseModelDeserializer {

@@ -1,5 +1,4 @@
 using AstroLords.Domain;
-using AstroLords.Utils;
 using AstroLords.Storages;
 using AstroLords.Base.Buildings;
 using AstroLords.Buffs;

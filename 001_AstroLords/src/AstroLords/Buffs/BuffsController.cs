@@ -14,7 +14,6 @@ using AstroLords.Domain;
 using AstroLords.Domain.Account;
 using AstroLords.Services;
 using AstroLords.Quests;
-using AstroLords.BuildingAction.Battle;
 using AstroLords.BuildingAction;
 using AstroLords.GeneralSkills;
 using AstroLords.Premium;

@@ -1,4 +1,3 @@
-using AstroLords.Scripts.AstroLords.Cards;
 using System;
 using Astrolords.Datatypes;
 

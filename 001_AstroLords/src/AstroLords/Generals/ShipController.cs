@@ -1,11 +1,9 @@
 using System;
-using AstroLords.Battle.Utils;
 using DevUtils;
 using AstroLords.Commands;
 using AstroLords.Commands.Hangar;
 using AstroLords.Domain;
 using AstroLords.Domain.BattleActors;
-using AstroLords.Fight.Entity;
 using AstroLords.Generals.View;
 using AstroLords.Player;
 using AstroLords.Services;

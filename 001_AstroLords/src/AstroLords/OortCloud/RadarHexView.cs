@@ -1,11 +1,9 @@
 using AstroLords.Domain;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain.Missions;
-using AstroLords.Localization;
 using AstroLords.Player;
 using AstroLords.Tutorial;
 using Assets.Scripts.Animations;
-using Assets.Scripts.AstroLords.Base.Description;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Domain;
 using Assets.Scripts.Premium.Controller;

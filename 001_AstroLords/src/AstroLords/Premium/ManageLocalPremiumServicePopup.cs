@@ -4,7 +4,6 @@ using UnityEngine;
 using AstroLords.Observers;
 using AstroLords.Base;
 using AstroLords.Premium;
-using AstroLords.Utils;
 using AstroLords.General;
 using AstroLords.Player;
 

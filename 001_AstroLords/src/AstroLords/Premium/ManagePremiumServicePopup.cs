@@ -2,7 +2,6 @@ using UnityEngine;
 using AstroLords.Observers;
 using System.Collections.Generic;
 using AstroLords.Base;
-using AstroLords.Utils;
 using System;
 using AstroLords.Player;
 

@@ -5,8 +5,6 @@ using Assets.Scripts.AstroLords.General.Armory;
 using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.AstroLords.Services;
 using Assets.Scripts.AstroLords.UI.DataController;
-using Assets.Scripts.Battle;
-using Assets.Scripts.Battle.BattleObjects.Missiles;
 using Assets.Scripts.Services.Dragons;
 using Assets.Scripts.Services.MapTileSelectionControllers;
 using Assets.Scripts.Services.MapTileSelectionControllers.Attackers.SelectedUnits;

@@ -17,7 +17,6 @@ using AstroLords.Domain.OortCloud;
 using AstroLords.Models;
 using AstroLords.OortCloud;
 using AstroLords.Player;
-using AstroLords.View.Base.Map;
 using UnityEngine;
 
 namespace AstroLords.Services

@@ -16,7 +16,6 @@ using AstroLords.Player;
 using AstroLords.UI.Oort;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
-using Assets.Scripts.AstroLords.Services.NetworkCommands;
 using Assets.Scripts.AstroLords.UI;
 using Assets.Scripts.AstroLords.UI.Alerts;
 using Assets.Scripts.Utilities;

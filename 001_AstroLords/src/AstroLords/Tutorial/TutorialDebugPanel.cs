@@ -4,7 +4,6 @@ using AstroLords.Quests;
 using static AstroLords.Quests.Advisors;
 using Astrolords.Datatypes;
 using Assets.Scripts.AstroLords;
-using Assets.Scripts.AstroLords.Battle;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Quests;
 using Assets.Scripts.AstroLords.Service;

@@ -1,5 +1,4 @@
 using AstroLords.Battle;
-using Assets.Scripts.AstroLords.Battle;
 using UnityEngine;
 
 namespace AstroLords.Tutorial

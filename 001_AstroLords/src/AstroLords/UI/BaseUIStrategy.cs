@@ -10,7 +10,6 @@ using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain.OortCloud;
 using AstroLords.Base;
 using AstroLords.Player;
-using AstroLords.Resources;
 
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Base.Logic;

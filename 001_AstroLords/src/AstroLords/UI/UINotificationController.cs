@@ -2,7 +2,6 @@ using Astrolords.Datatypes;
 using AstroLords.Player;
 using AstroLords.ServersAssignment;
 using AstroLords.Services;
-using AstroLords.Utils;
 using AstroLords.UI;
 using AstroLords.Battle;
 using Assets.Scripts.AstroLords.Config;

@@ -1,4 +1,3 @@
-using AstroLordsGame.Battle.Entities;
 using UnityEngine;
 using System.Collections.Generic;
 using Assets.Scripts.AstroLords.Config;

@@ -5,7 +5,6 @@ using Assets.Scripts.Utilities;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
 using System.Net.Sockets;
-using Assets.Scripts.Base.Test;
 using System.Collections.Generic;
 using System.IO;
 using Assets.Scripts.Utilities.Logging;

@@ -1,5 +1,4 @@
 using AstroLords.Observers;
-using Assets.Scripts.AstroLords.Base.Buildings;
 
 namespace AstroLords.Base.Buildings
 {

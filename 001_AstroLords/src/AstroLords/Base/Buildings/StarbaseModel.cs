@@ -6,7 +6,6 @@ using AstroLords.Domain;
 using Assets.Scripts.Datatypes;
 using AstroLords.Cards;
 using Astrolords.Datatypes;
-using MonoBehaviours.Scenes.Battle;
 using UnityEngine;
 using AstroLords.Base.Buildings.Starbase;
 using AstroLords.Domain.Config;

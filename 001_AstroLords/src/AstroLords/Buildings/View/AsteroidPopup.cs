@@ -7,7 +7,6 @@ namespace AstroLords.Buildings.View
     using AstroLords.Player;
     using AstroLords.Services;
     using Assets.Scripts.AstroLords.Alliance;
-    using Assets.Scripts.AstroLords.Buildings.SendMissionWithCyborgsPopup;
     using Assets.Scripts.AstroLords.Clean.Model;
     using Assets.Scripts.Clean.Configuration;
     using System;

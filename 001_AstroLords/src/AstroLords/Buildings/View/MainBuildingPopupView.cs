@@ -8,7 +8,6 @@ using AstroLords.Base;
 using AstroLords.Base.Buildings;
 using AstroLords.Buffs;
 using UnityEngine;
-using AstroLords.Caching;
 using AstroLords.News;
 using AstroLords.Shared;
 using AstroLords.Services;

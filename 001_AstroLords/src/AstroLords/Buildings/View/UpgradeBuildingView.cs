@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.Datatypes;
-using Assets.Scripts.Datatypes.GUI;
 using System.Linq;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Common;

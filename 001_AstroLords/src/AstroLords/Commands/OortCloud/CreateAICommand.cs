@@ -1,7 +1,6 @@
 using AstroLords.Common;
 using AstroLords.Domain.Base;
 using Astrolords.Datatypes;
-using AstroLords.Types;
 
 namespace AstroLords.Commands.OortCloud
 {

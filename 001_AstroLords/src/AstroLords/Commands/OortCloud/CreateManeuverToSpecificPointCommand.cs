@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using AstroLords.Base;
 using AstroLords.Common;
-using AstroLords.Types;
 using Astrolords.Datatypes;
 using Action = System.Action;
 

@@ -2,7 +2,6 @@ using AstroLords.Common;
 using Astrolords.Datatypes;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Services;
-using AstroLords.Types;
 
 namespace AstroLords.Commands.OortCloud
 {

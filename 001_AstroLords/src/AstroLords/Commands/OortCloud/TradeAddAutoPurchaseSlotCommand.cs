@@ -1,6 +1,5 @@
 using AstroLords.Services;
 using Astrolords.Datatypes;
-using AstroLords.Types;
 
 namespace AstroLords.Commands.OortCloud
 {

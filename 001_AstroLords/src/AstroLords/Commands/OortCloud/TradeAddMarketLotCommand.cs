@@ -1,7 +1,6 @@
 using Astrolords.Datatypes;
 using AstroLords.Common;
 using AstroLords.Services;
-using AstroLords.Types;
 
 namespace AstroLords.Commands.OortCloud
 {

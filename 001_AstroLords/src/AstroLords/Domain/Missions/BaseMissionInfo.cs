@@ -1,8 +1,6 @@
 using AstroLords.Commands;
 using AstroLords.Player;
-using AstroLords.Resources;
 using AstroLords.Services;
-using AstroLords.Time;
 using Astrolords.Datatypes;
 using AstroLords.Domain.Base;
 

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using Assets.Scripts.AstroLords.GUI;
 using AstroLords.Player;
 using AstroLords.Services;
-using AstroLords.Resources;
 using Astrolords.Datatypes;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using AstroLords.Player;
-using AstroLords.Resources;
 using AstroLords.Services;
 using Astrolords.Datatypes;
 using AstroLords.Domain.Missions.Result;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using AstroLords.Player;
-using AstroLords.Resources;
 using AstroLords.Services;
 using Astrolords.Datatypes;
 using AstroLords.Domain.Missions;

@@ -1,4 +1,3 @@
-using AstroLords.Data;
 using AstroLords.Domain.Diplomacy;
 using Astrolords.Datatypes;
 using AstroLords.Configs;

@@ -1,4 +1,3 @@
-using AstroLords.Data;
 using AstroLords.Domain.Base;
 using AstroLords.Domain.Diplomacy;
 using Astrolords.Datatypes;

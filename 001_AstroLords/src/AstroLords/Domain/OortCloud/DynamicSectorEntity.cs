@@ -1,4 +1,3 @@
-using AstroLords.Data;
 using AstroLords.Domain.Base;
 using AstroLords.UI.Oort;
 using Astrolords.Datatypes;

@@ -1,7 +1,6 @@
 using Astrolords.Datatypes;
 using AstroLords.Configs;
 using UnityEngine;
-using AstroLords.Data;
 using AstroLords.Domain.Base;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Player;

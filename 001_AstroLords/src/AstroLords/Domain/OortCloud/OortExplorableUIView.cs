@@ -6,7 +6,6 @@ using AstroLords.Player;
 using AstroLords.Services;
 using AstroLords.Shop;
 using Assets.Scripts.Clean.Configuration;
-using Assets.Scripts.Clean.Utils.Constants;
 using UnityEngine;
 
 namespace AstroLords.Domain.OortCloud

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Astrolords.Datatypes;
 using UnityEngine;
-using AstroLords.Data;
 using AstroLords.Domain.OortCloud;
 using AstroLords.OortCloud;
 

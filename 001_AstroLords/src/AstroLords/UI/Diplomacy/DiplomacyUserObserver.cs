@@ -1,4 +1,3 @@
-using AstroLords.Assets.Scripts.BonusSystem;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain.Missions;
 using AstroLords.Player;

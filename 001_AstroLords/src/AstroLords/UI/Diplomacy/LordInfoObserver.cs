@@ -1,4 +1,3 @@
-using AstroLords.Assets.Scripts.BonusSystem;
 using AstroLords.UI.Missions;
 using AstroLords.Domain;
 using UnityEngine;

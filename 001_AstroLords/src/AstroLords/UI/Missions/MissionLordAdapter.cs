@@ -2,7 +2,6 @@ using AstroLords.Domain;
 using AstroLords.Domain.Missions;
 using AstroLords.Player;
 using AstroLords.Services;
-using AstroLords.UI.Main.PopUps;
 using Astrolords.Datatypes;
 using AstroLords.Domain.Diplomacy;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using AstroLords.Domain.OortCloud;
-using AstroLords.Localization;
 
 namespace AstroLords.UI.Oort{
 	/// <summary>

@@ -1,6 +1,5 @@
 using AstroLords.Domain.OortCloud;
 using AstroLords.Player;
-using AstroLords.Localization;
 using AstroLords.Configs;
 using AstroLords.Domain;
 

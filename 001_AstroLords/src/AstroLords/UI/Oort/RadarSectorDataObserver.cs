@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 
-using AstroLords.Data;
 using AstroLords.Domain.Base;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain.OortCloud;

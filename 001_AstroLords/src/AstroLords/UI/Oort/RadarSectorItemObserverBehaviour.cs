@@ -8,7 +8,6 @@ using AstroLords.Domain.Player;
 using AstroLords.OortCloud;
 using AstroLords.OortCloud.Filters;
 using AstroLords.Player;
-using AstroLords.Player.Bases.PopUps;
 using AstroLords.Services;
 using AstroLords.Tutorial;
 

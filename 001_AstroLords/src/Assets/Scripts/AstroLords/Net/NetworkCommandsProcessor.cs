@@ -12,7 +12,6 @@ namespace Assets.Scripts.AstroLords.Net
     using Assets.Scripts.AstroLords.Config;
     using Assets.Scripts.Base.Logic;
     using Assets.Scripts.Client;
-    using Assets.Scripts.Utils.Chat;
     using Astrolords.Commands;
     using Astrolords.Datatypes;
     using global::Battle;
