@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using AstroLords.Player;
-using AstroLords.Resources;
 using AstroLords.Services;
 using Astrolords.Datatypes;
 using AstroLords.Domain.Missions;
@@ -186,6 +185,11 @@ namespace AstroLords.Domain.Missions
     public override bool IsInBattle
     {
       get { return status == SupportStatus.WAITING_FOR_BATTLE_RESULTS; }
+    }
+
+    protected override bool isAttackerWin
+    {
+      get { return result != null && result.attacker != null && result.attacker.isWin; }
     }
   }
 }
