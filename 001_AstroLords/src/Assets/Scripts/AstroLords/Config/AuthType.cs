@@ -26,6 +26,8 @@ namespace Assets.Scripts.AstroLords.Config
         RALMETEC = 15,
         WEBSESSION = 16,
         EVVITRA = 17,
-        LAUNCHER = 18
+        LAUNCHER = 18,
+        NORVIVEL = 19,
+        ZENTENEX = 20
     }
 }
