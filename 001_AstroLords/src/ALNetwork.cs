@@ -11,6 +11,12 @@ using Astrolords.Datatypes;
 /// late) and the heartbeat. Connect opens the connection and then signs it in with the current
 /// AuthTypeManager; when a dropped connection comes back, the session is signed in again and the
 /// commands still waiting for an answer are sent again.
+/// On the wire, inside TLS: each message is the UTF-8 JSON object of a CommandData followed by
+/// "\r\n". With ZIP_TRAFFIC each direction is one zlib stream for the whole connection, flushed
+/// (sync flush) after every message. A request carries "cmd" (ServerCommand's number) and
+/// "messageId"; its answer repeats both, with "success" (and "error" on a failure) and "servt" (the
+/// server's time, milliseconds since 1970). A message from the server without a request is
+/// handled by its "cmd" alone.
 /// </summary>
 public class ALNetwork
 {
