@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.AstroLords.Config;
+using Assets.Scripts.AstroLords.Net;
 using Astrolords.Datatypes;
 
 /// <summary>
@@ -338,8 +339,7 @@ public class ALNetwork
             return;
         }
 
-        var data = new CommandData(ServerCommand.LoginBasedOnWebSessionId);
-        data.SetString("siteClientId", AppGlobalVariables.ClientId);
+        var data = NetworkCommandsProcessor.Instance.CreateLoginBasedOnPreviousSessionCommand(AppGlobalVariables.ClientId);
         Send(data, (responseData, requestData) =>
             onRestored(responseData.GetBool("success", false), responseData.GetString("error", string.Empty)));
     }

@@ -1,5 +1,6 @@
 using System;
 using Assets.Scripts.AstroLords.Config;
+using Assets.Scripts.AstroLords.Net;
 using Astrolords.Datatypes;
 
 /// <summary>
@@ -67,8 +68,7 @@ public abstract class AuthTypeManager
         IsRestoringAuthSession = true;
         _onResponse = onResponse;
 
-        var data = new CommandData(ServerCommand.LoginBasedOnWebSessionId);
-        data.SetString("siteClientId", AppGlobalVariables.ClientId);
+        var data = NetworkCommandsProcessor.Instance.CreateLoginBasedOnPreviousSessionCommand(AppGlobalVariables.ClientId);
         ALNetwork.Send(data, OnLoginResponse);
     }
 
@@ -76,7 +76,9 @@ public abstract class AuthTypeManager
     {
         var data = new CommandData(ServerCommand.Login);
         data.SetInt("type", (int)Type);
+        data.SetInt("version", UpdaterLogic.StringVersionToObsoleteInt(AppGlobalVariables.VersionNumber));
         data.SetString("platform", UnityEngine.Application.platform.ToString());
+        data.SetInt("duration", NetworkCommandsProcessor.LoginDuration);
         AddLoginCommandData(data);
         ALNetwork.Send(data, OnLoginResponse);
     }
