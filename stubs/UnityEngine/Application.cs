@@ -113,6 +113,14 @@ namespace UnityEngine
         }
     }
 
+    public enum ThreadPriority
+    {
+        Low = 0,
+        BelowNormal = 1,
+        Normal = 2,
+        High = 4
+    }
+
     public enum RuntimePlatform
     {
         OSXEditor = 0,

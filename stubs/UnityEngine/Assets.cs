@@ -136,6 +136,11 @@ namespace UnityEngine
             this.shader = shader;
         }
 
+        public Material(string contents)
+        {
+            shader = Shader.Find(contents);
+        }
+
         public Material(Material source)
         {
             shader = source.shader;
@@ -170,6 +175,13 @@ namespace UnityEngine
         public void SetFloat(string propertyName, float value) { properties[propertyName] = value; }
         public void SetTexture(string propertyName, Texture value) { properties[propertyName] = value; }
         public void SetVector(string propertyName, Vector4 value) { properties[propertyName] = value; }
+        public void SetMatrix(string propertyName, Matrix4x4 value) { properties[propertyName] = value; }
+        public void SetTextureOffset(string propertyName, Vector2 offset) { properties[propertyName + "_Offset"] = offset; }
+
+        public bool SetPass(int pass)
+        {
+            return true;
+        }
 
         public Color GetColor(string propertyName)
         {

@@ -51,6 +51,12 @@ namespace UnityEngine
         }
 
         public float fieldOfView { get; set; }
+
+        public float fov
+        {
+            get { return fieldOfView; }
+            set { fieldOfView = value; }
+        }
         public float orthographicSize { get; set; }
         public bool orthographic { get; set; }
         public float nearClipPlane { get; set; }
@@ -254,6 +260,33 @@ namespace UnityEngine
         {
             get { return new Bounds(transform.position, Vector3.zero); }
         }
+
+        // Meets the ray with the collider's world bounds (a box test).
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
+        {
+            hitInfo = new RaycastHit();
+            var b = bounds;
+            if (b.size == Vector3.zero) return false;
+            float near = 0f, far = distance;
+            Vector3 o = ray.origin, d = ray.direction, min = b.min, max = b.max;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Mathf.Abs(d[i]) < 1E-8f)
+                {
+                    if (o[i] < min[i] || o[i] > max[i]) return false;
+                    continue;
+                }
+                float t1 = (min[i] - o[i]) / d[i], t2 = (max[i] - o[i]) / d[i];
+                if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
+                near = Mathf.Max(near, t1);
+                far = Mathf.Min(far, t2);
+                if (near > far) return false;
+            }
+            hitInfo.point = ray.GetPoint(near);
+            hitInfo.distance = near;
+            hitInfo.collider = this;
+            return true;
+        }
     }
 
     public class BoxCollider : Collider
@@ -288,6 +321,16 @@ namespace UnityEngine
 
         public Vector3 center { get; set; }
         public float radius { get; set; }
+
+        public override Bounds bounds
+        {
+            get
+            {
+                var s = transform.lossyScale;
+                float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
+                return new Bounds(transform.TransformPoint(center), new Vector3(r, r, r) * 2f);
+            }
+        }
     }
 
     public class MeshCollider : Collider
@@ -527,6 +570,7 @@ namespace UnityEngine
 
     public class Light : Behaviour
     {
+        public int cullingMask { get; set; }
         public Color color { get; set; }
         public float intensity { get; set; }
         public float range { get; set; }

@@ -169,9 +169,9 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public static Object[] FindObjectsOfTypeAll(Type type)
+        public static Object[] FindSceneObjectsOfType(Type type)
         {
-            return new List<Object>(PlayerLoop.FindObjects(type, true)).ToArray();
+            return FindObjectsOfType(type);
         }
 
         internal Object CloneAsset()

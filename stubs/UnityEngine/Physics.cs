@@ -1,64 +1,65 @@
 // Stands in for the Unity engine's physics queries: a plain stand-in, not the engine.
-// Nothing collides: rays and lines hit nothing.
+// Rays meet the world bounds of the enabled colliders of active objects; nothing moves or collides.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public static class Physics
     {
         public const int DefaultRaycastLayers = -5;
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
+        static bool Cast(Ray ray, float distance, int layerMask, out RaycastHit hitInfo)
         {
             hitInfo = new RaycastHit();
-            return false;
+            bool got = false;
+            foreach (Collider c in PlayerLoop.FindObjects(typeof(Collider), false))
+            {
+                if (!c.enabled || ((1 << c.gameObject.layer) & layerMask) == 0) continue;
+                RaycastHit h;
+                if (c.Raycast(ray, out h, distance) && (!got || h.distance < hitInfo.distance))
+                {
+                    hitInfo = h;
+                    got = true;
+                }
+            }
+            return got;
+        }
+
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
+        {
+            return Cast(ray, Mathf.Infinity, DefaultRaycastLayers, out hitInfo);
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
         {
-            hitInfo = new RaycastHit();
-            return false;
+            return Cast(ray, distance, DefaultRaycastLayers, out hitInfo);
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
         {
-            hitInfo = new RaycastHit();
-            return false;
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance)
-        {
-            hitInfo = new RaycastHit();
-            return false;
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance)
-        {
-            return false;
+            return Cast(ray, distance, layerMask, out hitInfo);
         }
 
         public static bool Raycast(Ray ray, float distance)
         {
-            return false;
+            RaycastHit h;
+            return Cast(ray, distance, DefaultRaycastLayers, out h);
         }
 
-        public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask)
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance)
         {
-            return new RaycastHit[0];
+            return Cast(new Ray(origin, direction), distance, DefaultRaycastLayers, out hitInfo);
         }
 
         public static bool Linecast(Vector3 start, Vector3 end)
         {
-            return false;
+            RaycastHit h;
+            return Cast(new Ray(start, end - start), Vector3.Distance(start, end), DefaultRaycastLayers, out h);
         }
 
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo)
         {
-            hitInfo = new RaycastHit();
-            return false;
-        }
-
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask)
-        {
-            return false;
+            return Cast(new Ray(start, end - start), Vector3.Distance(start, end), DefaultRaycastLayers, out hitInfo);
         }
     }
 
@@ -129,30 +130,13 @@ namespace UnityEngine
             return new LayerMask { mask = i };
         }
 
+        // The engine's built-in layers, then the project's own from 8 (their numbers are this stand-in's choice).
+        static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
+            "GUI", "3d GUI", "GUIAnim", "OortSphere", "glow outline" };
+
         public static int NameToLayer(string layerName)
         {
-            switch (layerName)
-            {
-                case "Default": return 0;
-                case "TransparentFX": return 1;
-                case "Ignore Raycast": return 2;
-                case "Water": return 4;
-                case "UI": return 5;
-                default: return -1;
-            }
-        }
-
-        public static string LayerToName(int layer)
-        {
-            switch (layer)
-            {
-                case 0: return "Default";
-                case 1: return "TransparentFX";
-                case 2: return "Ignore Raycast";
-                case 4: return "Water";
-                case 5: return "UI";
-                default: return "";
-            }
+            return System.Array.IndexOf(names, layerName);
         }
     }
 }

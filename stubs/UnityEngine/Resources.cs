@@ -135,6 +135,11 @@ namespace UnityEngine
             return Load(name, typeof(T)) as T;
         }
 
+        public Object[] LoadAll()
+        {
+            return new List<Object>(assets.Values).ToArray();
+        }
+
         public bool Contains(string name)
         {
             return true;

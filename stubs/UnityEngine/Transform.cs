@@ -148,6 +148,11 @@ namespace UnityEngine
             return b == 0f ? a : a / b;
         }
 
+        public int GetChildCount()
+        {
+            return children.Count;
+        }
+
         public Transform GetChild(int index)
         {
             return children[index];

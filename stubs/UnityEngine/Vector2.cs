@@ -84,6 +84,11 @@ namespace UnityEngine
             return a.x * b.x + a.y * b.y;
         }
 
+        public static float SqrMagnitude(Vector2 a)
+        {
+            return a.sqrMagnitude;
+        }
+
         public static float Distance(Vector2 a, Vector2 b)
         {
             return (a - b).magnitude;

@@ -101,6 +101,8 @@ namespace UnityEngine
             }
         }
 
+        public ThreadPriority threadPriority { get; set; }
+
         public string url
         {
             get { return address; }
