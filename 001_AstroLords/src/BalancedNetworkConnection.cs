@@ -51,7 +51,7 @@ public class BalancedNetworkConnection
 
 		// Each balancer gets 30 restore tries one second apart before it is marked failed and
 		// another is tried.
-		_currBalancerConnection = new NetworkConnection(restoreConnectionSleepPeriod:1.0f, restoreConnectionTriesCount:30, zip:zip, logging:logging);
+		_currBalancerConnection = new NetworkConnection(connectionTimeout:1.0f, restoreConnectionTriesCount:30, zip:zip, logging:logging);
 		_currBalancerConnection.OnConnectionRestored += OnConnectionRestored;
 		_currBalancerConnection.OnRestoringFailed += OnCurrBalancerRestoringFailed;
 
@@ -196,7 +196,7 @@ public class BalancedNetworkConnection
 	}
 
 	// ============================================================================
-	public void ChangeBalancer( int balancerInd, Action<bool> onResponse )
+	public void ChangeBalancer( int balancerInd, Action<bool> onResponse = null )
 	{
 		// Asking for the current balancer succeeds at once without reconnecting.
 		if( balancerInd == CurrBalancerInd )
