@@ -6,17 +6,21 @@ public class UIButton : UIButtonColor
 {
 	public Color disabledColor = Color.grey;
 
+	/// <summary>
+	/// Whether the button takes clicks: its collider's switch (the button's own when it has none).
+	/// </summary>
 	public bool isEnabled
 	{
 		get
 		{
 			Collider col = GetComponent<Collider>();
-			return enabled && col != null && col.enabled;
+			return col != null ? col.enabled : enabled;
 		}
 		set
 		{
 			Collider col = GetComponent<Collider>();
 			if (col != null) col.enabled = value;
+			else enabled = value;
 			SetColor(value ? defaultColor : disabledColor);
 		}
 	}
