@@ -14,7 +14,7 @@ public class UIFont : MonoBehaviour
 	/// <summary>
 	/// How wide a character is taken to be, in parts of the font's height.
 	/// </summary>
-	public const float GlyphWidth = 0.5f;
+	internal const float GlyphWidth = 0.5f;
 
 	[SerializeField] BMFont mFont = new BMFont();
 	[SerializeField] int mSpacingY = 0;

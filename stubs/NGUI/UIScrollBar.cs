@@ -4,10 +4,10 @@ using UnityEngine;
 
 public class UIScrollBar : MonoBehaviour
 {
-	public delegate void OnScrollBarChange(UIScrollBar sb);
+	internal delegate void OnScrollBarChange(UIScrollBar sb);
 
 	public UISprite background;
-	public OnScrollBarChange onChange;
+	internal OnScrollBarChange onChange;
 
 	[SerializeField] float mScroll = 0f;
 	[SerializeField] float mSize = 1f;
