@@ -166,7 +166,7 @@ public class BuildingsPoolManager : MonoBehaviour {
         } else {
             // Starbase prefabs are addressed by a 1-based level, so the saved 0-based upgrade
             // index is shifted by one.
-            var starbase = Assets.Scripts.Base.CommonResourceContainer.CreateStarbaseInstance(nextSavedBuilding.UpgradeInd + 1, null);
+            var starbase = Assets.Scripts.Base.CommonResourceContainer.CreateStarbaseInstance(nextSavedBuilding.UpgradeInd + 1, null, nextSavedBuilding.BuildingType == EntityType.StarbasePremium, false, true);
             buildingView = starbase != null ? starbase.GetComponent<BuildingView>() : null;
         }
         if (buildingView != null) {

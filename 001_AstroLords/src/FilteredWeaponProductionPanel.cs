@@ -50,7 +50,7 @@ public class FilteredWeaponProductionPanel : FilteredPanel
             var conveyors = prodBuilding.Conveyors;
             foreach( var conveyor in conveyors ) {
                 // Conveyors producing anything other than weapons get no row.
-                if( Entity.EntityTypeToCategory( conveyor.ResultType ) != EntityCategory.Weapon ) continue;
+                if( Entity.EntityTypeToCategory( conveyor.ResultType ) != EntityCategory.Shell ) continue;
 
                 string caption = AstroLordsLocalization.getFormat( "CURRENTBUILDING_{0}_TITLE", Entity.EntityTypeToName( building.BuildingType ) );
                 string levelStr = AstroLordsLocalization.getValue( "CURRENTBUILDING_LEVEL" );

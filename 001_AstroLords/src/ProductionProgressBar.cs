@@ -26,8 +26,8 @@ public class ProductionProgressBar : MonoBehaviour
 
 		gameObject.SetActive(true);
 
-		// Hull parts get an extra weapon bubble sprite on top of the product icon.
-		if(_conveyor.ResultType.EntityTypeToCategory() == EntityType.HullPart)
+		// Shells get an extra weapon bubble sprite on top of the product icon.
+		if(Entity.EntityTypeToCategory(_conveyor.ResultType) == EntityCategory.Shell)
 		{
 			_productWeaponBubble.gameObject.SetActive(true);
 			_productWeaponBubble.spriteName = AtlasManager.GetWeaponBubblePicName(_conveyor.ResultType);

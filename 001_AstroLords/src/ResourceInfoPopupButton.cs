@@ -201,7 +201,7 @@ public class ResourceInfoPopupButton : MonoBehaviour, IObserver
                 return false;
             if (AstroLords.Player.BaseView2.ShownBase.AccessLevel == AstroLords.Domain.Missions.Result.ObtainedAccessLevel.FULL_CONTROLL)
                 return true;
-            if (AstroLords.Player.BaseView2.ShownBase.AccessLevel >= AstroLords.Domain.Missions.Result.ObtainedAccessLevel.LEVEL1_ACCESS)
+            if (AstroLords.Player.BaseView2.ShownBase.AccessLevel >= AstroLords.Domain.Missions.Result.ObtainedAccessLevel.BUILDINGS)
             {
                 return (_resource == EntityType.None) || !Entity.IsUserStorable(_resource);
             }

@@ -144,7 +144,7 @@ public class UIBuildWindow : MonoBehaviour
 
         if (_3dView != null)
         {
-            var model = BaseResourceContainer.GetBuildingModelPrefab(_buildingConfig.BuildingType).gameObject;
+            var model = BaseResourceContainer.GetBuildingModelPrefab(_buildingConfig.BuildingType, 0, 0, false, BaseView2.ShownBase.Type).gameObject;
             _3dView.Show(model.transform, 2f);
         }
 
@@ -275,7 +275,7 @@ public class UIBuildWindow : MonoBehaviour
     {
         var obj = ClassUtils.Instantiate(_itemPrefabProduction, false) as ConveyorView;
         obj.gameObject.SetActive(true);
-        obj.Init(conveyor, showTime: false);
+        obj.Init(conveyor, false);
 
         if (_itemsContainerProduction != null)
         {

@@ -134,7 +134,7 @@ public class UIBuildingPreview : MonoBehaviour
 
     void BlackoutAndShowRequirements()
     {
-        var proc = _constructionOrChangeBranch ? ProcessType.CONSTRUCTION : ProcessType.CHANGING_BRANCH;
+        var proc = _constructionOrChangeBranch ? ProcessType.CONSTRUCTION : ProcessType.CHANGE_BRANCH;
         // A branch change to level L is costed from the root's level L-1 config, while
         // construction uses the level itself.
         var buildCost = Configuration.GetLevelConfig(_constructionOrChangeBranch ? _level : (_level - 1)).ProcessCosts[proc];

@@ -477,7 +477,7 @@ public class BuildingConfig
 	public static void CacheBranchRoots()
 	{
 	   	_branchRootsByBuildings = new Dictionary<EntityType,EntityType> ();
-		foreach (var buildingType in Entity.ReturnAllEntityTypeByCategory(EntityCategory.Building))
+		foreach (EntityType buildingType in Entity.ReturnAllEntityTypeByCategory(EntityCategory.Building))
 			_branchRootsByBuildings.Add(buildingType, CalcBranchRoot(buildingType));
 	}
 	
@@ -487,7 +487,7 @@ public class BuildingConfig
 	/// </summary>
 	private static EntityType CalcBranchRoot(EntityType branch)
 	{
-		foreach (var buildingType in Entity.ReturnAllEntityTypeByCategory(EntityCategory.Building))
+		foreach (EntityType buildingType in Entity.ReturnAllEntityTypeByCategory(EntityCategory.Building))
 		{
 			var buildingConfig = BuildingConfig.GetBuildingConfig(buildingType);
 			if (buildingConfig == null) continue;
@@ -508,7 +508,7 @@ public class BuildingConfig
 	public static List<EntityType> GetBranches(EntityType root)
 	{
 		var result = new List<EntityType>();
-		foreach (var buildingType in Entity.ReturnAllEntityTypeByCategory(EntityCategory.Building))
+		foreach (EntityType buildingType in Entity.ReturnAllEntityTypeByCategory(EntityCategory.Building))
 			if (GetBranchRoot(buildingType)== root)
 				result.Add(buildingType);
 		return result;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using AstroLords.Buffs;
 using AstroLords.Domain;
 using Assets.Scripts.Datatypes;
+using Astrolords.Datatypes;
 using Assets.Scripts.Clean.Configuration;
 using UnityEngine;
 

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using static Assets.Scripts.Clean.Configuration.BasesConfig;
+using Assets.Scripts.Clean.Configuration;
 using AstroLords.Buffs;
 using AstroLords.Configs;
 using AstroLords.Domain;
@@ -88,7 +88,7 @@ namespace AstroLords.Base
 			MineralsIncomeFractional = 0;
 		
 			//инициализируем
-			_baseStorableResoures = new EntityContainer();
+			_baseStorableResoures = new EntityContainer(false);
 			_buildingsObservable = new Observable();
 
 			Init(index, name, type, expirationTime, buildings, constructionLine, movement, location, accessLevel, inspectionTime, resources, resourcesToBeRobbed,
@@ -917,10 +917,10 @@ namespace AstroLords.Base
         {
             DestroySpoilingBuffables();
 
-            _spoilInterval = new BuffableLong(Assets.Scripts.Clean.Configuration.BasesConfig.BasesConfig.Instance.SpoilInterval,
+            _spoilInterval = new BuffableLong(Assets.Scripts.Clean.Configuration.BasesConfig.Instance.SpoilInterval,
                 "SPOIL_INTERVAL", PlayerId, new PredicatesCollection().AddBaseId(Id));
 
-            _spoilCoefficient = new BuffableFloat(Assets.Scripts.Clean.Configuration.BasesConfig.BasesConfig.Instance.SpoilCoefficient,
+            _spoilCoefficient = new BuffableFloat(Assets.Scripts.Clean.Configuration.BasesConfig.Instance.SpoilCoefficient,
                 "SPOIL_COEFFICIENT", PlayerId, new PredicatesCollection().AddBaseId(Id));
         }
 

@@ -35,7 +35,7 @@ namespace AstroLords.Base {
             CommandData conveyerData = null;
             //at first find the starbase
             foreach (CommandData buildingData in buildingsDataArray) {
-                if (buildingData.GetInt("buildingType") == (int)EntityType.STARBASE) {
+                if (buildingData.GetInt("buildingType") == (int)EntityType.Starbase) {
                     conveyerData = buildingData;
                     break;
                 }
@@ -248,7 +248,7 @@ namespace AstroLords.Base {
 
             
             AstroLords.Domain.EntityContainer robbedResources = new AstroLords.Domain.EntityContainer(
-                robbedResourcesData, deserializeIdentifyables:true, isFromMission:false
+                robbedResourcesData, canContainIdentifyables:true, inUse:false
             );
 
             StarbaseModel starbaseModel = StarbaseModelDeserialier.CreateAlien(starbaseData, AIPlayerId, AIBaseId);

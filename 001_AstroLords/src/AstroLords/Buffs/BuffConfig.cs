@@ -77,17 +77,6 @@ namespace AstroLords.Buffs
 
 
 
-		/// <summary>
-		/// Limit marks a config that carries bounds rather than a multiplier or addition;
-		/// GetBuffValue formats it as limits.
-		/// </summary>
-		public enum BuffApplyOrder
-		{
-			First,
-			Second,
-			Third,
-			Limit
-		}
 		
 		private string _name;
 		

@@ -652,7 +652,7 @@ namespace Assets.Scripts.Base
 
             // During construction or upgrade the icon is raised 0.5 more so that it clears the
             // progress label placed just above.
-            if (BuildingModel.CurrentProcessType == ProcessType.CONSTRUCT || BuildingModel.CurrentProcessType == ProcessType.UPGRADE)
+            if (BuildingModel.CurrentProcessType == ProcessType.CONSTRUCTION || BuildingModel.CurrentProcessType == ProcessType.UPGRADE)
             {
                 y += 0.5f;
             }
@@ -727,7 +727,7 @@ namespace Assets.Scripts.Base
 		{
 			// Construction, normal and salvage all refer to the current level; any other process,
 			// such as an upgrade, targets the next level.
-			if (processType == ProcessType.CONSTRUCT
+			if (processType == ProcessType.CONSTRUCTION
 				|| processType == ProcessType.NORMAL
 				|| processType == ProcessType.SALVAGE)
 			{
@@ -804,7 +804,7 @@ namespace Assets.Scripts.Base
 
             // A building still under construction, or one being placed, is shown as a hologram and
             // keeps upgrade index 0.
-            if (_placingMode || BuildingModel.CurrentProcessType == ProcessType.CONSTRUCT)
+            if (_placingMode || BuildingModel.CurrentProcessType == ProcessType.CONSTRUCTION)
             {
                 isHologram = true;
             }

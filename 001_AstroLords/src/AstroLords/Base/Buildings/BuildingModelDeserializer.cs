@@ -31,7 +31,7 @@ namespace AstroLords.Base.Buildings
 			var processType = (ProcessType) buildingData.GetInt("processType");
 			// A building still under construction comes with its target level, so the level is
 			// lowered by one to hold the level currently standing.
-			if (processType == ProcessType.NewBuilding)
+			if (processType == ProcessType.CONSTRUCTION)
 			{
 				level--;
 			}

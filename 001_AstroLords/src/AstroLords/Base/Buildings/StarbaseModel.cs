@@ -373,7 +373,7 @@ namespace AstroLords.Base.Buildings
 			_cards = cards;
 		    // The lambdas read the buffable fields when they are called, so they stay valid after
 		    // UpdateBuffs replaces those objects.
-		    _cards.SetCapatities(()=>_artefactsCapacity.Value, ()=>_improvesCapacity.Value, ()=>_officersCapacity.Value);
+		    _cards.SetCapatities(()=>_artefactsCapacity.Value, ()=>_improvesCapacity.Value, ()=>_officersCapacity.Value, null);
 		    _cards.AddObserver(this);
 
 			if (_switch != null)

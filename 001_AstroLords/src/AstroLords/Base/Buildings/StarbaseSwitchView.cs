@@ -173,7 +173,7 @@ namespace AstroLords.Base.Buildings
                     }
                     StarbaseController.SendStarbaseSwitchState(this._shownBase.Id, AstroLords.Player.BaseView2.ShownPlayer.Id, true, new Action<bool>(this.OnResponse));
                 }
-            }, AstroLordsLocalization.getValue("OPEN_STARBASE_CONFIRMATION"), null, null, null);
+            }, AstroLordsLocalization.getValue("OPEN_STARBASE_CONFIRMATION"));
         }
 
         public void OnClosePressed()
@@ -187,7 +187,7 @@ namespace AstroLords.Base.Buildings
                     }
                     StarbaseController.SendStarbaseSwitchState(this._shownBase.Id, AstroLords.Player.BaseView2.ShownPlayer.Id, false, new Action<bool>(this.OnResponse));
                 }
-            }, AstroLordsLocalization.getValue("CLOSE_STARBASE_CONFIRMATION"), null, null, null);
+            }, AstroLordsLocalization.getValue("CLOSE_STARBASE_CONFIRMATION"));
         }
 
         public void OnAcceleratePressed()

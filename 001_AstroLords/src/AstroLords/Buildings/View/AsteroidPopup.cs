@@ -251,7 +251,7 @@ namespace AstroLords.Buildings.View
             {
                 SpendingConfirmationPopup.Show(delegate (bool confirmed) {
                     OnChangeAsteroidNameConfirmed(confirmed, name, onResponse);
-                }, AstroLordsLocalization.getValue("GAME_CHANGE_ASTEROID_NAME_CONFIRMATION_QUESTION"), container, null, null, null);
+                }, AstroLordsLocalization.getValue("GAME_CHANGE_ASTEROID_NAME_CONFIRMATION_QUESTION"), container);
             }
         }
 

@@ -14,7 +14,7 @@ namespace AstroLords.Buildings.View {
         /// </summary>
         public void Init(EntityType building, EntityType selectedBranch, int level) {
 
-            List<EntityType> shownBranches = BuildingChooseBranchView.GetShownBuildings(building, level, isOnlyShowUnlocked: true);
+            List<EntityType> shownBranches = BuildingChooseBranchView.GetShownBuildings(building, level, false);
             int upgInd = 0;
 
             for (var i = 0; i < _branchViews.Count; i++) {

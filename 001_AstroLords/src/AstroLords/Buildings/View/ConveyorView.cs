@@ -659,7 +659,7 @@ namespace AstroLords.Buildings.View
 		{
 			EntityCategory entityCategory = Entity.EntityTypeToCategory(this._conveyor.ResultType);
 			EntityContainer price = this._conveyor.Price;
-			List<EntityType> list = Entity.ReturnAllEntityTypeByCategory(entityCategory);
+			var list = Entity.ReturnAllEntityTypeByCategory(entityCategory);
 			// If the price consumes any entity of the product's own category, storage is taken as
 			// unlimited and int.MaxValue is returned, so storage never caps that order.
 			foreach (EntityType key in list)

@@ -104,9 +104,9 @@ namespace AstroLords.Domain.Account
             get
             {
                 // Falls back to a fixed text when the type has no entry in the dictionary.
-                if (AstroLords.Configs.Entity.EntityTypeDictionary.ContainsKey((int) descriptorType))
+                if (Entity.EntityTypeDictionary.ContainsKey((int) descriptorType))
                 {
-                    return AstroLords.Configs.Entity.EntityTypeDictionary[(int) descriptorType].MessageFieldString;
+                    return Entity.EntityTypeDictionary[(int) descriptorType].MessageFieldString;
                 }
                 else
                 {

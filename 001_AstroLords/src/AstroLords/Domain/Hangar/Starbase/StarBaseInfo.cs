@@ -106,13 +106,13 @@ namespace AstroLords.Domain.Hangar.Starbase {
             if (data.ContainsKey("officers")) {
                 _officers = new List<OfficerModel>();
                 var officersData = data.GetCommandData("officers");
-                foreach (var officerData in officersData.GetArray("data")) {
+                foreach (CommandData officerData in officersData.GetArray("data")) {
                     _officers.Add(new OfficerModel(officerData, true));
                 }
                 
                 _artefacts = new List<ArtefactModel>();
                 officersData = data.GetCommandData("artifacts");
-                foreach (var artefactData in officersData.GetArray("data")) {
+                foreach (CommandData artefactData in officersData.GetArray("data")) {
                     // Goes through the artefacts property, which adds to _artefacts only when no
                     // live model is resolved; otherwise the new list is discarded.
                     artefacts.Add(new ArtefactModel(artefactData));
@@ -120,7 +120,7 @@ namespace AstroLords.Domain.Hangar.Starbase {
                 
                 _improves = new List<ImproveModel>();
                 officersData = data.GetCommandData("improves");
-                foreach (var improveData in officersData.GetArray("data")) {
+                foreach (CommandData improveData in officersData.GetArray("data")) {
                     improves.Add(new ImproveModel(improveData, true));
                 }
                 // cards slots init
@@ -571,8 +571,8 @@ namespace AstroLords.Domain.Hangar.Starbase {
         /// Uses the station shown in the UI, not this instance's ids, for buffs and capacities.
         /// </summary>
         public void RefreshStarbaseBuffs() {
-	        // When no base is shown the lord type falls back to the alien starbase type.
-	        EntityType lordType = BaseView2.ShownBase == null ? EntityType.StarbaseAlien : BaseView2.ShownBase.Starbase.BuildingType;
+	        // When no base is shown the lord type falls back to Starbase, the type alien starbases have.
+	        EntityType lordType = BaseView2.ShownBase == null ? EntityType.Starbase : BaseView2.ShownBase.Starbase.BuildingType;
 	        var mainPredicates = new PredicatesCollection().AddBaseId(BaseView2.ShownBaseId);
             var mainLordPredicates = mainPredicates.Copy().AddLordId(BaseView2.ShownBaseId);
 	        var mainLordTypePredicates = mainLordPredicates.Copy().AddLordType(lordType);
