@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using AstroLords.Data;
 using AstroLords.Domain;
-using Astrolords.Battle.Weapons;
-using Assets.Scripts.AstroLords.Scene;
 using Common;
 using Battle;
 using Battle.Weapons;
@@ -109,7 +106,7 @@ public class BattlePresetConfig
         // In a non-null preset the aims, teamForming and initiatorTeam keys are read without
         // presence checks.
         var commandDataArray = commandData.GetArray("aims");
-        foreach (var command in commandDataArray)
+        foreach (CommandData command in commandDataArray)
         {
             AimsList.Add(BattleAim.ParseAim(command));
         }
