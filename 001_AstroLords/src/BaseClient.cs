@@ -200,7 +200,7 @@ public class BaseClient : MonoSingleton<BaseClient>
         var building = BaseView2.ShownBase.GetBuildingById(id);
 
         // Below guest access no popup is shown. The building is looked up before this check.
-        if (BaseView2.ShownBase.AccessLevel < AccessLevel.Guest)
+        if (BaseView2.ShownBase.AccessLevel < AstroLords.Domain.Missions.Result.ObtainedAccessLevel.BUILDINGS)
         {
             return;
         }

@@ -167,7 +167,7 @@ public class BaseNavigationPanel : MonoBehaviour
 		{
 			// Debug buttons are wired only for Support role or higher; for any lower role they are
 			// hidden instead.
-			if (AppGlobalVariables.ClientRole >= ClientRole.Support)
+			if (AppGlobalVariables.ClientRole >= ClientRoleType.SUPPORTER)
 			{
 				_debugPanelNavigationButton.onClick += DebugPanelNavigationButton_Click;
 			}
@@ -179,7 +179,7 @@ public class BaseNavigationPanel : MonoBehaviour
 
 		if (_disableGameObjectPopupButton != null)
 		{
-			if (AppGlobalVariables.ClientRole >= ClientRole.Support)
+			if (AppGlobalVariables.ClientRole >= ClientRoleType.SUPPORTER)
 			{
 				_disableGameObjectPopupButton.onClick += delegate
 				{

@@ -141,11 +141,11 @@ public class BuffsContainer
 		string text = string.Empty;
 		if ((double)multiplier != 0.0)
 		{
-			text += $"{multiplier.signByValue()}{multiplier * 100f:f0}% ";
+			text += $"{StringUtils.signByValue(multiplier)}{multiplier * 100f:f0}% ";
 		}
 		if ((double)addition != 0.0)
 		{
-			text += $"{addition.signByValue()}{addition:f0}";
+			text += $"{StringUtils.signByValue(addition)}{addition:f0}";
 		}
 		return text;
 	}

@@ -37,6 +37,11 @@ namespace AstroLords.Observers
 			_observers.Clear();
 		}
 
+		public bool ContainsObserver(IObserver observer)
+		{
+			return _observers.Contains(observer);
+		}
+
 		/// <summary>
 		/// Observers are called in the order they were added. One that is removed while others are
 		/// being told is not called any more; one that is added then is called from the next

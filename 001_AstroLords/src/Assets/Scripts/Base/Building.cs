@@ -1232,7 +1232,7 @@ namespace Assets.Scripts.Base
 
             if (isHighlighted != enabled)
             {
-                outlinableTransform.gameObject.SetLayerRecursively(enabled ? glowSpaceMask : defaultMask);
+                RenderObjectCamera.SetLayerRecursively(outlinableTransform.gameObject, enabled ? glowSpaceMask : defaultMask);
             }
 
             _isHighlighted = enabled;

@@ -53,7 +53,7 @@ namespace Assets.Scripts.Base {
 				_model = null;
 			}
 
-			var weaponsCount = Battle.StarbaseBase.GetStarbaseWeaponsCountByLevel(this.Level, StarbaseModel.BuildingType);
+			var weaponsCount = global::Battle.StarbaseBase.GetStarbaseWeaponsCountByLevel(this.Level, StarbaseModel.BuildingType);
             // Falls back to NONE when no base is shown.
             var baseType = BasesConfig.BaseType.NONE;
             if (BaseView2.ShownBase != null)

@@ -95,8 +95,8 @@ namespace AstroLords.Buildings.View
             if (_starbase.Level + 1 <= BaseLogic.BuildingConfig.GetBuildingConfig(_selectedBranch).MaxLevel)
             {
                 _nextLabel.text = (_starbase.Level + 1).ToString();
-                _cannonNextCountLevelLabel.text = Battle.StarbaseBase.GetStarbaseWeaponsCountByLevel(_starbase.Level + 1, _selectedBranch).ToString();
-                _radarNextCountLevelLabel.text = Battle.StarbaseBase.GetStarbaseRadarCountByLevel(_starbase.Level + 1, _selectedBranch).ToString();
+                _cannonNextCountLevelLabel.text = global::Battle.StarbaseBase.GetStarbaseWeaponsCountByLevel(_starbase.Level + 1, _selectedBranch).ToString();
+                _radarNextCountLevelLabel.text = global::Battle.StarbaseBase.GetStarbaseRadarCountByLevel(_starbase.Level + 1, _selectedBranch).ToString();
                 _hpNextLevelLabel.text = GetNextLevelHp(_starbase, _selectedBranch).ToString();
                 _ammoNextLevelLabel.text = GetNextLevelAmmo(_starbase, _selectedBranch).ToString();
             }
@@ -106,8 +106,8 @@ namespace AstroLords.Buildings.View
             // branch.
             _hpCurrentLevelLabel.text = AstroLords.Domain.Hangar.Starbase.StarBaseInfo.CalcStarbaseHealthLimit(ShownBase.Id, BaseView2.ShownPlayer.Id).ToString();
             _ammoCurrentLevelLabel.text = AstroLords.Domain.Hangar.Starbase.StarBaseInfo.CalcStarbaseShellsLimit(ShownBase.Id, BaseView2.ShownPlayer.Id).ToString();
-            _cannonCurrentCountLevelLabel.text = Battle.StarbaseBase.GetStarbaseWeaponsCountByLevel(_starbase.Level, _starbase.BuildingType).ToString();
-            _radarCurrentCountLevelLabel.text = Battle.StarbaseBase.GetStarbaseRadarCountByLevel(_starbase.Level, _starbase.BuildingType).ToString();
+            _cannonCurrentCountLevelLabel.text = global::Battle.StarbaseBase.GetStarbaseWeaponsCountByLevel(_starbase.Level, _starbase.BuildingType).ToString();
+            _radarCurrentCountLevelLabel.text = global::Battle.StarbaseBase.GetStarbaseRadarCountByLevel(_starbase.Level, _starbase.BuildingType).ToString();
         }
 
         private void SetCannonsBuffs()

@@ -254,7 +254,7 @@ namespace Assets.Scripts.Base.Logic
         {
             get
             {
-                return BaseView2.ShownBase.AccessLevel >= BaseAccessLevel.Owner;
+                return BaseView2.ShownBase.AccessLevel >= global::AstroLords.Domain.Missions.Result.ObtainedAccessLevel.FULL_CONTROLL;
             }
         }
 
@@ -1132,7 +1132,7 @@ namespace Assets.Scripts.Base.Logic
 
         public static void ReenterBaseScene()
         {
-            Scene.LoadScene("base");
+            Scene.LoadScene("base", false, true);
         }
 
         public static void DeserializeClientRoleAndId(CommandData data)

@@ -232,7 +232,7 @@ namespace Assets.Scripts.Clean.Configuration
                 public OneTimePremiumPopUpData getExpireSecondaryPremiumService(GameObject receiver = null) {
                     // This reads ExtendedLifeTimePrice, which is set only after deserialization;
                     // before that it is null and the call throws.
-                    return new OneTimePremiumPopUpData(OneTimePremiumType.EXPIRE_SECONDARY_ASTEROID, ExtendedLifeTimePrice.Deuterium, receiver);
+                    return new OneTimePremiumPopUpData(OneTimePremiumType.EXPIRE_SECONDARY_ASTEROID, ExtendedLifeTimePrice.Deuterium, receiver, null);
                 }
 
         private void DownloadFile(string url, ConfigType configType)
