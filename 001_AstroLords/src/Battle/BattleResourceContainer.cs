@@ -64,6 +64,7 @@ namespace Battle
 		[SerializeField] private BlackHoleView _starbasePortal;
 		[SerializeField] private BlackHoleView _destinationMarker;
 		[SerializeField] private TeleportPortalView _teleportPortal;
+		[SerializeField] private SubspaceView _subspace;
 		[SerializeField] private MegaNuke _megaNuke;
 		[SerializeField] private MiniMegaNuke _miniMegaNuke;
 
@@ -201,6 +202,11 @@ namespace Battle
 		public TeleportPortalView CreateTeleportPortalView()
 		{
 			return (TeleportPortalView)Pop(_teleportPortal);
+		}
+
+		public SubspaceView CreateSubspaceView()
+		{
+			return (SubspaceView)Pop(_subspace);
 		}
 
 		public Nuke GetMegaNukeGameObject()

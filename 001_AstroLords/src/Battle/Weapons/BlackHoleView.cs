@@ -75,7 +75,7 @@ namespace Battle.Weapons
 			}
 			if ((UnityEngine.Object)_colorTweener != (UnityEngine.Object)null)
 			{
-				_colorTweener.SetColor(team.GetTeamColor());
+				_colorTweener.SetColor(AppGlobalConstants.GetTeamColor(team));
 			}
 		}
 
@@ -116,7 +116,7 @@ namespace Battle.Weapons
 			// the marker never expires through the duration check.
 			blackHoleView.InitBlackHole(GetNextIdOnClient(), -1L, pos, questPortalRadius, long.MaxValue, team);
 			BattleInstance.Instance.constructionManager.AddConstruction(blackHoleView);
-			Color teamColor = team.GetTeamColor();
+			Color teamColor = AppGlobalConstants.GetTeamColor(team);
 			blackHoleView.SetColor(teamColor);
 			TutorialShipArrowShowableControl componentInChildren = blackHoleView.GetComponentInChildren<TutorialShipArrowShowableControl>();
 			// The name index is the count before adding, so markers are numbered 0, 1, 2 in
