@@ -171,7 +171,7 @@ public class BattleRepeatSlot : MonoBehaviour
             {
                 return;
             }
-            ProfileController2.SendDeleteBattleRepeat(_data);
+            ProfileController2.SendDeleteBattleRepeat(_data, null);
         }, AstroLordsLocalization.getValue("PROFILE_DELETE_TITLE"));
     }
 
@@ -202,7 +202,7 @@ public class BattleRepeatSlot : MonoBehaviour
                                 {
                                     if (boughtSuccessfully)
                                     {
-                                        ProfileController2.SendSaveBattleReplay(battleId, name);
+                                        ProfileController2.SendSaveBattleReplay(battleId, name, null);
                                     }
                                 });
                             PopUpController.Instance.showAlertWithMessageKey(error);

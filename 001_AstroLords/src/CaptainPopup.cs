@@ -446,7 +446,7 @@ public class CaptainPopup : MonoBehaviour
 		}
 		for (int i = 0; i < toIterate; i++)
 		{
-			var sec = WeaponConfigInfo.SlotIndToSector(i);
+			var sec = WeaponConfigInfo.SlotIndToSector(i, false);
 			if (sector != sec)
 			{
 				continue;

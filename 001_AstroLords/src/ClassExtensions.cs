@@ -110,6 +110,11 @@ public static class ClassExtensions
 		slider.sliderValue = slider.numberOfSteps > 1 ? (float)value / (slider.numberOfSteps - 1) : 0f;
 	}
 
+	public static void RepositionAfterSmallDelay(this IRepositionable table)
+	{
+		MonoBehaviourInstance.RepositionAfterSmallDelay(table);
+	}
+
 	/// <summary>
 	/// Puts child under parent; the child keeps its place in the world.
 	/// </summary>
@@ -129,6 +134,11 @@ public static class ClassExtensions
 		{
 			action(item);
 		}
+	}
+
+	public static bool IsNullOrEmpty(this string value)
+	{
+		return string.IsNullOrEmpty(value);
 	}
 
 	/// <summary>

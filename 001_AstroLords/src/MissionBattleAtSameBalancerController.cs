@@ -39,7 +39,7 @@ public static class MissionBattleAtSameBalancerController
 
       // For example, with nextUpdateDate 50000 and ServerTick 41000, the check 40000 < 41000
       // holds, so the raid counts as soon.
-      bool isSoon = (rmi.status == RobberyMissionStatus.STARTED) && (rmi.nextUpdateDate - SoonBattleTimeout < AppGlobalVariables.ServerTick);
+      bool isSoon = (rmi.status == RobberyMissionStatus.MOVING_TO_DESTINATION) && (rmi.nextUpdateDate - SoonBattleTimeout < AppGlobalVariables.ServerTick);
       bool isInBattle = rmi.status == RobberyMissionStatus.WAITING_IN_BATTLE_QUEUE || rmi.status == RobberyMissionStatus.WAITING_TO_JOIN_BATTLE;
       if (!isSoon && !isInBattle)
         continue;

@@ -583,7 +583,7 @@ public class ShipView : MonoBehaviour, IValidatable
 		InitPreparingToShoot();
 	}
 
-	public void Hide(bool hideCurrentShipGUI)
+	public void Hide(bool hasDestroyAnimation)
 	{
 		RemoveFromMinimap();
 		

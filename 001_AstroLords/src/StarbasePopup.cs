@@ -157,7 +157,7 @@ public class StarbasePopup : MonoBehaviour, IObserver {
   /// Full control means base access level five or higher.
   /// </summary>
   private bool FullControl {
-    get { return BaseView2.ShownPlayer.GetBaseModel(_starbase.BaseId).AccessLevel >= BuildingAccessLevel.LEVEL_FIVE; }
+    get { return BaseView2.ShownPlayer.GetBaseModel(_starbase.BaseId).AccessLevel >= AstroLords.Domain.Missions.Result.ObtainedAccessLevel.FULL_CONTROLL; }
   }
 
   /// <summary>

@@ -40,7 +40,7 @@ public class WeaponContainer
 		_weapons = new Dictionary<EntityType, int>();
 		foreach (EntityType type in entityContainer.Quantities.Keys)
 		{
-			if (Entity.EntityTypeToCategory(type) == EntityCategory.Weapon)
+			if (Entity.EntityTypeToCategory(type) == EntityCategory.Shell)
 			{
 				_weapons.Add(type, entityContainer.Quantities[type]);
 			}

@@ -70,7 +70,7 @@ public class WeaponInfoPopup : MonoBehaviour {
   /// custom buffs are never applied on this path.
   /// </summary>
   public static void Show(EntityType shell, int quantity, long baseId, long lordId, bool isStarbase, long playerId) {
-    if (Entity.EntityTypeToCategory(shell) == EntityCategory.SHELL) {
+    if (Entity.EntityTypeToCategory(shell) == EntityCategory.Shell) {
       Show(shell, quantity, baseId, lordId, isStarbase, playerId, null);
     }
     else {      

@@ -19,7 +19,7 @@ public class WeaponTransactionView : MonoBehaviour
         public AstroLords.Base.Buildings.IReadonlyStarbaseModel starbase;
         public readonly StorageSlot slot;
         public readonly EntityType type;
-        public WeaponTransaction(int slotIndex, EntityType type, int maxQuantity, StorageSlot slot, AstroLords.Domain.LordInfo lord, AstroLords.Base.Buildings.IReadonlyStarbaseModel starbase)
+        public WeaponTransaction(int slotIndex, EntityType type, int maxQuantity, StorageSlot slot, AstroLords.Domain.LordInfo lord, AstroLords.Base.Buildings.IReadonlyStarbaseModel starbase = null)
         {
             // Starts at -1, 0 or 1 from the sign of maxQuantity. Init overwrites it before it is
             // used.

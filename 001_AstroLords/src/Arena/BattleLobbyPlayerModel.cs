@@ -19,7 +19,11 @@ namespace Arena
 
             InBattle,
             
-            Dead
+            Dead,
+
+            Searching,
+
+            Loading
         }
 
         public BattleLobbyPlayerModel(string lobbyId)

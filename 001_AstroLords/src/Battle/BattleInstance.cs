@@ -240,7 +240,7 @@ namespace Battle
                     return friendColor;
                 }
 
-                if (Type == BattleType.Battle)
+                if (Type == BattleType.DeathMatch)
                     return enemyColor;
 
                 return ship.OnOurTeam ? friendColor : enemyColor;

@@ -937,7 +937,7 @@ namespace Battle
                 return false;
             }
             ShipType neededDrone = ShellConfig.GetShellsDrone(droneShell);
-            if (neededDrone == ShipType.UNKNOWN)
+            if (neededDrone == ShipType.NONE)
             {
                 Debug.LogError("CanShootDrone");
             }

@@ -85,7 +85,7 @@ namespace AstroLords.Battle
 				Mathf.Clamp(position.x, -CameraBorder, CameraBorder),
 				Mathf.Clamp(position.y, -BattleConfig.Instance.SceneHeight / 2f, BattleConfig.Instance.SceneHeight / 2f),
 				transform.position.z);
-			_moveStartTime = Time.time;
+			_moveStartTime = UnityEngine.Time.time;
 			_moveDuration = duration;
 			if (duration <= 0f)
 			{
@@ -99,7 +99,7 @@ namespace AstroLords.Battle
 			{
 				return;
 			}
-			float t = Mathf.Clamp01((Time.time - _moveStartTime) / _moveDuration);
+			float t = Mathf.Clamp01((UnityEngine.Time.time - _moveStartTime) / _moveDuration);
 			transform.position = Vector3.Lerp(_moveFrom, _moveTo, Mathf.SmoothStep(0f, 1f, t));
 		}
 

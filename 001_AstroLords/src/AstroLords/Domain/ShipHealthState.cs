@@ -1,11 +1,11 @@
 namespace AstroLords.Domain
 {
 	/// <summary>
-	/// DAMAGED is 0 and is the default.
+	/// Damaged is 0 and is the default.
 	/// </summary>
 	public enum ShipHealthState
     {
-        DAMAGED = 0,
-        FIXED = 1
+        Damaged = 0,
+        Normal = 1
     }
 }

@@ -11,7 +11,7 @@ namespace AstroLords.Hangar
 	{
 		public static void LoadShells(long lordId, NetworkCommands.SendToServerResponseDelegate onResponse)
 		{
-			CommandData commandData = new CommandData(ServerCommand.HangarEquipAction);
+			CommandData commandData = new CommandData(Astrolords.Datatypes.ServerCommand.HangarEquipAction);
 			commandData.SetLong("lordId", lordId);
 			commandData.SetBool("weapons", true);
 			// HideTimerOnResponse runs before the caller's callback on every response.
@@ -26,7 +26,7 @@ namespace AstroLords.Hangar
 		/// </summary>
 		public static void LoadMinibots(long lordId, NetworkCommands.SendToServerResponseDelegate onResponse)
 		{
-			CommandData commandData = new CommandData(ServerCommand.HangarEquipAction);
+			CommandData commandData = new CommandData(Astrolords.Datatypes.ServerCommand.HangarEquipAction);
 			commandData.SetLong("lordId", lordId);
 			commandData.SetBool("minibots", true);
 			NetworkCommandsProcessor.SendToServer(commandData, new NetworkCommands.SendToServerResponseDelegate[]

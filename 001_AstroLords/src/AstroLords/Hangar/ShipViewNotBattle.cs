@@ -320,9 +320,9 @@ namespace AstroLords.Hangar
 		private void InitAutoEquipButtons(long captainId)
 		{
 			if (_autoequipMinibots != null)
-				_autoequipMinibots.Init(captainId);
+				_autoequipMinibots.Init(captainId, false);
 			if (_autoequipShells != null)
-				_autoequipShells.Init(captainId);
+				_autoequipShells.Init(captainId, false);
 		}
 
 		private void DestroyAutoEquipButtons()

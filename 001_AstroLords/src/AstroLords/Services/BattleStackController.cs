@@ -34,7 +34,7 @@ namespace AstroLords.Services
 
         private static void OnStartBattle(CommandData data)
         {
-            Debug.Log("ON START BATTLE");
+            UnityEngine.Debug.Log("ON START BATTLE");
             // On an error nothing changes. These two errors mean the local general state is stale,
             // so generals are re-synced.
             if (NetworkCommandsProcessor.ShowErrorIfExists(data))

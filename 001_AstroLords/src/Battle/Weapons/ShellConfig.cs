@@ -323,7 +323,7 @@ namespace Battle.Weapons
         /// </summary>
         public static EntityType GetDronesParentShell(AstroLords.Domain.ShipType drone)
         {
-            foreach (var entityType in Entity.ReturnAllEntityTypeByCategory(EntityCategory.Shell))
+            foreach (EntityType entityType in Entity.ReturnAllEntityTypeByCategory(EntityCategory.Shell))
             {
                 if(GetConfig(entityType).createdDroneType == drone)
                     return entityType;

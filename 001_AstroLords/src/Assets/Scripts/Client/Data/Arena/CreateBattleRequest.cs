@@ -24,7 +24,7 @@ namespace Assets.Scripts.Client.Data.Arena
 
 		public CommandData ToCommandData()
 		{
-			CommandData result = new CommandData(ServerCommand.CreateTeam);
+			CommandData result = new CommandData(Astrolords.Datatypes.ServerCommand.CreateTeam);
 			return AddBattleData(result);
 		}
 

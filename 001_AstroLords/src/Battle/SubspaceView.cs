@@ -1,6 +1,7 @@
+using Battle.Weapons;
 using UnityEngine;
 
-namespace Battle.Weapons
+namespace Battle
 {
 	/// <summary>
 	/// The portal a ship comes out of when it joins the battle: ships fly from PortalStart to
