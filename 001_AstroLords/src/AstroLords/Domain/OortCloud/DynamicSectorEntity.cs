@@ -1,4 +1,4 @@
-using AstroLords.Data;
+using Astrolords.Datatypes;
 using AstroLords.Domain.Base;
 using AstroLords.UI.Oort;
 
