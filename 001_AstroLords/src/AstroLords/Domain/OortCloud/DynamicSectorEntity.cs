@@ -1,6 +1,6 @@
-using Astrolords.Datatypes;
 using AstroLords.Domain.Base;
 using AstroLords.UI.Oort;
+using Astrolords.Datatypes;
 
 namespace AstroLords.Domain.OortCloud
 {
