@@ -439,7 +439,6 @@ namespace GooglePlayGames { }
 namespace I2.Loc { }
 namespace Kongregate { }
 namespace LinqTools { }
-namespace Localization { }
 namespace Managment { }
 namespace Med { }
 namespace MiniJSON { }

@@ -8,7 +8,6 @@ using AstroLords.Base;
 using AstroLords.Premium;
 using Assets.Scripts.Base.Logic;
 using UniRx;
-using Localization;
 using AstroLords.Shared;
 
 namespace AstroLords.Premium {

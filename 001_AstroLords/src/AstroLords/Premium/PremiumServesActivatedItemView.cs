@@ -7,7 +7,6 @@ using AstroLords.Shared;
 using AstroLords.Tutorial;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Base.Logic;
-using Localization;
 using UnityEngine;
 
 namespace AstroLords.Premium {

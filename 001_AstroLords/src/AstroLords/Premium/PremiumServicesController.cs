@@ -11,7 +11,6 @@ using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Base.Logic;
 using Assets.Scripts.Observer;
 using AstroLords.Shared;
-using Localization;
 using Astrolords.Datatypes;
 using AstroLords.Domain.Premium;
 using AstroLords.Premium;
