@@ -571,8 +571,8 @@ namespace AstroLords.Domain.Hangar.Starbase {
         /// Uses the station shown in the UI, not this instance's ids, for buffs and capacities.
         /// </summary>
         public void RefreshStarbaseBuffs() {
-	        // When no base is shown the lord type falls back to the alien starbase type.
-	        EntityType lordType = BaseView2.ShownBase == null ? EntityType.StarbaseAlien : BaseView2.ShownBase.Starbase.BuildingType;
+	        // When no base is shown the lord type falls back to Starbase, the type alien starbases have.
+	        EntityType lordType = BaseView2.ShownBase == null ? EntityType.Starbase : BaseView2.ShownBase.Starbase.BuildingType;
 	        var mainPredicates = new PredicatesCollection().AddBaseId(BaseView2.ShownBaseId);
             var mainLordPredicates = mainPredicates.Copy().AddLordId(BaseView2.ShownBaseId);
 	        var mainLordTypePredicates = mainLordPredicates.Copy().AddLordType(lordType);
