@@ -5,7 +5,6 @@ using Assets.Scripts.Datatypes;
 using Astrolords.Datatypes;
 using Assets.Scripts.Clean.Configuration;
 using UnityEngine;
-using Astrolords.Datatypes;
 
 namespace BaseLogic
 {
