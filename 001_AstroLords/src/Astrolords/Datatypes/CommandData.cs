@@ -20,7 +20,7 @@ namespace Astrolords.Datatypes
     /// </summary>
     public class CommandData
     {
-        public const string CommandKey = "cmd";
+        private const string CommandKey = "cmd";
 
         private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
         // Keys in the order they were first set, so the JSON text keeps the order of its source.
