@@ -123,6 +123,21 @@ public static class ClassExtensions
 		child.transform.parent = parent == null ? null : parent.transform;
 	}
 
+	/// <summary>
+	/// The first child that is active, or null when none is.
+	/// </summary>
+	public static Transform GetActiveChild(this Transform parent)
+	{
+		foreach (Transform child in parent)
+		{
+			if (child.gameObject.activeSelf)
+			{
+				return child;
+			}
+		}
+		return null;
+	}
+
 	public static Vector2 Rotate90(this Vector2 vector)
 	{
 		return MathHlp.Rotate90(vector);
