@@ -27,8 +27,6 @@ namespace UnityEngine
 
         public static string dataPath { get { return Folder("Data"); } }
         public static string persistentDataPath { get { return Folder("persistent"); } }
-        public static string temporaryCachePath { get { return Folder("cache"); } }
-        public static string streamingAssetsPath { get { return Folder(Path.Combine("Data", "StreamingAssets")); } }
 
         // A standalone desktop player: WindowsPlayer, or the name in $ASTROLORDS_PLATFORM.
         public static RuntimePlatform platform
@@ -47,7 +45,6 @@ namespace UnityEngine
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static bool isWebPlayer { get { return false; } }
-        public static bool isLoadingLevel { get { return PlayerLoop.pendingScene != null; } }
         public static bool runInBackground { get; set; }
         public static int targetFrameRate { get; set; }
         public static string srcValue { get { return ""; } }
@@ -55,11 +52,6 @@ namespace UnityEngine
         public static string loadedLevelName
         {
             get { return PlayerLoop.sceneName; }
-        }
-
-        public static int loadedLevel
-        {
-            get { return PlayerLoop.SceneIndex(PlayerLoop.sceneName); }
         }
 
         public static void LoadLevel(string name)

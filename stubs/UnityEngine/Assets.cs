@@ -9,9 +9,7 @@ namespace UnityEngine
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; }
         public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; }
     }
 
     public class Texture2D : Texture
@@ -37,16 +35,6 @@ namespace UnityEngine
         public void SetPixel(int x, int y, Color color)
         {
             if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color;
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            return x >= 0 && y >= 0 && x < width && y < height ? pixels[y * width + x] : Color.clear;
-        }
-
-        public Color[] GetPixels()
-        {
-            return (Color[])pixels.Clone();
         }
 
         public void SetPixels(Color[] colors)
@@ -149,7 +137,6 @@ namespace UnityEngine
         }
 
         public Shader shader { get; set; }
-        public int renderQueue { get; set; }
 
         public Color color
         {
@@ -162,9 +149,6 @@ namespace UnityEngine
             get { return GetTexture("_MainTex"); }
             set { SetTexture("_MainTex", value); }
         }
-
-        public Vector2 mainTextureOffset { get; set; }
-        public Vector2 mainTextureScale { get; set; }
 
         public bool HasProperty(string propertyName)
         {
@@ -201,11 +185,6 @@ namespace UnityEngine
             return properties.TryGetValue(propertyName, out v) ? v as Texture : null;
         }
 
-        public Vector4 GetVector(string propertyName)
-        {
-            object v;
-            return properties.TryGetValue(propertyName, out v) && v is Vector4 ? (Vector4)v : Vector4.zero;
-        }
     }
 
     public class TextAsset : Object
@@ -243,40 +222,8 @@ namespace UnityEngine
 
     public class Mesh : Object
     {
-        public Vector3[] vertices { get; set; }
-        public int[] triangles { get; set; }
-        public Vector2[] uv { get; set; }
-        public Color[] colors { get; set; }
-        public Bounds bounds { get; set; }
-
-        public void Clear()
-        {
-            vertices = new Vector3[0];
-            triangles = new int[0];
-        }
-
-        public void RecalculateBounds()
-        {
-        }
+        public Vector3[] normals { get; set; }
     }
-
-    public class ScriptableObject : Object
-    {
-        public static ScriptableObject CreateInstance(System.Type type)
-        {
-            var o = (ScriptableObject)System.Activator.CreateInstance(type, true);
-            var m = System.Array.Find(type.GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic), x => x.Name == "OnEnable" && x.GetParameters().Length == 0);
-            if (m != null) m.Invoke(o, null);
-            return o;
-        }
-
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            return (T)CreateInstance(typeof(T));
-        }
-    }
-
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
 
     public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 

@@ -17,11 +17,5 @@ namespace UnityEngine
 
         public int priority { get; set; }
 
-        public bool allowSceneActivation { get; set; }
-
-        public AsyncOperation()
-        {
-            allowSceneActivation = true;
-        }
     }
 }

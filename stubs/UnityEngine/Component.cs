@@ -30,11 +30,6 @@ namespace UnityEngine
             set { if (go != null) go.tag = value; }
         }
 
-        public bool CompareTag(string tag)
-        {
-            return go != null && go.CompareTag(tag);
-        }
-
         public T GetComponent<T>()
         {
             return go == null ? default(T) : go.GetComponent<T>();

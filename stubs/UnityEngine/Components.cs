@@ -1,6 +1,5 @@
 // Stands in for the Unity engine's drawing, physics, sound and animation components: a plain stand-in,
 // not the engine. They hold what is set on them and draw, collide and play nothing.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -28,7 +27,7 @@ namespace UnityEngine
                 foreach (var c in cameras.ToArray())
                 {
                     if (c.isDestroyed) { cameras.Remove(c); continue; }
-                    if (c.isActiveAndEnabled && c.CompareTag("MainCamera") && c.gameObject.inScene) return c;
+                    if (c.isActiveAndEnabled && c.tag == "MainCamera" && c.gameObject.inScene) return c;
                 }
                 return null;
             }
@@ -37,17 +36,6 @@ namespace UnityEngine
         public static Camera current
         {
             get { return main; }
-        }
-
-        public static Camera[] allCameras
-        {
-            get
-            {
-                var list = new List<Camera>();
-                foreach (var c in cameras)
-                    if (!c.isDestroyed && c.isActiveAndEnabled && c.gameObject.inScene) list.Add(c);
-                return list.ToArray();
-            }
         }
 
         public float fieldOfView { get; set; }
@@ -65,11 +53,10 @@ namespace UnityEngine
         public int cullingMask { get; set; }
         public CameraClearFlags clearFlags { get; set; }
         public DepthTextureMode depthTextureMode { get; set; }
-        public Color backgroundColor { get; set; }
         public Rect rect { get; set; }
         public RenderTexture targetTexture { get; set; }
 
-        public Rect pixelRect
+        Rect pixelRect
         {
             get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); }
         }
@@ -109,18 +96,6 @@ namespace UnityEngine
             float hh = HalfHeight(position.z);
             float hw = hh * aspect;
             return transform.TransformPoint(new Vector3((position.x - 0.5f) * 2f * hw, (position.y - 0.5f) * 2f * hh, position.z));
-        }
-
-        public Vector3 ScreenToViewportPoint(Vector3 position)
-        {
-            var r = pixelRect;
-            return new Vector3(r.width == 0f ? 0f : (position.x - r.x) / r.width, r.height == 0f ? 0f : (position.y - r.y) / r.height, position.z);
-        }
-
-        public Vector3 ViewportToScreenPoint(Vector3 position)
-        {
-            var r = pixelRect;
-            return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
         }
 
         float HalfHeight(float distance)
@@ -189,31 +164,51 @@ namespace UnityEngine
             set { materials = new[] { value }; }
         }
 
-        public Material[] sharedMaterials
-        {
-            get { return materials; }
-            set { materials = value ?? new Material[0]; }
-        }
-
         public Bounds bounds
         {
             get { return new Bounds(transform.position, Vector3.zero); }
         }
 
-        public int sortingOrder { get; set; }
-        public bool castShadows { get; set; }
-        public bool receiveShadows { get; set; }
     }
 
     public class MeshRenderer : Renderer
     {
     }
 
+    public class ParticleSystemRenderer : Renderer
+    {
+        public float maxParticleSize { get; set; }
+        public ParticleSystemRenderMode renderMode { get; set; }
+    }
+
+    public enum ParticleSystemRenderMode
+    {
+        Billboard = 0,
+        Stretch = 1,
+        HorizontalBillboard = 2,
+        VerticalBillboard = 3,
+        Mesh = 4
+    }
+
+    // Holds the mesh of an object; a blank one is a flat piece facing up.
+    public class MeshFilter : Component
+    {
+        Mesh mesh;
+
+        public Mesh sharedMesh
+        {
+            get
+            {
+                if (mesh == null) mesh = new Mesh { normals = new[] { Vector3.up } };
+                return mesh;
+            }
+            set { mesh = value; }
+        }
+    }
+
     public class LineRenderer : Renderer
     {
         readonly List<Vector3> points = new List<Vector3>();
-
-        public bool useWorldSpace { get; set; }
 
         public void SetVertexCount(int count)
         {
@@ -228,20 +223,11 @@ namespace UnityEngine
 
         public void SetWidth(float start, float end)
         {
-            startWidth = start;
-            endWidth = end;
+            widths = new Vector2(start, end);
         }
 
-        public void SetColors(Color start, Color end)
-        {
-            startColor = start;
-            endColor = end;
-        }
+        Vector2 widths;
 
-        public float startWidth { get; set; }
-        public float endWidth { get; set; }
-        public Color startColor { get; set; }
-        public Color endColor { get; set; }
     }
 
     public class Collider : Component
@@ -341,64 +327,44 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public bool freezeRotation { get; set; }
-        public bool isKinematic { get; set; }
-        public bool useGravity { get; set; }
         public Vector3 velocity { get; set; }
     }
 
-    public class Animation : Behaviour, IEnumerable
+    // Nothing is animated: a clip plays for its length of game time (blank clips have none) and then ends.
+    // A state asked for by name is made on first ask and holds what is set on it.
+    public class Animation : Behaviour
     {
         readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
-        AnimationState playing;
-
-        public AnimationClip clip { get; set; }
-        public bool playAutomatically { get; set; }
-        public WrapMode wrapMode { get; set; }
+        string playingName;
+        float endTime;
 
         public AnimationState this[string name]
         {
             get
             {
                 AnimationState s;
-                return states.TryGetValue(name, out s) ? s : null;
+                if (!states.TryGetValue(name, out s))
+                {
+                    s = new AnimationState { name = name, length = clip != null && clip.name == name ? clip.length : 0f, speed = 1f };
+                    states[name] = s;
+                }
+                return s;
             }
         }
 
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            states[newName] = new AnimationState { name = newName, clip = clip, length = clip == null ? 0f : clip.length };
-        }
+        public AnimationClip clip { get; set; }
+        public WrapMode wrapMode { get; set; }
 
-        public AnimationClip GetClip(string name)
-        {
-            var s = this[name];
-            return s == null ? null : s.clip;
-        }
-
-        // Nothing is animated: a clip that is asked to play counts as playing until Stop.
         public bool Play()
         {
-            if (clip == null) return false;
-            return Play(clip.name);
+            return clip != null && Play(clip.name);
         }
 
         public bool Play(string animation)
         {
-            var s = this[animation];
-            if (s == null)
-            {
-                if (clip == null || clip.name != animation) return false;
-                AddClip(clip, animation);
-                s = this[animation];
-            }
-            playing = s;
-            s.enabled = true;
+            playingName = animation;
+            endTime = Time.time + this[animation].length;
             return true;
-        }
-
-        public bool Play(string animation, PlayMode mode)
-        {
-            return Play(animation);
         }
 
         public void CrossFade(string animation)
@@ -408,53 +374,34 @@ namespace UnityEngine
 
         public void Stop()
         {
-            if (playing != null) playing.enabled = false;
-            playing = null;
-        }
-
-        public void Stop(string name)
-        {
-            if (playing != null && playing.name == name) Stop();
+            playingName = null;
         }
 
         public bool isPlaying
         {
-            get { return playing != null; }
+            get { return playingName != null && Time.time < endTime; }
         }
 
         public bool IsPlaying(string name)
         {
-            return playing != null && playing.name == name;
+            return isPlaying && playingName == name;
         }
 
         public void Sample()
         {
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return new List<AnimationState>(states.Values).GetEnumerator();
         }
     }
 
     public class AnimationState
     {
         public string name { get; set; }
-        public AnimationClip clip { get; internal set; }
-        public bool enabled { get; set; }
+        public float length { get; internal set; }
+        public float speed { get; set; }
         public float time { get; set; }
         public float normalizedTime { get; set; }
-        public float speed { get; set; }
-        public float length { get; internal set; }
         public float weight { get; set; }
-        public WrapMode wrapMode { get; set; }
         public int layer { get; set; }
-    }
-
-    public enum PlayMode
-    {
-        StopSameLayer = 0,
-        StopAll = 4
+        public WrapMode wrapMode { get; set; }
     }
 
     public class ParticleSystem : Component
@@ -462,24 +409,14 @@ namespace UnityEngine
         bool playing;
 
         public float startSize { get; set; }
-        public float startSpeed { get; set; }
-        public float startLifetime { get; set; }
         public Color startColor { get; set; }
         public float duration { get; set; }
         public bool loop { get; set; }
         public bool enableEmission { get; set; }
-        public float emissionRate { get; set; }
-        public float playbackSpeed { get; set; }
-        public int particleCount { get { return 0; } }
 
         public bool isPlaying
         {
             get { return playing; }
-        }
-
-        public bool isStopped
-        {
-            get { return !playing; }
         }
 
         public void Play()
@@ -530,7 +467,6 @@ namespace UnityEngine
         public float pitch { get; set; }
         public bool loop { get; set; }
         public bool mute { get; set; }
-        public bool playOnAwake { get; set; }
         public float time { get; set; }
 
         public bool isPlaying
@@ -553,19 +489,6 @@ namespace UnityEngine
             playing = false;
         }
 
-        public void PlayOneShot(AudioClip clip)
-        {
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-        }
-    }
-
-    public class AudioListener : Behaviour
-    {
-        public static float volume { get; set; }
-        public static bool pause { get; set; }
     }
 
     public class Light : Behaviour
@@ -585,25 +508,18 @@ namespace UnityEngine
     {
         public string text { get; set; }
         public Color color { get; set; }
-        public float characterSize { get; set; }
-        public int fontSize { get; set; }
     }
 
-    public class GUIElement : Behaviour
-    {
-    }
-
-    public class GUIText : GUIElement
+    public class GUIText : Behaviour
     {
         public string text { get; set; }
         public Color color { get; set; }
         public Material material { get; set; }
     }
 
-    public class GUITexture : GUIElement
+    public class GUITexture : Behaviour
     {
         public Texture texture { get; set; }
         public Color color { get; set; }
-        public Rect pixelInset { get; set; }
     }
 }

@@ -41,23 +41,4 @@ namespace UnityEngine
     {
     }
 
-    // Waits while keepWaiting is true, as the yield of a nested IEnumerator.
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-
-        public object Current
-        {
-            get { return null; }
-        }
-
-        public bool MoveNext()
-        {
-            return keepWaiting;
-        }
-
-        public void Reset()
-        {
-        }
-    }
 }

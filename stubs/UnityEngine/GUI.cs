@@ -5,8 +5,6 @@ namespace UnityEngine
     public static class GUI
     {
         public static Color color { get; set; }
-        public static Color backgroundColor { get; set; }
-        public static Color contentColor { get; set; }
         public static bool enabled { get; set; }
         public static int depth { get; set; }
         public static Matrix4x4 matrix { get; set; }
@@ -15,7 +13,6 @@ namespace UnityEngine
         public static void Box(Rect position, GUIContent content) { }
         public static void Label(Rect position, string text) { }
         public static void Label(Rect position, GUIContent content) { }
-        public static void DrawTexture(Rect position, Texture image) { }
         public static bool Button(Rect position, string text) { return false; }
         public static string TextField(Rect position, string text) { return text; }
     }
@@ -29,23 +26,18 @@ namespace UnityEngine
         public static void Label(string text, params GUILayoutOption[] options) { }
         public static void Label(Texture image, params GUILayoutOption[] options) { }
         public static void Label(GUIContent content, params GUILayoutOption[] options) { }
-        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
         public static bool Button(string text, params GUILayoutOption[] options) { return false; }
         public static bool Button(Texture image, params GUILayoutOption[] options) { return false; }
         public static bool Button(GUIContent content, params GUILayoutOption[] options) { return false; }
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
         public static string TextField(string text, params GUILayoutOption[] options) { return text; }
         public static string TextField(string text, int maxLength, params GUILayoutOption[] options) { return text; }
         public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
         public static bool Toggle(bool value, GUIContent content, params GUILayoutOption[] options) { return value; }
         public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options) { return selected; }
         public static void Space(float pixels) { }
-        public static void FlexibleSpace() { }
         public static void BeginHorizontal(params GUILayoutOption[] options) { }
-        public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { }
         public static void EndHorizontal() { }
         public static void BeginVertical(params GUILayoutOption[] options) { }
-        public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { }
         public static void EndVertical() { }
         public static void BeginArea(Rect screenRect) { }
         public static void BeginArea(Rect screenRect, string text) { }
@@ -54,9 +46,6 @@ namespace UnityEngine
         public static void EndScrollView() { }
         public static GUILayoutOption Width(float width) { return new GUILayoutOption(); }
         public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
-        public static GUILayoutOption MinWidth(float minWidth) { return new GUILayoutOption(); }
-        public static GUILayoutOption MaxWidth(float maxWidth) { return new GUILayoutOption(); }
-        public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(); }
     }
 
     public class GUIContent
@@ -84,21 +73,6 @@ namespace UnityEngine
         public Texture image { get; set; }
     }
 
-    public class GUIStyle
-    {
-        public GUIStyle() { }
-
-        public GUIStyle(GUIStyle other)
-        {
-            fontSize = other.fontSize;
-            wordWrap = other.wordWrap;
-        }
-
-        public int fontSize { get; set; }
-        public bool wordWrap { get; set; }
-        public bool richText { get; set; }
-    }
-
     // The engine's text editing helper; used here for the clipboard.
     public class TextEditor
     {
@@ -117,15 +91,6 @@ namespace UnityEngine
             clipboard = text ?? (content == null ? "" : content.text);
         }
 
-        public void Paste()
-        {
-            text = clipboard;
-            if (content != null) content.text = clipboard;
-        }
-
-        public void OnFocus()
-        {
-        }
     }
 
     public class UnityException : System.Exception

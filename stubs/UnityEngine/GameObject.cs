@@ -71,8 +71,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isStatic { get; set; }
-
         internal bool IsLive
         {
             get { return inScene && !isDestroyed && activeInHierarchy; }
@@ -83,11 +81,6 @@ namespace UnityEngine
             if (selfActive == value) return;
             selfActive = value;
             PlayerLoop.RefreshHierarchy(this);
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return tagValue == tag;
         }
 
         public T AddComponent<T>() where T : Component
@@ -346,25 +339,6 @@ namespace UnityEngine
             return PlayerLoop.FindGameObject(name);
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (var go in PlayerLoop.LiveObjects())
-                if (go.tagValue == tag) return go;
-            return null;
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return FindWithTag(tag);
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (var go in PlayerLoop.LiveObjects())
-                if (go.tagValue == tag) list.Add(go);
-            return list.ToArray();
-        }
     }
 
     public enum SendMessageOptions

@@ -101,40 +101,9 @@ namespace UnityEngine
                 m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
         }
 
-        public Vector3 MultiplyPoint(Vector3 v)
-        {
-            var r = this * new Vector4(v.x, v.y, v.z, 1f);
-            return r.w == 0f ? (Vector3)r : new Vector3(r.x / r.w, r.y / r.w, r.z / r.w);
-        }
-
         public Vector3 MultiplyPoint3x4(Vector3 v)
         {
             return this * new Vector4(v.x, v.y, v.z, 1f);
-        }
-
-        public Vector3 MultiplyVector(Vector3 v)
-        {
-            return this * new Vector4(v.x, v.y, v.z, 0f);
-        }
-
-        public Vector4 GetColumn(int i)
-        {
-            return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]);
-        }
-
-        public Vector4 GetRow(int i)
-        {
-            return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]);
-        }
-
-        public void SetColumn(int i, Vector4 v)
-        {
-            this[0, i] = v.x; this[1, i] = v.y; this[2, i] = v.z; this[3, i] = v.w;
-        }
-
-        public void SetRow(int i, Vector4 v)
-        {
-            this[i, 0] = v.x; this[i, 1] = v.y; this[i, 2] = v.z; this[i, 3] = v.w;
         }
 
         // Gauss-Jordan elimination with partial pivoting; a singular matrix gives zero.

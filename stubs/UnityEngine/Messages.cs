@@ -8,15 +8,20 @@ namespace UnityEngine
 {
     internal static class Messages
     {
-        static readonly Dictionary<string, MethodInfo[]> cache = new Dictionary<string, MethodInfo[]>();
+        static readonly Dictionary<Type, Dictionary<string, MethodInfo[]>> cache = new Dictionary<Type, Dictionary<string, MethodInfo[]>>();
         const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
         // The methods of that name, the most derived class first.
         static MethodInfo[] Find(Type type, string name)
         {
-            var key = type.AssemblyQualifiedName + ":" + name;
+            Dictionary<string, MethodInfo[]> byName;
+            if (!cache.TryGetValue(type, out byName))
+            {
+                byName = new Dictionary<string, MethodInfo[]>();
+                cache[type] = byName;
+            }
             MethodInfo[] found;
-            if (cache.TryGetValue(key, out found)) return found;
+            if (byName.TryGetValue(name, out found)) return found;
             var list = new List<MethodInfo>();
             for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
@@ -25,7 +30,7 @@ namespace UnityEngine
                 if (list.Count > 0) break;
             }
             found = list.ToArray();
-            cache[key] = found;
+            byName[name] = found;
             return found;
         }
 

@@ -11,8 +11,6 @@ namespace UnityEngine
         internal bool started;
         internal bool running;
 
-        public bool useGUILayout { get; set; }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             return PlayerLoop.StartCoroutine(this, routine, null);
@@ -32,11 +30,6 @@ namespace UnityEngine
                 return null;
             }
             return PlayerLoop.StartCoroutine(this, routine, methodName);
-        }
-
-        public Coroutine StartCoroutine_Auto(IEnumerator routine)
-        {
-            return StartCoroutine(routine);
         }
 
         public void StopCoroutine(IEnumerator routine)

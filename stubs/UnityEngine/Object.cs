@@ -22,11 +22,6 @@ namespace UnityEngine
 
         public HideFlags hideFlags { get; set; }
 
-        public int GetInstanceID()
-        {
-            return instanceId;
-        }
-
         static bool IsDead(Object o)
         {
             return ReferenceEquals(o, null) || o.isDestroyed;
@@ -127,11 +122,6 @@ namespace UnityEngine
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
         {
             PlayerLoop.DestroyNow(obj);
-        }
-
-        public static void DestroyObject(Object obj)
-        {
-            Destroy(obj, 0f);
         }
 
         public static void DontDestroyOnLoad(Object target)

@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public static class Physics
     {
-        public const int DefaultRaycastLayers = -5;
+        const int DefaultRaycastLayers = -5;
 
         static bool Cast(Ray ray, float distance, int layerMask, out RaycastHit hitInfo)
         {

@@ -30,8 +30,6 @@ namespace UnityEngine
                 if (file != null) t.LoadImage(File.ReadAllBytes(file));
                 o = t;
             }
-            else if (typeof(ScriptableObject).IsAssignableFrom(type))
-                o = ScriptableObject.CreateInstance(type);
             else if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type))
                 return null;
             else

@@ -204,7 +204,7 @@ namespace UnityEngine
         }
 
         // Sends a message to every live behaviour (OnLevelWasLoaded, OnApplicationQuit, ...).
-        public static void SendToAll(string message, object value, bool hasValue)
+        internal static void SendToAll(string message, object value, bool hasValue)
         {
             foreach (var b in behaviours.ToArray())
                 if (IsLive(b) && Messages.Has(b, message))

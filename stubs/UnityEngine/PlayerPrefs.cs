@@ -96,11 +96,6 @@ namespace UnityEngine
             Values.Remove(key);
         }
 
-        public static void DeleteAll()
-        {
-            Values.Clear();
-        }
-
         public static void SetString(string key, string value)
         {
             Values[key] = value ?? "";

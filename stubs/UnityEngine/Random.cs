@@ -10,11 +10,6 @@ namespace UnityEngine
             set { rng = new System.Random(value); }
         }
 
-        public static void InitState(int seed)
-        {
-            rng = new System.Random(seed);
-        }
-
         public static float value
         {
             get { return (float)rng.NextDouble(); }
@@ -40,22 +35,6 @@ namespace UnityEngine
                 float r = Mathf.Sqrt(value);
                 return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r);
             }
-        }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                float z = Range(-1f, 1f);
-                float a = Range(0f, Mathf.PI * 2f);
-                float r = Mathf.Sqrt(1f - z * z);
-                return new Vector3(Mathf.Cos(a) * r, Mathf.Sin(a) * r, z);
-            }
-        }
-
-        public static Vector3 insideUnitSphere
-        {
-            get { return onUnitSphere * Mathf.Pow(value, 1f / 3f); }
         }
 
         public static Quaternion rotation

@@ -53,10 +53,6 @@ namespace UnityEngine
             return op;
         }
 
-        public static void UnloadAsset(Object assetToUnload)
-        {
-        }
-
         static string FindFile(string path)
         {
             var dir = Path.Combine(Path.Combine(Application.dataPath, "Resources"), Path.GetDirectoryName(path) ?? "");
@@ -77,31 +73,12 @@ namespace UnityEngine
         }
     }
 
+    // Bundles hold blank placeholders: what a load asks for is made on first ask and kept.
     public class AssetBundle : Object
     {
         readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
-        Object main;
 
         internal AssetBundle() { }
-
-        public Object mainAsset
-        {
-            get
-            {
-                if (main == null) main = Placeholders.Blank(typeof(GameObject), name, null);
-                return main;
-            }
-        }
-
-        public static AssetBundle CreateFromMemoryImmediate(byte[] binary)
-        {
-            return new AssetBundle();
-        }
-
-        public static AssetBundle LoadFromMemory(byte[] binary)
-        {
-            return new AssetBundle();
-        }
 
         public Object Load(string name)
         {
@@ -120,29 +97,9 @@ namespace UnityEngine
             return o;
         }
 
-        public Object LoadAsset(string name)
-        {
-            return Load(name);
-        }
-
-        public Object LoadAsset(string name, Type type)
-        {
-            return Load(name, type);
-        }
-
-        public T LoadAsset<T>(string name) where T : Object
-        {
-            return Load(name, typeof(T)) as T;
-        }
-
         public Object[] LoadAll()
         {
             return new List<Object>(assets.Values).ToArray();
-        }
-
-        public bool Contains(string name)
-        {
-            return true;
         }
 
         public void Unload(bool unloadAllLoadedObjects)

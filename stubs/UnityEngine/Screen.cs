@@ -11,12 +11,6 @@ namespace UnityEngine
         public static int width { get { return w; } }
         public static int height { get { return h; } }
         public static bool fullScreen { get; set; }
-        public static float dpi { get { return 96f; } }
-
-        public static Resolution currentResolution
-        {
-            get { return new Resolution { width = w, height = h, refreshRate = 60 }; }
-        }
 
         public static Resolution[] resolutions
         {
@@ -24,9 +18,9 @@ namespace UnityEngine
             {
                 return new[]
                 {
-                    new Resolution { width = 1024, height = 768, refreshRate = 60 },
-                    new Resolution { width = 1280, height = 800, refreshRate = 60 },
-                    new Resolution { width = 1920, height = 1080, refreshRate = 60 }
+                    new Resolution { width = 1024, height = 768 },
+                    new Resolution { width = 1280, height = 800 },
+                    new Resolution { width = 1920, height = 1080 }
                 };
             }
         }
@@ -43,11 +37,10 @@ namespace UnityEngine
     {
         public int width { get; set; }
         public int height { get; set; }
-        public int refreshRate { get; set; }
 
         public override string ToString()
         {
-            return width + " x " + height + " @ " + refreshRate + "Hz";
+            return width + " x " + height;
         }
     }
 
@@ -68,11 +61,6 @@ namespace UnityEngine
             get { return 8192; }
         }
 
-        public static string deviceModel { get { return "PC"; } }
-        public static string deviceName { get { return Environment.MachineName; } }
-        public static int graphicsMemorySize { get { return 1024; } }
-        public static string graphicsDeviceName { get { return "none"; } }
-        public static int processorCount { get { return Environment.ProcessorCount; } }
     }
 
     public static class QualitySettings
@@ -99,8 +87,6 @@ namespace UnityEngine
             level = index;
         }
 
-        public static int antiAliasing { get; set; }
-        public static int vSyncCount { get; set; }
     }
 
     public static class Caching
@@ -115,9 +101,5 @@ namespace UnityEngine
             return false;
         }
 
-        public static bool CleanCache()
-        {
-            return true;
-        }
     }
 }

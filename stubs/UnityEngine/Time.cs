@@ -15,15 +15,10 @@ namespace UnityEngine
         static float scale = 1f;
 
         public static float time { get { return now; } }
-        public static float unscaledTime { get { return unscaledNow; } }
         public static float deltaTime { get { return delta; } }
         public static float unscaledDeltaTime { get { return unscaledDelta; } }
-        public static float smoothDeltaTime { get { return delta; } }
-        public static float fixedTime { get { return now; } }
         public static float fixedDeltaTime { get; set; }
-        public static float maximumDeltaTime { get; set; }
         public static int frameCount { get { return frames; } }
-        public static float timeSinceLevelLoad { get { return now - levelLoadTime; } }
 
         public static float realtimeSinceStartup
         {

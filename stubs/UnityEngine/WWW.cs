@@ -118,11 +118,6 @@ namespace UnityEngine
             get { return fraction; }
         }
 
-        public float uploadProgress
-        {
-            get { return finished ? 1f : 0f; }
-        }
-
         // Null while running or after a good answer.
         public string error
         {
@@ -132,11 +127,6 @@ namespace UnityEngine
         public byte[] bytes
         {
             get { return finished ? data : new byte[0]; }
-        }
-
-        public int bytesDownloaded
-        {
-            get { return bytes.Length; }
         }
 
         public string text
@@ -169,12 +159,7 @@ namespace UnityEngine
 
         public AssetBundle assetBundle
         {
-            get { return AssetBundle.LoadFromMemory(bytes); }
-        }
-
-        public void LoadImageIntoTexture(Texture2D tex)
-        {
-            tex.LoadImage(bytes);
+            get { return new AssetBundle(); }
         }
 
         public static WWW LoadFromCacheOrDownload(string url, int version)
@@ -182,14 +167,9 @@ namespace UnityEngine
             return new WWW(url);
         }
 
-        public static string EscapeURL(string s)
+        public static WWW LoadFromCacheOrDownload(string url, int version, uint crc)
         {
-            return Uri.EscapeDataString(s);
-        }
-
-        public static string UnEscapeURL(string s)
-        {
-            return Uri.UnescapeDataString(s.Replace('+', ' '));
+            return new WWW(url);
         }
 
         public void Dispose()
