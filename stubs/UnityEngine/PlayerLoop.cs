@@ -111,9 +111,13 @@ namespace UnityEngine
             }
         }
 
-        // For tests: forgets every object, coroutine, scene and the time, without sending messages.
+        // For tests: forgets every object, coroutine, scene, setting and the time, without sending messages.
         public static void Reset()
         {
+            FrameTime = 1f / 30f;
+            RealTime = false;
+            SceneLoader = null;
+            SceneNames.Clear();
             foreach (var go in objects) go.isDestroyed = true;
             foreach (var b in behaviours) b.isDestroyed = true;
             objects.Clear();

@@ -1,0 +1,30 @@
+using UnityEngine;
+using Xunit;
+
+namespace AstroLords.Tests
+{
+    [Collection("PlayerLoop")]
+    public class EngineTests
+    {
+        [Fact]
+        public void PlayerLoopRunsAwakeAndTimedStartAndDestroyedObjectsEqualNull()
+        {
+            PlayerLoop.Reset();
+            PlayerLoop.FrameTime = 0.1f;
+            var first = new GameObject("first").AddComponent<PlayGameServicesContoller>();
+            Assert.Same(first, PlayGameServicesContoller.Instance);
+            var second = new GameObject("second").AddComponent<PlayGameServicesContoller>();
+            Assert.Same(second, PlayGameServicesContoller.Instance);
+            var timed = new GameObject("timed");
+            timed.AddComponent<TimeoutDestructor>().SetLifeDuration(1f);
+
+            PlayerLoop.Run(5);
+            Assert.True(first == null && first.gameObject == null);
+            Assert.False(second == null);
+            Assert.False(timed == null);
+
+            PlayerLoop.Run(10);
+            Assert.True(timed == null);
+        }
+    }
+}
