@@ -1,6 +1,5 @@
 using System;
 using AstroLords.Buffs;
-using AstroLords.Client.Battle.Ships;
 using AstroLords.Client.Buildings;
 using AstroLords.Domain.Account;
 using Astrolords.Datatypes;
@@ -142,11 +141,11 @@ public class BuffsContainer
 		string text = string.Empty;
 		if ((double)multiplier != 0.0)
 		{
-			text += $"{multiplier.signByValue()}{multiplier * 100f:f0}% ";
+			text += $"{StringUtils.signByValue(multiplier)}{multiplier * 100f:f0}% ";
 		}
 		if ((double)addition != 0.0)
 		{
-			text += $"{addition.signByValue()}{addition:f0}";
+			text += $"{StringUtils.signByValue(addition)}{addition:f0}";
 		}
 		return text;
 	}

@@ -8,7 +8,6 @@ using AstroLords.Buffs;
 using AstroLords.Buildings.View;
 using AstroLords.Buildings.DataManager;
 using AstroLords.Garage.View;
-using AstroLords.Garage.Data;
 using AstroLords.World;
 using AstroLords.Base;
 using AstroLords.Base.Buildings;
@@ -50,7 +49,7 @@ public class FilteredWeaponProductionPanel : FilteredPanel
             var conveyors = prodBuilding.Conveyors;
             foreach( var conveyor in conveyors ) {
                 // Conveyors producing anything other than weapons get no row.
-                if( Entity.EntityTypeToCategory( conveyor.ResultType ) != EntityCategory.Weapon ) continue;
+                if( Entity.EntityTypeToCategory( conveyor.ResultType ) != EntityCategory.Shell ) continue;
 
                 string caption = AstroLordsLocalization.getFormat( "CURRENTBUILDING_{0}_TITLE", Entity.EntityTypeToName( building.BuildingType ) );
                 string levelStr = AstroLordsLocalization.getValue( "CURRENTBUILDING_LEVEL" );

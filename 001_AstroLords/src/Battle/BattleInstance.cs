@@ -6,11 +6,8 @@ using Assets.Scripts.AstroLords.Config;
 using Battle.Weapons;
 using Battle.Weapons.Dynamic;
 using Battle.BattleEvents;
-using Assets.Scripts.AstroLords.Config.Battle;
 using Assets.Scripts.Common;
 using Assets.Scripts.UI;
-using Assets.Scripts.AstroLords.Scene;
-using Astrolords.Battle.Weapons;
 using Common;
 using UnityEngine;
 using BattleView = Battle.BattleView;
@@ -240,7 +237,7 @@ namespace Battle
                     return friendColor;
                 }
 
-                if (Type == BattleType.Battle)
+                if (Type == BattleType.DeathMatch)
                     return enemyColor;
 
                 return ship.OnOurTeam ? friendColor : enemyColor;

@@ -5,8 +5,6 @@ using Assets.Scripts.AstroLords.General.Armory;
 using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.AstroLords.Services;
 using Assets.Scripts.AstroLords.UI.DataController;
-using Assets.Scripts.Battle;
-using Assets.Scripts.Battle.BattleObjects.Missiles;
 using Assets.Scripts.Services.Dragons;
 using Assets.Scripts.Services.MapTileSelectionControllers;
 using Assets.Scripts.Services.MapTileSelectionControllers.Attackers.SelectedUnits;
@@ -34,7 +32,7 @@ namespace AstroLords.Services
 
         private static void OnStartBattle(CommandData data)
         {
-            Debug.Log("ON START BATTLE");
+            UnityEngine.Debug.Log("ON START BATTLE");
             // On an error nothing changes. These two errors mean the local general state is stale,
             // so generals are re-synced.
             if (NetworkCommandsProcessor.ShowErrorIfExists(data))

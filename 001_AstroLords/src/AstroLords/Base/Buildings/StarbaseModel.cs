@@ -6,7 +6,6 @@ using AstroLords.Domain;
 using Assets.Scripts.Datatypes;
 using AstroLords.Cards;
 using Astrolords.Datatypes;
-using MonoBehaviours.Scenes.Battle;
 using UnityEngine;
 using AstroLords.Base.Buildings.Starbase;
 using AstroLords.Domain.Config;
@@ -373,7 +372,7 @@ namespace AstroLords.Base.Buildings
 			_cards = cards;
 		    // The lambdas read the buffable fields when they are called, so they stay valid after
 		    // UpdateBuffs replaces those objects.
-		    _cards.SetCapatities(()=>_artefactsCapacity.Value, ()=>_improvesCapacity.Value, ()=>_officersCapacity.Value);
+		    _cards.SetCapatities(()=>_artefactsCapacity.Value, ()=>_improvesCapacity.Value, ()=>_officersCapacity.Value, null);
 		    _cards.AddObserver(this);
 
 			if (_switch != null)

@@ -7,7 +7,6 @@ namespace AstroLords.Buildings.View
     using AstroLords.Player;
     using AstroLords.Services;
     using Assets.Scripts.AstroLords.Alliance;
-    using Assets.Scripts.AstroLords.Buildings.SendMissionWithCyborgsPopup;
     using Assets.Scripts.AstroLords.Clean.Model;
     using Assets.Scripts.Clean.Configuration;
     using System;
@@ -251,7 +250,7 @@ namespace AstroLords.Buildings.View
             {
                 SpendingConfirmationPopup.Show(delegate (bool confirmed) {
                     OnChangeAsteroidNameConfirmed(confirmed, name, onResponse);
-                }, AstroLordsLocalization.getValue("GAME_CHANGE_ASTEROID_NAME_CONFIRMATION_QUESTION"), container, null, null, null);
+                }, AstroLordsLocalization.getValue("GAME_CHANGE_ASTEROID_NAME_CONFIRMATION_QUESTION"), container);
             }
         }
 

@@ -6,18 +6,15 @@ using Assets.Scripts.Clean;
 using Assets.Scripts.Clean.Configuration;
 using static Assets.Scripts.Clean.Configuration.BasesConfig;
 using Assets.Scripts.Clean.Configuration.BuildingsConfig;
-using Assets.Scripts.Clean.GameData.Building;
 using Assets.Scripts.Datatypes;
 using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.Utilities;
-using AstroLords.Base.Building;
 using AstroLords.Battle;
 using AstroLords.Chat;
 using AstroLords.Commands;
 using AstroLords.Network;
 using AstroLords.Observers;
 using AstroLords.Player;
-using AstroLords.Utils;
 using Astrolords.Datatypes;
 using AstroLords.Generals;
 using AstroLords.Quests.Bridge;
@@ -32,12 +29,10 @@ using AstroLords.Observers.Profile;
 using AstroLords.ProfileSystem.ViewModels;
 using Assets.Scripts.UI;
 
-using Assets.Scripts.Base.Asteroid.Service;
 using AstroLords.Domain;
 using AstroLords.Base;
 using AstroLords.Domain.Base;
 using Assets.Scripts.Development;
-using AstroLords.Business.Shop;
 using AstroLords.UI.DailyPrize;
 using AstroLords.Premium;
 using AstroLords.Tutorial;
@@ -45,7 +40,6 @@ using Assets.Scripts.Clean.GameData.ShopProduct;
 using AstroLords.Configs;
 using AstroLords.Commands.Actions;
 using Assets.Scripts.Common;
-using AstroLords.Debug;
 using AstroLords.Snapshot;
 using AstroLords.UI.News;
 using AstroLords.UI.Oort;
@@ -54,7 +48,6 @@ using AstroLords.Quests.UI;
 using AstroLords.UI;
 using Assets.Scripts.Core.ModelSystem.Services;
 using AstroLords.Player.AuxData;
-using AstroLords.Base.Asteroid;
 using AstroLords.Buffs;
 using AstroLords.Battle.Protocol;
 using AstroLords.AccountSettings;
@@ -261,7 +254,7 @@ namespace Assets.Scripts.Base.Logic
         {
             get
             {
-                return BaseView2.ShownBase.AccessLevel >= BaseAccessLevel.Owner;
+                return BaseView2.ShownBase.AccessLevel >= global::AstroLords.Domain.Missions.Result.ObtainedAccessLevel.FULL_CONTROLL;
             }
         }
 
@@ -1139,7 +1132,7 @@ namespace Assets.Scripts.Base.Logic
 
         public static void ReenterBaseScene()
         {
-            Scene.LoadScene("base");
+            Scene.LoadScene("base", false, true);
         }
 
         public static void DeserializeClientRoleAndId(CommandData data)

@@ -10,11 +10,8 @@ using AstroLords.UI.Premium;
 using Beebyte.Obfuscator;
 using BaseLogic;
 using Assets.Scripts.AstroLords.Config;
-using Assets.Scripts.AstroLords.Config.EntityContainer;
 using Assets.Scripts.GameCore.Buildings.LifeCycle;
-using Assets.Scripts.Utils.HelpersAnimations;
 using Assets.Scripts.AstroLords.Config.Constants;
-using Assets.Scripts.AstroLords.Infrastructure.Binding;
 using System.Collections.Generic;
 using Assets.Scripts.Clean.Client.Core;
 using Assets.Scripts.Clean.Client.Core.Configuration;
@@ -235,7 +232,7 @@ namespace Assets.Scripts.Clean.Configuration
                 public OneTimePremiumPopUpData getExpireSecondaryPremiumService(GameObject receiver = null) {
                     // This reads ExtendedLifeTimePrice, which is set only after deserialization;
                     // before that it is null and the call throws.
-                    return new OneTimePremiumPopUpData(OneTimePremiumType.EXPIRE_SECONDARY_ASTEROID, ExtendedLifeTimePrice.Deuterium, receiver);
+                    return new OneTimePremiumPopUpData(OneTimePremiumType.EXPIRE_SECONDARY_ASTEROID, ExtendedLifeTimePrice.Deuterium, receiver, null);
                 }
 
         private void DownloadFile(string url, ConfigType configType)
