@@ -37,9 +37,16 @@ namespace UnityEngine
             }
         }
 
-        public static Quaternion rotation
+        public static Vector3 insideUnitSphere
         {
-            get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); }
+            get
+            {
+                float z = Range(-1f, 1f);
+                float a = Range(0f, Mathf.PI * 2f);
+                float r = Mathf.Sqrt(1f - z * z);
+                return new Vector3(Mathf.Cos(a) * r, Mathf.Sin(a) * r, z) * Mathf.Pow(value, 1f / 3f);
+            }
         }
+
     }
 }
