@@ -90,6 +90,12 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
+            return AddComponent(componentType, true);
+        }
+
+        // Without wake the behaviour gets no messages until PlayerLoop.Register (Placeholders.AddFilled).
+        internal Component AddComponent(Type componentType, bool wake)
+        {
             if (componentType == typeof(Transform)) return null;
             foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var t in r.types)
@@ -104,7 +110,10 @@ namespace UnityEngine
                 Debug.LogException(e.InnerException ?? e);
                 return null;
             }
-            AttachComponent(c);
+            c.go = this;
+            components.Add(c);
+            var b = c as MonoBehaviour;
+            if (b != null && wake) PlayerLoop.Register(b);
             return c;
         }
 
@@ -112,14 +121,6 @@ namespace UnityEngine
         {
             var t = PlayerLoop.FindType(className);
             return t == null ? null : AddComponent(t);
-        }
-
-        internal void AttachComponent(Component c)
-        {
-            c.go = this;
-            components.Add(c);
-            var b = c as MonoBehaviour;
-            if (b != null) PlayerLoop.Register(b);
         }
 
         public T GetComponent<T>()

@@ -1,6 +1,6 @@
 // Stands in for what the Unity engine's scene files and asset loading give: a plain stand-in, not the engine.
-// Blank gives a blank object of a type; Fill gives a scene behaviour's unset serialized references
-// (public or [SerializeField] fields of an engine-object type) blank objects, as a scene file would fill them.
+// Blank gives a blank object of a type; Fill and AddFilled give a scene behaviour's unset serialized fields
+// what a scene file would: blank objects for engine-object references, empty strings, lists and arrays.
 using System;
 using System.IO;
 using System.Reflection;
@@ -38,32 +38,58 @@ namespace UnityEngine
             return o;
         }
 
-        // Fills the unset serialized references of every behaviour in the object and its children.
+        // Adds a component whose serialized fields are filled (Fill) before its Awake, as a scene file does.
+        public static T AddFilled<T>(GameObject go) where T : Component
+        {
+            return (T)AddFilled(go, typeof(T));
+        }
+
+        public static Component AddFilled(GameObject go, Type type)
+        {
+            var c = go.AddComponent(type, false);
+            if (c == null) return null;
+            Fill(c);
+            var b = c as MonoBehaviour;
+            if (b != null) PlayerLoop.Register(b);
+            return c;
+        }
+
+        // Fills the unset serialized fields of every behaviour in the object and its children.
         public static void Fill(GameObject root)
         {
             foreach (var b in root.GetComponentsInChildren<MonoBehaviour>(true))
                 Fill(b);
         }
 
-        // For each unset field of a component or game object type: a new child object (with a component
-        // of the field's type); for an asset type: a blank asset. Lists and arrays stay as they are.
+        // The serialized fields (public or [SerializeField]) that are unset get what a scene file gives:
+        // an engine-object field a new child object with a component of its type, or a blank asset;
+        // a string field ""; a list or array field an empty one; a [Serializable] class field a new one.
         public static void Fill(Component c)
         {
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             for (var type = c.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(Component); type = type.BaseType)
                 foreach (var f in type.GetFields(flags))
                 {
-                    if (!typeof(Object).IsAssignableFrom(f.FieldType) || f.IsInitOnly || f.IsNotSerialized) continue;
+                    if (f.IsInitOnly || f.IsNotSerialized) continue;
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
-                    if (f.IsDefined(typeof(HideInInspector), true) && !f.IsDefined(typeof(SerializeField), true)) continue;
                     if (!ReferenceEquals(f.GetValue(c), null)) continue;
                     var value = Make(f.FieldType, f.Name, c.transform);
                     if (value != null) f.SetValue(c, value);
                 }
         }
 
-        static Object Make(Type type, string name, Transform parent)
+        static object Make(Type type, string name, Transform parent)
         {
+            if (type == typeof(string)) return "";
+            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+                return Activator.CreateInstance(type);
+            if (!typeof(Object).IsAssignableFrom(type))
+            {
+                if (!type.IsClass || type.IsAbstract || !type.IsDefined(typeof(SerializableAttribute), false)) return null;
+                var ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                return ctor == null ? null : ctor.Invoke(null);
+            }
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 if (type.IsAbstract && type != typeof(Component)) return null;
