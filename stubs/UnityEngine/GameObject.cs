@@ -71,8 +71,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isStatic { get; set; }
-
         internal bool IsLive
         {
             get { return inScene && !isDestroyed && activeInHierarchy; }
@@ -85,17 +83,18 @@ namespace UnityEngine
             PlayerLoop.RefreshHierarchy(this);
         }
 
-        public bool CompareTag(string tag)
-        {
-            return tagValue == tag;
-        }
-
         public T AddComponent<T>() where T : Component
         {
             return (T)AddComponent(typeof(T));
         }
 
         public Component AddComponent(Type componentType)
+        {
+            return AddComponent(componentType, true);
+        }
+
+        // Without wake the behaviour gets no messages until PlayerLoop.Register (Placeholders.AddFilled).
+        internal Component AddComponent(Type componentType, bool wake)
         {
             if (componentType == typeof(Transform)) return null;
             foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
@@ -111,7 +110,10 @@ namespace UnityEngine
                 Debug.LogException(e.InnerException ?? e);
                 return null;
             }
-            AttachComponent(c);
+            c.go = this;
+            components.Add(c);
+            var b = c as MonoBehaviour;
+            if (b != null && wake) PlayerLoop.Register(b);
             return c;
         }
 
@@ -119,14 +121,6 @@ namespace UnityEngine
         {
             var t = PlayerLoop.FindType(className);
             return t == null ? null : AddComponent(t);
-        }
-
-        internal void AttachComponent(Component c)
-        {
-            c.go = this;
-            components.Add(c);
-            var b = c as MonoBehaviour;
-            if (b != null) PlayerLoop.Register(b);
         }
 
         public T GetComponent<T>()
@@ -346,25 +340,6 @@ namespace UnityEngine
             return PlayerLoop.FindGameObject(name);
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (var go in PlayerLoop.LiveObjects())
-                if (go.tagValue == tag) return go;
-            return null;
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return FindWithTag(tag);
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (var go in PlayerLoop.LiveObjects())
-                if (go.tagValue == tag) list.Add(go);
-            return list.ToArray();
-        }
     }
 
     public enum SendMessageOptions
