@@ -24,11 +24,11 @@ namespace BindingDynamicAssembly.AstroLords.Domain
 			this.propertyName = "";
 		}
 
-		public override object getParent ()
+		public virtual object getParent ()
 		{
 			return parent;
 		}
-		public override string getPropertyName ()
+		public virtual string getPropertyName ()
 		{
 			return propertyName;
 		}

@@ -18,11 +18,11 @@ namespace BindingDynamicAssembly.AstroLords.Domain.Missions.Result
 			this.propertyName = "";
 		}
 
-		public override object getParent ()
+		public virtual object getParent ()
 		{
 			return parent;
 		}
-		public override string getPropertyName ()
+		public virtual string getPropertyName ()
 		{
 			return propertyName;
 		}
