@@ -46,6 +46,10 @@ namespace UnityEngine
         {
         }
 
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
+        {
+        }
+
         public bool Resize(int width, int height)
         {
             this.width = width;
