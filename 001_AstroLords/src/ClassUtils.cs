@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
-public class ClassUtils
+public static class ClassUtils
 {
-	public ClassUtils()
-	{
-	}
 
 	/// <summary>
 	/// Uses the constructor that matches the arguments; if none matches, Activator throws.
@@ -51,12 +48,12 @@ public class ClassUtils
 		return typeof (T).IsAssignableFrom(type);
 	}
 
-	public static bool isImplementInterface<T>(Type type)
+	public static bool isImplementInterface<T>(this Type type)
 	{
 		return typeof (T).IsAssignableFrom(type);
 	}
 
-	public static bool isImplementInterface<T>(object obj)
+	public static bool isImplementInterface<T>(this object obj)
 	{
 		return typeof (T).IsAssignableFrom(obj.GetType());
 	}
@@ -93,13 +90,13 @@ public class ClassUtils
 		return res.ToArray();
 	}
 
-	public static bool isExistFieldsOrPropertiesByKey(List<string> propertyNames, object fieldObject)
+	public static bool isExistFieldsOrPropertiesByKey(this List<string> propertyNames, object fieldObject)
 	{
 		// Copies the list first, because the lookup removes names from the list it is given.
 		return null != getFieldsOrPropertiesByKey(new List<string>(propertyNames.ToArray()), fieldObject);
 	}
 
-	public static Type getLastTypeByKey(List<string> propertyNames, object fieldObject)
+	public static Type getLastTypeByKey(this List<string> propertyNames, object fieldObject)
 	{
 		var member = getLastFieldsOrPropertiesByKey(propertyNames, fieldObject);
 		if (member is FieldInfo) return (member as FieldInfo).FieldType;
@@ -227,7 +224,7 @@ public class ClassUtils
 		return getValueByKeys<T>(nextModel, keys);
 	}
 
-	public static object getValueByObjectAndFieldName(object fieldObject, string name)
+	public static object getValueByObjectAndFieldName(this object fieldObject, string name)
 	{
 		if (fieldObject == null)
 		{

@@ -227,7 +227,7 @@ public class ControlPanel : MonoBehaviour
 
 	public void OnRatingButtonClick(GameObject go)
 	{
-		RatingView.Show();
+		RatingView.Show(null);
 	}
 
 	public void OnNotImplementedButtonClicked(GameObject go)

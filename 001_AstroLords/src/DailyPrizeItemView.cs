@@ -46,7 +46,7 @@ public class DailyPrizeItemView : MonoBehaviour
             _icon.transform.localScale *= MaxIconWidth / _icon.transform.localScale.x;
         }
 
-        if (Entity.EntityTypeToCategory(type) == EntityCategory.Weapon)
+        if (Entity.EntityTypeToCategory(type) == EntityCategory.Shell)
         {
             _weaponBubble.gameObject.SetActive(true);
             _weaponBubble.spriteName = AtlasManager.GetWeaponBubblePicName(type);

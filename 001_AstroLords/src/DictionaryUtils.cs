@@ -2,11 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class DictionaryUtils
+public static class DictionaryUtils
 {
-	public DictionaryUtils()
-	{
-	}
 
 	public static Dictionary<string, string> convertToStringDictionary(Dictionary<string, object> dictionary)
 	{
@@ -90,7 +87,7 @@ public class DictionaryUtils
 		return temp;
 	}
 
-	public static void removeAllValues<T1, T2>(Dictionary<T1, T2> dictionary, T2 value)
+	public static void removeAllValues<T1, T2>(this Dictionary<T1, T2> dictionary, T2 value)
 	{
 		// Keys are collected first, because removing entries while going through Keys throws.
 		var removeKeys = new List<T1>();

@@ -39,7 +39,7 @@ public class EntityContainerView : MonoBehaviour
 	{
 		Show(container, delegate(ShopLot presedItem)
 		{
-			WeaponInfoPopup.Show(presedItem.Type, -1, -1, -1);
+			WeaponInfoPopup.Show(presedItem.Type, -1, -1, -1, false, -1);
 		});
 	}
 

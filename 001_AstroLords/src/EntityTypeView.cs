@@ -30,7 +30,7 @@ public class EntityTypeView : MonoBehaviour
         {
             // Non-troop types hide the bubble, so a reused view does not keep a previous troop's
             // icon.
-            if (Entity.EntityTypeToCategory(type) == EntityCategory.Troop)
+            if (Entity.EntityTypeToCategory(type) == EntityCategory.Shell)
             {
                 _productWeaponBubbleIco.spriteName = AtlasManager.GetWeaponBubblePicName(type);
                 _productWeaponBubbleIco.gameObject.SetActive(true);

@@ -12,7 +12,7 @@ public static class EnumUtils
     /// Parses enumeration value from string.
     /// Parsed value MUST be exist in the enumeration.
     /// </summary>
-    public static T parse<T>(string value)
+    public static T parse<T>(this string value)
     {
         // Throws if the name is not a member of T.
         return (T)Enum.Parse(typeof(T), value);
@@ -38,7 +38,7 @@ public static class EnumUtils
     /// Parses enumeration value from index.
     /// Parsed value MUST be exist in the index.
     /// </summary>
-    public static T parse<T>(int value)
+    public static T parse<T>(this int value)
     {
         // Does not check the value is defined; an undefined int gives a value of T outside its
         // members.

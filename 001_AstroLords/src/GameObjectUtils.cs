@@ -5,12 +5,12 @@ using System.Linq;
 using UnityEngine;
 
 
-public class GameObjectUtils
+public static class GameObjectUtils
 {
     /// <summary>
     /// Direct children only; names match without regard to case. Null if none match.
     /// </summary>
-    public static GameObject childByName(GameObject parent, string name)
+    public static GameObject childByName(this GameObject parent, string name)
     {
         foreach (Transform child in parent.transform)
         {
@@ -23,7 +23,7 @@ public class GameObjectUtils
         return null;
     }
 
-    public static Transform childByName(Transform parent, string name)
+    public static Transform childByName(this Transform parent, string name)
     {
         foreach (Transform child in parent)
         {
@@ -41,7 +41,7 @@ public class GameObjectUtils
     /// </summary>
     /// <param name="activeGameObject">Активный игровой объект</param>
     /// <param name="isActive">Состояние</param>
-    public static void setActive(Transform activeGameObject, bool isActive)
+    public static void setActive(this Transform activeGameObject, bool isActive)
     {
         // Unity's bool conversion also skips destroyed objects, not just null references.
         if (!activeGameObject) return;
@@ -49,14 +49,14 @@ public class GameObjectUtils
     }
 
     /// <summary> Устанавливает активность игрового объекта с проверкой на null. </summary>
-    public static void setActive(GameObject activeObject, bool active)
+    public static void setActive(this GameObject activeObject, bool active)
     {
         if (!activeObject) return;
         activeObject.SetActive(active);
     }
 
     /// <summary> Устанавливает активность игрового объекта MonoBehaviour с проверкой на null.</summary>
-    public static void setActive(MonoBehaviour activeObject, bool active)
+    public static void setActive(this MonoBehaviour activeObject, bool active)
     {
         if (!activeObject) return;
         activeObject.gameObject.SetActive(active);
@@ -86,7 +86,7 @@ public class GameObjectUtils
     /// </summary>
     /// <param name="activeGameObject">Активный игровой объект</param>
     /// <param name="layer">Новый layer</param>
-    public static void setLayerRecursevly(GameObject activeGameObject, int layer)
+    public static void setLayerRecursevly(this GameObject activeGameObject, int layer)
     {
         if (!activeGameObject) return;
 
@@ -240,7 +240,7 @@ public class GameObjectUtils
     /// </summary>
     /// <param name="gameObject">Игровой объект.</param>
     /// <param name="y">Новая позиция по y.</param>
-    public static void setLocalYPosition(GameObject gameObject, float y)
+    public static void setLocalYPosition(this GameObject gameObject, float y)
     {
         if (gameObject == null) return;
         Vector3 pos = gameObject.transform.localPosition;
@@ -253,21 +253,21 @@ public class GameObjectUtils
     /// </summary>
     /// <param name="gameObject">Игровой объект.</param>
     /// <param name="y">Новая позиция по y.</param>
-    public static void setLocalYPosition(Transform gameObject, float y)
+    public static void setLocalYPosition(this Transform gameObject, float y)
     {
         Vector3 pos = gameObject.localPosition;
         pos.y = y;
         gameObject.localPosition = pos;
     }
 
-    public static void setLocalZPosition(Transform gameObject, float z)
+    public static void setLocalZPosition(this Transform gameObject, float z)
     {
         Vector3 pos = gameObject.localPosition;
         pos.z = z;
         gameObject.localPosition = pos;
     }
 
-    public static void setLocalZPosition(GameObject gameObject, float z)
+    public static void setLocalZPosition(this GameObject gameObject, float z)
     {
         Vector3 pos = gameObject.transform.localPosition;
         pos.z = z;
@@ -372,7 +372,7 @@ public class GameObjectUtils
         return component;
     }
 
-    public static List<T> getComponentsInChilds<T>(Transform transform) where T : Component
+    public static List<T> getComponentsInChilds<T>(this Transform transform) where T : Component
     {
         List<T> component = new List<T>();
         foreach (Transform child in transform)
@@ -512,7 +512,7 @@ public class GameObjectUtils
             GameObject.DestroyImmediate(toDestroyGO);
     }
 
-    public static GameObject[] recursiveChildsContainsName(GameObject parent, string name, bool findInactive = false)
+    public static GameObject[] recursiveChildsContainsName(this GameObject parent, string name, bool findInactive = false)
     {
         List<GameObject> results = new List<GameObject>();
 
@@ -562,7 +562,7 @@ public class GameObjectUtils
         return null;
     }
 
-    public static GameObject recursiveChildByName(GameObject parent, string name, bool findInactive = false)
+    public static GameObject recursiveChildByName(this GameObject parent, string name, bool findInactive = false)
     {
         GameObject toReturn = null;
         foreach (Transform child in parent.transform)
@@ -584,7 +584,7 @@ public class GameObjectUtils
         return toReturn;
     }
 
-    public static Transform recursiveChildByName(Transform parent, string name, bool findInactive = false)
+    public static Transform recursiveChildByName(this Transform parent, string name, bool findInactive = false)
     {
         Transform toReturn = null;
         foreach (Transform child in parent)
@@ -644,12 +644,12 @@ public class GameObjectUtils
         return results.ToArray();
     }
 
-    public static string globalChildName(GameObject child)
+    public static string globalChildName(this GameObject child)
     {
         return globalChildName(child.transform);
     }
 
-    public static string globalChildName(Transform child)
+    public static string globalChildName(this Transform child)
     {
         if (null == child.parent)
             return child.name;
@@ -814,22 +814,22 @@ public class GameObjectUtils
     /// </summary>
     /// <param name="scaleObject">Объект.</param>
     /// <param name="xScale">Размер.</param>
-    public static void setXScale(GameObject scaleObject, float xScale)
+    public static void setXScale(this GameObject scaleObject, float xScale)
     {
         scaleObject.transform.localScale = new Vector3(xScale, scaleObject.transform.localScale.y, scaleObject.transform.localScale.z);
     }
 
-    public static void setXScale(Transform scaleTransform, float xScale)
+    public static void setXScale(this Transform scaleTransform, float xScale)
     {
         scaleTransform.localScale = new Vector3(xScale, scaleTransform.localScale.y, scaleTransform.localScale.z);
     }
 
-    public static void setYScale(Transform scaleTransform, float yScale)
+    public static void setYScale(this Transform scaleTransform, float yScale)
     {
         scaleTransform.localScale = new Vector3(scaleTransform.localScale.x, yScale, scaleTransform.localScale.z);
     }
 
-    public static void setYScale(GameObject scaleObject, float yScale)
+    public static void setYScale(this GameObject scaleObject, float yScale)
     {
         scaleObject.transform.localScale = new Vector3(scaleObject.transform.localScale.x, yScale, scaleObject.transform.localScale.z);
     }
@@ -851,18 +851,18 @@ public class GameObjectUtils
     /// </summary>
     /// <param name="scaleObject">Игровой объект.</param>
     /// <param name="scale">Размер.</param>
-    public static void setScale(GameObject scaleObject, float scale)
+    public static void setScale(this GameObject scaleObject, float scale)
     {
         scaleObject.transform.localScale = new Vector3(scale, scale, scale);
     }
 
-    public static void setScale(GameObject scaleObject, Vector3 scale)
+    public static void setScale(this GameObject scaleObject, Vector3 scale)
     {
         scaleObject.transform.localScale = scale;
     }
 
 
-    public static void setScale(Transform scaleObject, float scale)
+    public static void setScale(this Transform scaleObject, float scale)
     {
         scaleObject.localScale = new Vector3(scale, scale, scale);
     }

@@ -151,7 +151,7 @@ public class GraphicsSettingBehaviour : MonoBehaviour
 
         // The default selection is the engine's current level. It must be below the number of
         // names, or there is no item to select.
-        _qualityList.SetItems(null, null, items: qualityArr, infoItems:null, defaultSelectionIndex: QualitySettings.GetQualityLevel(), selectionObjects: items);
+        _qualityList.SetItems(null, null, texts: qualityArr, secondaryTexts:null, selected: QualitySettings.GetQualityLevel(), items: items);
         // Called once here so _qualitySettings holds the default even if the player never touches
         // the list.
         OnSelectionChange();

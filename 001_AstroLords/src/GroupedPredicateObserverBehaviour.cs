@@ -16,7 +16,7 @@ public class GroupedPredicateObserverBehaviour : BaseDataTypeObserverBehaviour<L
         base.Init();
 
         var goes = gameObject.recursiveChildsContainsName("item", true);
-        goes = goes.sortByString(x => x.name);
+        goes = ArrayUtils.sortByString(goes, x => x.name);
 
         _icons = new List<UISprite>();
         foreach (var t in goes)

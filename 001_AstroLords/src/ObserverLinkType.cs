@@ -6,5 +6,6 @@ public enum ObserverLinkType
     Unknown,
     Link,
     ReceiveFromParent,
-    Error
+    Error,
+    ReceiveListFromParent
 }

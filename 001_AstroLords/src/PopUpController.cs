@@ -351,7 +351,7 @@ public class PopUpController : BaseBehaviour
 
         ResetScene();
         MonoBehaviourInstance.ExecuteAfterDelay(
-            fDelay: 0.5f,
+            delay: 0.5f,
             action: () =>
                     {
                         Resources.UnloadUnusedAssets();
@@ -918,7 +918,7 @@ public class PopUpController : BaseBehaviour
 
     private bool handleShowPopUp(PopUpMessage messageType, UITweener tweener)
     {
-        if (messageType != PopUpMessage.ShowPopUp)
+        if (messageType != PopUpMessage.OpenPopUp)
         {
             return false;
         }

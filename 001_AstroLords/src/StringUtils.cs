@@ -2,11 +2,8 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-public class StringUtils
+public static class StringUtils
 {
-	public StringUtils ()
-	{
-	}
 	
 	/// <summary>
 	/// Repeats litera counts times; zero or a negative number gives an empty string.
@@ -93,7 +90,7 @@ public class StringUtils
         return tempString.Insert(oldStrIndex, newValue);
     }
 
-    public static string replaceLast(string source, string oldValue, string newValue)
+    public static string replaceLast(this string source, string oldValue, string newValue)
     {
         var lastIndex = source.LastIndexOf(oldValue);
         if (lastIndex < 0)
@@ -108,12 +105,12 @@ public class StringUtils
     /// Returns "+" for zero or more and an empty string for negative values, because a negative
     /// number already prints its own '-'.
     /// </summary>
-    public static string signByValue(int value)
+    public static string signByValue(this int value)
     {
         return value >= 0 ? "+" : string.Empty;
     }
 
-    public static string signByValue(float value)
+    public static string signByValue(this float value)
     {
         return value >= 0 ? "+" : string.Empty;
     }
