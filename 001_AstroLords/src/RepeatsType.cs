@@ -1,8 +1,8 @@
 public enum RepeatsType
 {
     /// <summary>
-    /// The default value of this type is Last.
+    /// The default value of this type is Recent.
     /// </summary>
-    Last,
+    Recent,
     Saved
 }

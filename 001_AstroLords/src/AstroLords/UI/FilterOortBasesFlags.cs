@@ -19,6 +19,7 @@ namespace AstroLords.UI
 		Ai = 0x100,
 		All = 0x200,
 		Neutral = 0x400,
-		Grid = 0x800
+		Grid = 0x800,
+		LinkedNpc = 0x1000
 	}
 }
