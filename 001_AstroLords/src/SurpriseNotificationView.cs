@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Floating icon and text for a gained item that drifts and fades out over 3 seconds.
 /// </summary>
-public class SurpriseNotificationView : BattleFloatingFadingNotification
+public class SurpriseNotificationView : FloatingFadingNotification
 {
 	[SerializeField]
 	private UILabel _label;

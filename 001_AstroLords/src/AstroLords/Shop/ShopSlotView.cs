@@ -6,7 +6,7 @@ using AstroLords.Buffs;
 using AstroLords.Player;
 using AstroLords.UI2Utils;
 using AstroLords.Cards;
-using ShopOperation = ShopController2.ShopOperation;
+using ShopOperation = AstroLords.Shop.ShopController2.ShopOperation;
 using AstroLords.Tutorial;
 
 namespace AstroLords.Shop

@@ -6,7 +6,7 @@ using AstroLords.Player;
 using Astrolords.Datatypes;
 using System.Collections.Generic;
 using UnityEngine;
-using ShopOperation = ShopController2.ShopOperation;
+using ShopOperation = AstroLords.Shop.ShopController2.ShopOperation;
 
 namespace AstroLords.Shop
 {

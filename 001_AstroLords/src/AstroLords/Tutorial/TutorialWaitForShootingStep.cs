@@ -90,7 +90,7 @@ namespace AstroLords.Tutorial
 			}
 		}
 		
-		private Battle.ShipBase CurrShip
+		private global::Battle.ShipBase CurrShip
 		{
 			get
 			{
@@ -107,7 +107,7 @@ namespace AstroLords.Tutorial
 			}
 		}
 		
-		private Battle.Weapons.Weapon GetWeapon()
+		private global::Battle.Weapons.Weapon GetWeapon()
 		{
 			if (CurrShip == null)
 			{

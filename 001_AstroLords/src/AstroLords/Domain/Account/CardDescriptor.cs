@@ -18,7 +18,7 @@ namespace AstroLords.Domain.Account
             _lordName = array[1] as string;
         }
 
-        public CardDescriptor(AstroLords.Configs.EntityType descriptorType, string cardName, string lordName,
+        public CardDescriptor(EntityType descriptorType, string cardName, string lordName,
             int cardId) : base(descriptorType)
         {
             _cardName = cardName;

@@ -6,7 +6,7 @@ namespace AstroLords.Domain.Account
     public class LimitDescriptor : BuffableDescriptor
     {
         public LimitDescriptor()
-            : base(AstroLords.Configs.EntityType.None)
+            : base(EntityType.None)
         {
         }
 
@@ -25,7 +25,7 @@ namespace AstroLords.Domain.Account
         }
 
         public SabotageDescriptor()
-            : base(AstroLords.Configs.EntityType.Spy)
+            : base(EntityType.Spy)
         {
         }
 
@@ -40,7 +40,7 @@ namespace AstroLords.Domain.Account
         }
 
         public TimedBuffsDescriptor()
-            : base(AstroLords.Configs.EntityType.TimedBuffs)
+            : base(EntityType.TimedBuffs)
         {
         }
 
@@ -63,7 +63,7 @@ namespace AstroLords.Domain.Account
         }
 
         public FractionDescriptor(string sourceFractionName, FractionsConfig.BuffType descriptorType)
-            : base(AstroLords.Configs.EntityType.None)
+            : base(EntityType.None)
         {
             this.SourceFractionName = sourceFractionName;
             this.BuffType = descriptorType;

@@ -17,7 +17,7 @@ namespace AstroLords.Domain.Account
             PremiumServiceId = int.Parse((string) array[0]);
         }
 
-        public PremiumServiceDescriptor(AstroLords.Configs.EntityType descriptorType, int id, string name)
+        public PremiumServiceDescriptor(EntityType descriptorType, int id, string name)
             : base(descriptorType)
         {
             this.PremiumServiceId = id;

@@ -13,7 +13,7 @@ namespace AstroLords.Domain.Account
         }
         
         public QuestDescriptor(long questId)
-            : base(AstroLords.Configs.EntityType.Quest)
+            : base(EntityType.Quest)
         {
             this.QuestId = questId;
         }

@@ -2,6 +2,7 @@ using AstroLords.Configs;
 using AstroLords.Domain.Events;
 using AstroLords.Helpers;
 using AstroLords.Player;
+using AstroLords.Quests;
 
 namespace AstroLords.UI.Events
 {
