@@ -54,7 +54,7 @@ public class PushNotificationsController : MonoBehaviour {
 		Debug.Log ("!!!!!!!!!!!!!!!!!!!!!!!!!OnRemoteRegistrationSucceeded: " + token);
 		// Any platform other than iPhone registers as Android, and the token is subscribed to all
 		// notification types.
-		NetworkCommandsProcessor.Instance.SendPushSubscription (token, Application.platform == RuntimePlatform.IPhonePlayer ? DeviceType.DEV_IOS : DeviceType.DEV_AND, new List<NotificationType>() { NotificationType.ALL }); 
+		NetworkCommandsProcessor.Instance.SendPushSubscription (token, Application.platform == RuntimePlatform.IPhonePlayer ? DeviceType.IOS : DeviceType.ANDROID, new List<NotificationType>() { NotificationType.ALL }); 
 	}
 
 	private void onFailedToRegisteredForPushNotifications(string error)

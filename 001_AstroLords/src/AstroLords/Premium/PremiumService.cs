@@ -45,7 +45,7 @@ namespace AstroLords.Premium
             if (serviceConfig.Durable)
             {
                 if (serviceConfig.Type == PremiumServicesConfig.PremiumServiceType.PREMIUM_SUBSCRIPTION || 
-                    serviceConfig.Type == PremiumServicesConfig.PremiumServiceType.ON_HOME_PLANET)
+                    serviceConfig.Type == PremiumServicesConfig.PremiumServiceType.PREMIUM_ACCOUNT)
                 {
                     return new DurablePremiumService(data);
                 }

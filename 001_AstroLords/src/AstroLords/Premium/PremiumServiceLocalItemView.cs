@@ -184,7 +184,7 @@ namespace AstroLords.Premium
 			bool isDefined, allAutoProlonged;
 			GetAutoProlongationStatus(out isDefined, out allAutoProlonged);
 
-			_autoEnlongationCheckbox.SetState(isDefined ? (allAutoProlonged ? CheckboxWith3States.States.Checked : CheckboxWith3States.States.Unchecked) : CheckboxWith3States.States.Undefined);
+			_autoEnlongationCheckbox.SetState(isDefined ? (allAutoProlonged ? CheckboxWith3States.States.Checked : CheckboxWith3States.States.Unchecked) : CheckboxWith3States.States.Uncertain);
 		}
 
 		/// <summary>

@@ -347,7 +347,7 @@ namespace AstroLords.Premium {
 			Model.SetPilots(id, pilots);
 		}
 
-		public void ChangeSuspendState(int id, bool suspend, System.Action<bool> onResponse) {
+		public void ChangeSuspendState(int id, bool suspend, System.Action<bool> onResponse = null) {
 			CommandData requestData = new CommandData(ServerCommand.ChangePremiumServiceSuspendState);
 			requestData.SetInt("id", id);
 			requestData.SetBool("suspend", suspend);

@@ -156,7 +156,7 @@ namespace AstroLords.Premium
         {
             foreach (PremiumService service in _services.Values)
             {
-                if (service.Config.Type == PremiumServicesConfig.PremiumServiceType.ON_HOME_PLANET)
+                if (service.Config.Type == PremiumServicesConfig.PremiumServiceType.PREMIUM_ACCOUNT)
                     return service as DurablePremiumService;
             }
             return null;
@@ -166,7 +166,7 @@ namespace AstroLords.Premium
         {
             foreach (PremiumService service in _services.Values)
             {
-                if (service.Config.Type == PremiumServicesConfig.PremiumServiceType.ON_HOME_PLANET ||
+                if (service.Config.Type == PremiumServicesConfig.PremiumServiceType.PREMIUM_ACCOUNT ||
                     service.Config.Type == PremiumServicesConfig.PremiumServiceType.PREMIUM_SUBSCRIPTION)
                     return service as DurablePremiumService;
             }

@@ -165,8 +165,8 @@ namespace AstroLords.Premium
       view.ShowDefaultTab();
       // Checkboxes mirror the stored ShowAllPremiumServices setting each time the popup opens.
       view._showAllServices.ForEach(s => s.SetState(GraphicsSettingBehaviour.ShowAllPremiumServices
-        ? CheckboxWith3States.States.on
-        : CheckboxWith3States.States.off));
+        ? CheckboxWith3States.States.Checked
+        : CheckboxWith3States.States.Unchecked));
       return view;
     }
 
@@ -181,7 +181,7 @@ namespace AstroLords.Premium
     /// Only one proposition may be pending; a second call logs an error but still overwrites the
     /// previous service and callback.
     /// </summary>
-    public static void ShowBuyServiceProposition(string question, string serviceName, Action<bool> onResponse)
+    public static void ShowBuyServiceProposition(string question, string serviceName, Action<bool> onResponse = null)
     {
       if (_premiumServiceToBuy != null)
         Debug.LogError("Cant show ShowBuyServiceProposition before previous was closed");
@@ -242,7 +242,7 @@ namespace AstroLords.Premium
     /// Wraps onResponse with CheckBuyLocalServiceProposition so "bought" is narrowed to the
     /// requested base or lord.
     /// </summary>
-    public static void ShowBuyLocalServiceProposition(string question, string serviceName, long baseId, long generalId, Action<bool> onResponse)
+    public static void ShowBuyLocalServiceProposition(string question, string serviceName, long baseId, long generalId = -1, Action<bool> onResponse = null)
     {
       _onCertainLocalPremiumServiceBoughtResponse = onResponse;
 
@@ -297,13 +297,13 @@ namespace AstroLords.Premium
       _onCertainLocalPremiumServiceBoughtResponse(false);
     }
 
-    public static void ShowBuyAutoexplorationServiceProposition(long baseId, Action<bool> onResponse)
+    public static void ShowBuyAutoexplorationServiceProposition(long baseId, Action<bool> onResponse = null)
     {
       // Base-bound service: generalId -1 so no lord-related service can match.
       ShowBuyLocalServiceProposition(null, PremiumServicesConfig.AutoExplorationServiceName, baseId, -1, onResponse);
     }
 
-    public static void ShowBuyAutoespionageServiceProposition(long baseId, Action<bool> onResponse)
+    public static void ShowBuyAutoespionageServiceProposition(long baseId, Action<bool> onResponse = null)
     {
       ShowBuyLocalServiceProposition(null, PremiumServicesConfig.AutoEspionageServiceName, baseId, -1, onResponse);
     }
@@ -342,8 +342,8 @@ namespace AstroLords.Premium
     {
       GraphicsSettingBehaviour.ShowAllPremiumServices = !GraphicsSettingBehaviour.ShowAllPremiumServices;
       _showAllServices.ForEach(s => s.SetState(GraphicsSettingBehaviour.ShowAllPremiumServices
-        ? CheckboxWith3States.States.on
-        : CheckboxWith3States.States.off));
+        ? CheckboxWith3States.States.Checked
+        : CheckboxWith3States.States.Unchecked));
       // Force redraw so the current tab is rebuilt with the new filter.
       UpdateShownTab(_shownTab, true);
     }

@@ -160,7 +160,7 @@ public class QuestsController : IQuestsSoundSource {
         }
     }
 
-    public void SendClaimRewardRequest(long questId, Action<bool> onResponse) {
+    public void SendClaimRewardRequest(long questId, Action<bool> onResponse = null) {
         CommandData data = new CommandData(ServerCommand.ClaimCompletedQuestReward);
         data.SetLong("id", questId);
 

@@ -145,7 +145,7 @@ namespace AstroLords.Shop
 			}
 		}
 
-		public virtual void Init(ShopLot lot, bool draggingEnabled, Action<DragDropContainer, ShopLot> onDragDrop, Action<ShopLot> onClick)
+		public virtual void Init(ShopLot lot, bool draggingEnabled, Action<DragDropContainer, ShopLot> onDragDrop = null, Action<ShopLot> onClick = null)
 		{
 			// A card lot with a null or empty Name is treated as an empty slot. It gets a
 			// placeholder, dragging stays off, and _lot, _onClick and _parent keep their earlier

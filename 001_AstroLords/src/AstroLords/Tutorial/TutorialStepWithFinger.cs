@@ -124,5 +124,20 @@ namespace AstroLords.Tutorial
             TutorialPressButtonStepSerializer.Serialize(step, data);
 			return data;
         }
+
+        /// <summary>
+        /// Reads back what Serialize writes: the drag vector (scaled back to this screen's height),
+        /// the dragged control's id and name (empty when absent) and the highlight settings.
+        /// </summary>
+        public static void DeserializeFingerParams(CommandData data, out UnityEngine.Vector2 dragVector, out int draggedControlId,
+            out string draggedControlName, out HighlightSettings highlightSettings)
+        {
+            dragVector = new UnityEngine.Vector2(
+                TutorialDebugPanel.FromScreenHeightIndependant(data.GetInt("DragVectorX", 0)),
+                TutorialDebugPanel.FromScreenHeightIndependant(data.GetInt("DragVectorY", 0)));
+            draggedControlId = data.GetInt("DraggedControlId", 0);
+            draggedControlName = data.GetString("DraggedControlName", string.Empty);
+            highlightSettings = HighlightSettingsSerializer.Deserialize(data);
+        }
 	}
 }

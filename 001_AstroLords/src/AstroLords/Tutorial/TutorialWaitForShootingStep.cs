@@ -115,14 +115,14 @@ namespace AstroLords.Tutorial
 			}
 			// Safe to chain through Instance here only because CurrShip already checked every link
 			// in it.
-			Battle.Weapons.Weapon weapon = 
+			global::Battle.Weapons.Weapon weapon = 
 				global::Battle.BattleInstance.Instance.shipManager.CurrentShip.WeaponManager.GetWeapon(ShellType); 
 			return weapon;
 		}
 		
 		private TutorialButtonControl GetButtonControl()
 		{
-			Battle.Weapons.Weapon weapon = GetWeapon();
+			global::Battle.Weapons.Weapon weapon = GetWeapon();
 			if (weapon == null)
 			{
 				return null;
@@ -156,13 +156,13 @@ namespace AstroLords.Tutorial
 		public override void OnTutorialStart()
 		{
 			base.OnTutorialStart();
-			Battle.ShipBase.OnShipShootSent += OnShipShoot;
+			global::Battle.ShipBase.OnShipShootSent += OnShipShoot;
 		}
 
 		public override void OnTutorialEnd()
 		{
 			base.OnTutorialEnd();
-			Battle.ShipBase.OnShipShootSent -= OnShipShoot;
+			global::Battle.ShipBase.OnShipShootSent -= OnShipShoot;
 		}
 
 		/// <summary>

@@ -25,7 +25,7 @@ namespace AstroLords.Domain.Account
         {
             get
             {
-                var quest = Quests.QuestsModel.Instance.GetQuestById(QuestId);
+                var quest = AstroLords.Quests.QuestsModel.Instance.GetQuestById(QuestId);
                 if (quest==null)
                 {
                     return "Unknown quest";

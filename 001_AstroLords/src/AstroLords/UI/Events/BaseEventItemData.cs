@@ -45,7 +45,7 @@ namespace AstroLords.UI.Events
             // substitution with string fields
             if (settings.StringFieldsForSubstitution != null)
             {
-                foreach (var field in settings.StringFieldsForSubstitution)
+                foreach (string field in settings.StringFieldsForSubstitution)
                 {
                     // A field path like "a.b.c" walks nested command data; the last token names
                     // the value.
@@ -75,7 +75,7 @@ namespace AstroLords.UI.Events
             // substitution with entyty types
             if (settings.EntityTypeFieldsForSubstitution != null)
             {
-                foreach (var field in settings.EntityTypeFieldsForSubstitution)
+                foreach (string field in settings.EntityTypeFieldsForSubstitution)
                 {
                     // The stored int is cast to EntityType and shown by its name.
                     EntityType type = (EntityType)eventData.GetInt(field);

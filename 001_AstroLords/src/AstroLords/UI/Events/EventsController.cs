@@ -112,7 +112,7 @@ namespace AstroLords.UI.Events
 			{
 				// NONE acts as a select-all switch: enabling it adds every advisor, and disabling
 				// it clears the selection.
-				if (advisor == Advisors.NONE)
+				if (advisor == Advisors.ALL)
 				{
 					_model.currentAdvisors.Clear ();
 					_model.currentAdvisors.AddRange(EnumUtils.getValues<Advisors>());
@@ -125,7 +125,7 @@ namespace AstroLords.UI.Events
 			else
 			{
 				_model.currentAdvisors.Remove(advisor);
-				if (advisor == Advisors.NONE)
+				if (advisor == Advisors.ALL)
 					_model.currentAdvisors.Clear ();
 			}
 			// Assigning EventItems notifies observers, so the list is redrawn after every filter
@@ -181,7 +181,7 @@ namespace AstroLords.UI.Events
             {
 	            int countByAdvisor = _model.GetEventsByType(advisor).Count;
 	            total += countByAdvisor;
-	            if (advisor == Advisors.NONE)
+	            if (advisor == Advisors.ALL)
 	            {
 		            noneIndex = countIndex;
 	            }
