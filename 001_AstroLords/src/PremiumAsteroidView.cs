@@ -50,7 +50,7 @@ public class PremiumAsteroidView : MonoBehaviour {
 
 		// None clears every field and hides the content, which leaves the panel empty rather than
 		// stale.
-		if(asteroid == BasesConfig.BaseType.None)
+		if(asteroid == BasesConfig.BaseType.NONE)
 		{
 			_buffs.text = string.Empty;
 			_title.text = string.Empty;
@@ -112,7 +112,7 @@ public class PremiumAsteroidView : MonoBehaviour {
 	/// </summary>
 	public void OnBuyButtonPressed()
 	{
-		if( _asteroid == BasesConfig.BaseType.None)
+		if( _asteroid == BasesConfig.BaseType.NONE)
 			return;
 
 		int price = BasesConfig.Instance.AsteroidUpgradePrices[AstroLords.Player.BaseView2.ShownBase.Type][_asteroid].ReturnQuantityIfOneKey();
@@ -169,7 +169,7 @@ public class PremiumAsteroidView : MonoBehaviour {
 	/// </summary>
 	private void OnEnable()
 	{
-		if(_asteroid == BasesConfig.BaseType.None)
+		if(_asteroid == BasesConfig.BaseType.NONE)
 			return;
 
 		ShowAsteroid(_asteroid);

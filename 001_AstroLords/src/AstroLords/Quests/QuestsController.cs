@@ -8,6 +8,7 @@ using Assets.Scripts.AstroLords.Config;
 using UnityEngine;
 using Assets.Scripts.AstroLords.Net;
 using Astrolords.Datatypes;
+using static Assets.Scripts.Clean.Configuration.BasesConfig;
 
 namespace AstroLords.Quests {
 /// <summary>

@@ -5,6 +5,7 @@ using Assets.Scripts.AstroLords.Config;
 using AstroLords.Configs;
 using AstroLords.Premium;
 using AstroLords.Cards;
+using AstroLords.Domain;
 
 using BasesConfig = Assets.Scripts.Clean.Configuration.BasesConfig;
 
@@ -119,7 +120,7 @@ public class RewardItemView : MonoBehaviour
         {
             // The sprite name is built from the config entry found by card name, not from the card
             // model's own field.
-            if (_card != null && _card.cardCoverType != CardCoverType.None)
+            if (_card != null && _card.cardCoverType != CardCoverType.EMPTY)
             {
                 CardCover.spriteName = AstroLordsLocalization.getFormat("cardCoverType_{0}_picture", ConfigController.Instance.enhancementConfigByKey(_name).cardCoverType);
                 CardCover.gameObject.SetActive(true);
