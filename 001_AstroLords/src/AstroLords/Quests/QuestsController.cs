@@ -8,6 +8,7 @@ using Assets.Scripts.AstroLords.Config;
 using UnityEngine;
 using Assets.Scripts.AstroLords.Net;
 using Astrolords.Datatypes;
+using static Assets.Scripts.Clean.Configuration.BasesConfig;
 
 namespace AstroLords.Quests {
 /// <summary>
@@ -160,7 +161,7 @@ public class QuestsController : IQuestsSoundSource {
         }
     }
 
-    public void SendClaimRewardRequest(long questId, Action<bool> onResponse) {
+    public void SendClaimRewardRequest(long questId, Action<bool> onResponse = null) {
         CommandData data = new CommandData(ServerCommand.ClaimCompletedQuestReward);
         data.SetLong("id", questId);
 

@@ -13,7 +13,7 @@ namespace AstroLords.Domain.Account
         }
         
         public QuestDescriptor(long questId)
-            : base(AstroLords.Configs.EntityType.Quest)
+            : base(EntityType.Quest)
         {
             this.QuestId = questId;
         }
@@ -25,7 +25,7 @@ namespace AstroLords.Domain.Account
         {
             get
             {
-                var quest = Quests.QuestsModel.Instance.GetQuestById(QuestId);
+                var quest = AstroLords.Quests.QuestsModel.Instance.GetQuestById(QuestId);
                 if (quest==null)
                 {
                     return "Unknown quest";
