@@ -10,6 +10,10 @@ public class IndissolubleNumber
 	float _targetValue;
 	float _minDifference;
 	
+	public IndissolubleNumber(float changeSpeed) : this(changeSpeed, 0f)
+	{
+	}
+
 	public IndissolubleNumber(float changeSpeed, float initialValue)
 	{
 		_changeSpeed = changeSpeed;
