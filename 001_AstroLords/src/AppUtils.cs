@@ -167,7 +167,7 @@ public static class AppUtils
         {
             return buffsResult;
         }
-        List<Buff> buffs = PlayerModel.CurrPlayer.Buffs.GetBuffs();
+        IEnumerable<Buff> buffs = PlayerModel.CurrPlayer.Buffs.GetBuffs();
         foreach (var buff in buffs)
         {
             if (buff.Config.Name == name)

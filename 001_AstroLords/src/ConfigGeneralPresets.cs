@@ -23,7 +23,7 @@ public class ConfigGeneralPresets : BaseDataConfigInfo
         foreach (var lordPresetKey in lordPresets.GetKeys())
         {
             CommandData lordPreset = lordPresets.GetCommandData(lordPresetKey);
-            EntityType generalType = AstroLords.Domain.Entity.NameToEntityType(lordPresetKey);
+            EntityType generalType = Entity.NameToEntityType(lordPresetKey);
             GeneralPresetConfig generalPresetConfig = new GeneralPresetConfig(generalType, lordPreset);
             Presets.Add(generalType, generalPresetConfig);
         }

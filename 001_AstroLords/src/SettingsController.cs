@@ -325,7 +325,7 @@ public class SettingsController
                 _smallFPSDuration = 0;
                 if (GetSetting(SettingsEnum.ShowChangeQualityBecauseOfFPS))
                 {
-                    QualityConfirmationPopup.Show(bigger: false);
+                    QualityConfirmationPopup.Show(higher: false);
                     
                 }
                 else
@@ -352,7 +352,7 @@ public class SettingsController
                 _bigFPSDuration = 0;
                 if (GetSetting(SettingsEnum.ShowChangeQualityBecauseOfFPS))
                 {
-                    QualityConfirmationPopup.Show(bigger: true);
+                    QualityConfirmationPopup.Show(higher: true);
                 }
                 else
                 {

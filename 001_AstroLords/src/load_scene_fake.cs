@@ -17,6 +17,6 @@ public class load_scene_fake : MonoBehaviour {
 
 	void OnClick() {
 		Debug.Log("Got level loaded: " + _name);
-		Scene.LoadScene(_name);
+		Scene.LoadScene(_name, false);
 	}
 }

@@ -401,7 +401,7 @@ namespace AstroLords.Domain
 
             // Cards are parsed into a temporary holder and merged into _cards, so the existing
             // holder instance is kept for anyone already holding a reference to it.
-            res.SetCapatities(artifactsCapacity, improvesCapacity, officersCapacity);
+            res.SetCapatities(artifactsCapacity, improvesCapacity, officersCapacity, null);
             if (_cards == null)
             {
                 _cards = new CardsHolder();
@@ -1293,7 +1293,7 @@ namespace AstroLords.Domain
 
 			var config = WeaponConfigInfo.GetWeaponConfig(shell);
 
-			List<IPredicateValue> predicates = new PredicatesCollection().AddBaseId((int)a).AddLordId(Id).AddLordType(type).AddShipType(_ship.shipType).AddWeaponSectorIndex(config.sector).AddWeaponCategory(config.category).AddWeaponType(shell);
+			PredicatesCollection predicates = new PredicatesCollection().AddBaseId((int)a).AddLordId(Id).AddLordType(type).AddShipType(_ship.shipType).AddWeaponSectorIndex(config.sector).AddWeaponCategory(config.category).AddWeaponType(shell);
 			// The buffable is temporary and destroyed right after it is read, so no buff
 			// subscription outlives this call.
 			var value = new BuffableInt(config.GetIntProperty(WeaponConfigProperty.bulletFactor), "BULLET_FACTOR", AstroLords.Player.BaseView2.ShownPlayer.Id, predicates);

@@ -70,7 +70,7 @@ namespace AstroLords.Player {
         /// </summary>
         public static void SetShownBaseAndReloadScene(long shownBaseId) {
             _shownBaseId = shownBaseId;
-            Scene.LoadScene("base", needOverwriteShownBaseById:true);
+            Scene.LoadScene("base", false, canLoadFromSameScene:true);
         }
 
         public static int ShownBaseInd {

@@ -932,7 +932,7 @@ namespace AstroLords.Player
         }
 
         public bool IsAlien { get { return _isAlien; } }
-        public PlayerType PlayerType { get { return IsAlien ? PlayerType.ALIEN : PlayerType.CIVILIAN; } }
+        public PlayerType PlayerType { get { return IsAlien ? PlayerType.ALIEN : PlayerType.USER; } }
 
 
         /// <summary>
