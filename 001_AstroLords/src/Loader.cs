@@ -1,33 +1,23 @@
 using UnityEngine;
 
 /// <summary>
-/// Loads a level through the loader scene: SetLoadLevel opens the loader scene, whose Loader then
-/// opens the level asked for. SetLoadLevelNoLoader opens the level at once.
+/// Scene loading for the test scenes (Menu, Test): through the loading screen, or at once.
 /// </summary>
-public class Loader : MonoBehaviour
+public static class Loader
 {
-    private const string LoaderSceneName = "Loader";
+	/// <summary>
+	/// Loads the scene behind the loading screen, as the game's own scenes are loaded.
+	/// </summary>
+	public static void SetLoadLevel(string sceneName)
+	{
+		Scene.LoadScene(sceneName, false);
+	}
 
-    private static string _levelToLoad;
-
-    public static void SetLoadLevel(string levelName)
-    {
-        _levelToLoad = levelName;
-        Application.LoadLevel(LoaderSceneName);
-    }
-
-    public static void SetLoadLevelNoLoader(string levelName)
-    {
-        _levelToLoad = null;
-        Application.LoadLevel(levelName);
-    }
-
-    private void Start()
-    {
-        if (_levelToLoad == null)
-            return;
-        string levelName = _levelToLoad;
-        _levelToLoad = null;
-        Application.LoadLevel(levelName);
-    }
+	/// <summary>
+	/// Loads the scene at once, with no loading screen.
+	/// </summary>
+	public static void SetLoadLevelNoLoader(string sceneName)
+	{
+		Application.LoadLevel(sceneName);
+	}
 }
