@@ -22,6 +22,12 @@ namespace AstroLords.Premium
       Local
     }
 
+    // Names of the premium services that other parts of the client check by key.
+    public static class ServicesKeys
+    {
+      public const string UNLIMITED_CHAT_MODE = "UNLIMITED_CHAT_MODE";
+    }
+
     [SerializeField]
     private PremiumAccountTabView _accountTab;
     [SerializeField]
