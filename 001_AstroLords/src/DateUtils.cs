@@ -21,6 +21,11 @@ public static class DateUtils
         return getDateWithTime(AppUtils.dateByTimestamp(date));
     }
 
+    public static string ToDateTimeString(this long timestamp)
+    {
+        return getDateWithTime(timestamp);
+    }
+
     public static double totalSecondsFromMilliseconds(long milliseconds)
     {
         // Milliseconds times 10,000 ticks can overflow a long for very large values.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.Clean.Configuration;
+using AstroLords.Domain;
 using AstroLords.Domain.Events;
 using AstroLords.Domain.Missions;
 using AstroLords.Player;

@@ -7,7 +7,7 @@ namespace AstroLords.UI.Diplomacy
     /// <summary>
     /// Captain row for a mission: minibot fill bar and selected or unselected button.
     /// </summary>
-    public class LordInfoObserver : AstroLords.UI.BaseDataTypeObserverBehaviour<MissionLordAdapter>
+    public class LordInfoObserver : BaseDataTypeObserverBehaviour<MissionLordAdapter>
     {
         [SerializeField]
         private GameObject _activeBtn;
