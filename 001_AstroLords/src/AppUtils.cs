@@ -389,7 +389,7 @@ public static class AppUtils
 	/// <param name="count">Desired result count of views</param>
     /// <param name="sortedNames">Makes names of views sorted for NGUI</param>
     /// <param name="startInd">Start of the sorted list</param>
-    public static void AdjustViewsCount<T>(List<T> views, GameObject viewsParent, T viewsPrefab, int count, bool sortedNames = false, int startInd = 0) where T : MonoBehaviour
+    public static void AdjustViewsCount<T>(this List<T> views, GameObject viewsParent, T viewsPrefab, int count, bool sortedNames = false, int startInd = 0) where T : MonoBehaviour
 	{
 		AppUtils.Assert(count >= 0, "Count can't be negative");
 

@@ -9,6 +9,7 @@ using AstroLords;
 using AstroLords.Configs;
 using AstroLords.Domain;
 using AstroLords.Net;
+using AstroLords.Player;
 using AstroLords.Premium;
 
 using UnityEngine;

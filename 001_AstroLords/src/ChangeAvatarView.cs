@@ -164,7 +164,7 @@ public class ChangeAvatarView : MonoBehaviour, IObserver
     public void OnUploadAvatarPressed()
     {
         SpendingConfirmationPopup.Show(OnUploadAwatarConfirmed, AstroLordsLocalization.getValue("UPLOAD_AVATAR_CONFIRM"),
-            AstroLords.Configs.ConfigController.Instance.getConfig<ProfileConfig>().customAvatarPrice);
+            AstroLords.Configs.ConfigController.Instance.getConfig<ProfileConfig>().customAvatarPrice, CurrencyType.DEUTERIUM);
     }
 
     void OnUploadAwatarConfirmed(bool confirmed)

@@ -18,7 +18,7 @@ public class ChangeNameView : MonoBehaviour
         _currName.text = AstroLords.Player.PlayerModel.CurrPlayerName;
         _newName.text = string.Empty;
 
-        _price.SetEntityContainer(GetChangeNamePrice());
+        _price.SetEntityContainer(GetChangeNamePrice(), null);
     }
 
     public void OnApplyPressed()

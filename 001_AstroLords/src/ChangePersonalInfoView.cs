@@ -110,17 +110,17 @@ public class ChangePersonalInfoView : MonoBehaviour
 
     public void OnShowSetLoginPressed()
     {
-        _contentSlider.ShowContent((int)ContentTypes.SetLogin);
+        _contentSlider.ShowContent((int)ContentTypes.SetLogin, true);
     }
 
     public void OnShowChangePassPressed()
     {
-        _contentSlider.ShowContent((int)ContentTypes.ChangePass);
+        _contentSlider.ShowContent((int)ContentTypes.ChangePass, true);
     }
 
     public void OnShowChangeEmailPressed()
     {
-        _contentSlider.ShowContent((int)ContentTypes.ChangeMail);
+        _contentSlider.ShowContent((int)ContentTypes.ChangeMail, true);
     }
 
     public void OnBackPressed()

@@ -362,9 +362,9 @@ public class DiplomacyRelationView : MonoBehaviour
         {
             // With no access, the starbase level and cannon count are hidden behind "?".
             if (_starbaseLvl != null)
-                _starbaseLvl.text = currentAsteroid.AccessLevel > DiplomacyBaseAccessLevel.NoAccess ? currentAsteroid.starBase.Level.ToString() : "?";
+                _starbaseLvl.text = currentAsteroid.AccessLevel > AstroLords.Domain.Missions.Result.ObtainedAccessLevel.NONE ? currentAsteroid.starBase.Level.ToString() : "?";
             if (_cannonsCount != null)
-                _cannonsCount.text = currentAsteroid.AccessLevel > DiplomacyBaseAccessLevel.NoAccess ? currentAsteroid.starBase.RepairedCannonsCount.ToString() : "?";
+                _cannonsCount.text = currentAsteroid.AccessLevel > AstroLords.Domain.Missions.Result.ObtainedAccessLevel.NONE ? currentAsteroid.starBase.RepairedCannonsCount.ToString() : "?";
         }
 
         var unionInfo = _relation as UnionInfo;
@@ -492,7 +492,7 @@ public class DiplomacyRelationView : MonoBehaviour
                 }
                 else if (_blockedByPremService)
                 {
-                    PremiumServicesView.ShowBuyServiceProposition(AstroLordsLocalization.getValue("ESPIONAGE_BUY_SERVICE_DESCRIPTION"), PremiumServicesConfig.IncreaseEspionageSlotsLimit);
+                    PremiumServicesView.ShowBuyServiceProposition(AstroLordsLocalization.getValue("ESPIONAGE_BUY_SERVICE_DESCRIPTION"), PremiumServicesConfig.IncreaseEspionageSlotsLimit, null);
                 }
                 else if (_inProgress)
                 {
@@ -510,7 +510,7 @@ public class DiplomacyRelationView : MonoBehaviour
                 }
                 else if (_blockedByPremService)
                 {
-                    PremiumServicesView.ShowBuyPremiumAccountProposition(AstroLordsLocalization.getValue("PIRATE_RAID_BUY_PREM_ACCOUNT_DESCRIPTION"));
+                    PremiumServicesView.ShowBuyPremiumAccountProposition(AstroLordsLocalization.getValue("PIRATE_RAID_BUY_PREM_ACCOUNT_DESCRIPTION"), null);
                 }
                 else if (_inProgress)
                 {
@@ -534,7 +534,7 @@ public class DiplomacyRelationView : MonoBehaviour
                 }
                 else if (_blockedByPremService)
                 {
-                    PremiumServicesView.ShowBuyServiceProposition(AstroLordsLocalization.getValue("UNION_BUY_SERVICE_DESCRIPTION"), PremiumServicesConfig.IncreasingUnionLimit);
+                    PremiumServicesView.ShowBuyServiceProposition(AstroLordsLocalization.getValue("UNION_BUY_SERVICE_DESCRIPTION"), PremiumServicesConfig.IncreasingUnionLimit, null);
                 }
                 else
                 {
@@ -564,7 +564,7 @@ public class DiplomacyRelationView : MonoBehaviour
 
     public void OnAttackPressed()
     {
-        SendMissionWithCaptainsPopup.Show(MissionType.ROBBERY, BaseView2.ShownBaseId, _relation.baseById(_selectedAsteroidId));
+        SendMissionWithCaptainsPopup.Show(MissionType.ROBBERY, BaseView2.ShownBaseId, _relation.baseById(_selectedAsteroidId), null);
     }
 
     public void OnSendSpiesPressed()
@@ -602,7 +602,7 @@ public class DiplomacyRelationView : MonoBehaviour
 
     public void OnSupportPressed()
     {
-        SendMissionWithCaptainsPopup.Show(MissionType.SUPPORT, BaseView2.ShownBaseId, _relation.baseById(_selectedAsteroidId));
+        SendMissionWithCaptainsPopup.Show(MissionType.SUPPORT, BaseView2.ShownBaseId, _relation.baseById(_selectedAsteroidId), null);
     }
 
     public void OnBreakUnionPressed()
@@ -724,7 +724,7 @@ public class DiplomacyRelationView : MonoBehaviour
         if (_unionBases == null)
         {
             _unionBasesWaiting.ShowWaiting();
-            ProfileService.ProfileOtherUserInspect(_relation.userName).AddResponderWithCommand<ProfileOtherUserInspectCommand>(OnUnionBasesLoaded);
+            AppService.ProfileService.ProfileOtherUserInspect(_relation.userName).AddResponderWithCommand<ProfileOtherUserInspectCommand>(OnUnionBasesLoaded);
             return;
         }
 

@@ -149,7 +149,7 @@ public class DiplomacyRelationsView : MonoBehaviour, AstroLords.Observers.IObser
         filters.Add(GetFilterTitle(FilterValues.AllyFractions));
         filters.Add(GetFilterTitle(FilterValues.OwnFraction));
         filters.Add(GetFilterTitle(FilterValues.OwnGuild));
-        _filterCombobox.SetItems(filterValues:filters);
+        _filterCombobox.SetItems(null, null, filters, null, 0);
 
         _unionFilterCheckbox.Checked = true;
         _raidFilterCheckbox.Checked = true;

@@ -48,7 +48,7 @@ public class InvintationItem : MonoBehaviour
 
         if (avatarIcon != null)
         {
-            PlayerShortInfoManager.GetAvatarTextureById(info.OwnerAvatarId, avatarIcon);
+            PlayerShortInfoManager.GetAvatarTextureById(info.OwnerAvatarId, avatarIcon, null);
         }
 
         if (_avatarView != null)

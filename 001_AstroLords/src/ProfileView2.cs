@@ -19,6 +19,14 @@ using UnityEngine;
 public class ProfileView2 : MonoBehaviour, IObserver
 {
 	/// <summary>
+	/// The lowest client roles that see a player's staff tools.
+	/// </summary>
+	public static class PlayerStatus
+	{
+		public const ClientRoleType GameMaster = ClientRoleType.GAME_MASTER;
+	}
+
+	/// <summary>
 	/// Upper-cased player name of the open profile; IsOwnProfile compares it with
 	/// PlayerModel.CurrPlayerName, so both must use the same casing.
 	/// </summary>

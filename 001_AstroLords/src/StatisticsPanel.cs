@@ -157,7 +157,7 @@ public class StatisticsPanel : MonoBehaviour
         {
             BattleClient.ExitBattle();
         }
-        Scene.LoadScene("hangar");
+        Scene.LoadScene("hangar", false);
     }
 
     public void OnBanishAllyClick()

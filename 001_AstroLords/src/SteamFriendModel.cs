@@ -22,7 +22,5 @@ public class SteamFriendModel : SocialFriendModel{
         {
             return SteamFriendsView.GetIsAppUser(this.Id);
         }
-        private set
-        {}
     }
 }

@@ -55,7 +55,7 @@ namespace AstroLords.Fractions
 				icons.Add(fractConf.Icon);
 			}
 
-			_popupList.SetItems(icons, null, locNames);
+			_popupList.SetItems(icons, null, locNames, null, 0);
 		}
 
 		#region click_handlers

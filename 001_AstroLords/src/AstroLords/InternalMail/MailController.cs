@@ -591,7 +591,7 @@ namespace AstroLords.InternalMail
             // Same theme list and handler on both UIs; only the picker popup differs.
             if (AppGlobalVariables.MobileUI)
             {
-                ElementSelectionPopup.Show(elementNames: complainThemes, onElementSelected: onElementSelected);
+                ElementSelectionPopup.Show(null, null, complainThemes, null, null, 0, onElementSelected, true, string.Empty);
             }
             else
             {

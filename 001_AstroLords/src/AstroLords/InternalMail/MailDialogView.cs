@@ -253,7 +253,7 @@ namespace AstroLords.InternalMail
 					lastIncomingLetter = letter;
 				}
 			}
-			MailController.Complain(lastIncomingLetter);
+			MailController.Complain(lastIncomingLetter, null);
 		}
 
 		private IEnumerable<LetterModel> GetDialog()

@@ -54,7 +54,7 @@ namespace AstroLords.InternalMail
 		{
 			if (_gameMasterParent != null)
 			{
-				_gameMasterParent.SetActive(AppGlobalVariables.ClientRole >= PlayerProfilePopupView.PlayerStatus.GameMaster);
+				_gameMasterParent.SetActive(AppGlobalVariables.ClientRole >= ProfileView2.PlayerStatus.GameMaster);
 			}
 
 			_letter = letter;
@@ -158,7 +158,7 @@ namespace AstroLords.InternalMail
 
 		public void OnComplainPressed()
 		{
-			MailController.Complain(_letter);
+			MailController.Complain(_letter, null);
 		}
 
 		public void OnLinkPressed()

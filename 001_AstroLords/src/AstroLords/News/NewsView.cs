@@ -256,8 +256,8 @@ namespace AstroLords.News
 				_iconBigView
 					.Show(
 						!_newsOrEventsShown ? 
-							new ConfigurableSprite("news_events","MissionsAtlas" )
-							: new ConfigurableSprite("news_galaxy" , "MissionsAtlas")
+							new ConfigurableSprite("news_events","MissionsAtlas", string.Empty)
+							: new ConfigurableSprite("news_galaxy" , "MissionsAtlas", string.Empty)
 						);
 			}
 			

@@ -35,6 +35,11 @@ namespace AstroLords.Services
             return this;
         }
 
+        public AsyncToken AddResponder(ResponderResultHandler resultHandler, ResponderFaultHandler faultHandler = null)
+        {
+            return AddResponder(new Responder(resultHandler, faultHandler));
+        }
+
         public AsyncToken AddResponder<T>(ResponderResultHandler<T> resultHandler, ResponderFaultHandler faultHandler = null) where T : Response
         {
             return AddResponder(new Responder<T>(resultHandler, faultHandler));

@@ -557,7 +557,7 @@ namespace AstroLords.Services
 
 			foreach (var relationship in conflicts)
 			{
-				foreach (var itBase in relationship.bases)
+				foreach (var itBase in relationship.diplomacyBases)
 				{
 					AddAsteroidIfNotExists(asteroids, new OortAsteroidModel(GetEnemyOrAlienType(relationship), relationship.userName, itBase.id, itBase.StringId));
 				}
@@ -565,7 +565,7 @@ namespace AstroLords.Services
 
 			foreach (var relationship in instance.agressions)
 			{
-				foreach (var itBase in relationship.bases)
+				foreach (var itBase in relationship.diplomacyBases)
 				{
 					AddAsteroidIfNotExists(asteroids, new OortAsteroidModel(GetEnemyOrAlienType(relationship), relationship.name, itBase.id, itBase.StringId));
 				}
@@ -573,7 +573,7 @@ namespace AstroLords.Services
 
 			foreach (var relationship in instance.wars)
 			{
-				foreach (var itBase in relationship.bases)
+				foreach (var itBase in relationship.diplomacyBases)
 				{
 					AddAsteroidIfNotExists(asteroids, new OortAsteroidModel(GetEnemyOrAlienType(relationship), relationship.userName, itBase.id, itBase.StringId));
 				}
@@ -581,7 +581,7 @@ namespace AstroLords.Services
 
 			foreach (var relationship in instance.unions)
 			{
-				foreach (var itBase in relationship.bases)
+				foreach (var itBase in relationship.diplomacyBases)
 				{
 					AddAsteroidIfNotExists(asteroids, new OortAsteroidModel(OortEntityType.ALLY_ASTEROID, relationship.userName, itBase.id, itBase.StringId));
 				}
@@ -889,7 +889,7 @@ namespace AstroLords.Services
 		{
 			Command.ExecuteWithUIResponder(new CounterEspionageCommand(baseId, spies, interactingUserName)).
 				AddResponder(onUpdateDiplomacy).
-				AddResponder(new BareCommandDataResponder(new NetworkCommands.SendToServerResponseDelegate((CommandData responseData, CommandData requestData) => OnCounterEspionageResponse(responseData, baseId)))).
+				AddResponder(new BareCommandDataResponder(new NetworkCommands.SendToServerResponseDelegate((CommandData responseData, CommandData requestData) => OnCounterEspionageResponse(responseData, baseId)), null)).
 				AddSuccessResponder(onResponse);
 		}
 

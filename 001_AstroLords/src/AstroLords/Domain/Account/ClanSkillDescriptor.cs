@@ -8,7 +8,7 @@ namespace AstroLords.Domain.Account
 
         public readonly int Level;
 
-        public ClanSkillDescriptor(string skillName, int level) : base(Configs.EntityType.ClanSkill)
+        public ClanSkillDescriptor(string skillName, int level) : base(EntityType.ClanSkill)
         {
             this.SkillName = skillName;
             this.Level = level;

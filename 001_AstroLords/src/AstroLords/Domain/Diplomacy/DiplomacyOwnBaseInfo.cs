@@ -136,8 +136,8 @@ namespace AstroLords.Domain.Diplomacy
 			get
 			{
 				var model = BaseModel;
-				// Zero speed means STATIC; any other speed means TO_LOCATION.
-				return new MovementStorage(model.Movement.CurrSpeed == 0 ? MovementType.STATIC : MovementType.TO_LOCATION, model.Movement.CurrBearing, model.Movement.CurrSpeed);
+				// Zero speed means NONE (no movement); any other speed means NORMAL.
+				return new MovementStorage(model.Movement.CurrSpeed == 0 ? MovementType.NONE : MovementType.NORMAL, model.Movement.CurrBearing, model.Movement.CurrSpeed, null);
 			}
 			set
 			{

@@ -10,6 +10,12 @@ namespace AstroLords.Domain.Diplomacy
 		NEUTRAL,
 		AI,
 		OWN,
-		TRADE_STATION
+		TRADE_STATION,
+		// Espionage and raid relations, and the directions of wars and unions.
+		WAR,
+		WAR_INCOMING,
+		WAR_OUTGOING,
+		UNION_INCOMING,
+		UNION_OUTGOING
 	}
 }

@@ -1,7 +1,7 @@
 namespace AstroLords.Domain.Diplomacy
 {
 	/// <summary>
-	/// None is the last member, 5, not the default; an unset value reads as Own.
+	/// None is 5, not the default; an unset value reads as Own.
 	/// </summary>
 	public enum DiplomacyRelationshipType
 	{
@@ -10,6 +10,9 @@ namespace AstroLords.Domain.Diplomacy
 		PirateRaid,
 		Espionage,
 		Agression,
-		None
+		None,
+		// A relation with the local player himself, or with anyone else.
+		Self,
+		Enemy
 	}
 }

@@ -8,6 +8,8 @@ namespace AstroLords.Domain.Diplomacy
 		USER,
 		ALIEN,
 		ANY,
-		NONE
+		NONE,
+		// The local player's own side of a relation.
+		MINE
 	}
 }
