@@ -10,11 +10,6 @@ namespace UnityEngine
             set { rng = new System.Random(value); }
         }
 
-        public static void InitState(int seed)
-        {
-            rng = new System.Random(seed);
-        }
-
         public static float value
         {
             get { return (float)rng.NextDouble(); }
@@ -42,25 +37,16 @@ namespace UnityEngine
             }
         }
 
-        public static Vector3 onUnitSphere
+        public static Vector3 insideUnitSphere
         {
             get
             {
                 float z = Range(-1f, 1f);
                 float a = Range(0f, Mathf.PI * 2f);
                 float r = Mathf.Sqrt(1f - z * z);
-                return new Vector3(Mathf.Cos(a) * r, Mathf.Sin(a) * r, z);
+                return new Vector3(Mathf.Cos(a) * r, Mathf.Sin(a) * r, z) * Mathf.Pow(value, 1f / 3f);
             }
         }
 
-        public static Vector3 insideUnitSphere
-        {
-            get { return onUnitSphere * Mathf.Pow(value, 1f / 3f); }
-        }
-
-        public static Quaternion rotation
-        {
-            get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); }
-        }
     }
 }
