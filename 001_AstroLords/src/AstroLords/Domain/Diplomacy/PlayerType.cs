@@ -10,6 +10,8 @@ namespace AstroLords.Domain.Diplomacy
 		ANY,
 		NONE,
 		// The local player's own side of a relation.
-		MINE
+		MINE,
+		// A player of the game, as opposed to the aliens: the same value as USER.
+		CIVILIAN = USER
 	}
 }
