@@ -6,5 +6,7 @@ public enum MailBoxType {
 	OUTBOX,
 	ARCHIVED,
 	DELETED,
-	NEWS
+	NEWS,
+	// Notices the server files for itself; they are not shown as mail.
+	ServerNotifications
 }

@@ -30,6 +30,7 @@ namespace AstroLords.Services
 			RobberyMissionChanged,
 			RobberyMissionResultNotificationReceived,
 			Other,
+			None,
 		}
 
 		private Dictionary<string, DiplomacyRelationInfo> _diplomacyRelationsMap;
