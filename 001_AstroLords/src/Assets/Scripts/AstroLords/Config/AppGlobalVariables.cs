@@ -27,8 +27,6 @@ namespace Assets.Scripts.AstroLords.Config
         public static bool ForOKweb = false;
         public static bool ForSteam = false;
         public static bool ForIranBazaar = false;
-        public static bool ForGameXP = false;
-        public static bool ForPlayVision = false;
 
         public static bool UnitTestsEnabled = false;
 
