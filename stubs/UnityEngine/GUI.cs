@@ -91,6 +91,11 @@ namespace UnityEngine
             clipboard = text ?? (content == null ? "" : content.text);
         }
 
+        public void Paste()
+        {
+            text = clipboard;
+        }
+
     }
 
     public class UnityException : System.Exception

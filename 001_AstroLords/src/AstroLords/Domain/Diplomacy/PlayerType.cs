@@ -8,6 +8,10 @@ namespace AstroLords.Domain.Diplomacy
 		USER,
 		ALIEN,
 		ANY,
-		NONE
+		NONE,
+		// The local player's own side of a relation.
+		MINE,
+		// A player of the game, as opposed to the aliens: the same value as USER.
+		CIVILIAN = USER
 	}
 }
