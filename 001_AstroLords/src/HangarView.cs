@@ -157,7 +157,7 @@ public class HangarView : MonoBehaviour, IObserver {
         {
             Destroy(_shownStarbase);
         }
-        _shownStarbase = Assets.Scripts.Base.CommonResourceContainer.CreateStarbaseInstance(BaseView2.ShownBase.Starbase);
+        _shownStarbase = Assets.Scripts.Base.CommonResourceContainer.CreateStarbaseInstance(BaseView2.ShownBase.Starbase, false, false);
         SetParent(_shownStarbase.transform, _starbaseParent);
     }
 

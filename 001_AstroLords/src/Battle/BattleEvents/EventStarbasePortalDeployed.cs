@@ -32,13 +32,13 @@ namespace Battle.BattleEvents
 
             foreach (ConstructionDescription c in _constructionDescriptions)
             {
-                var portalView = BlackHoleView.Create(
+                BlackHoleView.Create(
                         c.ConstructionId
                         , _shellId
                         , c.Pos
                         , c.Size
                         , long.MaxValue
-                        , isForShip: false, team: BattleClient.Instance.StarbaseTeam);
+                        , isBlackHoleOrStarbasePortal: false, team: BattleClient.Instance.StarbaseTeam);
 
                 BattleClient.Instance.OnCreateStarbasePortal(c.Pos, c.Size);
             }

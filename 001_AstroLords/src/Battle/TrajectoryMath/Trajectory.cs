@@ -350,7 +350,7 @@ namespace Battle.TrajectoryMath
 			get { return Vector3.zero; }
 		}
 
-		public static Trajectory CreateTrajectory(CommandData trajectoryData, long startServerTime, IDictionary<int, SplineTrajectory> splines)
+		public static Trajectory CreateTrajectory(CommandData trajectoryData, long startServerTime, IDictionary<int, SplineTrajectory> splines = null)
 		{
 			if (trajectoryData == null)
 			{
