@@ -12,7 +12,6 @@ using AstroLords.Player;
 using Assets.Scripts.Brains.Ai.Factions;
 using AstroLords.Domain.Missions.Result;
 using Assets.Scripts.AstroLords.Net;
-using Assets.Scripts.Base.Indicators.Base.PricePanel;
 
 namespace AstroLords.Base {
     internal static class BaseModelDeserializer {
@@ -35,7 +34,7 @@ namespace AstroLords.Base {
             CommandData conveyerData = null;
             //at first find the starbase
             foreach (CommandData buildingData in buildingsDataArray) {
-                if (buildingData.GetInt("buildingType") == (int)EntityType.STARBASE) {
+                if (buildingData.GetInt("buildingType") == (int)EntityType.Starbase) {
                     conveyerData = buildingData;
                     break;
                 }
@@ -248,7 +247,7 @@ namespace AstroLords.Base {
 
             
             AstroLords.Domain.EntityContainer robbedResources = new AstroLords.Domain.EntityContainer(
-                robbedResourcesData, deserializeIdentifyables:true, isFromMission:false
+                robbedResourcesData, canContainIdentifyables:true, inUse:false
             );
 
             StarbaseModel starbaseModel = StarbaseModelDeserialier.CreateAlien(starbaseData, AIPlayerId, AIBaseId);
