@@ -452,8 +452,8 @@ public sealed class BattleClient : MonoBehaviour, IBattleSoundSource
         if (BattleRepeatController.ReplayIsPlaying)
             return;
         
-        AutopilotController.SetAutopilotEnabled(false);
-        AutopilotController.SetAutoShootingEnabled(false);
+        AutopilotController.SetAutopilotEnabled(false, null);
+        AutopilotController.SetAutoShootingEnabled(false, null);
     }
 
     public static void OnBattleUnawaken()

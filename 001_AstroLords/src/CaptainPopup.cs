@@ -212,16 +212,16 @@ public class CaptainPopup : MonoBehaviour
 				ArenaModel.GetCurrPlayerInLobby().IsReady;
 
 			_storageViewArmoryTab.Show(null, null,
-				hideWhenEmpty: false, hideMinibotsTab: false,
-				weaponCategoryToView: WeaponCategory.NONE,
-				productCategoryToView: AstroLords.Shop.ProductCategory.ALL_SHELLS,
-				lordId: lordId, lordOwner: playerId,
-				baseToView: null,
-				itemsButtonsActive: _captain.EquippingAllowed, 
-				shopButtonActive:isBattleWaiting,
-				onItemDropped: OnStorageShellsItemDropped, 
-				useCounts: true, onItemClicked: OnStorageShellsItemClicked,
-				hideMinimizeButton: false
+				false, false,
+				WeaponCategory.NONE,
+				AstroLords.Shop.ProductCategory.ALL_SHELLS,
+				lordId, playerId,
+				null,
+				_captain.EquippingAllowed, 
+				isBattleWaiting,
+				OnStorageShellsItemDropped, 
+				true, OnStorageShellsItemClicked,
+				false
 				);
 		}
 

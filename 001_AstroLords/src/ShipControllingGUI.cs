@@ -613,8 +613,8 @@ public class ShipControllingGUI : ShipGUI
 
 	float WorldToGUIDistance(float worldDist)
 	{
-		Vector3 p1 = GuiPanelAutoPosition.TransformWorldPosToGUIPos(Vector3.zero);
-		Vector3 p2 = GuiPanelAutoPosition.TransformWorldPosToGUIPos(new Vector3(worldDist, 0, 0));
+		Vector3 p1 = GuiPanelAutoPosition.TransformWorldPosToGUIPos(Vector3.zero, 0f);
+		Vector3 p2 = GuiPanelAutoPosition.TransformWorldPosToGUIPos(new Vector3(worldDist, 0, 0), 0f);
 		float result = Mathf.Abs(p1.x - p2.x);
 
 		return result;
