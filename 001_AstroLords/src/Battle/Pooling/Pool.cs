@@ -53,7 +53,7 @@ public class Pool : MonoBehaviour
 			item.OnCopiedFrom(prefab);
 			item.transform.parent = transform;
 		}
-		item.OnPopped();
+		item.IsInPool = false;
 		_used.Add(item);
 		item.Activate();
 		return item;
@@ -71,7 +71,7 @@ public class Pool : MonoBehaviour
 		_used.Remove(item);
 		item.Deactivate();
 		item.transform.parent = transform;
-		item.OnPushed();
+		item.IsInPool = true;
 		_free.Add(item);
 	}
 

@@ -12,7 +12,7 @@ public class PoolItem : MonoBehaviour
 	/// </summary>
 	private PoolItem _prefab;
 
-	public bool IsInPool { get; private set; }
+	public bool IsInPool { get; internal set; }
 
 	/// <summary>
 	/// Whether item can stand in for this one. By default only copies of the same prefab can.
@@ -40,15 +40,5 @@ public class PoolItem : MonoBehaviour
 	internal void OnCopiedFrom(PoolItem prefab)
 	{
 		_prefab = prefab.Origin;
-	}
-
-	internal void OnPopped()
-	{
-		IsInPool = false;
-	}
-
-	internal void OnPushed()
-	{
-		IsInPool = true;
 	}
 }
