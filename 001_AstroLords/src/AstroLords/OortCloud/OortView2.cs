@@ -18,7 +18,6 @@ namespace AstroLords.OortCloud
 
     using global::Assets.Scripts.AstroLords.Config;
     using static global::Assets.Scripts.Clean.Configuration.BasesConfig;
-    using global::Assets.Scripts.Utils;
 
     using UnityEngine;
 
