@@ -1260,6 +1260,16 @@ namespace AstroLords.Domain
 			_observable.RemoveObserver(observer);
 		}
 
+		public void StartBatchChange()
+		{
+			_observable.StartBatchChange();
+		}
+
+		public void EndBatchChange()
+		{
+			_observable.EndBatchChange();
+		}
+
         public MissionInfo GetCurrMission()
         {
             if (position.Type != BaseLordLocation.LordsPositionType.MISSION)
