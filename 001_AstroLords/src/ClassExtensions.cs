@@ -43,6 +43,14 @@ public static class ClassExtensions
 			milliseconds % MillisecondsInMinute / MillisecondsInSecond, milliseconds % MillisecondsInSecond / 10);
 	}
 
+	/// <summary>
+	/// A time stamp (milliseconds since 1970) as the time of day it names, e.g. "14:05:09".
+	/// </summary>
+	public static string ToTimeString(this long timestamp)
+	{
+		return new DateTime(1970, 1, 1).AddMilliseconds(timestamp).ToString("HH:mm:ss");
+	}
+
 	private static string ToUnitsString(long milliseconds, int unitsCount, bool withSeconds)
 	{
 		string sign = milliseconds < 0 ? "-" : string.Empty;
