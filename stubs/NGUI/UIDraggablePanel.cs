@@ -39,10 +39,26 @@ public class UIDraggablePanel : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Listens to the scroll bars (once each, whenever they were set).
+	/// </summary>
+	void ListenToScrollBars()
+	{
+		if (horizontalScrollBar != null)
+		{
+			horizontalScrollBar.onChange -= OnScrollBar;
+			horizontalScrollBar.onChange += OnScrollBar;
+		}
+		if (verticalScrollBar != null)
+		{
+			verticalScrollBar.onChange -= OnScrollBar;
+			verticalScrollBar.onChange += OnScrollBar;
+		}
+	}
+
 	void OnEnable()
 	{
-		if (horizontalScrollBar != null) horizontalScrollBar.onChange += OnScrollBar;
-		if (verticalScrollBar != null) verticalScrollBar.onChange += OnScrollBar;
+		ListenToScrollBars();
 	}
 
 	void OnDisable()
@@ -104,6 +120,7 @@ public class UIDraggablePanel : MonoBehaviour
 	{
 		if (recalculateBounds) mCalculatedBounds = false;
 		if (!panel.clips || (horizontalScrollBar == null && verticalScrollBar == null)) return;
+		if (enabled) ListenToScrollBars();
 		Bounds b = bounds;
 		Vector4 cr = panel.clipRange;
 
