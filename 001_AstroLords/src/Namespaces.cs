@@ -62,7 +62,6 @@ namespace Assets.Scripts.AstroLords.UI.InventoryUI { }
 namespace Assets.Scripts.AstroLords.UI.SimpleClasses.Confirmation { }
 namespace Assets.Scripts.AstroLords.UIPopupManagement { }
 namespace Assets.Scripts.AstroLords.Util { }
-namespace Assets.Scripts.Base.Buildings { }
 namespace Assets.Scripts.Base.Cache { }
 namespace Assets.Scripts.Base.Config { }
 namespace Assets.Scripts.Base.Construction { }
@@ -108,7 +107,6 @@ namespace Assets.Scripts.Coupling.GameServices { }
 namespace Assets.Scripts.Development { }
 namespace Assets.Scripts.Domain { }
 namespace Assets.Scripts.Extension { }
-namespace Assets.Scripts.Extensions { }
 namespace Assets.Scripts.Facade { }
 namespace Assets.Scripts.FacebookHelpers { }
 namespace Assets.Scripts.GA { }
