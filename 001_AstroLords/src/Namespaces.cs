@@ -416,9 +416,6 @@ namespace DataBase { }
 namespace DevUtils { }
 namespace Diplomacy { }
 namespace Diplomacy.Domain.Missions { }
-namespace Domain.Account { }
-namespace Domain.Entities { }
-namespace Domain.Structures { }
 namespace Facebook.MiniJSON { }
 namespace FingerGestures_Demos.Scripts { }
 namespace GM.BindableAttributes { }

@@ -13,8 +13,6 @@ using Assets.Scripts.Clean.Configuration;
 using Assets.Scripts.Datatypes;
 using BaseLogic;
 using Clean.Domain.Identities;
-using Domain.Entities;
-using Domain.Structures;
 
 namespace AstroLords.Base
 {

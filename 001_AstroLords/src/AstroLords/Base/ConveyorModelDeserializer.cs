@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Astrolords.Datatypes;
 using BaseLogic;
-using Domain.Entities;
 using Assets.Scripts.Datatypes;
 
 namespace AstroLords.Base
