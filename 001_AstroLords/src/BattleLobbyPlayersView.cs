@@ -247,7 +247,7 @@ public class BattleLobbyPlayersView : MonoBehaviour, IObserver
         // _playerItems[i].
         AppUtils.AdjustViewsCount(
             _playerItems, _table.gameObject, _playerItemPrefab, shownPlayers.Count, true,
-            maxCount: 0);
+            startInd: 0);
         for (int i = 0; i < shownPlayers.Count; i++)
         {
             // With reversal, item 0 shows the last player, so the list reads bottom-up while

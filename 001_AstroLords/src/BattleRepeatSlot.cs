@@ -77,7 +77,7 @@ public class BattleRepeatSlot : MonoBehaviour
     /// Can be called again on the same slot, e.g. after spoilers are revealed. All state is rebuilt
     /// from data.
     /// </summary>
-    public void Build(RepeatInfo data, RepeatsType type, int id)
+    public void Build(RepeatInfo data, RepeatsType type, int id = 0)
     {
         _type = type;
         _data = data;

@@ -119,14 +119,14 @@ public class StarbaseMainInfo : MonoBehaviour, IObserver {
   }
 
   public void OnHPBuffsPressed() {
-     BuffablePopup.Show((BuffableNumber)_starbase.HealthLimitBuffable);
+     BuffablePopup.Show((BuffableNumber)_starbase.HealthLimitBuffable, _starbase.PlayerId == PlayerModel.CurrPlayer.Id);
   }
 
   public void OnRadiusBuffsPressed() {
-     BuffablePopup.Show((BuffableNumber)_starbase.RadarRadiusBuffable);
+     BuffablePopup.Show((BuffableNumber)_starbase.RadarRadiusBuffable, _starbase.PlayerId == PlayerModel.CurrPlayer.Id);
   }
 
   public void OnShellsBuffsPressed() {
-    BuffablePopup.Show((BuffableNumber)_starbase.WeaponLimitBuffable);
+    BuffablePopup.Show((BuffableNumber)_starbase.WeaponLimitBuffable, _starbase.PlayerId == PlayerModel.CurrPlayer.Id);
   }
 }

@@ -202,6 +202,10 @@ namespace AstroLords.Shop
             InitBuffable();
         }
 
+        public ShopCountableLot(EntityType type, int count) : this(type, count, false)
+        {
+        }
+
         public ShopCountableLot(EntityType type, int count, int additionalCount, bool isInShop) : base(-1, type, isInShop)
         {
             Count = count;
