@@ -4,14 +4,14 @@ using UnityEngine;
 namespace Assets.Scripts.Utilities
 {
     /// <summary>
-    /// One clock for the whole client: raises OnceASecond every second of real time. Made on first
-    /// use and kept across scene loads.
+    /// One clock for the whole client: raises OnceASecond every second of real time.
+    /// GlobalClassesUpdater drives it each frame through DoUpdate.
     /// </summary>
-    public class SingleTimer : MonoBehaviour
+    public class SingleTimer
     {
         private static SingleTimer _instance;
 
-        private float _nextTick;
+        private float _nextTick = -1f;
 
         public event Action OnceASecond;
 
@@ -20,23 +20,17 @@ namespace Assets.Scripts.Utilities
             get
             {
                 if (_instance == null)
-                {
-                    var go = new GameObject("SingleTimer");
-                    DontDestroyOnLoad(go);
-                    _instance = go.AddComponent<SingleTimer>();
-                }
+                    _instance = new SingleTimer();
                 return _instance;
             }
         }
 
-        void Awake()
+        public void DoUpdate()
         {
-            _nextTick = Time.realtimeSinceStartup + 1f;
-        }
-
-        void Update()
-        {
-            if (Time.realtimeSinceStartup < _nextTick)
+            float now = Time.realtimeSinceStartup;
+            if (_nextTick < 0f)
+                _nextTick = now + 1f;
+            if (now < _nextTick)
                 return;
 
             _nextTick += 1f;
