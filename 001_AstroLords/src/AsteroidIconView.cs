@@ -55,7 +55,7 @@ public class AsteroidIconView : MonoBehaviour
         }
         if (_model == null || PlayerModel.CurrPlayer == null) return;
         IReadonlyBaseModel bm = AsteroidModel != null && AsteroidModel.OwnerName == PlayerModel.CurrPlayerName ? PlayerModel.CurrPlayer.GetBaseModel(AsteroidModel.AsteroidId) : null;
-        if (bm != null && PlayerModel.CurrPlayer != null && bm.Index != 0 && bm.ExpirationTime.isShowExpireAtByAsteroidTime() && _labelLifeTime != null)
+        if (bm != null && PlayerModel.CurrPlayer != null && bm.Index != 0 && BaseModel.isShowExpireAtByAsteroidTime(bm.ExpirationTime) && _labelLifeTime != null)
         { 
             long timeLeft = PlayerModel.CurrPlayer.GetBaseModel(bm.Id).ExpirationTime - AppUtils.serverTick;
             _labelLifeTime.gameObject.SetActive(true);

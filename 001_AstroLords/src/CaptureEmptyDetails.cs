@@ -21,7 +21,7 @@ public class CaptureEmptyDetails : MonoBehaviour
 			return;
 
 		_resultText.text = captureEmptyAsteroidInfo.GetLocalizeResult;
-		_asterModel.Show(CommonResourceContainer.GetAsteroidPrefab(Assets.Scripts.Clean.Configuration.BasesConfig.BaseType.EMPTY).transform, 0.2960647f);
+		_asterModel.Show(CommonResourceContainer.GetAsteroidPrefab(Assets.Scripts.Clean.Configuration.BasesConfig.BaseType.EMPTY, true).transform, 0.2960647f);
 	}
 	
 	void OnDisable()

@@ -55,7 +55,7 @@ public class ExplorationMissionDetails : MonoBehaviour
 
         // Missions still in preparation, or canceled, show only the sent count. The results block
         // stays hidden.
-        if (explorationMission.status == ExplorationMissionInfo.Status.PREPARATION ||
+        if (explorationMission.status == ExplorationMissionStatus.NONE ||
             explorationMission.canceled)
         {
             _resultsParent.SetActive(false);
@@ -183,11 +183,11 @@ public class ExplorationMissionDetails : MonoBehaviour
                         // cards, the slot shows one countable lot of 3 surprises and no card.
                         if (explorationMission.result.GetSurprisesCount > 0)
                         {
-                            lot = new ShopCountableLot(EntityType.Surprise, explorationMission.result.GetSurprisesCount);
+                            lot = new ShopCountableLot(EntityType.Surprise, explorationMission.result.GetSurprisesCount, false);
                         }
                         else
                         {
-                            lot = new ShopCardLot(explorationMission.result.Identifiables[0]);
+                            lot = new ShopCardLot(explorationMission.result.Identifiables[0], false);
                         }
 
                         // The popup callback ignores its argument and captures the lot built here.
@@ -234,7 +234,7 @@ public class ExplorationMissionDetails : MonoBehaviour
 
                     // A boss result is expected to carry at least one identifiable. Index 0 throws
                     // on an empty list.
-                    lot = new ShopCardLot(explorationMission.result.Identifiables[0]);
+                    lot = new ShopCardLot(explorationMission.result.Identifiables[0], false);
 
                     _foundCardView.Init(lot, false, null, (ShopLot pressedLot) => InfoPopups.Show(pressedLot as ShopCardLot));
                 }

@@ -196,7 +196,7 @@ public class MissionsPopup : MonoBehaviour, IObserver
 		}
 		// MyAttacks needs both the player's own accessory and an attack or empty-asteroid capture
 		// class. Other own missions, such as explorations, do not land here.
-		if ((shownType & MissionTypeFilter.MyAttacks) != 0 && mission.accessory == MissionAccessory.NONE) {
+		if ((shownType & MissionTypeFilter.MyAttacks) != 0 && mission.accessory == MissionAccessory.OWN) {
 			if (mission as AttackMissionInfo != null || mission as CaptureEmptyAsteroidInfo != null) {
 				return true;
 			}
@@ -387,7 +387,7 @@ public class MissionsPopup : MonoBehaviour, IObserver
 		AppUtils.UpdateEndlessScrollItems<MissionInfo, MissionView2>(_shownMissions, _headers,
 			(MissionInfo model, MissionView2 view) =>
 			{
-				view.Show(model);
+				view.Show(model, _shownMissions.IndexOf(model) + 1);
 			},
 			_headerPrefab, _headersPanel, _headersGrid, ref _currOffset, _pageSize, true, _startScrollHlp, _endScrollHlp);
 
@@ -406,7 +406,7 @@ public class MissionsPopup : MonoBehaviour, IObserver
 		AppUtils.UpdateEndlessScroll<MissionInfo, MissionView2>(_shownMissions, _headers,
 			(MissionInfo model, MissionView2 view) =>
 			{
-				view.Show(model);
+				view.Show(model, _shownMissions.IndexOf(model) + 1);
 			},
 			_headerPrefab, _headersPanel, _headersGrid, ref _currOffset, _pageSize, true);
 	}
@@ -566,7 +566,7 @@ public class MissionsPopup : MonoBehaviour, IObserver
 		}
 
 		if (_slider != null) {
-			_slider.ShowContent(HeadersTabInd);
+			_slider.ShowContent(HeadersTabInd, false);
 		}
 
 		if (_tabsView != null) {
@@ -587,7 +587,7 @@ public class MissionsPopup : MonoBehaviour, IObserver
 	public void OnSliderCompleted()
 	{
 		if (_detailsShown == false) {
-			_details.Show(null);
+			_details.Show(null, 0);
 			_details.Hide();
 		}
 	}
@@ -595,7 +595,7 @@ public class MissionsPopup : MonoBehaviour, IObserver
 	private void UpdateDetailsView()
 	{
 		// If the mission has since been removed, the lookup result is passed to the view as it is.
-		_details.Show(BaseView2.ShownPlayer.Missions.getMissionById(_detailsMission));
+		_details.Show(BaseView2.ShownPlayer.Missions.getMissionById(_detailsMission), 0);
 	}
 
 	#region Remove finished

@@ -70,7 +70,7 @@ public class RobbedResourcesMissionDetails : MonoBehaviour
 			// negative amounts are skipped. This filter must stay the same as the loop that fills
 			// the views below, or the index runs past the adjusted view count.
 			foreach (KeyValuePair<EntityType, int> item in robbedEntities.Quantities) {
-				if (Entity.EntityTypeToCategory(item.Key) == EntityCategory.WEAPON) {
+				if (Entity.EntityTypeToCategory(item.Key) == EntityCategory.Shell) {
 					continue;
 				}
 				if (item.Value <= 0) {
@@ -103,7 +103,7 @@ public class RobbedResourcesMissionDetails : MonoBehaviour
 			}
 			// Robbed cells
 			foreach (KeyValuePair<EntityType, int> item in robbedEntities.Quantities) {
-				if (Entity.EntityTypeToCategory(item.Key) == EntityCategory.WEAPON) {
+				if (Entity.EntityTypeToCategory(item.Key) == EntityCategory.Shell) {
 					continue;
 				}
 				if (item.Value <= 0) {
@@ -160,7 +160,7 @@ public class RobbedResourcesMissionDetails : MonoBehaviour
 		EntityContainer robbedShells = new EntityContainer(false);
 
 		foreach (KeyValuePair<EntityType, int> resource in robbedCells.Quantities) {
-			if (Entity.EntityTypeToCategory(resource.Key) == EntityCategory.WEAPON) {
+			if (Entity.EntityTypeToCategory(resource.Key) == EntityCategory.Shell) {
 				robbedShells.Add(resource.Key, resource.Value);
 			}
 		}

@@ -183,7 +183,7 @@ public class RobbedResourcesView : MonoBehaviour {
 			
 			if (_resourcesToRobView != null) {
 				_resourcesToRobView.gameObject.SetActive(true);
-				_resourcesToRobView.SetEntityContainer(resourcesToRob);
+				_resourcesToRobView.SetEntityContainer(resourcesToRob, null);
 			}
 		}
 		
@@ -199,7 +199,7 @@ public class RobbedResourcesView : MonoBehaviour {
 		} else if (_resourcesToRobView != null) {
 			if (resourcesToRob != null) {
 				_resourcesToRobView.gameObject.SetActive(true);
-				_resourcesToRobView.SetEntityContainer(resourcesToRob);
+				_resourcesToRobView.SetEntityContainer(resourcesToRob, null);
 				if (_resourcesToRobNoAccessParent != null) {
 					_resourcesToRobNoAccessParent.SetActive(false);
 				}
@@ -314,7 +314,7 @@ public class RobbedResourcesView : MonoBehaviour {
 		
 		// Loads the scene the inspection was opened from, then resets the shown player to the
 		// current player's first base.
-		Scene.LoadScene(DiplomacyController.SceneInspectionCalledFrom);
+		Scene.LoadScene(DiplomacyController.SceneInspectionCalledFrom, false);
 		
 		BaseView2.SetShownPlayer(PlayerModel.CurrPlayer.Name, PlayerModel.CurrPlayer.GetBaseIdByIndex(0));
 	}

@@ -104,7 +104,7 @@ public class ScienceInfoPopUp : BaseRecursiveDataTypeObserverBehaviour<ScienceIn
         {
             return ScienceState.COMPLETED;
         }
-        if (data.state == ScienceState.INITIALIZED)
+        if (data.state == ScienceState.PROGRESSING)
         {
             return ScienceState.PROGRESSING;
         }

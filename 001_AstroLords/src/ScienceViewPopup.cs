@@ -348,7 +348,7 @@ public class ScienceViewPopup : MonoBehaviour, IObserver
 
     public void OnBuyPremiumPressed()
     {
-        PremiumServicesView.ShowBuyPremiumAccountProposition(AstroLordsLocalization.getValue("SCIENCE_QUEUE_BUY_PREM_ACCOUNT_DESCRIPTION"));
+        PremiumServicesView.ShowBuyPremiumAccountProposition(AstroLordsLocalization.getValue("SCIENCE_QUEUE_BUY_PREM_ACCOUNT_DESCRIPTION"), null);
     }
 
     public void OnInfoPressed()

@@ -365,7 +365,7 @@ public class SendMissionWithCaptainsPopup : MonoBehaviour
         List<int> microchips;
 
         CalcDurationAndMicrochips(_currentMissionType, _assistedMissionId, _sourceBaseId,
-            _destination.Location, PlayerModel.CurrPlayer.GetCaptains(_sourceBaseId), _supportDuration,
+            _destination.Location, PlayerModel.CurrPlayer.GetCaptains(_sourceBaseId, false), _supportDuration,
             out duration, out durationAccelerated, out microchips);
 
         UpdateCaps(basesChanged, microchips);
@@ -403,7 +403,7 @@ public class SendMissionWithCaptainsPopup : MonoBehaviour
 
     void UpdateCaps(bool resetSelection, List<int> microchips)
     {
-        List<LordInfo> caps = PlayerModel.CurrPlayer.GetCaptains(_sourceBaseId);
+        List<LordInfo> caps = PlayerModel.CurrPlayer.GetCaptains(_sourceBaseId, false);
 
         AppUtils.AdjustViewsCount<SelectingCaptainForMissionView>(_shownCaps, _capsGrid.gameObject, _capPrefab, caps.Count);
         for (int i = 0; i < caps.Count; ++i)
@@ -526,7 +526,7 @@ public class SendMissionWithCaptainsPopup : MonoBehaviour
             List<int> microchips;
 
             CalcDurationAndMicrochips(_currentMissionType, _assistedMissionId, _sourceBaseId,
-                _destination.Location, PlayerModel.CurrPlayer.GetCaptains(_sourceBaseId), _supportDuration,
+                _destination.Location, PlayerModel.CurrPlayer.GetCaptains(_sourceBaseId, false), _supportDuration,
                 out duration, out durationAccelerated, out microchips);
 
             // The duration is recomputed here rather than taken from the label, so the check uses

@@ -45,7 +45,7 @@ public class SkillSlot : UnityEngine.MonoBehaviour
         _scienceIcon.SetActive(false);
         IsSkill = true;
         _skill = skillInfo;
-        _skillIco.spriteName = skillInfo.GetLocalizedPicName();
+        _skillIco.spriteName = skillInfo.GetLocalizedPicName(false);
         // Example: level 3 of a skill with 5 config levels shows the LEVEL text, then "3/5" on a
         // new line.
         _skillLevelLabel.text = AstroLordsLocalization.getValue("LEVEL") + "\n" + _skill.Level.ToString() + "/" + _skill.GetConfig().Levels.Count.ToString();

@@ -221,7 +221,7 @@ namespace AstroLords.OortCloud
                 return;
             
             List<OortAsteroidModel> toRemove = null;
-            List<DiplomacyBaseInfo> asteroidsInRadars = OortModel2.Instance.AsteroidsInRadars;
+            IEnumerable<DiplomacyBaseInfo> asteroidsInRadars = OortModel2.Instance.AsteroidsInRadars;
             foreach (DiplomacyBaseInfo diplomacyBaseInfo in asteroidsInRadars)
             {
                 var oortType = diplomacyBaseInfo.GetOortType();

@@ -747,7 +747,7 @@ namespace AstroLords.Services
 			Command.
 				ExecuteWithUIResponder(new MissionCancelCommand(missionId)).
 				AddResponderWithCommand<BaseMissionActionCommand>(onMissionActionCommand).
-				AddResponder(new BareCommandDataResponder((responseData, requestData) => { if(onResponse != null) onResponse(NetworkCommandsProcessor.GetSuccess(responseData)); }));
+				AddResponder(new BareCommandDataResponder((responseData, requestData) => { if(onResponse != null) onResponse(NetworkCommandsProcessor.GetSuccess(responseData)); }, null));
 		}
 		
 		/// <summary>
@@ -764,7 +764,7 @@ namespace AstroLords.Services
 			Command.
 				ExecuteWithUIResponder(new MissionRemoveCommand(missionIds)).
 				AddResponderWithCommand<MissionRemoveCommand>(onMissionRemoveCommand).
-				AddResponder(new BareCommandDataResponder((responseData, requestData) => { if(onResponse != null) onResponse(NetworkCommandsProcessor.GetSuccess(responseData)); }));
+				AddResponder(new BareCommandDataResponder((responseData, requestData) => { if(onResponse != null) onResponse(NetworkCommandsProcessor.GetSuccess(responseData)); }, null));
 		}
 
 		/// <summary>

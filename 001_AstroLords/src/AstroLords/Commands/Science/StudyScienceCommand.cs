@@ -27,7 +27,7 @@ namespace AstroLords.Commands.Science
 			if (science.state == ScienceState.ACTIVATED
 			    || science.state == ScienceState.COMPLETED
 			    || science.state == ScienceState.Default
-			    || science.state == ScienceState.UPGRADED
+			    || science.state == ScienceState.COMPLETED
 				|| science.state == ScienceState.SUSPENDED)
 			{
 				scienceLevel ++;

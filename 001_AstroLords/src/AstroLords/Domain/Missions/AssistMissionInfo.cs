@@ -23,12 +23,12 @@ namespace AstroLords.Domain.Missions
                 assistMissionId = data.GetString("missionId");
             }
             // Lord ids are read here and again by ParseLords, so both paths fill the same field.
-            lordIds = data.GetArray("lords").convertArrayListTo<int>();
+            lordIds = ArrayUtils.convertArrayListTo<int>(data.GetArray("lords"));
         }
 
         protected override void ParseLords(CommandData data)
         {
-            lordIds = data.GetArray("lords").convertArrayListTo<int>();
+            lordIds = ArrayUtils.convertArrayListTo<int>(data.GetArray("lords"));
         }
 
         public override MissionResultStatus resultStatus
@@ -47,7 +47,7 @@ namespace AstroLords.Domain.Missions
                                ? (isAttackerWin ? MissionResultStatus.RESULT_FAULT : MissionResultStatus.RESULT_SUCCESS)
                                : (isAttackerWin ? MissionResultStatus.RESULT_SUCCESS : MissionResultStatus.RESULT_FAULT);
                 }
-                if (status == RobberyMissionStatus.NONE || isInBattle || status == RobberyMissionStatus.RETURNING)
+                if (status == RobberyMissionStatus.MOVING_TO_DESTINATION || isInBattle || status == RobberyMissionStatus.RETURNING)
                 {
                     return MissionResultStatus.IN_PROGRESS;
                 }

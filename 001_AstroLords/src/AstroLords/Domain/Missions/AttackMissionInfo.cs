@@ -19,7 +19,7 @@ namespace AstroLords.Domain.Missions
             {
                 // Plain attacks go under My Attacks, union attacks under Allies, and everything
                 // else under Incoming Attacks.
-                if (accessory == MissionAccessory.SIMPLE_ATTACK)
+                if (accessory == MissionAccessory.OWN)
                     return (handleFilter(FilterMissionFlags.MyAttacks));
                 if (accessory == MissionAccessory.UNION)
                 {

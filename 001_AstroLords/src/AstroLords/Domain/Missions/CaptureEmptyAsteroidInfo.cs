@@ -27,7 +27,7 @@ namespace AstroLords.Domain.Missions
 
             result = data.GetBool("result");
 
-            lordIds = data.GetArray("lords").convertArrayListTo<long>();
+            lordIds = ArrayUtils.convertArrayListTo<long>(data.GetArray("lords"));
             // Clears the cache of lords; Lords rebuilds the list from lordIds on every read.
             _lords.Clear();
         }
@@ -61,9 +61,9 @@ namespace AstroLords.Domain.Missions
         {
             get
             {
-                // Any status other than NONE or RETURNING reports success, even when result is
+                // Any status other than MOVING_TO_DESTINATION or RETURNING reports success, even when result is
                 // false.
-                if (status == CaptureEmptyAsteroidStatus.NONE || status == CaptureEmptyAsteroidStatus.RETURNING)
+                if (status == CaptureEmptyAsteroidStatus.MOVING_TO_DESTINATION || status == CaptureEmptyAsteroidStatus.RETURNING)
                 {
                     return MissionResultStatus.IN_PROGRESS;
                 }

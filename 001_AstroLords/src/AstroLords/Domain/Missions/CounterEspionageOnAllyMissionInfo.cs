@@ -60,11 +60,11 @@ namespace AstroLords.Domain.Missions
         {
             get
             {
-                if (status == CounterEspionageStatus.NONE || status == CounterEspionageStatus.RETURNING)
+                if (status == CounterEspionageStatus.MOVING_TO_DESTINATION || status == CounterEspionageStatus.RETURNING)
                 {
                     return MissionResultStatus.IN_PROGRESS;
                 }
-                // Once past NONE and RETURNING, only FINISHED counts as success; any other status
+                // Once past MOVING_TO_DESTINATION and RETURNING, only FINISHED counts as success; any other status
                 // is a failure.
                 return status == CounterEspionageStatus.FINISHED
                            ? MissionResultStatus.RESULT_SUCCESS

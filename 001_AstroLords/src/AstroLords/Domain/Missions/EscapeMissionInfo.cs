@@ -20,9 +20,9 @@ namespace AstroLords.Domain.Missions
 
             var statusEscape = data.GetInt("status").parse<EscapeStatus>();
 
-            // Any escape status other than NONE or FINISHED keeps the status set by the base
+            // Any escape status other than MOVING_TO_DESTINATION or FINISHED keeps the status set by the base
             // class.
-            if (statusEscape == EscapeStatus.NONE)
+            if (statusEscape == EscapeStatus.MOVING_TO_DESTINATION)
             {
                 status = LordTransportationStatus.MOVING_TO_DESTINATION;
             }
@@ -36,7 +36,7 @@ namespace AstroLords.Domain.Missions
         {
             get
             {
-                if (status == LordTransportationStatus.NONE)
+                if (status == LordTransportationStatus.MOVING_TO_DESTINATION)
                 {
                     return MissionResultStatus.IN_PROGRESS;
                 }

@@ -44,12 +44,12 @@ namespace AstroLords.Domain.Missions {
         public override MissionResultStatus resultStatus
         {
             get {
-                if (status == SpionMissionStatus.NONE)
+                if (status == SpionMissionStatus.MOVING_TO_DESTINATION)
                 {
                     return MissionResultStatus.IN_PROGRESS;
                 }
                 // Canceled, result missing, or an unsuccessful result all report failure once past
-                // NONE.
+                // MOVING_TO_DESTINATION.
                 if (canceled || result == null || !result.success)
                 {
                     return MissionResultStatus.RESULT_FAULT;

@@ -61,7 +61,7 @@ namespace AstroLords.Domain.Missions
         {
             get
             {
-                if (status == EvacuationSpiesMissionStatus.NONE)
+                if (status == EvacuationSpiesMissionStatus.MOVING_TO_DESTINATION)
                 {
                     return MissionResultStatus.IN_PROGRESS;
                 }

@@ -30,9 +30,9 @@ namespace AstroLords.Domain.Missions
 		{
 			get
 			{
-				// Only the STARTED and RETURNING states count as still running; every other status
+				// Only the MOVING_TO_DESTINATION and RETURNING states count as still running; every other status
 				// reads as success, because a transport cannot fail.
-				if (status == LordTransportationStatus.STARTED || status == LordTransportationStatus.RETURNING)
+				if (status == LordTransportationStatus.MOVING_TO_DESTINATION || status == LordTransportationStatus.RETURNING)
 				{
 					return MissionResultStatus.IN_PROGRESS;
 				}

@@ -177,7 +177,7 @@ namespace AstroLords.Domain.Missions
             accessory = EnumUtils.parse<MissionAccessory>(accessoryData.GetInt("type"));
             // Only missions the player does not own store a player name. Owned missions resolve
             // their name later through userName.
-            if (accessory != MissionAccessory.OWNED) { // if non-own mission
+            if (accessory != MissionAccessory.OWN) { // if non-own mission
                 string playerName = accessoryData.GetString("playerName");
                 _userName = playerName.ToUpper(); // player who execute missin
             }
@@ -198,7 +198,7 @@ namespace AstroLords.Domain.Missions
         /// </summary>
         public string userName {
             get {
-                if (accessory == MissionAccessory.OWNED && string.IsNullOrEmpty(_userName))
+                if (accessory == MissionAccessory.OWN && string.IsNullOrEmpty(_userName))
                 {
                     return BaseView2.ShownPlayer.Name;
                 }
@@ -379,7 +379,7 @@ namespace AstroLords.Domain.Missions
                     return result | FilterMissionFlags.Finished;
                 }
 
-                result = (resultStatus == MissionResultStatus.RESULT_SUCCESS || resultStatus == MissionResultStatus.RESULT_FAULT) ? result | FilterMissionFlags.Completed : result;
+                result = (resultStatus == MissionResultStatus.RESULT_SUCCESS || resultStatus == MissionResultStatus.RESULT_FAULT) ? result | FilterMissionFlags.Finished : result;
             }
             
             return result;
@@ -436,7 +436,7 @@ namespace AstroLords.Domain.Missions
         {
             get
             {
-                return !IsFinished && !canceled && accessory == MissionAccessory.OWNED && isMovingToDestination;
+                return !IsFinished && !canceled && accessory == MissionAccessory.OWN && isMovingToDestination;
             }
         }
 

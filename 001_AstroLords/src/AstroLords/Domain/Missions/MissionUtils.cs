@@ -55,7 +55,7 @@ namespace AstroLords.Domain.Missions
       if (mission is AttackMissionInfo)
       {
         // Own attacks get a darker red, so they stand apart from incoming attacks and espionage.
-        return mission.accessory == MissionAccessory.ATTACK ? new Color(0.7058824f, 0.11764706f, 0f) : Color.red;
+        return mission.accessory == MissionAccessory.OWN ? new Color(0.7058824f, 0.11764706f, 0f) : Color.red;
       }
       if (mission is EspionageMissionInfo)
       {
@@ -72,7 +72,7 @@ namespace AstroLords.Domain.Missions
     {
       // Only the player's own attacks take the player's name; other missions keep the parsed
       // owner.
-      if (mission.accessory != MissionAccessory.ATTACK)
+      if (mission.accessory != MissionAccessory.OWN)
         return;
       
       mission.userName = playerName;

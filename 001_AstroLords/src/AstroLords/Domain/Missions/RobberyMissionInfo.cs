@@ -156,11 +156,11 @@ namespace AstroLords.Domain.Missions
             return MissionResultStatus.IN_PROGRESS;
           // For incoming attacks the win is reversed, because the player is the defender.
           if (accessory == MissionAccessory.INCOMING_ATTACK)
-            return isAttackerWin ? MissionResultStatus.RESULT_FAIL : MissionResultStatus.RESULT_SUCCESS;
+            return isAttackerWin ? MissionResultStatus.RESULT_FAULT : MissionResultStatus.RESULT_SUCCESS;
           else
-            return isAttackerWin ? MissionResultStatus.RESULT_SUCCESS : MissionResultStatus.RESULT_FAIL;
+            return isAttackerWin ? MissionResultStatus.RESULT_SUCCESS : MissionResultStatus.RESULT_FAULT;
         }
-        if (status == RobberyMissionStatus.STARTED || isInBattle)
+        if (status == RobberyMissionStatus.MOVING_TO_DESTINATION || isInBattle)
         {
           return MissionResultStatus.IN_PROGRESS;
         } 
@@ -263,7 +263,7 @@ namespace AstroLords.Domain.Missions
 
       // Missions other than own attacks are owned by userName, and a missing player is added
       // first, flagged alien by name.
-      if (accessory != MissionAccessory.ATTACK)
+      if (accessory != MissionAccessory.OWN)
       {
         var player = PlayerModel.GetPlayer(userName);
         if(player == null)

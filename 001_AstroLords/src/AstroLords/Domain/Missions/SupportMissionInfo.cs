@@ -30,7 +30,7 @@ namespace AstroLords.Domain.Missions
       base.ApplyCommandData(data);
       status = EnumUtils.parse<SupportStatus>(data.GetInt("status"));
       // Own attacks keep only lord ids; other support missions build full lord objects.
-      if (accessory != MissionAccessory.ATTACK)
+      if (accessory != MissionAccessory.OWN)
       {
         ParseLords(data);
       }
@@ -74,7 +74,7 @@ namespace AstroLords.Domain.Missions
     {
       get
       {
-        if (status == SupportStatus.STARTED)
+        if (status == SupportStatus.MOVING_TO_DESTINATION)
           return MissionResultStatus.IN_PROGRESS;
 
         if (status == SupportStatus.RETURNING)

@@ -202,9 +202,9 @@ namespace AstroLords.Domain.OortCloud
                 // An unknown panel value is handled the same way as Info.
                 default:
                 case Panels.Info:
-                    // Starbase details show only above LEVEL_1 access; at LEVEL_1 or lower every
+                    // Starbase details show only above BUILDINGS access; at BUILDINGS or lower every
                     // field shows "??".
-                    if (_model.BaseModel.AccessLevel > ObtainedAccessLevel.LEVEL_1) {
+                    if (_model.BaseModel.AccessLevel > ObtainedAccessLevel.BUILDINGS) {
                         if (_notEnoughAccessForStarbaseInfo != null)
                             _notEnoughAccessForStarbaseInfo.SetActive(false);
                         if (_starbaseLevel != null)
@@ -380,7 +380,7 @@ namespace AstroLords.Domain.OortCloud
                 case DiplomacyRelationship.OWN:
                     // Own asteroids open the base scene directly, with no waiting indicator or
                     // server request.
-                    Scene.LoadScene("base");
+                    Scene.LoadScene("base", false);
                     return;
                 case DiplomacyRelationship.UNION:
                     waiting = _allyInspectWaiting;
@@ -396,12 +396,12 @@ namespace AstroLords.Domain.OortCloud
 
         public void OnTransportCaptainsPressed()
         {
-            SendMissionWithCaptainsPopup.Show(MissionType.LORDS_RELOCATION, _model.AsteroidId, null);
+            SendMissionWithCaptainsPopup.Show(MissionType.LORDS_RELOCATION, _model.AsteroidId, null, null);
         }
 
         public void OnAttackPressed()
         {
-            SendMissionWithCaptainsPopup.Show(MissionType.ROBBERY, BaseView2.ShownBaseId, _model.BaseModel);
+            SendMissionWithCaptainsPopup.Show(MissionType.ROBBERY, BaseView2.ShownBaseId, _model.BaseModel, null);
         }
 
         public void OnSendSpiesPressed()

@@ -22,10 +22,10 @@ namespace AstroLords.Domain.OortCloud
             // Each later assignment overrides the earlier one only on its own match, so a
             // relationship that is none of OWN, ENEMY, UNION or NEUTRAL leaves the type at -1,
             // which is not a named value.
-            type = baseInfo.relationship.relationship == DiplomacyRelationship.OWN ? OortEntityType.OWN : (OortEntityType)(-1);
-            type = baseInfo.relationship.relationship == DiplomacyRelationship.ENEMY ? OortEntityType.ENEMY : type;
-            type = baseInfo.relationship.relationship == DiplomacyRelationship.UNION ? OortEntityType.UNION : type;
-            type = baseInfo.relationship.relationship == DiplomacyRelationship.NEUTRAL ? OortEntityType.NUETRAL : type;
+            type = baseInfo.relationship.relationship == DiplomacyRelationship.OWN ? OortEntityType.USER_ASTEROID : (OortEntityType)(-1);
+            type = baseInfo.relationship.relationship == DiplomacyRelationship.ENEMY ? OortEntityType.ENEMY_ASTEROID : type;
+            type = baseInfo.relationship.relationship == DiplomacyRelationship.UNION ? OortEntityType.ALLY_ASTEROID : type;
+            type = baseInfo.relationship.relationship == DiplomacyRelationship.NEUTRAL ? OortEntityType.NEUTRAL_ASTEROID : type;
         }
 
         public override DiplomacyBaseInfo DiplomacyBase

@@ -33,7 +33,7 @@ namespace AstroLords.UI.Missions
 
 			// Once a result exists or the update time has passed, listeners get null and the popup
 			// closes.
-			if (data.resultStatus != MissionResultStatus.NOT_CALCULATED || AppUtils.serverTick >= data.nextUpdateDate)
+			if (data.resultStatus != MissionResultStatus.IN_PROGRESS || AppUtils.serverTick >= data.nextUpdateDate)
 			{
 				base.DataHasChanged(key, null);
 				PopUpController.Instance.closePopup();

@@ -70,7 +70,7 @@ namespace AstroLords.UI.Missions {
 
 		private void createMission(SendSpiesPopUpData data, bool isAccelerated, bool outOfRadarRangeConfirmed)
 		{
-			if (data.type == MissionType.PIRATE)
+			if (data.type == MissionType.PIRATE_RAID)
 			{
 			    // Pirate raids close two popups before the raid request is sent.
 			    PopUpController.Instance.closePopup();
@@ -207,7 +207,7 @@ namespace AstroLords.UI.Missions {
 		public static bool isAcceptToSendSpies(MissionDestinationBaseInfo destination, MissionType missionType)
 		{
 			//if attak or base is mine, accept sending spies
-			if (missionType == MissionType.PIRATE)
+			if (missionType == MissionType.PIRATE_RAID)
 			{
 				return true;
 			}

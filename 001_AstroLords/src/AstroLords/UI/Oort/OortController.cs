@@ -93,7 +93,7 @@ namespace AstroLords.UI.Oort
             ExplorationMissionInfo explorationMissionInfo = args[0] as ExplorationMissionInfo;
             // An exploration that found NOTHING and has no pilots left is shown as an occupied
             // base. Otherwise the result type is used as is.
-            OortEntityType entityType = (explorationMissionInfo.result.remainingPilots < 1 && explorationMissionInfo.result.type == OortEntityType.NOTHING) ? OortEntityType.OCCUPIED_BASE : explorationMissionInfo.result.type;
+            OortEntityType entityType = (explorationMissionInfo.result.remainingPilots < 1 && explorationMissionInfo.result.type == OortEntityType.NOTHING) ? OortEntityType.ALIEN_ASTEROID : explorationMissionInfo.result.type;
             _model.startSelectedBaseInfo = new StartSelectedBaseInfo(explorationMissionInfo.source, true, explorationMissionInfo.destination.id, entityType, true);
             // The start info is always stored, but the refresh and zoom are skipped when the
             // controller is already disabled (_uiController is cleared in OnDisable).
@@ -596,7 +596,7 @@ namespace AstroLords.UI.Oort
                 // relation is built.
                 string userName = cmdBase.GetString("username").ToUpper();
                 if (PlayerModel.GetPlayer(userName) == null)
-                    PlayerModel.AddPlayer(userName, DiplomacyService.GetPlayerTypeFromName(userName) == PlayerType.ALIEN);
+                    PlayerModel.AddPlayer(userName, DiplomacyService.GetPlayerTypeFromName(userName) == PlayerType.ALIEN, false);
                 if (!_model.relationshipMap.ContainsKey(userName))
                 {
                     DiplomacyRelationInfo relationInfo = new DiplomacyRelationInfo(userName);

@@ -8,7 +8,6 @@ using AstroLords.Player;
 using AstroLords.Buildings.View;
 using AstroLords.UI.Base;
 using AstroLords.UI.Base.Domain;
-using AstroLordsLocalization = global::AstroLordsLocalization;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain.Missions;
 using AstroLords.Base.Buildings;
@@ -186,8 +185,8 @@ namespace AstroLords.UI.Oort
                 return;
             }
 
-            List<IReadonlyBaseModel> switchingBases = new List<IReadonlyBaseModel>(PlayerModel.CurrPlayer.Bases.Count);
-            List<IReadonlyBaseModel> enabledBases = new List<IReadonlyBaseModel>(PlayerModel.CurrPlayer.Bases.Count);
+            List<IReadonlyBaseModel> switchingBases = new List<IReadonlyBaseModel>(PlayerModel.CurrPlayer.BasesCount);
+            List<IReadonlyBaseModel> enabledBases = new List<IReadonlyBaseModel>(PlayerModel.CurrPlayer.BasesCount);
             foreach (IReadonlyBaseModel baseModel in PlayerModel.CurrPlayer.Bases)
             {
                 if (baseModel.Starbase.Switch.Enabled)
@@ -242,7 +241,7 @@ namespace AstroLords.UI.Oort
             if ((sector.selectedItem as SectorWithBaseEntity) == null) return;
             
         	BaseModel.SelectBase((sector.selectedItem as SectorWithBaseEntity).baseInfo.id);
-            Scene.LoadScene("base");
+            Scene.LoadScene("base", false);
         }
         
         public void onCreateExploration(RadarSectorInfo sector)

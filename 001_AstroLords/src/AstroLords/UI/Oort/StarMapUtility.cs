@@ -60,7 +60,7 @@ namespace AstroLords.UI.Oort {
                     if (transformArray[i].childCount > 0) {
                         continue;
                     }
-                    BaseType baseType = IsStarbaseAlien(type) ? BaseType.ALIEN_BASE : BaseType.PLAYER_BASE_LOW;
+                    BaseType baseType = IsStarbaseAlien(type) ? BaseType.ALIEN : BaseType.MAIN_DEFAULT;
                     GameObject bodyObj = starbaseDamagedCannons.Contains(i) ?
                            CommonResourceContainer.CreateStarbaseDestroyedWeaponGameObject().gameObject :
                            CommonResourceContainer.CreateStarbaseWeapon(i, false, IsStarbaseAlien(type)).gameObject;

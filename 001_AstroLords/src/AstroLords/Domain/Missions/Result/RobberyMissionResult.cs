@@ -73,7 +73,7 @@ namespace AstroLords.Domain.Missions.Result
 
 			switch (accessory)
 			{
-				case MissionAccessory.ATTACK:
+				case MissionAccessory.OWN:
 					CalculateForAttacker(attacker);
 					break;
 
