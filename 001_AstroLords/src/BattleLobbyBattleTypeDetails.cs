@@ -213,7 +213,7 @@ public class BattleLobbyBattleTypeDetails : MonoBehaviour
             {
                 _remainingTimeParent.SetActive(true);
                 _remainingTime.text =
-                    (endTime - AppGlobalVariables.ServerTick).ToDayHourMinutesSecondsString();
+                    (endTime - Assets.Scripts.AstroLords.Config.AppGlobalVariables.ServerTick).ToDayHourMinutesSecondsString();
             }
         }
     }

@@ -159,7 +159,7 @@ public class BattleRepeatSlot : MonoBehaviour
 
     private bool OwnSavedReplayShown
     {
-        get { return ProfileView2.ShownPlayer == PlayerModel.CurrPlayerName && _type == RepeatsType.Saved; }
+        get { return ProfileView2.ShownPlayer == AstroLords.Player.PlayerModel.CurrPlayerName && _type == RepeatsType.Saved; }
     }
 
     public void OnDeleteClick()

@@ -1,6 +1,7 @@
 using UnityEngine;
 using AstroLords.Base;
 using AstroLords.Observers;
+using AstroLords.OortCloud;
 
 /// <summary>
 /// Draws the current flight path and the planned one of the selected own base as LineRenderer

@@ -196,7 +196,7 @@ namespace Battle
 
 				// Damage events are moved one tick earlier so they sort ahead of other events that
 				// share the same time. Commands without an event get -1 and fire first.
-				if (eventData != null && eventData.GetInt("type", -1) == (int)BattleEvent.AddUnitDamage)
+				if (eventData != null && eventData.GetInt("type", -1) == (int)BattleEvents.BattleEventType.SHIPS_HIT)
 					TimeStamp--;
 			}
 		}

@@ -61,7 +61,7 @@ namespace AstroLords.Services
                 string hostPlainText = data.GetString("address");
                 string host = ConfigMaster.Instance.ResolveHost(hostPlainText);
 
-                NetworkClient.Instance.ChangeServer(host, data.GetInt("port"), ()=>BattleClient.EnterBattle(data));
+                global::Assets.Scripts.Client.NetworkClient.Instance.ChangeServer(host, data.GetInt("port"), ()=>BattleClient.EnterBattle(data));
             }
             else
             {
