@@ -1179,7 +1179,7 @@ public class WeaponVisualizationConfig : BaseDataConfigInfo
 	/// Fills every "{PROPERTY}" placeholder found in the localized description with the computed,
 	/// coloured value.
 	/// </summary>
-	public static string GetWeaponDescription(EntityType shell, long baseId, long lordOrStarbaseId, bool isStarbase, long playerId, List<Buff> customBuffs)
+	public static string GetWeaponDescription(EntityType shell, long baseId, long lordOrStarbaseId, bool isStarbase, long playerId, List<Buff> customBuffs = null)
 	{
 		string description = AstroLordsLocalization.getFormat("weapons_{0}_description", Entity.EntityTypeToName(shell));
 
