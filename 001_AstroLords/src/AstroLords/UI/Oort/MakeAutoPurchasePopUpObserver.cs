@@ -54,7 +54,7 @@ public sealed class MakeAutoPurchasePopUpObserver : MonoBehaviour {
     private void UpdateView() {
         if (_selectedProduct != null) {
             // -1 is passed as the count for a lot that is only being described.
-            _selectedProduct.Init(new ShopCountableLot(GetData.type, -1, false));
+            _selectedProduct.Init(new ShopCountableLot(GetData.type, -1, false), false, null, null);
         }
         if(_selectedProduct2 != null) {
             _selectedProduct2.Init(GetData.type);

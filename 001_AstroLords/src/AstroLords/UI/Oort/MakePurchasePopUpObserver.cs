@@ -50,7 +50,7 @@ public sealed class MakePurchasePopUpObserver : MonoBehaviour {
         if(_titleLabel != null)
             _titleLabel.text = AstroLordsLocalization.getValue(data.info.IsLocal ? "OORT_TRADE_PURCHASE_LABEL" : "OORT_TRADE_GLOBAL_PURCHASE_LABEL");
         if(_item != null)
-            _item.Init(new ShopCountableLot(data.info.type, (int)data.currentQuantity, false));
+            _item.Init(new ShopCountableLot(data.info.type, (int)data.currentQuantity, false), false, null, null);
         if(_seller != null)
             _seller.SetUser(data.info.username);
         if(_sellerAsterName != null)

@@ -77,7 +77,7 @@ public sealed class MakeSalePopUpObserver : MonoBehaviour {
         if(_quantityInput != null && !_quantityInput.selected)
             _quantityInput.text = GetData.currentQuantity.ToString();
         if(_resourceView != null)
-            _resourceView.Init(new ShopCountableLot(GetData.type, GetData.currentQuantity, false));
+            _resourceView.Init(new ShopCountableLot(GetData.type, GetData.currentQuantity, false), false, null, null);
         if(_lotLimit != null)
             _lotLimit.text = GetData.getLotLimit.ToString();
         if(_priceInput != null && !_priceInput.selected)
