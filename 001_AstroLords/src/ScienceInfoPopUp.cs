@@ -71,7 +71,7 @@ public class ScienceInfoPopUp : BaseRecursiveDataTypeObserverBehaviour<ScienceIn
         bool debugActivate = false;
         // The debug learn button shows only for Support role or higher, and is hidden for items
         // already in the ACTIVATED state.
-        if (AppGlobalVariables.ClientRole >= UserRole.Support)
+        if (AppGlobalVariables.ClientRole >= ClientRoleType.SUPPORTER)
         {
             debugActivate = true;
             if (state == ScienceState.ACTIVATED) {

@@ -555,8 +555,8 @@ public class ScienceItemView : MonoBehaviour, AstroLords.Observers.IObserver
 
         if (_debugLearnButton != null)
         {
-            // Shown only to roles at or above community manager in the NetworkClientRole order.
-            _debugLearnButton.SetActive(AppGlobalVariables.ClientRole >= NetworkClientRole.COMMUNITY_MANAGER);
+            // Shown only to roles at or above supporter in the ClientRoleType order.
+            _debugLearnButton.SetActive(AppGlobalVariables.ClientRole >= ClientRoleType.SUPPORTER);
         }
     }
 

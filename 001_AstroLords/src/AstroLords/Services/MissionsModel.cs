@@ -429,7 +429,7 @@ namespace AstroLords.Services
 			{
 				if (missionInfo.isInProgress && missionInfo is ExplorationMissionInfo)
 				{
-					if ((missionInfo as ExplorationMissionInfo).destination.id == sectorId && (missionInfo as ExplorationMissionInfo).status == AffectExecutionStatus.EXECUTING)
+					if ((missionInfo as ExplorationMissionInfo).destination.id == sectorId && (missionInfo as ExplorationMissionInfo).status == ExplorationMissionStatus.MOVING_TO_DESTINATION)
 						return true;
 				}
 			}

@@ -176,7 +176,7 @@ namespace AstroLords.Domain.Missions
 
         public override AstroLords.Base.IReadonlyOortLocationModel DestinationLocation
         {
-            get { return new Base.OortLocationModel(destination.location);  }
+            get { return new AstroLords.Base.OortLocationModel(destination.location);  }
         }
 
         public override string LocalizedDestinationName

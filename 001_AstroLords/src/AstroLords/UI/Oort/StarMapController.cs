@@ -394,9 +394,9 @@ namespace AstroLords.UI.Oort
                 return false;
             _selectedResource.zoomedType =
                 OortUtils.starMapEntityByEntity(controller.model.startSelectedBaseInfo.sectorType);
-            // For the player's own base sector the model comes from the base type. Otherwise the
+            // For a (non-alien) player's base sector the model comes from the base type. Otherwise the
             // start sector's entity type from the line above is kept.
-            _selectedResource.zoomedType = baseInfo.relationship.playerType == RelationshipPlayerType.player &&
+            _selectedResource.zoomedType = baseInfo.relationship.playerType == PlayerType.USER &&
                                            OortUtils.isTypeInCategory(
                                                controller.model.startSelectedBaseInfo.sectorType,
                                                OortEntityCategory.BASE)
