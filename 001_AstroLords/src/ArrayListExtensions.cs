@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -14,5 +15,18 @@ public static class ArrayListExtensions
             list.Add(item);
         }
         return list;
+    }
+
+    /// <summary>
+    /// The string form of each item, in order (enum values give their names).
+    /// </summary>
+    public static string[] ToStringArray(this Array items)
+    {
+        string[] result = new string[items.Length];
+        for (int i = 0; i < items.Length; i++)
+        {
+            result[i] = items.GetValue(i).ToString();
+        }
+        return result;
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using Assets.Scripts.AstroLords.Config;
 using AstroLords.Base;
 using AstroLords.Base.Buildings;
 using AstroLords.Domain.Diplomacy;

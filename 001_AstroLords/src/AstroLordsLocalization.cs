@@ -535,7 +535,7 @@ public class AstroLordsLocalization : Localization
     public static string GetCountableTitle(EntityType type)
     {
         // Both branches build the same key.
-        if (Entity.EntityTypeToCategory(type) == Research.ResearchCategory.UNITS)
+        if (Entity.EntityTypeToCategory(type) == EntityCategory.Shell)
         {
             return getFormat("WEAPONS_{0}_TITLE", Entity.EntityTypeToName(type));
         }

@@ -48,7 +48,7 @@ public class BaseAsteroid : MonoBehaviour, IObserver, IValidatable
         return string.Empty;
     }
 
-    public bool CanBeShownFor(BaseType type, bool isSmall)
+    public bool CanBeShownFor(BaseType type, bool isSmall = false)
     {
         return ((_possibleTypes.Contains(type)) && (_isSmall == isSmall));
     }

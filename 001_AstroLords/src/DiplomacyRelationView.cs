@@ -114,8 +114,8 @@ public class DiplomacyRelationView : MonoBehaviour
         UpdateView();
     }
 
-    public void Show(DiplomacyRelationshipType type, bool blockedByScience, bool blockedByPremService,
-        bool inProgress)
+    public void Show(DiplomacyRelationshipType type, bool blockedByScience, bool blockedByPremService = false,
+        bool inProgress = false)
     {
         _relation = null;
         _type = type;

@@ -178,7 +178,7 @@ public class PlayThroughPopup : MonoBehaviour
         // Resize to the sprite's native size first, then clamp into a 70 by 60 box so large atlas
         // icons fit the button.
         buttonIco.MakePixelPerfect();
-        NGUIUtils.ClampSpriteScaleRelatively(buttonIco, maxWidth: 70f, maxHeight: 60f, includeChildren: false);
+        NGUIUtils.ClampSpriteScaleRelatively(buttonIco, xScale: 70f, yScale: 60f, scaleUp: false);
     }
 
     public void OnWindow1ButtonPressed()

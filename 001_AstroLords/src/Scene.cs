@@ -78,7 +78,7 @@ public static class Scene
     /// The resets below and the OnInstanceChange unsubscribe happen before any early return, so
     /// they apply even when no load follows.
     /// </summary>
-    public static void LoadScene(string scene, bool downloaderCanExistAlready, bool canLoadFromSameScene = false,
+    public static void LoadScene(string scene, bool downloaderCanExistAlready = false, bool canLoadFromSameScene = false,
         Action OnSceneLoaded = null)
     {
         Debug.Log("Scene.LoadScene " + scene + " from scene " + CurrentSceneName);

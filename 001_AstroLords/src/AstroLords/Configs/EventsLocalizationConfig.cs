@@ -123,8 +123,8 @@ namespace AstroLords.Configs
                     type,
                     sprite,
                     spriteAtlas,
-                    substitutableInformationFields:substitutableStringFields,
-                    substitutableEntityTypeFields:substitutableEntityFields);
+                    stringFieldsForSubstitution:substitutableStringFields,
+                    entityTypeFieldsForSubstitution:substitutableEntityFields);
 
                 // The name maps to an EventsType member first, then to a numeric string; anything
                 // else gets -1 and the settings are built but not stored.

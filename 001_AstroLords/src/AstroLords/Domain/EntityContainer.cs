@@ -40,7 +40,7 @@ namespace AstroLords.Domain
         /// Accepts a message that has a "resources" block or one that holds the countables
         /// directly.
         /// </summary>
-        public EntityContainer(CommandData data, bool canContainIdentifyables, bool inUse)
+        public EntityContainer(CommandData data, bool canContainIdentifyables, bool inUse = false)
         {
             _quantities = new Dictionary<EntityType, int>();
             _canContainIdentifyables = canContainIdentifyables;

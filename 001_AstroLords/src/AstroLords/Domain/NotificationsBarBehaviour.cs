@@ -32,13 +32,13 @@ namespace AstroLords.Domain
 		public override void OnEnable()
 		{
 			base.OnEnable();
-			InternalMail.MailController.OnNewLetterReceived += OnMailReceived;
+			global::AstroLords.InternalMail.MailController.OnNewLetterReceived += OnMailReceived;
 		}
 		
 		public void OnDisable()
 		{			
 			base.OnDisable();
-			InternalMail.MailController.OnNewLetterReceived -= OnMailReceived;
+			global::AstroLords.InternalMail.MailController.OnNewLetterReceived -= OnMailReceived;
 		}
 
 		public void OnPanelOpen()

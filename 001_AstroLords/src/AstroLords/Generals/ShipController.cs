@@ -110,7 +110,7 @@ namespace AstroLords.Generals
             NetworkCommandsProcessor.SendToServer(cmds, (responseData, requestData) => OnPayloadBoughtResponceResult(NetworkCommandsProcessor.GetSuccess(responseData), onResponse));
         }
 
-        public static void RemoveShellsFromShip(long captainId, int slotInd, int count, Action<bool> onResponse)
+        public static void RemoveShellsFromShip(long captainId, int slotInd, int count, Action<bool> onResponse = null)
         {
             AppUtils.Assert(count > 0, "Cant remove non-positive amount of shells");
             LordInfo captain = PlayerModel.CurrPlayer.GetGeneralById(captainId, false);

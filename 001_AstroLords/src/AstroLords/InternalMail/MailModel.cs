@@ -94,7 +94,7 @@ namespace AstroLords.InternalMail
         /// <summary>
         /// Searches dialogs, then the archive, then news if asked; the first match by id wins.
         /// </summary>
-        public LetterModel GetLetter(string id, bool searchNews)
+        public LetterModel GetLetter(string id, bool searchNews = false)
         {
             foreach (List<LetterModel> dialog in _dialogs.Values)
             {

@@ -106,7 +106,7 @@ namespace AstroLords.Quests
 					spriteNames.Add(AtlasManager.GetAdvisorPicName(advisorEnum));
                     itemTitles.Add(GetLocalizedAdvisor(advisorEnum));
 				}
-                _advisorFilterCombobox.SetItems(spriteNames, itemTitles: itemTitles);
+                _advisorFilterCombobox.SetItems(spriteNames, null, itemTitles, null, 0);
 			}
         }
 

@@ -73,7 +73,7 @@ namespace AstroLords.Quests
 
         public QuestViewConfig(string name, string title, string description, string associatedPicURL, PointerToScience associatedScience,
             PointerToBuilding associatedBuilding, PointerToBullet associatedBullet, Advisors advisor, string AssociatedPicName, string AssociatedPicAtlasName,
-            bool visible, ArrayList stringFieldsForSubstitution = null, ArrayList entityTypeFieldsForSubstitution = null)
+            bool visible = true, ArrayList stringFieldsForSubstitution = null, ArrayList entityTypeFieldsForSubstitution = null)
         {
             Name = name;
             Title = title;

@@ -58,12 +58,12 @@ namespace AstroLords.Services
             // The table is rebuilt on every login. Dictionary keys are int because the handlers
             // are looked up by BaseEventInfo.typeNumber.
             _onNewEventReceived = new Dictionary<int, Action<CommandData>>();
-            _onNewEventReceived.Add((int)EventsType.USER_INVITE_EVENT, ClanController.OnInviteReceived);
-            _onNewEventReceived.Add((int)EventsType.ACCEPT_INVITE_EVENT, ClanController.OnInviteAccepted);
-            _onNewEventReceived.Add((int)EventsType.USER_LEFT_UNION, ClanController.OnMemberLeft);
-            _onNewEventReceived.Add((int)EventsType.USER_BANNED_BY_UNION, ClanController.OnMemberExpelled);
-            _onNewEventReceived.Add((int)EventsType.CAPTURE_ASTEROID, BaseController2.OnPlayerCapturedAsteroid);
-            _onNewEventReceived.Add((int)EventsType.CAPTURING_ASTEROID, BaseController2.OnPlayersAsteroidCaptured);
+            _onNewEventReceived.Add((int)EventsType.CLAN_INVITE_RECEIVED, ClanController.OnInviteReceived);
+            _onNewEventReceived.Add((int)EventsType.CLAN_INVITE_ACCEPT, ClanController.OnInviteAccepted);
+            _onNewEventReceived.Add((int)EventsType.CLAN_LEAVE, ClanController.OnMemberLeft);
+            _onNewEventReceived.Add((int)EventsType.CLAN_MEMBER_EXPEL, ClanController.OnMemberExpelled);
+            _onNewEventReceived.Add((int)EventsType.YOU_CAPTURED_ASTEROID, BaseController2.OnPlayerCapturedAsteroid);
+            _onNewEventReceived.Add((int)EventsType.YOUR_ASTEROID_CAPTURED, BaseController2.OnPlayersAsteroidCaptured);
             _onNewEventReceived.Add((int)EventsType.INCOMING_ESPIONAGE, BaseController2.OnIncomingEspionageArrived);
             _onNewEventReceived.Add((int)EventsType.UNKNOWN_INCOMING_ESPIONAGE, BaseController2.OnIncomingEspionageArrived);
 
@@ -231,7 +231,7 @@ namespace AstroLords.Services
                 {
                     if (onResponse != null)
                         onResponse(NetworkCommandsProcessor.GetSuccess(responseData));
-                }));
+                }, null));
         }
 
         /// <summary>

@@ -198,7 +198,7 @@ namespace AstroLords.Tutorial
             // Converts UIRoot virtual units to pixels. Example: screen height 1080 with
             // activeHeight 720 gives a factor of 1.5, and the result is shifted so that the UI
             // origin sits at the screen centre.
-            var screenFactor = (float)Screen.height / UICamera.currentCamera.transform.GetComponentInParents<UIRoot>().activeHeight;
+            var screenFactor = (float)Screen.height / GetComponentInParents<UIRoot>(UICamera.currentCamera.transform).activeHeight;
             Vector3 screenPos = (Vector3)(GetScreenPos() * screenFactor + new Vector2(Screen.width*0.5f, Screen.height*0.5f));
             
             var hitInfo = new RaycastHit();

@@ -77,9 +77,9 @@ namespace Astrolords.Datatypes
             return key != null && _values.ContainsKey(key);
         }
 
-        public List<string> GetKeys()
+        public string[] GetKeys()
         {
-            return new List<string>(_keys);
+            return _keys.ToArray();
         }
 
         public bool Remove(string key)

@@ -11,7 +11,7 @@ namespace Assets.Scripts.Base
 
     public class CommonResourceContainer
     {
-        public static BaseAsteroid CreateAsteroidInstance(BasesConfig.BaseType type, bool isSmall)
+        public static BaseAsteroid CreateAsteroidInstance(BasesConfig.BaseType type, bool isSmall = false)
         {
             var prefab = GetAsteroidPrefab(type, isSmall);
             // The prefab can be null when the asset is missing; the result is null if the
@@ -36,7 +36,7 @@ namespace Assets.Scripts.Base
             return (UnityEngine.Object.Instantiate(Resources.Load(path)) as GameObject).transform;
         }
 
-        public static BaseAsteroid GetAsteroidPrefab(BasesConfig.BaseType type, bool isSmall)
+        public static BaseAsteroid GetAsteroidPrefab(BasesConfig.BaseType type, bool isSmall = false)
         {
             string path = "BaseAsteroids/";
             string assetBundleName = null;

@@ -206,7 +206,7 @@ namespace AstroLords.UI.Events
                 // Avatar is requested before the name label is rewritten; the second assignment
                 // below decides the final text.
                 PlayerShortInfoManager.GetAvatar(eventInfo.username, _userAvatar, null);
-                if (eventInfo.playerType == PlayerType.Default)
+                if (eventInfo.playerType == AstroLords.Domain.Diplomacy.PlayerType.USER)
                     _username.text = eventInfo.username;
                 else
                     _username.text = AstroLordsLocalization.getValue("ALIEN_ASTEROID") + " " + eventInfo.username;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 
 using AstroLords.Domain.OortCloud;
+using AstroLords.OortCloud;
 
 using AstroLords.Player;
 using AstroLords.Buildings.View;
