@@ -101,7 +101,7 @@ public class CardHolderView : MonoBehaviour, IObserver
             // The item count is set again after UpdateView so the pagination shows the newly
             // filtered total.
             if(this._pagination != null)
-                this._pagination.SetItemsCount( _sortedModel.Count );
+                this._pagination.SetItemsCount( _sortedModel.Count, false );
         }
     }
 

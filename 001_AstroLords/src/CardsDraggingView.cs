@@ -142,12 +142,12 @@ public class CardsDraggingView : MonoBehaviour
             if (_captain != null)
             {
                 // A commander on a base unlocks the inventory if any of the player's bases reaches
-                // VIEW_AVAILABLE_UNITS.
+                // HANGAR_AND_RESOURCES.
                 if (_captain.position.Type == BaseLordLocation.LordsPositionType.BASE)
                 {
                     foreach (var baseModel in player.Bases)
                     {
-                        if (baseModel.AccessLevel >= AstroLords.Domain.Missions.Result.ObtainedAccessLevel.VIEW_AVAILABLE_UNITS)
+                        if (baseModel.AccessLevel >= AstroLords.Domain.Missions.Result.ObtainedAccessLevel.HANGAR_AND_RESOURCES)
                         {
                             enabled = true;
                             break;
@@ -166,7 +166,7 @@ public class CardsDraggingView : MonoBehaviour
                 // the bases.
                 var diplomacyInfoModel = AstroLords.Services.DiplomacyService.instance.getRelation(AstroLords.Player.PlayerModel.GetPlayer(playerId).Name, PlayerType.USER);
                 var accessLevel = diplomacyInfoModel.GetMaxAccessLevel();
-                enabled = (accessLevel >= AstroLords.Domain.Missions.Result.ObtainedAccessLevel.VIEW_AVAILABLE_UNITS);
+                enabled = (accessLevel >= AstroLords.Domain.Missions.Result.ObtainedAccessLevel.HANGAR_AND_RESOURCES);
                 notOnBase = false;
             }
         }
@@ -216,7 +216,7 @@ public class CardsDraggingView : MonoBehaviour
         var card = _inventoryView.ShownCards.GetCard(lot.Id);
         if (!card.CanBeEquipped)
         {
-            ShopItemInfoPopup.ShowInfoPopup(new ShopCardLot(card));
+            ShopItemInfoPopup.ShowInfoPopup(new ShopCardLot(card, false));
         }
         else
         {
@@ -297,7 +297,7 @@ public class CardsDraggingView : MonoBehaviour
     private void InitSelection()
     {
         _cardFilter = new CardFilter(null, null);
-        CardHolderView.InitSelection(AstroLords.Player.PlayerModel.GetPlayer(_playerId).Cards, _cardTypeSelection, _buffTypeSelection, null, isSetter:true);
+        CardHolderView.InitSelection(AstroLords.Player.PlayerModel.GetPlayer(_playerId).Cards, _cardTypeSelection, _buffTypeSelection, null, null, initial:true);
         UpdateBuffTypesComboboxVisibility();
     }
 

@@ -126,7 +126,7 @@ public class CurrenciesView : MonoBehaviour, IObserver
             string pattern = ConfigGamePortals.GetCurr().PaymentSteamURL;
             // Here the same config pattern is formatted with the language and a token, so it has
             // two placeholders.
-            string finalUrl = string.Format(pattern, AppGlobalVariables.ClientLanguage.ToLower(), AppGlobalVariables.AuthTokenBisbog);
+            string finalUrl = string.Format(pattern, AppGlobalVariables.ClientLanguage.ToLower(), AppGlobalVariables.AuthTokenEvvitra);
             URLTools.OpenURL(finalUrl);
         }
         else
@@ -210,6 +210,6 @@ public class CurrenciesView : MonoBehaviour, IObserver
 
     private void UpdateAvatar()
     {
-        PlayerShortInfoManager.GetAvatar(PlayerModel.CurrPlayer.Name, _avatarTexture);
+        PlayerShortInfoManager.GetAvatar(PlayerModel.CurrPlayer.Name, _avatarTexture, null);
     }
 }

@@ -83,7 +83,7 @@ public class PremiumAsteroidView : MonoBehaviour {
 			if(CanShow3DAsteroids)
 			{
 				_icon3D.gameObject.SetActive(true);
-				_icon3D.Show(CommonResourceContainer.GetAsteroidPrefab(asteroid).transform, BaseResourceContainer.GetBuildingModelPrefab(EntityType.MainBuilding, 0, 0, false, asteroid).transform);
+				_icon3D.Show(CommonResourceContainer.GetAsteroidPrefab(asteroid, false).transform, BaseResourceContainer.GetBuildingModelPrefab(EntityType.MainBuilding, 0, 0, false, asteroid).transform);
 				_icon.gameObject.SetActive(false);
 			}
 			else
@@ -97,8 +97,8 @@ public class PremiumAsteroidView : MonoBehaviour {
 			// color, icon and price text.
 			var currencyType = BasesConfig.Instance.AsteroidUpgradePrices[AstroLords.Player.BaseView2.ShownBase.Type][_asteroid].ReturnQuantityTypeIfOneKey();
 
-			_buyButtonBack.color = AtlasManager.GetCurrencyBackground(currencyType.EntityTypeToCurrencyType());
-			_currencyIcon.spriteName = AtlasManager.GetCurrencyPicName(currencyType.EntityTypeToCurrencyType());
+			_buyButtonBack.color = AtlasManager.GetCurrencyBackground(EntityContainer.EntityTypeToCurrencyType(currencyType));
+			_currencyIcon.spriteName = AtlasManager.GetCurrencyPicName(EntityContainer.EntityTypeToCurrencyType(currencyType));
 
 			_price.text = BasesConfig.Instance.AsteroidUpgradePrices[AstroLords.Player.BaseView2.ShownBase.Type][asteroid].ReturnQuantityIfOneKey().ToString();
 		}
@@ -137,7 +137,7 @@ public class PremiumAsteroidView : MonoBehaviour {
 		}
 
 		// Show confirmation popup
-		SpendingConfirmationPopup.Show(OnBuyConfirmed, AstroLordsLocalization.getValue("BUY_PREMIUM_ASTEROID_CONFIRMATION_QUESTION"), price, entityType.EntityTypeToCurrencyType());
+		SpendingConfirmationPopup.Show(OnBuyConfirmed, AstroLordsLocalization.getValue("BUY_PREMIUM_ASTEROID_CONFIRMATION_QUESTION"), price, EntityContainer.EntityTypeToCurrencyType(entityType));
 	}
 
 	/// <summary>

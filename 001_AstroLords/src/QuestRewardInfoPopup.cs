@@ -141,9 +141,9 @@ public class QuestRewardInfoPopup : MonoBehaviour
         int surpriseCount = countables.GetQuantityInEntityType(EntityType.Surprise);
 
         countables.SetQuantityInEntityType(EntityType.Surprise, 0);
-        _coutablesView.Show(null, null, false, false, WeaponCategory.NONE, ProductCategory.ALL_COUNTABLES, PlayerModel.CurrPlayer.GetBaseIdByIndex(0), PlayerModel.CurrPlayer.Id, countables);
+        _coutablesView.Show(null, null, false, false, WeaponCategory.NONE, ProductCategory.ALL_COUNTABLES, PlayerModel.CurrPlayer.GetBaseIdByIndex(0), PlayerModel.CurrPlayer.Id, countables, false, false, null, true, null, false);
 
-        _identifiablesView.SetCardsHolder(_reward.Entities.Identifiables);
+        _identifiablesView.SetCardsHolder(_reward.Entities.Identifiables, null, false, null, true, null);
 
         // Identifies.
         bool hasAchievement = !string.IsNullOrEmpty(_reward.Award);

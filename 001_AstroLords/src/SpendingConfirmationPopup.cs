@@ -143,7 +143,7 @@ public class SpendingConfirmationPopup : MonoBehaviour
     /// </summary>
     public static SpendingConfirmationPopup Show(System.Action<bool> onResponse, string question, EntityContainer entitiesToSpend, long time)
     {
-        if (entitiesToSpend.Quantities.Count == 1 && EntityContainer.EntityTypeToCurrencyType(entitiesToSpend.ReturnQuantityTypeIfOneKey()) != CurrencyType.UNKNOWN && !AppGlobalVariables.MobileUI)
+        if (entitiesToSpend.Quantities.Count == 1 && EntityContainer.EntityTypeToCurrencyType(entitiesToSpend.ReturnQuantityTypeIfOneKey()) != CurrencyType.NONE && !AppGlobalVariables.MobileUI)
         {
             // Delegates with no time argument, so a time given here is not shown on this path.
             return Show(onResponse, question, entitiesToSpend.ReturnQuantityIfOneKey(), EntityContainer.EntityTypeToCurrencyType(entitiesToSpend.ReturnQuantityTypeIfOneKey()));

@@ -108,7 +108,7 @@ public class StorageSlot
     {
         // Cannon descriptions depend on their owner. A captain, when given, takes precedence.
         // Otherwise the starbase must be non-null.
-        if (Entity.EntityTypeToCategory(_info.type) == EntityCategory.Cannon)
+        if (Entity.EntityTypeToCategory(_info.type) == EntityCategory.Shell)
         {
             long lordId;
             long ownerId = -1;

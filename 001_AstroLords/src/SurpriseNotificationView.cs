@@ -24,7 +24,7 @@ public class SurpriseNotificationView : FloatingFadingNotification
 
 	public static void Create(EntityType type, string name, Vector3 pos)
 	{
-		SurpriseNotificationView notification = ClassUtils.Instantiate(BattleGUIView.Instance.SurpriseNotificationPrefab, garbage:false) as SurpriseNotificationView;
+		SurpriseNotificationView notification = ClassUtils.Instantiate(BattleGUIView.Instance.SurpriseNotificationPrefab, approved:false) as SurpriseNotificationView;
 		notification.transform.parent = BattleGUIView.Instance.WorldPositionedParent.transform;
 		notification.transform.localScale = Vector3.one;
 		// Flattens depth before projecting the world position into screen space for the GUI
@@ -38,7 +38,7 @@ public class SurpriseNotificationView : FloatingFadingNotification
 		{
 			// Only weapons get the extra bubble sprite; it is hidden otherwise because the prefab
 			// may show it.
-			if (Entity.EntityTypeToCategory(type) == EntityCategory.Weapon)
+			if (Entity.EntityTypeToCategory(type) == EntityCategory.Shell)
 			{
 				notification._bouble.gameObject.SetActive(true);
 				notification._bouble.spriteName = AtlasManager.GetWeaponBubblePicName(type);

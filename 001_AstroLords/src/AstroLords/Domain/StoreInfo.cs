@@ -36,11 +36,11 @@ namespace AstroLords.Domain
             minibots = baseModel.EntitiesCountOnBase(EntityType.Minibot);
             minibotsCapacity = baseModel.GetStorageCapacity(EntityCategory.Minibot);
             weapons = new List<BaseWeaponInfo>();
-            // Only resource keys whose category is Cannon become weapon entries, each with its
+            // Only resource keys whose category is Shell (weapons) become weapon entries, each with its
             // current count on the base.
             foreach (var value in baseModel.BaseResources.Quantities.Keys)
             {
-                if (Entity.EntityTypeToCategory(value) != EntityCategory.Cannon) continue;
+                if (Entity.EntityTypeToCategory(value) != EntityCategory.Shell) continue;
                 weapons.Add(new BaseWeaponInfo(baseModel.EntitiesCountOnBase(value), value));
             }
 

@@ -232,7 +232,7 @@ namespace AstroLords.Shop
 
             ((IObservable)PlayerModel.CurrPlayer.Cards).StartBatchChange();
 
-            foreach (IIdentifiable cardIdentifiable in playerEntityContainer.Identifiables)
+            foreach (object cardIdentifiable in playerEntityContainer.Identifiables)
             {
                 // Every identifiable in the container is assumed to be a CardModel; any other kind
                 // throws an invalid cast.
@@ -313,7 +313,7 @@ namespace AstroLords.Shop
         {
             // Despite its name, this returns true for the listed types and for types with no
             // category.
-            if (Entity.EntityTypeToCategory(type) == Entity.Category.NONE
+            if (Entity.EntityTypeToCategory(type) == EntityCategory.Unknown
                 || type == EntityType.Minerals
                 || type == EntityType.Microchip
                 || type == EntityType.Minibot
@@ -330,7 +330,7 @@ namespace AstroLords.Shop
 
         public static bool CanBeBoughtInShop(EntityType type)
         {
-            if (Entity.EntityTypeToCategory(type) == Entity.Category.NONE
+            if (Entity.EntityTypeToCategory(type) == EntityCategory.Unknown
                 || type == EntityType.Minerals
                 || type == EntityType.Microchip
                 || type == EntityType.Officer

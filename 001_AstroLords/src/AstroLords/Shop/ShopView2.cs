@@ -205,7 +205,7 @@ namespace AstroLords.Shop {
       }
 
       if (_observedResources.Contains(shopData.Type)
-         || Entity.EntityTypeToCategory(shopData.Type) == EntityCategory.SHELL) {
+         || Entity.EntityTypeToCategory(shopData.Type) == EntityCategory.Shell) {
         _changesExist = true;
       }
     }

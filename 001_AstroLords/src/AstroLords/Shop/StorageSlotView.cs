@@ -356,7 +356,7 @@ namespace AstroLords.Shop
 			}
 			// Only equipment gets the weapon category, bubble and hexagon decorations.
 			// WeaponConfig must have an entry for the lot type.
-			if (Entity.EntityTypeToCategory(_lot.Type) == EntityCategory.Equipment)
+			if (Entity.EntityTypeToCategory(_lot.Type) == EntityCategory.Shell)
 			{
 				if (_weaponCategoryPic != null)
 				{

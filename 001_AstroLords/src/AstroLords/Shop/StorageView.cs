@@ -176,9 +176,9 @@ namespace AstroLords.Shop
             bool currPlayer = (playerId == PlayerModel.CurrPlayer.Id);
 
             // Storage is shown as blocked only when no entity container was passed and the base is
-            // forced hidden, not accessible, or at or below YOUR_OWN access. A passed container
+            // forced hidden, not accessible, or at or below BUILDINGS access. A passed container
             // always skips this check.
-            if (_entities == null && (showCaptainNotOnBaseAnyway || !baseAccessible || baseModel.AccessLevel <= AccessLevel.YOUR_OWN))
+            if (_entities == null && (showCaptainNotOnBaseAnyway || !baseAccessible || baseModel.AccessLevel <= AstroLords.Domain.Missions.Result.ObtainedAccessLevel.BUILDINGS))
             {
                 ShowBaseNotAccessible(currPlayer);
 
@@ -1031,7 +1031,7 @@ namespace AstroLords.Shop
             }
             else
             {
-                types = Entity.ReturnAllEntityTypeByCategory(EntityCategory.Shell);
+                types = System.Linq.Enumerable.Cast<EntityType>(Entity.ReturnAllEntityTypeByCategory(EntityCategory.Shell));
             }
 
             List<ShopCountableLot> res = new List<ShopCountableLot>();

@@ -253,7 +253,7 @@ namespace AstroLords.Shop
         /// </summary>
         public override string GetLocalizedDescription()
         {
-            if (Entity.EntityTypeToCategory(Type) == EntityCategory.WEAPON)
+            if (Entity.EntityTypeToCategory(Type) == EntityCategory.Shell)
             {
                 return WeaponVisualizationConfig.GetWeaponDescription(Type, -1, -1, false, PlayerModel.CurrPlayer.Id, null);
             }
