@@ -36,7 +36,7 @@ namespace Assets.Scripts.Base
             return (UnityEngine.Object.Instantiate(Resources.Load(path)) as GameObject).transform;
         }
 
-        public static BaseAsteroid GetAsteroidPrefab(BasesConfig.BaseType type, bool isSmall = false)
+        public static BaseAsteroid GetAsteroidPrefab(BasesConfig.BaseType type, bool isSmall)
         {
             string path = "BaseAsteroids/";
             string assetBundleName = null;
