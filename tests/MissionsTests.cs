@@ -1,5 +1,3 @@
-// Waits for AstroLords/Domain/Missions (PirateMissionInfo and the classes it reads) to be in the build:
-// then it moves to tests/MissionsTests.cs.
 using Assets.Scripts.Utilities;
 using AstroLords.Domain.Missions;
 using Xunit;

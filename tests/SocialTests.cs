@@ -1,5 +1,3 @@
-// Waits for AstroLords/Services/DiplomacyService (and the player, mission and config models it reads)
-// to be in the build: then it moves to tests/SocialTests.cs.
 using AstroLords.Configs;
 using AstroLords.Domain;
 using AstroLords.Domain.Diplomacy;

@@ -1,5 +1,3 @@
-// Waits for Battle/TrajectoryMath (and AppGlobalVariables, BattleConfig and Weapon that it reads) to be in
-// the build: then it moves to tests/BattleTests.cs.
 using System;
 using Assets.Scripts.Utilities;
 using Battle.TrajectoryMath;
