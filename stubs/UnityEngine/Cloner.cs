@@ -44,6 +44,7 @@ namespace UnityEngine
             map[source.transform] = copy.transform;
             copy.tag = source.tag;
             copy.layer = source.layer;
+            copy.blankAsset = source.blankAsset;
             if (!source.activeSelf) copy.SetActive(false);
             var st = source.transform;
             var ct = copy.transform;

@@ -9,6 +9,8 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool inScene;
+        // Made from a blank asset (Placeholders.Blank) or cloned from one: it has whatever component is asked of it.
+        internal bool blankAsset;
         bool selfActive = true;
         int layerValue;
         string tagValue = "Untagged";
@@ -132,7 +134,7 @@ namespace UnityEngine
         {
             foreach (var c in components)
                 if (!c.isDestroyed && type.IsInstanceOfType(c)) return c;
-            return null;
+            return blankAsset ? Placeholders.AddBlankComponent(this, type) : null;
         }
 
         public Component GetComponent(string type)

@@ -1,6 +1,7 @@
 // Stands in for what the Unity engine's scene files and asset loading give: a plain stand-in, not the engine.
 // Blank gives a blank object of a type; Fill and AddFilled give a scene behaviour's unset serialized fields
 // what a scene file would: blank objects for engine-object references, empty strings, lists and arrays.
+// A blank prefab, and its copies, has whatever component the code asks of it (GetComponent adds a filled one).
 using System;
 using System.IO;
 using System.Reflection;
@@ -15,11 +16,11 @@ namespace UnityEngine
         {
             Object o;
             if (type == typeof(Object) || type == typeof(GameObject))
-                o = new GameObject(name, false);
+                o = new GameObject(name, false) { blankAsset = true };
             else if (typeof(Component).IsAssignableFrom(type))
             {
                 if (type.IsAbstract) return null;
-                var go = new GameObject(name, false);
+                var go = new GameObject(name, false) { blankAsset = true };
                 o = type == typeof(Transform) ? go.transform : go.AddComponent(type);
             }
             else if (type == typeof(TextAsset))
@@ -52,6 +53,14 @@ namespace UnityEngine
             var b = c as MonoBehaviour;
             if (b != null) PlayerLoop.Register(b);
             return c;
+        }
+
+        // A blank asset (or its copy) asked for a component it lacks gets a filled one, as if the missing
+        // prefab had held it.
+        internal static Component AddBlankComponent(GameObject go, Type type)
+        {
+            if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform)) return null;
+            return AddFilled(go, type);
         }
 
         // Fills the unset serialized fields of every behaviour in the object and its children.
