@@ -14,7 +14,7 @@ namespace BindingDynamicAssembly
 		{
 		}
 
-		public virtual List<global::AstroLords.Domain.Auction.LotInfo> lots
+		public override List<global::AstroLords.Domain.Auction.LotInfo> lots
 		{
 			get {
 				return base.lots;
@@ -26,7 +26,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "lots");
 			}
 		}
-		public virtual global::AstroLords.Domain.Auction.LotInfo lotInfo
+		public override global::AstroLords.Domain.Auction.LotInfo lotInfo
 		{
 			get {
 				return base.lotInfo;
@@ -36,7 +36,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "lotInfo");
 			}
 		}
-		public virtual global::AstroLords.Domain.Auction.LotBidInfo lotBidInfo
+		public override global::AstroLords.Domain.Auction.LotBidInfo lotBidInfo
 		{
 			get {
 				return base.lotBidInfo;

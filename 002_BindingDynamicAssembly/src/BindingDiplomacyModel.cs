@@ -14,7 +14,7 @@ namespace BindingDynamicAssembly
 		{
 		}
 
-		public virtual global::AstroLords.Domain.DiplomacyConfig config
+		public override global::AstroLords.Domain.DiplomacyConfig config
 		{
 			get {
 				return base.config;
@@ -24,7 +24,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "config");
 			}
 		}
-		public virtual MissionsStatistics statistics
+		public override MissionsStatistics statistics
 		{
 			get {
 				return base.statistics;
@@ -34,7 +34,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "statistics");
 			}
 		}
-		public virtual int spies
+		public override int spies
 		{
 			get {
 				return base.spies;
@@ -44,7 +44,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "spies");
 			}
 		}
-		public virtual List<global::AstroLords.Domain.Diplomacy.AgressionInfo> agressions
+		public override List<global::AstroLords.Domain.Diplomacy.AgressionInfo> agressions
 		{
 			get {
 				return base.agressions;
@@ -56,7 +56,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "agressions");
 			}
 		}
-		public virtual List<global::AstroLords.Domain.Diplomacy.WarInfo> wars
+		public override List<global::AstroLords.Domain.Diplomacy.WarInfo> wars
 		{
 			get {
 				return base.wars;
@@ -66,7 +66,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "wars");
 			}
 		}
-		public virtual List<global::AstroLords.Domain.Diplomacy.UnionInfo> unions
+		public override List<global::AstroLords.Domain.Diplomacy.UnionInfo> unions
 		{
 			get {
 				return base.unions;
@@ -76,7 +76,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "unions");
 			}
 		}
-		public virtual List<global::AstroLords.Domain.Diplomacy.UnionOfferInfo> unionOffers
+		public override List<global::AstroLords.Domain.Diplomacy.UnionOfferInfo> unionOffers
 		{
 			get {
 				return base.unionOffers;
@@ -86,7 +86,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "unionOffers");
 			}
 		}
-		public virtual List<global::AstroLords.Domain.Base.ExtendedBaseInfo> bases
+		public override List<global::AstroLords.Domain.Base.ExtendedBaseInfo> bases
 		{
 			get {
 				return base.bases;
@@ -96,7 +96,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "bases");
 			}
 		}
-		public virtual List<global::AstroLords.Domain.Diplomacy.WarInfo> conflicts
+		public override List<global::AstroLords.Domain.Diplomacy.WarInfo> conflicts
 		{
 			get {
 				return base.conflicts;
@@ -111,7 +111,7 @@ namespace BindingDynamicAssembly
 		/// update the others. Each refresh covers only the property that was set, so callers must
 		/// set every value they change.
 		/// </summary>
-		public virtual int warSlotsLimit
+		public override int warSlotsLimit
 		{
 			get {
 				return base.warSlotsLimit;
@@ -121,7 +121,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "warSlotsLimit");
 			}
 		}
-		public virtual int warSlotsLimitByScience
+		public override int warSlotsLimitByScience
 		{
 			get {
 				return base.warSlotsLimitByScience;
@@ -131,7 +131,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "warSlotsLimitByScience");
 			}
 		}
-		public virtual string warSlotsLimitBonus
+		public override string warSlotsLimitBonus
 		{
 			get {
 				return base.warSlotsLimitBonus;
@@ -141,7 +141,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "warSlotsLimitBonus");
 			}
 		}
-		public virtual int unionsAndPropositionsCount
+		public override int unionsAndPropositionsCount
 		{
 			get {
 				return base.unionsAndPropositionsCount;
@@ -151,7 +151,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "unionsAndPropositionsCount");
 			}
 		}
-		public virtual int unionNumLimit
+		public override int unionNumLimit
 		{
 			get {
 				return base.unionNumLimit;
@@ -161,7 +161,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "unionNumLimit");
 			}
 		}
-		public virtual int freeUnionSlots
+		public override int freeUnionSlots
 		{
 			get {
 				return base.freeUnionSlots;
@@ -171,7 +171,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "freeUnionSlots");
 			}
 		}
-		public virtual int raidSlotsLimit
+		public override int raidSlotsLimit
 		{
 			get {
 				return base.raidSlotsLimit;
@@ -181,7 +181,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "raidSlotsLimit");
 			}
 		}
-		public virtual int espionageSlotsLimit
+		public override int espionageSlotsLimit
 		{
 			get {
 				return base.espionageSlotsLimit;
@@ -195,7 +195,7 @@ namespace BindingDynamicAssembly
 		/// The notice name keeps the capital letter, so it must match the member name exactly or
 		/// bound elements will not find it.
 		/// </summary>
-		public virtual int WarsCount
+		public override int WarsCount
 		{
 			get {
 				return base.WarsCount;
@@ -205,7 +205,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "WarsCount");
 			}
 		}
-		public virtual int ConflictsCount
+		public override int ConflictsCount
 		{
 			get {
 				return base.ConflictsCount;

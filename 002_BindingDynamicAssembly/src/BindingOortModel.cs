@@ -14,7 +14,7 @@ namespace BindingDynamicAssembly
 		{
 		}
 
-		public virtual global::AstroLords.UI.FilterOortBasesFlags filterFlag
+		public override global::AstroLords.UI.FilterOortBasesFlags filterFlag
 		{
 			get {
 				return base.filterFlag;
@@ -24,7 +24,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "filterFlag");
 			}
 		}
-		public virtual List<global::AstroLords.Domain.Diplomacy.DiplomacyBaseInfo> allBasesWithMySpies
+		public override List<global::AstroLords.Domain.Diplomacy.DiplomacyBaseInfo> allBasesWithMySpies
 		{
 			get {
 				return base.allBasesWithMySpies;
@@ -36,7 +36,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "allBasesWithMySpies");
 			}
 		}
-		public virtual global::AstroLords.Domain.OortCloud.RadarInfo currentRadar
+		public override global::AstroLords.Domain.OortCloud.RadarInfo currentRadar
 		{
 			get {
 				return base.currentRadar;
@@ -50,7 +50,7 @@ namespace BindingDynamicAssembly
 		/// The selected sector and current base are reported separately; changing the radar does
 		/// not reset either one.
 		/// </summary>
-		public virtual global::AstroLords.Domain.OortCloud.RadarSectorInfo selectedSector
+		public override global::AstroLords.Domain.OortCloud.RadarSectorInfo selectedSector
 		{
 			get {
 				return base.selectedSector;
@@ -60,7 +60,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "selectedSector");
 			}
 		}
-		public virtual global::AstroLords.Domain.Diplomacy.DiplomacyBaseInfo currentBase
+		public override global::AstroLords.Domain.Diplomacy.DiplomacyBaseInfo currentBase
 		{
 			get {
 				return base.currentBase;

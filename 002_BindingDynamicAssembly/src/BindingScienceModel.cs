@@ -14,7 +14,7 @@ namespace BindingDynamicAssembly
 		{
 		}
 
-		public virtual global::AstroLords.Domain.ScienceStorageInfo scienceStore
+		public override global::AstroLords.Domain.ScienceStorageInfo scienceStore
 		{
 			get {
 				return base.scienceStore;
@@ -34,7 +34,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "scienceStore");
 			}
 		}
-		public virtual float allSciencesPointValue
+		public override float allSciencesPointValue
 		{
 			get {
 				return base.allSciencesPointValue;
@@ -44,7 +44,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "allSciencesPointValue");
 			}
 		}
-		public virtual List<global::AstroLords.Domain.Account.SortedBuffsContainer> findedBuffs
+		public override List<global::AstroLords.Domain.Account.SortedBuffsContainer> findedBuffs
 		{
 			get {
 				return base.findedBuffs;
@@ -54,7 +54,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "findedBuffs");
 			}
 		}
-		public virtual bool isAccelerateScience
+		public override bool isAccelerateScience
 		{
 			get {
 				return base.isAccelerateScience;
@@ -64,7 +64,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "isAccelerateScience");
 			}
 		}
-		public virtual int acceleratedScienceValue
+		public override int acceleratedScienceValue
 		{
 			get {
 				return base.acceleratedScienceValue;
@@ -74,7 +74,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "acceleratedScienceValue");
 			}
 		}
-		public virtual bool isPremuim
+		public override bool isPremuim
 		{
 			get {
 				return base.isPremuim;

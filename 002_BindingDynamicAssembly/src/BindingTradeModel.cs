@@ -14,7 +14,7 @@ namespace BindingDynamicAssembly
 		{
 		}
 
-		public virtual global::AstroLords.Domain.OortCloud.MarketData CurrentMarket
+		public override global::AstroLords.Domain.OortCloud.MarketData CurrentMarket
 		{
 			get {
 				return base.CurrentMarket;
@@ -24,7 +24,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "CurrentMarket");
 			}
 		}
-		public virtual List<global::AstroLords.Domain.Base.ExtendedBaseInfo> PlayerBases
+		public override List<global::AstroLords.Domain.Base.ExtendedBaseInfo> PlayerBases
 		{
 			get {
 				return base.PlayerBases;
@@ -38,7 +38,7 @@ namespace BindingDynamicAssembly
 		/// Setting the base sends no notice for currentBaseSpriteName, so callers must update that
 		/// separately.
 		/// </summary>
-		public virtual global::AstroLords.Domain.Base.ExtendedBaseInfo CurrentBase
+		public override global::AstroLords.Domain.Base.ExtendedBaseInfo CurrentBase
 		{
 			get {
 				return base.CurrentBase;
@@ -52,7 +52,7 @@ namespace BindingDynamicAssembly
 		/// The lot and slot limits and counts are independent values. Setting one does not
 		/// recalculate the others or check them against each other.
 		/// </summary>
-		public virtual int InitialLotsLimit
+		public override int InitialLotsLimit
 		{
 			get {
 				return base.InitialLotsLimit;
@@ -62,7 +62,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "InitialLotsLimit");
 			}
 		}
-		public virtual int AvailiableExtraLots
+		public override int AvailiableExtraLots
 		{
 			get {
 				return base.AvailiableExtraLots;
@@ -72,7 +72,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "AvailiableExtraLots");
 			}
 		}
-		public virtual int AutoSlotsLimit
+		public override int AutoSlotsLimit
 		{
 			get {
 				return base.AutoSlotsLimit;
@@ -82,7 +82,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "AutoSlotsLimit");
 			}
 		}
-		public virtual int AutoSlotsCount
+		public override int AutoSlotsCount
 		{
 			get {
 				return base.AutoSlotsCount;
@@ -92,7 +92,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "AutoSlotsCount");
 			}
 		}
-		public virtual int SellingSlotsCount
+		public override int SellingSlotsCount
 		{
 			get {
 				return base.SellingSlotsCount;
@@ -102,7 +102,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "SellingSlotsCount");
 			}
 		}
-		public virtual int LocalMarketLotsCount
+		public override int LocalMarketLotsCount
 		{
 			get {
 				return base.LocalMarketLotsCount;
@@ -112,7 +112,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "LocalMarketLotsCount");
 			}
 		}
-		public virtual int GlobalMarketLotsCount
+		public override int GlobalMarketLotsCount
 		{
 			get {
 				return base.GlobalMarketLotsCount;
@@ -122,7 +122,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "GlobalMarketLotsCount");
 			}
 		}
-		public virtual global::AstroLords.Domain.MarketConfig Config
+		public override global::AstroLords.Domain.MarketConfig Config
 		{
 			get {
 				return base.Config;
@@ -135,7 +135,7 @@ namespace BindingDynamicAssembly
 		/// <summary>
 		/// Only replacing the list triggers a refresh; changes made inside it do not.
 		/// </summary>
-		public virtual List<global::AstroLords.UI.Oort.TradeProductInfo> CurrentProducts
+		public override List<global::AstroLords.UI.Oort.TradeProductInfo> CurrentProducts
 		{
 			get {
 				return base.CurrentProducts;
@@ -149,7 +149,7 @@ namespace BindingDynamicAssembly
 		/// The resource's sprite and localized name are separate properties. They have to be set
 		/// and reported on their own.
 		/// </summary>
-		public virtual EntityType selectedResource
+		public override EntityType selectedResource
 		{
 			get {
 				return base.selectedResource;
@@ -159,7 +159,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "selectedResource");
 			}
 		}
-		public virtual string selectedResourceSpriteName
+		public override string selectedResourceSpriteName
 		{
 			get {
 				return base.selectedResourceSpriteName;
@@ -169,7 +169,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "selectedResourceSpriteName");
 			}
 		}
-		public virtual string selectedResourceLocalizedName
+		public override string selectedResourceLocalizedName
 		{
 			get {
 				return base.selectedResourceLocalizedName;
@@ -179,7 +179,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "selectedResourceLocalizedName");
 			}
 		}
-		public virtual string currentBaseSpriteName
+		public override string currentBaseSpriteName
 		{
 			get {
 				return base.currentBaseSpriteName;
@@ -189,7 +189,7 @@ namespace BindingDynamicAssembly
 				Binding.dataModelChanged (this, "currentBaseSpriteName");
 			}
 		}
-		public virtual bool IsAllProductFilterEnabled
+		public override bool IsAllProductFilterEnabled
 		{
 			get {
 				return base.IsAllProductFilterEnabled;

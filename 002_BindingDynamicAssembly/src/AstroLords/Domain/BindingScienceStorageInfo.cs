@@ -32,7 +32,7 @@ namespace BindingDynamicAssembly.AstroLords.Domain
 		{
 			return propertyName;
 		}
-		public virtual global::AstroLords.Domain.ScienceInfo studiedScience
+		public override global::AstroLords.Domain.ScienceInfo studiedScience
 		{
 			get {
 				return base.studiedScience;

@@ -58,7 +58,7 @@ namespace BindingDynamicAssembly.AstroLords.Domain
 		/// The setter reports under "getLevel" together with the owner's property name, so bound
 		/// elements on the owner refresh.
 		/// </summary>
-		public virtual int getLevel
+		public override int getLevel
 		{
 			get {
 				return base.getLevel;

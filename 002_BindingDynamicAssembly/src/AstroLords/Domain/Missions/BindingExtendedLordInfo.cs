@@ -35,7 +35,7 @@ namespace BindingDynamicAssembly.AstroLords.Domain.Missions
 		/// <summary>
 		/// The base value is stored before the notice is sent, so listeners read the new level.
 		/// </summary>
-		public virtual int getLevel
+		public override int getLevel
 		{
 			get {
 				return base.getLevel;

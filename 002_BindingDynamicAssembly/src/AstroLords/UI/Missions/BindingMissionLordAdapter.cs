@@ -32,7 +32,7 @@ namespace BindingDynamicAssembly.AstroLords.UI.Missions
 		{
 			return propertyName;
 		}
-		public virtual int getLevel
+		public override int getLevel
 		{
 			get {
 				return base.getLevel;

@@ -26,7 +26,7 @@ namespace BindingDynamicAssembly.AstroLords.Domain.Missions.Result
 		{
 			return propertyName;
 		}
-		public virtual int getLevel
+		public override int getLevel
 		{
 			get {
 				return base.getLevel;
