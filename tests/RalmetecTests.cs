@@ -9,62 +9,80 @@ using Xunit;
 
 public class RalmetecTests
 {
-	// A plain portal stand-in on 127.0.0.1: the run reaches it as the HTTP proxy, so the portal address in
-	// the plug-in stays as written. It answers with a login and a password hash made from the token and uuid.
 	[Fact]
 	public void ManagerSignsInThroughThePortalStandIn()
 	{
-		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		string requested = null;
-		Thread portal = new Thread(() =>
-		{
-			using (TcpClient client = listener.AcceptTcpClient())
-			using (NetworkStream stream = client.GetStream())
-			{
-				StreamReader reader = new StreamReader(stream);
-				requested = reader.ReadLine().Split(' ')[1];
-				while (reader.ReadLine() != string.Empty) { }
-				Uri uri = new Uri(requested);
-				string token = Query(uri, "cToken"), uuid = Query(uri, "cUuid");
-				string hash = BitConverter.ToString(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(token + uuid))).Replace("-", "").ToLower();
-				string body = "<xml><iResultado>0</iResultado><cDescripcion>OK</cDescripcion><iIDUsuario>7</iIDUsuario>"
-					+ "<cLoginJuego>player_" + token + "</cLoginJuego><cMD5Password>" + hash + "</cMD5Password></xml>";
-				byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/xml\r\nContent-Length: "
-					+ Encoding.UTF8.GetByteCount(body) + "\r\nConnection: close\r\n\r\n");
-				stream.Write(head, 0, head.Length);
-				byte[] data = Encoding.UTF8.GetBytes(body);
-				stream.Write(data, 0, data.Length);
-			}
-		});
-		portal.Start();
-		IWebProxy saved = WebRequest.DefaultWebProxy;
-		WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
-		try
+		using (PortalStandIn portal = new PortalStandIn())
 		{
 			RALMETECManager manager = RALMETECManager.Instance;
 			manager.GameID = "12";
 			manager.Token = "tok42";
 			Assert.Equal(string.Empty, manager.Login());
-			portal.Join(5000);
 			Assert.Equal("player_tok42", manager.GameLogin);
-			string uuid = Query(new Uri(requested), "cUuid");
-			Assert.False(string.IsNullOrEmpty(uuid));
-			Assert.Equal(BitConverter.ToString(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes("tok42" + uuid))).Replace("-", "").ToLower(), manager.PassMd5);
-			Assert.Equal("12", Query(new Uri(requested), "iIDJuego"));
-		}
-		finally
-		{
-			WebRequest.DefaultWebProxy = saved;
-			listener.Stop();
+			Assert.False(string.IsNullOrEmpty(portal.Uuid));
+			Assert.Equal(PortalStandIn.Hash("tok42" + portal.Uuid), manager.PassMd5);
+			Assert.Equal("12", PortalStandIn.Query(portal.Requested, "iIDJuego"));
 		}
 	}
 
-	private static string Query(Uri uri, string name)
+	// A plain portal stand-in on 127.0.0.1: the run reaches it as the HTTP proxy, so the portal address in
+	// the plug-in stays as written. It answers one request with a login and a password hash made from the
+	// token and uuid.
+	sealed class PortalStandIn : IDisposable
 	{
-		foreach (string pair in uri.Query.TrimStart('?').Split('&'))
-			if (pair.StartsWith(name + "="))
-				return pair.Substring(name.Length + 1);
-		return null;
+		readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
+		readonly IWebProxy _savedProxy = WebRequest.DefaultWebProxy;
+		public Uri Requested;
+
+		public PortalStandIn()
+		{
+			_listener.Start();
+			new Thread(Serve) { IsBackground = true }.Start();
+			WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)_listener.LocalEndpoint).Port);
+		}
+
+		public string Uuid
+		{
+			get { return Query(Requested, "cUuid"); }
+		}
+
+		void Serve()
+		{
+			using (TcpClient client = _listener.AcceptTcpClient())
+			using (NetworkStream stream = client.GetStream())
+			{
+				StreamReader reader = new StreamReader(stream);
+				Uri uri = new Uri(reader.ReadLine().Split(' ')[1]);
+				while (reader.ReadLine() != string.Empty) { }
+				string token = Query(uri, "cToken");
+				string body = "<xml><iResultado>0</iResultado><cDescripcion>OK</cDescripcion><iIDUsuario>7</iIDUsuario>"
+					+ "<cLoginJuego>player_" + token + "</cLoginJuego><cMD5Password>" + Hash(token + Query(uri, "cUuid")) + "</cMD5Password></xml>";
+				byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/xml\r\nContent-Length: "
+					+ Encoding.UTF8.GetByteCount(body) + "\r\nConnection: close\r\n\r\n");
+				Requested = uri;
+				stream.Write(head, 0, head.Length);
+				byte[] data = Encoding.UTF8.GetBytes(body);
+				stream.Write(data, 0, data.Length);
+			}
+		}
+
+		public void Dispose()
+		{
+			WebRequest.DefaultWebProxy = _savedProxy;
+			_listener.Stop();
+		}
+
+		public static string Hash(string text)
+		{
+			return BitConverter.ToString(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(text))).Replace("-", "").ToLower();
+		}
+
+		public static string Query(Uri uri, string name)
+		{
+			foreach (string pair in uri.Query.TrimStart('?').Split('&'))
+				if (pair.StartsWith(name + "="))
+					return pair.Substring(name.Length + 1);
+			return null;
+		}
 	}
 }
