@@ -1,5 +1,3 @@
-// Waits for the whole of 001 to be in the build (ScienceModel, ScienceStorageInfo): then it moves to
-// tests/BindingTests.cs.
 using System;
 using System.Collections.Generic;
 using AstroLords.Domain;
