@@ -1,5 +1,3 @@
-// Waits for the whole of 001 to be in the build (MonoBehaviourInstance, NetworkClient and
-// NetworkCommandsProcessor reach every part of the client): then it moves to tests/NetworkTests.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;

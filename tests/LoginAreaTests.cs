@@ -1,4 +1,3 @@
-// Waits for the whole of 001 (ConfigMaster, LoginController): then it moves to tests/LoginAreaTests.cs.
 using System.Collections.Generic;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Utilities;

@@ -1,4 +1,3 @@
-// Waits for the whole of 001 (PlayerModel, BuffsController): then it moves to tests/BaseTests.cs.
 using AstroLords.Buffs;
 using AstroLords.Player;
 using Astrolords.Datatypes;

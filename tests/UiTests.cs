@@ -1,4 +1,3 @@
-// Waits for the whole of 001 and 002 (TradeModel, BindingTradeModel): then it moves to tests/UiTests.cs.
 using System.Reflection;
 using UnityEngine;
 using Xunit;
