@@ -1,0 +1,57 @@
+using AstroLords.Domain;
+using Assets.Scripts.Utilities;
+using Xunit;
+
+namespace AstroLords.Tests
+{
+    // The research tree config fills the shared ConfigController.
+    [Collection("PlayerLoop")]
+    public class ScienceTests
+    {
+        // lasers (ATTACK) has three levels; mining (CONSTRUCTION) needs lasers at level 2.
+        static ScienceStorageInfo Load(string serverData)
+        {
+            new ScienceConfig(CommandDataConverter.FromJsonStringToCommandData("{\"maxQueueSize\":3,\"categories\":{" +
+                "\"ATTACK\":{\"category\":\"ATTACK\",\"items\":[{\"name\":\"lasers\",\"levels\":{\"1\":{\"researchPoints\":100}," +
+                "\"2\":{\"researchPoints\":200,\"deuterium\":5},\"3\":{\"researchPoints\":300}}}]}," +
+                "\"PROTECTION\":{\"category\":\"PROTECTION\",\"items\":[]},\"LEADERSHIP\":{\"category\":\"LEADERSHIP\",\"items\":[]}," +
+                "\"CONSTRUCTION\":{\"category\":\"CONSTRUCTION\",\"items\":[{\"name\":\"mining\",\"levels\":{\"1\":{\"researchPoints\":50," +
+                "\"requirements\":[{\"category\":\"ATTACK\",\"name\":\"lasers\",\"level\":2}]}}}]}}}", "sciences config"));
+            // As ScienceService loads the storage the server sends.
+            ScienceStorageInfo storage = Binding.init<ScienceStorageInfo>();
+            storage.ApplyCommandData(CommandDataConverter.FromJsonStringToCommandData(serverData, "sciences"));
+            return storage;
+        }
+
+        [Fact]
+        public void StudyInProgressIsHeldBelowItsTargetAndTheQueueContinuesUpToTheLastLevel()
+        {
+            ScienceStorageInfo storage = Load("{\"sciences\":[{\"category\":0,\"name\":\"lasers\",\"level\":2,\"state\":4}]," +
+                "\"researchingScienceItem\":{\"category\":0,\"name\":\"lasers\",\"level\":2}," +
+                "\"queue\":[{\"category\":0,\"name\":\"lasers\"},{\"category\":0,\"name\":\"lasers\"}]}");
+
+            Assert.Equal("ATTACK_lasers", storage.studiedScience.key);
+            Assert.Equal(2, storage.studiedScience.nextLevel);
+            // The first queued step follows the study in progress; the one past level 3 is dropped.
+            Assert.Equal(3, Assert.Single(storage.studiedQueue).level);
+            Assert.False(storage.scienceByName("CONSTRUCTION_mining").IsAvailable);
+
+            storage.learnNextScience();
+            Assert.Equal(ScienceState.PROGRESSING, storage.studiedScience.state);
+            Assert.Empty(storage.studiedQueue);
+            storage.learnNextScience();
+            Assert.Null(storage.studiedScience);
+        }
+
+        [Fact]
+        public void ALinkedTopicOpensOnlyOnceItsRequirementIsActivated()
+        {
+            // state 2: COMPLETED, waiting for activation (level 2 costs deuterium); 3: ACTIVATED.
+            Assert.False(Load("{\"sciences\":[{\"category\":0,\"name\":\"lasers\",\"level\":2,\"state\":2}],\"queue\":[]}")
+                .scienceByName("CONSTRUCTION_mining").IsAvailable);
+            ScienceStorageInfo storage = Load("{\"sciences\":[{\"category\":0,\"name\":\"lasers\",\"level\":2,\"state\":3}],\"queue\":[]}");
+            Assert.True(storage.scienceByName("CONSTRUCTION_mining").IsAvailable);
+            Assert.True(storage.IsScienceStudied("lasers", 2));
+        }
+    }
+}
