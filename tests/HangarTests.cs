@@ -1,0 +1,75 @@
+using AstroLords.Buffs;
+using AstroLords.Domain;
+using AstroLords.Generals;
+using AstroLords.Player;
+using Assets.Scripts.AstroLords.Config;
+using Assets.Scripts.Utilities;
+using Astrolords.Datatypes;
+using Battle.Weapons;
+using UnityEngine;
+using Xunit;
+
+namespace AstroLords.Tests
+{
+    [Collection("PlayerLoop")]
+    public class HangarTests
+    {
+        static CommandData Json(string json)
+        {
+            return CommandDataConverter.FromJsonStringToCommandData(json, "test");
+        }
+
+        // A warrior of level 2 (100 exp) on base 5, as the server sends a captain.
+        static LordInfo Captain(long id, float microchips)
+        {
+            PlayerLoop.Reset();
+            AstroLordsLocalization.ClearLocalization();
+            PopUpController.CreateInstance();
+            Buff.Init();
+            ShellConfig.Init();
+            new UserConfig(Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":3}"));
+            new ShipsConfig(Json("{\"shipConfigs\":{\"SCOUT\":{\"health\":100,\"weaponLimit\":20}}}"));
+            new ConfigLord(Json("{\"nameMaxLength\":20,\"levelsConfig\":{\"1\":{\"requirements\":{\"experience\":0}}," +
+                "\"2\":{\"requirements\":{\"experience\":100}},\"3\":{\"requirements\":{\"experience\":200}}}}"));
+            new ConfigLordExperience(Json("{\"timedExperiences\":[],\"experiences\":{\"TRAINING\":{\"base\":10,\"multiplier\":20,\"factor\":1}}," +
+                "\"training\":{\"interval\":1000,\"pricePerInterval\":{\"DEUTERIUM\":4},\"intervalsMaxCount\":10}}"));
+            if (PlayerModel.CurrPlayer == null)
+                PlayerModel.AddPlayer("pilot", false, true);
+            var lord = new LordInfo(Json("{\"lordId\":" + id + ",\"exp\":100,\"type\":\"WARRIOR\",\"level\":2,\"name\":\"Rex\"," +
+                "\"freeSkillPoints\":0,\"skills\":{\"LEADERSHIP\":{\"data\":[]},\"PILOT\":{\"data\":[]},\"WEAPON\":{\"data\":[]}}," +
+                "\"microchips\":" + microchips + ",\"officers\":{\"capacity\":1,\"data\":[]}," +
+                "\"artifacts\":{\"capacity\":1,\"data\":[]},\"improves\":{\"capacity\":1,\"data\":[]},\"position\":{\"type\":1,\"baseId\":5}," +
+                "\"ship\":{\"shipType\":" + (int)ShipType.SCOUT + ",\"minibotCurrent\":60,\"weapons\":[" +
+                "{\"slotIndex\":0,\"type\":" + (int)EntityType.Bazooka + ",\"quantity\":7},{\"slotIndex\":1,\"type\":" + (int)EntityType.Missile + ",\"quantity\":-1}]}}"), PlayerModel.CurrPlayer.Id);
+            PlayerModel.CurrPlayer.AddGeneral(lord);
+            return lord;
+        }
+
+        [Fact]
+        public void FinishedTrainingGivesTheCaptainItsExperienceAndLevel()
+        {
+            LordInfo lord = Captain(71, 0);
+            Assert.Equal(ShipHealthState.Damaged, lord.ship.healthState);
+            // The unlimited slot (-1) adds no shells to the count.
+            Assert.Equal(7, lord.ship.getCurrentWeaponsCount);
+
+            // Three intervals of 1000 ms that ended on the server's clock.
+            lord.StartTraining(3, AppGlobalVariables.ServerTick - 5000);
+            Assert.False(lord.ConsumesMicrochips);
+            GeneralTrainingController.Instance.Update();
+
+            // 1 * (10 + level 2 * 20) * 3 intervals = 150 exp: 250 in all reaches level 3.
+            Assert.Null(lord.Training);
+            Assert.Equal(250, lord.exp);
+            Assert.Equal(3, lord.level);
+        }
+
+        [Fact]
+        public void HungryCaptainIsNotSentToTraining()
+        {
+            bool? started = null;
+            GeneralTrainingController.Instance.SendHangarTraining(Captain(72, 1), 2, ok => started = ok);
+            Assert.False(started);
+        }
+    }
+}
