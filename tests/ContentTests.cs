@@ -17,20 +17,19 @@ namespace AstroLords.Tests
         public void BaseStarterContentComesFromTheBundleServerInTheResourceQuality()
         {
             PlayerLoop.Reset();
-            string quality = QualityResourcesController.GetCurrResourceQuality();
-            // Buildings is offered only quality-independent; music and sound are not in the starter set.
-            var bundles = new Dictionary<string, int> { { "base", 1 }, { "BuildingsQualityIndependent", 2 }, { "MusicBase" + quality, 3 } };
-            foreach (string name in new[] { "AsteroidsBase", "AsteroidsOther", "StarbasesBase", "StarbaseWeaponsSmall", "StarbaseWeaponsCommon" })
-                bundles.Add(name + quality, 4);
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            string url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
-            listener.Stop();
+            string q = QualityResourcesController.GetCurrResourceQuality();
+            // Buildings is offered only quality-independent; music is not in the starter set.
+            string held = "base,BuildingsQualityIndependent,MusicBase" + q + ",AsteroidsBase" + q + ",AsteroidsOther" + q +
+                ",StarbasesBase" + q + ",StarbaseWeaponsSmall" + q + ",StarbaseWeaponsCommon" + q;
             var requested = new List<string>();
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
             var server = new HttpListener();
             server.Prefixes.Add(url);
             server.Start();
-            new Thread(() => Serve(server, bundles, requested)) { IsBackground = true }.Start();
+            new Thread(() => Serve(server, held, requested)) { IsBackground = true }.Start();
             try
             {
                 // A desktop player: its atlases are managed, and loaded with the starter content.
@@ -40,7 +39,7 @@ namespace AstroLords.Tests
                 new GameObject("main").AddComponent<MonoBehaviourInstance>();
                 new GameObject("DLC").AddComponent<DLC>().Init();
                 AtlasManager.PreloadAtlases();
-                RunFramesUntil(() => Count(requested, "checksums.txt") == 2);
+                RunFramesUntil(() => Count(requested, "checksums") == 2);
                 DateTime answered = DateTime.UtcNow.AddSeconds(0.5);
                 RunFramesUntil(() => DateTime.UtcNow > answered);
                 Assert.False(LoadingSceneController.IsBaseStarterAvailable);
@@ -50,8 +49,8 @@ namespace AstroLords.Tests
                 RunFramesUntil(() => done);
 
                 Assert.True(LoadingSceneController.IsBaseStarterAvailable);
-                Assert.Equal(1, Count(requested, "BuildingsQualityIndependent.txt"));
-                Assert.Equal(0, Count(requested, "MusicBase" + quality + ".txt"));
+                Assert.Equal(1, Count(requested, "BuildingsQualityIndependent"));
+                Assert.Equal(0, Count(requested, "MusicBase" + q));
                 Assert.NotNull(DLC.Load("Buildings/Mine", "Buildings"));
             }
             finally
@@ -68,47 +67,36 @@ namespace AstroLords.Tests
             after();
         }
 
-        static int Count(List<string> requested, string path)
+        static int Count(List<string> requested, string name)
         {
-            lock (requested) return requested.FindAll(p => p == path).Count;
+            lock (requested) return requested.FindAll(p => p == name).Count;
         }
 
         static void RunFramesUntil(Func<bool> condition)
         {
             DateTime deadline = DateTime.UtcNow.AddSeconds(20);
-            while (!condition())
+            for (; !condition(); Thread.Sleep(10))
             {
                 Assert.True(DateTime.UtcNow < deadline, "timed out");
                 PlayerLoop.RunFrame();
-                Thread.Sleep(10);
             }
         }
 
-        // The bundle server: the checksums of what it holds, and any bundle it holds.
-        static void Serve(HttpListener server, Dictionary<string, int> bundles, List<string> requested)
+        // The bundle server: "<name>.txt" for each bundle it holds, and their checksums.
+        static void Serve(HttpListener server, string held, List<string> requested)
         {
-            try
+            var names = new List<string>(held.Split(','));
+            while (server.IsListening)
             {
-                while (true)
-                {
-                    HttpListenerContext context = server.GetContext();
-                    string path = context.Request.Url.AbsolutePath.TrimStart('/');
-                    lock (requested) requested.Add(path);
-                    string name = path.Replace(".txt", "");
-                    byte[] body = null;
-                    if (path == "checksums.txt")
-                        body = Encoding.UTF8.GetBytes("{" + string.Join(",", new List<string>(bundles.Keys).ConvertAll(k => "\"" + k + "\":" + bundles[k])) + "}");
-                    else if (bundles.ContainsKey(name))
-                        body = Encoding.UTF8.GetBytes("bundle " + name);
-                    context.Response.StatusCode = body == null ? 404 : 200;
-                    if (body != null)
-                        context.Response.OutputStream.Write(body, 0, body.Length);
-                    context.Response.Close();
-                }
-            }
-            catch (Exception)
-            {
-                // The listener was closed.
+                HttpListenerContext context;
+                try { context = server.GetContext(); } catch (Exception) { return; }
+                string name = context.Request.Url.AbsolutePath.Trim('/').Replace(".txt", "");
+                lock (requested) requested.Add(name);
+                string body = name == "checksums" ? "{\"" + string.Join("\":1,\"", names.ToArray()) + "\":1}" : names.Contains(name) ? name : null;
+                context.Response.StatusCode = body == null ? 404 : 200;
+                byte[] bytes = Encoding.UTF8.GetBytes(body ?? "");
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
             }
         }
     }
