@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+using Arena;
+using Assets.Scripts.AstroLords.Net;
+using Assets.Scripts.Utilities;
+using Astrolords.Datatypes;
+using UnityEngine;
+using Xunit;
+
+namespace AstroLords.Tests
+{
+    [Collection("PlayerLoop")]
+    public class ArenaTests
+    {
+        static CommandData Json(string json)
+        {
+            return CommandDataConverter.FromJsonStringToCommandData(json, "arena");
+        }
+
+        static void Push(ServerCommand command, string json)
+        {
+            CommandData data = Json(json);
+            data.SetCommand(command);
+            NetworkCommandsProcessor.Instance.ProcessServerCommand(data, null);
+        }
+
+        [Fact]
+        public void InvitesPushedByTheServerReachTheLobbyListOnePerOwner()
+        {
+            PlayerLoop.Reset();
+            ArenaController.OnLogin();
+            try
+            {
+                Push(ServerCommand.BattleInviteNotification, "{\"battleId\":\"b1\",\"owner\":\"boss\",\"type\":3}");
+                Push(ServerCommand.TeamInviteNotification, "{\"battleTeamId\":\"t1\",\"owner\":\"mate\",\"type\":1}");
+                Push(ServerCommand.BattleInviteNotification, "{\"battleId\":\"b2\",\"owner\":\"Boss\",\"type\":3}");
+
+                // The newer invitation of the same owner takes the place of the older one, at the end.
+                Assert.Equal(2, ArenaModel.InvitationsCount);
+                Assert.Null(ArenaModel.GetInvitation("b1"));
+                PresetBattleModel battle = ArenaModel.GetInvitation(1);
+                Assert.Equal("b2", battle.ExistingId);
+                Assert.Equal(PresetBattleModel.LobbyTypeEnum.Battle, battle.LobbyType);
+                Assert.False(battle.IsAutoJoin);
+                PresetBattleModel team = ArenaModel.GetInvitation("t1");
+                Assert.Equal(PresetBattleModel.LobbyTypeEnum.Team, team.LobbyType);
+                Assert.True(team.IsAutoJoin);
+            }
+            finally
+            {
+                ArenaController.OnLogout();
+            }
+        }
+
+        [Fact]
+        public void TeamsToStartAreMadeOfWholeLobbies()
+        {
+            var players = new List<BattleLobbyPlayerModel>();
+            foreach (string lobby in new[] { "L1", "L1", "L2" })
+                players.Add(new BattleLobbyPlayerModel(Json(
+                    "{\"username\":\"p" + players.Count + "\",\"ready\":true,\"lobbyId\":\"" + lobby + "\"}")));
+
+            // L1 (2) against L2 (1): a lobby is never split to fill the second team.
+            Assert.False(ArenaController.EnoughPlayersToStartImmediately(2, 2, players));
+            Assert.True(ArenaController.EnoughPlayersToStartImmediately(1, 3, players));
+
+            players.Add(new BattleLobbyPlayerModel(Json("{\"username\":\"p3\",\"ready\":true,\"lobbyId\":\"L3\"}")));
+            Assert.True(ArenaController.EnoughPlayersToStartImmediately(2, 2, players));
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using System.Linq;
+using AstroLords.Buffs;
+using AstroLords.Clans;
+using AstroLords.Player;
+using Assets.Scripts.Utilities;
+using Astrolords.Datatypes;
+using UnityEngine;
+using Xunit;
+
+namespace AstroLords.Tests
+{
+    [Collection("PlayerLoop")]
+    public class ClanTests
+    {
+        static CommandData Json(string json)
+        {
+            return CommandDataConverter.FromJsonStringToCommandData(json, "clan");
+        }
+
+        // The server's clan snapshot: the current player (sent in lower case) leads VEGA.
+        static ClanModel LogIn()
+        {
+            Buff.Init();
+            new UserConfig(Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
+            if (PlayerModel.CurrPlayer == null)
+                PlayerModel.AddPlayer("pilot", false, true);
+            PlayerShortInfoManager.OnLogin();
+            new ClanConfig(Json("{\"maxMembers\":5,\"maxInvites\":2,\"clanLeaderRole\":\"LEADER\",\"defaultClanRole\":\"MEMBER\"}"));
+            ClanController.OnLogin(Json("{\"clanInvites\":[\"ORION\"],\"clan\":{\"name\":\"VEGA\",\"clanInvites\":[\"ROOKIE\"]," +
+                "\"clanMembers\":[{\"clanMemberName\":\"" + PlayerModel.CurrPlayerName.ToLower() + "\",\"clanMemberRole\":\"LEADER\"}," +
+                "{\"clanMemberName\":\"wing\",\"clanMemberRole\":\"MEMBER\"}],\"clanSkills\":[{\"name\":\"CAPACITY\",\"level\":2}]}}"));
+            return ClansModel.Instance.CurrClan;
+        }
+
+        [Fact]
+        public void ClanSnapshotFromTheServerMakesThePlayerItsMember()
+        {
+            ClanModel clan = LogIn();
+
+            Assert.Equal("VEGA", PlayerModel.CurrPlayer.ClanName);
+            Assert.Equal("VEGA", clan.Name);
+            Assert.Equal(PlayerModel.CurrPlayerName, clan.LeaderName);
+            Assert.Equal("MEMBER", clan.GetMember("WING").Role);
+            Assert.Equal(2, clan.GetSkillLevel("CAPACITY"));
+            Assert.Equal(0, clan.GetSkillLevel("ARMOR"));
+            Assert.Equal(new[] { "ORION" }, ClansModel.Instance.InvitesIncoming.ToArray());
+            Assert.Equal(new[] { "ROOKIE" }, ClansModel.Instance.InvitesOutcoming.ToArray());
+        }
+
+        [Fact]
+        public void PushedAcceptsAndLeavesChangeTheMembersAndAFullInviteListRefusesAnotherInvite()
+        {
+            ClanModel clan = LogIn();
+
+            ClanController.OnInviteAccepted(Json("{\"username\":\"ROOKIE\"}"));
+            ClanController.OnMemberLeft(Json("{\"clanMemberName\":\"wing\"}"));
+
+            Assert.Equal("MEMBER", clan.GetMember("ROOKIE").Role);
+            Assert.Null(clan.GetMember("WING"));
+            Assert.Empty(ClansModel.Instance.InvitesOutcoming);
+
+            ClansModel.Instance.AddOutcomingInvite("ACE");
+            ClansModel.Instance.AddOutcomingInvite("BOLT");
+            PlayerLoop.Reset();
+            PopUpController.CreateInstance();
+            AstroLordsLocalization.updateLanguage();
+            bool? sent = null;
+            ClanController.SendInvite("COMET", ok => sent = ok);
+            Assert.False(sent);
+        }
+    }
+}

@@ -1,0 +1,82 @@
+using AstroLords.Base;
+using AstroLords.OortCloud;
+using AstroLords.Player;
+using AstroLords.Services;
+using Assets.Scripts.Utilities;
+using Astrolords.Datatypes;
+using UnityEngine;
+using Xunit;
+
+namespace AstroLords.Tests
+{
+    [Collection("PlayerLoop")]
+    public class OortTests
+    {
+        static CommandData Json(string json)
+        {
+            return CommandDataConverter.FromJsonStringToCommandData(json, "oort");
+        }
+
+        // type 4 is a nebula, 5 a trade station, 1 an empty asteroid.
+        static CommandData Objects(string nebulaType, bool withStation)
+        {
+            return Json("{\"data\":[{\"type\":4,\"id\":\"n1\",\"nebulaType\":\"" + nebulaType + "\",\"created\":100," +
+                "\"location\":{\"lng\":10,\"lat\":20}},{\"type\":1,\"id\":\"a1\"}" + (withStation ?
+                ",{\"type\":5,\"id\":\"t1\",\"name\":\"EAST\",\"radius\":50,\"location\":{\"lng\":-30,\"lat\":5}}" : "") + "]}");
+        }
+
+        [Fact]
+        public void NebulaeAndTradeStationsFromTheServerAreKeptAndUpdatedInPlace()
+        {
+            new UserConfig(Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
+            if (PlayerModel.CurrPlayer == null)
+                PlayerModel.AddPlayer("pilot", false, true);
+            if (PlayerModel.CurrPlayer.Missions == null)
+            {
+                PlayerLoop.Reset();
+                new GameObject("sound").AddComponent<SoundController>();
+                PlayerModel.CurrPlayer.InitMissions(new MissionsModel(null, PlayerModel.CurrPlayerName));
+            }
+            OortModel2.OnLogin();
+            try
+            {
+                OortController2.DeserializeNebulasTradeStations(Objects("RED", true));
+
+                OortNebulaModel nebula = OortModel2.Instance.GetNebula("n1");
+                Assert.Equal("RED", nebula.NebulaType);
+                Assert.Equal(10f, nebula.Coo.Longitude);
+                Assert.Equal(20f, nebula.Coo.Latitude);
+                OortTradeStationModel station = Assert.Single(OortModel2.Instance.TradeStations);
+                Assert.Equal("EAST", station.Name);
+                Assert.Equal(50f, station.Radius);
+                Assert.Equal(-30f, station.Coo.Longitude);
+
+                // A later answer updates the known nebula object and drops what it no longer names.
+                OortController2.DeserializeNebulasTradeStations(Objects("BLUE", false));
+                Assert.Same(nebula, OortModel2.Instance.GetNebula("n1"));
+                Assert.Equal("BLUE", nebula.NebulaType);
+                Assert.Empty(OortModel2.Instance.TradeStations);
+            }
+            finally
+            {
+                OortModel2.OnLogout();
+            }
+        }
+
+        [Fact]
+        public void ManeuverStepsFromTheServerAreOrderedByTimeAndCarryTheLastKnownSpeedAndBearing()
+        {
+            ManeurPhaseModel phase = ManeurPhaseModelDeserializer.Create(Json(
+                "{\"speed\":8,\"bearing\":90,\"endTime\":400,\"steps\":{\"300\":{\"speed\":8}," +
+                "\"100\":{\"bearing\":45},\"200\":{\"speed\":6},\"400\":{\"bearing\":90}}}"), 5, 0);
+
+            Assert.Equal(8, phase.EndSpeed);
+            Assert.Equal(90, phase.EndBearing);
+            int speed, bearing;
+            phase.GetBearingShift(150, out speed, out bearing);
+            Assert.Equal(new[] { 5, 45 }, new[] { speed, bearing });
+            phase.GetBearingShift(250, out speed, out bearing);
+            Assert.Equal(new[] { 6, 45 }, new[] { speed, bearing });
+        }
+    }
+}
