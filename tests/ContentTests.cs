@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -58,6 +59,21 @@ namespace AstroLords.Tests
                 AppGlobalVariables.UseDLC = false;
                 AppGlobalVariables.MobileUI = true;
                 server.Close();
+            }
+        }
+
+        [Fact]
+        public void OnlyTheLowestGraphicsLevelTakesLowResourcesAndASetOverrideWins()
+        {
+            Assert.Equal(new[] { 0, 1, 1, 1 }, new[] { 0, 1, 2, 3 }.Select(QualityResourcesController.GetResourceQualityIndByQuality));
+            AppGlobalVariables.OverridenQualityLevel = 0;
+            try
+            {
+                Assert.Equal(0, QualityResourcesController.GetResourceQualityIndByQuality(3));
+            }
+            finally
+            {
+                AppGlobalVariables.OverridenQualityLevel = -1;
             }
         }
 
