@@ -65,15 +65,18 @@ namespace AstroLords.Tests
         [Fact]
         public void OnlyTheLowestGraphicsLevelTakesLowResourcesAndASetOverrideWins()
         {
-            Assert.Equal(new[] { 0, 1, 1, 1 }, new[] { 0, 1, 2, 3 }.Select(QualityResourcesController.GetResourceQualityIndByQuality));
-            AppGlobalVariables.OverridenQualityLevel = 0;
+            // The build settings of a run set the override; -1 leaves it unset.
+            int set = AppGlobalVariables.OverridenQualityLevel;
             try
             {
+                AppGlobalVariables.OverridenQualityLevel = -1;
+                Assert.Equal(new[] { 0, 1, 1, 1 }, new[] { 0, 1, 2, 3 }.Select(QualityResourcesController.GetResourceQualityIndByQuality));
+                AppGlobalVariables.OverridenQualityLevel = 0;
                 Assert.Equal(0, QualityResourcesController.GetResourceQualityIndByQuality(3));
             }
             finally
             {
-                AppGlobalVariables.OverridenQualityLevel = -1;
+                AppGlobalVariables.OverridenQualityLevel = set;
             }
         }
 
