@@ -31,6 +31,7 @@ namespace AstroLords.Tests
             server.Prefixes.Add(url);
             server.Start();
             new Thread(() => Serve(server, held, requested)) { IsBackground = true }.Start();
+            bool mobile = AppGlobalVariables.MobileUI, useDlc = AppGlobalVariables.UseDLC;
             try
             {
                 // A desktop player: its atlases are managed, and loaded with the starter content.
@@ -56,8 +57,8 @@ namespace AstroLords.Tests
             }
             finally
             {
-                AppGlobalVariables.UseDLC = false;
-                AppGlobalVariables.MobileUI = true;
+                AppGlobalVariables.UseDLC = useDlc;
+                AppGlobalVariables.MobileUI = mobile;
                 server.Close();
             }
         }
