@@ -6,6 +6,7 @@ using Xunit;
 
 namespace AstroLords.Tests
 {
+    [Collection("PlayerLoop")]
     public class BaseTests
     {
         static CommandData Json(string json)
