@@ -1,5 +1,3 @@
-// Waits for the whole of 001 to be in the build (MonoBehaviourInstance, NetworkClient and
-// NetworkCommandsProcessor reach every part of the client): then it moves to tests/NetworkTests.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,11 +19,13 @@ using Xunit;
 
 namespace AstroLords.Tests
 {
+    [Collection("PlayerLoop")]
     public class NetworkTests
     {
         [Fact]
         public void CommandSentByProcessorReachesServerAndItsAnswerReachesTheCommandsHandler()
         {
+            PlayerLoop.Reset();
             using (var server = new TestServer())
             {
                 AppGlobalVariables.ZIP_TRAFFIC = true;

@@ -1,5 +1,3 @@
-// Waits for AstroLords/Quests (QuestModel, QuestsConfig) to be in the build: then it moves to
-// tests/QuestsTests.cs.
 using Assets.Scripts.Utilities;
 using AstroLords.Observers;
 using AstroLords.Quests;

@@ -1,5 +1,3 @@
-// Waits for UnitTest/UnitTestDebugPanel (and AstroInput, DebugPanel that it uses) to be in the build: then
-// it moves to tests/RecorderTests.cs.
 using System.Diagnostics;
 using System.IO;
 using System.Threading;

@@ -1,5 +1,3 @@
-// Waits for AstroLords/Premium (and AppGlobalVariables that it reads) to be in the build: then it moves to
-// tests/ShopTests.cs.
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Utilities;
 using AstroLords.Premium;
@@ -37,7 +35,7 @@ namespace AstroLords.Tests
         public void ProlongingAddsTheIntervalToTheLaterOfTheEndAndTheServerTime()
         {
             new PremiumServicesConfig(Json("{\"intervals\":{\"MONTH\":1000},\"services\":{}}"));
-            var service = new DurablePremiumService(Json("{\"name\":\"PREMIUM\",\"id\":3,\"endTime\":5000}"));
+            var service = new DurablePremiumService(Json("{\"name\":\"PREMIUM\",\"id\":3,\"endTime\":5000,\"autoprolong\":false,\"suspend\":false}"));
             IDurablePremiumServiceControllable control = service;
 
             control.Prolong("MONTH", 4000);

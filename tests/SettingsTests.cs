@@ -1,5 +1,3 @@
-// Waits for SettingsController and QualityResourcesController to be in the build: then it moves to
-// tests/SettingsTests.cs.
 using UnityEngine;
 using Xunit;
 
