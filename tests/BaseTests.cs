@@ -18,6 +18,7 @@ namespace AstroLords.Tests
         public void ServerBuffsRaiseAsteroidValuesByTheirSummedShareUpToTheConfiguredLimit()
         {
             Buff.Init();
+            Assets.Scripts.AstroLords.Config.AppGlobalVariables.LoggingNetworkEnabled = false; // the start turns it on
             new UserConfig(Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
             new ConfigBuffsLimit(Json("{\"limits\":[{\"predicate\":\"/BASE_ID/*/ENERGY_GENERATION/\",\"relativeMaximum\":0.6}]}"));
             if (PlayerModel.CurrPlayer == null)
