@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using Assets.Scripts.AstroLords.Config;
+using Assets.Scripts.Utilities;
+using AstroLords.InternalMail;
+using AstroLords.News;
+using AstroLords.Observers;
+using AstroLords.Player;
+using Astrolords.Datatypes;
+using UnityEngine;
+using Xunit;
+
+namespace AstroLords.Tests
+{
+    [Collection("PlayerLoop")]
+    public class MailChatTests
+    {
+        static CommandData Json(string json)
+        {
+            return CommandDataConverter.FromJsonStringToCommandData(json, "test");
+        }
+
+        sealed class Watcher : IObserver
+        {
+            public int Changes;
+            public void UpdateData(IObservable data) { Changes++; }
+        }
+
+        [Fact]
+        public void LettersJoinTheirPartnersDialogInTimeOrderAndStayUnreadUntilViewed()
+        {
+            new UserConfig(Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
+            if (PlayerModel.CurrPlayer == null)
+                PlayerModel.AddPlayer("pilot", false, true);
+            AppGlobalVariables.ClientRole = ClientRoleType.GAMER;
+            new InternalMailConfig(Json("{\"pageSize\":20,\"destinationTypeToRestrictions\":" +
+                "{\"GAMER\":{\"contactListSizes\":{\"COMMON\":5,\"IGNORE\":3},\"lettersMaxNumPerHour\":9," +
+                "\"sendingDelayTimeInterval\":1,\"themeSizeLimit\":9,\"textSizeLimit\":99}}}"));
+            MailModel.CreateModel();
+            MailModel mail = MailModel.Instance;
+            mail.InitModel(new List<string>(), new List<string>(), new Dictionary<string, List<LetterModel>>(),
+                new List<LetterModel>(), new List<LetterModel>());
+            var watcher = new Watcher();
+            mail.AddObserver(watcher);
+
+            mail.AddLetter(new LetterModel("2", "BOB", "later", 200, true, false));
+            mail.AddLetter(new LetterModel("1", "BOB", "sent", 100, false, true));
+            mail.AddLetter(new LetterModel("3", "ANN", "hi", 150, true, false));
+
+            Assert.Equal(new[] { "1", "2" }, new List<LetterModel>(mail.GetDialog("BOB")).ConvertAll(l => l.Id));
+            Assert.Equal(2, mail.DialogsCount);
+            Assert.Equal(2, mail.GetUnreadMessagesCount());
+            Assert.Equal(5, mail.ContactsLimit);
+
+            mail.GetLetter("2").SetViewed();
+            Assert.Equal(1, mail.GetUnreadMessagesCount());
+            Assert.Equal(4, watcher.Changes);
+        }
+
+        [Fact]
+        public void NewsFeedKeepsNewsThemedLettersNewestFirstAndRemembersWhatWasRead()
+        {
+            PlayerLoop.Reset();
+            new UserConfig(Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
+            if (PlayerModel.CurrPlayer == null)
+                PlayerModel.AddPlayer("pilot", false, true);
+            new ConfigNews(Json("{}"));
+            // Unread news waits for the popups before it opens its window; no frame runs here.
+            PopUpController.CreateInstance();
+            new GameObject("game").AddComponent<GameController>();
+            new GameObject("loop").AddComponent<MonoBehaviourInstance>();
+            string older = Guid.NewGuid().ToString(), newer = Guid.NewGuid().ToString();
+            CommandData answer = Json("{\"success\":true,\"data\":{\"mailBoxes\":{\"4\":{\"items\":[" +
+                "{\"letterId\":\"" + older + "\",\"theme\":\"News\",\"date\":100,\"text\":\"{\\\"title\\\":\\\"Old\\\",\\\"text\\\":\\\"a\\\"}\"}," +
+                "{\"letterId\":\"x\",\"theme\":\"Other\",\"date\":300,\"text\":\"{\\\"text\\\":\\\"b\\\"}\"}," +
+                "{\"letterId\":\"" + newer + "\",\"theme\":\"News\",\"date\":200,\"text\":\"{\\\"title\\\":\\\"New\\\",\\\"text\\\":\\\"c\\\"}\"}]}}}}");
+            NewsController.OnLogin();
+
+            NewsController.OnMailReceived(answer, null);
+            Assert.Equal(2, NewsModel.Instance.NewsCount(true));
+            Assert.Equal("New", NewsModel.Instance.GetNews(0, true).Title);
+            Assert.Equal("a", NewsModel.Instance.GetNews(1, true).Text);
+
+            NewsController.SetNewsItemViewed(newer, null);
+            NewsController.OnMailReceived(answer, null);
+            Assert.True(NewsModel.Instance.GetNews(newer).Viewed);
+            Assert.False(NewsModel.Instance.GetNews(older).Viewed);
+        }
+    }
+}

@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using Assets.Scripts.Utilities;
+using AstroLords.Commands.Auction;
+using AstroLords.Configs;
+using AstroLords.Domain;
+using AstroLords.Domain.Auction;
+using AstroLords.Domain.OortCloud;
+using AstroLords.Player;
+using AstroLords.UI;
+using Astrolords.Datatypes;
+using Xunit;
+
+namespace AstroLords.Tests
+{
+    [Collection("PlayerLoop")]
+    public class TradeTests
+    {
+        static CommandData Json(string json)
+        {
+            return CommandDataConverter.FromJsonStringToCommandData(json, "test");
+        }
+
+        static void Pilot()
+        {
+            new UserConfig(Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
+            if (PlayerModel.CurrPlayer == null)
+                PlayerModel.AddPlayer("pilot", false, true);
+        }
+
+        [Fact]
+        public void AuctionAnswerSortsLotsByCurrentPriceAndMarksThePlayersBid()
+        {
+            Pilot();
+            new ConfigGeneralVisualization(Json("{}"));
+            var command = new AuctionGetCommand();
+            List<LotInfo> lots = null;
+            command.AsyncToken.AddResponder<AuctionGetCommandResponse>(response => lots = response.lots, e => throw e);
+
+            command.OnCommandResult(Json("{\"success\":true,\"data\":{\"lastUpdateTime\":5,\"lots\":[" +
+                "{\"id\":\"a\",\"tritium\":100,\"initialCost\":300,\"expireAt\":10}," +
+                "{\"id\":\"b\",\"tritium\":50,\"initialCost\":100,\"expireAt\":20,\"lastBid\":{\"username\":\"" +
+                PlayerModel.CurrPlayerName.ToLower() + "\",\"bid\":400,\"date\":1}}," +
+                "{\"id\":\"c\",\"tritium\":10,\"initialCost\":200,\"expireAt\":30,\"lastBid\":{\"username\":\"rival\",\"bid\":250,\"date\":1}}]}}"));
+
+            // A lot's price is its last bid, or its starting cost while nobody has bid.
+            lots.Sort(new LotInfoComparer { sortType = AuctionSortType.ByPrice });
+            Assert.Equal(new[] { "c", "a", "b" }, lots.ConvertAll(lot => lot.lotId));
+            Assert.Null(lots[1].lastBid);
+            Assert.False(lots[0].lastBid.isMyOne);
+            Assert.True(lots[2].lastBid.isMyOne);
+        }
+
+        [Fact]
+        public void MarketAnswerGroupsEachBasesLotsByResourceAtConfiguredPrices()
+        {
+            Pilot();
+            global::Battle.Weapons.ShellConfig.Init();
+            ConfigController.Instance.AddConfig(new MarketConfig(Json("{\"initialCapacity\":100,\"initialLotsLimit\":3," +
+                "\"tax\":0.1,\"increasingAutoPurchaseSlotLimitPriceInDeuterium\":1,\"increasingExtraLotsQuantityPriceInDeuterium\":1," +
+                "\"extraLotsLimit\":2,\"disableTimeIntervalBeforeAttack\":0," +
+                "\"lots\":{\"TRITIUM\":{\"minPrice\":2,\"maxPrice\":9,\"recommendedPrice\":4,\"packSize\":10}}}")));
+            var model = new TradeModel();
+
+            model.ApplyDataToMarkets(Json("{\"data\":[{\"baseId\":7,\"extraLots\":1,\"sellingLots\":[],\"autoPurchaseSlots\":[],\"lots\":[" +
+                "{\"id\":1,\"type\":701,\"price\":2.5,\"quantity\":3,\"username\":\"seller\",\"base\":{},\"expireAt\":0,\"global\":false}," +
+                "{\"id\":2,\"type\":600,\"price\":1,\"quantity\":5,\"username\":\"seller\",\"base\":{},\"expireAt\":0}," +
+                "{\"id\":3,\"type\":701,\"price\":3,\"quantity\":1,\"username\":\"other\",\"base\":{},\"expireAt\":0}]}]}"));
+
+            MarketData market = model.getMarketByBase(7);
+            Assert.Equal(1, market.extraLots);
+            List<PurchaseTradeLotInfo> tritium = market.purchaseLotsMap[EntityType.Tritium];
+            Assert.Equal(new long[] { 1, 3 }, tritium.ConvertAll(lot => lot.id));
+            Assert.True(tritium[0].IsLocal);
+            Assert.Equal(8, tritium[0].totalPrice);
+            Assert.Equal(0.25f, tritium[0].pricePerPack);
+            Assert.Equal(5, Assert.Single(market.purchaseLotsMap[EntityType.Minerals]).quantity);
+            Assert.Equal(2, TradeController.GetMinPrice(PlayerModel.CurrPlayer.Id, 7, EntityType.Tritium));
+        }
+    }
+}
