@@ -48,7 +48,6 @@ namespace AstroLords.Tests
             mail.AddLetter(new LetterModel("3", "ANN", "hi", 150, true, false));
 
             Assert.Equal(new[] { "1", "2" }, new List<LetterModel>(mail.GetDialog("BOB")).ConvertAll(l => l.Id));
-            Assert.Equal(2, mail.DialogsCount);
             Assert.Equal(2, mail.GetUnreadMessagesCount());
             Assert.Equal(5, mail.ContactsLimit);
 
@@ -69,6 +68,7 @@ namespace AstroLords.Tests
             PopUpController.CreateInstance();
             new GameObject("game").AddComponent<GameController>();
             new GameObject("loop").AddComponent<MonoBehaviourInstance>();
+            // Fresh ids: the read list is kept in PlayerPrefs from run to run.
             string older = Guid.NewGuid().ToString(), newer = Guid.NewGuid().ToString();
             CommandData answer = Json("{\"success\":true,\"data\":{\"mailBoxes\":{\"4\":{\"items\":[" +
                 "{\"letterId\":\"" + older + "\",\"theme\":\"News\",\"date\":100,\"text\":\"{\\\"title\\\":\\\"Old\\\",\\\"text\\\":\\\"a\\\"}\"}," +

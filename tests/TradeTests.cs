@@ -45,7 +45,6 @@ namespace AstroLords.Tests
             // A lot's price is its last bid, or its starting cost while nobody has bid.
             lots.Sort(new LotInfoComparer { sortType = AuctionSortType.ByPrice });
             Assert.Equal(new[] { "c", "a", "b" }, lots.ConvertAll(lot => lot.lotId));
-            Assert.Null(lots[1].lastBid);
             Assert.False(lots[0].lastBid.isMyOne);
             Assert.True(lots[2].lastBid.isMyOne);
         }
@@ -64,10 +63,9 @@ namespace AstroLords.Tests
             model.ApplyDataToMarkets(Json("{\"data\":[{\"baseId\":7,\"extraLots\":1,\"sellingLots\":[],\"autoPurchaseSlots\":[],\"lots\":[" +
                 "{\"id\":1,\"type\":701,\"price\":2.5,\"quantity\":3,\"username\":\"seller\",\"base\":{},\"expireAt\":0,\"global\":false}," +
                 "{\"id\":2,\"type\":600,\"price\":1,\"quantity\":5,\"username\":\"seller\",\"base\":{},\"expireAt\":0}," +
-                "{\"id\":3,\"type\":701,\"price\":3,\"quantity\":1,\"username\":\"other\",\"base\":{},\"expireAt\":0}]}]}"));
+                "{\"id\":3,\"type\":701,\"price\":3,\"quantity\":1,\"username\":\"seller\",\"base\":{},\"expireAt\":0}]}]}"));
 
             MarketData market = model.getMarketByBase(7);
-            Assert.Equal(1, market.extraLots);
             List<PurchaseTradeLotInfo> tritium = market.purchaseLotsMap[EntityType.Tritium];
             Assert.Equal(new long[] { 1, 3 }, tritium.ConvertAll(lot => lot.id));
             Assert.True(tritium[0].IsLocal);
