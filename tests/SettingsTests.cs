@@ -1,0 +1,34 @@
+using UnityEngine;
+using Xunit;
+
+namespace AstroLords.Tests
+{
+    [Collection("PlayerLoop")]
+    public class SettingsTests
+    {
+        [Fact]
+        public void ChosenGraphicsQualityIsKeptForTheDeviceAndRestoredOnTheLoginScene()
+        {
+            int changes = 0;
+            System.Action changed = () => changes++;
+            SettingsController.OnQualityLevelChanged += changed;
+            try
+            {
+                QualitySettings.SetQualityLevel(2);
+                Assert.False(SettingsController.SetQuality(3));
+                Assert.Equal(3, QualitySettings.GetQualityLevel());
+                Assert.Equal(1, changes);
+
+                // Next start: the engine comes up at another level; the login scene brings back the kept one.
+                QualitySettings.SetQualityLevel(1);
+                Assert.False(SettingsController.OnLoginSceneLoaded());
+                Assert.Equal(3, QualitySettings.GetQualityLevel());
+                Assert.Equal(3, SettingsController.GetSettingInt(SettingsController.SettingsEnum.SelectedQualityLevel));
+            }
+            finally
+            {
+                SettingsController.OnQualityLevelChanged -= changed;
+            }
+        }
+    }
+}
