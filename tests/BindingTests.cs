@@ -5,6 +5,7 @@ using Xunit;
 
 namespace AstroLords.Tests
 {
+    [Collection("PlayerLoop")]
     public class BindingTests
     {
         [Fact]
