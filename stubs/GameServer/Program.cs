@@ -1,0 +1,50 @@
+// Stands in for the game's server, which can't be had here: a program on 127.0.0.1 that serves the
+// master config and the configs over HTTP and answers the client's commands over TLS.
+//
+//   mono GameServer.exe [--data FOLDER] [--tls-port N] [--http-port N]
+//
+// Without ports it listens where its master config (data/config/master/configMaster.json) sends
+// the client: the "port" and the port of the "config" address. Ctrl+C stops it.
+using System;
+using System.Threading;
+
+namespace GameServer
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string dataFolder = Server.DefaultDataFolder;
+            int tlsPort = -1;
+            int httpPort = -1;
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                switch (args[i])
+                {
+                    case "--data": dataFolder = args[i + 1]; break;
+                    case "--tls-port": tlsPort = int.Parse(args[i + 1]); break;
+                    case "--http-port": httpPort = int.Parse(args[i + 1]); break;
+                    default:
+                        Console.Error.WriteLine("usage: GameServer.exe [--data FOLDER] [--tls-port N] [--http-port N]");
+                        return 1;
+                }
+            }
+
+            using (var server = new Server(dataFolder, tlsPort, httpPort))
+            {
+                server.Start();
+                Console.WriteLine("Game server: commands over TLS on 127.0.0.1:" + server.TlsPort +
+                    ", master config at " + server.MasterConfigUrl);
+
+                var stop = new ManualResetEvent(false);
+                Console.CancelKeyPress += (sender, e) =>
+                {
+                    e.Cancel = true;
+                    stop.Set();
+                };
+                stop.WaitOne();
+            }
+            return 0;
+        }
+    }
+}
