@@ -385,7 +385,7 @@ public class NetworkConnection
 
         try
         {
-            TCPClientIsConnected = (_connection != null) && _TCPClientConnectedWithDisconnectionTimeout;
+            TCPClientIsConnected = (_connection != null) && _sslStream != null && _TCPClientConnectedWithDisconnectionTimeout;
         }
         catch
         {
