@@ -286,7 +286,7 @@ namespace AstroLords.Configs
             AddConfigStruct(ConfigAssetType.ConfigBuffsLimit, true, new ConfigAssetStruct("configBuffLimits.json", typeof(ConfigBuffsLimit)));
             AddConfigStruct(ConfigAssetType.ConfigAutoJoinBattles, true, new ConfigAssetStruct("configAutoJoinBattles.json", typeof(ConfigAutoJoinBattle)));
             AddConfigStruct(ConfigAssetType.ConfigPremiumServices, true, new ConfigAssetStruct("configPremiumServices.json", typeof(PremiumServicesConfig)));
-            AddConfigStruct(ConfigAssetType.ConfigBattleRepeat, true, new ConfigAssetStruct(" configBattleRepeat.json", typeof(ConfigBattleRepeat)));
+            AddConfigStruct(ConfigAssetType.ConfigBattleRepeat, true, new ConfigAssetStruct("configBattleRepeat.json", typeof(ConfigBattleRepeat)));
             AddConfigStruct(ConfigAssetType.ConfigMobileInApp, true, new ConfigAssetStruct("configMobileInApp.json", typeof(ConfigMobileInApp)));
             AddConfigStruct(ConfigAssetType.ConfigShopPrices, true, new ConfigAssetStruct("/configShopPrices.json", typeof(ShopPricesConfig)));
             AddConfigStruct(ConfigAssetType.ConfigMarket, true, new ConfigAssetStruct("/configMarket.json", typeof(MarketConfig)));
