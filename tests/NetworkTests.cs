@@ -19,12 +19,13 @@ using Xunit;
 
 namespace AstroLords.Tests
 {
-    [Collection("Game connection")]
+    [Collection("PlayerLoop")]
     public class NetworkTests
     {
         [Fact]
         public void CommandSentByProcessorReachesServerAndItsAnswerReachesTheCommandsHandler()
         {
+            PlayerLoop.Reset();
             using (var server = new TestServer())
             {
                 AppGlobalVariables.ZIP_TRAFFIC = true;

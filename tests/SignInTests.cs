@@ -16,7 +16,7 @@ namespace AstroLords.Tests
     /// the master config and the version config from its HTTP side, then the sign-in method, the
     /// login and password and the connection, then the server-ready command.
     /// </summary>
-    [Collection("Game connection")]
+    [Collection("PlayerLoop")]
     public class SignInTests
     {
         [Fact]
@@ -87,6 +87,7 @@ namespace AstroLords.Tests
 
             public SignedInServer()
             {
+                PlayerLoop.Reset();
                 _server.Start();
                 if (MonoBehaviourInstance.Instance == null)
                     new GameObject("network").AddComponent<MonoBehaviourInstance>();

@@ -1,0 +1,43 @@
+using Assets.Scripts.Utilities;
+using AstroLords.Domain.Missions;
+using Xunit;
+
+namespace AstroLords.Tests
+{
+    public class MissionsTests
+    {
+        // status: 0 flying to the target, 1 returning, 2 finished.
+        private static PirateMissionInfo Raid(int status, bool canceled, string result)
+        {
+            return new PirateMissionInfo(CommandDataConverter.FromJsonStringToCommandData(
+                "{\"id\":\"m1\",\"type\":0,\"accelerated\":false,\"canceled\":" + (canceled ? "true" : "false") +
+                ",\"spies\":5,\"status\":" + status + (result == null ? "" : ",\"result\":" + result) + "}", "mission"));
+        }
+
+        [Fact]
+        public void PirateRaidFromServerReportsItsProgressAndResult()
+        {
+            PirateMissionInfo flying = Raid(0, false, null);
+            Assert.Equal(MissionType.PIRATE_RAID, flying.type);
+            Assert.Equal(MissionResultStatus.IN_PROGRESS, flying.resultStatus);
+            Assert.Equal(FilterMissionFlags.PirateRaid | FilterMissionFlags.Current, flying.filterType);
+
+            PirateMissionInfo back = Raid(1, false, "{\"obtainedAccessLevel\":1,\"remainingSpies\":3,\"success\":true}");
+            Assert.True(back.isReturning);
+            Assert.Equal(MissionResultStatus.RESULT_SUCCESS, back.resultStatus);
+            Assert.Equal(2, back.SpiesLost);
+
+            PirateMissionInfo done = Raid(2, false, null);
+            Assert.True(done.IsFinished);
+            Assert.Equal(MissionResultStatus.RESULT_FAULT, done.resultStatus);
+            Assert.Equal(FilterMissionFlags.PirateRaid | FilterMissionFlags.Finished, done.filterType);
+        }
+
+        [Fact]
+        public void CancelledRaidStaysInProgressUntilItIsHome()
+        {
+            Assert.Equal(MissionResultStatus.IN_PROGRESS, Raid(1, true, null).resultStatus);
+            Assert.Equal(MissionResultStatus.RESULT_FAULT, Raid(2, true, null).resultStatus);
+        }
+    }
+}
