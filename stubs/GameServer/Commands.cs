@@ -31,6 +31,7 @@ namespace GameServer
         const string WrongPassword = "WRONG_PASSWORD";
         const string ExpiredSession = "EXPIRED_SESSION";
         const string UnsupportedRequest = "UNSUPPORTED_REQUEST";
+        const string RegistrationInvalidData = "REGISTRATION_INVALID_DATA";
 
         readonly PlayerStore _players;
         // Session ids given at sign-in ("clientID"), by which a dropped connection signs in again.
@@ -74,7 +75,7 @@ namespace GameServer
 
         /// <summary>
         /// Sign-in by "name" and "password"; with "autoCreate" the account is made first, under
-        /// the nick given as "username" and the "email".
+        /// the nick given as "username" and the "email" (refused when the login or nick is taken).
         /// </summary>
         JsonData AnswerLogin(JsonData request, Session session)
         {
@@ -86,7 +87,7 @@ namespace GameServer
             {
                 player = _players.Register(login, password, GetString(request, "username"), GetString(request, "email"));
                 if (player == null)
-                    return Failure(WrongPassword);
+                    return Failure(RegistrationInvalidData);
             }
             else
             {
