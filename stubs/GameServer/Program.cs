@@ -4,7 +4,8 @@
 //   mono GameServer.exe [--data FOLDER] [--tls-port N] [--http-port N]
 //
 // Without ports it listens where its master config (data/config/master/configMaster.json) sends
-// the client: the "port" and the port of the "config" address. Ctrl+C stops it.
+// the client: the "port" and the port of the "config" address. Enter stops it (with no input, as
+// in the background, it runs until it is killed).
 using System;
 using System.Threading;
 
@@ -36,13 +37,8 @@ namespace GameServer
                 Console.WriteLine("Game server: commands over TLS on 127.0.0.1:" + server.TlsPort +
                     ", master config at " + server.MasterConfigUrl);
 
-                var stop = new ManualResetEvent(false);
-                Console.CancelKeyPress += (sender, e) =>
-                {
-                    e.Cancel = true;
-                    stop.Set();
-                };
-                stop.WaitOne();
+                if (Console.In.ReadLine() == null)
+                    Thread.Sleep(Timeout.Infinite);
             }
             return 0;
         }
