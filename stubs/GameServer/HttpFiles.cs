@@ -10,8 +10,8 @@ using LitJson;
 namespace GameServer
 {
     /// <summary>
-    /// Answers GET requests with the files of the data folder at the same path (the query is
-    /// ignored): config/master/configMaster.json, config/common/configVersion.json, ... A path
+    /// Answers GET requests with the files of the data folder's config folder at the same path (the
+    /// query is ignored): config/master/configMaster.json, config/common/configVersion.json, ... A path
     /// "X.zip" with no such file but a folder "X" gets a zip archive of that folder's files, as the
     /// client downloads its configs (config/common/common.zip, config/ui/EN.zip).
     /// In the master config, each version's game server ("port") and config server ("config") are
@@ -98,7 +98,8 @@ namespace GameServer
         {
             int query = url.IndexOf('?');
             string path = Uri.UnescapeDataString(query >= 0 ? url.Substring(0, query) : url).TrimStart('/');
-            if (path.Contains("..") || path.Contains("\\"))
+            // Only the configs are served: the certificate's key and the player store are not.
+            if (!path.StartsWith("config/", StringComparison.Ordinal) || path.Contains("..") || path.Contains("\\"))
                 return null;
 
             if (path == MasterConfigPath)
