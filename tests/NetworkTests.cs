@@ -29,8 +29,9 @@ namespace AstroLords.Tests
             using (var server = new TestServer())
             {
                 AppGlobalVariables.ZIP_TRAFFIC = true;
-                new GameObject("network").AddComponent<MonoBehaviourInstance>();
-                ALNetwork.InitIfNeeded(new List<string> { "127.0.0.1" }, server.Port, server.Port, false);
+                if (MonoBehaviourInstance.Instance == null)
+                    new GameObject("network").AddComponent<MonoBehaviourInstance>();
+                new ALNetwork(new List<string> { "127.0.0.1" }, server.Port, server.Port, false);
                 ALNetwork.OnDataAsResponseReceived += NetworkClient.Instance.OnCommandDataReceivedFromServer;
 
                 bool connected = false;
@@ -38,11 +39,13 @@ namespace AstroLords.Tests
                 RunFramesUntil(() => connected);
 
                 CommandData answer = null;
-                NetworkCommandsProcessor.Instance.OnServerReady += data => answer = data;
+                Action<CommandData> onServerReady = data => answer = data;
+                NetworkCommandsProcessor.Instance.OnServerReady += onServerReady;
                 var request = new CommandData(ServerCommand.ServerReady);
                 request.SetString("name", "PILOT");
                 NetworkCommandsProcessor.SendToServer(request);
                 RunFramesUntil(() => answer != null);
+                NetworkCommandsProcessor.Instance.OnServerReady -= onServerReady;
 
                 CommandData received = server.Received[0];
                 Assert.Equal(ServerCommand.ServerReady, received.GetServerCommand());
@@ -160,6 +163,7 @@ namespace AstroLords.Tests
 
             public void Dispose()
             {
+                ALNetwork.OnDataAsResponseReceived -= NetworkClient.Instance.OnCommandDataReceivedFromServer;
                 ALNetwork.Disconnect();
                 _listener.Stop();
                 File.Delete(_trustFile);
