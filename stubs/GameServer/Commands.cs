@@ -22,9 +22,12 @@ namespace GameServer
     public sealed class Commands
     {
         // The numbers of the client's ServerCommand members that this server answers.
+        const int ChatSubscribe = 41;
         const int Heartbeat = 135;
+        const int InternalMailGetStorage = 144;
         const int Login = 157;
         const int LoginBasedOnWebSessionId = 158;
+        const int SendMessageOnChat = 265;
         const int ServerReady = 266;
 
         // The client's error codes.
@@ -59,6 +62,13 @@ namespace GameServer
                     break;
                 case Heartbeat:
                     answer = Success();
+                    break;
+                case InternalMailGetStorage:
+                    answer = AnswerMailStorage(session);
+                    break;
+                case ChatSubscribe:
+                case SendMessageOnChat:
+                    answer = AnswerChat(session);
                     break;
                 default:
                     Console.Error.WriteLine("Game server: no answer for command " + command);
@@ -138,6 +148,30 @@ namespace GameServer
             JsonData answer = _players.GetServerReadyData(session.Player);
             answer["success"] = true;
             return answer;
+        }
+
+        /// <summary>
+        /// The player's mail: its contact lists and mailboxes ("mail" in its data; none for a
+        /// player without mail).
+        /// </summary>
+        JsonData AnswerMailStorage(Session session)
+        {
+            if (session.Player == null)
+                return Failure(ExpiredSession);
+
+            JsonData mail = _players.GetMail(session.Player);
+            JsonData answer = Success();
+            answer["data"] = mail;
+            return answer;
+        }
+
+        /// <summary>
+        /// A chat subscription or message of a signed-in player is taken; no other player is here
+        /// to read it, so nothing is sent on.
+        /// </summary>
+        JsonData AnswerChat(Session session)
+        {
+            return session.Player == null ? Failure(ExpiredSession) : Success();
         }
 
         static string GetString(JsonData request, string key)

@@ -91,6 +91,28 @@ namespace GameServer
             return data;
         }
 
+        /// <summary>
+        /// The player's mail storage: "mail" in its data, with "contactLists" (the "COMMON" and
+        /// "IGNORE" names) and "mailBoxes" (letters by the number of the client's MailBoxType);
+        /// empty lists and no mailboxes when it has none.
+        /// </summary>
+        public JsonData GetMail(PlayerRecord player)
+        {
+            if (player.Data != null && player.Data.ContainsKey("mail"))
+                return JsonMapper.ToObject(player.Data["mail"].ToJson());
+
+            var contacts = new JsonData();
+            contacts["COMMON"] = new JsonData();
+            contacts["COMMON"].SetJsonType(JsonType.Array);
+            contacts["IGNORE"] = new JsonData();
+            contacts["IGNORE"].SetJsonType(JsonType.Array);
+            var mail = new JsonData();
+            mail["contactLists"] = contacts;
+            mail["mailBoxes"] = new JsonData();
+            mail["mailBoxes"].SetJsonType(JsonType.Object);
+            return mail;
+        }
+
         void Save()
         {
             var list = new JsonData();

@@ -1,0 +1,138 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using Assets.Scripts.AstroLords.Config;
+using Assets.Scripts.AstroLords.Net;
+using Astrolords.Datatypes;
+using EnginePlayer;
+using UnityEngine;
+using Xunit;
+
+namespace AstroLords.Tests
+{
+    /// <summary>
+    /// The start program's own start, with its settings file pointed at the game server stand-in
+    /// on 127.0.0.1: the client signs in by itself with the login and password saved from them.
+    /// </summary>
+    [Collection("PlayerLoop")]
+    public class FullRunTests
+    {
+        [Fact]
+        public void SignInFromTheStartLoadsTheBaseWithThePlayersBaseFromTheServer()
+        {
+            using (new Run("pilot-password"))
+            {
+                Run.FramesUntil(() => Application.loadedLevelName == "base");
+
+                // On login BuildingsPoolManager keeps the current player's main base as the client read
+                // it: base type, building count, then each building's type and upgrade index.
+                var saved = new BinaryReader(new MemoryStream(Convert.FromBase64String(PlayerPrefs.GetString("CachedMainBase"))));
+                Assert.Equal(1, saved.ReadInt32());
+                Assert.Equal(1, saved.ReadInt32());
+                Assert.Equal(513, saved.ReadInt32());
+            }
+        }
+
+        [Fact]
+        public void WrongPasswordStaysAtLoginAndThePlayButtonShowsTheRefusal()
+        {
+            using (new Run("not-the-password"))
+            {
+                bool? accepted = null;
+                Action<CommandData> onLogin = data => accepted = data.GetBool("success");
+                NetworkCommandsProcessor.Instance.OnLogin += onLogin;
+                Run.FramesUntil(() => accepted != null);
+                NetworkCommandsProcessor.Instance.OnLogin -= onLogin;
+                Assert.False(accepted.Value);
+
+                // The refusal shows only on the play button: an alert with the text of "AUTH_ERROR" (empty
+                // here: the login's localization is a resource of the game's build, which has none).
+                var alerts = new Alerts();
+                AlertsManager.Observable.AddObserver(alerts);
+                var view = LoginClient.Instance.View;
+                view._loginInput.text = "pilot";
+                view._passwordInput.text = "not-the-password";
+                view._playButton.gameObject.SendMessage("OnClick");
+                Run.FramesUntil(() => alerts.Shown > 0);
+                AlertsManager.Observable.RemoveObserver(alerts);
+
+                Assert.Equal("login", Application.loadedLevelName);
+            }
+        }
+
+        sealed class Alerts : AstroLords.Observers.IObserver
+        {
+            public int Shown;
+
+            public void UpdateData(AstroLords.Observers.IObservable data)
+            {
+                Shown++;
+            }
+        }
+
+        /// <summary>
+        /// The server on free ports and the start program started with player.settings, its
+        /// ConfigServer and Password replaced; the run's saved settings are put back afterwards.
+        /// </summary>
+        sealed class Run : IDisposable
+        {
+            readonly GameServer.Server _server = new GameServer.Server(GameServer.Server.DefaultDataFolder, 0, 0);
+            readonly byte[] _savedPrefs;
+            readonly string _configServer = AppGlobalVariables.ConfigServer;
+
+            public Run(string password)
+            {
+                PlayerLoop.Reset();
+                ForgetNetwork();
+                _savedPrefs = File.Exists(PlayerPrefs.FilePath) ? File.ReadAllBytes(PlayerPrefs.FilePath) : null;
+                _server.Start();
+                var settings = PlayerSettings.Read(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, PlayerSettings.FileName));
+                settings.Set("ConfigServer=" + _server.ConfigServerUrl);
+                settings.Set("Password=" + password);
+                // As in a fresh program, where no login has been made yet: this one is automatic, with
+                // the login and password read anew from what the settings saved.
+                LoginController.MakeNextLoginAutoLogin();
+                typeof(LoginClient).GetField("_wasLoaded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+                Program.Start(settings);
+            }
+
+            // A fresh program has no network yet: the client makes it from the master config it reads
+            // (ALNetwork.InitIfNeeded keeps one that an earlier run made).
+            static void ForgetNetwork()
+            {
+                var instance = typeof(ALNetwork).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
+                if (instance.GetValue(null) == null) return;
+                ALNetwork.Disconnect();
+                typeof(ALNetwork).GetMethod("Destroy", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(instance.GetValue(null), null);
+                instance.SetValue(null, null);
+            }
+
+            public static void FramesUntil(Func<bool> condition)
+            {
+                var deadline = DateTime.UtcNow.AddSeconds(30);
+                while (!condition())
+                {
+                    Assert.True(DateTime.UtcNow < deadline, "timed out");
+                    PlayerLoop.RunFrame();
+                    Thread.Sleep(10);
+                }
+            }
+
+            public void Dispose()
+            {
+                Application.Quit();
+                PlayerLoop.RunFrame();
+                ForgetNetwork();
+                _server.Dispose();
+                AppGlobalVariables.ConfigServer = _configServer;
+                AppGlobalVariables.isUseModuleSystem = false;
+                if (_savedPrefs != null)
+                    File.WriteAllBytes(PlayerPrefs.FilePath, _savedPrefs);
+                else
+                    File.Delete(PlayerPrefs.FilePath);
+                PlayerLoop.Reset();
+            }
+        }
+    }
+}
