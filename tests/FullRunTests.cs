@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Assets.Scripts.AstroLords.Config;
@@ -80,11 +81,16 @@ namespace AstroLords.Tests
             readonly GameServer.Server _server = new GameServer.Server(GameServer.Server.DefaultDataFolder, 0, 0);
             readonly byte[] _savedPrefs;
             readonly string _configServer = AppGlobalVariables.ConfigServer;
+            // The network's static events, to which the client's start adds its handlers.
+            readonly FieldInfo[] _events = typeof(ALNetwork).GetFields(BindingFlags.NonPublic | BindingFlags.Static)
+                .Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)).ToArray();
+            readonly object[] _handlers;
 
             public Run(string password)
             {
                 PlayerLoop.Reset();
                 ForgetNetwork();
+                _handlers = _events.Select(f => f.GetValue(null)).ToArray();
                 _savedPrefs = File.Exists(PlayerPrefs.FilePath) ? File.ReadAllBytes(PlayerPrefs.FilePath) : null;
                 _server.Start();
                 var settings = PlayerSettings.Read(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, PlayerSettings.FileName));
@@ -124,6 +130,8 @@ namespace AstroLords.Tests
                 Application.Quit();
                 PlayerLoop.RunFrame();
                 ForgetNetwork();
+                for (int i = 0; i < _events.Length; i++)
+                    _events[i].SetValue(null, _handlers[i]);
                 _server.Dispose();
                 AppGlobalVariables.ConfigServer = _configServer;
                 AppGlobalVariables.isUseModuleSystem = false;
