@@ -102,7 +102,8 @@ namespace UnityEngine
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 if (type.IsAbstract && type != typeof(Component)) return null;
-                var go = new GameObject(name);
+                // A prefab's placeholder parts belong to the prefab: out of the scene, as it is.
+                var go = new GameObject(name, parent.gameObject.inScene);
                 go.transform.SetParent(parent, false);
                 if (type == typeof(GameObject)) return go;
                 if (type == typeof(Transform) || type == typeof(Component)) return go.transform;
