@@ -46,29 +46,15 @@ namespace AstroLords.Tests
                 Run.FramesUntil(() => accepted != null);
                 NetworkCommandsProcessor.Instance.OnLogin -= onLogin;
                 Assert.False(accepted.Value);
+                Assert.NotEqual("Wrong login or password.", AlertsManager.GetTopAlert());
 
-                // The refusal shows only on the play button: an alert with the text of "AUTH_ERROR" (empty
-                // here: the login's localization is a resource of the game's build, which has none).
-                var alerts = new Alerts();
-                AlertsManager.Observable.AddObserver(alerts);
+                // The refusal shows only on the play button: an alert with the login texts' "AUTH_ERROR".
                 var view = LoginClient.Instance.View;
                 view._loginInput.text = "pilot";
                 view._passwordInput.text = "not-the-password";
                 view._playButton.gameObject.SendMessage("OnClick");
-                Run.FramesUntil(() => alerts.Shown > 0);
-                AlertsManager.Observable.RemoveObserver(alerts);
-
+                Run.FramesUntil(() => AlertsManager.GetTopAlert() == "Wrong login or password.");
                 Assert.Equal("login", Application.loadedLevelName);
-            }
-        }
-
-        sealed class Alerts : AstroLords.Observers.IObserver
-        {
-            public int Shown;
-
-            public void UpdateData(AstroLords.Observers.IObservable data)
-            {
-                Shown++;
             }
         }
 

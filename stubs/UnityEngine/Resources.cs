@@ -1,6 +1,7 @@
 // Stands in for the Unity engine's Resources and AssetBundle: a plain stand-in, not the engine.
 // A load gives a blank placeholder of the asked type (a GameObject for a prefab), the same one for the
-// same path; a text file under Application.dataPath/Resources is read into its TextAsset.
+// same path; a text file under Resources in Application.dataPath, or beside the program (a build's own
+// resources), is read into its TextAsset.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -55,7 +56,12 @@ namespace UnityEngine
 
         static string FindFile(string path)
         {
-            var dir = Path.Combine(Path.Combine(Application.dataPath, "Resources"), Path.GetDirectoryName(path) ?? "");
+            return FindFile(Application.dataPath, path) ?? FindFile(AppDomain.CurrentDomain.BaseDirectory, path);
+        }
+
+        static string FindFile(string root, string path)
+        {
+            var dir = Path.Combine(Path.Combine(root, "Resources"), Path.GetDirectoryName(path) ?? "");
             if (!Directory.Exists(dir)) return null;
             foreach (var f in Directory.GetFiles(dir, Path.GetFileName(path) + ".*"))
                 return f;
