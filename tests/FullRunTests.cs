@@ -32,6 +32,10 @@ namespace AstroLords.Tests
                 Assert.Equal(1, saved.ReadInt32());
                 Assert.Equal(1, saved.ReadInt32());
                 Assert.Equal(513, saved.ReadInt32());
+
+                // The configs carry no signature: the client's own check signs a plain player out.
+                Run.FramesUntil(() => Application.loadedLevelName == "login" && PopUpController.Instance.getLastActivePopUp() != null);
+                Assert.Equal("General/ConfigsViolatedPopup", PopUpController.Instance.getLastActivePopUp().name);
             }
         }
 
