@@ -41,14 +41,14 @@ namespace AstroLords.Tests
                 new GameObject("main").AddComponent<MonoBehaviourInstance>();
                 new GameObject("DLC").AddComponent<DLC>().Init();
                 AtlasManager.PreloadAtlases();
-                RunFramesUntil(() => Count(requested, "checksums") == 2);
+                Frames.RunUntil(() => Count(requested, "checksums") == 2);
                 DateTime answered = DateTime.UtcNow.AddSeconds(0.5);
-                RunFramesUntil(() => DateTime.UtcNow > answered);
+                Frames.RunUntil(() => DateTime.UtcNow > answered);
                 Assert.False(LoadingSceneController.IsBaseStarterAvailable);
 
                 bool done = false;
                 MonoBehaviourInstance.Instance.StartCoroutine(Then(LoadingSceneController.Instance.LoadingBaseStarterBundles(), () => done = true));
-                RunFramesUntil(() => done);
+                Frames.RunUntil(() => done);
 
                 Assert.True(LoadingSceneController.IsBaseStarterAvailable);
                 Assert.Equal(1, Count(requested, "BuildingsQualityIndependent"));
@@ -90,16 +90,6 @@ namespace AstroLords.Tests
         static int Count(List<string> requested, string name)
         {
             lock (requested) return requested.FindAll(p => p == name).Count;
-        }
-
-        static void RunFramesUntil(Func<bool> condition)
-        {
-            DateTime deadline = DateTime.UtcNow.AddSeconds(20);
-            for (; !condition(); Thread.Sleep(10))
-            {
-                Assert.True(DateTime.UtcNow < deadline, "timed out");
-                PlayerLoop.RunFrame();
-            }
         }
 
         // The bundle server: "<name>.txt" for each bundle it holds, and their checksums.

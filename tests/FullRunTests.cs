@@ -24,7 +24,7 @@ namespace AstroLords.Tests
         {
             using (new Run("pilot-password"))
             {
-                Run.FramesUntil(() => Application.loadedLevelName == "base");
+                Frames.RunUntil(() => Application.loadedLevelName == "base", 30);
 
                 // On login BuildingsPoolManager keeps the current player's main base as the client read
                 // it: base type, building count, then each building's type and upgrade index.
@@ -34,7 +34,7 @@ namespace AstroLords.Tests
                 Assert.Equal(513, saved.ReadInt32());
 
                 // The configs carry no signature: the client's own check signs a plain player out.
-                Run.FramesUntil(() => Application.loadedLevelName == "login" && PopUpController.Instance.getLastActivePopUp() != null);
+                Frames.RunUntil(() => Application.loadedLevelName == "login" && PopUpController.Instance.getLastActivePopUp() != null, 30);
                 Assert.Equal("General/ConfigsViolatedPopup", PopUpController.Instance.getLastActivePopUp().name);
             }
         }
@@ -47,7 +47,7 @@ namespace AstroLords.Tests
                 bool? accepted = null;
                 Action<CommandData> onLogin = data => accepted = data.GetBool("success");
                 NetworkCommandsProcessor.Instance.OnLogin += onLogin;
-                Run.FramesUntil(() => accepted != null);
+                Frames.RunUntil(() => accepted != null, 30);
                 NetworkCommandsProcessor.Instance.OnLogin -= onLogin;
                 Assert.False(accepted.Value);
                 Assert.NotEqual("Wrong login or password.", AlertsManager.GetTopAlert());
@@ -57,7 +57,7 @@ namespace AstroLords.Tests
                 view._loginInput.text = "pilot";
                 view._passwordInput.text = "not-the-password";
                 view._playButton.gameObject.SendMessage("OnClick");
-                Run.FramesUntil(() => AlertsManager.GetTopAlert() == "Wrong login or password.");
+                Frames.RunUntil(() => AlertsManager.GetTopAlert() == "Wrong login or password.", 30);
                 Assert.Equal("login", Application.loadedLevelName);
             }
         }
@@ -102,17 +102,6 @@ namespace AstroLords.Tests
                 ALNetwork.Disconnect();
                 typeof(ALNetwork).GetMethod("Destroy", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(instance.GetValue(null), null);
                 instance.SetValue(null, null);
-            }
-
-            public static void FramesUntil(Func<bool> condition)
-            {
-                var deadline = DateTime.UtcNow.AddSeconds(30);
-                while (!condition())
-                {
-                    Assert.True(DateTime.UtcNow < deadline, "timed out");
-                    PlayerLoop.RunFrame();
-                    Thread.Sleep(10);
-                }
             }
 
             public void Dispose()

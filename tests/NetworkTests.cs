@@ -36,7 +36,7 @@ namespace AstroLords.Tests
 
                 bool connected = false;
                 ALNetwork.Connect(success => connected = success);
-                RunFramesUntil(() => connected);
+                Frames.RunUntil(() => connected);
 
                 CommandData answer = null;
                 Action<CommandData> onServerReady = data => answer = data;
@@ -44,7 +44,7 @@ namespace AstroLords.Tests
                 var request = new CommandData(ServerCommand.ServerReady);
                 request.SetString("name", "PILOT");
                 NetworkCommandsProcessor.SendToServer(request);
-                RunFramesUntil(() => answer != null);
+                Frames.RunUntil(() => answer != null);
                 NetworkCommandsProcessor.Instance.OnServerReady -= onServerReady;
 
                 CommandData received = server.Received[0];
@@ -52,17 +52,6 @@ namespace AstroLords.Tests
                 Assert.Equal("PILOT", received.GetString("name"));
                 Assert.Equal(received.GetString("messageId"), answer.GetString("messageId"));
                 Assert.True(answer.GetBool("success"));
-            }
-        }
-
-        static void RunFramesUntil(Func<bool> condition)
-        {
-            var deadline = DateTime.UtcNow.AddSeconds(20);
-            while (!condition())
-            {
-                Assert.True(DateTime.UtcNow < deadline, "timed out");
-                PlayerLoop.RunFrame();
-                Thread.Sleep(10);
             }
         }
 

@@ -27,7 +27,7 @@ namespace AstroLords.Tests
                 bool? connected = null;
                 ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
                 ALNetwork.Connect(success => connected = success);
-                RunFramesUntil(() => connected != null);
+                Frames.RunUntil(() => connected != null);
                 Assert.True(connected.Value);
                 Assert.True(ALNetwork.IsAuthenticated);
 
@@ -35,7 +35,7 @@ namespace AstroLords.Tests
                 Action<CommandData> onServerReady = data => serverReady = data;
                 NetworkCommandsProcessor.Instance.OnServerReady += onServerReady;
                 NetworkCommandsProcessor.SendToServer(NetworkCommandsProcessor.GetSendServerReadyCommand());
-                RunFramesUntil(() => serverReady != null);
+                Frames.RunUntil(() => serverReady != null);
                 NetworkCommandsProcessor.Instance.OnServerReady -= onServerReady;
 
                 Assert.True(serverReady.GetBool("success"));
@@ -57,22 +57,11 @@ namespace AstroLords.Tests
                     error = e;
                 });
                 ALNetwork.Connect(success => { });
-                RunFramesUntil(() => accepted != null);
+                Frames.RunUntil(() => accepted != null);
 
                 Assert.False(accepted.Value);
                 Assert.Equal("AUTH_ERROR", error);
                 Assert.False(ALNetwork.IsAuthenticated);
-            }
-        }
-
-        static void RunFramesUntil(Func<bool> condition)
-        {
-            var deadline = DateTime.UtcNow.AddSeconds(20);
-            while (!condition())
-            {
-                Assert.True(DateTime.UtcNow < deadline, "timed out");
-                PlayerLoop.RunFrame();
-                Thread.Sleep(10);
             }
         }
 
@@ -102,12 +91,12 @@ namespace AstroLords.Tests
                     masterConfigRead = success;
                     error = e;
                 });
-                RunFramesUntil(() => masterConfigRead != null);
+                Frames.RunUntil(() => masterConfigRead != null);
                 Assert.True(masterConfigRead.Value, error);
 
                 bool? versionRead = null;
                 ConfigController.StartActualizeConfigVersion((success, e) => versionRead = success);
-                RunFramesUntil(() => versionRead != null);
+                Frames.RunUntil(() => versionRead != null);
                 Assert.True(versionRead.Value);
 
                 new ALNetwork(ConfigMaster.Instance.GetServerIPS(), ConfigMaster.Port, ConfigMaster.PolicyServerPort, false);
