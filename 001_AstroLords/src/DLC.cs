@@ -118,21 +118,8 @@ public class DLC : MonoBehaviour
         var set = CurrentBundlesSet;
         if (set == null)
             return string.Empty;
-        switch (Application.platform)
-        {
-            case RuntimePlatform.WindowsWebPlayer:
-            case RuntimePlatform.OSXWebPlayer:
-                return set.SceneBundlesRemotePathWebPlayer;
-            case RuntimePlatform.IPhonePlayer:
-                return set.SceneBundlesRemotePathIOS;
-            case RuntimePlatform.Android:
-                return set.SceneBundlesRemotePathAndroid;
-            case RuntimePlatform.OSXPlayer:
-            case RuntimePlatform.OSXEditor:
-                return set.SceneBundlesRemotePathMac;
-            default:
-                return set.SceneBundlesRemotePathWindows;
-        }
+        return ForPlatform(set.SceneBundlesRemotePathWebPlayer, set.SceneBundlesRemotePathIOS,
+            set.SceneBundlesRemotePathAndroid, set.SceneBundlesRemotePathMac, set.SceneBundlesRemotePathWindows);
     }
 
     private string GetAssetBundlesRemotePath()
@@ -140,20 +127,26 @@ public class DLC : MonoBehaviour
         var set = CurrentBundlesSet;
         if (set == null)
             return string.Empty;
+        return ForPlatform(set.AssetBundlesRemotePathWebPlayer, set.AssetBundlesRemotePathIOS,
+            set.AssetBundlesRemotePathAndroid, set.AssetBundlesRemotePathMac, set.AssetBundlesRemotePathWindows);
+    }
+
+    private static string ForPlatform(string webPlayer, string ios, string android, string mac, string windows)
+    {
         switch (Application.platform)
         {
             case RuntimePlatform.WindowsWebPlayer:
             case RuntimePlatform.OSXWebPlayer:
-                return set.AssetBundlesRemotePathWebPlayer;
+                return webPlayer;
             case RuntimePlatform.IPhonePlayer:
-                return set.AssetBundlesRemotePathIOS;
+                return ios;
             case RuntimePlatform.Android:
-                return set.AssetBundlesRemotePathAndroid;
+                return android;
             case RuntimePlatform.OSXPlayer:
             case RuntimePlatform.OSXEditor:
-                return set.AssetBundlesRemotePathMac;
+                return mac;
             default:
-                return set.AssetBundlesRemotePathWindows;
+                return windows;
         }
     }
 
