@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Arena;
 using Assets.Scripts.AstroLords.Net;
-using Assets.Scripts.Utilities;
 using Astrolords.Datatypes;
 using UnityEngine;
 using Xunit;
@@ -11,14 +10,9 @@ namespace AstroLords.Tests
     [Collection("PlayerLoop")]
     public class ArenaTests
     {
-        static CommandData Json(string json)
-        {
-            return CommandDataConverter.FromJsonStringToCommandData(json, "arena");
-        }
-
         static void Push(ServerCommand command, string json)
         {
-            CommandData data = Json(json);
+            CommandData data = ServerData.Json(json);
             data.SetCommand(command);
             NetworkCommandsProcessor.Instance.ProcessServerCommand(data, null);
         }
@@ -56,14 +50,14 @@ namespace AstroLords.Tests
         {
             var players = new List<BattleLobbyPlayerModel>();
             foreach (string lobby in new[] { "L1", "L1", "L2" })
-                players.Add(new BattleLobbyPlayerModel(Json(
+                players.Add(new BattleLobbyPlayerModel(ServerData.Json(
                     "{\"username\":\"p" + players.Count + "\",\"ready\":true,\"lobbyId\":\"" + lobby + "\"}")));
 
             // L1 (2) against L2 (1): a lobby is never split to fill the second team.
             Assert.False(ArenaController.EnoughPlayersToStartImmediately(2, 2, players));
             Assert.True(ArenaController.EnoughPlayersToStartImmediately(1, 3, players));
 
-            players.Add(new BattleLobbyPlayerModel(Json("{\"username\":\"p3\",\"ready\":true,\"lobbyId\":\"L3\"}")));
+            players.Add(new BattleLobbyPlayerModel(ServerData.Json("{\"username\":\"p3\",\"ready\":true,\"lobbyId\":\"L3\"}")));
             Assert.True(ArenaController.EnoughPlayersToStartImmediately(2, 2, players));
         }
     }

@@ -1,7 +1,6 @@
 using AstroLords.Buffs;
 using AstroLords.Player;
 using Astrolords.Datatypes;
-using Assets.Scripts.Utilities;
 using Xunit;
 
 namespace AstroLords.Tests
@@ -9,25 +8,20 @@ namespace AstroLords.Tests
     [Collection("PlayerLoop")]
     public class BaseTests
     {
-        static CommandData Json(string json)
-        {
-            return CommandDataConverter.FromJsonStringToCommandData(json, "test");
-        }
-
         [Fact]
         public void ServerBuffsRaiseAsteroidValuesByTheirSummedShareUpToTheConfiguredLimit()
         {
             Buff.Init();
             Assets.Scripts.AstroLords.Config.AppGlobalVariables.LoggingNetworkEnabled = false; // the start turns it on
-            new UserConfig(Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
-            new ConfigBuffsLimit(Json("{\"limits\":[{\"predicate\":\"/BASE_ID/*/ENERGY_GENERATION/\",\"relativeMaximum\":0.6}]}"));
+            new UserConfig(ServerData.Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
+            new ConfigBuffsLimit(ServerData.Json("{\"limits\":[{\"predicate\":\"/BASE_ID/*/ENERGY_GENERATION/\",\"relativeMaximum\":0.6}]}"));
             if (PlayerModel.CurrPlayer == null)
                 PlayerModel.AddPlayer("pilot", false, true);
             PlayerModel neighbour = PlayerModel.AddPlayer("neighbour", false, false);
             var first = new BuffableInt(100, "ENERGY_GENERATION", neighbour.Id, new PredicatesCollection().AddBaseId(5));
             var second = new BuffableInt(100, "ENERGY_GENERATION", neighbour.Id, new PredicatesCollection().AddBaseId(6));
 
-            BuffsController.OnBuffsReceived(neighbour.Id, Json("{\"buffs\":[" +
+            BuffsController.OnBuffsReceived(neighbour.Id, ServerData.Json("{\"buffs\":[" +
                 "{\"name\":\"/BASE_ID/5/ENERGY_GENERATION/\",\"multiplier\":0.25}," +
                 "{\"name\":\"/BASE_ID/5/ENERGY_GENERATION/\",\"multiplier\":0.25}," +
                 "{\"name\":\"/BASE_ID/6/ENERGY_GENERATION/\",\"addition\":40}," +

@@ -2,7 +2,6 @@ using System.Linq;
 using AstroLords.Buffs;
 using AstroLords.Clans;
 using AstroLords.Player;
-using Assets.Scripts.Utilities;
 using Astrolords.Datatypes;
 using UnityEngine;
 using Xunit;
@@ -12,21 +11,16 @@ namespace AstroLords.Tests
     [Collection("PlayerLoop")]
     public class ClanTests
     {
-        static CommandData Json(string json)
-        {
-            return CommandDataConverter.FromJsonStringToCommandData(json, "clan");
-        }
-
         // The server's clan snapshot: the current player (sent in lower case) leads VEGA.
         static ClanModel LogIn()
         {
             Buff.Init();
-            new UserConfig(Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
+            new UserConfig(ServerData.Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
             if (PlayerModel.CurrPlayer == null)
                 PlayerModel.AddPlayer("pilot", false, true);
             PlayerShortInfoManager.OnLogin();
-            new ClanConfig(Json("{\"maxMembers\":5,\"maxInvites\":2,\"clanLeaderRole\":\"LEADER\",\"defaultClanRole\":\"MEMBER\"}"));
-            ClanController.OnLogin(Json("{\"clanInvites\":[\"ORION\"],\"clan\":{\"name\":\"VEGA\",\"clanInvites\":[\"ROOKIE\"]," +
+            new ClanConfig(ServerData.Json("{\"maxMembers\":5,\"maxInvites\":2,\"clanLeaderRole\":\"LEADER\",\"defaultClanRole\":\"MEMBER\"}"));
+            ClanController.OnLogin(ServerData.Json("{\"clanInvites\":[\"ORION\"],\"clan\":{\"name\":\"VEGA\",\"clanInvites\":[\"ROOKIE\"]," +
                 "\"clanMembers\":[{\"clanMemberName\":\"" + PlayerModel.CurrPlayerName.ToLower() + "\",\"clanMemberRole\":\"LEADER\"}," +
                 "{\"clanMemberName\":\"wing\",\"clanMemberRole\":\"MEMBER\"}],\"clanSkills\":[{\"name\":\"CAPACITY\",\"level\":2}]}}"));
             return ClansModel.Instance.CurrClan;
@@ -52,8 +46,8 @@ namespace AstroLords.Tests
         {
             ClanModel clan = LogIn();
 
-            ClanController.OnInviteAccepted(Json("{\"username\":\"ROOKIE\"}"));
-            ClanController.OnMemberLeft(Json("{\"clanMemberName\":\"wing\"}"));
+            ClanController.OnInviteAccepted(ServerData.Json("{\"username\":\"ROOKIE\"}"));
+            ClanController.OnMemberLeft(ServerData.Json("{\"clanMemberName\":\"wing\"}"));
 
             Assert.Equal("MEMBER", clan.GetMember("ROOKIE").Role);
             Assert.Null(clan.GetMember("WING"));

@@ -3,7 +3,6 @@ using AstroLords.Domain;
 using AstroLords.Generals;
 using AstroLords.Player;
 using Assets.Scripts.AstroLords.Config;
-using Assets.Scripts.Utilities;
 using Astrolords.Datatypes;
 using Battle.Weapons;
 using UnityEngine;
@@ -14,11 +13,6 @@ namespace AstroLords.Tests
     [Collection("PlayerLoop")]
     public class HangarTests
     {
-        static CommandData Json(string json)
-        {
-            return CommandDataConverter.FromJsonStringToCommandData(json, "test");
-        }
-
         // A warrior of level 2 (100 exp) on base 5, as the server sends a captain.
         static LordInfo Captain(long id, float microchips)
         {
@@ -27,15 +21,15 @@ namespace AstroLords.Tests
             PopUpController.CreateInstance();
             Buff.Init();
             ShellConfig.Init();
-            new UserConfig(Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":3}"));
-            new ShipsConfig(Json("{\"shipConfigs\":{\"SCOUT\":{\"health\":100,\"weaponLimit\":20}}}"));
-            new ConfigLord(Json("{\"nameMaxLength\":20,\"levelsConfig\":{\"1\":{\"requirements\":{\"experience\":0}}," +
+            new UserConfig(ServerData.Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":3}"));
+            new ShipsConfig(ServerData.Json("{\"shipConfigs\":{\"SCOUT\":{\"health\":100,\"weaponLimit\":20}}}"));
+            new ConfigLord(ServerData.Json("{\"nameMaxLength\":20,\"levelsConfig\":{\"1\":{\"requirements\":{\"experience\":0}}," +
                 "\"2\":{\"requirements\":{\"experience\":100}},\"3\":{\"requirements\":{\"experience\":200}}}}"));
-            new ConfigLordExperience(Json("{\"timedExperiences\":[],\"experiences\":{\"TRAINING\":{\"base\":10,\"multiplier\":20,\"factor\":1}}," +
+            new ConfigLordExperience(ServerData.Json("{\"timedExperiences\":[],\"experiences\":{\"TRAINING\":{\"base\":10,\"multiplier\":20,\"factor\":1}}," +
                 "\"training\":{\"interval\":1000,\"pricePerInterval\":{\"DEUTERIUM\":4},\"intervalsMaxCount\":10}}"));
             if (PlayerModel.CurrPlayer == null)
                 PlayerModel.AddPlayer("pilot", false, true);
-            var lord = new LordInfo(Json("{\"lordId\":" + id + ",\"exp\":100,\"type\":\"WARRIOR\",\"level\":2,\"name\":\"Rex\"," +
+            var lord = new LordInfo(ServerData.Json("{\"lordId\":" + id + ",\"exp\":100,\"type\":\"WARRIOR\",\"level\":2,\"name\":\"Rex\"," +
                 "\"freeSkillPoints\":0,\"skills\":{\"LEADERSHIP\":{\"data\":[]},\"PILOT\":{\"data\":[]},\"WEAPON\":{\"data\":[]}}," +
                 "\"microchips\":" + microchips + ",\"officers\":{\"capacity\":1,\"data\":[]}," +
                 "\"artifacts\":{\"capacity\":1,\"data\":[]},\"improves\":{\"capacity\":1,\"data\":[]},\"position\":{\"type\":1,\"baseId\":5}," +

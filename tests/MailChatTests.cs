@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.AstroLords.Config;
-using Assets.Scripts.Utilities;
 using AstroLords.InternalMail;
 using AstroLords.News;
 using AstroLords.Observers;
@@ -15,11 +14,6 @@ namespace AstroLords.Tests
     [Collection("PlayerLoop")]
     public class MailChatTests
     {
-        static CommandData Json(string json)
-        {
-            return CommandDataConverter.FromJsonStringToCommandData(json, "test");
-        }
-
         sealed class Watcher : IObserver
         {
             public int Changes;
@@ -29,11 +23,11 @@ namespace AstroLords.Tests
         [Fact]
         public void LettersJoinTheirPartnersDialogInTimeOrderAndStayUnreadUntilViewed()
         {
-            new UserConfig(Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
+            new UserConfig(ServerData.Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
             if (PlayerModel.CurrPlayer == null)
                 PlayerModel.AddPlayer("pilot", false, true);
             AppGlobalVariables.ClientRole = ClientRoleType.GAMER;
-            new InternalMailConfig(Json("{\"pageSize\":20,\"destinationTypeToRestrictions\":" +
+            new InternalMailConfig(ServerData.Json("{\"pageSize\":20,\"destinationTypeToRestrictions\":" +
                 "{\"GAMER\":{\"contactListSizes\":{\"COMMON\":5,\"IGNORE\":3},\"lettersMaxNumPerHour\":9," +
                 "\"sendingDelayTimeInterval\":1,\"themeSizeLimit\":9,\"textSizeLimit\":99}}}"));
             MailModel.CreateModel();
@@ -60,17 +54,17 @@ namespace AstroLords.Tests
         public void NewsFeedKeepsNewsThemedLettersNewestFirstAndRemembersWhatWasRead()
         {
             PlayerLoop.Reset();
-            new UserConfig(Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
+            new UserConfig(ServerData.Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
             if (PlayerModel.CurrPlayer == null)
                 PlayerModel.AddPlayer("pilot", false, true);
-            new ConfigNews(Json("{}"));
+            new ConfigNews(ServerData.Json("{}"));
             // Unread news waits for the popups before it opens its window; no frame runs here.
             PopUpController.CreateInstance();
             new GameObject("game").AddComponent<GameController>();
             new GameObject("loop").AddComponent<MonoBehaviourInstance>();
             // Fresh ids: the read list is kept in PlayerPrefs from run to run.
             string older = Guid.NewGuid().ToString(), newer = Guid.NewGuid().ToString();
-            CommandData answer = Json("{\"success\":true,\"data\":{\"mailBoxes\":{\"4\":{\"items\":[" +
+            CommandData answer = ServerData.Json("{\"success\":true,\"data\":{\"mailBoxes\":{\"4\":{\"items\":[" +
                 "{\"letterId\":\"" + older + "\",\"theme\":\"News\",\"date\":100,\"text\":\"{\\\"title\\\":\\\"Old\\\",\\\"text\\\":\\\"a\\\"}\"}," +
                 "{\"letterId\":\"x\",\"theme\":\"Other\",\"date\":300,\"text\":\"{\\\"text\\\":\\\"b\\\"}\"}," +
                 "{\"letterId\":\"" + newer + "\",\"theme\":\"News\",\"date\":200,\"text\":\"{\\\"title\\\":\\\"New\\\",\\\"text\\\":\\\"c\\\"}\"}]}}}}");

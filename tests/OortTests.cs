@@ -2,7 +2,6 @@ using AstroLords.Base;
 using AstroLords.OortCloud;
 using AstroLords.Player;
 using AstroLords.Services;
-using Assets.Scripts.Utilities;
 using Astrolords.Datatypes;
 using UnityEngine;
 using Xunit;
@@ -12,15 +11,10 @@ namespace AstroLords.Tests
     [Collection("PlayerLoop")]
     public class OortTests
     {
-        static CommandData Json(string json)
-        {
-            return CommandDataConverter.FromJsonStringToCommandData(json, "oort");
-        }
-
         // type 4 is a nebula, 5 a trade station, 1 an empty asteroid.
         static CommandData Objects(string nebulaType, bool withStation)
         {
-            return Json("{\"data\":[{\"type\":4,\"id\":\"n1\",\"nebulaType\":\"" + nebulaType + "\",\"created\":100," +
+            return ServerData.Json("{\"data\":[{\"type\":4,\"id\":\"n1\",\"nebulaType\":\"" + nebulaType + "\",\"created\":100," +
                 "\"location\":{\"lng\":10,\"lat\":20}},{\"type\":1,\"id\":\"a1\"}" + (withStation ?
                 ",{\"type\":5,\"id\":\"t1\",\"name\":\"EAST\",\"radius\":50,\"location\":{\"lng\":-30,\"lat\":5}}" : "") + "]}");
         }
@@ -28,7 +22,7 @@ namespace AstroLords.Tests
         [Fact]
         public void NebulaeAndTradeStationsFromTheServerAreKeptAndUpdatedInPlace()
         {
-            new UserConfig(Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
+            new UserConfig(ServerData.Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
             if (PlayerModel.CurrPlayer == null)
                 PlayerModel.AddPlayer("pilot", false, true);
             if (PlayerModel.CurrPlayer.Missions == null)
@@ -66,7 +60,7 @@ namespace AstroLords.Tests
         [Fact]
         public void ManeuverStepsFromTheServerAreOrderedByTimeAndCarryTheLastKnownSpeedAndBearing()
         {
-            ManeurPhaseModel phase = ManeurPhaseModelDeserializer.Create(Json(
+            ManeurPhaseModel phase = ManeurPhaseModelDeserializer.Create(ServerData.Json(
                 "{\"speed\":8,\"bearing\":90,\"endTime\":400,\"steps\":{\"300\":{\"speed\":8}," +
                 "\"100\":{\"bearing\":45},\"200\":{\"speed\":6},\"400\":{\"bearing\":90}}}"), 5, 0);
 

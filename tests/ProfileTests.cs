@@ -1,4 +1,3 @@
-using Assets.Scripts.Utilities;
 using AstroLords.Domain;
 using AstroLords.Player;
 using AstroLords.UI.Rating;
@@ -11,21 +10,16 @@ namespace AstroLords.Tests
     [Collection("PlayerLoop")]
     public class ProfileTests
     {
-        static CommandData Json(string json)
-        {
-            return CommandDataConverter.FromJsonStringToCommandData(json, "test");
-        }
-
         [Fact]
         public void OtherPlayersProfileFromServerShowsPlaceNewestAwardsFirstAndUnion()
         {
             PlayerLoop.Reset();
             AstroLordsLocalization.updateLanguage();
-            new UserConfig(Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
+            new UserConfig(ServerData.Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
             if (PlayerModel.GetPlayer("RIVAL") == null)
                 PlayerModel.AddPlayer("rival", false, false);
 
-            var profile = new ProfileData(Json("{\"success\":true,\"data\":{\"statistics\":{\"overall\":1.5,\"arenaWins\":4," +
+            var profile = new ProfileData(ServerData.Json("{\"success\":true,\"data\":{\"statistics\":{\"overall\":1.5,\"arenaWins\":4," +
                 "\"baseSuccessfulDefenses\":1,\"enemyBaseSuccessfulAttacks\":2,\"destroyedAlienBases\":3,\"capturedAsteroids\":5," +
                 "\"index\":0,\"clanName\":\"stars\"},\"awards\":[{\"name\":\"first\"},{\"name\":\"second\"}]," +
                 "\"gifts\":[{\"time\":7,\"text\":\"hi\",\"username\":\"friend\"}],\"lords\":[],\"union\":{\"status\":1}}}"), false, "rival");
@@ -43,7 +37,7 @@ namespace AstroLords.Tests
         {
             PlayerShortInfoManager.OnLogin();
             var state = new RatingPageState(RatingFilter.ALL, RatingField.OVERALL, "rival", false, 5);
-            var page = new RatingPage(Json("{\"success\":true,\"index\":47,\"count\":45,\"ratingRows\":[" +
+            var page = new RatingPage(ServerData.Json("{\"success\":true,\"index\":47,\"count\":45,\"ratingRows\":[" +
                 "{\"name\":\"rival\",\"overall\":2.5,\"enemyBaseSuccessfulAttacks\":1,\"capturedAsteroids\":2,\"lords\":3," +
                 "\"destroyedAlienBases\":4,\"arenaWins\":5,\"lat\":0,\"lng\":0}]}"), state, null, 20);
 
@@ -52,7 +46,7 @@ namespace AstroLords.Tests
             Assert.Equal(45, page.TotalRecordsInRequest);
             Assert.Equal("RIVAL", Assert.Single(page.PlayerRecords).PlayerName);
 
-            var failed = new RatingPage(Json("{\"success\":false,\"index\":7}"),
+            var failed = new RatingPage(ServerData.Json("{\"success\":false,\"index\":7}"),
                 new RatingPageState(RatingFilter.ALL, RatingField.OVERALL, string.Empty, false, 5), page, 20);
             Assert.Empty(failed.PlayerRecords);
             Assert.Equal(5, failed.PageState.Offset);

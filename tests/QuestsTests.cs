@@ -1,4 +1,3 @@
-using Assets.Scripts.Utilities;
 using AstroLords.Observers;
 using AstroLords.Quests;
 using Astrolords.Datatypes;
@@ -8,11 +7,6 @@ namespace AstroLords.Tests
 {
     public class QuestsTests
     {
-        static CommandData Json(string json)
-        {
-            return CommandDataConverter.FromJsonStringToCommandData(json, "quest test");
-        }
-
         class Counter : IObserver
         {
             public int Count;
@@ -22,8 +16,8 @@ namespace AstroLords.Tests
         [Fact]
         public void QuestFromServerDataGivesItsStatusAndCountsAndKeepsThemWhenArchived()
         {
-            new QuestsConfig(Json("{\"quests\":{}}"));
-            var quest = new QuestModel(Json("{\"id\":7,\"name\":\"Q_TEST\",\"state\":4,\"viewed\":true,\"startTime\":100}"));
+            new QuestsConfig(ServerData.Json("{\"quests\":{}}"));
+            var quest = new QuestModel(ServerData.Json("{\"id\":7,\"name\":\"Q_TEST\",\"state\":4,\"viewed\":true,\"startTime\":100}"));
 
             Assert.Equal(QuestStatus.Claimed, quest.Status);
             Assert.True(quest.IsFinished);
@@ -40,16 +34,16 @@ namespace AstroLords.Tests
         [Fact]
         public void QuestTellsItsObserversWhenItsStatusChangesButNotWhenOnlyViewed()
         {
-            var quest = new QuestModel(Json("{\"id\":7,\"name\":\"Q_TEST\",\"state\":2,\"viewed\":false,\"startTime\":100}"));
+            var quest = new QuestModel(ServerData.Json("{\"id\":7,\"name\":\"Q_TEST\",\"state\":2,\"viewed\":false,\"startTime\":100}"));
             var counter = new Counter();
             quest.AddObserver(counter);
             IQuestModelControllable control = quest;
 
-            control.ApplyCommandData(Json("{\"id\":7,\"name\":\"Q_TEST\",\"state\":2,\"viewed\":true,\"startTime\":100}"));
+            control.ApplyCommandData(ServerData.Json("{\"id\":7,\"name\":\"Q_TEST\",\"state\":2,\"viewed\":true,\"startTime\":100}"));
             Assert.True(quest.Viewed);
             Assert.Equal(0, counter.Count);
 
-            control.ApplyCommandData(Json("{\"id\":7,\"name\":\"Q_TEST\",\"state\":3,\"viewed\":true,\"startTime\":100}"));
+            control.ApplyCommandData(ServerData.Json("{\"id\":7,\"name\":\"Q_TEST\",\"state\":3,\"viewed\":true,\"startTime\":100}"));
             Assert.Equal(QuestStatus.Completed, quest.Status);
             Assert.Equal(1, counter.Count);
         }

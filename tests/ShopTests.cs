@@ -1,5 +1,4 @@
 using Assets.Scripts.AstroLords.Config;
-using Assets.Scripts.Utilities;
 using AstroLords.Premium;
 using AstroLords.Premium.Controller;
 using Astrolords.Datatypes;
@@ -11,15 +10,10 @@ namespace AstroLords.Tests
     [Collection("PlayerLoop")]
     public class ShopTests
     {
-        static CommandData Json(string json)
-        {
-            return CommandDataConverter.FromJsonStringToCommandData(json, "shop test");
-        }
-
         [Fact]
         public void DurableServiceIsActiveBeforeItsEndTimeAndNotAfterItNorWhileSuspended()
         {
-            var service = new DurablePremiumService(Json("{\"name\":\"PREMIUM\",\"id\":3,\"endTime\":5000,\"autoprolong\":true,\"suspend\":false}"));
+            var service = new DurablePremiumService(ServerData.Json("{\"name\":\"PREMIUM\",\"id\":3,\"endTime\":5000,\"autoprolong\":true,\"suspend\":false}"));
             IDurablePremiumServiceControllable control = service;
 
             AppGlobalVariables.SyncWithServerTime(4000);
@@ -34,8 +28,8 @@ namespace AstroLords.Tests
         [Fact]
         public void ProlongingAddsTheIntervalToTheLaterOfTheEndAndTheServerTime()
         {
-            new PremiumServicesConfig(Json("{\"intervals\":{\"MONTH\":1000},\"services\":{}}"));
-            var service = new DurablePremiumService(Json("{\"name\":\"PREMIUM\",\"id\":3,\"endTime\":5000,\"autoprolong\":false,\"suspend\":false}"));
+            new PremiumServicesConfig(ServerData.Json("{\"intervals\":{\"MONTH\":1000},\"services\":{}}"));
+            var service = new DurablePremiumService(ServerData.Json("{\"name\":\"PREMIUM\",\"id\":3,\"endTime\":5000,\"autoprolong\":false,\"suspend\":false}"));
             IDurablePremiumServiceControllable control = service;
 
             control.Prolong("MONTH", 4000);

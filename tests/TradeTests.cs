@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Assets.Scripts.Utilities;
 using AstroLords.Commands.Auction;
 using AstroLords.Configs;
 using AstroLords.Domain;
@@ -15,14 +14,9 @@ namespace AstroLords.Tests
     [Collection("PlayerLoop")]
     public class TradeTests
     {
-        static CommandData Json(string json)
-        {
-            return CommandDataConverter.FromJsonStringToCommandData(json, "test");
-        }
-
         static void Pilot()
         {
-            new UserConfig(Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
+            new UserConfig(ServerData.Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
             if (PlayerModel.CurrPlayer == null)
                 PlayerModel.AddPlayer("pilot", false, true);
         }
@@ -31,12 +25,12 @@ namespace AstroLords.Tests
         public void AuctionAnswerSortsLotsByCurrentPriceAndMarksThePlayersBid()
         {
             Pilot();
-            new ConfigGeneralVisualization(Json("{}"));
+            new ConfigGeneralVisualization(ServerData.Json("{}"));
             var command = new AuctionGetCommand();
             List<LotInfo> lots = null;
             command.AsyncToken.AddResponder<AuctionGetCommandResponse>(response => lots = response.lots, e => throw e);
 
-            command.OnCommandResult(Json("{\"success\":true,\"data\":{\"lastUpdateTime\":5,\"lots\":[" +
+            command.OnCommandResult(ServerData.Json("{\"success\":true,\"data\":{\"lastUpdateTime\":5,\"lots\":[" +
                 "{\"id\":\"a\",\"tritium\":100,\"initialCost\":300,\"expireAt\":10}," +
                 "{\"id\":\"b\",\"tritium\":50,\"initialCost\":100,\"expireAt\":20,\"lastBid\":{\"username\":\"" +
                 PlayerModel.CurrPlayerName.ToLower() + "\",\"bid\":400,\"date\":1}}," +
@@ -54,13 +48,13 @@ namespace AstroLords.Tests
         {
             Pilot();
             global::Battle.Weapons.ShellConfig.Init();
-            ConfigController.Instance.AddConfig(new MarketConfig(Json("{\"initialCapacity\":100,\"initialLotsLimit\":3," +
+            ConfigController.Instance.AddConfig(new MarketConfig(ServerData.Json("{\"initialCapacity\":100,\"initialLotsLimit\":3," +
                 "\"tax\":0.1,\"increasingAutoPurchaseSlotLimitPriceInDeuterium\":1,\"increasingExtraLotsQuantityPriceInDeuterium\":1," +
                 "\"extraLotsLimit\":2,\"disableTimeIntervalBeforeAttack\":0," +
                 "\"lots\":{\"TRITIUM\":{\"minPrice\":2,\"maxPrice\":9,\"recommendedPrice\":4,\"packSize\":10}}}")));
             var model = new TradeModel();
 
-            model.ApplyDataToMarkets(Json("{\"data\":[{\"baseId\":7,\"extraLots\":1,\"sellingLots\":[],\"autoPurchaseSlots\":[],\"lots\":[" +
+            model.ApplyDataToMarkets(ServerData.Json("{\"data\":[{\"baseId\":7,\"extraLots\":1,\"sellingLots\":[],\"autoPurchaseSlots\":[],\"lots\":[" +
                 "{\"id\":1,\"type\":701,\"price\":2.5,\"quantity\":3,\"username\":\"seller\",\"base\":{},\"expireAt\":0,\"global\":false}," +
                 "{\"id\":2,\"type\":600,\"price\":1,\"quantity\":5,\"username\":\"seller\",\"base\":{},\"expireAt\":0}," +
                 "{\"id\":3,\"type\":701,\"price\":3,\"quantity\":1,\"username\":\"seller\",\"base\":{},\"expireAt\":0}]}]}"));
