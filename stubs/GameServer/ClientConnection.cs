@@ -112,8 +112,7 @@ namespace GameServer
                 return;
             }
 
-            foreach (JsonData answer in _commands.Answer(request, _session))
-                Write(answer);
+            Write(_commands.Answer(request, _session));
         }
 
         void Write(JsonData answer)

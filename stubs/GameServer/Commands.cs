@@ -45,7 +45,7 @@ namespace GameServer
             _players = players;
         }
 
-        public IEnumerable<JsonData> Answer(JsonData request, Session session)
+        public JsonData Answer(JsonData request, Session session)
         {
             int command = request.ContainsKey("cmd") ? (int)request["cmd"] : -1;
             JsonData answer;
@@ -80,7 +80,7 @@ namespace GameServer
             if (request.ContainsKey("messageId"))
                 answer["messageId"] = (string)request["messageId"];
             answer["servt"] = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds;
-            yield return answer;
+            return answer;
         }
 
         /// <summary>
