@@ -1,5 +1,5 @@
 // Stand-in for the Soomla store (Soomla.Store): the asset classes that AstroLordsSoomlaAssets
-// builds and the IStoreAssets interface it implements. Plain holders of what they are given; no
+// builds and the IStoreAssets interface it implements. Plain holders; no
 // store is reached and nothing here buys anything.
 using System.Collections.Generic;
 
@@ -32,12 +32,10 @@ namespace Soomla.Store
     /// <summary>Paid through the platform's market under its product id.</summary>
     public class PurchaseWithMarket
     {
-        public readonly string ProductId;
         public readonly double Price;
 
         public PurchaseWithMarket(string productId, double price)
         {
-            ProductId = productId;
             Price = price;
         }
     }
@@ -48,8 +46,6 @@ namespace Soomla.Store
         public readonly string Name;
         public readonly string Description;
         public readonly string ItemId;
-        public readonly int CurrencyAmount;
-        public readonly string CurrencyItemId;
         public readonly PurchaseWithMarket Purchase;
 
         public VirtualCurrencyPack(string name, string description, string itemId, int currencyAmount, string currencyItemId, PurchaseWithMarket purchase)
@@ -57,8 +53,6 @@ namespace Soomla.Store
             Name = name;
             Description = description;
             ItemId = itemId;
-            CurrencyAmount = currencyAmount;
-            CurrencyItemId = currencyItemId;
             Purchase = purchase;
         }
     }
@@ -72,12 +66,10 @@ namespace Soomla.Store
     public class VirtualCategory
     {
         public readonly string Name;
-        public readonly List<string> GoodItemIds;
 
         public VirtualCategory(string name, List<string> goodItemIds)
         {
             Name = name;
-            GoodItemIds = goodItemIds;
         }
     }
 }
