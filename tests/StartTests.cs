@@ -1,6 +1,12 @@
+using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using Aratog.GameServices.Applications;
 using Aratog.GameServices.Common;
+using Aratog.GameServices.Contextual;
+using Assets.Scripts;
 using Assets.Scripts.Accounts;
 using Assets.Scripts.Authentication;
 using EnginePlayer;
@@ -32,9 +38,9 @@ namespace AstroLords.Tests
             Program.Start(settings);
             PlayerLoop.RunFrame();
 
-            var context = GlobalContextManager.Current;
-            Assert.NotNull(context.Get<IAccountManager>());
-            Assert.NotNull(context.Get<IAuthenticationManager>());
+            var services = Services();
+            Assert.IsType<AccountManager>(services[typeof(IAccountManager)]);
+            Assert.IsType<Assets.Scripts.Authentication.AuthenticationManager>(services[typeof(IAuthenticationManager)]);
 
             PlayerLoop.Run(5);
             Assert.Equal("login", Application.loadedLevelName);
@@ -43,7 +49,21 @@ namespace AstroLords.Tests
             PlayerLoop.RunFrame();
 
             Assert.True(PlayerLoop.HasQuit);
-            Assert.Null(GlobalContextManager.Current);
+            Assert.Empty(services);
+        }
+
+        // The services that the game application's context holds, read from the fields that hold them.
+        static Dictionary<Type, object> Services()
+        {
+            object application = Field(typeof(GameApplication), UnityEngine.Object.FindObjectOfType<GameApplication>(), "_gameApplication");
+            object context = Field(typeof(ApplicationBase), application, "_context");
+            object container = Field(typeof(GlobalContextBase), context, "_container");
+            return (Dictionary<Type, object>)Field(typeof(SimpleIocContainer), container, "_instances");
+        }
+
+        static object Field(Type type, object owner, string name)
+        {
+            return type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
         // A port of this machine that nothing listens on: the master config request is refused.

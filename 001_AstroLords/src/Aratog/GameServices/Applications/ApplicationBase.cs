@@ -1,4 +1,3 @@
-using System;
 using Aratog.GameServices.Common;
 using Aratog.GameServices.Contextual;
 using Aratog.GameServices.Logging;
@@ -7,8 +6,8 @@ namespace Aratog.GameServices.Applications
 {
     /// <summary>
     /// Runs an application over a global context. Start creates the context, initialises it (it
-    /// registers its services), makes it the current global context and then starts the
-    /// application itself; Stop stops the application and then unloads the context.
+    /// registers its services) and then starts the application itself; Stop stops the application
+    /// and then unloads the context.
     /// </summary>
     public abstract class ApplicationBase
     {
@@ -16,22 +15,11 @@ namespace Aratog.GameServices.Applications
 
         public void Start(object[] args)
         {
-            if (_context != null)
-            {
-                throw new InvalidOperationException(GetType() + " is already started");
-            }
-
             ILogger logger = GlobalContextManager.GetLogger(GetType());
 
             IGlobalContext context = CreateContext();
-            if (context == null)
-            {
-                throw new InvalidOperationException(GetType() + " created no context");
-            }
-
             context.Init();
             _context = context;
-            GlobalContextManager.SetCurrent(context);
 
             InternalStart(args);
             logger.Info(() => GetType().Name + " started with context " + context.GetType().Name);
@@ -49,10 +37,6 @@ namespace Aratog.GameServices.Applications
             IGlobalContext context = _context;
             _context = null;
             context.Unload();
-            if (GlobalContextManager.Current == context)
-            {
-                GlobalContextManager.SetCurrent(null);
-            }
 
             GlobalContextManager.GetLogger(GetType()).Info(() => GetType().Name + " stopped");
         }
