@@ -119,14 +119,14 @@ public class StarbaseMainInfo : MonoBehaviour, IObserver {
   }
 
   public void OnHPBuffsPressed() {
-     BuffablePopup.Show((BuffableNumber)_starbase.HealthLimitBuffable, _starbase.PlayerId == PlayerModel.CurrPlayer.Id);
+     BuffablePopup.Show((BuffableNumber)_starbase.HealthLimitBuffable, true);
   }
 
   public void OnRadiusBuffsPressed() {
-     BuffablePopup.Show((BuffableNumber)_starbase.RadarRadiusBuffable, _starbase.PlayerId == PlayerModel.CurrPlayer.Id);
+     BuffablePopup.Show((BuffableNumber)_starbase.RadarRadiusBuffable, true);
   }
 
   public void OnShellsBuffsPressed() {
-    BuffablePopup.Show((BuffableNumber)_starbase.WeaponLimitBuffable, _starbase.PlayerId == PlayerModel.CurrPlayer.Id);
+    BuffablePopup.Show((BuffableNumber)_starbase.WeaponLimitBuffable, true);
   }
 }
