@@ -226,15 +226,21 @@ public static class Binding
 				ilGenerator.Emit(OpCodes.Call, model.getter);
 				ilGenerator.Emit(OpCodes.Stloc_0);
 				
+				ilGenerator.Emit(OpCodes.Ldarg_0);
 				ilGenerator.Emit(OpCodes.Ldloc_0);
 				ilGenerator.Emit(OpCodes.Ldnull);
 				ilGenerator.Emit(OpCodes.Ldnull);
+				// The Pop calls assume the calls leave a value on the stack, yet
+				// setParentReference returns void.
 				ilGenerator.EmitCall(OpCodes.Call, typeof(Binding).GetMethod("setParentReference", BindingFlags.Public | BindingFlags.Static), new System.Type[] { typeof(object), typeof(object), typeof(string) });
+				ilGenerator.Emit(OpCodes.Pop);
 				
+				ilGenerator.Emit(OpCodes.Ldarg_0);
 				ilGenerator.Emit(OpCodes.Ldarg_1);
 				ilGenerator.Emit(OpCodes.Ldarg_0);
 				ilGenerator.Emit(OpCodes.Ldstr, model.propertyName);
 				ilGenerator.EmitCall(OpCodes.Call, typeof(Binding).GetMethod("setParentReference", BindingFlags.Public | BindingFlags.Static), new System.Type[] { typeof(object), typeof(object), typeof(string) });
+				ilGenerator.Emit(OpCodes.Pop);
 			}
         
         // The base setter runs before the notification, so listeners see the new value.
