@@ -1,7 +1,15 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using Assets.Scripts.AstroLords.Config;
+using Assets.Scripts.AstroLords.Net;
+using Assets.Scripts.GUI.Popups.DeuteriumExchangeGUIScripts;
+using AstroLords.Buffs;
+using AstroLords.Player;
 using AstroLords.Premium;
 using AstroLords.Premium.Controller;
 using Astrolords.Datatypes;
+using UnityEngine;
 using Xunit;
 
 namespace AstroLords.Tests
@@ -36,6 +44,69 @@ namespace AstroLords.Tests
             Assert.Equal(6000, service.EndTime);
             control.Prolong("MONTH", 9000);
             Assert.Equal(10000, service.EndTime);
+        }
+    
+        [Fact]
+        public void TritiumConverterShowsTheDeuteriumAtTheRateSendsTheConversionAndItsAnswerMovesTheCurrencies()
+        {
+            PlayerLoop.Reset();
+            PopUpController.CreateInstance();
+            PopUpController.Instance.PopupsInitedNotBetweenScene = true;
+            new GameObject("loop").AddComponent<MonoBehaviourInstance>();
+            new GameObject("ui").AddComponent<UIRoot>();
+            Entity.InitEntities();
+            Buff.Init();
+            new UserConfig(ServerData.Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
+            if (PlayerModel.CurrPlayer == null)
+                PlayerModel.AddPlayer("pilot", false, true);
+            PlayerModel.CurrPlayer.ChangeEntitiesCount(EntityType.Tritium, 50);
+            int deuterium = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium);
+            // 3 tritium to 1 deuterium, the factor written as the server writes a double.
+            new ConfigCurrencyExchange(ServerData.Json("{\"currencyExchange\":[{\"from\":\"TRITIUM\",\"to\":\"DEUTERIUM\",\"factor\":0.3333333333333333}]}"));
+            // The connection stays closed: a sent command waits for its answer.
+            new ALNetwork(new List<string> { "127.0.0.1" }, 9, 9, false);
+
+            // The popup's prefab carries the converter; its input tells it of typing through a router.
+            PaymentMethodSelection.ShowTritiumConverterPopup();
+            GameObject popup = PopUpController.Instance.getLastActivePopUp();
+            var converter = Placeholders.AddFilled<TritiumConverter>(popup);
+            System.Func<string, Component> widget = name => (Component)typeof(TritiumConverter)
+                .GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(converter);
+            var input = (UIInput)widget("_tritiumInput");
+            var router = input.gameObject.AddComponent<InputChangedRouter>();
+            router._target = popup;
+            router._functionName = "OnInputChanged";
+            System.Func<IEnumerable<CommandData>> conversions = () =>
+                ALNetwork.CommandsUnderWaiting.Where(c => c.GetServerCommand() == ServerCommand.ConverTritiumToDeuterium).ToList();
+            try
+            {
+                PlayerLoop.RunFrame();
+                input.selected = true;
+                input.gameObject.SendMessage("OnInput", "30");
+                Assert.Equal("10", ((UILabel)widget("_deuteriumLabel")).text);
+
+                widget("_convertButton").gameObject.SendMessage("OnClick");
+                Frames.RunUntil(() => conversions().Any());
+                CommandData request = conversions().Single();
+                Assert.Equal(30, request.GetInt("tritium"));
+                NetworkCommandsProcessor.Instance.ProcessServerCommand(ServerData.Json("{\"cmd\":" + (int)ServerCommand.ConverTritiumToDeuterium +
+                    ",\"messageId\":\"" + request.GetString("messageId") + "\",\"success\":true}"), request);
+                Assert.Equal(20, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Tritium));
+                Assert.Equal(deuterium + 10, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
+
+                // 30 again is more than the 20 left: refused with the shortage popup, nothing sent.
+                widget("_convertButton").gameObject.SendMessage("OnClick");
+                PlayerLoop.RunFrame();
+                Assert.Equal("General/PlayThroughPopup", PopUpController.Instance.getLastActivePopUp().name);
+                Assert.Single(conversions());
+                Assert.Equal(20, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Tritium));
+            }
+            finally
+            {
+                Object.Destroy(popup);
+                PlayerLoop.RunFrame();
+                ALNetwork.Disconnect();
+            }
         }
     }
 }
