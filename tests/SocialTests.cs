@@ -1,8 +1,12 @@
+using System.Collections.Generic;
+using System.Linq;
 using AstroLords.Configs;
 using AstroLords.Domain;
 using AstroLords.Domain.Diplomacy;
+using AstroLords.Domain.Missions.Result;
+using AstroLords.Domain.OortCloud;
 using AstroLords.Services;
-using Assets.Scripts.Utilities;
+using Astrolords.Datatypes;
 using UnityEngine;
 using Xunit;
 
@@ -11,37 +15,70 @@ namespace AstroLords.Tests
     [Collection("PlayerLoop")]
     public class SocialTests
     {
+        static DiplomacyService DiplomacyFrom(CommandData diplomacy)
+        {
+            PlayerLoop.Reset();
+            new UserConfig(ServerData.Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":2}"));
+            ConfigController.Instance.AddConfig(new DiplomacyConfig(ServerData.Json(
+                "{\"aggressionLifeTimeIntervalInHours\":1,\"unionBreakingTimeInterval\":1,\"initialWarSlots\":1," +
+                "\"initialUnionSlots\":1,\"initialRaidSlots\":1,\"inputUnionOffersNumLimit\":1,\"outputUnionOffersNumLimit\":1," +
+                "\"attacksLimitAtSameAsteroidPerDay\":3,\"espionageBanishCooldownInterval\":1,\"baseInspectionCacheTimeInterval\":1}")));
+            DiplomacyService service = DiplomacyService.instance;
+            service.UpdateDiplomacy(diplomacy);
+            return service;
+        }
+
         [Fact]
         public void DiplomacyBuiltFromServerRelationsReportsEachRelationAsGiven()
         {
-            PlayerLoop.Reset();
-            new UserConfig(CommandDataConverter.FromJsonStringToCommandData(
-                "{\"storageCapacity\":10,\"lordSlotsInitialCount\":2}", "user"));
-            ConfigController.Instance.AddConfig(new DiplomacyConfig(CommandDataConverter.FromJsonStringToCommandData(
-                "{\"aggressionLifeTimeIntervalInHours\":1,\"unionBreakingTimeInterval\":1,\"initialWarSlots\":1," +
-                "\"initialUnionSlots\":1,\"initialRaidSlots\":1,\"inputUnionOffersNumLimit\":1,\"outputUnionOffersNumLimit\":1," +
-                "\"attacksLimitAtSameAsteroidPerDay\":3,\"espionageBanishCooldownInterval\":1,\"baseInspectionCacheTimeInterval\":1}",
-                "diplomacy config")));
-            var diplomacy = CommandDataConverter.FromJsonStringToCommandData(
+            DiplomacyService service = DiplomacyFrom(ServerData.Json(
                 "{\"aggressions\":[{\"playerName\":\"raider\",\"playerType\":0,\"bases\":[]}]," +
                 "\"wars\":[{\"playerName\":\"spy\",\"playerType\":1,\"bases\":[]}]," +
                 "\"unions\":[{\"playerName\":\"ally\",\"playerType\":0,\"bases\":[],\"statistics\":{\"incomingAssists\":1," +
                 "\"outcomingAssists\":2,\"incomingCounterespionage\":0,\"outcomingCounterespionage\":0,\"spies\":0}}]," +
                 "\"unionOffers\":[{\"username\":\"friend\",\"offerToMe\":true},{\"username\":\"asked\",\"offerToMe\":false}]," +
-                "\"conflicts\":[],\"bases\":[]}", "diplomacy");
-            var service = new GameObject("diplomacy").AddComponent<DiplomacyService>();
-
-            service.UpdateDiplomacy(diplomacy);
+                "\"conflicts\":[],\"bases\":[]}"));
 
             Assert.True(service.IsInAgression("RAIDER"));
             Assert.Equal("SPY", Assert.Single(service.wars).userName);
             DiplomacyRelationInfo spy = service.getRelation("spy");
             Assert.Equal(PlayerType.ALIEN, spy.playerType);
-            Assert.Equal(DiplomacyRelationship.WAR_INCOMING, spy.relationship);
+            Assert.Equal(DiplomacyRelationship.ENEMY, spy.relationship);
             Assert.True(service.HasUnionWithUser("Ally"));
             Assert.Equal(DiplomacyRelationshipType.Union, service.getRelation("ALLY").RelationshipType);
             Assert.True(service.HasUnionOfferFrom("friend"));
             Assert.True(service.HasUnionOfferTo("ASKED"));
+        }
+
+        [Fact]
+        public void AnAllysBaseHasTheUnionsAccessAndIsInspectedWhileTheWarsBasesAreEnemies()
+        {
+            DiplomacyService service = DiplomacyFrom(ServerData.Json(
+                "{\"aggressions\":[],\"wars\":[{\"playerName\":\"foe\",\"playerType\":0,\"bases\":[]}]," +
+                "\"unions\":[{\"playerName\":\"ally\",\"playerType\":0,\"bases\":[],\"statistics\":{\"incomingAssists\":0," +
+                "\"outcomingAssists\":0,\"incomingCounterespionage\":0,\"outcomingCounterespionage\":0,\"spies\":0}}]," +
+                "\"unionOffers\":[],\"conflicts\":[],\"bases\":[]}"));
+            // Their bases come as the radar brings them.
+            service.getRelation("ally").ApplyBase(new DiplomacyBaseInfo(7));
+            service.getRelation("foe").ApplyBase(new WarBaseInfo(8));
+            if (MonoBehaviourInstance.Instance == null)
+                new GameObject("loop").AddComponent<MonoBehaviourInstance>();
+            new ALNetwork(new List<string> { "127.0.0.1" }, 9, 9, false);
+            try
+            {
+                Assert.Equal(ObtainedAccessLevel.SECONDARY_ASTEROIDS, service.GetBase("ally", 7).AccessLevel);
+                DiplomacyController.WatchPlayerBase("ally", 7);
+                Frames.RunUntil(() => ALNetwork.CommandsUnderWaiting.Any(c =>
+                    c.GetServerCommand() == ServerCommand.DiplomacyGetInspectionData && c.GetString("interactingUserName") == "ally"));
+
+                DiplomacyBaseInfo foeBase = service.GetBase("foe", 8);
+                Assert.Equal(OortEntityType.ENEMY_ASTEROID,
+                    DiplomacyRelationInfo.GetAsteroidOotEntityTypeByRelation(foeBase.relationship.relationship, foeBase.relationship.userName));
+            }
+            finally
+            {
+                ALNetwork.Disconnect();
+            }
         }
 
         [Fact]

@@ -7,5 +7,6 @@ public enum ObserverLinkType
     Link,
     ReceiveFromParent,
     Error,
-    ReceiveListFromParent
+    // A listener fed a list by its parent: it receives from its parent like any other.
+    ReceiveListFromParent = ReceiveFromParent
 }

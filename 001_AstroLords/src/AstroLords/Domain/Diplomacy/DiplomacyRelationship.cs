@@ -11,11 +11,12 @@ namespace AstroLords.Domain.Diplomacy
 		AI,
 		OWN,
 		TRADE_STATION,
-		// Espionage and raid relations, and the directions of wars and unions.
-		WAR,
-		WAR_INCOMING,
-		WAR_OUTGOING,
-		UNION_INCOMING,
-		UNION_OUTGOING
+		// Other names for the same relations: a war (espionage or raid), either way, is ENEMY; a
+		// union, either way, is UNION.
+		WAR = ENEMY,
+		WAR_INCOMING = ENEMY,
+		WAR_OUTGOING = ENEMY,
+		UNION_INCOMING = UNION,
+		UNION_OUTGOING = UNION
 	}
 }

@@ -11,8 +11,9 @@ namespace AstroLords.Domain.Diplomacy
 		Espionage,
 		Agression,
 		None,
-		// A relation with the local player himself, or with anyone else.
-		Self,
-		Enemy
+		// A relation with anyone but the local player.
+		Enemy,
+		// The local player's relation with himself: the same value as Own.
+		Self = Own
 	}
 }

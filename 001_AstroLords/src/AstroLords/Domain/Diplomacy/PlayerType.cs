@@ -9,8 +9,8 @@ namespace AstroLords.Domain.Diplomacy
 		ALIEN,
 		ANY,
 		NONE,
-		// The local player's own side of a relation.
-		MINE,
+		// The local player's own side of a relation: a player of the game, the same value as USER.
+		MINE = USER,
 		// A player of the game, as opposed to the aliens: the same value as USER.
 		CIVILIAN = USER
 	}

@@ -241,8 +241,11 @@ namespace AstroLords.Domain.OortCloud
                     if (_avatar != null)
                         _avatar.SetUser(_model.OwnerName);
                     var relation = DiplomacyService.instance.getRelation(_model.OwnerName, PlayerType.USER);
+                    // ENEMY and UNION have other names (WAR_INCOMING, UNION_OUTGOING, ...) and ToString may give
+                    // any of them, so those two are named here.
                     if (_status != null)
-                        _status.text = AstroLordsLocalization.getFormat("RELATIONSHIP_{0}_TITLE", relation.relationship.ToString());
+                        _status.text = AstroLordsLocalization.getFormat("RELATIONSHIP_{0}_TITLE", relation.relationship == DiplomacyRelationship.ENEMY ? "ENEMY" :
+                            relation.relationship == DiplomacyRelationship.UNION ? "UNION" : relation.relationship.ToString());
                     UpdateAsterNameIco();
 
                     if (_capsTable != null) {
