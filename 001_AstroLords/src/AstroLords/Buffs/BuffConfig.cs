@@ -119,8 +119,9 @@ namespace AstroLords.Buffs
 
 					if (apply is int)
 					{
-						// An out-of-range int is cast as is and yields an undefined enum value.
-						Order = (BuffApplyOrder)((int)apply);
+						// An int index counts from 0 (First), one below BuffApplyOrder's numbering; an
+						// out-of-range int yields an undefined enum value.
+						Order = (BuffApplyOrder)((int)apply + 1);
 					}
 					else if (apply is string)
 					{
