@@ -3,7 +3,9 @@ namespace Astrolords.Datatypes
     /// <summary>
     /// The commands of the game's protocol. A CommandData carries its command as this enum's int value
     /// under "cmd", both in a request and in the answer to it; notifications from the server carry
-    /// one too. The values are fixed: a server speaks them as numbers.
+    /// one too. The numbers are this build's own, the members counted from 1 in alphabetical order,
+    /// except SetFakeData, which takes the number that SetFakeDataCommand sends; a server that
+    /// speaks with this client (the game server stand-in) must use the same numbers.
     /// </summary>
     public enum ServerCommand
     {
@@ -274,7 +276,7 @@ namespace Astrolords.Datatypes
         SendMessageOnChat = 265,
         ServerReady = 266,
         SetEventViewed = 267,
-        SetFakeData = 268,
+        SetFakeData = 4903,
         SetFakeDataForPublishers = 269,
         SetFakeLordLevel = 270,
         SetNewBase = 271,
