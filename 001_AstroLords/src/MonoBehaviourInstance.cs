@@ -43,6 +43,7 @@ public class MonoBehaviourInstance : MonoBehaviour
 
     private static bool _executingInMainThread;
     private static List<Action> _actionsToExecuteInMainThread = new List<Action>();
+    private static readonly object _actionsToExecuteInMainThreadLock = new object();
 
     private DateTime timeOnStart;
 
@@ -157,26 +158,32 @@ public class MonoBehaviourInstance : MonoBehaviour
     #region Util
 
     /// <summary>
-    /// The action runs in queue order during the next Update. Null entries are skipped.
+    /// The action runs in queue order during the next Update. Null entries are skipped. Network
+    /// threads call this, so the queue is only touched under its lock.
     /// </summary>
     public static void ExecuteInMainThread(Action action)
     {
-        _actionsToExecuteInMainThread.Add(action);
+        lock (_actionsToExecuteInMainThreadLock)
+            _actionsToExecuteInMainThread.Add(action);
     }
 
     private static void UpdateExecuteInMainThread()
     {
         _executingInMainThread = true;
 
-        // Count is re-read on every pass, so actions queued by a running action also run in this
-        // pass, before Clear.
-        for (int i = 0; i < _actionsToExecuteInMainThread.Count; ++i)
+        // The queue is taken whole and replaced under the lock, so an action queued meanwhile,
+        // also by a running action, waits in the new queue for the next Update.
+        List<Action> actions;
+        lock (_actionsToExecuteInMainThreadLock)
         {
-            if (_actionsToExecuteInMainThread[i] != null)
-                _actionsToExecuteInMainThread[i]();
+            actions = _actionsToExecuteInMainThread;
+            _actionsToExecuteInMainThread = new List<Action>();
         }
-
-        _actionsToExecuteInMainThread.Clear();
+        for (int i = 0; i < actions.Count; ++i)
+        {
+            if (actions[i] != null)
+                actions[i]();
+        }
 
         _executingInMainThread = false;
     }
