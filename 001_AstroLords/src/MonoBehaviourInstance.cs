@@ -171,18 +171,22 @@ public class MonoBehaviourInstance : MonoBehaviour
     {
         _executingInMainThread = true;
 
-        // The queue is taken whole and replaced under the lock, so an action queued meanwhile,
-        // also by a running action, waits in the new queue for the next Update.
-        List<Action> actions;
-        lock (_actionsToExecuteInMainThreadLock)
+        // Count is re-read on every pass, so actions queued by a running action also run in this
+        // pass, before Clear; the count is read and the queue cleared under the lock.
+        for (int i = 0; ; ++i)
         {
-            actions = _actionsToExecuteInMainThread;
-            _actionsToExecuteInMainThread = new List<Action>();
-        }
-        for (int i = 0; i < actions.Count; ++i)
-        {
-            if (actions[i] != null)
-                actions[i]();
+            Action action;
+            lock (_actionsToExecuteInMainThreadLock)
+            {
+                if (i >= _actionsToExecuteInMainThread.Count)
+                {
+                    _actionsToExecuteInMainThread.Clear();
+                    break;
+                }
+                action = _actionsToExecuteInMainThread[i];
+            }
+            if (action != null)
+                action();
         }
 
         _executingInMainThread = false;
