@@ -14,7 +14,7 @@ namespace AstroLords.Tests
     public class HangarTests
     {
         // A warrior of level 2 (100 exp) on base 5, as the server sends a captain.
-        static LordInfo Captain(long id, float microchips)
+        internal static LordInfo Captain(long id, float microchips)
         {
             PlayerLoop.Reset();
             AstroLordsLocalization.ClearLocalization();

@@ -1,7 +1,14 @@
+using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
+using AstroLords.Domain;
+using AstroLords.Player;
 using Assets.Scripts.AstroLords.Config;
+using Assets.Scripts.AstroLords.Net;
+using Astrolords.Datatypes;
 using UnitTest;
 using UnityEngine;
 using Xunit;
@@ -44,6 +51,74 @@ namespace AstroLords.Tests
             finally
             {
                 AppGlobalVariables.UnitTestsEnabled = false;
+            }
+        }
+
+        // The recorder's "Recording" toggle and its "Save" button do these; the engine stand-in's GUI presses nothing.
+        static object Recorder(string member)
+        {
+            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
+            MethodInfo method = typeof(UnitTestDebugPanel).GetMethod(member, flags);
+            return method != null ? method.Invoke(null, null) : typeof(UnitTestDebugPanel).GetProperty(member, flags).GetValue(null, null);
+        }
+
+        [Fact]
+        public void PanelCommandIsRecordedSavedAndReplayedWithThePlayersOwnLord()
+        {
+            LordInfo recorded = HangarTests.Captain(81, 0);
+            LordInfo replayed = HangarTests.Captain(82, 0);
+            PlayerModel.CurrPlayer.RemoveGeneral(replayed.Id);
+            int index = PlayerModel.CurrPlayer.GetGeneralInd(recorded.Id);
+            // Recordings are written and read in UnitTests/Recordings below the working folder.
+            string file = "UnitTests/Recordings/Unit test from manager.AstroTest";
+            Directory.CreateDirectory("UnitTests/Recordings");
+            CommandData sent = null;
+            Action<CommandData> onSent = data => { if (data.GetServerCommand() == ServerCommand.SetFakeLordLevel) sent = data; };
+            using (var server = new GameServer.Server(GameServer.Server.DefaultDataFolder, 0, 0))
+            {
+                server.Start();
+                new GameObject("network").AddComponent<MonoBehaviourInstance>();
+                new ALNetwork(new List<string> { "127.0.0.1" }, server.TlsPort, server.TlsPort, false);
+                bool connected = false;
+                ALNetwork.Connect(success => connected = success);
+                Frames.RunUntil(() => connected);
+                AppGlobalVariables.UnitTestsEnabled = true;
+                ALNetwork.OnDataSent += onSent;
+                try
+                {
+                    // The debug panel drives the recorder each frame; an empty recording played from text becomes the current one.
+                    DebugPanel.Init(true);
+                    PlayerLoop.RunFrame();
+                    UnitTestDebugPanel.StartPlaying("{\"Actions\":[]}");
+                    Recorder("StartRecording");
+                    var clock = Stopwatch.StartNew();
+                    Frames.RunUntil(() => clock.ElapsedMilliseconds > 200);
+                    DebugPanel.Send(NetworkCommandsProcessor.GetSetFakeLordLevelCommand(recorded.Id, 3));
+                    Frames.RunUntil(() => sent != null);
+                    Recorder("StopRecording");
+                    object recording = Recorder("CurrRecording");
+                    recording.GetType().GetMethod("SaveContents").Invoke(recording, null);
+
+                    // The saved recording names the lord by its index; replayed, it sends the id of the lord now there.
+                    string text = File.ReadAllText(file);
+                    Assert.DoesNotContain("\"lordId\"", text);
+                    PlayerModel.CurrPlayer.RemoveGeneral(recorded.Id);
+                    PlayerModel.CurrPlayer.AddGeneral(replayed);
+                    Assert.Equal(index, PlayerModel.CurrPlayer.GetGeneralInd(replayed.Id));
+                    sent = null;
+                    UnitTestDebugPanel.StartPlaying(text);
+                    Frames.RunUntil(() => sent != null);
+                    Assert.Equal(replayed.Id, sent.GetLong("lordId"));
+                    Assert.Equal(3, sent.GetInt("lordLevel"));
+                }
+                finally
+                {
+                    ALNetwork.OnDataSent -= onSent;
+                    ALNetwork.Disconnect();
+                    AppGlobalVariables.UnitTestsEnabled = false;
+                    PlayerModel.CurrPlayer.RemoveGeneral(replayed.Id);
+                    File.Delete(file);
+                }
             }
         }
     }

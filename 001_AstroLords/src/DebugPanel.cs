@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Assets.Scripts.AstroLords.Net;
+using Astrolords.Datatypes;
+using AstroLords.Player;
 
 /// <summary>
 /// Debug panel switches named by the replay code; the value is the switch number.
@@ -12,9 +15,9 @@ public enum eDebugSwitches
 }
 
 /// <summary>
-/// The developers' panel: numbered switches that the game's code tests, a few debug overrides,
-/// an account clearing button, and the small field helpers that the editors' OnGUI code uses.
-/// It shows only while IsActive.
+/// The developers' panel: the UI-test recorder, numbered switches that the game's code tests, a few
+/// debug overrides, the debug commands to the server, and the small field helpers that the editors'
+/// OnGUI code uses. It shows only while IsActive; it drives the recorder every frame.
 /// </summary>
 public class DebugPanel : MonoBehaviour
 {
@@ -57,6 +60,13 @@ public class DebugPanel : MonoBehaviour
     public static int PowerPlantReplacingUpgradeInd;
 
     private Vector2 _scrollPosition;
+
+    private static int _entityType = (int)EntityType.Credits;
+    private static int _quantity;
+    private static int _lordIndex;
+    private static int _lordLevel = 1;
+    private static string _userName = string.Empty;
+    private static string _missionId = string.Empty;
 
     /// <summary>
     /// Makes the panel's object once; active tells whether the panel shows at once.
@@ -102,20 +112,96 @@ public class DebugPanel : MonoBehaviour
         return GetSwitchEnabled((int)debugSwitch);
     }
 
+    private void Update()
+    {
+        UnitTest.UnitTestDebugPanel.Update();
+    }
+
     private void OnGUI()
     {
         if (!IsActive)
             return;
 
         _scrollPosition = GUILayout.BeginScrollView(_scrollPosition);
+        UnitTest.UnitTestDebugPanel.OnGUI();
         for (int i = 0; i < SwitchesCount; i++)
             _switches[i] = GUILayout.Toggle(_switches[i], "Switch " + i);
         DebugFailToShowRobberyMissionCaptains = GUILayout.Toggle(DebugFailToShowRobberyMissionCaptains, "Fail to show robbery mission captains");
-        if (GUILayout.Button("Clear account") && OnClearAccount != null)
-            OnClearAccount();
+        if (GUILayout.Button("Clear account"))
+        {
+            Send(NetworkCommandsProcessor.GetSendEraseUserDataCommand());
+            if (OnClearAccount != null)
+                OnClearAccount();
+        }
+        OnGUICommands();
         if (GUILayout.Button("Close"))
             IsActive = false;
         GUILayout.EndScrollView();
+    }
+
+    private static void OnGUICommands()
+    {
+        GUILayout.BeginHorizontal();
+        GUILayout.Label("Type");
+        NumericTextField(ref _entityType);
+        GUILayout.Label("Quantity");
+        NumericTextField(ref _quantity);
+        if (GUILayout.Button("Set resources"))
+            Send(NetworkCommandsProcessor.GetSendSetResourcesCommand((EntityType)_entityType, _quantity));
+        GUILayout.EndHorizontal();
+
+        GUILayout.BeginHorizontal();
+        GUILayout.Label("Lord index");
+        NumericTextField(ref _lordIndex);
+        GUILayout.Label("Level");
+        NumericTextField(ref _lordLevel);
+        if (GUILayout.Button("Set lord level"))
+            Send(NetworkCommandsProcessor.GetSetFakeLordLevelCommand(PlayerModel.CurrPlayer.GetGeneralByInd(_lordIndex).Id, _lordLevel));
+        GUILayout.EndHorizontal();
+
+        if (GUILayout.Button("Complete all constructions"))
+            Send(NetworkCommandsProcessor.GetSendComepleteAllConstructionsCommand());
+        if (GUILayout.Button("Set new base"))
+            Send(NetworkCommandsProcessor.GetSendSetNewBaseCommand());
+        if (GUILayout.Button("Set fake data"))
+            Send(NetworkCommandsProcessor.GetSendSetFakeDataCommand());
+        if (GUILayout.Button("Set fake data for publishers"))
+            Send(NetworkCommandsProcessor.GetSendSetFakeDataForPublishersCommand());
+        if (GUILayout.Button("Freeze bots"))
+            Send(NetworkCommandsProcessor.GetSendFreezeBotsCommand());
+        if (GUILayout.Button("Unfreeze bots"))
+            Send(NetworkCommandsProcessor.GetSendUnfreezeBotsCommand());
+        if (GUILayout.Button("Daily bonus: add a day"))
+            Send(NetworkCommandsProcessor.GetSendDailyBonusAddDaysDebugRequestCommand());
+
+        GUILayout.BeginHorizontal();
+        GUILayout.Label("Player name");
+        _userName = GUILayout.TextField(_userName);
+        GUILayout.Label("Mission id");
+        _missionId = GUILayout.TextField(_missionId);
+        GUILayout.EndHorizontal();
+        if (GUILayout.Button("Remove all interactive missions"))
+            Send(NetworkCommandsProcessor.GetRemoveAllInteractiveMissionsFromGamerCommand(_userName));
+        if (GUILayout.Button("Remove all standalone missions"))
+            Send(NetworkCommandsProcessor.GetRemoveAllStandaloneMissionsFromGamerCommand(_userName));
+        if (GUILayout.Button("Remove interactive mission"))
+            Send(NetworkCommandsProcessor.GetRemovePointedInteractiveMissionsFromGamerCommand(_userName, _missionId));
+        if (GUILayout.Button("Remove standalone mission"))
+            Send(NetworkCommandsProcessor.GetRemovePointedStandaloneMissionsFromGamerCommand(_userName, _missionId));
+        // These two send the command themselves and hand it to the recorder on their own.
+        if (GUILayout.Button("Recount player"))
+            NetworkCommandsProcessor.SendRecounPlayer(_userName, _quantity);
+        if (GUILayout.Button("Turn off premium"))
+            NetworkCommandsProcessor.SendTurnOffPremium(_userName);
+    }
+
+    /// <summary>
+    /// Sends a debug command, first handing it to the UI-test recorder so that a recording holds it.
+    /// </summary>
+    public static void Send(CommandData data)
+    {
+        UnitTest.UnitTestDebugPanel.OnDebugPanelCommandReceived(data);
+        NetworkCommandsProcessor.SendToServer(data);
     }
 
     #region Field helpers

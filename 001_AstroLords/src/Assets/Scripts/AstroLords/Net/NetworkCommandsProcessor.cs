@@ -1260,20 +1260,22 @@ namespace Assets.Scripts.AstroLords.Net
         }
 
         /// <summary>
-        /// Static admin sender that queues the request through NetworkClient with no response
-        /// callback.
+        /// Static admin senders of the debug panel: each hands its request to the UI-test recorder,
+        /// then queues it through NetworkClient with no response callback.
         /// </summary>
         public static void SendRecounPlayer(string name, int quantity)
         {
             var data = new CommandData(ServerCommand.LongRecountAccount);
             data.SetInt("quantity", quantity);
             data.SetString("name", name);
+            global::UnitTest.UnitTestDebugPanel.OnDebugPanelCommandReceived(data);
             SendToServer(data);
         }
         public static void SendTurnOffPremium(string name)
         {
             var data = new CommandData(ServerCommand.TurnOffPremium);
             data.SetString("name", name);
+            global::UnitTest.UnitTestDebugPanel.OnDebugPanelCommandReceived(data);
             SendToServer(data);
         }
 
