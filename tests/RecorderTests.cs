@@ -86,7 +86,8 @@ namespace AstroLords.Tests
                 ALNetwork.OnDataSent += onSent;
                 try
                 {
-                    // The debug panel drives the recorder each frame; an empty recording played from text becomes the current one.
+                    // The debug panel drives the recorder each frame. In place of "Create recording", an empty recording
+                    // played from text (as UnitTestManager plays one) joins the list as the current one.
                     DebugPanel.Init(true);
                     PlayerLoop.RunFrame();
                     UnitTestDebugPanel.StartPlaying("{\"Actions\":[]}");
@@ -107,7 +108,7 @@ namespace AstroLords.Tests
                     Assert.Equal(index, PlayerModel.CurrPlayer.GetGeneralInd(replayed.Id));
                     sent = null;
                     UnitTestDebugPanel.StartPlaying(text);
-                    Frames.RunUntil(() => sent != null);
+                    Frames.RunUntil(() => sent != null && !AstroInput.SimulationOn);
                     Assert.Equal(replayed.Id, sent.GetLong("lordId"));
                     Assert.Equal(3, sent.GetInt("lordLevel"));
                 }
