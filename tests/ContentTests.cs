@@ -40,7 +40,6 @@ namespace AstroLords.Tests
                 ConfigMaster.BundlesSets = new[] { new ConfigMaster.BundlesSet { SceneBundlesRemotePathWindows = url, AssetBundlesRemotePathWindows = url } };
                 new GameObject("main").AddComponent<MonoBehaviourInstance>();
                 new GameObject("DLC").AddComponent<DLC>().Init();
-                AtlasManager.PreloadAtlases();
                 Frames.RunUntil(() => Count(requested, "checksums") == 2);
                 DateTime answered = DateTime.UtcNow.AddSeconds(0.5);
                 Frames.RunUntil(() => DateTime.UtcNow > answered);

@@ -76,7 +76,8 @@ public class DLC : MonoBehaviour
     }
 
     /// <summary>
-    /// Called once the master config has given the bundle servers.
+    /// Called once the master config has given the bundle servers; the atlases are loaded here too,
+    /// before the loading scene or any view asks for them.
     /// </summary>
     public void Init()
     {
@@ -84,6 +85,7 @@ public class DLC : MonoBehaviour
         _sceneLoader = new StreamedSceneLoader(GetSceneBundlesRemotePath(), null);
         _assetLoader = new StreamedAssetLoader(GetAssetBundlesRemotePath(), null);
         _externalLoader = new StreamedAssetLoader(ExternalBundlesPath, null);
+        AtlasManager.PreloadAtlases();
         if (DetailedLog)
             Debug.Log("DLC initialized: scenes from " + GetSceneBundlesRemotePath() + ", assets from " + GetAssetBundlesRemotePath());
     }
