@@ -62,9 +62,38 @@ namespace AstroLords.Tests
             }
         }
 
+        [Fact]
+        public void FacebookSignInFailsBackToTheFormWhoseSignInReachesTheBase()
+        {
+            using (new Run("pilot-password", false))
+            {
+                Frames.RunUntil(() => LoginClient.Instance != null && LoginController.IsReadyToAuthenticate, 30);
+                var view = LoginClient.Instance.View;
+                // No social network session opens here: each try fails a frame later and is made
+                // again, while the form stays.
+                view._loginViaFacebook.gameObject.SendMessage("OnClick");
+                Frames.RunUntil(() => ALNetwork.IsTCPConnected);
+                for (int i = 0; i < 10; i++)
+                    PlayerLoop.RunFrame();
+                Assert.Equal(AuthType.FACEBOOK, ALNetwork.AuthType);
+                Assert.True(view._loginContent.activeSelf);
+
+                SignInFromTheForm(view, "pilot-password");
+                Frames.RunUntil(() => Application.loadedLevelName == "base", 30);
+            }
+        }
+
+        static void SignInFromTheForm(LoginView view, string password)
+        {
+            view._loginInput.text = "pilot";
+            view._passwordInput.text = password;
+            view._playButton.gameObject.SendMessage("OnClick");
+        }
+
         /// <summary>
         /// The server on free ports and the start program started with player.settings, its
-        /// ConfigServer and Password replaced; the run's saved settings are put back afterwards.
+        /// ConfigServer and Password replaced (and AutoLogin off when asked); the run's saved settings
+        /// are put back afterwards.
         /// </summary>
         sealed class Run : IDisposable
         {
@@ -76,7 +105,7 @@ namespace AstroLords.Tests
                 .Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)).ToArray();
             readonly object[] _handlers;
 
-            public Run(string password)
+            public Run(string password, bool autoLogin = true)
             {
                 PlayerLoop.Reset();
                 ForgetNetwork();
@@ -87,8 +116,15 @@ namespace AstroLords.Tests
                 settings.Set("ConfigServer=" + _server.ConfigServerUrl);
                 settings.Set("Password=" + password);
                 // As in a fresh program, where no login has been made yet: this one is automatic, with
-                // the login and password read anew from what the settings saved.
-                LoginController.MakeNextLoginAutoLogin();
+                // the login and password read anew from what the settings saved, or waits for a
+                // sign-in method to be chosen.
+                if (autoLogin)
+                    LoginController.MakeNextLoginAutoLogin();
+                else
+                {
+                    settings.Set("AutoLogin=false");
+                    AppGlobalVariables.authType = AuthType.UNKNOWN;
+                }
                 typeof(LoginClient).GetField("_wasLoaded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
                 Program.Start(settings);
             }

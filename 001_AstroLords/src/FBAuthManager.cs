@@ -3,7 +3,8 @@ using Assets.Scripts.AstroLords.Config;
 
 /// <summary>
 /// Signs in with the access token of a social network session: the session is asked for first and
-/// the login goes out when its token comes. Without a session the sign-in fails at once.
+/// the login goes out when its token comes. Without a session the sign-in fails when the
+/// network answers so.
 /// </summary>
 public class FBAuthManager : AuthTypeManager
 {
@@ -22,23 +23,34 @@ public class FBAuthManager : AuthTypeManager
 			return false;
 
 		FacebookController.LoginSuccessfulEvent += OnFacebookLogin;
+		FacebookController.LoginFailedEvent += OnFacebookLoginFailed;
 		FacebookController.Instance.Login();
-		if( !FacebookController.Instance.IsLoggedIn )
-		{
-			FacebookController.LoginSuccessfulEvent -= OnFacebookLogin;
-			if( _onResponse != null )
-				_onResponse(false, string.Empty);
-			return false;
-		}
 		return true;
 	}
 
 	// ============================================================================
 	void OnFacebookLogin( string accessToken )
 	{
-		FacebookController.LoginSuccessfulEvent -= OnFacebookLogin;
+		Unsubscribe();
 		_token = accessToken;
 		SendLogin();
+	}
+
+	// ============================================================================
+	void OnFacebookLoginFailed()
+	{
+		Unsubscribe();
+
+		// Authentication via Facebook had failed, stop login process
+		if( _onResponse != null )
+			_onResponse(false, string.Empty);
+	}
+
+	// ============================================================================
+	void Unsubscribe()
+	{
+		FacebookController.LoginSuccessfulEvent -= OnFacebookLogin;
+		FacebookController.LoginFailedEvent -= OnFacebookLoginFailed;
 	}
 
 	// ============================================================================

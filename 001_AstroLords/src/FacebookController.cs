@@ -18,6 +18,11 @@ public class FacebookController
     /// </summary>
     public static event Action<string> LoginSuccessfulEvent;
 
+    /// <summary>
+    /// Raised when a sign-in ends without a session.
+    /// </summary>
+    public static event Action LoginFailedEvent;
+
     public bool IsInit { get; private set; }
 
     public bool IsLoggedIn { get; private set; }
@@ -31,11 +36,17 @@ public class FacebookController
     }
 
     /// <summary>
-    /// Asks the network for a session. None is opened here, so LoginSuccessfulEvent is not raised.
+    /// Asks the network for a session. None is opened here: LoginFailedEvent is raised, a frame
+    /// later, as the network's answer comes after the call.
     /// </summary>
     public void Login()
     {
         UnityEngine.Debug.Log("FacebookController.Login: social sign-in is not available");
+        MonoBehaviourInstance.ExecuteAtNextFrame(() =>
+        {
+            if (LoginFailedEvent != null)
+                LoginFailedEvent();
+        });
     }
 
     /// <summary>
