@@ -40,7 +40,7 @@ namespace AstroLords.Tests
         }
 
         [Fact]
-        public void WrongPasswordStaysAtLoginAndThePlayButtonShowsTheRefusal()
+        public void AutoLoginWithAWrongSavedPasswordShowsTheFormWhoseSignInReachesTheBase()
         {
             using (new Run("not-the-password"))
             {
@@ -50,15 +50,18 @@ namespace AstroLords.Tests
                 Frames.RunUntil(() => accepted != null, 30);
                 NetworkCommandsProcessor.Instance.OnLogin -= onLogin;
                 Assert.False(accepted.Value);
-                Assert.NotEqual("Wrong login or password.", AlertsManager.GetTopAlert());
 
-                // The refusal shows only on the play button: an alert with the login texts' "AUTH_ERROR".
                 var view = LoginClient.Instance.View;
-                view._loginInput.text = "pilot";
-                view._passwordInput.text = "not-the-password";
-                view._playButton.gameObject.SendMessage("OnClick");
+                Frames.RunUntil(() => view._loginContent.activeSelf && !view._loadingContent.activeSelf);
+
+                // From the form a refusal shows as an alert, the login texts' "AUTH_ERROR", and the
+                // form stays for another try.
+                SignInFromTheForm(view, "not-the-password");
                 Frames.RunUntil(() => AlertsManager.GetTopAlert() == "Wrong login or password.", 30);
-                Assert.Equal("login", Application.loadedLevelName);
+                Assert.True(view._loginContent.activeSelf);
+
+                SignInFromTheForm(view, "pilot-password");
+                Frames.RunUntil(() => Application.loadedLevelName == "base", 30);
             }
         }
 

@@ -34,8 +34,8 @@ public abstract class AuthTypeManager
     public bool HasLoginCreatedAccount { get; protected set; }
 
     /// <summary>
-    /// Whether a failed login leaves the sign-in open for another try (the player types the
-    /// password again) instead of ending it with a failure.
+    /// Whether a refused login leaves the sign-in open for another try (the player types the
+    /// password again): the refusal is answered and the callback kept for the next try's answer.
     /// </summary>
     protected virtual bool MultipleTriesForSendingLoginCommand
     {
@@ -101,6 +101,10 @@ public abstract class AuthTypeManager
         else if (IsRestoringAuthSession || !MultipleTriesForSendingLoginCommand)
         {
             Respond(false, error);
+        }
+        else if (_onResponse != null)
+        {
+            _onResponse(false, error);
         }
     }
 
