@@ -24,7 +24,7 @@ public class RalmetecTests
 			manager.Token = "tok42";
 			Assert.Equal(string.Empty, manager.Login());
 			Assert.Equal("player_tok42", manager.GameLogin);
-			Assert.False(string.IsNullOrEmpty(portal.Uuid));
+			Assert.Matches("^[0-9a-f]{32}$", portal.Uuid);
 			Assert.Equal(PortalStandIn.Hash("tok42" + portal.Uuid), manager.PassMd5);
 			Assert.Equal("12", PortalStandIn.Query(portal.Requested, "iIDJuego"));
 		}

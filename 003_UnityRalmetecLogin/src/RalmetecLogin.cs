@@ -33,7 +33,9 @@ namespace UnityRalmetecLogin
 			int uuid_result;
 
 			
-			StringBuilder uuid = new StringBuilder();
+			// Made with its capacity: Mono gives a builder grown past its first block back from the
+			// call without that block.
+			StringBuilder uuid = new StringBuilder(100);
 			uuid.Append(' ', 100);
 			
 			uuid_result = getRalmetecUuid(uuid).ToInt32();
