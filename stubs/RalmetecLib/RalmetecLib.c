@@ -1,5 +1,5 @@
 /* Stand-in for the native RalmetecLib that 003_UnityRalmetecLogin calls through DllImport
-   (getRalmetecUuid, getRalmetecInfo). Built into libRalmetecLib.so by build.sh. */
+   (getRalmetecUuid). Built into libRalmetecLib.so by build.sh. */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -30,24 +30,4 @@ long getRalmetecUuid(char *uuid)
 	}
 	sprintf(uuid, "%016llx%016llx", h1, h2);
 	return 0;
-}
-
-static void copy_env(char *dst, const char *name)
-{
-	const char *v = getenv(name);
-	if (dst != NULL)
-		strcpy(dst, v ? v : "");
-}
-
-/* The launch data the portal passes: read from RALMETEC_* environment settings. */
-long getRalmetecInfo(char *gameid, char *token, char *iduser, char *accountid, char *nick, char *login, char *pass)
-{
-	copy_env(gameid, "RALMETEC_GAMEID");
-	copy_env(token, "RALMETEC_TOKEN");
-	copy_env(iduser, "RALMETEC_IDUSER");
-	copy_env(accountid, "RALMETEC_ACCOUNTID");
-	copy_env(nick, "RALMETEC_NICK");
-	copy_env(login, "RALMETEC_LOGIN");
-	copy_env(pass, "RALMETEC_PASS");
-	return getenv("RALMETEC_TOKEN") ? 0 : 1;
 }
