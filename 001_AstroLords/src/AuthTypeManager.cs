@@ -20,8 +20,6 @@ public abstract class AuthTypeManager
 
     public abstract AuthType Type { get; }
 
-    public bool IsAuthenticated { get; private set; }
-
     /// <summary>
     /// True from RestoreAuthSession until the next StartAuthenticate, so that a subclass still
     /// sees it when it handles the answer.
@@ -47,7 +45,6 @@ public abstract class AuthTypeManager
     /// </summary>
     public virtual bool StartAuthenticate(Action<bool, string> onResponse)
     {
-        IsAuthenticated = false;
         IsRestoringAuthSession = false;
         _onResponse = onResponse;
 
@@ -64,7 +61,6 @@ public abstract class AuthTypeManager
     /// </summary>
     public void RestoreAuthSession(Action<bool, string> onResponse)
     {
-        IsAuthenticated = false;
         IsRestoringAuthSession = true;
         _onResponse = onResponse;
 
@@ -95,7 +91,6 @@ public abstract class AuthTypeManager
 
         if (success)
         {
-            IsAuthenticated = true;
             Respond(true, string.Empty);
         }
         else if (IsRestoringAuthSession || !MultipleTriesForSendingLoginCommand)
