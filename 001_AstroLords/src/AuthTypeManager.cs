@@ -20,8 +20,6 @@ public abstract class AuthTypeManager
 
     public abstract AuthType Type { get; }
 
-    public bool IsAuthenticated { get; private set; }
-
     /// <summary>
     /// True from RestoreAuthSession until the next StartAuthenticate, so that a subclass still
     /// sees it when it handles the answer.
@@ -34,8 +32,8 @@ public abstract class AuthTypeManager
     public bool HasLoginCreatedAccount { get; protected set; }
 
     /// <summary>
-    /// Whether a failed login leaves the sign-in open for another try (the player types the
-    /// password again) instead of ending it with a failure.
+    /// Whether a refused login leaves the sign-in open for another try (the player types the
+    /// password again): the refusal is answered and the callback kept for the next try's answer.
     /// </summary>
     protected virtual bool MultipleTriesForSendingLoginCommand
     {
@@ -47,7 +45,6 @@ public abstract class AuthTypeManager
     /// </summary>
     public virtual bool StartAuthenticate(Action<bool, string> onResponse)
     {
-        IsAuthenticated = false;
         IsRestoringAuthSession = false;
         _onResponse = onResponse;
 
@@ -64,7 +61,6 @@ public abstract class AuthTypeManager
     /// </summary>
     public void RestoreAuthSession(Action<bool, string> onResponse)
     {
-        IsAuthenticated = false;
         IsRestoringAuthSession = true;
         _onResponse = onResponse;
 
@@ -95,12 +91,15 @@ public abstract class AuthTypeManager
 
         if (success)
         {
-            IsAuthenticated = true;
             Respond(true, string.Empty);
         }
         else if (IsRestoringAuthSession || !MultipleTriesForSendingLoginCommand)
         {
             Respond(false, error);
+        }
+        else if (_onResponse != null)
+        {
+            _onResponse(false, error);
         }
     }
 
