@@ -1,4 +1,12 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Text;
 using Arena;
+using Assets.Scripts.Client;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.Utilities;
@@ -61,6 +69,137 @@ namespace AstroLords.Tests
                 ChatController.SetOtherLangsMuted(otherLangsMuted);
                 ChatController.UnSubscribeFromActions();
                 ChatModel.OnLogout();
+            }
+        }
+
+        // Two players signed in to the game server stand-in, this client and another on its own
+        // connection: each sees the other's broadcast message and its own; a personal message
+        // reaches its addressee and comes back to its sender, in the talk with the addressee.
+        [Fact]
+        public void ServerPassesBroadcastToEverySubscriberAndPersonalToAddresseeAndSender()
+        {
+            PlayerLoop.Reset();
+            AstroLordsLocalization.updateLanguage();
+            new UserConfig(ServerData.Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
+            if (PlayerModel.CurrPlayer == null)
+                PlayerModel.AddPlayer("pilot", false, true);
+            if (ArenaModel.PlayersListObservable == null)
+                ArenaModel.Reset();
+            var received = new List<ChatMessage>();
+            Action<ChatMessage> onNew = message => received.Add(message);
+            using (var server = new GameServer.Server(GameServer.Server.DefaultDataFolder, 0, 0))
+            {
+                server.Start();
+                new GameObject("network").AddComponent<MonoBehaviourInstance>();
+                new ALNetwork(new List<string> { "127.0.0.1" }, server.TlsPort, server.TlsPort, false);
+                ALNetwork.OnDataAsResponseReceived += NetworkClient.Instance.OnCommandDataReceivedFromServer;
+                ChatController.OnNewMessage += onNew;
+                try
+                {
+                    bool connected = false, signedIn = false;
+                    ALNetwork.Connect(success => connected = success);
+                    Frames.RunUntil(() => connected);
+                    NetworkCommandsProcessor.SendToServer(NetworkCommandsProcessor.GetSendLoginCommand("pilot", "pilot-password"),
+                        (answer, request) => signedIn = answer.GetBool("success"));
+                    Frames.RunUntil(() => signedIn);
+                    using (var wingman = new OtherPlayer(server.TlsPort, "wingman", "wingman-password"))
+                    {
+                        // The client subscribes to the broadcast and says it is online there.
+                        ChatController.OnLogin();
+                        Frames.RunUntil(() => received.Count == 1);
+                        Assert.Same(ChatModel.BroadcastChannel, received[0].SubscriberToMessage);
+                        Assert.Equal("Pilot", received[0].Autor.Name);
+                        CommandData joined = wingman.NextChatMessage();
+                        Assert.Equal("Pilot", joined.GetString("from"));
+                        Assert.Equal(ChatController.JoinMessage, joined.GetString("body"));
+
+                        wingman.SendBroadcast("hello");
+                        Assert.Equal("hello", wingman.NextChatMessage().GetString("body"));
+                        Frames.RunUntil(() => received.Count == 2);
+                        Assert.Same(ChatModel.BroadcastChannel, received[1].SubscriberToMessage);
+                        Assert.Equal("Wingman", received[1].Autor.Name);
+
+                        NetworkCommandsProcessor.Instance.SendMessageOnChat(ChatController.ChatType.Personal, null, "psst", "Wingman", null);
+                        CommandData personal = wingman.NextChatMessage();
+                        Assert.Equal("psst", personal.GetString("body"));
+                        Assert.Equal("Pilot", personal.GetString("from"));
+                        Frames.RunUntil(() => received.Count == 3);
+                        Assert.Equal("psst", received[2].TextMessage);
+                        Assert.Same(ChatModel.GetPrivateChannel("Wingman"), received[2].SubscriberToMessage);
+                    }
+                }
+                finally
+                {
+                    ChatController.OnNewMessage -= onNew;
+                    ALNetwork.OnDataAsResponseReceived -= NetworkClient.Instance.OnCommandDataReceivedFromServer;
+                    ALNetwork.Disconnect();
+                    ChatController.UnSubscribeFromActions();
+                    ChatModel.OnLogout();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Another player on its own connection to the game server stand-in, in the wire format: JSON
+        /// text ended by "\r\n" inside TLS. It signs in and subscribes to the broadcast.
+        /// </summary>
+        sealed class OtherPlayer : IDisposable
+        {
+            readonly TcpClient _client = new TcpClient();
+            readonly SslStream _tls;
+            readonly StreamReader _reader;
+
+            public OtherPlayer(int port, string login, string password)
+            {
+                _client.Connect(IPAddress.Loopback, port);
+                _client.ReceiveTimeout = 20000;
+                _tls = new SslStream(_client.GetStream(), false);
+                _tls.AuthenticateAsClient("127.0.0.1");
+                _reader = new StreamReader(_tls, Encoding.UTF8);
+                var signIn = new CommandData(ServerCommand.Login);
+                signIn.SetString("name", login);
+                signIn.SetString("password", password);
+                Write(signIn);
+                var subscribe = new CommandData(ServerCommand.ChatSubscribe);
+                subscribe.SetInt("type", (int)ChatController.ChatType.Broadcast);
+                Write(subscribe);
+                Next(ServerCommand.ChatSubscribe);
+            }
+
+            public void SendBroadcast(string body)
+            {
+                var message = new CommandData(ServerCommand.SendMessageOnChat);
+                message.SetInt("type", (int)ChatController.ChatType.Broadcast);
+                message.SetString("body", body);
+                Write(message);
+            }
+
+            void Write(CommandData data)
+            {
+                byte[] bytes = Encoding.UTF8.GetBytes(data.ToJson() + "\r\n");
+                _tls.Write(bytes, 0, bytes.Length);
+                _tls.Flush();
+            }
+
+            /// <summary>The next chat message passed to it; the answers to its own commands are skipped.</summary>
+            public CommandData NextChatMessage()
+            {
+                return Next(ServerCommand.PushChatMessage);
+            }
+
+            CommandData Next(ServerCommand command)
+            {
+                while (true)
+                {
+                    CommandData data = ServerData.Json(_reader.ReadLine());
+                    if (data.GetServerCommand() == command)
+                        return data;
+                }
+            }
+
+            public void Dispose()
+            {
+                _client.Close();
             }
         }
     }

@@ -36,6 +36,7 @@ namespace GameServer
             _client = client;
             _certificate = certificate;
             _commands = commands;
+            _session.Push = Push;
         }
 
         public void Run()
@@ -115,6 +116,20 @@ namespace GameServer
             Write(_commands.Answer(request, _session));
         }
 
+        // A message for this connection from another one's command: a connection that has ended
+        // takes nothing.
+        void Push(JsonData message)
+        {
+            try
+            {
+                Write(message);
+            }
+            catch (Exception)
+            {
+                Close();
+            }
+        }
+
         void Write(JsonData answer)
         {
             byte[] bytes = Encoding.UTF8.GetBytes(answer.ToJson() + "\r\n");
@@ -138,6 +153,7 @@ namespace GameServer
 
         public void Close()
         {
+            _commands.Leave(_session);
             try
             {
                 if (_tls != null)

@@ -11,6 +11,10 @@ namespace GameServer
     public sealed class Session
     {
         public PlayerRecord Player;
+        /// <summary>Writes a message to this connection unasked (a push).</summary>
+        public Action<JsonData> Push;
+        /// <summary>The chat channels subscribed to on this connection ("type/to").</summary>
+        public readonly HashSet<string> ChatChannels = new HashSet<string>();
     }
 
     /// <summary>
@@ -23,6 +27,7 @@ namespace GameServer
     {
         // The numbers of the client's ServerCommand members that this server answers.
         const int ChatSubscribe = 41;
+        const int PushChatMessage = 239;
         const int Heartbeat = 135;
         const int InternalMailGetStorage = 144;
         const int Login = 157;
@@ -39,6 +44,11 @@ namespace GameServer
         readonly PlayerStore _players;
         // Session ids given at sign-in ("clientID"), by which a dropped connection signs in again.
         readonly Dictionary<string, PlayerRecord> _sessions = new Dictionary<string, PlayerRecord>();
+        // The connections with a signed-in player, to which chat messages are passed.
+        readonly List<Session> _online = new List<Session>();
+
+        // The client's ChatController.ChatType.
+        const int PersonalChat = 1;
 
         public Commands(PlayerStore players)
         {
@@ -67,8 +77,10 @@ namespace GameServer
                     answer = AnswerMailStorage(session);
                     break;
                 case ChatSubscribe:
+                    answer = AnswerChatSubscribe(request, session);
+                    break;
                 case SendMessageOnChat:
-                    answer = AnswerChat(session);
+                    answer = AnswerChatMessage(request, session);
                     break;
                 default:
                     Console.Error.WriteLine("Game server: no answer for command " + command);
@@ -79,8 +91,17 @@ namespace GameServer
             answer["cmd"] = command;
             if (request.ContainsKey("messageId"))
                 answer["messageId"] = (string)request["messageId"];
-            answer["servt"] = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds;
+            answer["servt"] = Now();
             return answer;
+        }
+
+        /// <summary>
+        /// The connection has ended: nothing more is passed to it.
+        /// </summary>
+        public void Leave(Session session)
+        {
+            lock (_online)
+                _online.Remove(session);
         }
 
         /// <summary>
@@ -126,6 +147,11 @@ namespace GameServer
         JsonData SignIn(PlayerRecord player, Session session)
         {
             session.Player = player;
+            lock (_online)
+            {
+                if (!_online.Contains(session))
+                    _online.Add(session);
+            }
             string sessionId = Guid.NewGuid().ToString();
             lock (_sessions)
                 _sessions[sessionId] = player;
@@ -166,12 +192,62 @@ namespace GameServer
         }
 
         /// <summary>
-        /// A chat subscription or message of a signed-in player is taken; no other player is here
-        /// to read it, so nothing is sent on.
+        /// A subscription to the chat channel of "type" (and "to", a group's id).
         /// </summary>
-        JsonData AnswerChat(Session session)
+        JsonData AnswerChatSubscribe(JsonData request, Session session)
         {
-            return session.Player == null ? Failure(ExpiredSession) : Success();
+            if (session.Player == null)
+                return Failure(ExpiredSession);
+
+            lock (_online)
+                session.ChatChannels.Add(GetString(request, "type") + "/" + GetString(request, "to"));
+            return Success();
+        }
+
+        /// <summary>
+        /// A chat message is passed on as the client's chat push: a personal one to its addressee
+        /// ("to", a player's name) and its sender, any other to every subscriber of its channel
+        /// and the players of its "usersList".
+        /// </summary>
+        JsonData AnswerChatMessage(JsonData request, Session session)
+        {
+            if (session.Player == null)
+                return Failure(ExpiredSession);
+
+            int type = request.ContainsKey("type") ? (int)request["type"] : 0;
+            string channel = type + "/" + GetString(request, "to");
+            var names = new List<string> { session.Player.Name };
+            if (type == PersonalChat)
+                names.Add(GetString(request, "to"));
+            else if (request.ContainsKey("usersList"))
+                foreach (JsonData name in request["usersList"])
+                    names.Add(name.ToString());
+
+            var message = new JsonData();
+            message["cmd"] = PushChatMessage;
+            message["type"] = type;
+            message["from"] = session.Player.Name;
+            if (request.ContainsKey("to"))
+                message["to"] = GetString(request, "to");
+            message["body"] = GetString(request, "body");
+            message["date"] = Now();
+            message["role"] = session.Player.ClientRole;
+            message["servt"] = Now();
+
+            List<Session> readers;
+            lock (_online)
+            {
+                readers = _online.FindAll(reader => (type != PersonalChat && reader.ChatChannels.Contains(channel)) ||
+                    names.Exists(name => string.Equals(name, reader.Player.Name, StringComparison.OrdinalIgnoreCase)));
+            }
+            foreach (var reader in readers)
+                reader.Push(message);
+            return Success();
+        }
+
+        static long Now()
+        {
+            return (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds;
         }
 
         static string GetString(JsonData request, string key)
