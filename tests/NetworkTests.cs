@@ -64,7 +64,7 @@ namespace AstroLords.Tests
         sealed class TestServer : IDisposable
         {
             // The name Mono's TLS looks the certificate up by: OpenSSL's subject hash.
-            const string TrustFileName = "88d0bdcb.0";
+            const string TrustFileName = "86ce0de1.0";
 
             readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
             readonly X509Certificate2 _certificate = new X509Certificate2(Convert.FromBase64String(CertificatePfx), "");
@@ -158,41 +158,43 @@ namespace AstroLords.Tests
                 File.Delete(_trustFile);
             }
 
-            // A self-signed certificate and key for 127.0.0.1 made for this test alone.
+            // A self-signed certificate and key made for this test alone, constrained to 127.0.0.1 (see
+            // stubs/GameServer/certificate.cnf): it vouches for no other certificate.
             const string CertificatePfx =
-            "MIIJYQIBAzCCCScGCSqGSIb3DQEHAaCCCRgEggkUMIIJEDCCA8cGCSqGSIb3DQEHBqCCA7gwggO0AgEAMIIDrQYJKoZIhvcNAQcB" +
-            "MBwGCiqGSIb3DQEMAQMwDgQIWxOOZrFpsGgCAggAgIIDgEEFqOtraTPkxPaUB+fzJx2vdpQEWBrLE6oxIVr19py/oqa87GX7BtQA" +
-            "7DThqUzNFum6UXpKMU4BdM1NOv4U3zqaVNuE1Xt+PEe8jsJQVkgYEFBaRVrSQWHvszGmeVP8zoGknL7rgrdWcoi1N3r2N/kQPKOU" +
-            "nhzI0WDjjR5c0riKMKbOuBO6CykiGY1MoW6LzicxhZ2j25cMnv0VCECeaZaOMlr/Qcr4lb1+XEFlRY0Xacbt+1KoDOzm5shqCRu3" +
-            "1f/r8o6lhdGROFQbPZawGs5ggHuMbY5dY9qb+B3I6s77Y38DIuQKz1MFohDZ9iLG6PCu/CVwy4JWfYfq8NTTINBfrEaNoeekn41A" +
-            "iaMhDxck0oua/7oJKaFYo620ol7+aVi07OLLjWxbD8mBYQG7hF6isOslxfFwEqGm1L7Wx8N9Hnm6w1lF+AQ8J81b8RUCXV6GUrEm" +
-            "YppXuoRrUNhPkGSk1wXGEDgIeNuFpqixsVsJ+VePUn08h2/nc9p1asSQgt2waNmRb2XbDFZxI/33hAL16Rc46dPv+zaoSrAVSB/C" +
-            "cuDS4IfrM38StL5CYsQa+OmwVn0rfmeOwwnVGUBXxyThWaMALctMCFaIe3tUkSHGEbfMd55OQXPc77DqX3UhcegMQsG8OxP9EWqj" +
-            "y+zCCmilaBg67qlP1okfxOs7oGQ4cl7p5Qw7hNZMHvYAE2LIfJpaVEjxvY0dP1f01XrkXER+U4m5+apkpg5mtkPZKlCo5bzo+CnW" +
-            "kBxBLv6BzZ/JR3A9xxtxT8YV5SRHkY0SGyxhjGmj2VRRN6Zdisa1koGS43yFTJ14jywUVst0julAoy/kHPTuUQbNN0EQHRxLHkce" +
-            "9Ch2JDZUQN9ogvUSow3qXh/cRvNcAvovfzU0Np02seo+tQU3G3TY1uRswN3ZdjM+G2++6No1wykhSrwogUgv5elvbDJI1KTdk1h7" +
-            "aG88e4Dz3H9a7k+fE+hS5N6AlISXoITkG53WXG+/JH+ZeMs4Wwcskzr/oGuCum6RyiCFkivzrosO+7aAvTFuBEe5mXdLSh2yoUN9" +
-            "4PTnKTF79F0MGN4MnNZnC7XiMHRxmt+IWqUixo8ZfxET/4aSwLGnRLVdYH5dRUokHXvtBVotmtdgOjKf6OM9XwvW/EfCE5mH6XXa" +
-            "ePHIAeMbgqDJDkfojJIbVM/ymavhDIIYFQvzdGJIMIIFQQYJKoZIhvcNAQcBoIIFMgSCBS4wggUqMIIFJgYLKoZIhvcNAQwKAQKg" +
-            "ggTuMIIE6jAcBgoqhkiG9w0BDAEDMA4ECJwCRUafLkL/AgIIAASCBMhauShx/6kOsQ1C4VdcCftB586FPxiYERq52YoFJIB2OJ3b" +
-            "B/Te4VxseE1Z6Oo4n6unv/DlYsGMDCHbLJ2e/t9GF8ekvWAdmUE/xL+elZiBm2IEB2STkPETtYHjxJEerzfjlUnnua+eLIMrfzS4" +
-            "UdppwGeUOT3Hl3EldtuQtkQhkG3jQ7K4mLhbgnbKRPSrlPEVxNHmFfiIFUBTMz5+8tO+lhzK5OZUPanepgrN2LP+lO6zqXIH7M3k" +
-            "PZi9xs1l0S1KAK3OfHALk6tipxNRTTFf3SC4f39sjdoiLafIq/3G2ula+VpzufQjQJ/raMySzkMmV/zODD6MdyiBXkQYxDZj2MkW" +
-            "IRefk5N3H48tCIgkzubYsdamJIEzGc+Up0q/V8Uo28biWGz166l5o6PiOe+QbFX+L4G+TjUd3En1ULvtqSB4wQF6ICABjFCIB8vJ" +
-            "awk+Y2wc2QSFomTUQp5hSJq6KFUrLwyIFheLjqC2SSUAelQC8wH6jZnfnLy/J2gSRLqU6/OIsik//qI3OzGyQC8tN/dtZS8mGGWq" +
-            "PtzrV+kpjKnLVVF/0V+V5w0ddFBVHhzItWBHMGRQ60tBTrZXODyghnaZbpbKHeXu5kRB6VOYbM6LDOKwyAtvcYgun0aGFAo4WiWZ" +
-            "GijBew0syzAP5k0d0v5TQXsZWA1p/QJKorE65fn0IQov2RozZNH0PfxjbB+caTyjZ2LDhCyxXCOXuAHdz/rk0rReVe3/qfpVUbsB" +
-            "I7+xBRdzAnh/tXQTZNqsoCDw5Oe2dmbUjN/MPVkcCVRnHu0MkCIaiDzW6kCdqHt7oA8gsKhDM5WQeX7/fzw5hGg24S3HMoyzUS7w" +
-            "5Ueq4fyEY/+Il8kQX5U19X/529DCOwT+qsdBAcs6M9oayX0oeafkFe2JROM6Iy/eXBaUrIj+Qe+ZpJIeKewu+oeH/buQ+Mm+4bBd" +
-            "N4xPLqYO1PaWfWyNYopQ8TYVkZD1QjKcGjZk/Ocxd74FNZ0tM+svc31rZccspR3dNlJP08qss03sJW8NAnScV/mwTi09VKHQIC94" +
-            "hEliDiGTJDMJz7VYfgHJGF0Rz5FtUpPA4GixczajsmF+uWoJWDJ5TqSOXYFBbyIFlsvEgOakBZ8HUORS3cE573FUYq6Oj2MnNGxM" +
-            "tJJ4zXZPGVuZoTuW3fA0JZTvuZhjQKYodwTYY8mGG8fLowXutViuinkorOgynPomVon9kkODQHSC/8A/RMo7nlR0+4fkA4BrDkqw" +
-            "41cSHTbYmE4+0QMbIUHptXOY6l4NvD5B7ayTcUuHgDecl3LnoMrhuISc6YYAHTQpq0BxrRDJImvxUPpVrYuVhqJM++pYD6cWplol" +
-            "Ex15Ek+LAQoiiS8CFRjGqbRJTR25P1xDdST3WNEkeiWtw5TrtmyceAB1I6MNncTy822sFhQDYoG8MCX6B8sgIWgf9BmADs8N827p" +
-            "W++eX71OUUdIfAQ5SFCrD3LePDrhY/DY77U9hfZiSGraOXgOK7CdXUVybZpGI8C1Zdt+uk/o2fnZAT2m+J6NrePpluxfaawkpDgv" +
-            "1Kq3+ccwUmv5Mh9uix3HvXz8Qlv2s7x/4wW623+m3+Sq/syBucT+vkuqhPybdHJrIlEcqdu1H8a+x9/132fD4/4xJTAjBgkqhkiG" +
-            "9w0BCRUxFgQUTeQXUTuVrp4BL5G1Zeuvus3fttwwMTAhMAkGBSsOAwIaBQAEFF7s+c0b6lqWfosl+04lZvh0/rVKBAieOg4X1s8U" +
-            "dAICCAA=";
+            "MIIJqQIBAzCCCW8GCSqGSIb3DQEHAaCCCWAEgglcMIIJWDCCBA8GCSqGSIb3DQEHBqCCBAAwggP8AgEAMIID9QYJKoZIhvcNAQcB" +
+            "MBwGCiqGSIb3DQEMAQMwDgQIY6P7oaeYfAsCAggAgIIDyFnY+D4sbmm9uDX4vvSPhQiQcjZs6UfhpqkzPCFvRUwcAT1vbydmGv7V" +
+            "iTQP7n5Bu+ZSGkQVON7mIsLFy5uM1+iyJeRz+zpr0Wj8c6qNFQYUe9WIM87WIxrMJ8C5yW8uvs1ViYV3rlTp6dDCaDBCITK7b7qN" +
+            "SNr0ryP5VyiDAWapcQr4039zh3wYBB9RbgTVIZloKeDPc+201toVf94uVcpqFRWgzpvZd3ea81ECkp1EtAoSEU+FAU2ZyYE6hpxD" +
+            "C+LKCpPyukj0XEpb8fRiKxogKLtLNSIKNqEAjjFns9sKb/oQlwhkXI8WYDC5rB0Z05MnqP2a1rXZe5bHKRvSi8Kybf3XYezKtMNy" +
+            "yNduACbIDYYZlAwp7hGW/TmTaobGGz74w2wOR1WmM/i/DGdTvTviWBTiFH4LkDf5k8iLPPadaYbLxN76QIBjoS1iezziO+2Csr8e" +
+            "PCQBD2fKzo+1LXaGYvE84oHFVDKhrqQt6wUs3VeP7B6kt2wY2slYdMWDTBIgSGgByxEEI+EZCf+9rFf2Yd6JSLAz8lNGt1C/O62Z" +
+            "rI3t9caqOCDWXYVe1Hu88kOGAT0gmDqpGySEvN7xC7+Rmwh2NGqYnoo6dmsZ/uedC87/yDsMGMXSLvnLWpuhfbX2ZMHcRJsUwb7y" +
+            "2m9j5QuBerSf1UNE/E5XfUmxUR6kOK1LGGAXnEk3hfz5zvJYQu8XiukKdo6R3VrtwXlIa2m3lRNuuVOPmmApEVCCHmgsyGxU9Vw7" +
+            "B5S3NwPueIisT61qzVkbRNjkY5DvKUbOTuzlPbd6ZrY0Gbnr5xt+gxloIWHinMjDM5HVRYETw6yFAzJoCANeXd9yCIAMr3KSKInn" +
+            "yp7+Xa3kvl+nyu2yh7iTNcNvKUqp896gNWhau7jIFt4vomtGnPirW+c1v1GwOlXsJh4FftvVrGS57MybQ6HwDfABt1GBwgp5oQDp" +
+            "yy44f2y4EVSoUDLLi56RUUAK3YR5UOrb59Dy3eQK+05xRmBasx7E299g1kItAzq1UCNqL6nW202D1V+OhCtIU8LcOpMnwibj6DUH" +
+            "jOGkbN3BvwXYjxEHrN/ukfDo5E17mkWwG3K2EgYqA6ZENbGeDCVXCl8JjtWJ1xs8k71jE/rRJEh/9BT87+Vvl+S9YEIbDEgE5+T0" +
+            "0X+4XsMH4w6/8sG2fp8Espit1wjLBTJ1Rnv5q9pg+mF4cndSOCt5az69IlYT93CeTcgk50upzfoPT45MMsKEpMoTKE61RyivCiwK" +
+            "t2FfjK/FwHzPT11dv/SP3D5OcZUenec3sHDNMIIFQQYJKoZIhvcNAQcBoIIFMgSCBS4wggUqMIIFJgYLKoZIhvcNAQwKAQKgggTu" +
+            "MIIE6jAcBgoqhkiG9w0BDAEDMA4ECCjYWPKP0FmrAgIIAASCBMj8Bn67aqh1w+EZTQaA58uAQs+hKa72beQvNL7wfzBXyMR7zL0s" +
+            "+R7hMo31iJvNcNqUxiBBY8BUnBrqx/M6Ov+2JxxeT0rCgIQAbBjWFiuXqm/pAsorXExsdnOH72fnfNPEzh6st66rXlYxTItTUGhT" +
+            "w24XJNS7Ca5R/Pz/bq4GEM/WLJFnfHR1pIxNngbyIksFLtFtuMUAJuV+YKqvW8IlikBB5wx6Uz2S0TdhIKMy39XDl9BuOIxFxKTo" +
+            "ZiKaT42e2o1CUBVjryC8ivVXTVDX/b99B6u4r2qmlp9E1Mb117nP4tKBPFVd5D1XQQTfTyDNDngH5DP1cdjowoZ5cJbBc7YniLho" +
+            "Pq7qEWy5axY/9YmXdngNqrf3f9wbcOrlRZD9GURt/lsCWUfBOqyk1figWF2ESNepP86DnLqkyzcwmgPMAF9pQdbZ9fGpRj6ylOWn" +
+            "nem2wl6YS0EShjSgMFTvgNstF+aRoKsW5Mu0yYbE5XT8XwK6uf2OjqGy2ynUQqtTnIC9zIzYpaQhb4dYFSOu7Lsw+kvDUkmmkjzS" +
+            "tstLKf01m1A8Yp/v2b+N8wrMLsyayoD1vk25kuDhnkXjJ4j/NbqACuYJkw8lPTm28UiDkMDxlWCrRkmoTzAe28f5+7KMWbd547P3" +
+            "xuIxm/AA3kdK/xsllIqkYbjRKtZIM+Xwt6wQP2Ryyn35Dqo98m3vUZXRtJUjRz8MIMCrsCW8p8X+p/wfZGXlvAzkaH5Ay2Pp46dU" +
+            "cAPd9MA1fCKeOeFTidDacdtB6a76ojsNOgpcw9z/ntU3EP6fIZqMApPl8HIvO9CwPDhsucC8hHkdYtX6yrZRsGT4KSgFeQGT3D3r" +
+            "ZU9h8LsM+wNNhKgR5Ic2+VwyvGYQ/W3eBJRdpNIUGB13rqYfsfIiG1qaoIiKFyPogFPqfqKYY+1q9fHv9nZ9/wfd7ZuaNuoLqcsg" +
+            "T3WmmEtoaRZde8gdgG4Rjc+x3hXHBgQm1WRCOI0GM/+KJoKYLZtHgR3qKQhfRxIcpaa5IIvbEUjcIq0lBv1UM3s/HiVm3DbFd4IA" +
+            "k3mlVQecP/hZyVzwteVCFMCzQlpKDE9V1Vw52BqsIqmbryKBfWRBxETyTk5hrMhzGl8uX2EUcYTMJ1RPUwlMcMWFjg9kyEzkmfpv" +
+            "T46C7fkAoh3sxv2QUNFvD+DwX04fy/usplo/GaDKREA/rkhMoHcg4u4uW/zCixGvQil/dw+mI90c24v5MtNUTJqBEKsZazssJs0g" +
+            "lQqLkIePc5wNFJUSlkrS1OdSDqGoP7nD1ak0fi7Jh0S3zjfw/Gdm6JqCaTPlqJEwSJtxdavH9Pk9jlZNdW0bQo6WJ/a2Khp9Y8xG" +
+            "aqKj7ipUBB0UveJQ+q/JA0gkgDhJfEjlFjFyG7lK6jLaR6VoRwGhEmt9PodLmrHycczKX2jMstdiDWOfEKFpAzG2Dd2kd7JH5g+h" +
+            "R8xkHo5QC7jn3Kl25v+vKdlHmnp7ArM1B5/WGEhstTbnobrYqlzuOpU8f2qWzHJ+NCsCof4+wgl1m+K7bC34bipiTAPGKR5HwS7s" +
+            "1Uw/E79957q8vqkH0z1lHe9yfxIOCbg362K6iJk5ZoDKK9P9yo0JAWqixqiB3k2rxyyMpNeQzqNgYmjxeuIxJTAjBgkqhkiG9w0B" +
+            "CRUxFgQUbq70QrpncrkPerH3cpeeKxiiPB8wMTAhMAkGBSsOAwIaBQAEFJvVqZR+rEKNTHt+AUlsF7hLcJRdBAhI1xAWqLltAwIC" +
+            "CAA=";
         }
     }
 }

@@ -4,10 +4,12 @@
 //   mono GameServer.exe [--data FOLDER] [--tls-port N] [--http-port N]
 //
 // Without ports it listens where its master config (data/config/master/configMaster.json) sends
-// the client: the "port" and the port of the "config" address. Enter stops it (with no input, as
-// in the background, it runs until it is killed).
+// the client: the "port" and the port of the "config" address. Enter stops it, and so do SIGTERM
+// (kill) and SIGINT (with no input, as in the background, it runs until then).
 using System;
 using System.Threading;
+using Mono.Unix;
+using Mono.Unix.Native;
 
 namespace GameServer
 {
@@ -34,6 +36,7 @@ namespace GameServer
             using (var server = new Server(dataFolder, tlsPort, httpPort))
             {
                 server.Start();
+                StopOnSignal(server);
                 Console.WriteLine("Game server: commands over TLS on 127.0.0.1:" + server.TlsPort +
                     ", master config at " + server.MasterConfigUrl);
 
@@ -41,6 +44,22 @@ namespace GameServer
                     Thread.Sleep(Timeout.Infinite);
             }
             return 0;
+        }
+
+        /// <summary>
+        /// Mono runs no managed code when SIGTERM or SIGINT ends a program (not even ProcessExit):
+        /// Mono.Posix's UnixSignal catches them, so the server stops as on Enter and its
+        /// certificate leaves the trust folder.
+        /// </summary>
+        static void StopOnSignal(Server server)
+        {
+            var signals = new[] { new UnixSignal(Signum.SIGTERM), new UnixSignal(Signum.SIGINT) };
+            new Thread(() =>
+            {
+                UnixSignal.WaitAny(signals);
+                server.Dispose();
+                Environment.Exit(0);
+            }) { IsBackground = true }.Start();
         }
     }
 }
