@@ -27,7 +27,6 @@ namespace GameServer
     {
         // The numbers of the client's ServerCommand members that this server answers.
         const int ChatSubscribe = 41;
-        const int PushChatMessage = 239;
         const int Heartbeat = 135;
         const int InternalMailGetStorage = 144;
         const int Login = 157;
@@ -47,7 +46,9 @@ namespace GameServer
         // The connections with a signed-in player, to which chat messages are passed.
         readonly List<Session> _online = new List<Session>();
 
-        // The client's ChatController.ChatType.
+        // The command of a chat message pushed to a client, and the client's
+        // ChatController.ChatType of a personal message.
+        const int PushChatMessage = 239;
         const int PersonalChat = 1;
 
         public Commands(PlayerStore players)
