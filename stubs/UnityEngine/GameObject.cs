@@ -9,7 +9,8 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool inScene;
-        // Made from a blank asset (Placeholders.Blank) or cloned from one: it has whatever component is asked of it.
+        // Made by the placeholders (a blank asset, a scene's object or part) or cloned from one: it has whatever
+        // component and child is asked of it.
         internal bool blankAsset;
         bool selfActive = true;
         int layerValue;

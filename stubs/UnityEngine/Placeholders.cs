@@ -1,8 +1,11 @@
 // Stands in for what the Unity engine's scene files and asset loading give: a plain stand-in, not the engine.
 // Blank gives a blank object of a type; Fill and AddFilled give a scene behaviour's unset serialized fields
-// what a scene file would: blank objects for engine-object references, empty strings, lists and arrays.
-// A blank prefab, and its copies, has whatever component the code asks of it (GetComponent adds a filled one).
+// what a scene file would: blank objects for engine-object references, empty strings, lists and arrays,
+// and the parts' fields in turn. What they make (a blank prefab and its copies, a scene's objects and their
+// parts) has whatever component and child the code asks of it (GetComponent adds a filled one; GetChild and
+// Find a blank child).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 
@@ -21,7 +24,7 @@ namespace UnityEngine
             {
                 if (type.IsAbstract) return null;
                 var go = new GameObject(name, false) { blankAsset = true };
-                o = type == typeof(Transform) ? go.transform : go.AddComponent(type);
+                o = type == typeof(Transform) ? go.transform : AddFilled(go, type);
             }
             else if (type == typeof(TextAsset))
                 o = new TextAsset(file == null ? null : File.ReadAllBytes(file));
@@ -39,6 +42,13 @@ namespace UnityEngine
             return o;
         }
 
+        // An object of the scene made for a behaviour that the scene holds: as its parts, it has whatever
+        // component and child the code asks of it.
+        public static GameObject SceneObject(string name)
+        {
+            return new GameObject(name, true) { blankAsset = true };
+        }
+
         // Adds a component whose serialized fields are filled (Fill) before its Awake, as a scene file does.
         public static T AddFilled<T>(GameObject go) where T : Component
         {
@@ -47,19 +57,71 @@ namespace UnityEngine
 
         public static Component AddFilled(GameObject go, Type type)
         {
+            return AddFilled(go, type, new List<object>());
+        }
+
+        // As AddFilled, for a behaviour of a scene whose other objects are made: a field of the type of one
+        // of them is that object, as a scene file refers to the objects in it.
+        public static Component AddFilled(GameObject go, Type type, IEnumerable<Component> sceneObjects)
+        {
+            return AddFilled(go, type, new List<object>(sceneObjects));
+        }
+
+        static Component AddFilled(GameObject go, Type type, List<object> owners)
+        {
             var c = go.AddComponent(type, false);
             if (c == null) return null;
+            Fill(c, c.transform, owners);
+            var b = c as MonoBehaviour;
+            if (b != null) PlayerLoop.Register(b);
+            return c;
+        }
+
+        // As AddFilled, for a behaviour whose fields name prefabs (a scene's container of prefabs): each is a
+        // blank prefab, out of the scene.
+        public static Component AddFilledWithPrefabs(GameObject go, Type type)
+        {
+            var c = go.AddComponent(type, false);
+            if (c == null) return null;
+            foreach (var f in SerializedFields(type))
+                if (ReferenceEquals(f.GetValue(c), null) && (typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(GameObject)))
+                    f.SetValue(c, Blank(f.FieldType, f.Name, null));
             Fill(c);
             var b = c as MonoBehaviour;
             if (b != null) PlayerLoop.Register(b);
             return c;
         }
 
-        // A blank asset (or its copy) asked for a component it lacks gets a filled one, as if the missing
-        // prefab had held it.
+        // A list field of the behaviour that the code reads as a table of prefabs by kind: entries that pair
+        // a kind (an enum) with a prefab. It gets an entry of each kind, its prefab a blank one named after it.
+        public static void PrefabsOfEachKind(Component c, string field)
+        {
+            var f = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            var list = (System.Collections.IList)Activator.CreateInstance(f.FieldType);
+            var entry = f.FieldType.GetGenericArguments()[0];
+            var fields = SerializedFields(entry);
+            var kind = fields.Find(e => e.FieldType.IsEnum);
+            foreach (var value in Enum.GetValues(kind.FieldType))
+            {
+                var e = Activator.CreateInstance(entry);
+                kind.SetValue(e, value);
+                foreach (var prefab in fields)
+                    if (typeof(Object).IsAssignableFrom(prefab.FieldType)) prefab.SetValue(e, Blank(prefab.FieldType, value.ToString(), null));
+                list.Add(e);
+            }
+            f.SetValue(c, list);
+        }
+
+        // A blank object asked for a component it lacks gets a filled one, as if the missing prefab or scene
+        // had held it; a part asked for a behaviour that the blank objects above it have gets that one (they
+        // hold each once, so a behaviour whose part asks for it ends there).
         internal static Component AddBlankComponent(GameObject go, Type type)
         {
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform)) return null;
+            if (typeof(MonoBehaviour).IsAssignableFrom(type))
+                for (var t = go.transform.parent; !ReferenceEquals(t, null) && t.gameObject.blankAsset; t = t.parent)
+                    foreach (var c in t.gameObject.components)
+                        if (!c.isDestroyed && type.IsInstanceOfType(c)) return c;
             return AddFilled(go, type);
         }
 
@@ -73,41 +135,75 @@ namespace UnityEngine
         // The serialized fields (public or [SerializeField]) that are unset get what a scene file gives:
         // an engine-object field a new child object with a component of its type, or a blank asset;
         // a string field ""; a list or array field an empty one; a [Serializable] class field a new one.
+        // The new parts and objects, and the [Serializable] objects already set, are filled in turn. A part of
+        // the type of one of its owners (or of the scene's objects) is that object: each object is made once,
+        // so a cycle of references ends.
         public static void Fill(Component c)
         {
-            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-            for (var type = c.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(Component); type = type.BaseType)
-                foreach (var f in type.GetFields(flags))
-                {
-                    if (f.IsInitOnly || f.IsNotSerialized) continue;
-                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
-                    if (!ReferenceEquals(f.GetValue(c), null)) continue;
-                    var value = Make(f.FieldType, f.Name, c.transform);
-                    if (value != null) f.SetValue(c, value);
-                }
+            Fill(c, c.transform, new List<object>());
         }
 
-        static object Make(Type type, string name, Transform parent)
+        // The fields of a behaviour or of a [Serializable] object in it; parts go under the behaviour's object.
+        static void Fill(object target, Transform parent, List<object> owners)
+        {
+            owners.Add(target);
+            foreach (var f in SerializedFields(target.GetType()))
+            {
+                var value = f.GetValue(target);
+                if (ReferenceEquals(value, null))
+                {
+                    value = Make(f.FieldType, f.Name, parent, owners);
+                    if (value != null) f.SetValue(target, value);
+                }
+                else if (IsSerializableClass(value.GetType()) && !owners.Contains(value))
+                    Fill(value, parent, owners);
+            }
+            owners.RemoveAt(owners.Count - 1);
+        }
+
+        static bool IsSerializableClass(Type type)
+        {
+            return type.IsClass && !typeof(Object).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false);
+        }
+
+        // The fields that a scene file holds: public or [SerializeField], of the class and its own bases.
+        static List<FieldInfo> SerializedFields(Type type)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            var list = new List<FieldInfo>();
+            for (; type != null && type != typeof(MonoBehaviour) && type != typeof(Component) && type != typeof(object); type = type.BaseType)
+                foreach (var f in type.GetFields(flags))
+                    if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
+                        list.Add(f);
+            return list;
+        }
+
+        static object Make(Type type, string name, Transform parent, List<object> owners)
         {
             if (type == typeof(string)) return "";
             if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
                 return Activator.CreateInstance(type);
+            foreach (var owner in owners)
+                if (owner.GetType() == type) return owner is Component ? owner : null;
             if (!typeof(Object).IsAssignableFrom(type))
             {
-                if (!type.IsClass || type.IsAbstract || !type.IsDefined(typeof(SerializableAttribute), false)) return null;
+                if (!IsSerializableClass(type) || type.IsAbstract) return null;
                 var ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-                return ctor == null ? null : ctor.Invoke(null);
+                if (ctor == null) return null;
+                var o = ctor.Invoke(null);
+                Fill(o, parent, owners);
+                return o;
             }
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 if (type.IsAbstract && type != typeof(Component)) return null;
-                // A prefab's placeholder parts belong to the prefab: out of the scene, as it is.
-                var go = new GameObject(name, parent.gameObject.inScene);
+                // A part is blank, as all that is made here; a prefab's parts belong to it: out of the scene, as it is.
+                var go = new GameObject(name, parent.gameObject.inScene) { blankAsset = true };
                 go.transform.SetParent(parent, false);
                 if (type == typeof(GameObject)) return go;
                 if (type == typeof(Transform) || type == typeof(Component)) return go.transform;
-                return go.AddComponent(type);
+                return AddFilled(go, type, owners);
             }
             return Blank(type, name, null);
         }

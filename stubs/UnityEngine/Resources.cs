@@ -56,6 +56,7 @@ namespace UnityEngine
 
         static string FindFile(string path)
         {
+            if (string.IsNullOrEmpty(path)) return null;
             return FindFile(Application.dataPath, path) ?? FindFile(AppDomain.CurrentDomain.BaseDirectory, path);
         }
 

@@ -150,8 +150,10 @@ namespace UnityEngine
             return children.Count;
         }
 
+        // A blank object (made by the placeholders, or a copy of one) has whatever child is asked of it: a blank one.
         public Transform GetChild(int index)
         {
+            while (go.blankAsset && index >= children.Count && index >= 0) BlankChild("Child");
             return children[index];
         }
 
@@ -165,10 +167,18 @@ namespace UnityEngine
                 Transform found = null;
                 foreach (var c in t.children)
                     if (c.name == part) { found = c; break; }
+                if (found == null && t.go.blankAsset) found = t.BlankChild(part);
                 if (found == null) return null;
                 t = found;
             }
             return t;
+        }
+
+        Transform BlankChild(string name)
+        {
+            var child = new GameObject(name, go.inScene) { blankAsset = true };
+            child.transform.SetParent(this, false);
+            return child.transform;
         }
 
         public Transform FindChild(string name)
