@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Reflection;
-using System.Threading;
 using Assets.Scripts.AstroLords.Config;
 using AstroLords.AccountSettings;
 using Astrolords.Datatypes;
@@ -14,28 +11,6 @@ namespace AstroLords.Tests
     [Collection("PlayerLoop")]
     public class AccountTests
     {
-        // Waits for the request to be sent (the connection stays closed) and hands the answer to
-        // the connection's commands through their own emulation entry.
-        static CommandData Answer(ServerCommand command, Action<CommandData> fill)
-        {
-            var deadline = DateTime.UtcNow.AddSeconds(10);
-            CommandData request;
-            while ((request = ALNetwork.CommandsUnderWaiting.FirstOrDefault(c => c.GetServerCommand() == command)) == null)
-            {
-                Assert.True(DateTime.UtcNow < deadline, "not sent");
-                PlayerLoop.RunFrame();
-                Thread.Sleep(5);
-            }
-            var answer = new CommandData(command);
-            answer.SetString("messageId", request.GetString("messageId"));
-            answer.SetBool("success", true);
-            fill(answer);
-            object network = typeof(ALNetwork).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            var commands = (NetworkCommands)typeof(ALNetwork).GetField("_commands", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(network);
-            commands.EmulateReceivingData(answer.ToJson());
-            return request;
-        }
-
         [Fact]
         public void LinkedSignInMethodsAreReadUnderTheServersNamesAndALinkedLoginJoinsThem()
         {
@@ -49,7 +24,7 @@ namespace AstroLords.Tests
             {
                 bool? listed = null, linked = null;
                 AccountSettingsController.SendGetAuthMethods(success => listed = success);
-                Answer(ServerCommand.ListAuthTypesPerUser, a => { a.SetString("APPLE", "gc-1"); a.SetString("IFA", "dev-1"); });
+                ServerData.Answer(ServerCommand.ListAuthTypesPerUser, a => { a.SetString("APPLE", "gc-1"); a.SetString("IFA", "dev-1"); });
 
                 Assert.True(listed);
                 Assert.True(model.AuthorizationMethodExists(AuthType.APPLE_GAMECENTER));
@@ -57,7 +32,7 @@ namespace AstroLords.Tests
                 Assert.False(model.AuthorizationMethodExists(AuthType.LOGIN));
 
                 AccountSettingsController.SendSetLogin("ace", "secret", success => linked = success);
-                CommandData request = Answer(ServerCommand.LinkAuthentication, a => { });
+                CommandData request = ServerData.Answer(ServerCommand.LinkAuthentication, a => { });
                 Assert.Equal("ace", request.GetString("name"));
                 Assert.True(linked);
                 Assert.Equal("ace", model.GetAuthorizationMethodIdentifier(AuthType.LOGIN));

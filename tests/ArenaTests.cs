@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Arena;
-using Assets.Scripts.AstroLords.Net;
 using Astrolords.Datatypes;
 using UnityEngine;
 using Xunit;
@@ -10,23 +9,18 @@ namespace AstroLords.Tests
     [Collection("PlayerLoop")]
     public class ArenaTests
     {
-        static void Push(ServerCommand command, string json)
-        {
-            CommandData data = ServerData.Json(json);
-            data.SetCommand(command);
-            NetworkCommandsProcessor.Instance.ProcessServerCommand(data, null);
-        }
-
         [Fact]
         public void InvitesPushedByTheServerReachTheLobbyListOnePerOwner()
         {
             PlayerLoop.Reset();
+            // Popups as at the start, before any scene has shown them: an invitation's notice waits for them.
+            PopUpController.CreateInstance();
             ArenaController.OnLogin();
             try
             {
-                Push(ServerCommand.BattleInviteNotification, "{\"battleId\":\"b1\",\"owner\":\"boss\",\"type\":3}");
-                Push(ServerCommand.TeamInviteNotification, "{\"battleTeamId\":\"t1\",\"owner\":\"mate\",\"type\":1}");
-                Push(ServerCommand.BattleInviteNotification, "{\"battleId\":\"b2\",\"owner\":\"Boss\",\"type\":3}");
+                ServerData.Push(ServerCommand.BattleInviteNotification, "{\"battleId\":\"b1\",\"owner\":\"boss\",\"type\":3}");
+                ServerData.Push(ServerCommand.TeamInviteNotification, "{\"battleTeamId\":\"t1\",\"owner\":\"mate\",\"type\":1}");
+                ServerData.Push(ServerCommand.BattleInviteNotification, "{\"battleId\":\"b2\",\"owner\":\"Boss\",\"type\":3}");
 
                 // The newer invitation of the same owner takes the place of the older one, at the end.
                 Assert.Equal(2, ArenaModel.InvitationsCount);

@@ -1,13 +1,107 @@
 using System;
+using System.Collections.Generic;
+using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Utilities;
+using AstroLords.Domain;
+using AstroLords.Player;
+using AstroLords.Services;
+using Astrolords.Datatypes;
+using Battle;
 using Battle.TrajectoryMath;
 using UnityEngine;
 using Xunit;
 
 namespace AstroLords.Tests
 {
+    [Collection("PlayerLoop")]
     public class BattleTests
     {
+        // A battle event at the server's present time, as the server pushes it.
+        static void Event(int type, string fields)
+        {
+            ServerData.Push(ServerCommand.BattleEvent, "{\"event\":{\"type\":" + type + ",\"time\":" + AppGlobalVariables.ServerTick + "," + fields + "}}");
+        }
+
+        static string Line(int x, int dx)
+        {
+            return "{\"trajectoryType\":2,\"xy0\":{\"x\":" + x + ",\"y\":0},\"dXy\":{\"x\":" + dx + ",\"y\":0},\"gravityControl\":{\"gravityX\":0,\"gravityY\":0}}";
+        }
+
+        static string Ship(int id, string team, string user, long lordId, int x)
+        {
+            return "{\"id\":" + id + ",\"shipType\":1,\"team\":\"" + team + "\",\"username\":\"" + user + "\",\"lordId\":" + lordId +
+                ",\"devices\":[{\"id\":1,\"slotIndex\":0,\"type\":" + (int)EntityType.Move + ",\"quantity\":-1,\"bullets\":1}," +
+                "{\"id\":2,\"slotIndex\":1,\"type\":" + (int)EntityType.Bazooka + ",\"quantity\":10,\"bullets\":1}],\"minibotOverlimit\":0,\"maxHp\":100,\"hp\":100,\"shieldSize\":10,\"shield\":50,\"radius\":20," +
+                "\"energy\":100,\"position\":{\"x\":" + x + ",\"y\":0}}";
+        }
+
+        [Fact]
+        public void BattleStartPushedByTheServerLoadsTheFightRunsItsEventsAndShowsTheResult()
+        {
+            HangarTests.Captain(71, 0);
+            new BattleVisualizationConfig(ServerData.Json("{}"));
+            new WeaponConfig(ServerData.Json("{\"weapons\":[]}"));
+            new ConfigGeneralVisualization(ServerData.Json("{\"DisconnectFromBattleTimeout\":600}"));
+            Frames.SignedIn();
+            new GameObject("results").AddComponent<BattleResultController>();
+            new ALNetwork(new List<string> { "127.0.0.1" }, 9, 9, false);
+            new ConfigChat(ServerData.Json("{\"maxMessage\":{},\"maxMessageSmartGroup\":{},\"maxMessageBroadcast\":{},\"chatLocks\":{},\"chatCause\":[]}"));
+            ArenaController.OnLogin();
+            ChatController.OnLogin();
+            PlayerShortInfoManager.OnLogin();
+            AstroLords.Battle.ShootingHotkeys.Init();
+            BattleNetworkCommandsProcessor.Init();
+            BattleStackController.SubscribeEvents();
+            try
+            {
+                ServerData.Push(ServerCommand.StartBattle, "{\"battleId\":\"b1\",\"lordId\":71,\"type\":1}");
+                Frames.RunUntil(() => Application.loadedLevelName == "fight");
+                ServerData.Answer(ServerCommand.GetBattleConfig, a => { a.SetLong("serverBattleTime", AppGlobalVariables.ServerTick); a.SetInt("SCENE_WIDTH", 3000); a.SetInt("SCENE_HEIGHT", 900); });
+                ServerData.Push(ServerCommand.GetBattleData, "{\"battleId\":\"b1\",\"type\":1,\"shipsManager\":{\"yourId\":1,\"ships\":[" +
+                    Ship(1, "blue", "PILOT", 71, 0) + "," + Ship(2, "red", "RIVAL", 90, 500) + "]},\"asteroidsManager\":{\"splines\":[],\"asteroids\":[]}}");
+                ShipManager ships = BattleInstance.Instance.shipManager;
+                ShipBase rival = ships.GetShip(2);
+                Assert.Equal(71, ships.CurrentShip.LordId);
+
+                // The server wakes the battle; events wait until then.
+                ServerData.Push(ServerCommand.BattleAwake, "{\"battleId\":\"b1\"}");
+                Frames.RunUntil(() => BattleClient.Awaken);
+                Event(5, "\"shipId\":2,\"angle\":0,\"deviceId\":0,\"trajectory\":" + Line(500, -100));
+                Event(0, "\"deviceId\":1,\"shell\":{\"id\":7,\"ownerId\":1,\"shellType\":" + (int)EntityType.Bazooka + ",\"trajectory\":" + Line(0, 100) + "}");
+                Event(6, "\"shipId\":2,\"hp\":40,\"shield\":0,\"epicenter\":{\"x\":500,\"y\":0},\"damagerId\":1");
+                Frames.RunUntil(() => rival.CurrHP == 40);
+                Assert.NotEqual(500f, rival.Position.x);
+                Event(6, "\"shipId\":2,\"hp\":0,\"shield\":0,\"epicenter\":{\"x\":500,\"y\":0},\"damagerId\":1,\"destroy\":true,\"canBeRespawned\":true");
+                Frames.RunUntil(() => rival.IsDestroyed);
+                Event(13, "\"shipId\":2,\"hp\":100,\"position\":{\"x\":-300,\"y\":50}");
+                Frames.RunUntil(() => !rival.IsDestroyed);
+                Assert.Equal(100, rival.CurrHP);
+
+                ServerData.Push(ServerCommand.FinishBattle, "{\"battleId\":\"b1\",\"type\":1,\"reward\":{},\"data\":[" +
+                    "{\"username\":\"pilot\",\"teamName\":\"blue\",\"isWin\":true,\"lordId\":71,\"frags\":1,\"expFactor\":" + (int)ExperienceType.BATTLE + "}," +
+                    "{\"username\":\"rival\",\"teamName\":\"red\",\"isWin\":false,\"lordId\":90,\"died\":1,\"expFactor\":" + (int)ExperienceType.BATTLE + "}]}");
+                Frames.RunUntil(() => PopUpController.Instance.getLastActivePopUp() != null);
+                Assert.Equal("Battle/BattleResultPopup", PopUpController.Instance.getLastActivePopUp().name);
+
+                // Leaving, as the game-over popup's button does, goes back to the arena.
+                BattleClient.ExitBattle();
+                Assert.False(BattleClient.BattleEntered);
+                Assert.Null(BattleInstance.Instance);
+            }
+            finally
+            {
+                Frames.LeaveScene();
+                BattleStackController.UnsubscribeEvents();
+                BattleNetworkCommandsProcessor.Destroy();
+                ArenaController.OnLogout();
+                ChatController.UnSubscribeFromActions();
+                ChatModel.OnLogout();
+                ALNetwork.Disconnect();
+                PlayerLoop.SceneLoader = null;
+                AppGlobalVariables.isUseModuleSystem = false; // the unsigned config above switched it on
+            }
+        }
+
         [Fact]
         public void BallisticTrajectoryFromServerDataFollowsItsStartSpeedAndGravity()
         {

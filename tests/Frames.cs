@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using System.Threading;
+using EnginePlayer;
 using UnityEngine;
 using Xunit;
 
@@ -17,6 +19,34 @@ namespace AstroLords.Tests
                 PlayerLoop.RunFrame();
                 Thread.Sleep(10);
             }
+        }
+
+        /// <summary>
+        /// Leaves the scene as loading another does: its objects get OnDisable and OnDestroy, where
+        /// they leave the client's static events, which a reset of the loop would not tell them.
+        /// </summary>
+        public static void LeaveScene()
+        {
+            Application.LoadLevel("none");
+            PlayerLoop.RunFrame();
+        }
+
+        /// <summary>
+        /// What a sign-in leaves for the scenes loaded after it: the login scene's objects kept across
+        /// loads (the loop, game, sound and content behaviours), the start program's scene table, and
+        /// the login's state that lets scenes other than login load.
+        /// </summary>
+        public static void SignedIn()
+        {
+            PlayerLoop.SceneLoader = Scenes.Load;
+            if (MonoBehaviourInstance.Instance == null)
+                new GameObject("loop").AddComponent<MonoBehaviourInstance>();
+            new GameObject("game").AddComponent<GameController>();
+            new GameObject("sound").AddComponent<SoundController>();
+            new GameObject("DLC").AddComponent<DLC>().Init();
+            PopUpController.CreateInstance();
+            typeof(LoginController).GetMethod("AddState", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { LoginController.State.ReadyToShowBase });
         }
     }
 }

@@ -62,13 +62,51 @@ namespace AstroLords.Tests
             }
         }
 
+        [Fact]
+        public void WithTwoLanguagesOfferedAndNoneSavedTheLoginWaitsForThePickAndGoesOnWithIt()
+        {
+            // The server's data with a second language offered by its master config.
+            string data = Path.Combine(Path.GetTempPath(), "astrolords-langs");
+            foreach (string file in Directory.GetFiles(GameServer.Server.DefaultDataFolder, "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(data, file.Substring(GameServer.Server.DefaultDataFolder.Length).TrimStart(Path.DirectorySeparatorChar));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy, true);
+            }
+            string master = Path.Combine(data, "config/master/configMaster.json");
+            File.WriteAllText(master, File.ReadAllText(master).Replace("{\"EN\": \"TEST\"}", "{\"EN\": \"TEST\", \"RU\": \"TEST\"}"));
+            try
+            {
+                using (new Run("pilot-password", data))
+                {
+                    PlayerPrefs.DeleteKey("ClientLang");
+                    // The choice shows the buttons of the languages offered only.
+                    GameObject en = null;
+                    Frames.RunUntil(() => (en = GameObject.Find("LoginLanguageSelectionView/EN")) != null && GameObject.Find("LoginLanguageSelectionView/DE") == null);
+                    Assert.NotNull(GameObject.Find("LoginLanguageSelectionView/RU"));
+                    for (int i = 0; i < 30; i++)
+                        PlayerLoop.RunFrame();
+                    Assert.False(ALNetwork.IsAuthenticated);
+
+                    // The player clicks a language: the login goes on in it to the base.
+                    UnityEngine.Object.FindObjectOfType<LoginLanguageSelectionView>().OnLangSelected(en);
+                    Frames.RunUntil(() => Application.loadedLevelName == "base", 30);
+                    Assert.Equal("EN", PlayerPrefs.GetString("ClientLang"));
+                }
+            }
+            finally
+            {
+                Directory.Delete(data, true);
+            }
+        }
+
         /// <summary>
         /// The server on free ports and the start program started with player.settings, its
         /// ConfigServer and Password replaced; the run's saved settings are put back afterwards.
         /// </summary>
         sealed class Run : IDisposable
         {
-            readonly GameServer.Server _server = new GameServer.Server(GameServer.Server.DefaultDataFolder, 0, 0);
+            readonly GameServer.Server _server;
             readonly byte[] _savedPrefs;
             readonly string _configServer = AppGlobalVariables.ConfigServer;
             // The network's static events, to which the client's start adds its handlers.
@@ -76,8 +114,9 @@ namespace AstroLords.Tests
                 .Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)).ToArray();
             readonly object[] _handlers;
 
-            public Run(string password)
+            public Run(string password, string dataFolder = null)
             {
+                _server = new GameServer.Server(dataFolder ?? GameServer.Server.DefaultDataFolder, 0, 0);
                 PlayerLoop.Reset();
                 ForgetNetwork();
                 _handlers = _events.Select(f => f.GetValue(null)).ToArray();
@@ -86,10 +125,11 @@ namespace AstroLords.Tests
                 var settings = PlayerSettings.Read(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, PlayerSettings.FileName));
                 settings.Set("ConfigServer=" + _server.ConfigServerUrl);
                 settings.Set("Password=" + password);
-                // As in a fresh program, where no login has been made yet: this one is automatic, with
+                // As in a fresh program, where no login has been made and no master config read yet: this one is automatic, with
                 // the login and password read anew from what the settings saved.
                 LoginController.MakeNextLoginAutoLogin();
                 typeof(LoginClient).GetField("_wasLoaded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+                ConfigMaster.Reset();
                 Program.Start(settings);
             }
 

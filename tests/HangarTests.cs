@@ -14,7 +14,7 @@ namespace AstroLords.Tests
     public class HangarTests
     {
         // A warrior of level 2 (100 exp) on base 5, as the server sends a captain.
-        static LordInfo Captain(long id, float microchips)
+        internal static LordInfo Captain(long id, float microchips)
         {
             PlayerLoop.Reset();
             AstroLordsLocalization.ClearLocalization();
@@ -25,7 +25,7 @@ namespace AstroLords.Tests
             new ShipsConfig(ServerData.Json("{\"shipConfigs\":{\"SCOUT\":{\"health\":100,\"weaponLimit\":20}}}"));
             new ConfigLord(ServerData.Json("{\"nameMaxLength\":20,\"levelsConfig\":{\"1\":{\"requirements\":{\"experience\":0}}," +
                 "\"2\":{\"requirements\":{\"experience\":100}},\"3\":{\"requirements\":{\"experience\":200}}}}"));
-            new ConfigLordExperience(ServerData.Json("{\"timedExperiences\":[],\"experiences\":{\"TRAINING\":{\"base\":10,\"multiplier\":20,\"factor\":1}}," +
+            new ConfigLordExperience(ServerData.Json("{\"timedExperiences\":[],\"experiences\":{\"TRAINING\":{\"base\":10,\"multiplier\":20,\"factor\":1},\"BATTLE\":{\"factor\":1}}," +
                 "\"training\":{\"interval\":1000,\"pricePerInterval\":{\"DEUTERIUM\":4},\"intervalsMaxCount\":10}}"));
             if (PlayerModel.CurrPlayer == null)
                 PlayerModel.AddPlayer("pilot", false, true);

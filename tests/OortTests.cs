@@ -1,4 +1,8 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
 using AstroLords.Base;
+using AstroLords.Commands;
 using AstroLords.OortCloud;
 using AstroLords.Player;
 using AstroLords.Services;
@@ -54,6 +58,60 @@ namespace AstroLords.Tests
             finally
             {
                 OortModel2.OnLogout();
+            }
+        }
+
+        [Fact]
+        public void InTheOortCloudThePlayersBaseIsSelectedAndAManeuverAnswerIsApplied()
+        {
+            using (var server = new SignedInServer())
+            {
+                new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
+                server.LoadConfigs();
+                Frames.SignedIn();
+                // The player's data as the server stand-in gives a new player (one base, id 1), its starbase with
+                // the radar that the Oort cloud's view reads (OortView2.cs:222) and that data lacks.
+                CommandData data = ServerData.Json(File.ReadAllText(Path.Combine(GameServer.Server.DefaultDataFolder, "newPlayer.json")));
+                ((CommandData)data.GetArray("bases")[0]).GetArray("buildings").Cast<CommandData>().First()
+                    .SetCommandData("radar", ServerData.Json("{\"slots\":[],\"sectors\":[]}"));
+                // The player made from it, as the sign-in's server-ready answer makes it.
+                PlayerModel.Reset("pilot");
+                PlayerShortInfoManager.OnLogin();
+                AstroLords.Clans.ClanController.OnLogin(data);
+                typeof(PlayerModel).Assembly.GetType("AstroLords.Player.PlayerModelDeserializer").GetMethod("CreateOrUpdatePlayer").Invoke(null, new object[] {
+                    PlayerModel.CurrPlayerName, data, 0L, true });
+                typeof(PlayerModel).Assembly.GetType("AstroLords.Player.BaseView2").GetMethod("SetShownPlayer").Invoke(null, new object[] { PlayerModel.CurrPlayerName, 1L });
+                BaseService<DiplomacyService>.instance.UpdateDiplomacy(data.GetCommandData("diplomacy"));
+                OortModel2.OnLogin();
+                try
+                {
+                    bool loaded = false;
+                    Scene.LoadScene("oortCloud", false, false, () => loaded = true);
+                    Frames.RunUntil(() => loaded);
+                    Assert.NotNull(OortView2.Instance.SelectedObject);
+                    Assert.Equal(1, AsteroidMovementView.OwnSelectedBase.Id);
+
+                    // A planned turn to bearing 90 at speed 8, sent for the selected base; the server's answer holds
+                    // the maneuver it started.
+                    ManeurModel plan = ManeurModelDeserializer.Create(ServerData.Json(
+                        "{\"initialSpeed\":0,\"initialBearing\":0,\"accelerated\":false,\"speed\":8,\"bearing\":90,\"endTime\":400,\"steps\":{}}"));
+                    AsteroidMovementView.StartNormalManeur(AsteroidMovementView.OwnSelectedBase.Id, plan, null);
+                    // The command waits for the answer that carries its message id (CommandProcessor).
+                    var waiting = (System.Collections.IDictionary)typeof(CommandProcessor).GetField("_commands", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .GetValue(CommandProcessor.Instance);
+                    string messageId = waiting.Keys.Cast<string>().Single(id => waiting[id] is AstroLords.Commands.OortCloud.OortMakeManeuverCommand);
+                    ServerData.Push(ServerCommand.OortMakeManeuver, "{\"messageId\":\"" + messageId + "\",\"success\":true,\"data\":{\"movement\":{\"maneuver\":" +
+                        "{\"initialSpeed\":0,\"initialBearing\":0,\"accelerated\":false,\"speed\":8,\"bearing\":90,\"endTime\":400,\"steps\":{}}}}}");
+                    IReadonlyManeurModel started = PlayerModel.CurrPlayer.GetBaseModel(1).Movement.CurrManeur;
+                    Assert.Equal(8, started.EndSpeed);
+                    Assert.Equal(90, started.EndBearing);
+                }
+                finally
+                {
+                    Frames.LeaveScene();
+                    OortModel2.OnLogout();
+                    PlayerLoop.SceneLoader = null;
+                }
             }
         }
 

@@ -1,5 +1,13 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Assets.Scripts.AstroLords.Config;
+using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.Utilities;
 using Astrolords.Datatypes;
+using UnityEngine;
+using Xunit;
 
 namespace AstroLords.Tests
 {
@@ -9,6 +17,38 @@ namespace AstroLords.Tests
         public static CommandData Json(string json)
         {
             return CommandDataConverter.FromJsonStringToCommandData(json, "test");
+        }
+
+        /// <summary>A message that the server pushes, handed to the client's network handlers.</summary>
+        public static void Push(ServerCommand command, string json)
+        {
+            CommandData data = Json(json);
+            data.SetCommand(command);
+            NetworkCommandsProcessor.Instance.ProcessServerCommand(data, null);
+        }
+
+        /// <summary>
+        /// Waits for the request to be sent (the connection stays closed) and hands the answer to
+        /// the connection's commands through their own emulation entry.
+        /// </summary>
+        public static CommandData Answer(ServerCommand command, Action<CommandData> fill)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(10);
+            CommandData request;
+            while ((request = ALNetwork.CommandsUnderWaiting.FirstOrDefault(c => c.GetServerCommand() == command)) == null)
+            {
+                Assert.True(DateTime.UtcNow < deadline, "not sent");
+                PlayerLoop.RunFrame();
+                Thread.Sleep(5);
+            }
+            var answer = new CommandData(command);
+            answer.SetString("messageId", request.GetString("messageId"));
+            answer.SetBool("success", true);
+            fill(answer);
+            object network = typeof(ALNetwork).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            var commands = (NetworkCommands)typeof(ALNetwork).GetField("_commands", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(network);
+            commands.EmulateReceivingData(answer.ToJson());
+            return request;
         }
     }
 }

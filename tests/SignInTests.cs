@@ -1,10 +1,5 @@
 using System;
-using System.Collections.Generic;
-using System.Threading;
-using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
-using Assets.Scripts.Client;
-using AstroLords.Configs;
 using Astrolords.Datatypes;
 using UnityEngine;
 using Xunit;
@@ -62,53 +57,6 @@ namespace AstroLords.Tests
                 Assert.False(accepted.Value);
                 Assert.Equal("AUTH_ERROR", error);
                 Assert.False(ALNetwork.IsAuthenticated);
-            }
-        }
-
-        /// <summary>
-        /// The server started on free ports, the client's settings pointed at it, the master config
-        /// and the version config read from it, the connection made from the master config and the
-        /// password sign-in chosen.
-        /// </summary>
-        sealed class SignedInServer : IDisposable
-        {
-            readonly GameServer.Server _server = new GameServer.Server(GameServer.Server.DefaultDataFolder, 0, 0);
-
-            public SignedInServer()
-            {
-                PlayerLoop.Reset();
-                _server.Start();
-                if (MonoBehaviourInstance.Instance == null)
-                    new GameObject("network").AddComponent<MonoBehaviourInstance>();
-                AppGlobalVariables.MasterConfigAdresses = new List<string> { _server.MasterConfigUrl };
-                AppGlobalVariables.VersionForMasterConfig = "100";
-                AppGlobalVariables.ZIP_TRAFFIC = true;
-
-                bool? masterConfigRead = null;
-                string error = null;
-                NetworkClient.StartMasterConfigDownloading((success, e) =>
-                {
-                    masterConfigRead = success;
-                    error = e;
-                });
-                Frames.RunUntil(() => masterConfigRead != null);
-                Assert.True(masterConfigRead.Value, error);
-
-                bool? versionRead = null;
-                ConfigController.StartActualizeConfigVersion((success, e) => versionRead = success);
-                Frames.RunUntil(() => versionRead != null);
-                Assert.True(versionRead.Value);
-
-                new ALNetwork(ConfigMaster.Instance.GetServerIPS(), ConfigMaster.Port, ConfigMaster.PolicyServerPort, false);
-                ALNetwork.OnDataAsResponseReceived += NetworkClient.Instance.OnCommandDataReceivedFromServer;
-                Assert.True(LoginController.SetAuthType(AuthType.LOGIN));
-            }
-
-            public void Dispose()
-            {
-                ALNetwork.OnDataAsResponseReceived -= NetworkClient.Instance.OnCommandDataReceivedFromServer;
-                ALNetwork.Disconnect();
-                _server.Dispose();
             }
         }
     }
