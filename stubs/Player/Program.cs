@@ -46,6 +46,10 @@ namespace EnginePlayer
             var settings = PlayerSettings.Read(file);
             foreach (var setting in overrides)
                 settings.Set(setting);
+            // The client works in the run folder, as in the editor in the project's folder (Application.dataPath
+            // is its Assets): relative paths, such as the UI-test recordings', are the run's.
+            Directory.CreateDirectory(Application.RunFolder);
+            Environment.CurrentDirectory = Application.RunFolder;
 
             PlayerLoop.RealTime = true;
             Start(settings);

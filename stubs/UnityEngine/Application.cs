@@ -8,13 +8,20 @@ namespace UnityEngine
     public static class Application
     {
 
-        // The folder of the run that every path below sits in.
+        static string runFolder;
+
+        // The folder of the run that every path below sits in, fixed on first use (the start program then
+        // works in it).
         public static string RunFolder
         {
             get
             {
-                var env = Environment.GetEnvironmentVariable("ASTROLORDS_DATA");
-                return string.IsNullOrEmpty(env) ? Path.Combine(Environment.CurrentDirectory, "run") : env;
+                if (runFolder == null)
+                {
+                    var env = Environment.GetEnvironmentVariable("ASTROLORDS_DATA");
+                    runFolder = Path.GetFullPath(string.IsNullOrEmpty(env) ? Path.Combine(Environment.CurrentDirectory, "run") : env);
+                }
+                return runFolder;
             }
         }
 
@@ -25,7 +32,8 @@ namespace UnityEngine
             return path.Replace('\\', '/');
         }
 
-        public static string dataPath { get { return Folder("Data"); } }
+        // As the editor gives it: the Assets folder of the project, here the run folder.
+        public static string dataPath { get { return Folder("Assets"); } }
         public static string persistentDataPath { get { return Folder("persistent"); } }
 
         // A standalone desktop player: WindowsPlayer, or the name in $ASTROLORDS_PLATFORM.
