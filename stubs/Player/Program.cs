@@ -1,7 +1,8 @@
 // Stands in for the engine's player: loads the client's first scene (login) through the engine stand-in's
 // player loop and runs frames until the client quits, or for the frames or seconds the command line gives.
-// Usage: Player.exe [--frames N] [--seconds S] [--settings FILE] [Key=Value ...]
-// Key=Value arguments override the settings file (player.settings beside the program).
+// Usage: Player.exe [--frames N] [--seconds S] [--settings FILE] [Key=Value ...] [game arguments ...]
+// Key=Value arguments override the settings file (player.settings beside the program). Other arguments are the
+// game's, as with the engine's player: they stay on the command line for it (Environment.GetCommandLineArgs).
 using System;
 using System.Diagnostics;
 using System.Globalization;
@@ -14,7 +15,7 @@ namespace EnginePlayer
 {
     public static class Program
     {
-        const string Usage = "Usage: Player.exe [--frames N] [--seconds S] [--settings FILE] [Key=Value ...]";
+        const string Usage = "Usage: Player.exe [--frames N] [--seconds S] [--settings FILE] [Key=Value ...] [game arguments ...]";
 
         public static int Main(string[] args)
         {
@@ -30,7 +31,6 @@ namespace EnginePlayer
                     else if (args[i] == "--seconds") seconds = double.Parse(args[++i], CultureInfo.InvariantCulture);
                     else if (args[i] == "--settings") file = args[++i];
                     else if (args[i].IndexOf('=') > 0) overrides.Add(args[i]);
-                    else throw new FormatException(args[i]);
                 }
             }
             catch (Exception e)
