@@ -151,14 +151,6 @@ namespace UnityEngine
             return new List<Object>(PlayerLoop.FindObjects(type, false)).ToArray();
         }
 
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            var list = new List<T>();
-            foreach (var o in PlayerLoop.FindObjects(typeof(T), false))
-                list.Add((T)o);
-            return list.ToArray();
-        }
-
         public static Object[] FindSceneObjectsOfType(Type type)
         {
             return FindObjectsOfType(type);

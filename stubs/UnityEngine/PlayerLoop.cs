@@ -475,13 +475,6 @@ namespace UnityEngine
                 if (ReferenceEquals(i.target, target) && (method == null || i.method == method)) i.cancelled = true;
         }
 
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            foreach (var i in invokes)
-                if (!i.cancelled && ReferenceEquals(i.target, target) && (method == null || i.method == method)) return true;
-            return false;
-        }
-
         static void RunInvokes()
         {
             foreach (var i in invokes.ToArray())
