@@ -34,6 +34,9 @@ namespace GameServer
         const int SendMessageOnChat = 265;
         const int ServerReady = 266;
 
+        // The client's AuthType of a sign-in through the game portal.
+        const int PortalSignIn = 15;
+
         // The client's error codes.
         const string WrongPassword = "WRONG_PASSWORD";
         const string ExpiredSession = "EXPIRED_SESSION";
@@ -108,6 +111,8 @@ namespace GameServer
         /// <summary>
         /// Sign-in by "name" and "password"; with "autoCreate" the account is made first, under
         /// the nick given as "username" and the "email" (refused when the login or nick is taken).
+        /// Through the game portal ("type" 15) the password is the portal's hash, which only the
+        /// portal can check: its word is taken, and the account must exist.
         /// </summary>
         JsonData AnswerLogin(JsonData request, Session session)
         {
@@ -124,7 +129,8 @@ namespace GameServer
             else
             {
                 player = _players.Find(login);
-                if (player == null || player.Password != password)
+                bool viaPortal = request.ContainsKey("type") && (int)request["type"] == PortalSignIn;
+                if (player == null || (player.Password != password && !viaPortal))
                     return Failure(WrongPassword);
             }
 
