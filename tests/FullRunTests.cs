@@ -93,6 +93,7 @@ namespace AstroLords.Tests
             view._playButton.gameObject.SendMessage("OnClick");
         }
 
+        [Fact]
         public void WithTwoLanguagesOfferedAndNoneSavedTheLoginWaitsForThePickAndGoesOnWithIt()
         {
             // The server's data with a second language offered by its master config.
