@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Threading;
 using EnginePlayer;
@@ -19,6 +20,16 @@ namespace AstroLords.Tests
                 PlayerLoop.RunFrame();
                 Thread.Sleep(10);
             }
+        }
+
+        /// <summary>A connection made to the game server stand-in on 127.0.0.1, not signed in yet.</summary>
+        public static void Connect(GameServer.Server server)
+        {
+            new GameObject("network").AddComponent<MonoBehaviourInstance>();
+            new ALNetwork(new List<string> { "127.0.0.1" }, server.TlsPort, server.TlsPort, false);
+            bool connected = false;
+            ALNetwork.Connect(success => connected = success);
+            RunUntil(() => connected);
         }
 
         /// <summary>

@@ -39,11 +39,7 @@ public class RalmetecTests
 		{
 			PlayerLoop.Reset();
 			server.Start();
-			new GameObject("network").AddComponent<MonoBehaviourInstance>();
-			new ALNetwork(new List<string> { "127.0.0.1" }, server.TlsPort, server.TlsPort, false);
-			bool connected = false;
-			ALNetwork.Connect(success => connected = success);
-			Frames.RunUntil(() => connected);
+			Frames.Connect(server);
 
 			CommandData login = null;
 			Action<CommandData> onSent = data => login = data;

@@ -77,11 +77,7 @@ namespace AstroLords.Tests
             using (var server = new GameServer.Server(GameServer.Server.DefaultDataFolder, 0, 0))
             {
                 server.Start();
-                new GameObject("network").AddComponent<MonoBehaviourInstance>();
-                new ALNetwork(new List<string> { "127.0.0.1" }, server.TlsPort, server.TlsPort, false);
-                bool connected = false;
-                ALNetwork.Connect(success => connected = success);
-                Frames.RunUntil(() => connected);
+                Frames.Connect(server);
                 AppGlobalVariables.UnitTestsEnabled = true;
                 ALNetwork.OnDataSent += onSent;
                 try
