@@ -1,5 +1,11 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using Arena;
+using Assets.Scripts.AstroLords.Config;
+using Assets.Scripts.Common;
+using AstroLords.Arena;
+using AstroLords.Hangar;
 using Astrolords.Datatypes;
 using UnityEngine;
 using Xunit;
@@ -36,6 +42,53 @@ namespace AstroLords.Tests
             finally
             {
                 ArenaController.OnLogout();
+            }
+        }
+
+        [Fact]
+        public void TheLobbyOpensForTheServersNewPlayerWithItsCaptainOnTraining()
+        {
+            // A desktop player, as the program's settings make it: its atlases are those that DLC's Init loads.
+            bool mobile = AppGlobalVariables.MobileUI;
+            AppGlobalVariables.MobileUI = false;
+            using (var server = new SignedInServer())
+            {
+                new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
+                server.LoadConfigs();
+                Frames.SignedIn();
+                CommandData data = SignedInServer.NewPlayer();
+                // What the login sets up that the lobby reads (BaseModel.OnLogin, InitPremiumServices).
+                AutoJoinBattlesModel.Init();
+                PresetsManager.OnLogin();
+                typeof(Assets.Scripts.Base.Logic.BaseModel).GetMethod("InitPremiumServices", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { data });
+                ArenaController.OnLogin();
+                try
+                {
+                    bool loaded = false;
+                    Scene.LoadScene("base", false, false, () => loaded = true);
+                    Frames.RunUntil(() => loaded);
+                    // The lobby's prefab: each ship view of its captain holds a parent for each of the ship's
+                    // 13 slots (ShipViewNotBattle.cs:499-507).
+                    var prefab = Resources.Load<GameObject>(PopUpController.UIPath + "Arena/BattleLobbyPopup");
+                    foreach (var ship in Placeholders.AddFilled<BattleLobbyView>(prefab).GetComponentsInChildren<ShipViewNotBattle>(true))
+                        typeof(ShipViewNotBattle).GetField("_slotViewParents", BindingFlags.NonPublic | BindingFlags.Instance)
+                            .SetValue(ship, Enumerable.Range(0, 13).Select(i => new GameObject("slot" + i)).ToList());
+
+                    // The base's arena button (SceneButtonsView.OnFightButtonPressed).
+                    BattleLobbyView.ShowFromCreateBattle();
+
+                    Assert.Equal("Arena/BattleLobbyPopup", PopUpController.Instance.getLastActivePopUp().name);
+                    // The new player's quests leave it training only, with its one captain.
+                    Assert.Equal(BattleType.Training, BattleLobbyView.Instance.ShownType);
+                    Assert.Equal(1, ArenaModel.CurrentGeneralIdForBattle);
+                }
+                finally
+                {
+                    Frames.LeaveScene();
+                    ArenaController.OnLogout();
+                    PlayerLoop.SceneLoader = null;
+                    AppGlobalVariables.MobileUI = mobile;
+                }
             }
         }
 

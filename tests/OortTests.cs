@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using AstroLords.Base;
@@ -69,18 +68,10 @@ namespace AstroLords.Tests
                 new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
                 server.LoadConfigs();
                 Frames.SignedIn();
-                // The player's data as the server stand-in gives a new player (one base, id 1), its starbase with
+                // The player as the server stand-in gives a new player (one base, id 1), its starbase with
                 // the radar that the Oort cloud's view reads (OortView2.cs:222) and that data lacks.
-                CommandData data = ServerData.Json(File.ReadAllText(Path.Combine(GameServer.Server.DefaultDataFolder, "newPlayer.json")));
-                ((CommandData)data.GetArray("bases")[0]).GetArray("buildings").Cast<CommandData>().First()
-                    .SetCommandData("radar", ServerData.Json("{\"slots\":[],\"sectors\":[]}"));
-                // The player made from it, as the sign-in's server-ready answer makes it.
-                PlayerModel.Reset("pilot");
-                PlayerShortInfoManager.OnLogin();
-                AstroLords.Clans.ClanController.OnLogin(data);
-                typeof(PlayerModel).Assembly.GetType("AstroLords.Player.PlayerModelDeserializer").GetMethod("CreateOrUpdatePlayer").Invoke(null, new object[] {
-                    PlayerModel.CurrPlayerName, data, 0L, true });
-                typeof(PlayerModel).Assembly.GetType("AstroLords.Player.BaseView2").GetMethod("SetShownPlayer").Invoke(null, new object[] { PlayerModel.CurrPlayerName, 1L });
+                CommandData data = SignedInServer.NewPlayer(d => ((CommandData)d.GetArray("bases")[0]).GetArray("buildings").Cast<CommandData>().First()
+                    .SetCommandData("radar", ServerData.Json("{\"slots\":[],\"sectors\":[]}")));
                 BaseService<DiplomacyService>.instance.UpdateDiplomacy(data.GetCommandData("diplomacy"));
                 OortModel2.OnLogin();
                 try

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.Client;
 using AstroLords.Configs;
+using AstroLords.Player;
 using Astrolords.Datatypes;
 using UnityEngine;
 using Xunit;
@@ -65,6 +67,24 @@ namespace AstroLords.Tests
             ConfigController.Instance.DownloadConfigs();
             Frames.RunUntil(() => loaded);
             ConfigController.Instance.OnDownloadConfigCompleteEvent -= onLoaded;
+        }
+
+        /// <summary>
+        /// The player of the server's data for a new player (changed first when asked), made as the
+        /// sign-in's server-ready answer makes it and shown on its base (id 1); the data is returned.
+        /// </summary>
+        public static CommandData NewPlayer(Action<CommandData> change = null)
+        {
+            CommandData data = ServerData.Json(File.ReadAllText(Path.Combine(GameServer.Server.DefaultDataFolder, "newPlayer.json")));
+            if (change != null)
+                change(data);
+            PlayerModel.Reset("pilot");
+            PlayerShortInfoManager.OnLogin();
+            AstroLords.Clans.ClanController.OnLogin(data);
+            typeof(PlayerModel).Assembly.GetType("AstroLords.Player.PlayerModelDeserializer").GetMethod("CreateOrUpdatePlayer").Invoke(null, new object[] {
+                PlayerModel.CurrPlayerName, data, 0L, true });
+            typeof(PlayerModel).Assembly.GetType("AstroLords.Player.BaseView2").GetMethod("SetShownPlayer").Invoke(null, new object[] { PlayerModel.CurrPlayerName, 1L });
+            return data;
         }
 
         public void Dispose()
