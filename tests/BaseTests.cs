@@ -1,6 +1,12 @@
+using System.IO;
+using System.Reflection;
+using Assets.Scripts.AstroLords.Config;
 using AstroLords.Buffs;
+using AstroLords.Buildings.View;
 using AstroLords.Player;
+using Assets.Scripts.Datatypes;
 using Astrolords.Datatypes;
+using UnityEngine;
 using Xunit;
 
 namespace AstroLords.Tests
@@ -51,6 +57,87 @@ namespace AstroLords.Tests
 
             // First adds 20, then Second takes half again: (100 + 20) * 1.5.
             Assert.Equal(180, value.Value);
+        }
+
+        // A product's slot on the main building's construction line.
+        static string Slot(string product)
+        {
+            return "\"" + product + "\":{\"performance\":1,\"energyConsumption\":0,\"workersConsumption\":0,\"maxOrderCount\":1,\"simultaneousNumber\":1}";
+        }
+
+        // A building's looks, one model for every level.
+        static string Looks(string building)
+        {
+            return "\"" + building + "\":{\"name\":\"\",\"description\":\"\",\"atlasName\":\"\",\"spriteName\":\"\",\"sortOrder\":0," +
+                "\"models\":{\"MAIN_DEFAULT\":[{\"level\":1,\"spriteName\":\"\"}]}}";
+        }
+
+        // The server's configs with a warehouse (levels 1 and 2) that the main building's line builds.
+        static void WithWarehouse(string data)
+        {
+            string common = Path.Combine(data, "config", "common", "common");
+            File.WriteAllText(Path.Combine(common, "configBuildings.json"), "{\"buildingConfigs\":{" +
+                "\"STARBASE\":{\"type\":\"STARBASE\",\"positionType\":\"NONE\",\"minLevel\":1,\"maxLevel\":1,\"buildingLevelConfigs\":{\"1\":{}}}," +
+                "\"MAIN\":{\"type\":\"MAIN\",\"positionType\":\"SEVEN\",\"minLevel\":1,\"maxLevel\":1,\"buildingLevelConfigs\":{\"1\":{}}}," +
+                "\"WAREHOUSE\":{\"type\":\"WAREHOUSE\",\"positionType\":\"ONE\",\"minLevel\":1,\"maxLevel\":2,\"buildingLevelConfigs\":{\"1\":{},\"2\":{}}}}}");
+            // Upgrading to level 2 costs 30 minerals.
+            File.WriteAllText(Path.Combine(common, "configBuildingsLifeCycle.json"), "{\"buildingLifeCycleConfigs\":{" +
+                "\"STARBASE\":{\"buildingLifeCycleLevelConfigs\":{\"1\":{\"processDescription\":{}}}}," +
+                "\"MAIN\":{\"buildingLifeCycleLevelConfigs\":{\"1\":{\"processDescription\":{}}}}," +
+                "\"WAREHOUSE\":{\"buildingLifeCycleLevelConfigs\":{\"1\":{\"processDescription\":{}},\"2\":{\"processDescription\":{\"UPGRADE\":{\"requirement\":" +
+                "{\"points\":60,\"consumption\":{\"energy\":0,\"workers\":0},\"price\":{\"countables\":{\"MINERALS\":30}}}}}}}}}," +
+                "\"instantCompletionPricePerInterval\":{\"duration\":60000,\"price\":{}}}");
+            File.WriteAllText(Path.Combine(common, "configBuildingConveyers.json"), "{\"buildingConveyersConfig\":{\"MAIN\":{\"buildingConveyerConfigLevels\":{\"1\":{" +
+                "\"constructionLineCapacity\":2,\"waitingQueueCapacity\":2,\"capacity\":1,\"conveyerConstructionSlotConfigs\":{" + Slot("MINERALS") + "," + Slot("WAREHOUSE") +
+                "}}}}},\"premiumSlotPrice\":{}}");
+            File.WriteAllText(Path.Combine(common, "configConveyerProductions.json"), "{\"productionRequirements\":{" +
+                "\"MINERALS\":{\"points\":1,\"consumption\":{\"energy\":0,\"workers\":0}},\"WAREHOUSE\":{\"points\":1,\"consumption\":{\"energy\":0,\"workers\":0}}}}");
+            File.WriteAllText(Path.Combine(data, "config", "ui", "EN", "configBuildingsUI.json"), "{\"buildingUI\":{" +
+                Looks("STARBASE") + "," + Looks("MAIN") + "," + Looks("WAREHOUSE") + "}}");
+        }
+
+        [Fact]
+        public void UpgradeAnswerTakesThePriceAndPutsTheBuildingOnTheConstructionLine()
+        {
+            bool mobile = AppGlobalVariables.MobileUI;
+            using (var server = new SignedInServer(WithWarehouse))
+            {
+                try
+                {
+                    new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
+                    server.LoadConfigs();
+                    AppGlobalVariables.MobileUI = false; // the desktop UI, as the program's settings give it
+                    Frames.SignedIn();
+                    // The new player's base with a main building and the warehouse at level 1, holding 100 minerals.
+                    CommandData data = ServerData.Json(File.ReadAllText(Path.Combine(GameServer.Server.DefaultDataFolder, "newPlayer.json")));
+                    CommandData home = (CommandData)data.GetArray("bases")[0];
+                    home.SetCommandData("resources", ServerData.Json("{\"countables\":{\"MINERALS\":100}}"));
+                    foreach (var building in new[] { "2,\"buildingType\":" + (int)EntityType.MainBuilding, "3,\"buildingType\":" + (int)EntityType.Warehouse })
+                        home.GetArray("buildings").Add(ServerData.Json("{\"id\":" + building + ",\"level\":1,\"processType\":5,\"enabled\":true,\"paused\":false,\"autoPaused\":false}"));
+                    SignedInServer.MakePlayer(data);
+                    // The popups, as the base's loading leaves them.
+                    new GameObject("ui").AddComponent<UIRoot>();
+                    PopUpController.Instance.PopupsInitedNotBetweenScene = true;
+
+                    // The warehouse's upgrade popup and its upgrade button.
+                    UpgradeBuildingView.Show(3, 1);
+                    var modification = (BuildingModificationView)typeof(UpgradeBuildingView)
+                        .GetField("_buildingModificationView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UpgradeBuildingView.Instance);
+                    modification.OnUpgradeButtonClick();
+                    // The server's answer: the upgrade on the base's construction line.
+                    ServerData.Answer(ServerCommand.UpgradeBuilding, a => a.SetCommandData("conveyer", ServerData.Json("{\"constructionLine\":[" +
+                        "{\"id\":9,\"buildingId\":3,\"type\":" + (int)EntityType.Warehouse + ",\"processType\":" + (int)ProcessType.UPGRADE + "}]}")));
+
+                    Assert.True(PlayerModel.CurrPlayer.GetBaseModel(1).ConstructionLine.LineContains(3));
+                    Assert.Equal(70, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1));
+                }
+                finally
+                {
+                    AppGlobalVariables.MobileUI = mobile;
+                    Frames.LeaveScene();
+                    PlayerLoop.SceneLoader = null;
+                }
+            }
         }
     }
 }

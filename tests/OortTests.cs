@@ -74,13 +74,7 @@ namespace AstroLords.Tests
                 CommandData data = ServerData.Json(File.ReadAllText(Path.Combine(GameServer.Server.DefaultDataFolder, "newPlayer.json")));
                 ((CommandData)data.GetArray("bases")[0]).GetArray("buildings").Cast<CommandData>().First()
                     .SetCommandData("radar", ServerData.Json("{\"slots\":[],\"sectors\":[]}"));
-                // The player made from it, as the sign-in's server-ready answer makes it.
-                PlayerModel.Reset("pilot");
-                PlayerShortInfoManager.OnLogin();
-                AstroLords.Clans.ClanController.OnLogin(data);
-                typeof(PlayerModel).Assembly.GetType("AstroLords.Player.PlayerModelDeserializer").GetMethod("CreateOrUpdatePlayer").Invoke(null, new object[] {
-                    PlayerModel.CurrPlayerName, data, 0L, true });
-                typeof(PlayerModel).Assembly.GetType("AstroLords.Player.BaseView2").GetMethod("SetShownPlayer").Invoke(null, new object[] { PlayerModel.CurrPlayerName, 1L });
+                SignedInServer.MakePlayer(data);
                 BaseService<DiplomacyService>.instance.UpdateDiplomacy(data.GetCommandData("diplomacy"));
                 OortModel2.OnLogin();
                 try

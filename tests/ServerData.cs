@@ -44,6 +44,7 @@ namespace AstroLords.Tests
             var answer = new CommandData(command);
             answer.SetString("messageId", request.GetString("messageId"));
             answer.SetBool("success", true);
+            answer.SetLong("servt", AppGlobalVariables.ServerTick); // the server's time, which every answer carries
             fill(answer);
             object network = typeof(ALNetwork).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
             var commands = (NetworkCommands)typeof(ALNetwork).GetField("_commands", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(network);

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.Client;
 using AstroLords.Configs;
+using AstroLords.Player;
 using Astrolords.Datatypes;
 using UnityEngine;
 using Xunit;
@@ -17,10 +19,30 @@ namespace AstroLords.Tests
     /// </summary>
     internal sealed class SignedInServer : IDisposable
     {
-        readonly GameServer.Server _server = new GameServer.Server(GameServer.Server.DefaultDataFolder, 0, 0);
+        readonly GameServer.Server _server;
+        readonly string _changedData;
 
-        public SignedInServer()
+        /// <param name="changeData">
+        /// Given a copy of the server's data folder to change before the server starts (the copy goes with
+        /// Dispose). Its configs are then a version of their own, which the client downloads rather than
+        /// taking those it keeps.
+        /// </param>
+        public SignedInServer(Action<string> changeData = null)
         {
+            string data = GameServer.Server.DefaultDataFolder;
+            if (changeData != null)
+            {
+                data = _changedData = Path.Combine(Path.GetTempPath(), "server-data-" + Guid.NewGuid().ToString("N"));
+                foreach (string file in Directory.GetFiles(GameServer.Server.DefaultDataFolder, "*", SearchOption.AllDirectories))
+                {
+                    string copy = data + file.Substring(GameServer.Server.DefaultDataFolder.Length);
+                    Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                    File.Copy(file, copy);
+                }
+                File.WriteAllText(Path.Combine(data, "config", "common", "configVersion.json"), "{\"config\":" + (2 + new System.Random().Next(1000000)) + "}");
+                changeData(data);
+            }
+            _server = new GameServer.Server(data, 0, 0);
             PlayerLoop.Reset();
             _server.Start();
             if (MonoBehaviourInstance.Instance == null)
@@ -67,12 +89,28 @@ namespace AstroLords.Tests
             ConfigController.Instance.OnDownloadConfigCompleteEvent -= onLoaded;
         }
 
+        /// <summary>
+        /// The signed-in player made from the player's data, as the sign-in's server-ready answer makes it,
+        /// its first base (id 1) shown.
+        /// </summary>
+        public static void MakePlayer(CommandData data)
+        {
+            PlayerModel.Reset("pilot");
+            PlayerShortInfoManager.OnLogin();
+            AstroLords.Clans.ClanController.OnLogin(data);
+            typeof(PlayerModel).Assembly.GetType("AstroLords.Player.PlayerModelDeserializer").GetMethod("CreateOrUpdatePlayer").Invoke(null, new object[] {
+                PlayerModel.CurrPlayerName, data, 0L, true });
+            typeof(PlayerModel).Assembly.GetType("AstroLords.Player.BaseView2").GetMethod("SetShownPlayer").Invoke(null, new object[] { PlayerModel.CurrPlayerName, 1L });
+        }
+
         public void Dispose()
         {
             AppGlobalVariables.isUseModuleSystem = false;
             ALNetwork.OnDataAsResponseReceived -= NetworkClient.Instance.OnCommandDataReceivedFromServer;
             ALNetwork.Disconnect();
             _server.Dispose();
+            if (_changedData != null)
+                Directory.Delete(_changedData, true);
         }
     }
 }
