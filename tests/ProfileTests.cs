@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Reflection;
 using AstroLords.Domain;
 using AstroLords.Player;
 using AstroLords.UI.Rating;
@@ -50,6 +52,35 @@ namespace AstroLords.Tests
                 new RatingPageState(RatingFilter.ALL, RatingField.OVERALL, string.Empty, false, 5), page, 20);
             Assert.Empty(failed.PlayerRecords);
             Assert.Equal(5, failed.PageState.Offset);
+        }
+
+        [Fact]
+        public void RatingWindowAsksForThePagesOfThePlayerAndShowsTheAnswer()
+        {
+            PlayerLoop.Reset();
+            AstroLordsLocalization.ClearLocalization();
+            PopUpController.CreateInstance();
+            PopUpController.Instance.PopupsInitedNotBetweenScene = true;
+            new GameObject("ui").AddComponent<UIRoot>();
+            new UserConfig(ServerData.Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
+            if (PlayerModel.CurrPlayer == null)
+                PlayerModel.AddPlayer("pilot", false, true);
+            PlayerShortInfoManager.OnLogin();
+            AstroLords.Configs.ConfigController.Instance.AddConfig(new RatingConfig(ServerData.Json("{}")));
+            // The base scene's rating controller (stubs/Player/Scenes.cs).
+            new GameObject("rating").AddComponent<RatingController>();
+
+            RatingView.Show(null);
+            // The page holding the player was asked for; the server's answer names its place (index 0 of 1).
+            var asked = (System.Collections.IDictionary)typeof(RatingController).GetField("_pageRequests", BindingFlags.Instance | BindingFlags.NonPublic)
+                .GetValue(RatingController.Instance);
+            ServerData.Push(ServerCommand.GetCurrentUserInRating, "{\"messageId\":\"" + asked.Keys.Cast<System.Guid>().Single() + "\",\"success\":true," +
+                "\"index\":0,\"count\":1,\"ratingRows\":[{\"name\":\"pilot\",\"overall\":2.5,\"enemyBaseSuccessfulAttacks\":1,\"capturedAsteroids\":2," +
+                "\"lords\":3,\"destroyedAlienBases\":4,\"arenaWins\":5,\"lat\":0,\"lng\":0}]}");
+
+            Assert.Equal("1", RatingView.Instance.PagesCountLabel.text);
+            RatingRecordView row = Assert.Single(RatingView.Instance.RowsGrid.GetComponentsInChildren<RatingRecordView>(), r => r.gameObject.activeSelf);
+            Assert.Equal("1", ((UILabel)typeof(RatingRecordView).GetField("_index", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(row)).text);
         }
     }
 }
