@@ -54,7 +54,7 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time)
         {
-            PlayerLoop.AddInvoke(this, methodName, time, -1f);
+            PlayerLoop.AddInvoke(this, methodName, time);
         }
 
         public static void print(object message)

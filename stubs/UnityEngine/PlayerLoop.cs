@@ -52,7 +52,6 @@ namespace UnityEngine
             public MonoBehaviour target;
             public string method;
             public float time;
-            public float repeat;
             public bool cancelled;
         }
 
@@ -361,7 +360,7 @@ namespace UnityEngine
         static void Forget(MonoBehaviour b)
         {
             StopCoroutines(b, null, null, null);
-            CancelInvoke(b, null);
+            CancelInvoke(b);
         }
 
         // ---- coroutines
@@ -464,15 +463,15 @@ namespace UnityEngine
 
         // ---- Invoke
 
-        internal static void AddInvoke(MonoBehaviour target, string method, float delay, float repeat)
+        internal static void AddInvoke(MonoBehaviour target, string method, float delay)
         {
-            invokes.Add(new Invocation { target = target, method = method, time = Time.time + delay, repeat = repeat });
+            invokes.Add(new Invocation { target = target, method = method, time = Time.time + delay });
         }
 
-        internal static void CancelInvoke(MonoBehaviour target, string method)
+        static void CancelInvoke(MonoBehaviour target)
         {
             foreach (var i in invokes)
-                if (ReferenceEquals(i.target, target) && (method == null || i.method == method)) i.cancelled = true;
+                if (ReferenceEquals(i.target, target)) i.cancelled = true;
         }
 
         static void RunInvokes()
@@ -486,8 +485,7 @@ namespace UnityEngine
                     continue;
                 }
                 if (Time.time < i.time) continue;
-                if (i.repeat < 0f) i.cancelled = true;
-                else i.time += i.repeat;
+                i.cancelled = true;
                 Messages.Call(i.target, i.method, null, false);
             }
             invokes.RemoveAll(i => i.cancelled);
