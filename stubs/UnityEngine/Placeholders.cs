@@ -13,6 +13,21 @@ namespace UnityEngine
 {
     public static class Placeholders
     {
+        // What the player's prefab files hold beyond blank parts: called with the path and the new blank
+        // prefab of each load by path (Resources, asset bundles); set by the start program, cleared by Reset.
+        public static Action<string, GameObject> PrefabContents;
+
+        // What a part holds beyond blank parts, by its type: called with each part that a fill adds, once its
+        // fields are filled and before its Awake; set by the start program, cleared by Reset.
+        public static Action<Component> PartContents;
+
+        internal static Object Loaded(Object o, string path)
+        {
+            var go = o as GameObject ?? (o is Component ? ((Component)o).gameObject : null);
+            if (go != null && PrefabContents != null) PrefabContents(path, go);
+            return o;
+        }
+
         // A blank asset of the type: a GameObject kept out of the scene for a prefab (with the component
         // when a component type is asked), a blank texture, text read from the file if one is given.
         public static Object Blank(Type type, string name, string file)
@@ -72,6 +87,7 @@ namespace UnityEngine
             var c = go.AddComponent(type, false);
             if (c == null) return null;
             Fill(c, c.transform, owners);
+            if (PartContents != null) PartContents(c);
             var b = c as MonoBehaviour;
             if (b != null) PlayerLoop.Register(b);
             return c;

@@ -116,6 +116,8 @@ namespace UnityEngine
             FrameTime = 1f / 30f;
             RealTime = false;
             SceneLoader = null;
+            Placeholders.PrefabContents = null;
+            Placeholders.PartContents = null;
             SceneNames.Clear();
             foreach (var go in objects) go.isDestroyed = true;
             foreach (var b in behaviours) b.isDestroyed = true;

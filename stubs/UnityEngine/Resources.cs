@@ -32,7 +32,7 @@ namespace UnityEngine
             var key = systemTypeInstance.FullName + ":" + path;
             Object o;
             if (loaded.TryGetValue(key, out o) && o) return o;
-            o = Placeholders.Blank(systemTypeInstance, Path.GetFileName(path), FindFile(path));
+            o = Placeholders.Loaded(Placeholders.Blank(systemTypeInstance, Path.GetFileName(path), FindFile(path)), path);
             if (o != null) loaded[key] = o;
             return o;
         }
@@ -98,7 +98,7 @@ namespace UnityEngine
             Object o;
             if (!assets.TryGetValue(key, out o))
             {
-                o = Placeholders.Blank(type, name, null);
+                o = Placeholders.Loaded(Placeholders.Blank(type, name, null), name);
                 assets[key] = o;
             }
             return o;
