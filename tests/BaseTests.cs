@@ -1,6 +1,7 @@
 using System.IO;
 using System.Reflection;
 using Assets.Scripts.AstroLords.Config;
+using Assets.Scripts.Base;
 using AstroLords.Buffs;
 using AstroLords.Buildings.View;
 using AstroLords.Player;
@@ -94,6 +95,44 @@ namespace AstroLords.Tests
                 "\"MINERALS\":{\"points\":1,\"consumption\":{\"energy\":0,\"workers\":0}},\"WAREHOUSE\":{\"points\":1,\"consumption\":{\"energy\":0,\"workers\":0}}}}");
             File.WriteAllText(Path.Combine(data, "config", "ui", "EN", "configBuildingsUI.json"), "{\"buildingUI\":{" +
                 Looks("STARBASE") + "," + Looks("MAIN") + "," + Looks("WAREHOUSE") + "}}");
+        }
+
+        [Fact]
+        public void TheBaseSceneShowsAViewOfEachBuildingOfTheServersPlayer()
+        {
+            using (var server = new SignedInServer())
+            {
+                try
+                {
+                    new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
+                    server.LoadConfigs();
+                    Frames.SignedIn();
+                    CommandData data = SignedInServer.NewPlayer();
+                    // The answer is read (BaseClient.Start reads one that an earlier login left, and signs out).
+                    LoginClient.ServerReadyData = null;
+                    // The base scene loads over a live connection (BaseClient.Start).
+                    ALNetwork.Connect(null);
+                    Frames.RunUntil(() => ALNetwork.IsTCPConnected);
+
+                    bool loaded = false;
+                    Scene.LoadScene("base", false, false, () => loaded = true);
+                    Frames.RunUntil(() => loaded);
+                    PlayerLoop.RunFrame();
+                    var asteroid = UnityEngine.Object.FindObjectOfType<BaseAsteroid>();
+
+                    foreach (CommandData building in ((CommandData)data.GetArray("bases")[0]).GetArray("buildings"))
+                    {
+                        Building view = asteroid.GetBuildingView(building.GetLong("id"));
+                        Assert.NotNull(view);
+                        Assert.Equal((EntityType)building.GetInt("buildingType"), view.ActualBuildingType);
+                    }
+                }
+                finally
+                {
+                    Frames.LeaveScene();
+                    PlayerLoop.SceneLoader = null;
+                }
+            }
         }
 
         [Fact]
