@@ -54,6 +54,25 @@ namespace AstroLords.Tests
             }
         }
 
+        [Fact]
+        public void LeavingTheDebugPanelSceneLetsTheBaseTakeInputAgain()
+        {
+            Frames.SignedIn();
+            try
+            {
+                // The base's debug panel button (BaseNavigationPanel.DebugPanelNavigationButton_Click).
+                bool loaded = false;
+                Scene.LoadScene("debugPanel", false, false, () => loaded = true);
+                Frames.RunUntil(() => loaded && DebugPanel.IsActive);
+                Frames.LeaveScene();
+                Assert.False(DebugPanel.IsActive);
+            }
+            finally
+            {
+                PlayerLoop.SceneLoader = null;
+            }
+        }
+
         // The recorder's "Recording" toggle and its "Save" button do these; the engine stand-in's GUI presses nothing.
         static object Recorder(string member)
         {

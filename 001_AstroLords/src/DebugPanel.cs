@@ -117,6 +117,11 @@ public class DebugPanel : MonoBehaviour
         UnitTest.UnitTestDebugPanel.Update();
     }
 
+    private void OnDestroy()
+    {
+        IsActive = false;
+    }
+
     private void OnGUI()
     {
         if (!IsActive)
