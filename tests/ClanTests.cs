@@ -62,5 +62,24 @@ namespace AstroLords.Tests
             ClanController.SendInvite("COMET", ok => sent = ok);
             Assert.False(sent);
         }
+
+        // The leader's avatar in the window shows a clan of its own: showing the leader leaves the window open.
+        [Fact]
+        public void TheClanWindowStaysOpenAndItsInviteCountFollowsAnInvite()
+        {
+            ClanModel clan = LogIn();
+            PlayerLoop.Reset();
+            PopUpController.CreateInstance();
+            PopUpController.Instance.PopupsInitedNotBetweenScene = true;
+            new GameObject("ui").AddComponent<UIRoot>();
+            AstroLordsLocalization.updateLanguage();
+
+            ClanView.Show(clan);
+            GameObject window = PopUpController.Instance.getLastActivePopUp();
+            ClansModel.Instance.AddOutcomingInvite("ACE");
+
+            Assert.True(window.activeInHierarchy);
+            Assert.Contains(window.GetComponentsInChildren<UILabel>(true), label => label.text == "2/2");
+        }
     }
 }

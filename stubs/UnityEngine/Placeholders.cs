@@ -1,9 +1,10 @@
 // Stands in for what the Unity engine's scene files and asset loading give: a plain stand-in, not the engine.
 // Blank gives a blank object of a type; Fill and AddFilled give a scene behaviour's unset serialized fields
 // what a scene file would: blank objects for engine-object references, empty strings, lists and arrays,
-// and the parts' fields in turn. What they make (a blank prefab and its copies, a scene's objects and their
-// parts) has whatever component and child the code asks of it (GetComponent adds a filled one; GetChild and
-// Find a blank child).
+// and the parts' fields in turn (a field of the type of another object being filled, or of the scene's, is
+// that object; one of the type of its holder is a blank prefab of its own). What they make (a blank prefab
+// and its copies, a scene's objects and their parts) has whatever component and child the code asks of it
+// (GetComponent adds a filled one; GetChild and Find a blank child).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -151,9 +152,11 @@ namespace UnityEngine
         // The serialized fields (public or [SerializeField]) that are unset get what a scene file gives:
         // an engine-object field a new child object with a component of its type, or a blank asset;
         // a string field ""; a list or array field an empty one; a [Serializable] class field a new one.
-        // The new parts and objects, and the [Serializable] objects already set, are filled in turn. A part of
-        // the type of one of its owners (or of the scene's objects) is that object: each object is made once,
-        // so a cycle of references ends.
+        // The new parts and objects, and the [Serializable] objects already set, are filled in turn. A field of
+        // the type of an object being filled (or of the scene's objects) is that object: each object is made
+        // once, so a cycle of references ends. But a part is never its own holder: a field of the type of an
+        // object above it (a prefab that the code copies, a part that it shows or hides) gets a blank prefab of
+        // its own, out of the scene, filled in turn; under nothing, its fields of those objects' types are them.
         public static void Fill(Component c)
         {
             Fill(c, c.transform, new List<object>());
@@ -200,8 +203,11 @@ namespace UnityEngine
             if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
                 return Activator.CreateInstance(type);
-            foreach (var owner in owners)
-                if (owner.GetType() == type) return owner is Component ? owner : null;
+            var owner = owners.Find(o => o.GetType() == type);
+            var holder = false;
+            for (var t = parent; owner is Component && !holder && !ReferenceEquals(t, null); t = t.parent)
+                holder = ReferenceEquals(t, ((Component)owner).transform);
+            if (owner != null && !holder) return owner is Component ? owner : null;
             if (!typeof(Object).IsAssignableFrom(type))
             {
                 if (!IsSerializableClass(type) || type.IsAbstract) return null;
@@ -215,8 +221,9 @@ namespace UnityEngine
             {
                 if (type.IsAbstract && type != typeof(Component)) return null;
                 // A part is blank, as all that is made here; a prefab's parts belong to it: out of the scene, as it is.
-                var go = new GameObject(name, parent.gameObject.inScene) { blankAsset = true };
-                go.transform.SetParent(parent, false);
+                // A field of the type of its holder gets a prefab of its own: out of the scene, under nothing.
+                var go = new GameObject(name, parent.gameObject.inScene && !holder) { blankAsset = true };
+                if (!holder) go.transform.SetParent(parent, false);
                 if (type == typeof(GameObject)) return go;
                 if (type == typeof(Transform) || type == typeof(Component)) return go.transform;
                 return AddFilled(go, type, owners);
