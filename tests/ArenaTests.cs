@@ -67,13 +67,6 @@ namespace AstroLords.Tests
                     bool loaded = false;
                     Scene.LoadScene("base", false, false, () => loaded = true);
                     Frames.RunUntil(() => loaded);
-                    // The lobby's prefab: each ship view of its captain holds a parent for each of the ship's
-                    // 13 slots (ShipViewNotBattle.cs:499-507).
-                    var prefab = Resources.Load<GameObject>(PopUpController.UIPath + "Arena/BattleLobbyPopup");
-                    foreach (var ship in Placeholders.AddFilled<BattleLobbyView>(prefab).GetComponentsInChildren<ShipViewNotBattle>(true))
-                        typeof(ShipViewNotBattle).GetField("_slotViewParents", BindingFlags.NonPublic | BindingFlags.Instance)
-                            .SetValue(ship, Enumerable.Range(0, 13).Select(i => new GameObject("slot" + i)).ToList());
-
                     // The base's arena button (SceneButtonsView.OnFightButtonPressed).
                     BattleLobbyView.ShowFromCreateBattle();
 

@@ -44,12 +44,12 @@ namespace AstroLords.Tests
 
         /// <summary>
         /// What a sign-in leaves for the scenes loaded after it: the login scene's objects kept across
-        /// loads (the loop, game, sound and content behaviours), the start program's scene table, and
+        /// loads (the loop, game, sound and content behaviours), the start program's scene and prefab tables, and
         /// the login's state that lets scenes other than login load.
         /// </summary>
         public static void SignedIn()
         {
-            PlayerLoop.SceneLoader = Scenes.Load;
+            Scenes.Use();
             if (MonoBehaviourInstance.Instance == null)
                 new GameObject("loop").AddComponent<MonoBehaviourInstance>();
             new GameObject("game").AddComponent<GameController>();

@@ -1,3 +1,6 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
 using AstroLords.Buffs;
 using AstroLords.Domain;
 using AstroLords.Generals;
@@ -64,6 +67,55 @@ namespace AstroLords.Tests
             bool? started = null;
             GeneralTrainingController.Instance.SendHangarTraining(Captain(72, 1), 2, ok => started = ok);
             Assert.False(started);
+        }
+
+        // The server's configs with a preset for each captain class that the hire window offers, its ship a premium scout,
+        // and the skill trees, empty, that the window reads a class's unique skills from.
+        static void WithLordPresets(string data)
+        {
+            File.WriteAllText(Path.Combine(data, "config", "common", "common", "configSkills.json"),
+                "{\"trees\":{\"LEADERSHIP\":{\"skills\":{}},\"PILOT\":{\"skills\":{}},\"WEAPON\":{\"skills\":{}}}}");
+            string presets = string.Join(",", new[] { "WARRIOR", "SPIER", "NAVIGATOR", "OPERATIVE", "DEFENDER", "CYBORG", "SCIENTIST" }
+                .Select(type => "\"" + type + "\":{\"skills\":{},\"boughtShipTypes\":[\"PREMIUM_SCOUT\"]}"));
+            File.WriteAllText(Path.Combine(data, "config", "common", "common", "configLordPresets.json"), "{\"lordPresets\":{" + presets + "}}");
+        }
+
+        [Fact]
+        public void APlayerWithoutCaptainsHiresOneFromTheHireWindow()
+        {
+            using (var server = new SignedInServer(WithLordPresets))
+            {
+                try
+                {
+                    new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
+                    server.LoadConfigs();
+                    Frames.SignedIn();
+                    SignedInServer.NewPlayer(data => data.GetArray("lords").Clear());
+                    new GameObject("ui").AddComponent<UIRoot>();
+                    PopUpController.Instance.PopupsInitedNotBetweenScene = true;
+
+                    // The captains panel opens the hire window for a player without captains.
+                    CaptainsPanel.ShowHireFirstGeneralPopupIfNeeded();
+                    Frames.RunUntil(() => PopUpController.Instance.getLastActivePopUp() != null);
+                    var view = PopUpController.Instance.getLastActivePopUp().GetComponent<HireLordView>();
+                    ((UIInput)typeof(HireLordView).GetField("_lordNameInput", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view)).text = "Nova";
+                    view.HireLord();
+                    CommandData request = ServerData.Answer(ServerCommand.HireGeneral, answer => answer.SetCommandData("lord", ServerData.Json(
+                        "{\"lordId\":7,\"type\":\"WARRIOR\",\"name\":\"Nova\",\"level\":1,\"exp\":0,\"freeSkillPoints\":0," +
+                        "\"skills\":{\"LEADERSHIP\":{\"data\":[]},\"PILOT\":{\"data\":[]},\"WEAPON\":{\"data\":[]}},\"officers\":{\"capacity\":1,\"data\":[]}," +
+                        "\"artifacts\":{\"capacity\":1,\"data\":[]},\"improves\":{\"capacity\":1,\"data\":[]},\"position\":{\"type\":1,\"baseId\":1}," +
+                        "\"ship\":{\"shipType\":1,\"minibotCurrent\":0,\"weapons\":[]}}")));
+
+                    Assert.Equal("Nova", request.GetString("lordName"));
+                    Assert.Equal("Nova", PlayerModel.CurrPlayer.GetGeneralById(7, false).name);
+                    Assert.False(HireLordView.WasShown);
+                }
+                finally
+                {
+                    Frames.LeaveScene();
+                    PlayerLoop.SceneLoader = null;
+                }
+            }
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Assets.Scripts.AstroLords.Config;
@@ -8,6 +9,8 @@ using AstroLords.Buffs;
 using AstroLords.Player;
 using AstroLords.Premium;
 using AstroLords.Premium.Controller;
+using AstroLords.Shop;
+using AstroLords.UI.DailyPrize;
 using Astrolords.Datatypes;
 using UnityEngine;
 using Xunit;
@@ -45,11 +48,111 @@ namespace AstroLords.Tests
             control.Prolong("MONTH", 9000);
             Assert.Equal(10000, service.EndTime);
         }
-    
+
+        // The server's configs with gifts for each of the first day's five slots: 1 to 10 minerals.
+        static void WithFirstDayGifts(string data)
+        {
+            string slot = "[{\"enumeratedGifts\":{\"MINERALS\":{\"minimum\":1,\"maximum\":10}}}]";
+            string days = "";
+            for (int day = 1; day <= 5; day++)
+                days += (day > 1 ? "," : "") + "\"" + day + "\":{\"openPrice\":{},\"rotatePrice\":{},\"giftSlotConfigs\":{" +
+                    (day == 1 ? "\"1\":" + slot + ",\"2\":" + slot + ",\"3\":" + slot + ",\"4\":" + slot + ",\"5\":" + slot : "") + "}}";
+            File.WriteAllText(Path.Combine(data, "config", "common", "common", "configDailyGifts.json"), "{\"dailyGiftConfigs\":{" + days + "}}");
+        }
+
+        [Fact]
+        public void TheDailyPrizeWindowShowsTheDaysPrizesAtSignIn()
+        {
+            using (var server = new SignedInServer(WithFirstDayGifts))
+            {
+                FieldInfo loggedIn = typeof(Assets.Scripts.Base.Logic.BaseModel).GetField("_loggedIn", BindingFlags.NonPublic | BindingFlags.Static);
+                try
+                {
+                    new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
+                    server.LoadConfigs();
+                    Frames.SignedIn();
+                    SignedInServer.NewPlayer();
+                    new GameObject("ui").AddComponent<UIRoot>();
+                    PopUpController.Instance.PopupsInitedNotBetweenScene = true;
+                    loggedIn.SetValue(null, true);
+
+                    // The sign-in hands the server's first day, with a prize in each slot, to the daily prize (BaseModel.cs:880-881).
+                    DailyPrizeController.Instance.DeserializeDailyBonus(ServerData.Json("{\"day\":1,\"dailyGiftSlots\":[" + string.Join(",",
+                        Enumerable.Repeat("{\"resources\":{\"countables\":{\"MINERALS\":5}}}", 5)) + "]}"));
+                    Frames.RunUntil(() => DailyPrizeView.Instance != null);
+
+                    Assert.Equal("DailyPrize/DailyPrizePopup", PopUpController.Instance.getLastActivePopUp().name);
+                    Assert.True(DailyPrizeView.Opened);
+                }
+                finally
+                {
+                    loggedIn.SetValue(null, false);
+                    DailyPrizeController.OnLogout();
+                    Frames.LeaveScene();
+                    PlayerLoop.SceneLoader = null;
+                }
+            }
+        }
+
+        // The server's configs with the shop's price of minerals, 2 deuterium for 10, and the one statistics category that
+        // the storage's card filter lists (StatisticsConfigInfo: "OTHER" for every buff).
+        static void WithMineralsPrice(string data)
+        {
+            File.WriteAllText(Path.Combine(data, "config", "common", "common", "configStat.json"), "[{\"name\":\"OTHER\",\"predicates\":[]}]");
+            File.WriteAllText(Path.Combine(data, "config", "common", "common", "configShopPrices.json"), "{\"prices\":{\"BUY_FROM_SHOP\":{\"prices\":{" +
+                "\"MINERALS\":{\"countableEntityPrice\":{\"quantity\":10,\"price\":{\"countables\":{\"DEUTERIUM\":2}}}}}},\"SALE_TO_SHOP\":{\"prices\":{}}}}");
+        }
+
+        [Fact]
+        public void TheShopWindowShowsTheServersLotsAndBuysOne()
+        {
+            bool mobile = AppGlobalVariables.MobileUI;
+            using (var server = new SignedInServer(WithMineralsPrice))
+            {
+                try
+                {
+                    new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
+                    server.LoadConfigs();
+                    AppGlobalVariables.MobileUI = false;
+                    Frames.SignedIn();
+                    SignedInServer.NewPlayer();
+                    new GameObject("ui").AddComponent<UIRoot>();
+                    PopUpController.Instance.PopupsInitedNotBetweenScene = true;
+                    int minerals = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1);
+                    int deuterium = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium, 1);
+
+                    // The shop asks for its lots; the server offers 100 minerals.
+                    ShopView2.Show();
+                    ServerData.Answer(ServerCommand.ShopGet, answer => answer.SetCommandData("shop", ServerData.Json(
+                        "{\"basics\":[{\"sector\":1,\"lots\":[{\"id\":5,\"type\":\"MINERALS\",\"quantity\":100}]}],\"unique\":[],\"improves\":[]}")));
+                    PlayerLoop.RunFrame();
+                    var slot = ((List<ShopSlotView>)typeof(ShopView2).GetField("_shopItemViewsCountable", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .GetValue(ShopView2.Instance)).Single();
+
+                    // Its slot opens the lot's window, whose button asks to spend 20 deuterium, and the purchase is sent.
+                    slot.OnClick();
+                    PopUpController.Instance.getLastActivePopUp().GetComponent<ShopBuyLotPopup>().OnOkPressed();
+                    PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>().OnOkPressed();
+                    CommandData request = ServerData.Answer(ServerCommand.ShopBuy, answer => answer.SetCommandData("resources", ServerData.Json("{\"countables\":{\"MINERALS\":100}}")));
+
+                    Assert.Equal(5, request.GetLong("lotId"));
+                    Assert.Equal(minerals + 100, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1));
+                    Assert.Equal(deuterium - 20, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium, 1));
+                }
+                finally
+                {
+                    AppGlobalVariables.MobileUI = mobile;
+                    Frames.LeaveScene();
+                    PlayerLoop.SceneLoader = null;
+                }
+            }
+        }
+
         [Fact]
         public void TritiumConverterShowsTheDeuteriumAtTheRateSendsTheConversionAndItsAnswerMovesTheCurrencies()
         {
             PlayerLoop.Reset();
+            EnginePlayer.Scenes.Use();
             PopUpController.CreateInstance();
             PopUpController.Instance.PopupsInitedNotBetweenScene = true;
             new GameObject("loop").AddComponent<MonoBehaviourInstance>();
@@ -69,13 +172,10 @@ namespace AstroLords.Tests
             // The popup's prefab carries the converter; its input tells it of typing through a router.
             PaymentMethodSelection.ShowTritiumConverterPopup();
             GameObject popup = PopUpController.Instance.getLastActivePopUp();
-            var converter = Placeholders.AddFilled<TritiumConverter>(popup);
+            var converter = popup.GetComponent<TritiumConverter>();
             System.Func<string, Component> widget = name => (Component)typeof(TritiumConverter)
                 .GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(converter);
             var input = (UIInput)widget("_tritiumInput");
-            var router = input.gameObject.AddComponent<InputChangedRouter>();
-            router._target = popup;
-            router._functionName = "OnInputChanged";
             System.Func<IEnumerable<CommandData>> conversions = () =>
                 ALNetwork.CommandsUnderWaiting.Where(c => c.GetServerCommand() == ServerCommand.ConverTritiumToDeuterium).ToList();
             try

@@ -64,13 +64,13 @@ namespace EnginePlayer
             return 0;
         }
 
-        // The engine's start: the settings handed over, the scene table set, the login scene asked for;
+        // The engine's start: the settings handed over, the scene and prefab tables set, the login scene asked for;
         // the first frame loads it.
         public static void Start(PlayerSettings settings)
         {
             settings.Apply();
             Scenes.Configure = settings.Configure;
-            PlayerLoop.SceneLoader = Scenes.Load;
+            Scenes.Use();
             Application.LoadLevel(Scene.Login);
         }
 
