@@ -15,7 +15,7 @@ namespace AstroLords.Tests
     public class ContentTests
     {
         [Fact]
-        public void BaseStarterContentComesFromTheBundleServerInTheResourceQuality()
+        public void BaseStarterContentComesFromTheFirstBundleServerInTheResourceQuality()
         {
             PlayerLoop.Reset();
             string q = QualityResourcesController.GetCurrResourceQuality();
@@ -37,7 +37,9 @@ namespace AstroLords.Tests
                 // A desktop player: its atlases are managed, and loaded with the starter content.
                 AppGlobalVariables.MobileUI = false;
                 AppGlobalVariables.UseDLC = true;
-                ConfigMaster.BundlesSets = new[] { new ConfigMaster.BundlesSet { SceneBundlesRemotePathWindows = url, AssetBundlesRemotePathWindows = url } };
+                // The second bundle server is for a failed download from the first; none fails here.
+                ConfigMaster.BundlesSets = new[] { new ConfigMaster.BundlesSet { SceneBundlesRemotePathWindows = url, AssetBundlesRemotePathWindows = url },
+                    new ConfigMaster.BundlesSet { SceneBundlesRemotePathWindows = url + "second/", AssetBundlesRemotePathWindows = url + "second/" } };
                 new GameObject("main").AddComponent<MonoBehaviourInstance>();
                 new GameObject("DLC").AddComponent<DLC>().Init();
                 Frames.RunUntil(() => Count(requested, "checksums") == 2);
@@ -51,6 +53,7 @@ namespace AstroLords.Tests
 
                 Assert.True(LoadingSceneController.IsBaseStarterAvailable);
                 Assert.Equal(1, Count(requested, "BuildingsQualityIndependent"));
+                Assert.DoesNotContain(requested, p => p.StartsWith("second/"));
                 Assert.Equal(0, Count(requested, "MusicBase" + q));
                 Assert.NotNull(DLC.Load("Buildings/Mine", "Buildings"));
             }

@@ -84,7 +84,7 @@ public class DLC : MonoBehaviour
         _bundlesSetIndex = 0;
         _sceneLoader = new StreamedSceneLoader(GetSceneBundlesRemotePath(), null);
         _assetLoader = new StreamedAssetLoader(GetAssetBundlesRemotePath(), null);
-        _externalLoader = new StreamedAssetLoader(ExternalBundlesPath, null);
+        _externalLoader = AppGlobalVariables.UseExternalDLC ? new StreamedAssetLoader(ExternalBundlesPath, null) : null;
         AtlasManager.PreloadAtlases();
         if (DetailedLog)
             Debug.Log("DLC initialized: scenes from " + GetSceneBundlesRemotePath() + ", assets from " + GetAssetBundlesRemotePath());
@@ -213,7 +213,7 @@ public class DLC : MonoBehaviour
     {
         if (AssetLoader == null)
             return 0f;
-        return Instance._externalLoader.IsPreloading(assetBundleName) || Instance._externalLoader.IsAvailable(assetBundleName)
+        return Instance._externalLoader != null && (Instance._externalLoader.IsPreloading(assetBundleName) || Instance._externalLoader.IsAvailable(assetBundleName))
             ? Instance._externalLoader.GetPreloadingProgress(assetBundleName)
             : AssetLoader.GetPreloadingProgress(assetBundleName);
     }
