@@ -1,5 +1,6 @@
-// Stands in for the game's config web server: the master config and the configs, over HTTP.
+// Stands in for the game's config web server: the master config, the configs and the content bundles, over HTTP.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;
 using System.Text;
@@ -10,12 +11,13 @@ using LitJson;
 namespace GameServer
 {
     /// <summary>
-    /// Answers GET requests with the files of the data folder's config folder at the same path (the
-    /// query is ignored): config/master/configMaster.json, config/common/configVersion.json, ... A path
-    /// "X.zip" with no such file but a folder "X" gets a zip archive of that folder's files, as the
-    /// client downloads its configs (config/common/common.zip, config/ui/EN.zip).
+    /// Answers GET requests with the files of the data folder's config and bundles folders at the same
+    /// path (the query is ignored): config/master/configMaster.json, config/common/configVersion.json,
+    /// bundles/checksums.txt, ... A path "X.zip" with no such file but a folder "X" gets a zip archive
+    /// of that folder's files, as the client downloads its configs (config/common/common.zip,
+    /// config/ui/EN.zip).
     /// In the master config, each version's game server ("port") and config server ("config") are
-    /// given as this server listens.
+    /// given as this server listens, and so is every address under the config server's (the bundles).
     /// </summary>
     public sealed class HttpFiles
     {
@@ -98,8 +100,9 @@ namespace GameServer
         {
             int query = url.IndexOf('?');
             string path = Uri.UnescapeDataString(query >= 0 ? url.Substring(0, query) : url).TrimStart('/');
-            // Only the configs are served: the certificate's key and the player store are not.
-            if (!path.StartsWith("config/", StringComparison.Ordinal) || path.Contains("..") || path.Contains("\\"))
+            // Only the configs and bundles are served: the certificate's key and the player store are not.
+            if (!path.StartsWith("config/", StringComparison.Ordinal) && !path.StartsWith("bundles/", StringComparison.Ordinal)
+                || path.Contains("..") || path.Contains("\\"))
                 return null;
 
             if (path == MasterConfigPath)
@@ -120,16 +123,21 @@ namespace GameServer
         string GetMasterConfig()
         {
             JsonData masterConfig = ReadMasterConfig();
+            var dataConfigServers = new List<string>();
             foreach (string version in masterConfig.Keys)
             {
                 JsonData section = masterConfig[version];
                 if (section.IsObject && section.ContainsKey("port"))
                 {
+                    dataConfigServers.Add((string)section["config"]);
                     section["port"] = _tlsPort;
                     section["config"] = _configServerUrl;
                 }
             }
-            return masterConfig.ToJson();
+            string json = masterConfig.ToJson();
+            foreach (string dataConfigServer in dataConfigServers)
+                json = json.Replace(dataConfigServer, _configServerUrl);
+            return json;
         }
 
         /// <summary>
