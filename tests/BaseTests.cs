@@ -108,12 +108,12 @@ namespace AstroLords.Tests
                     server.LoadConfigs();
                     AppGlobalVariables.MobileUI = false; // the desktop UI, as the program's settings give it
                     Frames.SignedIn();
-                    // The new player's base with a main building and the warehouse at level 1, holding 100 minerals.
+                    // The new player's base, beside its main building the warehouse at level 1, holding 100 minerals.
                     CommandData data = ServerData.Json(File.ReadAllText(Path.Combine(GameServer.Server.DefaultDataFolder, "newPlayer.json")));
                     CommandData home = (CommandData)data.GetArray("bases")[0];
                     home.SetCommandData("resources", ServerData.Json("{\"countables\":{\"MINERALS\":100}}"));
-                    foreach (var building in new[] { "2,\"buildingType\":" + (int)EntityType.MainBuilding, "3,\"buildingType\":" + (int)EntityType.Warehouse })
-                        home.GetArray("buildings").Add(ServerData.Json("{\"id\":" + building + ",\"level\":1,\"processType\":5,\"enabled\":true,\"paused\":false,\"autoPaused\":false}"));
+                    home.GetArray("buildings").Add(ServerData.Json("{\"id\":3,\"buildingType\":" + (int)EntityType.Warehouse +
+                        ",\"level\":1,\"processType\":5,\"enabled\":true,\"paused\":false,\"autoPaused\":false}"));
                     SignedInServer.MakePlayer(data);
                     // The popups, as the base's loading leaves them.
                     new GameObject("ui").AddComponent<UIRoot>();

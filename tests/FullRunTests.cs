@@ -30,7 +30,7 @@ namespace AstroLords.Tests
                 // it: base type, building count, then each building's type and upgrade index.
                 var saved = new BinaryReader(new MemoryStream(Convert.FromBase64String(PlayerPrefs.GetString("CachedMainBase"))));
                 Assert.Equal(1, saved.ReadInt32());
-                Assert.Equal(1, saved.ReadInt32());
+                Assert.Equal(2, saved.ReadInt32());
                 Assert.Equal(513, saved.ReadInt32());
 
                 // The configs carry no signature: the client's own check signs a plain player out.

@@ -68,10 +68,8 @@ namespace AstroLords.Tests
                 new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
                 server.LoadConfigs();
                 Frames.SignedIn();
-                // The player as the server stand-in gives a new player (one base, id 1), its starbase with
-                // the radar that the Oort cloud's view reads (OortView2.cs:222) and that data lacks.
-                CommandData data = SignedInServer.NewPlayer(d => ((CommandData)d.GetArray("bases")[0]).GetArray("buildings").Cast<CommandData>().First()
-                    .SetCommandData("radar", ServerData.Json("{\"slots\":[],\"sectors\":[]}")));
+                // The player as the server stand-in gives a new player (one base, id 1).
+                CommandData data = SignedInServer.NewPlayer();
                 BaseService<DiplomacyService>.instance.UpdateDiplomacy(data.GetCommandData("diplomacy"));
                 OortModel2.OnLogin();
                 try
@@ -82,19 +80,21 @@ namespace AstroLords.Tests
                     Assert.NotNull(OortView2.Instance.SelectedObject);
                     Assert.Equal(1, AsteroidMovementView.OwnSelectedBase.Id);
 
-                    // A planned turn to bearing 90 at speed 8, sent for the selected base; the server's answer holds
-                    // the maneuver it started.
-                    ManeurModel plan = ManeurModelDeserializer.Create(ServerData.Json(
-                        "{\"initialSpeed\":0,\"initialBearing\":0,\"accelerated\":false,\"speed\":8,\"bearing\":90,\"endTime\":400,\"steps\":{}}"));
-                    AsteroidMovementView.StartNormalManeur(AsteroidMovementView.OwnSelectedBase.Id, plan, null);
+                    // A turn to bearing 90 at speed 8, planned for the selected base, is held to the base's top speed
+                    // (the Oort cloud config's initial speed, 1) and sent; the server's answer holds the maneuver it started.
+                    AsteroidMovementView.GeneratePlannedManeurIfNotExist();
+                    AsteroidMovementView.SetPlannedSpeed(8, AsteroidMovementView.OwnSelectedBase.Id);
+                    AsteroidMovementView.SetPlannedAngle(90);
+                    Assert.Equal(1, AsteroidMovementView.plannedManeuver.EndSpeed);
+                    AsteroidMovementView.StartNormalManeur(AsteroidMovementView.OwnSelectedBase.Id, AsteroidMovementView.plannedManeuver, null);
                     // The command waits for the answer that carries its message id (CommandProcessor).
                     var waiting = (System.Collections.IDictionary)typeof(CommandProcessor).GetField("_commands", BindingFlags.NonPublic | BindingFlags.Instance)
                         .GetValue(CommandProcessor.Instance);
                     string messageId = waiting.Keys.Cast<string>().Single(id => waiting[id] is AstroLords.Commands.OortCloud.OortMakeManeuverCommand);
                     ServerData.Push(ServerCommand.OortMakeManeuver, "{\"messageId\":\"" + messageId + "\",\"success\":true,\"data\":{\"movement\":{\"maneuver\":" +
-                        "{\"initialSpeed\":0,\"initialBearing\":0,\"accelerated\":false,\"speed\":8,\"bearing\":90,\"endTime\":400,\"steps\":{}}}}}");
+                        "{\"initialSpeed\":0,\"initialBearing\":0,\"accelerated\":false,\"speed\":1,\"bearing\":90,\"endTime\":400,\"steps\":{}}}}}");
                     IReadonlyManeurModel started = PlayerModel.CurrPlayer.GetBaseModel(1).Movement.CurrManeur;
-                    Assert.Equal(8, started.EndSpeed);
+                    Assert.Equal(1, started.EndSpeed);
                     Assert.Equal(90, started.EndBearing);
                 }
                 finally
