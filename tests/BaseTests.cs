@@ -139,5 +139,41 @@ namespace AstroLords.Tests
                 }
             }
         }
+
+        [Fact]
+        public void TheServersMarketIsBuiltOnTheMainBuildingsConstructionLine()
+        {
+            using (var server = new SignedInServer())
+            {
+                new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
+                server.LoadConfigs();
+                Frames.SignedIn();
+                SignedInServer.NewPlayer();
+                try
+                {
+                    // The market placed on a hex of the new player's base (BaseAsteroid.OnBuildingPlacingConfirmed); the
+                    // server's answer: the building under construction, on the main building's line.
+                    bool? built = null;
+                    AstroLords.Base.Buildings.BuildingModificationConveyorController.SendBuildBuilding(1, PlayerModel.CurrPlayer.Id, EntityType.Market,
+                        new[] { new AstroLords.Base.HexCoo(1, 1) }, success => built = success);
+                    string construction = ",\"processType\":" + (int)ProcessType.CONSTRUCTION;
+                    ServerData.Answer(ServerCommand.BuildBuilding, a =>
+                    {
+                        a.SetCommandData("building", ServerData.Json("{\"id\":3,\"buildingType\":" + (int)EntityType.Market + ",\"level\":1" + construction +
+                            ",\"enabled\":true,\"paused\":false,\"autoPaused\":false}"));
+                        a.SetCommandData("conveyer", ServerData.Json("{\"constructionLine\":[{\"id\":9,\"buildingId\":3,\"type\":" + (int)EntityType.Market + construction + "}]}"));
+                    });
+
+                    Assert.True(built);
+                    Assert.True(PlayerModel.CurrPlayer.GetBaseModel(1).ConstructionLine.LineContains(3));
+                    Assert.Equal(EntityType.Market, PlayerModel.CurrPlayer.GetBaseModel(1).GetBuildingById(3).BuildingType);
+                }
+                finally
+                {
+                    Frames.LeaveScene();
+                    PlayerLoop.SceneLoader = null;
+                }
+            }
+        }
     }
 }

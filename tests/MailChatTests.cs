@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.AstroLords.Config;
+using Assets.Scripts.AstroLords.Net;
 using AstroLords.InternalMail;
 using AstroLords.News;
 using AstroLords.Observers;
@@ -79,6 +80,35 @@ namespace AstroLords.Tests
             NewsController.OnMailReceived(answer, null);
             Assert.True(NewsModel.Instance.GetNews(newer).Viewed);
             Assert.False(NewsModel.Instance.GetNews(older).Viewed);
+        }
+
+        [Fact]
+        public void TheServersMailStorageAtSignInSetsUpTheMailWithTheLimitsOfThePlayersRole()
+        {
+            using (var server = new SignedInServer())
+            {
+                new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
+                server.LoadConfigs();
+                Frames.SignedIn();
+                bool? connected = null;
+                ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
+                ALNetwork.Connect(success => connected = success);
+                Frames.RunUntil(() => connected != null);
+                SignedInServer.NewPlayer();
+                try
+                {
+                    MailController.OnLogin();
+                    Frames.RunUntil(() => MailModel.Instance.Contacts != null);
+
+                    Assert.Equal(ClientRoleType.GAMER, AppGlobalVariables.ClientRole);
+                    Assert.Equal(20, MailModel.Instance.ContactsLimit);
+                }
+                finally
+                {
+                    Frames.LeaveScene();
+                    PlayerLoop.SceneLoader = null;
+                }
+            }
         }
     }
 }
