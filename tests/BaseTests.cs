@@ -147,12 +147,12 @@ namespace AstroLords.Tests
                     server.LoadConfigs();
                     AppGlobalVariables.MobileUI = false; // the desktop UI, as the program's settings give it
                     Frames.SignedIn();
-                    // The new player's base with a main building and the warehouse at level 1, holding 100 minerals.
+                    // The new player's base, beside its main building the warehouse at level 1, holding 100 minerals.
                     CommandData data = ServerData.Json(File.ReadAllText(Path.Combine(GameServer.Server.DefaultDataFolder, "newPlayer.json")));
                     CommandData home = (CommandData)data.GetArray("bases")[0];
                     home.SetCommandData("resources", ServerData.Json("{\"countables\":{\"MINERALS\":100}}"));
-                    foreach (var building in new[] { "2,\"buildingType\":" + (int)EntityType.MainBuilding, "3,\"buildingType\":" + (int)EntityType.Warehouse })
-                        home.GetArray("buildings").Add(ServerData.Json("{\"id\":" + building + ",\"level\":1,\"processType\":5,\"enabled\":true,\"paused\":false,\"autoPaused\":false}"));
+                    home.GetArray("buildings").Add(ServerData.Json("{\"id\":3,\"buildingType\":" + (int)EntityType.Warehouse +
+                        ",\"level\":1,\"processType\":5,\"enabled\":true,\"paused\":false,\"autoPaused\":false}"));
                     SignedInServer.MakePlayer(data);
                     // The popups, as the base's loading leaves them.
                     new GameObject("ui").AddComponent<UIRoot>();
@@ -173,6 +173,42 @@ namespace AstroLords.Tests
                 finally
                 {
                     AppGlobalVariables.MobileUI = mobile;
+                    Frames.LeaveScene();
+                    PlayerLoop.SceneLoader = null;
+                }
+            }
+        }
+
+        [Fact]
+        public void TheServersMarketIsBuiltOnTheMainBuildingsConstructionLine()
+        {
+            using (var server = new SignedInServer())
+            {
+                new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
+                server.LoadConfigs();
+                Frames.SignedIn();
+                SignedInServer.NewPlayer();
+                try
+                {
+                    // The market placed on a hex of the new player's base (BaseAsteroid.OnBuildingPlacingConfirmed); the
+                    // server's answer: the building under construction, on the main building's line.
+                    bool? built = null;
+                    AstroLords.Base.Buildings.BuildingModificationConveyorController.SendBuildBuilding(1, PlayerModel.CurrPlayer.Id, EntityType.Market,
+                        new[] { new AstroLords.Base.HexCoo(1, 1) }, success => built = success);
+                    string construction = ",\"processType\":" + (int)ProcessType.CONSTRUCTION;
+                    ServerData.Answer(ServerCommand.BuildBuilding, a =>
+                    {
+                        a.SetCommandData("building", ServerData.Json("{\"id\":3,\"buildingType\":" + (int)EntityType.Market + ",\"level\":1" + construction +
+                            ",\"enabled\":true,\"paused\":false,\"autoPaused\":false}"));
+                        a.SetCommandData("conveyer", ServerData.Json("{\"constructionLine\":[{\"id\":9,\"buildingId\":3,\"type\":" + (int)EntityType.Market + construction + "}]}"));
+                    });
+
+                    Assert.True(built);
+                    Assert.True(PlayerModel.CurrPlayer.GetBaseModel(1).ConstructionLine.LineContains(3));
+                    Assert.Equal(EntityType.Market, PlayerModel.CurrPlayer.GetBaseModel(1).GetBuildingById(3).BuildingType);
+                }
+                finally
+                {
                     Frames.LeaveScene();
                     PlayerLoop.SceneLoader = null;
                 }
