@@ -121,5 +121,49 @@ namespace AstroLords.Tests
             phase.GetBearingShift(250, out speed, out bearing);
             Assert.Equal(new[] { 6, 45 }, new[] { speed, bearing });
         }
+
+        [Fact]
+        public void TheTransportWindowTakesThePlayersBasesAndSendsTheChosenMinerals()
+        {
+            using (var server = new SignedInServer())
+            {
+                try
+                {
+                    new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
+                    server.LoadConfigs();
+                    Frames.SignedIn();
+                    // The server's new player with 100 minerals at home and a second base, with its own starbase.
+                    SignedInServer.NewPlayer(data =>
+                    {
+                        var home = (CommandData)data.GetArray("bases")[0];
+                        home.SetCommandData("resources", ServerData.Json("{\"countables\":{\"MINERALS\":100}}"));
+                        var outpost = ServerData.Json(home.ToJson());
+                        outpost.SetLong("id", 2);
+                        outpost.SetInt("index", 1);
+                        outpost.SetString("name", "Outpost");
+                        outpost.SetArray("buildings", new System.Collections.ArrayList { ServerData.Json(((CommandData)home.GetArray("buildings")[0]).ToJson()) });
+                        ((CommandData)outpost.GetArray("buildings")[0]).SetLong("id", 3);
+                        data.GetArray("bases").Add(outpost);
+                    });
+                    new GameObject("ui").AddComponent<UIRoot>();
+                    PopUpController.Instance.PopupsInitedNotBetweenScene = true;
+
+                    // The Oort cloud's transport button opens the window with the player's bases; a mineral is sent.
+                    AstroLords.UI.Oort.OortUiController.OpenTransportationPopupIfPossible();
+                    var popup = PopUpController.Instance.getLastActivePopUp().GetComponent<AstroLords.UI.Base.TransportationPopUpObserver>();
+                    popup.OnIncreaseMineralsClick();
+                    popup.OnTransportClick();
+
+                    var transport = ServerData.Waiting<BaseTransportResourcesCommand>();
+                    Assert.Equal(1, transport.sourceBaseId);
+                    Assert.Equal(2, transport.destinationBaseId);
+                }
+                finally
+                {
+                    Frames.LeaveScene();
+                    PlayerLoop.SceneLoader = null;
+                }
+            }
+        }
     }
 }

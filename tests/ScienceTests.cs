@@ -1,5 +1,10 @@
+using System.Linq;
+using System.Reflection;
 using AstroLords.Domain;
+using AstroLords.Services;
+using Astrolords.Datatypes;
 using Assets.Scripts.Utilities;
+using UnityEngine;
 using Xunit;
 
 namespace AstroLords.Tests
@@ -52,6 +57,43 @@ namespace AstroLords.Tests
             ScienceStorageInfo storage = Load("{\"sciences\":[{\"category\":0,\"name\":\"lasers\",\"level\":2,\"state\":3}],\"queue\":[]}");
             Assert.True(storage.scienceByName("CONSTRUCTION_mining").IsAvailable);
             Assert.True(storage.IsScienceStudied("lasers", 2));
+        }
+
+        [Fact]
+        public void TheTreeOpensAndAStudyIsSentFromAScienceInfoPopup()
+        {
+            using (var server = new SignedInServer())
+            {
+                try
+                {
+                    new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
+                    server.LoadConfigs();
+                    Frames.SignedIn();
+                    // The sciences and premium services of the server's new player, as the sign-in reads them (BaseModel.OnLogin,
+                    // InitPremiumServices, ScienceService.OnServerReady).
+                    CommandData data = SignedInServer.NewPlayer();
+                    ScienceService.instance.OnLogin();
+                    typeof(Assets.Scripts.Base.Logic.BaseModel).GetMethod("InitPremiumServices", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { data });
+                    ScienceService.instance.OnServerReady(data);
+                    new GameObject("ui").AddComponent<UIRoot>();
+                    PopUpController.Instance.PopupsInitedNotBetweenScene = true;
+
+                    // The tree shows the auction science; its item opens the info popup, whose learn button sends the study.
+                    ScienceViewPopup.Show();
+                    var item = ScienceViewPopup.Instance.GetComponentsInChildren<ScienceItemView>().Single(view => view.ShownScience != null && view.gameObject.activeInHierarchy);
+                    Assert.Equal("auction", item.ShownScience.name);
+                    item.OnClick();
+                    PopUpController.Instance.getLastActivePopUp().GetComponent<ScienceItemView>().OnLearnPressed();
+                    PlayerLoop.RunFrame();
+
+                    Assert.NotNull(ServerData.Waiting<AstroLords.Commands.Science.StudyScienceCommand>());
+                }
+                finally
+                {
+                    Frames.LeaveScene();
+                    PlayerLoop.SceneLoader = null;
+                }
+            }
         }
     }
 }

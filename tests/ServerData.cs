@@ -5,6 +5,7 @@ using System.Threading;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.Utilities;
+using AstroLords.Commands;
 using Astrolords.Datatypes;
 using UnityEngine;
 using Xunit;
@@ -25,6 +26,14 @@ namespace AstroLords.Tests
             CommandData data = Json(json);
             data.SetCommand(command);
             NetworkCommandsProcessor.Instance.ProcessServerCommand(data, null);
+        }
+
+        /// <summary>The client's command of the type that waits for its answer (CommandProcessor).</summary>
+        public static T Waiting<T>()
+        {
+            var waiting = (System.Collections.IDictionary)typeof(CommandProcessor).GetField("_commands", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(CommandProcessor.Instance);
+            return waiting.Values.OfType<T>().Single();
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using AstroLords.Commands;
 using AstroLords.Configs;
 using AstroLords.Domain;
 using AstroLords.Domain.Diplomacy;
@@ -87,6 +88,41 @@ namespace AstroLords.Tests
             Assert.Equal(PlayerType.ALIEN, DiplomacyService.GetPlayerTypeFromName("10000000"));
             Assert.Equal(PlayerType.USER, DiplomacyService.GetPlayerTypeFromName("10000001"));
             Assert.Equal(PlayerType.USER, DiplomacyService.GetPlayerTypeFromName("012"));
+        }
+
+        [Fact]
+        public void TheSabotageWindowTakesTheEnemyBaseAndSendsTheChosenSabotage()
+        {
+            using (var server = new SignedInServer())
+            {
+                try
+                {
+                    new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
+                    server.LoadConfigs();
+                    Frames.SignedIn();
+                    SignedInServer.NewPlayer();
+                    new GameObject("ui").AddComponent<UIRoot>();
+                    PopUpController.Instance.PopupsInitedNotBetweenScene = true;
+                    // An enemy in war, whose base the radar has brought.
+                    DiplomacyService.instance.UpdateDiplomacy(ServerData.Json("{\"aggressions\":[],\"wars\":[{\"playerName\":\"foe\",\"playerType\":0,\"bases\":[]}]," +
+                        "\"unions\":[],\"unionOffers\":[],\"conflicts\":[],\"bases\":[]}"));
+                    DiplomacyService.instance.getRelation("foe").ApplyBase(new WarBaseInfo(8));
+
+                    // The enemy base's sabotage button (DiplomacyRelationView.OnSabotagePressed) opens the window with the base;
+                    // a target is picked and sent.
+                    SabotagePopUpObserver.Show((WarBaseInfo)DiplomacyService.instance.GetBase("foe", 8));
+                    var popup = PopUpController.Instance.getLastActivePopUp().GetComponent<SabotagePopUpObserver>();
+                    popup.OnSabotageShellsPressed();
+                    popup.OnSendClick();
+
+                    Assert.NotNull(ServerData.Waiting<CreateSabotageCommand>());
+                }
+                finally
+                {
+                    Frames.LeaveScene();
+                    PlayerLoop.SceneLoader = null;
+                }
+            }
         }
     }
 }
