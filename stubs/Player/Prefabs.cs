@@ -35,7 +35,9 @@ namespace EnginePlayer
             // OortUiController.cs:208 and SabotagePopUpObserver.cs:27 open them with data, which reaches their observer.
             { "OortCloud/TransportationPopup", popup => Placeholders.AddFilled(popup, typeof(TransportationPopUpObserver)) },
             { "Diplomacy/SabotagePopup", popup => Placeholders.AddFilled(popup, typeof(SabotagePopUpObserver)) },
-            // The market and the auction are run by their controllers (TradeController.Instance, AuctionController).
+            // BuildingPopup.cs:337 and AuctionView.cs:31 open them; their controllers run them: the market's purchases go
+            // through TradeController.Instance (MakePurchasePopUpObserver.cs:100), the auction's lots are asked for in
+            // AuctionController.Init (AuctionController.cs:15-32).
             { "Market/MarketPopup", popup => Placeholders.AddFilled(popup, typeof(TradeController)) },
             { "Auction/AuctionPopup", popup => Placeholders.AddFilled(popup, typeof(AuctionController)) },
         };
