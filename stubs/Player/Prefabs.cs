@@ -5,10 +5,13 @@ using System;
 using System.Collections.Generic;
 using AstroLords.Hangar;
 using AstroLords.InternalMail;
+using AstroLords.Premium;
+using AstroLords.Quests;
 using AstroLords.Shop;
 using AstroLords.UI;
 using AstroLords.UI.Base;
 using AstroLords.UI.DailyPrize;
+using AstroLords.UI.Missions;
 using Assets.Scripts.GUI.Popups.DeuteriumExchangeGUIScripts;
 using UnityEngine;
 
@@ -28,10 +31,10 @@ namespace EnginePlayer
             // HireLordView.cs:88/94 open it with data, which reaches its observer (PopUpController.cs:305).
             { "Arena/HireLordView", HireLordPopup },
             // ScienceViewPopup.cs:126-128 reads its Instance after opening it.
-            { "Science/SciencePopup", popup => Placeholders.AddFilled(popup, typeof(ScienceViewPopup)) },
+            { "Science/SciencePopup", SciencePopup },
             // The science info popup (ScienceItemView.cs:196-200) is the full view of a science: the levels, the
             // requirements and the learn buttons that the short view of the tree leaves out (ScienceItemView.cs:343-348).
-            { "Science/ScienceInfoPopup", popup => Scenes.Set(Placeholders.AddFilled(popup, typeof(ScienceItemView)), "_shortView", false) },
+            { "Science/ScienceInfoPopup", ScienceInfoPopup },
             // OortUiController.cs:208 and SabotagePopUpObserver.cs:27 open them with data, which reaches their observer.
             { "OortCloud/TransportationPopup", popup => Placeholders.AddFilled(popup, typeof(TransportationPopUpObserver)) },
             { "Diplomacy/SabotagePopup", popup => Placeholders.AddFilled(popup, typeof(SabotagePopUpObserver)) },
@@ -40,6 +43,50 @@ namespace EnginePlayer
             // AuctionController.Init (AuctionController.cs:15-32).
             { "Market/MarketPopup", popup => Placeholders.AddFilled(popup, typeof(TradeController)) },
             { "Auction/AuctionPopup", popup => Placeholders.AddFilled(popup, typeof(AuctionController)) },
+            // Opened plain, each runs by itself (its OnEnable, Start or Update) or through its Instance:
+            // SkillInfoView.cs:248 asks for its generic base (Popup2Parameters.cs:72-75); UIConstructionWindow.cs:282, its
+            // previews' clicks read its Instance (UIBuildingPreview.cs:190); GraphicsSettingBehaviour.cs:83, OnEnable fills
+            // the settings (:237-240); LeaveBattlePopup.cs:35, OnEnable picks the retreat buttons (:81-104); RespawnWindow.cs:27,
+            // Update counts down (:48-61); StarbasePopup.cs:38, OnEnable shows the starbase (:45-50); ChatView.cs:49, OnEnable
+            // makes it the visible chat (:57-58); OortSettingsTabView.cs:31, OnEnable shows the saved layers (:43-56);
+            // OfferwallView.cs:23, OnEnable lists the offers (:32-38); PaymentMethodSelection.cs:32, its buttons (:35-41, 51-56);
+            // ProfileComponentBehaviour.cs:347, ChooseGiftView's OnEnable fills tab 0 (:350-356); InventoryPopup.cs:26, OnEnable
+            // shows the cards (:29-40); PremiumServicesController.cs:469, whose check BuySubscriptionPopup.cs:95 runs again to
+            // bring it back, OnEnable picks its texts (BuySubscriptionPopup.cs:24-39).
+            { "Hangar/SkillInfoPopup", Root(typeof(SkillInfoView)) },
+            { "Base/Buildings/SelectBuilding", Root(typeof(UIConstructionWindow)) },
+            { "Base/SettingsPopup", Root(typeof(GraphicsSettingBehaviour)) },
+            { "Battle/LeaveBattlePopup", Root(typeof(LeaveBattlePopup)) },
+            { "Battle/RespawnPopup", Root(typeof(RespawnWindow)) },
+            { "Hangar/StarbasePopup", Root(typeof(StarbasePopup)) },
+            { "Chat/ChatPopup", Root(typeof(ChatView)) },
+            { "OortCloud/LayersPopup", Root(typeof(OortSettingsTabView)) },
+            { "Offerwall/OfferwallPopup", Root(typeof(OfferwallView)) },
+            { "DeuteriumExchangeGUI/PaymentMethodSelectionPopup", Root(typeof(PaymentMethodSelection)) },
+            { "Profile/ProfileChooseGiftPopUp", Root(typeof(ChooseGiftView)) },
+            { "Profile/ProfileInventoryPopUp", Root(typeof(InventoryPopup)) },
+            { "Premium/BuySubscriptionPopup", Root(typeof(BuySubscriptionPopup)) },
+            // BuyPremiumAsteroidView.cs:156 opens it; its OnEnable shows a page of three asteroids, a preview button
+            // each (BuyPremiumAsteroidView.cs:27-31, 55-60, 103-116); a bought one closes it through its Instance
+            // (PremiumAsteroidView.cs:152).
+            { "Base/PremiumAsteroidsPopUp", popup => Scenes.Set(Placeholders.AddFilled(popup, typeof(BuyPremiumAsteroidView)),
+                "_asteroidSelections", Parts<PremiumAsteroidView>(popup.transform, "Asteroid", 3)) },
+            // Opened with data, which reaches their observer: GeneralLevelUpPopup.cs:24, BuyPremiumShipButton.cs:46,
+            // ChatManageUI.cs:64, PopUpController.cs:682/686 (the message, shown only by StringAlertPopup.2.cs:12-13),
+            // DiplomacyController.cs:334 and :352, PirateRaidController.cs:107 (EspionageArrivedPopUpObserver.cs:16, the
+            // espionage result popup) and :85 (the raid in progress, which SendSpiesInProgressObserver.cs:36-39 closes once it
+            // has a result), OortUiController.cs:250, ShopItemInfoPopup.cs:124-149.
+            { "Battle/LevelUpPopup", Root(typeof(GeneralLevelUpPopup)) },
+            { "Hangar/BuyPremiumShipPopup", Root(typeof(BuyPremiumShipPopup)) },
+            { "Chat/ChatBanWindow", Root(typeof(ChatBanWindow)) },
+            { "General/AlertWithButton", Root(typeof(AlertWithButton)) },
+            { "General/AlertWithButtonLoading", Root(typeof(AlertWithButton)) },
+            { "Diplomacy/Espionage/contr_espionage_pop_up", Root(typeof(CounterEspionagePopUpObserver)) },
+            { "Missions/Espionage/send_spy_window", Root(typeof(SendSpiesPopUpObserver)) },
+            { "Missions/Espionage/EspionageResultsPopup", Root(typeof(EspionageArrivedPopUpObserver)) },
+            { "Missions/PirateRaid/send_spy_popupInProgess", Root(typeof(SendSpiesInProgressObserver)) },
+            { "Missions/Explorers/send_explorers_popup", Root(typeof(SendExplorersPopUpDataBehaviour)) },
+            { "Shop/ShopItemInfoPopup", Root(typeof(ShopItemInfoPopup)) },
         };
 
         // What a part holds wherever a prefab has it, by its type.
@@ -58,6 +105,25 @@ namespace EnginePlayer
             // A building's model has no animation of its own (BuildingView.cs:30-35): the clips that StartEndAnimationManager
             // plays are named by the kinds of it (BuildingAnimationManager.cs:8-12), and art is missing.
             { typeof(BuildingView), view => NoPart(view, "_animationView") },
+            // A tab control shows its first panel at its start and on each enable (UITabControl.cs:63-69, 79-81); the captain
+            // window opens on its armory tab or its statistics tab, 0 or 3 of its four (CaptainPopup.cs:131-168).
+            { typeof(UITabControl), tabs => Panels(tabs, 1) },
+            { typeof(CaptainPopup), popup => Panels((Component)Scenes.Get(popup, "_tabButtons"), 4) },
+            // Sliders of a page each, in the order of their indices: the missions' headers and details (MissionsPopup.cs:15-16,
+            // 537, 569), the quests' lists and the quest, event and text details (EventsQuestsView.cs:22-25, 558, 581, 598); a
+            // slide reads both pages (ContentSlider.cs:129-130).
+            { typeof(MissionsPopup), popup => Pages(popup, "_slider", "Headers", "Details") },
+            { typeof(EventsQuestsView), view => Pages(view, "_contentSlider", "Lists", "QuestDetails", "EventDetails", "TextDetails") },
+            // A drop-down list's items open in a tweener, which its Awake and its opening move (PopupListWithIcons.cs:70-73,
+            // 430-434, which names the TweenPosition), unless it opens the selection popup instead.
+            { typeof(PopupListWithIcons), ListTweener },
+            { typeof(BitwisePopupList), ListTweener },
+            // Parts that refer to the object that holds them: the desktop chat's view opens and closes it (ChatView.cs:119-125,
+            // 269); a quest of the list tells its tab of its toggle (QuestView.cs:917); a tree item's drop hands the item to the
+            // tree's drag handler (ScienceItemDragging.cs:44), which redraws the tree (ScienceDragging.cs:26).
+            { typeof(ChatDesktopView), desktop => Holder((Component)Scenes.Get(desktop, "_view"), "_desktopView", desktop) },
+            { typeof(QuestsTabView), tab => Holder(((QuestsTabView)tab).QuestViewPrefab, "QuestsTabViewObject", tab) },
+            { typeof(ScienceItemView), view => Holder((Component)Scenes.Get(view, "_dragging"), "_view", view) },
         };
 
         public static void Contents(string path, GameObject prefab)
@@ -74,6 +140,26 @@ namespace EnginePlayer
         {
             Action<Component> contents;
             if (PartsByType.TryGetValue(part.GetType(), out contents)) contents(part);
+        }
+
+        static Action<GameObject> Root(Type type)
+        {
+            return popup => Placeholders.AddFilled(popup, type);
+        }
+
+        static void SciencePopup(GameObject popup)
+        {
+            var tree = Placeholders.AddFilled(popup, typeof(ScienceViewPopup));
+            foreach (var dragging in tree.GetComponentsInChildren<ScienceDragging>(true)) Holder(dragging, "_view", tree);
+        }
+
+        // Its item is dragged nowhere: the drag handler's view and drop targets are the tree's (ScienceDragging.cs:14-20),
+        // and an item view may have none (ScienceItemView.cs:338-341).
+        static void ScienceInfoPopup(GameObject popup)
+        {
+            var view = Placeholders.AddFilled(popup, typeof(ScienceItemView));
+            Scenes.Set(view, "_shortView", false);
+            NoPart(view, "_dragging");
         }
 
         static void TritiumConverterPopup(GameObject popup)
@@ -134,6 +220,30 @@ namespace EnginePlayer
                     hexes.Add(hex);
                 }
             Scenes.Set(builder, "_hexes", hexes);
+        }
+
+        static void Pages(Component owner, string slider, params string[] pages)
+        {
+            var slides = (Component)Scenes.Get(owner, slider);
+            Scenes.Set(slides, "_contents", new List<Transform>(Array.ConvertAll(pages, page => Child(slides, page).transform)));
+        }
+
+        static void Panels(Component tabs, int count)
+        {
+            Scenes.Set(tabs, "_panels", Children(tabs, "Panel", count));
+        }
+
+        static void ListTweener(Component list)
+        {
+            if (!(bool)Scenes.Get(list, "_useSelectionPopup")) Scenes.Set(list, "_popupList", Part<TweenPosition>(list, "PopupList"));
+        }
+
+        // A part's field that the prefab points at the object holding the part, in place of the blank one of its own.
+        static void Holder(Component part, string field, Component holder)
+        {
+            if (part == null) return;
+            NoPart(part, field);
+            Scenes.Set(part, field, holder);
         }
 
         // A part that the fill made for a field and the prefab doesn't hold.
