@@ -122,7 +122,7 @@ namespace EnginePlayer
             // 269); a quest of the list tells its tab of its toggle (QuestView.cs:917); a tree item's drop hands the item to the
             // tree's drag handler (ScienceItemDragging.cs:44), which redraws the tree (ScienceDragging.cs:26).
             { typeof(ChatDesktopView), desktop => Holder((Component)Scenes.Get(desktop, "_view"), "_desktopView", desktop) },
-            { typeof(QuestsTabView), tab => Holder(((QuestsTabView)tab).QuestViewPrefab, "QuestsTabViewObject", tab) },
+            { typeof(QuestsTabView), QuestsTab },
             { typeof(ScienceItemView), view => Holder((Component)Scenes.Get(view, "_dragging"), "_view", view) },
         };
 
@@ -160,6 +160,14 @@ namespace EnginePlayer
             var view = Placeholders.AddFilled(popup, typeof(ScienceItemView));
             Scenes.Set(view, "_shortView", false);
             NoPart(view, "_dragging");
+        }
+
+        // The tab's list is made of copies of its quest view (QuestsTabView.cs:276-280), not by a dynamic panel's content view
+        // (QuestsTabView.cs:266-273), which no class of the client is (IDynamicContentView).
+        static void QuestsTab(Component tab)
+        {
+            Holder(((QuestsTabView)tab).QuestViewPrefab, "QuestsTabViewObject", tab);
+            NoPart(tab, "DynamicContentPanel");
         }
 
         static void TritiumConverterPopup(GameObject popup)
