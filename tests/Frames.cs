@@ -32,6 +32,12 @@ namespace AstroLords.Tests
             RunUntil(() => connected);
         }
 
+        /// <summary>A field of a window's behaviour, its own class's (a part that its prefab holds, or what it shows).</summary>
+        public static object Part(object owner, string field)
+        {
+            return owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(owner);
+        }
+
         /// <summary>
         /// Leaves the scene as loading another does: its objects get OnDisable and OnDestroy, where
         /// they leave the client's static events, which a reset of the loop would not tell them.

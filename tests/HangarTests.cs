@@ -117,5 +117,47 @@ namespace AstroLords.Tests
                 }
             }
         }
+    
+        [Fact]
+        public void TheCaptainWindowOpensOnTheStatisticsTabForACaptainAwayOnAMission()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The captain's view (CaptainView.OnClick) opens the window, with the ship's presets and the premium services
+                // that the sign-in sets up (BaseModel.OnLogin, InitPremiumServices); away from its base the captain can't be equipped.
+                PresetsManager.OnLogin();
+                typeof(Assets.Scripts.Base.Logic.BaseModel).GetMethod("InitPremiumServices", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { data });
+                CaptainPopup.ShowPopup(PlayerModel.CurrPlayer.GetGeneralById(1, false));
+
+                Assert.Equal(3, ((UITabControl)Frames.Part(CaptainPopup.Instance, "_tabButtons")).SelectedTabInd);
+            }, data => ((CommandData)data.GetArray("lords")[0]).GetCommandData("position").SetInt("type", 4));
+        }
+
+        [Fact]
+        public void ACaptainReachingALevelAtTheEndOfAFightGetsTheLevelUpPopupWithItsNewLevel()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The battle's reward (BattleRewardInfoPopup.Init) credits 100 experience, level 2 of the server's config.
+                GeneralController.AddExperianceFromEndOfFightCommand(ServerData.Json("{\"lordId\":1,\"exp\":100,\"currentExp\":100}"));
+                Frames.RunUntil(() => PopUpController.Instance.getLastActivePopUp() != null);
+
+                Assert.Equal("2", ((UILabel)Frames.Part(PopUpController.Instance.getLastActivePopUp().GetComponent<GeneralLevelUpPopup>(), "_levelNum")).text);
+            });
+        }
+
+        [Fact]
+        public void TheStarbasesBuildingOpensTheStarbaseWindowOnItsArmoryTab()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // A tap on the base's starbase (BaseClient.OnBuildingClick) opens its building's window, which is the starbase's.
+                var starbase = PlayerModel.CurrPlayer.GetBaseModel(1).Starbase;
+                AstroLords.Buildings.View.BuildingPopup.Show(starbase.Id);
+
+                Assert.Same(starbase, Frames.Part(StarbasePopup.Instance, "_starbase"));
+                Assert.Equal(0, ((UITabControl)Frames.Part(StarbasePopup.Instance, "_tabButtons")).SelectedTabInd);
+            });
+        }
     }
 }

@@ -1,9 +1,12 @@
+using System.Collections;
 using Assets.Scripts.Utilities;
 using AstroLords.Domain.Missions;
+using AstroLords.Player;
 using Xunit;
 
 namespace AstroLords.Tests
 {
+    [Collection("PlayerLoop")]
     public class MissionsTests
     {
         // status: 0 flying to the target, 1 returning, 2 finished.
@@ -38,6 +41,23 @@ namespace AstroLords.Tests
         {
             Assert.Equal(MissionResultStatus.IN_PROGRESS, Raid(1, true, null).resultStatus);
             Assert.Equal(MissionResultStatus.RESULT_FAULT, Raid(2, true, null).resultStatus);
+        }
+
+        [Fact]
+        public void TheMissionsWindowOpenedFromARaidsNoticeSlidesFromTheListToTheRaidsDetails()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The raid's notice in the news (EventItemView) opens the window on its details.
+                MissionsPopup.Show(PlayerModel.CurrPlayer.Missions.getMissionById("m1"));
+                var popup = PopUpController.Instance.getLastActivePopUp().GetComponent<MissionsPopup>();
+                var slider = (ContentSlider)Frames.Part(popup, "_slider");
+                Frames.RunUntil(() => !slider.InTransition);
+
+                Assert.Equal(1, slider.ShownInd);
+                Assert.Equal("m1", ((MissionInfo)Frames.Part(Frames.Part(popup, "_details"), "_missionInfo")).id);
+            }, data => data.SetArray("missions", new ArrayList { ServerData.Json("{\"id\":\"m1\",\"type\":0,\"accelerated\":false,\"canceled\":false,\"spies\":5,\"status\":0," +
+                "\"sourceBase\":{\"id\":1,\"name\":\"Home\"},\"destination\":{\"username\":\"foe\",\"base\":{\"id\":8,\"name\":\"Far\"}}}") }));
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using AstroLords.Observers;
 using AstroLords.Quests;
 using Astrolords.Datatypes;
@@ -5,6 +6,7 @@ using Xunit;
 
 namespace AstroLords.Tests
 {
+    [Collection("PlayerLoop")]
     public class QuestsTests
     {
         class Counter : IObserver
@@ -46,6 +48,23 @@ namespace AstroLords.Tests
             control.ApplyCommandData(ServerData.Json("{\"id\":7,\"name\":\"Q_TEST\",\"state\":3,\"viewed\":true,\"startTime\":100}"));
             Assert.Equal(QuestStatus.Completed, quest.Status);
             Assert.Equal(1, counter.Count);
+        }
+    
+        [Fact]
+        public void AQuestsNoticeOpensTheQuestsWindowOnTheQuestsDetails()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The server's new player's quest and the news, as the sign-in reads them (BaseModel.OnLoginAfterPlayerCreated,
+                // MailController.OnLogin); the quest's notice (QuestNotificationView.OnOpenPressed) opens the window on its details.
+                QuestsController.InitQuests(data);
+                AstroLords.News.NewsController.OnLogin();
+                QuestModel quest = QuestsModel.Instance.ActiveQuests.Single();
+                EventsQuestsView.Show(quest);
+
+                Assert.Equal(1, ((ContentSlider)Frames.Part(EventsQuestsView.Instance, "_contentSlider")).ShownInd);
+                Assert.Same(quest, ((QuestView)Frames.Part(EventsQuestsView.Instance, "_questDetails")).Quest);
+            });
         }
     }
 }

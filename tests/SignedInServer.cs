@@ -116,6 +116,33 @@ namespace AstroLords.Tests
             typeof(PlayerModel).Assembly.GetType("AstroLords.Player.BaseView2").GetMethod("SetShownPlayer").Invoke(null, new object[] { PlayerModel.CurrPlayerName, 1L });
         }
 
+        /// <summary>
+        /// Runs a test of windows behind the sign-in: the server's configs read (its data changed first when asked), the state
+        /// that a sign-in leaves for the scenes, the server's new player (changed first when asked) shown on its base and a UI
+        /// root for the popups; the scene is left after it. The test is given the player's data.
+        /// </summary>
+        public static void Windows(Action<CommandData> test, Action<CommandData> changePlayer = null, Action<string> changeData = null)
+        {
+            using (var server = new SignedInServer(changeData))
+            {
+                try
+                {
+                    new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
+                    server.LoadConfigs();
+                    Frames.SignedIn();
+                    CommandData data = NewPlayer(changePlayer);
+                    new GameObject("ui").AddComponent<UIRoot>();
+                    PopUpController.Instance.PopupsInitedNotBetweenScene = true;
+                    test(data);
+                }
+                finally
+                {
+                    Frames.LeaveScene();
+                    PlayerLoop.SceneLoader = null;
+                }
+            }
+        }
+
         public void Dispose()
         {
             AppGlobalVariables.isUseModuleSystem = false;
