@@ -72,6 +72,57 @@ namespace AstroLords.Tests
             }
         }
 
+        [Fact]
+        public void TheBattlesChatButtonOpensTheChatPopupAsTheVisibleChatShowingItsOnlyChannel()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The chat, as the sign-in starts it with the arena's players (BaseModel.OnLogin); the battle's chat button
+                // (BattleGUIView.OnOpenPresseed) opens the popup, which the ship's controls read as the chat shown.
+                if (ArenaModel.PlayersListObservable == null)
+                    ArenaModel.Reset();
+                ChatController.OnLogin();
+                try
+                {
+                    ChatView.Show();
+                    PlayerLoop.RunFrame();
+
+                    Assert.Same(UnityEngine.Object.FindObjectOfType<ChatView>(), ChatView.VisibleChat);
+                    Assert.Same(ChatModel.SelectedChatChanel, Frames.Part(Frames.Part(ChatView.VisibleChat, "_theOnlyChannelView"), "_channel"));
+                }
+                finally
+                {
+                    ChatController.UnSubscribeFromActions();
+                    ChatModel.OnLogout();
+                }
+            });
+        }
+
+        [Fact]
+        public void TheArenasDesktopChatOpensFromItsOwnButton()
+        {
+            bool mobile = AppGlobalVariables.MobileUI;
+            AppGlobalVariables.MobileUI = false;
+            SignedInServer.Windows(data =>
+            {
+                try
+                {
+                    // The arena's scene (BaseNavigationPanel.ArenaNavigationButton_Click) makes the desktop chat.
+                    bool loaded = false;
+                    Scene.LoadScene("fight", false, false, () => loaded = true);
+                    Frames.RunUntil(() => loaded);
+                    var desktop = UnityEngine.Object.FindObjectOfType<ChatDesktopView>();
+
+                    ((ChatView)Frames.Part(desktop, "_view")).OnOpenPresseed();
+                    Assert.Equal("Opened", Frames.Part(desktop, "_mode").ToString());
+                }
+                finally
+                {
+                    AppGlobalVariables.MobileUI = mobile;
+                }
+            });
+        }
+
         // Two players signed in to the game server stand-in, this client and another on its own
         // connection: each sees the other's broadcast message and its own; a personal message
         // reaches its addressee and comes back to its sender, in the talk with the addressee.

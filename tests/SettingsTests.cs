@@ -30,5 +30,32 @@ namespace AstroLords.Tests
                 SettingsController.OnQualityLevelChanged -= changed;
             }
         }
+    
+        [Fact]
+        public void TheSettingsWindowShowsTheSavedSettingsAndAppliesAChangedOne()
+        {
+            bool battleMessages = GraphicsSettingBehaviour.BattleMessagesOn;
+            SignedInServer.Windows(data =>
+            {
+                try
+                {
+                    // The quality levels' names, as the sign-in reads them (BaseModel.OnLogin); the control panel's button opens the window.
+                    GraphicsSettingBehaviour.OnLogin();
+                    GraphicsSettingBehaviour.BattleMessagesOn = false;
+                    ControlPanel.ShowSettings(null);
+                    var window = Object.FindObjectOfType<GraphicsSettingBehaviour>();
+                    var checkbox = (UICheckbox)Frames.Part(window, "_battleMessages");
+                    Assert.False(checkbox.isChecked);
+
+                    checkbox.isChecked = true;
+                    window.OnApplyClick();
+                    Assert.True(GraphicsSettingBehaviour.BattleMessagesOn);
+                }
+                finally
+                {
+                    GraphicsSettingBehaviour.BattleMessagesOn = battleMessages;
+                }
+            });
+        }
     }
 }
