@@ -95,5 +95,29 @@ namespace AstroLords.Tests
                 }
             }
         }
+    
+        [Fact]
+        public void ATreeItemDroppedOnTheStudySlotGoesBackToItsPlaceAndSendsItsStudy()
+        {
+            SignedInServer.Windows(data =>
+            {
+                ScienceService.instance.OnLogin();
+                typeof(Assets.Scripts.Base.Logic.BaseModel).GetMethod("InitPremiumServices", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { data });
+                ScienceService.instance.OnServerReady(data);
+
+                // The auction science's item of the tree is dragged off its place onto the slot of the study in progress: the
+                // tree puts it back and the study is sent.
+                ScienceViewPopup.Show();
+                var item = ScienceViewPopup.Instance.GetComponentsInChildren<ScienceItemView>().Single(view => view.ShownScience != null && view.gameObject.activeInHierarchy);
+                Vector3 place = item.transform.localPosition;
+                item.transform.localPosition = new Vector3(500, 500, 0);
+                var dragging = Frames.Part(item, "_dragging");
+                ((DragDropItem)Frames.Part(dragging, "_draggable")).OnDrop((DragDropContainer)Frames.Part(Frames.Part(dragging, "_root"), "_inProgressDropTarget"));
+                PlayerLoop.RunFrame();
+
+                Assert.Equal(place, item.transform.localPosition);
+                Assert.NotNull(ServerData.Waiting<AstroLords.Commands.Science.StudyScienceCommand>());
+            });
+        }
     }
 }

@@ -148,6 +148,9 @@ namespace AstroLords.Tests
             AppGlobalVariables.isUseModuleSystem = false;
             ALNetwork.OnDataAsResponseReceived -= NetworkClient.Instance.OnCommandDataReceivedFromServer;
             ALNetwork.Disconnect();
+            // The client's commands that wait for this server's answer go with it (as a sign-out drops them, BaseModel.cs:952).
+            ((System.Collections.IDictionary)typeof(AstroLords.Commands.CommandProcessor).GetField("_commands", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(AstroLords.Commands.CommandProcessor.Instance)).Clear();
             _server.Dispose();
             if (_changedData != null)
                 Directory.Delete(_changedData, true);
