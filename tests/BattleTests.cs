@@ -35,8 +35,10 @@ namespace AstroLords.Tests
                 "\"energy\":100,\"position\":{\"x\":" + x + ",\"y\":0}}";
         }
 
-        [Fact]
-        public void BattleStartPushedByTheServerLoadsTheFightRunsItsEventsAndShowsTheResult()
+        // A battle of type 1 that the server starts for the player's captain 71, the player's ship 1 against a rival's 2,
+        // loaded, its config answered (a respawn waits a second), its ships pushed and awake; the test runs in it, then the
+        // battle is left.
+        static void InBattle(Action<ShipManager> test)
         {
             HangarTests.Captain(71, 0);
             new BattleVisualizationConfig(ServerData.Json("{}"));
@@ -56,16 +58,39 @@ namespace AstroLords.Tests
             {
                 ServerData.Push(ServerCommand.StartBattle, "{\"battleId\":\"b1\",\"lordId\":71,\"type\":1}");
                 Frames.RunUntil(() => Application.loadedLevelName == "fight");
-                ServerData.Answer(ServerCommand.GetBattleConfig, a => { a.SetLong("serverBattleTime", AppGlobalVariables.ServerTick); a.SetInt("SCENE_WIDTH", 3000); a.SetInt("SCENE_HEIGHT", 900); });
+                ServerData.Answer(ServerCommand.GetBattleConfig, a => { a.SetLong("serverBattleTime", AppGlobalVariables.ServerTick); a.SetInt("SCENE_WIDTH", 3000); a.SetInt("SCENE_HEIGHT", 900);
+                    a.SetInt("waitingForRespawnTime", 1000); });
                 ServerData.Push(ServerCommand.GetBattleData, "{\"battleId\":\"b1\",\"type\":1,\"shipsManager\":{\"yourId\":1,\"ships\":[" +
                     Ship(1, "blue", "PILOT", 71, 0) + "," + Ship(2, "red", "RIVAL", 90, 500) + "]},\"asteroidsManager\":{\"splines\":[],\"asteroids\":[]}}");
-                ShipManager ships = BattleInstance.Instance.shipManager;
-                ShipBase rival = ships.GetShip(2);
-                Assert.Equal(71, ships.CurrentShip.LordId);
+                Assert.Equal(71, BattleInstance.Instance.shipManager.CurrentShip.LordId);
 
                 // The server wakes the battle; events wait until then.
                 ServerData.Push(ServerCommand.BattleAwake, "{\"battleId\":\"b1\"}");
                 Frames.RunUntil(() => BattleClient.Awaken);
+                test(BattleInstance.Instance.shipManager);
+            }
+            finally
+            {
+                if (BattleClient.BattleEntered)
+                    BattleClient.ExitBattle();
+                Frames.LeaveScene();
+                BattleStackController.UnsubscribeEvents();
+                BattleNetworkCommandsProcessor.Destroy();
+                ArenaController.OnLogout();
+                ChatController.UnSubscribeFromActions();
+                ChatModel.OnLogout();
+                ALNetwork.Disconnect();
+                PlayerLoop.SceneLoader = null;
+                AppGlobalVariables.isUseModuleSystem = false; // the unsigned config above switched it on
+            }
+        }
+
+        [Fact]
+        public void BattleStartPushedByTheServerLoadsTheFightRunsItsEventsAndShowsTheResult()
+        {
+            InBattle(ships =>
+            {
+                ShipBase rival = ships.GetShip(2);
                 Event(5, "\"shipId\":2,\"angle\":0,\"deviceId\":0,\"trajectory\":" + Line(500, -100));
                 Event(0, "\"deviceId\":1,\"shell\":{\"id\":7,\"ownerId\":1,\"shellType\":" + (int)EntityType.Bazooka + ",\"trajectory\":" + Line(0, 100) + "}");
                 Event(6, "\"shipId\":2,\"hp\":40,\"shield\":0,\"epicenter\":{\"x\":500,\"y\":0},\"damagerId\":1");
@@ -87,19 +112,55 @@ namespace AstroLords.Tests
                 BattleClient.ExitBattle();
                 Assert.False(BattleClient.BattleEntered);
                 Assert.Null(BattleInstance.Instance);
-            }
-            finally
+            });
+        }
+
+        [Fact]
+        public void TheDestroyedShipsRespawnWindowCountsDownAndLeavesByItself()
+        {
+            InBattle(ships =>
             {
-                Frames.LeaveScene();
-                BattleStackController.UnsubscribeEvents();
-                BattleNetworkCommandsProcessor.Destroy();
-                ArenaController.OnLogout();
-                ChatController.UnSubscribeFromActions();
-                ChatModel.OnLogout();
-                ALNetwork.Disconnect();
-                PlayerLoop.SceneLoader = null;
-                AppGlobalVariables.isUseModuleSystem = false; // the unsigned config above switched it on
-            }
+                // The player's ship is destroyed and the server asks whether to respawn it.
+                Event(6, "\"shipId\":1,\"hp\":0,\"shield\":0,\"epicenter\":{\"x\":0,\"y\":0},\"damagerId\":2,\"destroy\":true,\"canBeRespawned\":true");
+                Event(14, "\"shipId\":1,\"minibotCurrent\":0");
+                Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<RespawnWindow>() != null);
+                var window = UnityEngine.Object.FindObjectOfType<RespawnWindow>();
+                PlayerLoop.RunFrame();
+                Assert.EndsWith(AstroLordsLocalization.getValue("ARENA_SECONDS"), ((UILabel)Frames.Part(window, "_remainingTimeLabel")).text);
+
+                Frames.RunUntil(() => !window.gameObject.activeInHierarchy);
+            });
+        }
+
+        [Fact]
+        public void TheLeaveButtonsPopupSendsTheRetreat()
+        {
+            new ConfigBattleRetreat(ServerData.Json("{\"PvP\":{\"TDM\":{\"enabled\":true,\"maxHP\":1,\"duration\":1000,\"startTimeout\":0}}}"));
+            InBattle(ships =>
+            {
+                using (var server = new GameServer.Server(GameServer.Server.DefaultDataFolder, 0, 0))
+                {
+                    // Over a connection: the retreat waits for none.
+                    server.Start();
+                    Frames.Connect(server);
+                    bool retreat = false;
+                    Action<CommandData> onSent = data => retreat |= data.GetServerCommand() == ServerCommand.RetreatFromBattle;
+                    ALNetwork.OnDataSent += onSent;
+                    try
+                    {
+                        // The battle GUI's leave button offers the retreat of the battle's config, which is sent.
+                        BattleGUIView.Instance.gameObject.SendMessage("LeaveButtonPressed");
+                        var popup = UnityEngine.Object.FindObjectOfType<LeaveBattlePopup>();
+                        Assert.True(((GameObject)Frames.Part(popup, "_twoButtonsParent")).activeSelf);
+                        popup.RetreatClick();
+                        Frames.RunUntil(() => retreat);
+                    }
+                    finally
+                    {
+                        ALNetwork.OnDataSent -= onSent;
+                    }
+                }
+            });
         }
 
         [Fact]
