@@ -114,6 +114,10 @@ namespace EnginePlayer
             // slide reads both pages (ContentSlider.cs:129-130).
             { typeof(MissionsPopup), popup => Pages(popup, "_slider", "Headers", "Details") },
             { typeof(EventsQuestsView), view => Pages(view, "_contentSlider", "Lists", "QuestDetails", "EventDetails", "TextDetails") },
+            // Building buffs shown without a predicate (UIBuildWindow.cs:229, SwitchableBuildingView.cs:266) have no total limit
+            // line, which is read from the predicate (BuffsView.cs:99-105) and which none gives (BuffConfig.cs:678-680).
+            { typeof(UIBuildWindow), window => NoPart((Component)Scenes.Get(window, "_buffsView"), "_totalLimit") },
+            { typeof(AstroLords.Buildings.View.SwitchableBuildingView), view => NoPart((Component)Scenes.Get(view, "_buffsView"), "_totalLimit") },
             // A drop-down list's items open in a tweener, which its Awake and its opening move (PopupListWithIcons.cs:70-73,
             // 430-434, which names the TweenPosition), unless it opens the selection popup instead.
             { typeof(PopupListWithIcons), ListTweener },
