@@ -219,5 +219,29 @@ namespace AstroLords.Tests
                 }
             }
         }
+    
+        [Fact]
+        public void TheConstructionWindowOffersTheServersMarketWhosePreviewOpensItsBuildWindow()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // On the base, loaded over a live connection (BaseClient.Start), its construction button (SceneButtonsView) opens
+                // the window; the market's preview opens its build window.
+                LoginClient.ServerReadyData = null;
+                ALNetwork.Connect(null);
+                Frames.RunUntil(() => ALNetwork.IsTCPConnected);
+                bool loaded = false;
+                Scene.LoadScene("base", false, false, () => loaded = true);
+                Frames.RunUntil(() => loaded);
+                UIConstructionWindow.Show();
+                var previews = UnityEngine.Object.FindObjectOfType<UIConstructionWindow>().GetComponentsInChildren<UIBuildingPreview>();
+                UIBuildingPreview preview = Assert.Single(previews);
+                Assert.Equal(EntityType.Market, preview.Configuration.BuildingType);
+                preview.OnClick();
+
+                var build = PopUpController.Instance.getLastActivePopUp().GetComponent<UIBuildWindow>();
+                Assert.Equal(EntityType.Market, ((BaseLogic.BuildingConfig)Frames.Part(build, "_buildingConfig")).BuildingType);
+            });
+        }
     }
 }
