@@ -36,13 +36,13 @@ namespace EnginePlayer
             // requirements and the learn buttons that the short view of the tree leaves out (ScienceItemView.cs:343-348).
             { "Science/ScienceInfoPopup", ScienceInfoPopup },
             // OortUiController.cs:208 and SabotagePopUpObserver.cs:27 open them with data, which reaches their observer.
-            { "OortCloud/TransportationPopup", popup => Placeholders.AddFilled(popup, typeof(TransportationPopUpObserver)) },
-            { "Diplomacy/SabotagePopup", popup => Placeholders.AddFilled(popup, typeof(SabotagePopUpObserver)) },
+            { "OortCloud/TransportationPopup", Root(typeof(TransportationPopUpObserver)) },
+            { "Diplomacy/SabotagePopup", Root(typeof(SabotagePopUpObserver)) },
             // BuildingPopup.cs:337 and AuctionView.cs:31 open them; their controllers run them: the market's purchases go
             // through TradeController.Instance (MakePurchasePopUpObserver.cs:100), the auction's lots are asked for in
             // AuctionController.Init (AuctionController.cs:15-32).
-            { "Market/MarketPopup", popup => Placeholders.AddFilled(popup, typeof(TradeController)) },
-            { "Auction/AuctionPopup", popup => Placeholders.AddFilled(popup, typeof(AuctionController)) },
+            { "Market/MarketPopup", Root(typeof(TradeController)) },
+            { "Auction/AuctionPopup", Root(typeof(AuctionController)) },
             // Opened plain, each runs by itself (its OnEnable, Start or Update) or through its Instance:
             // SkillInfoView.cs:248 asks for its generic base (Popup2Parameters.cs:72-75); UIConstructionWindow.cs:282, its
             // previews' clicks read its Instance (UIBuildingPreview.cs:190); GraphicsSettingBehaviour.cs:83, OnEnable fills
@@ -109,9 +109,9 @@ namespace EnginePlayer
             // window opens on its armory tab or its statistics tab, 0 or 3 of its four (CaptainPopup.cs:131-168).
             { typeof(UITabControl), tabs => Panels(tabs, 1) },
             { typeof(CaptainPopup), popup => Panels((Component)Scenes.Get(popup, "_tabButtons"), 4) },
-            // Sliders of a page each, in the order of their indices: the missions' headers and details (MissionsPopup.cs:15-16,
-            // 537, 569), the quests' lists and the quest, event and text details (EventsQuestsView.cs:22-25, 558, 581, 598); a
-            // slide reads both pages (ContentSlider.cs:129-130).
+            // Sliders that hold a page for each of their indices, in order: the missions' headers and details
+            // (MissionsPopup.cs:15-16, 537, 569), the quests' lists and the quest, event and text details (EventsQuestsView.cs:22-25,
+            // 558, 581, 598); a slide reads both pages (ContentSlider.cs:129-130).
             { typeof(MissionsPopup), popup => Pages(popup, "_slider", "Headers", "Details") },
             { typeof(EventsQuestsView), view => Pages(view, "_contentSlider", "Lists", "QuestDetails", "EventDetails", "TextDetails") },
             // Building buffs shown without a predicate (UIBuildWindow.cs:229, SwitchableBuildingView.cs:266) have no total limit
