@@ -107,12 +107,8 @@ namespace AstroLords.Tests
                     new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
                     server.LoadConfigs();
                     Frames.SignedIn();
-                    // The server's new player; its main building in the middle of the asteroid, the place on 7 hexes that the
-                    // server's data doesn't give it (BuildingModelDeserializer.cs:68-100, Building.Place).
-                    CommandData data = SignedInServer.NewPlayer(player => ((CommandData)((CommandData)player.GetArray("bases")[0]).GetArray("buildings")[1])
-                        .SetCommandData("position", ServerData.Json("{\"seventh\":{\"line\":0,\"position\":0},\"first\":{\"line\":1,\"position\":0}," +
-                            "\"second\":{\"line\":1,\"position\":1},\"third\":{\"line\":1,\"position\":2},\"fourth\":{\"line\":1,\"position\":3}," +
-                            "\"fifth\":{\"line\":1,\"position\":4},\"sixth\":{\"line\":1,\"position\":5}}")));
+                    // The server's new player.
+                    CommandData data = SignedInServer.NewPlayer();
                     // The answer is read (BaseClient.Start reads one that an earlier login left, and signs out).
                     LoginClient.ServerReadyData = null;
                     // The base scene loads over a live connection (BaseClient.Start).

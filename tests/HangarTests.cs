@@ -1,5 +1,3 @@
-using System.IO;
-using System.Linq;
 using System.Reflection;
 using AstroLords.Buffs;
 using AstroLords.Domain;
@@ -69,21 +67,10 @@ namespace AstroLords.Tests
             Assert.False(started);
         }
 
-        // The server's configs with a preset for each captain class that the hire window offers, its ship a premium scout,
-        // and the skill trees, empty, that the window reads a class's unique skills from.
-        static void WithLordPresets(string data)
-        {
-            File.WriteAllText(Path.Combine(data, "config", "common", "common", "configSkills.json"),
-                "{\"trees\":{\"LEADERSHIP\":{\"skills\":{}},\"PILOT\":{\"skills\":{}},\"WEAPON\":{\"skills\":{}}}}");
-            string presets = string.Join(",", new[] { "WARRIOR", "SPIER", "NAVIGATOR", "OPERATIVE", "DEFENDER", "CYBORG", "SCIENTIST" }
-                .Select(type => "\"" + type + "\":{\"skills\":{},\"boughtShipTypes\":[\"PREMIUM_SCOUT\"]}"));
-            File.WriteAllText(Path.Combine(data, "config", "common", "common", "configLordPresets.json"), "{\"lordPresets\":{" + presets + "}}");
-        }
-
         [Fact]
         public void APlayerWithoutCaptainsHiresOneFromTheHireWindow()
         {
-            using (var server = new SignedInServer(WithLordPresets))
+            using (var server = new SignedInServer())
             {
                 try
                 {

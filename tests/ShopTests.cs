@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Assets.Scripts.AstroLords.Config;
@@ -49,21 +48,10 @@ namespace AstroLords.Tests
             Assert.Equal(10000, service.EndTime);
         }
 
-        // The server's configs with gifts for each of the first day's five slots: 1 to 10 minerals.
-        static void WithFirstDayGifts(string data)
-        {
-            string slot = "[{\"enumeratedGifts\":{\"MINERALS\":{\"minimum\":1,\"maximum\":10}}}]";
-            string days = "";
-            for (int day = 1; day <= 5; day++)
-                days += (day > 1 ? "," : "") + "\"" + day + "\":{\"openPrice\":{},\"rotatePrice\":{},\"giftSlotConfigs\":{" +
-                    (day == 1 ? "\"1\":" + slot + ",\"2\":" + slot + ",\"3\":" + slot + ",\"4\":" + slot + ",\"5\":" + slot : "") + "}}";
-            File.WriteAllText(Path.Combine(data, "config", "common", "common", "configDailyGifts.json"), "{\"dailyGiftConfigs\":{" + days + "}}");
-        }
-
         [Fact]
         public void TheDailyPrizeWindowShowsTheDaysPrizesAtSignIn()
         {
-            using (var server = new SignedInServer(WithFirstDayGifts))
+            using (var server = new SignedInServer())
             {
                 FieldInfo loggedIn = typeof(Assets.Scripts.Base.Logic.BaseModel).GetField("_loggedIn", BindingFlags.NonPublic | BindingFlags.Static);
                 try
@@ -71,14 +59,13 @@ namespace AstroLords.Tests
                     new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
                     server.LoadConfigs();
                     Frames.SignedIn();
-                    SignedInServer.NewPlayer();
+                    CommandData data = SignedInServer.NewPlayer();
                     new GameObject("ui").AddComponent<UIRoot>();
                     PopUpController.Instance.PopupsInitedNotBetweenScene = true;
                     loggedIn.SetValue(null, true);
 
-                    // The sign-in hands the server's first day, with a prize in each slot, to the daily prize (BaseModel.cs:880-881).
-                    DailyPrizeController.Instance.DeserializeDailyBonus(ServerData.Json("{\"day\":1,\"dailyGiftSlots\":[" + string.Join(",",
-                        Enumerable.Repeat("{\"resources\":{\"countables\":{\"MINERALS\":5}}}", 5)) + "]}"));
+                    // The sign-in hands the server's first day, with a prize in each slot, to the daily prize (BaseModel.cs:881-882).
+                    DailyPrizeController.Instance.DeserializeDailyBonus(data.GetCommandData("dailyGiftSlotContent"));
                     Frames.RunUntil(() => DailyPrizeView.Instance != null);
 
                     Assert.Equal("DailyPrize/DailyPrizePopup", PopUpController.Instance.getLastActivePopUp().name);
@@ -94,20 +81,11 @@ namespace AstroLords.Tests
             }
         }
 
-        // The server's configs with the shop's price of minerals, 2 deuterium for 10, and the one statistics category that
-        // the storage's card filter lists (StatisticsConfigInfo: "OTHER" for every buff).
-        static void WithMineralsPrice(string data)
-        {
-            File.WriteAllText(Path.Combine(data, "config", "common", "common", "configStat.json"), "[{\"name\":\"OTHER\",\"predicates\":[]}]");
-            File.WriteAllText(Path.Combine(data, "config", "common", "common", "configShopPrices.json"), "{\"prices\":{\"BUY_FROM_SHOP\":{\"prices\":{" +
-                "\"MINERALS\":{\"countableEntityPrice\":{\"quantity\":10,\"price\":{\"countables\":{\"DEUTERIUM\":2}}}}}},\"SALE_TO_SHOP\":{\"prices\":{}}}}");
-        }
-
         [Fact]
         public void TheShopWindowShowsTheServersLotsAndBuysOne()
         {
             bool mobile = AppGlobalVariables.MobileUI;
-            using (var server = new SignedInServer(WithMineralsPrice))
+            using (var server = new SignedInServer())
             {
                 try
                 {
