@@ -1,7 +1,9 @@
 using System.Linq;
+using System.Reflection;
 using AstroLords.Observers;
 using AstroLords.Quests;
 using Astrolords.Datatypes;
+using UnityEngine;
 using Xunit;
 
 namespace AstroLords.Tests
@@ -64,6 +66,38 @@ namespace AstroLords.Tests
 
                 Assert.Equal(1, ((ContentSlider)Frames.Part(EventsQuestsView.Instance, "_contentSlider")).ShownInd);
                 Assert.Same(quest, ((QuestView)Frames.Part(EventsQuestsView.Instance, "_questDetails")).Quest);
+            });
+        }
+
+        [Fact]
+        public void AnAdvisorNoticeQueuedOnTheBaseIsShownByTheAdvisorPanel()
+        {
+            FieldInfo loggedIn = typeof(Assets.Scripts.Base.Logic.BaseModel).GetField("_loggedIn", BindingFlags.NonPublic | BindingFlags.Static);
+            SignedInServer.Windows(data =>
+            {
+                try
+                {
+                    // On the base, loaded over a live connection (BaseClient.Start), signed in as BaseModel.OnLogin leaves it, a sent
+                    // mission's notice (MissionsModel.cs:1332) reaches the panel in the game controller's next update.
+                    LoginClient.ServerReadyData = null;
+                    ALNetwork.Connect(null);
+                    Frames.RunUntil(() => ALNetwork.IsTCPConnected);
+                    bool loaded = false;
+                    Scene.LoadScene("base", false, false, () => loaded = true);
+                    Frames.RunUntil(() => loaded);
+                    typeof(Assets.Scripts.Base.Logic.BaseModel).GetMethod("InitPremiumServices", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { data });
+                    loggedIn.SetValue(null, true);
+                    AdvisorNotificationController.Instance.OnMissionDepartured();
+                    PlayerLoop.RunFrame();
+
+                    var item = (AdvisorNotificationItemView)Frames.Part(AdvisorNotificationView.Instance, "_item");
+                    Assert.False(item.IsHidden);
+                    Assert.Equal(AstroLordsLocalization.getValue("GAME_MISSION_DEPARTED"), ((UILabel)Frames.Part(item, "_message")).text);
+                }
+                finally
+                {
+                    loggedIn.SetValue(null, false);
+                }
             });
         }
     }
