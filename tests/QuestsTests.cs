@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using AstroLords.Observers;
@@ -66,6 +68,37 @@ namespace AstroLords.Tests
 
                 Assert.Equal(1, ((ContentSlider)Frames.Part(EventsQuestsView.Instance, "_contentSlider")).ShownInd);
                 Assert.Same(quest, ((QuestView)Frames.Part(EventsQuestsView.Instance, "_questDetails")).Quest);
+            });
+        }
+
+        [Fact]
+        public void TheQuestsWindowListsAQuestOfThePlayerWhoseToggleOpensIt()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The player's quest, read at sign-in; its notice opens the window, whose back button shows the list.
+                QuestsController.InitQuests(data);
+                AstroLords.News.NewsController.OnLogin();
+                QuestModel quest = QuestsModel.Instance.GetQuestById(2);
+                EventsQuestsView.Show(quest);
+                EventsQuestsView.Instance.OnBackPressed();
+                QuestsTabView tab = EventsQuestsView.Instance.QuestsTab;
+                QuestView view = ((List<QuestView>)Frames.Part(tab, "_questViews")).Single();
+                Assert.Same(quest, view.Quest);
+
+                // Its toggle, clicked, tells the tab of the quest opened.
+                view.UiToggle.OnClick();
+                view.OnQuestToggleClicked(true);
+                Assert.Same(quest, Frames.Part(tab, "_openedQuest"));
+            },
+            // A quest that the list shows (the new player's own is hidden).
+            player => player.GetArray("quests").Add(ServerData.Json("{\"id\":2,\"name\":\"Q_FIRST\",\"state\":2,\"viewed\":false,\"startTime\":0,\"data\":{}}")),
+            data =>
+            {
+                File.WriteAllText(Path.Combine(data, "config", "ui", "EN", "UILocalization_EN_quests.json"),
+                    "{\"quests\":[{\"name\":\"T_ALT_TUTORIAL\",\"visible\":false},{\"name\":\"Q_FIRST\"}]}");
+                File.WriteAllText(Path.Combine(data, "config", "common", "common", "configQuests.json"),
+                    "{\"quests\":{\"T_ALT_TUTORIAL\":{\"rewardHolder\":{}},\"Q_FIRST\":{\"rewardHolder\":{}}}}");
             });
         }
 

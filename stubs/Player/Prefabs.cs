@@ -167,11 +167,14 @@ namespace EnginePlayer
         }
 
         // The tab's list is made of copies of its quest view (QuestsTabView.cs:276-280), not by a dynamic panel's content view
-        // (QuestsTabView.cs:266-273), which no class of the client is (IDynamicContentView).
+        // (QuestsTabView.cs:266-273), which no class of the client is (IDynamicContentView). Its endless scroll gives a page of
+        // _pageSize quests a view each (AppUtils.cs:538-547); the page is that of the window's other list, its events
+        // (EventsTableObserverBuilder.cs:17-18, whose items the window details, EventsQuestsView.cs:73).
         static void QuestsTab(Component tab)
         {
             Holder(((QuestsTabView)tab).QuestViewPrefab, "QuestsTabViewObject", tab);
             NoPart(tab, "DynamicContentPanel");
+            Scenes.Set(tab, "_pageSize", 5);
         }
 
         static void TritiumConverterPopup(GameObject popup)
