@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using Assets.Scripts.Utilities;
 using AstroLords.Domain.Missions;
 using AstroLords.Player;
@@ -58,6 +59,32 @@ namespace AstroLords.Tests
                 Assert.Equal("m1", ((MissionInfo)Frames.Part(Frames.Part(popup, "_details"), "_missionInfo")).id);
             }, data => data.SetArray("missions", new ArrayList { ServerData.Json("{\"id\":\"m1\",\"type\":0,\"accelerated\":false,\"canceled\":false,\"spies\":5,\"status\":0," +
                 "\"sourceBase\":{\"id\":1,\"name\":\"Home\"},\"destination\":{\"username\":\"foe\",\"base\":{\"id\":8,\"name\":\"Far\"}}}") }));
+        }
+
+        [Fact]
+        public void OnTheBaseTheMissionsWindowsStatusListTakesAClickOnAnItem()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The base, loaded over a live connection (BaseClient.Start), with the settings that the sign-in makes
+                // (BaseModel.OnLoginAfterPlayerCreated), and its missions window; the status list's item clicked, the list tells
+                // the window of its change (its receiver).
+                SettingsController.OnLogin();
+                LoginClient.ServerReadyData = null;
+                ALNetwork.Connect(null);
+                Frames.RunUntil(() => ALNetwork.IsTCPConnected);
+                bool loaded = false;
+                Scene.LoadScene("base", false, false, () => loaded = true);
+                Frames.RunUntil(() => loaded);
+                MissionsPopup.Show();
+                var popup = PopUpController.Instance.getLastActivePopUp().GetComponent<MissionsPopup>();
+                var statuses = (PopupListWithIcons)Frames.Part(popup, "_missionStatusSelection");
+                statuses.OnItemClicked(((List<PopupListWithIconsItem>)Frames.Part(statuses, "_itemsInPopup"))[2].gameObject);
+                popup.OnFilterChanged();
+
+                Assert.Equal(2, statuses.SelectedInd);
+                Assert.Equal("Finished", Frames.Part(popup, "_shownStatus").ToString());
+            });
         }
     }
 }
