@@ -142,8 +142,9 @@ namespace AstroLords.Tests
                 PlayerModel.AddPlayer("pilot", false, true);
             PlayerModel.CurrPlayer.ChangeEntitiesCount(EntityType.Tritium, 50);
             int deuterium = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium);
-            // 3 tritium to 1 deuterium, the factor written as the server writes a double.
-            new ConfigCurrencyExchange(ServerData.Json("{\"currencyExchange\":[{\"from\":\"TRITIUM\",\"to\":\"DEUTERIUM\",\"factor\":0.3333333333333333}]}"));
+            // The server's rate: 3 tritium to 1 deuterium.
+            new ConfigCurrencyExchange(ServerData.Json(System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.Server.DefaultDataFolder,
+                "config", "common", "common", "configCurrencyExchange.json"))));
             // The connection stays closed: a sent command waits for its answer.
             new ALNetwork(new List<string> { "127.0.0.1" }, 9, 9, false);
 
