@@ -1,9 +1,16 @@
+using System.Linq;
+using System.Reflection;
 using Assets.Scripts.Utilities;
+using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain.Missions;
+using AstroLords.Services;
+using Astrolords.Datatypes;
+using UnityEngine;
 using Xunit;
 
 namespace AstroLords.Tests
 {
+    [Collection("PlayerLoop")]
     public class MissionsTests
     {
         // status: 0 flying to the target, 1 returning, 2 finished.
@@ -38,6 +45,47 @@ namespace AstroLords.Tests
         {
             Assert.Equal(MissionResultStatus.IN_PROGRESS, Raid(1, true, null).resultStatus);
             Assert.Equal(MissionResultStatus.RESULT_FAULT, Raid(2, true, null).resultStatus);
+        }
+
+        [Fact]
+        public void TheRobberyWindowShowsTheServersCaptainWithItsShip()
+        {
+            using (var server = new SignedInServer())
+            {
+                try
+                {
+                    new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
+                    server.LoadConfigs();
+                    Frames.SignedIn();
+                    CommandData data = SignedInServer.NewPlayer();
+                    new GameObject("ui").AddComponent<UIRoot>();
+                    PopUpController.Instance.PopupsInitedNotBetweenScene = true;
+                    // What the login sets up that a captain's ship view reads (BaseModel.OnLogin, InitPremiumServices).
+                    PresetsManager.OnLogin();
+                    typeof(Assets.Scripts.Base.Logic.BaseModel).GetMethod("InitPremiumServices", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { data });
+                    // An enemy in war, whose base the radar has brought.
+                    DiplomacyService.instance.UpdateDiplomacy(ServerData.Json("{\"aggressions\":[],\"wars\":[{\"playerName\":\"foe\",\"playerType\":0,\"bases\":[]}]," +
+                        "\"unions\":[],\"unionOffers\":[],\"conflicts\":[],\"bases\":[]}"));
+                    var enemyBase = new WarBaseInfo(8);
+                    enemyBase.SetLocation(new AstroLords.Domain.Base.BaseLocationInfo(30, 10));
+                    DiplomacyService.instance.getRelation("foe").ApplyBase(enemyBase);
+
+                    // The enemy's attack button (DiplomacyController.OnAttackBtn) opens the robbery window, which reckons the
+                    // travel times and the captain's ship level from the server's configs and shows the captain's row with its ship.
+                    SendMissionWithCaptainsPopup.Show(new MissionAttackPopUpInfo("foe", PlayerType.USER));
+                    GameObject popup = PopUpController.Instance.getLastActivePopUp();
+
+                    Assert.Equal("Diplomacy/SendMissionWithCaptains", popup.name);
+                    var captain = popup.GetComponentsInChildren<SelectingCaptainForMissionView>().Single(view => view.CaptainId == 1);
+                    Assert.True(captain.IsSelected);
+                    Assert.NotEmpty(captain.GetComponentsInChildren<AstroLords.Hangar.ShipViewNotBattle>());
+                }
+                finally
+                {
+                    Frames.LeaveScene();
+                    PlayerLoop.SceneLoader = null;
+                }
+            }
         }
     }
 }

@@ -1,10 +1,19 @@
+using System.Collections;
+using System.Linq;
+using System.Reflection;
 using Assets.Scripts.Utilities;
+using AstroLords.Commands;
 using AstroLords.Domain.OortCloud;
+using AstroLords.OortCloud;
+using AstroLords.Services;
+using AstroLords.UI.Oort;
+using Astrolords.Datatypes;
 using UnityEngine;
 using Xunit;
 
 namespace AstroLords.Tests
 {
+    [Collection("PlayerLoop")]
     public class StarMapTests
     {
         [Fact]
@@ -32,6 +41,42 @@ namespace AstroLords.Tests
             // Another radar range gives other indices: the sectors known so far are dropped.
             radar.radarRange = 3;
             Assert.Empty(radar.sectors);
+        }
+
+        [Fact]
+        public void TheStarMapShowsTheNebulaOfTheServersAnswerAsItsKind()
+        {
+            using (var server = new SignedInServer())
+            {
+                new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
+                server.LoadConfigs();
+                Frames.SignedIn();
+                CommandData data = SignedInServer.NewPlayer();
+                BaseService<DiplomacyService>.instance.UpdateDiplomacy(data.GetCommandData("diplomacy"));
+                OortModel2.OnLogin();
+                try
+                {
+                    bool loaded = false;
+                    Scene.LoadScene("oortCloud", false, false, () => loaded = true);
+                    Frames.RunUntil(() => loaded);
+                    // The cloud's objects, asked for as the Oort cloud starts: a violet nebula, its kind in the server's configs.
+                    var waiting = (IDictionary)typeof(CommandProcessor).GetField("_commands", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(CommandProcessor.Instance);
+                    string messageId = waiting.Keys.Cast<string>().Single(id => waiting[id] is AstroLords.Commands.OortCloud.OortGetObjectsCommand);
+                    ServerData.Push(ServerCommand.OortCloudGetObjectsInSectors, "{\"messageId\":\"" + messageId + "\",\"success\":true,\"data\":[" +
+                        "{\"type\":4,\"id\":\"n1\",\"nebulaType\":\"VIOLETE\",\"created\":100,\"location\":{\"lng\":10,\"lat\":20}}]}");
+                    PlayerLoop.RunFrame();
+
+                    var shown = (NebulaBehaviour)Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(NebulaBehaviour)));
+                    Assert.Equal("n1", shown.NebulaInfo.id);
+                    Assert.Equal(StarMapEntity.VIOLETE_NEBULA, shown.NebulaInfo.starMapType);
+                }
+                finally
+                {
+                    Frames.LeaveScene();
+                    OortModel2.OnLogout();
+                    PlayerLoop.SceneLoader = null;
+                }
+            }
         }
     }
 }
