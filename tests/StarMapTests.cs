@@ -46,12 +46,8 @@ namespace AstroLords.Tests
         [Fact]
         public void TheStarMapShowsTheNebulaOfTheServersAnswerAsItsKind()
         {
-            using (var server = new SignedInServer())
+            SignedInServer.Windows(data =>
             {
-                new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
-                server.LoadConfigs();
-                Frames.SignedIn();
-                CommandData data = SignedInServer.NewPlayer();
                 BaseService<DiplomacyService>.instance.UpdateDiplomacy(data.GetCommandData("diplomacy"));
                 OortModel2.OnLogin();
                 try
@@ -72,11 +68,9 @@ namespace AstroLords.Tests
                 }
                 finally
                 {
-                    Frames.LeaveScene();
                     OortModel2.OnLogout();
-                    PlayerLoop.SceneLoader = null;
                 }
-            }
+            });
         }
     }
 }
