@@ -1,8 +1,13 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using Assets.Scripts.Utilities;
+using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain.Missions;
 using AstroLords.Player;
+using AstroLords.Services;
+using UnityEngine;
 using Xunit;
 
 namespace AstroLords.Tests
@@ -59,6 +64,33 @@ namespace AstroLords.Tests
                 Assert.Equal("m1", ((MissionInfo)Frames.Part(Frames.Part(popup, "_details"), "_missionInfo")).id);
             }, data => data.SetArray("missions", new ArrayList { ServerData.Json("{\"id\":\"m1\",\"type\":0,\"accelerated\":false,\"canceled\":false,\"spies\":5,\"status\":0," +
                 "\"sourceBase\":{\"id\":1,\"name\":\"Home\"},\"destination\":{\"username\":\"foe\",\"base\":{\"id\":8,\"name\":\"Far\"}}}") }));
+        }
+
+        [Fact]
+        public void TheRobberyWindowShowsTheServersCaptainWithItsShip()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // What the sign-in sets up that a captain's ship view reads (BaseModel.OnLogin, InitPremiumServices).
+                PresetsManager.OnLogin();
+                typeof(Assets.Scripts.Base.Logic.BaseModel).GetMethod("InitPremiumServices", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { data });
+                // An enemy in war, whose base the radar has brought.
+                DiplomacyService.instance.UpdateDiplomacy(ServerData.Json("{\"aggressions\":[],\"wars\":[{\"playerName\":\"foe\",\"playerType\":0,\"bases\":[]}]," +
+                    "\"unions\":[],\"unionOffers\":[],\"conflicts\":[],\"bases\":[]}"));
+                var enemyBase = new WarBaseInfo(8);
+                enemyBase.SetLocation(new AstroLords.Domain.Base.BaseLocationInfo(30, 10));
+                DiplomacyService.instance.getRelation("foe").ApplyBase(enemyBase);
+
+                // The enemy's attack button (DiplomacyController.OnAttackBtn) opens the robbery window, which reckons the
+                // travel times and the captain's ship level from the server's configs and shows the captain's row with its ship.
+                SendMissionWithCaptainsPopup.Show(new MissionAttackPopUpInfo("foe", PlayerType.USER));
+                GameObject popup = PopUpController.Instance.getLastActivePopUp();
+
+                Assert.Equal("Diplomacy/SendMissionWithCaptains", popup.name);
+                var captain = popup.GetComponentsInChildren<SelectingCaptainForMissionView>().Single(view => view.CaptainId == 1);
+                Assert.True(captain.IsSelected);
+                Assert.NotEmpty(captain.GetComponentsInChildren<AstroLords.Hangar.ShipViewNotBattle>());
+            });
         }
 
         [Fact]
