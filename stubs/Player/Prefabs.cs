@@ -199,13 +199,12 @@ namespace EnginePlayer
             Scenes.Set(view, "_slotParentGrids", Parts<UIGrid>(view, "Slot", 5));
         }
 
-        // The view shows an icon and the type's name at a position for each of the 7 captain classes that it
-        // offers (HireLordView.cs:49-57, 154-169).
+        // The view reads only the icon at a position by class, one for each of the 7 captain classes that it
+        // offers (HireLordView.cs:49-57, 154-156).
         static void HireLordPopup(GameObject popup)
         {
             var view = Placeholders.AddFilled(popup, typeof(HireLordView));
             Scenes.Set(view, "_lordsPositionsIcons", Parts<UISprite>(view, "LordIcon", 7));
-            Scenes.Set(view, "_lordsPositionsTypeNames", Parts<UILabel>(view, "LordName", 7));
         }
 
         static void ShopStorage(Component shop)
