@@ -1,11 +1,8 @@
 using System.Collections.Generic;
-using System.Linq;
-using System.Reflection;
 using Arena;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Common;
 using AstroLords.Arena;
-using AstroLords.Hangar;
 using Astrolords.Datatypes;
 using UnityEngine;
 using Xunit;
@@ -60,7 +57,7 @@ namespace AstroLords.Tests
                 // What the login sets up that the lobby reads (BaseModel.OnLogin, InitPremiumServices).
                 AutoJoinBattlesModel.Init();
                 PresetsManager.OnLogin();
-                typeof(Assets.Scripts.Base.Logic.BaseModel).GetMethod("InitPremiumServices", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { data });
+                SignedInServer.InitPremiumServices(data);
                 ArenaController.OnLogin();
                 try
                 {

@@ -1,6 +1,4 @@
 using System.IO;
-using System.Reflection;
-using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Base;
 using AstroLords.Buffs;
 using AstroLords.Buildings.View;
@@ -100,120 +98,69 @@ namespace AstroLords.Tests
         [Fact]
         public void TheBaseSceneShowsAViewOfEachBuildingOfTheServersPlayer()
         {
-            using (var server = new SignedInServer())
+            SignedInServer.Windows(data =>
             {
-                try
-                {
-                    new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
-                    server.LoadConfigs();
-                    Frames.SignedIn();
-                    // The server's new player.
-                    CommandData data = SignedInServer.NewPlayer();
-                    // The answer is read (BaseClient.Start reads one that an earlier login left, and signs out).
-                    LoginClient.ServerReadyData = null;
-                    // The base scene loads over a live connection (BaseClient.Start).
-                    ALNetwork.Connect(null);
-                    Frames.RunUntil(() => ALNetwork.IsTCPConnected);
+                // The server's new player's base.
+                SignedInServer.LoadBase();
+                PlayerLoop.RunFrame();
+                var asteroid = UnityEngine.Object.FindObjectOfType<BaseAsteroid>();
 
-                    bool loaded = false;
-                    Scene.LoadScene("base", false, false, () => loaded = true);
-                    Frames.RunUntil(() => loaded);
-                    PlayerLoop.RunFrame();
-                    var asteroid = UnityEngine.Object.FindObjectOfType<BaseAsteroid>();
-
-                    foreach (CommandData building in ((CommandData)data.GetArray("bases")[0]).GetArray("buildings"))
-                    {
-                        Building view = asteroid.GetBuildingView(building.GetLong("id"));
-                        Assert.NotNull(view);
-                        Assert.Equal((EntityType)building.GetInt("buildingType"), view.ActualBuildingType);
-                    }
-                }
-                finally
+                foreach (CommandData building in ((CommandData)data.GetArray("bases")[0]).GetArray("buildings"))
                 {
-                    Frames.LeaveScene();
-                    PlayerLoop.SceneLoader = null;
+                    Building view = asteroid.GetBuildingView(building.GetLong("id"));
+                    Assert.NotNull(view);
+                    Assert.Equal((EntityType)building.GetInt("buildingType"), view.ActualBuildingType);
                 }
-            }
+            });
         }
 
         [Fact]
         public void UpgradeAnswerTakesThePriceAndPutsTheBuildingOnTheConstructionLine()
         {
-            bool mobile = AppGlobalVariables.MobileUI;
-            using (var server = new SignedInServer(WithWarehouse))
+            SignedInServer.Windows(data =>
             {
-                try
-                {
-                    new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
-                    server.LoadConfigs();
-                    AppGlobalVariables.MobileUI = false; // the desktop UI, as the program's settings give it
-                    Frames.SignedIn();
-                    // The new player's base, beside its main building the warehouse at level 1, holding 100 minerals.
-                    CommandData data = ServerData.Json(File.ReadAllText(Path.Combine(GameServer.Server.DefaultDataFolder, "newPlayer.json")));
-                    CommandData home = (CommandData)data.GetArray("bases")[0];
-                    home.SetCommandData("resources", ServerData.Json("{\"countables\":{\"MINERALS\":100}}"));
-                    home.GetArray("buildings").Add(ServerData.Json("{\"id\":3,\"buildingType\":" + (int)EntityType.Warehouse +
-                        ",\"level\":1,\"processType\":5,\"enabled\":true,\"paused\":false,\"autoPaused\":false}"));
-                    SignedInServer.MakePlayer(data);
-                    // The popups, as the base's loading leaves them.
-                    new GameObject("ui").AddComponent<UIRoot>();
-                    PopUpController.Instance.PopupsInitedNotBetweenScene = true;
+                // The warehouse's upgrade popup and its upgrade button.
+                UpgradeBuildingView.Show(3, 1);
+                ((BuildingModificationView)Frames.Part(UpgradeBuildingView.Instance, "_buildingModificationView")).OnUpgradeButtonClick();
+                // The server's answer: the upgrade on the base's construction line.
+                ServerData.Answer(ServerCommand.UpgradeBuilding, a => a.SetCommandData("conveyer", ServerData.Json("{\"constructionLine\":[" +
+                    "{\"id\":9,\"buildingId\":3,\"type\":" + (int)EntityType.Warehouse + ",\"processType\":" + (int)ProcessType.UPGRADE + "}]}")));
 
-                    // The warehouse's upgrade popup and its upgrade button.
-                    UpgradeBuildingView.Show(3, 1);
-                    var modification = (BuildingModificationView)typeof(UpgradeBuildingView)
-                        .GetField("_buildingModificationView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UpgradeBuildingView.Instance);
-                    modification.OnUpgradeButtonClick();
-                    // The server's answer: the upgrade on the base's construction line.
-                    ServerData.Answer(ServerCommand.UpgradeBuilding, a => a.SetCommandData("conveyer", ServerData.Json("{\"constructionLine\":[" +
-                        "{\"id\":9,\"buildingId\":3,\"type\":" + (int)EntityType.Warehouse + ",\"processType\":" + (int)ProcessType.UPGRADE + "}]}")));
-
-                    Assert.True(PlayerModel.CurrPlayer.GetBaseModel(1).ConstructionLine.LineContains(3));
-                    Assert.Equal(70, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1));
-                }
-                finally
-                {
-                    AppGlobalVariables.MobileUI = mobile;
-                    Frames.LeaveScene();
-                    PlayerLoop.SceneLoader = null;
-                }
-            }
+                Assert.True(PlayerModel.CurrPlayer.GetBaseModel(1).ConstructionLine.LineContains(3));
+                Assert.Equal(70, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1));
+            },
+            // The new player's base, beside its main building the warehouse at level 1, holding 100 minerals.
+            data =>
+            {
+                CommandData home = (CommandData)data.GetArray("bases")[0];
+                home.SetCommandData("resources", ServerData.Json("{\"countables\":{\"MINERALS\":100}}"));
+                home.GetArray("buildings").Add(ServerData.Json("{\"id\":3,\"buildingType\":" + (int)EntityType.Warehouse +
+                    ",\"level\":1,\"processType\":5,\"enabled\":true,\"paused\":false,\"autoPaused\":false}"));
+            }, WithWarehouse);
         }
 
         [Fact]
         public void TheServersMarketIsBuiltOnTheMainBuildingsConstructionLine()
         {
-            using (var server = new SignedInServer())
+            SignedInServer.Windows(data =>
             {
-                new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
-                server.LoadConfigs();
-                Frames.SignedIn();
-                SignedInServer.NewPlayer();
-                try
+                // The market placed on a hex of the new player's base (BaseAsteroid.OnBuildingPlacingConfirmed); the
+                // server's answer: the building under construction, on the main building's line.
+                bool? built = null;
+                AstroLords.Base.Buildings.BuildingModificationConveyorController.SendBuildBuilding(1, PlayerModel.CurrPlayer.Id, EntityType.Market,
+                    new[] { new AstroLords.Base.HexCoo(1, 1) }, success => built = success);
+                string construction = ",\"processType\":" + (int)ProcessType.CONSTRUCTION;
+                ServerData.Answer(ServerCommand.BuildBuilding, a =>
                 {
-                    // The market placed on a hex of the new player's base (BaseAsteroid.OnBuildingPlacingConfirmed); the
-                    // server's answer: the building under construction, on the main building's line.
-                    bool? built = null;
-                    AstroLords.Base.Buildings.BuildingModificationConveyorController.SendBuildBuilding(1, PlayerModel.CurrPlayer.Id, EntityType.Market,
-                        new[] { new AstroLords.Base.HexCoo(1, 1) }, success => built = success);
-                    string construction = ",\"processType\":" + (int)ProcessType.CONSTRUCTION;
-                    ServerData.Answer(ServerCommand.BuildBuilding, a =>
-                    {
-                        a.SetCommandData("building", ServerData.Json("{\"id\":3,\"buildingType\":" + (int)EntityType.Market + ",\"level\":1" + construction +
-                            ",\"enabled\":true,\"paused\":false,\"autoPaused\":false}"));
-                        a.SetCommandData("conveyer", ServerData.Json("{\"constructionLine\":[{\"id\":9,\"buildingId\":3,\"type\":" + (int)EntityType.Market + construction + "}]}"));
-                    });
+                    a.SetCommandData("building", ServerData.Json("{\"id\":3,\"buildingType\":" + (int)EntityType.Market + ",\"level\":1" + construction +
+                        ",\"enabled\":true,\"paused\":false,\"autoPaused\":false}"));
+                    a.SetCommandData("conveyer", ServerData.Json("{\"constructionLine\":[{\"id\":9,\"buildingId\":3,\"type\":" + (int)EntityType.Market + construction + "}]}"));
+                });
 
-                    Assert.True(built);
-                    Assert.True(PlayerModel.CurrPlayer.GetBaseModel(1).ConstructionLine.LineContains(3));
-                    Assert.Equal(EntityType.Market, PlayerModel.CurrPlayer.GetBaseModel(1).GetBuildingById(3).BuildingType);
-                }
-                finally
-                {
-                    Frames.LeaveScene();
-                    PlayerLoop.SceneLoader = null;
-                }
-            }
+                Assert.True(built);
+                Assert.True(PlayerModel.CurrPlayer.GetBaseModel(1).ConstructionLine.LineContains(3));
+                Assert.Equal(EntityType.Market, PlayerModel.CurrPlayer.GetBaseModel(1).GetBuildingById(3).BuildingType);
+            });
         }
     
         [Fact]
@@ -223,12 +170,7 @@ namespace AstroLords.Tests
             {
                 // On the base, loaded over a live connection (BaseClient.Start), its construction button (SceneButtonsView) opens
                 // the window; the market's preview opens its build window.
-                LoginClient.ServerReadyData = null;
-                ALNetwork.Connect(null);
-                Frames.RunUntil(() => ALNetwork.IsTCPConnected);
-                bool loaded = false;
-                Scene.LoadScene("base", false, false, () => loaded = true);
-                Frames.RunUntil(() => loaded);
+                SignedInServer.LoadBase();
                 UIConstructionWindow.Show();
                 var previews = UnityEngine.Object.FindObjectOfType<UIConstructionWindow>().GetComponentsInChildren<UIBuildingPreview>();
                 UIBuildingPreview preview = Assert.Single(previews);

@@ -1,4 +1,3 @@
-using System.Reflection;
 using AstroLords.Buffs;
 using AstroLords.Domain;
 using AstroLords.Generals;
@@ -70,39 +69,24 @@ namespace AstroLords.Tests
         [Fact]
         public void APlayerWithoutCaptainsHiresOneFromTheHireWindow()
         {
-            using (var server = new SignedInServer())
+            SignedInServer.Windows(data =>
             {
-                try
-                {
-                    new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
-                    server.LoadConfigs();
-                    Frames.SignedIn();
-                    SignedInServer.NewPlayer(data => data.GetArray("lords").Clear());
-                    new GameObject("ui").AddComponent<UIRoot>();
-                    PopUpController.Instance.PopupsInitedNotBetweenScene = true;
+                // The captains panel opens the hire window for a player without captains.
+                CaptainsPanel.ShowHireFirstGeneralPopupIfNeeded();
+                Frames.RunUntil(() => PopUpController.Instance.getLastActivePopUp() != null);
+                var view = PopUpController.Instance.getLastActivePopUp().GetComponent<HireLordView>();
+                ((UIInput)Frames.Part(view, "_lordNameInput")).text = "Nova";
+                view.HireLord();
+                CommandData request = ServerData.Answer(ServerCommand.HireGeneral, answer => answer.SetCommandData("lord", ServerData.Json(
+                    "{\"lordId\":7,\"type\":\"WARRIOR\",\"name\":\"Nova\",\"level\":1,\"exp\":0,\"freeSkillPoints\":0," +
+                    "\"skills\":{\"LEADERSHIP\":{\"data\":[]},\"PILOT\":{\"data\":[]},\"WEAPON\":{\"data\":[]}},\"officers\":{\"capacity\":1,\"data\":[]}," +
+                    "\"artifacts\":{\"capacity\":1,\"data\":[]},\"improves\":{\"capacity\":1,\"data\":[]},\"position\":{\"type\":1,\"baseId\":1}," +
+                    "\"ship\":{\"shipType\":1,\"minibotCurrent\":0,\"weapons\":[]}}")));
 
-                    // The captains panel opens the hire window for a player without captains.
-                    CaptainsPanel.ShowHireFirstGeneralPopupIfNeeded();
-                    Frames.RunUntil(() => PopUpController.Instance.getLastActivePopUp() != null);
-                    var view = PopUpController.Instance.getLastActivePopUp().GetComponent<HireLordView>();
-                    ((UIInput)typeof(HireLordView).GetField("_lordNameInput", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view)).text = "Nova";
-                    view.HireLord();
-                    CommandData request = ServerData.Answer(ServerCommand.HireGeneral, answer => answer.SetCommandData("lord", ServerData.Json(
-                        "{\"lordId\":7,\"type\":\"WARRIOR\",\"name\":\"Nova\",\"level\":1,\"exp\":0,\"freeSkillPoints\":0," +
-                        "\"skills\":{\"LEADERSHIP\":{\"data\":[]},\"PILOT\":{\"data\":[]},\"WEAPON\":{\"data\":[]}},\"officers\":{\"capacity\":1,\"data\":[]}," +
-                        "\"artifacts\":{\"capacity\":1,\"data\":[]},\"improves\":{\"capacity\":1,\"data\":[]},\"position\":{\"type\":1,\"baseId\":1}," +
-                        "\"ship\":{\"shipType\":1,\"minibotCurrent\":0,\"weapons\":[]}}")));
-
-                    Assert.Equal("Nova", request.GetString("lordName"));
-                    Assert.Equal("Nova", PlayerModel.CurrPlayer.GetGeneralById(7, false).name);
-                    Assert.False(HireLordView.WasShown);
-                }
-                finally
-                {
-                    Frames.LeaveScene();
-                    PlayerLoop.SceneLoader = null;
-                }
-            }
+                Assert.Equal("Nova", request.GetString("lordName"));
+                Assert.Equal("Nova", PlayerModel.CurrPlayer.GetGeneralById(7, false).name);
+                Assert.False(HireLordView.WasShown);
+            }, data => data.GetArray("lords").Clear());
         }
     
         [Fact]
@@ -113,7 +97,7 @@ namespace AstroLords.Tests
                 // The captain's view (CaptainView.OnClick) opens the window, with the ship's presets and the premium services
                 // that the sign-in sets up (BaseModel.OnLogin, InitPremiumServices); away from its base the captain can't be equipped.
                 PresetsManager.OnLogin();
-                typeof(Assets.Scripts.Base.Logic.BaseModel).GetMethod("InitPremiumServices", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { data });
+                SignedInServer.InitPremiumServices(data);
                 CaptainPopup.ShowPopup(PlayerModel.CurrPlayer.GetGeneralById(1, false));
 
                 Assert.Equal(3, ((UITabControl)Frames.Part(CaptainPopup.Instance, "_tabButtons")).SelectedTabInd);

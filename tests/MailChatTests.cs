@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Assets.Scripts.AstroLords.Config;
-using Assets.Scripts.AstroLords.Net;
 using AstroLords.InternalMail;
 using AstroLords.News;
 using AstroLords.Observers;
@@ -84,82 +82,37 @@ namespace AstroLords.Tests
         }
 
         [Fact]
-        public void TheServersMailStorageAtSignInSetsUpTheMailWithTheLimitsOfThePlayersRole()
-        {
-            using (var server = new SignedInServer())
-            {
-                new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
-                server.LoadConfigs();
-                Frames.SignedIn();
-                bool? connected = null;
-                ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
-                ALNetwork.Connect(success => connected = success);
-                Frames.RunUntil(() => connected != null);
-                SignedInServer.NewPlayer();
-                try
-                {
-                    MailController.OnLogin();
-                    Frames.RunUntil(() => MailModel.Instance.Contacts != null);
-
-                    Assert.Equal(ClientRoleType.GAMER, AppGlobalVariables.ClientRole);
-                    Assert.Equal(20, MailModel.Instance.ContactsLimit);
-                }
-                finally
-                {
-                    Frames.LeaveScene();
-                    PlayerLoop.SceneLoader = null;
-                }
-            }
-        }
-
-        [Fact]
         public void AfterALetterIsSentTheMailWindowGoesBackToTheDialog()
         {
-            bool mobile = AppGlobalVariables.MobileUI;
-            using (var server = new SignedInServer())
+            SignedInServer.Windows(data =>
             {
-                new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
-                server.LoadConfigs();
-                AppGlobalVariables.MobileUI = false;
-                Frames.SignedIn();
+                // The mail storage that the server sends at sign-in sets up the mail with the limits of the player's role.
                 bool? connected = null;
                 ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
                 ALNetwork.Connect(success => connected = success);
                 Frames.RunUntil(() => connected != null);
-                SignedInServer.NewPlayer();
-                try
-                {
-                    MailController.OnLogin();
-                    Frames.RunUntil(() => MailModel.Instance.Contacts != null);
-                    // The letter waits for its answer.
-                    ALNetwork.Disconnect();
-                    new GameObject("ui").AddComponent<UIRoot>();
-                    PopUpController.Instance.PopupsInitedNotBetweenScene = true;
+                MailController.OnLogin();
+                Frames.RunUntil(() => MailModel.Instance.Contacts != null);
+                Assert.Equal(ClientRoleType.GAMER, AppGlobalVariables.ClientRole);
+                Assert.Equal(20, MailModel.Instance.ContactsLimit);
+                // The letter waits for its answer.
+                ALNetwork.Disconnect();
 
-                    // A letter to a player, written in the mail window, is sent; the server keeps it.
-                    MailPopupView.ShowMessageTo("Wingman");
-                    var writing = (MailWriteMessageView)typeof(MailPopupView).GetField("_writeMessageView", BindingFlags.NonPublic | BindingFlags.Instance)
-                        .GetValue(MailPopupView.Instance);
-                    ((UIInput)typeof(MailWriteMessageView).GetField("_input", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(writing)).text = "hello";
-                    writing.OnSendPressed();
-                    ServerData.Answer(ServerCommand.InternalMailSend, answer => answer.SetCommandData("data", ServerData.Json(
-                        "{\"letterId\":\"l1\",\"text\":\"hello\",\"date\":1,\"checked\":true}")));
-                    var slider = (ContentSlider)typeof(MailPopupView).GetField("_contentSlider", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MailPopupView.Instance);
-                    Frames.RunUntil(() => !slider.InTransition);
+                // A letter to a player, written in the mail window, is sent; the server keeps it.
+                MailPopupView.ShowMessageTo("Wingman");
+                var writing = (MailWriteMessageView)Frames.Part(MailPopupView.Instance, "_writeMessageView");
+                ((UIInput)Frames.Part(writing, "_input")).text = "hello";
+                writing.OnSendPressed();
+                ServerData.Answer(ServerCommand.InternalMailSend, answer => answer.SetCommandData("data", ServerData.Json(
+                    "{\"letterId\":\"l1\",\"text\":\"hello\",\"date\":1,\"checked\":true}")));
+                var slider = (ContentSlider)Frames.Part(MailPopupView.Instance, "_contentSlider");
+                Frames.RunUntil(() => !slider.InTransition);
 
-                    // The window shows the dialog with the letter in it.
-                    Assert.Equal(1, MailModel.Instance.GetDialogLength("Wingman"));
-                    Assert.True(((MailDialogView)typeof(MailPopupView).GetField("_dialogView", BindingFlags.NonPublic | BindingFlags.Instance)
-                        .GetValue(MailPopupView.Instance)).gameObject.activeSelf);
-                    Assert.False(writing.gameObject.activeSelf);
-                }
-                finally
-                {
-                    AppGlobalVariables.MobileUI = mobile;
-                    Frames.LeaveScene();
-                    PlayerLoop.SceneLoader = null;
-                }
-            }
+                // The window shows the dialog with the letter in it.
+                Assert.Equal(1, MailModel.Instance.GetDialogLength("Wingman"));
+                Assert.True(((MailDialogView)Frames.Part(MailPopupView.Instance, "_dialogView")).gameObject.activeSelf);
+                Assert.False(writing.gameObject.activeSelf);
+            });
         }
     }
 }

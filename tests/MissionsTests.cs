@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Assets.Scripts.Utilities;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain.Missions;
@@ -73,7 +72,7 @@ namespace AstroLords.Tests
             {
                 // What the sign-in sets up that a captain's ship view reads (BaseModel.OnLogin, InitPremiumServices).
                 PresetsManager.OnLogin();
-                typeof(Assets.Scripts.Base.Logic.BaseModel).GetMethod("InitPremiumServices", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { data });
+                SignedInServer.InitPremiumServices(data);
                 // An enemy in war, whose base the radar has brought.
                 DiplomacyService.instance.UpdateDiplomacy(ServerData.Json("{\"aggressions\":[],\"wars\":[{\"playerName\":\"foe\",\"playerType\":0,\"bases\":[]}]," +
                     "\"unions\":[],\"unionOffers\":[],\"conflicts\":[],\"bases\":[]}"));
@@ -99,15 +98,10 @@ namespace AstroLords.Tests
             SignedInServer.Windows(data =>
             {
                 // The base, loaded over a live connection (BaseClient.Start), with the settings that the sign-in makes
-                // (BaseModel.OnLoginAfterPlayerCreated), and its missions window; the status list's item clicked, the list tells
-                // the window of its change (its receiver).
+                // (BaseModel.OnLoginAfterPlayerCreated), and its missions window; the status list's item clicked, the test calls
+                // the window's handler that the prefab connects to the list (no line of code names it).
                 SettingsController.OnLogin();
-                LoginClient.ServerReadyData = null;
-                ALNetwork.Connect(null);
-                Frames.RunUntil(() => ALNetwork.IsTCPConnected);
-                bool loaded = false;
-                Scene.LoadScene("base", false, false, () => loaded = true);
-                Frames.RunUntil(() => loaded);
+                SignedInServer.LoadBase();
                 MissionsPopup.Show();
                 var popup = PopUpController.Instance.getLastActivePopUp().GetComponent<MissionsPopup>();
                 var statuses = (PopupListWithIcons)Frames.Part(popup, "_missionStatusSelection");

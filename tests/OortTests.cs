@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using AstroLords.Base;
 using AstroLords.Commands;
 using AstroLords.OortCloud;
@@ -88,8 +87,7 @@ namespace AstroLords.Tests
                     Assert.Equal(1, AsteroidMovementView.plannedManeuver.EndSpeed);
                     AsteroidMovementView.StartNormalManeur(AsteroidMovementView.OwnSelectedBase.Id, AsteroidMovementView.plannedManeuver, null);
                     // The command waits for the answer that carries its message id (CommandProcessor).
-                    var waiting = (System.Collections.IDictionary)typeof(CommandProcessor).GetField("_commands", BindingFlags.NonPublic | BindingFlags.Instance)
-                        .GetValue(CommandProcessor.Instance);
+                    var waiting = ServerData.Waiting();
                     string messageId = waiting.Keys.Cast<string>().Single(id => waiting[id] is AstroLords.Commands.OortCloud.OortMakeManeuverCommand);
                     ServerData.Push(ServerCommand.OortMakeManeuver, "{\"messageId\":\"" + messageId + "\",\"success\":true,\"data\":{\"movement\":{\"maneuver\":" +
                         "{\"initialSpeed\":0,\"initialBearing\":0,\"accelerated\":false,\"speed\":1,\"bearing\":90,\"endTime\":400,\"steps\":{}}}}}");
@@ -125,45 +123,31 @@ namespace AstroLords.Tests
         [Fact]
         public void TheTransportWindowTakesThePlayersBasesAndSendsTheChosenMinerals()
         {
-            using (var server = new SignedInServer())
+            SignedInServer.Windows(data =>
             {
-                try
-                {
-                    new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
-                    server.LoadConfigs();
-                    Frames.SignedIn();
-                    // The server's new player with 100 minerals at home and a second base, with its own starbase.
-                    SignedInServer.NewPlayer(data =>
-                    {
-                        var home = (CommandData)data.GetArray("bases")[0];
-                        home.SetCommandData("resources", ServerData.Json("{\"countables\":{\"MINERALS\":100}}"));
-                        var outpost = ServerData.Json(home.ToJson());
-                        outpost.SetLong("id", 2);
-                        outpost.SetInt("index", 1);
-                        outpost.SetString("name", "Outpost");
-                        outpost.SetArray("buildings", new System.Collections.ArrayList { ServerData.Json(((CommandData)home.GetArray("buildings")[0]).ToJson()) });
-                        ((CommandData)outpost.GetArray("buildings")[0]).SetLong("id", 3);
-                        data.GetArray("bases").Add(outpost);
-                    });
-                    new GameObject("ui").AddComponent<UIRoot>();
-                    PopUpController.Instance.PopupsInitedNotBetweenScene = true;
+                // The Oort cloud's transport button opens the window with the player's bases; a mineral is sent.
+                AstroLords.UI.Oort.OortUiController.OpenTransportationPopupIfPossible();
+                var popup = PopUpController.Instance.getLastActivePopUp().GetComponent<AstroLords.UI.Base.TransportationPopUpObserver>();
+                popup.OnIncreaseMineralsClick();
+                popup.OnTransportClick();
 
-                    // The Oort cloud's transport button opens the window with the player's bases; a mineral is sent.
-                    AstroLords.UI.Oort.OortUiController.OpenTransportationPopupIfPossible();
-                    var popup = PopUpController.Instance.getLastActivePopUp().GetComponent<AstroLords.UI.Base.TransportationPopUpObserver>();
-                    popup.OnIncreaseMineralsClick();
-                    popup.OnTransportClick();
-
-                    var transport = ServerData.Waiting<BaseTransportResourcesCommand>();
-                    Assert.Equal(1, transport.sourceBaseId);
-                    Assert.Equal(2, transport.destinationBaseId);
-                }
-                finally
-                {
-                    Frames.LeaveScene();
-                    PlayerLoop.SceneLoader = null;
-                }
-            }
+                var transport = ServerData.Waiting<BaseTransportResourcesCommand>();
+                Assert.Equal(1, transport.sourceBaseId);
+                Assert.Equal(2, transport.destinationBaseId);
+            },
+            // The server's new player with 100 minerals at home and a second base, with its own starbase.
+            data =>
+            {
+                var home = (CommandData)data.GetArray("bases")[0];
+                home.SetCommandData("resources", ServerData.Json("{\"countables\":{\"MINERALS\":100}}"));
+                var outpost = ServerData.Json(home.ToJson());
+                outpost.SetLong("id", 2);
+                outpost.SetInt("index", 1);
+                outpost.SetString("name", "Outpost");
+                outpost.SetArray("buildings", new System.Collections.ArrayList { ServerData.Json(((CommandData)home.GetArray("buildings")[0]).ToJson()) });
+                ((CommandData)outpost.GetArray("buildings")[0]).SetLong("id", 3);
+                data.GetArray("bases").Add(outpost);
+            });
         }
     }
 }

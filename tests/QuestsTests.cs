@@ -55,38 +55,26 @@ namespace AstroLords.Tests
         }
     
         [Fact]
-        public void AQuestsNoticeOpensTheQuestsWindowOnTheQuestsDetails()
-        {
-            SignedInServer.Windows(data =>
-            {
-                // The server's new player's quest and the news, as the sign-in reads them (BaseModel.OnLoginAfterPlayerCreated,
-                // MailController.OnLogin); the quest's notice (QuestNotificationView.OnOpenPressed) opens the window on its details.
-                QuestsController.InitQuests(data);
-                AstroLords.News.NewsController.OnLogin();
-                QuestModel quest = QuestsModel.Instance.ActiveQuests.Single();
-                EventsQuestsView.Show(quest);
-
-                Assert.Equal(1, ((ContentSlider)Frames.Part(EventsQuestsView.Instance, "_contentSlider")).ShownInd);
-                Assert.Same(quest, ((QuestView)Frames.Part(EventsQuestsView.Instance, "_questDetails")).Quest);
-            });
-        }
-
-        [Fact]
         public void TheQuestsWindowListsAQuestOfThePlayerWhoseToggleOpensIt()
         {
             SignedInServer.Windows(data =>
             {
-                // The player's quest, read at sign-in; its notice opens the window, whose back button shows the list.
+                // The player's quest and the news, as the sign-in reads them (BaseModel.OnLoginAfterPlayerCreated,
+                // MailController.OnLogin); the quest's notice (QuestNotificationView.OnOpenPressed) opens the window on its
+                // details, whose back button shows the list.
                 QuestsController.InitQuests(data);
                 AstroLords.News.NewsController.OnLogin();
                 QuestModel quest = QuestsModel.Instance.GetQuestById(2);
                 EventsQuestsView.Show(quest);
+                Assert.Equal(1, ((ContentSlider)Frames.Part(EventsQuestsView.Instance, "_contentSlider")).ShownInd);
+                Assert.Same(quest, ((QuestView)Frames.Part(EventsQuestsView.Instance, "_questDetails")).Quest);
                 EventsQuestsView.Instance.OnBackPressed();
                 QuestsTabView tab = EventsQuestsView.Instance.QuestsTab;
                 QuestView view = ((List<QuestView>)Frames.Part(tab, "_questViews")).Single();
                 Assert.Same(quest, view.Quest);
 
-                // Its toggle, clicked, tells the tab of the quest opened.
+                // Its toggle clicked, the test calls the handler that the prefab connects to it (no line of code names it), which
+                // tells the tab of the quest opened.
                 view.UiToggle.OnClick();
                 view.OnQuestToggleClicked(true);
                 Assert.Same(quest, Frames.Part(tab, "_openedQuest"));
@@ -112,13 +100,8 @@ namespace AstroLords.Tests
                 {
                     // On the base, loaded over a live connection (BaseClient.Start), signed in as BaseModel.OnLogin leaves it, a sent
                     // mission's notice (MissionsModel.cs:1332) reaches the panel in the game controller's next update.
-                    LoginClient.ServerReadyData = null;
-                    ALNetwork.Connect(null);
-                    Frames.RunUntil(() => ALNetwork.IsTCPConnected);
-                    bool loaded = false;
-                    Scene.LoadScene("base", false, false, () => loaded = true);
-                    Frames.RunUntil(() => loaded);
-                    typeof(Assets.Scripts.Base.Logic.BaseModel).GetMethod("InitPremiumServices", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { data });
+                    SignedInServer.LoadBase();
+                    SignedInServer.InitPremiumServices(data);
                     loggedIn.SetValue(null, true);
                     AdvisorNotificationController.Instance.OnMissionDepartured();
                     PlayerLoop.RunFrame();

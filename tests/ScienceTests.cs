@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using AstroLords.Domain;
 using AstroLords.Services;
 using Astrolords.Datatypes;
@@ -62,38 +61,24 @@ namespace AstroLords.Tests
         [Fact]
         public void TheTreeOpensAndAStudyIsSentFromAScienceInfoPopup()
         {
-            using (var server = new SignedInServer())
+            SignedInServer.Windows(data =>
             {
-                try
-                {
-                    new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
-                    server.LoadConfigs();
-                    Frames.SignedIn();
-                    // The sciences and premium services of the server's new player, as the sign-in reads them (BaseModel.OnLogin,
-                    // InitPremiumServices, ScienceService.OnServerReady).
-                    CommandData data = SignedInServer.NewPlayer();
-                    ScienceService.instance.OnLogin();
-                    typeof(Assets.Scripts.Base.Logic.BaseModel).GetMethod("InitPremiumServices", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { data });
-                    ScienceService.instance.OnServerReady(data);
-                    new GameObject("ui").AddComponent<UIRoot>();
-                    PopUpController.Instance.PopupsInitedNotBetweenScene = true;
+                // The sciences and premium services of the server's new player, as the sign-in reads them (BaseModel.OnLogin,
+                // InitPremiumServices, ScienceService.OnServerReady).
+                ScienceService.instance.OnLogin();
+                SignedInServer.InitPremiumServices(data);
+                ScienceService.instance.OnServerReady(data);
 
-                    // The tree shows the auction science; its item opens the info popup, whose learn button sends the study.
-                    ScienceViewPopup.Show();
-                    var item = ScienceViewPopup.Instance.GetComponentsInChildren<ScienceItemView>().Single(view => view.ShownScience != null && view.gameObject.activeInHierarchy);
-                    Assert.Equal("auction", item.ShownScience.name);
-                    item.OnClick();
-                    PopUpController.Instance.getLastActivePopUp().GetComponent<ScienceItemView>().OnLearnPressed();
-                    PlayerLoop.RunFrame();
+                // The tree shows the auction science; its item opens the info popup, whose learn button sends the study.
+                ScienceViewPopup.Show();
+                var item = ScienceViewPopup.Instance.GetComponentsInChildren<ScienceItemView>().Single(view => view.ShownScience != null && view.gameObject.activeInHierarchy);
+                Assert.Equal("auction", item.ShownScience.name);
+                item.OnClick();
+                PopUpController.Instance.getLastActivePopUp().GetComponent<ScienceItemView>().OnLearnPressed();
+                PlayerLoop.RunFrame();
 
-                    Assert.NotNull(ServerData.Waiting<AstroLords.Commands.Science.StudyScienceCommand>());
-                }
-                finally
-                {
-                    Frames.LeaveScene();
-                    PlayerLoop.SceneLoader = null;
-                }
-            }
+                Assert.NotNull(ServerData.Waiting<AstroLords.Commands.Science.StudyScienceCommand>());
+            });
         }
     
         [Fact]
@@ -102,7 +87,7 @@ namespace AstroLords.Tests
             SignedInServer.Windows(data =>
             {
                 ScienceService.instance.OnLogin();
-                typeof(Assets.Scripts.Base.Logic.BaseModel).GetMethod("InitPremiumServices", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { data });
+                SignedInServer.InitPremiumServices(data);
                 ScienceService.instance.OnServerReady(data);
 
                 // The auction science's item of the tree is dragged off its place onto the slot of the study in progress: the

@@ -28,12 +28,17 @@ namespace AstroLords.Tests
             NetworkCommandsProcessor.Instance.ProcessServerCommand(data, null);
         }
 
-        /// <summary>The client's command of the type that waits for its answer (CommandProcessor).</summary>
+        /// <summary>The client's commands that wait for their answers, by message id (CommandProcessor).</summary>
+        public static System.Collections.IDictionary Waiting()
+        {
+            return (System.Collections.IDictionary)typeof(CommandProcessor).GetField("_commands", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(CommandProcessor.Instance);
+        }
+
+        /// <summary>The client's command of the type that waits for its answer.</summary>
         public static T Waiting<T>()
         {
-            var waiting = (System.Collections.IDictionary)typeof(CommandProcessor).GetField("_commands", BindingFlags.NonPublic | BindingFlags.Instance)
-                .GetValue(CommandProcessor.Instance);
-            return waiting.Values.OfType<T>().Single();
+            return Waiting().Values.OfType<T>().Single();
         }
 
         /// <summary>

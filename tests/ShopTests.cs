@@ -51,17 +51,11 @@ namespace AstroLords.Tests
         [Fact]
         public void TheDailyPrizeWindowShowsTheDaysPrizesAtSignIn()
         {
-            using (var server = new SignedInServer())
+            FieldInfo loggedIn = typeof(Assets.Scripts.Base.Logic.BaseModel).GetField("_loggedIn", BindingFlags.NonPublic | BindingFlags.Static);
+            SignedInServer.Windows(data =>
             {
-                FieldInfo loggedIn = typeof(Assets.Scripts.Base.Logic.BaseModel).GetField("_loggedIn", BindingFlags.NonPublic | BindingFlags.Static);
                 try
                 {
-                    new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
-                    server.LoadConfigs();
-                    Frames.SignedIn();
-                    CommandData data = SignedInServer.NewPlayer();
-                    new GameObject("ui").AddComponent<UIRoot>();
-                    PopUpController.Instance.PopupsInitedNotBetweenScene = true;
                     loggedIn.SetValue(null, true);
 
                     // The sign-in hands the server's first day, with a prize in each slot, to the daily prize (BaseModel.cs:881-882).
@@ -75,55 +69,35 @@ namespace AstroLords.Tests
                 {
                     loggedIn.SetValue(null, false);
                     DailyPrizeController.OnLogout();
-                    Frames.LeaveScene();
-                    PlayerLoop.SceneLoader = null;
                 }
-            }
+            });
         }
 
         [Fact]
         public void TheShopWindowShowsTheServersLotsAndBuysOne()
         {
-            bool mobile = AppGlobalVariables.MobileUI;
-            using (var server = new SignedInServer())
+            SignedInServer.Windows(data =>
             {
-                try
-                {
-                    new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
-                    server.LoadConfigs();
-                    AppGlobalVariables.MobileUI = false;
-                    Frames.SignedIn();
-                    SignedInServer.NewPlayer();
-                    new GameObject("ui").AddComponent<UIRoot>();
-                    PopUpController.Instance.PopupsInitedNotBetweenScene = true;
-                    int minerals = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1);
-                    int deuterium = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium, 1);
+                int minerals = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1);
+                int deuterium = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium, 1);
 
-                    // The shop asks for its lots; the server offers 100 minerals.
-                    ShopView2.Show();
-                    ServerData.Answer(ServerCommand.ShopGet, answer => answer.SetCommandData("shop", ServerData.Json(
-                        "{\"basics\":[{\"sector\":1,\"lots\":[{\"id\":5,\"type\":\"MINERALS\",\"quantity\":100}]}],\"unique\":[],\"improves\":[]}")));
-                    PlayerLoop.RunFrame();
-                    var slot = ((List<ShopSlotView>)typeof(ShopView2).GetField("_shopItemViewsCountable", BindingFlags.NonPublic | BindingFlags.Instance)
-                        .GetValue(ShopView2.Instance)).Single();
+                // The shop asks for its lots; the server offers 100 minerals.
+                ShopView2.Show();
+                ServerData.Answer(ServerCommand.ShopGet, answer => answer.SetCommandData("shop", ServerData.Json(
+                    "{\"basics\":[{\"sector\":1,\"lots\":[{\"id\":5,\"type\":\"MINERALS\",\"quantity\":100}]}],\"unique\":[],\"improves\":[]}")));
+                PlayerLoop.RunFrame();
+                var slot = ((List<ShopSlotView>)Frames.Part(ShopView2.Instance, "_shopItemViewsCountable")).Single();
 
-                    // Its slot opens the lot's window, whose button asks to spend 20 deuterium, and the purchase is sent.
-                    slot.OnClick();
-                    PopUpController.Instance.getLastActivePopUp().GetComponent<ShopBuyLotPopup>().OnOkPressed();
-                    PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>().OnOkPressed();
-                    CommandData request = ServerData.Answer(ServerCommand.ShopBuy, answer => answer.SetCommandData("resources", ServerData.Json("{\"countables\":{\"MINERALS\":100}}")));
+                // Its slot opens the lot's window, whose button asks to spend 20 deuterium, and the purchase is sent.
+                slot.OnClick();
+                PopUpController.Instance.getLastActivePopUp().GetComponent<ShopBuyLotPopup>().OnOkPressed();
+                PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>().OnOkPressed();
+                CommandData request = ServerData.Answer(ServerCommand.ShopBuy, answer => answer.SetCommandData("resources", ServerData.Json("{\"countables\":{\"MINERALS\":100}}")));
 
-                    Assert.Equal(5, request.GetLong("lotId"));
-                    Assert.Equal(minerals + 100, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1));
-                    Assert.Equal(deuterium - 20, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium, 1));
-                }
-                finally
-                {
-                    AppGlobalVariables.MobileUI = mobile;
-                    Frames.LeaveScene();
-                    PlayerLoop.SceneLoader = null;
-                }
-            }
+                Assert.Equal(5, request.GetLong("lotId"));
+                Assert.Equal(minerals + 100, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1));
+                Assert.Equal(deuterium - 20, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium, 1));
+            });
         }
 
         [Fact]

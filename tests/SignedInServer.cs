@@ -117,12 +117,15 @@ namespace AstroLords.Tests
         }
 
         /// <summary>
-        /// Runs a test of windows behind the sign-in: the server's configs read (its data changed first when asked), the state
-        /// that a sign-in leaves for the scenes, the server's new player (changed first when asked) shown on its base and a UI
-        /// root for the popups; the scene is left after it. The test is given the player's data.
+        /// Runs a test of windows behind the sign-in: the desktop UI, as the program's settings give it (player.settings), the
+        /// server's configs read (its data changed first when asked), the state that a sign-in leaves for the scenes, the
+        /// server's new player (changed first when asked) shown on its base and a UI root for the popups; the scene is left
+        /// and the UI put back after it. The test is given the player's data.
         /// </summary>
         public static void Windows(Action<CommandData> test, Action<CommandData> changePlayer = null, Action<string> changeData = null)
         {
+            bool mobile = AppGlobalVariables.MobileUI;
+            AppGlobalVariables.MobileUI = false;
             using (var server = new SignedInServer(changeData))
             {
                 try
@@ -137,10 +140,32 @@ namespace AstroLords.Tests
                 }
                 finally
                 {
+                    AppGlobalVariables.MobileUI = mobile;
                     Frames.LeaveScene();
                     PlayerLoop.SceneLoader = null;
                 }
             }
+        }
+
+        /// <summary>
+        /// The base scene loaded over a live connection (BaseClient.Start), the sign-in's answer already read (BaseClient.Start reads
+        /// one that an earlier login left, and signs out).
+        /// </summary>
+        public static void LoadBase()
+        {
+            LoginClient.ServerReadyData = null;
+            ALNetwork.Connect(null);
+            Frames.RunUntil(() => ALNetwork.IsTCPConnected);
+            bool loaded = false;
+            Scene.LoadScene("base", false, false, () => loaded = true);
+            Frames.RunUntil(() => loaded);
+        }
+
+        /// <summary>The player's premium services, as the sign-in sets them up (BaseModel.OnLogin).</summary>
+        public static void InitPremiumServices(CommandData data)
+        {
+            typeof(Assets.Scripts.Base.Logic.BaseModel).GetMethod("InitPremiumServices", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .Invoke(null, new object[] { data });
         }
 
         public void Dispose()
@@ -149,8 +174,7 @@ namespace AstroLords.Tests
             ALNetwork.OnDataAsResponseReceived -= NetworkClient.Instance.OnCommandDataReceivedFromServer;
             ALNetwork.Disconnect();
             // The client's commands that wait for this server's answer go with it (as a sign-out drops them, BaseModel.cs:952).
-            ((System.Collections.IDictionary)typeof(AstroLords.Commands.CommandProcessor).GetField("_commands", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .GetValue(AstroLords.Commands.CommandProcessor.Instance)).Clear();
+            ServerData.Waiting().Clear();
             _server.Dispose();
             if (_changedData != null)
                 Directory.Delete(_changedData, true);

@@ -93,36 +93,22 @@ namespace AstroLords.Tests
         [Fact]
         public void TheSabotageWindowTakesTheEnemyBaseAndSendsTheChosenSabotage()
         {
-            using (var server = new SignedInServer())
+            SignedInServer.Windows(data =>
             {
-                try
-                {
-                    new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
-                    server.LoadConfigs();
-                    Frames.SignedIn();
-                    SignedInServer.NewPlayer();
-                    new GameObject("ui").AddComponent<UIRoot>();
-                    PopUpController.Instance.PopupsInitedNotBetweenScene = true;
-                    // An enemy in war, whose base the radar has brought.
-                    DiplomacyService.instance.UpdateDiplomacy(ServerData.Json("{\"aggressions\":[],\"wars\":[{\"playerName\":\"foe\",\"playerType\":0,\"bases\":[]}]," +
-                        "\"unions\":[],\"unionOffers\":[],\"conflicts\":[],\"bases\":[]}"));
-                    DiplomacyService.instance.getRelation("foe").ApplyBase(new WarBaseInfo(8));
+                // An enemy in war, whose base the radar has brought.
+                DiplomacyService.instance.UpdateDiplomacy(ServerData.Json("{\"aggressions\":[],\"wars\":[{\"playerName\":\"foe\",\"playerType\":0,\"bases\":[]}]," +
+                    "\"unions\":[],\"unionOffers\":[],\"conflicts\":[],\"bases\":[]}"));
+                DiplomacyService.instance.getRelation("foe").ApplyBase(new WarBaseInfo(8));
 
-                    // The enemy base's sabotage button (DiplomacyRelationView.OnSabotagePressed) opens the window with the base;
-                    // a target is picked and sent.
-                    SabotagePopUpObserver.Show((WarBaseInfo)DiplomacyService.instance.GetBase("foe", 8));
-                    var popup = PopUpController.Instance.getLastActivePopUp().GetComponent<SabotagePopUpObserver>();
-                    popup.OnSabotageShellsPressed();
-                    popup.OnSendClick();
+                // The enemy base's sabotage button (DiplomacyRelationView.OnSabotagePressed) opens the window with the base;
+                // a target is picked and sent.
+                SabotagePopUpObserver.Show((WarBaseInfo)DiplomacyService.instance.GetBase("foe", 8));
+                var popup = PopUpController.Instance.getLastActivePopUp().GetComponent<SabotagePopUpObserver>();
+                popup.OnSabotageShellsPressed();
+                popup.OnSendClick();
 
-                    Assert.NotNull(ServerData.Waiting<CreateSabotageCommand>());
-                }
-                finally
-                {
-                    Frames.LeaveScene();
-                    PlayerLoop.SceneLoader = null;
-                }
-            }
+                Assert.NotNull(ServerData.Waiting<CreateSabotageCommand>());
+            });
         }
     }
 }

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Linq;
-using System.Reflection;
 using Assets.Scripts.Utilities;
-using AstroLords.Commands;
 using AstroLords.Domain.OortCloud;
 using AstroLords.OortCloud;
 using AstroLords.Services;
@@ -56,7 +54,7 @@ namespace AstroLords.Tests
                     Scene.LoadScene("oortCloud", false, false, () => loaded = true);
                     Frames.RunUntil(() => loaded);
                     // The cloud's objects, asked for as the Oort cloud starts: a violet nebula, its kind in the server's configs.
-                    var waiting = (IDictionary)typeof(CommandProcessor).GetField("_commands", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(CommandProcessor.Instance);
+                    IDictionary waiting = ServerData.Waiting();
                     string messageId = waiting.Keys.Cast<string>().Single(id => waiting[id] is AstroLords.Commands.OortCloud.OortGetObjectsCommand);
                     ServerData.Push(ServerCommand.OortCloudGetObjectsInSectors, "{\"messageId\":\"" + messageId + "\",\"success\":true,\"data\":[" +
                         "{\"type\":4,\"id\":\"n1\",\"nebulaType\":\"VIOLETE\",\"created\":100,\"location\":{\"lng\":10,\"lat\":20}}]}");

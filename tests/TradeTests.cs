@@ -79,85 +79,55 @@ namespace AstroLords.Tests
         [Fact]
         public void TheMarketWindowTakesTheBasesLotsAndSendsAPurchase()
         {
-            bool mobile = AppGlobalVariables.MobileUI;
-            using (var server = new SignedInServer())
+            // The desktop UI (SignedInServer.Windows): the purchase window opens over the market.
+            SignedInServer.Windows(data =>
             {
-                try
-                {
-                    new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
-                    server.LoadConfigs();
-                    AppGlobalVariables.MobileUI = false; // the desktop UI, as the program's settings give it: the purchase window opens over the market
-                    Frames.SignedIn();
-                    // The server's new player with a market on its base, and 100 credits.
-                    SignedInServer.NewPlayer(data => ((CommandData)data.GetArray("bases")[0]).GetArray("buildings").Add(ServerData.Json(
-                        "{\"id\":4,\"buildingType\":" + (int)EntityType.Market + ",\"level\":1,\"processType\":5,\"enabled\":true,\"paused\":false,\"autoPaused\":false}")));
-                    PlayerModel.CurrPlayer.ChangeEntitiesCount(EntityType.Credits, 100);
-                    new GameObject("ui").AddComponent<UIRoot>();
-                    PopUpController.Instance.PopupsInitedNotBetweenScene = true;
+                PlayerModel.CurrPlayer.ChangeEntitiesCount(EntityType.Credits, 100);
 
-                    // The market button opens the window, which asks for the markets of the player's bases.
-                    BuildingPopup.OpenMarket();
-                    PlayerLoop.RunFrame();
-                    ServerData.Waiting<TradeGetMarketCommand>().OnCommandResult(ServerData.Json("{\"success\":true,\"data\":[{\"baseId\":1,\"extraLots\":0," +
-                        "\"sellingLots\":[],\"autoPurchaseSlots\":[],\"lots\":[{\"id\":9,\"type\":600,\"price\":2,\"quantity\":10,\"username\":\"seller\"," +
-                        "\"base\":{\"id\":5,\"name\":\"Depot\"},\"expireAt\":0,\"global\":false}]}]}"));
+                // The market button opens the window, which asks for the markets of the player's bases.
+                BuildingPopup.OpenMarket();
+                PlayerLoop.RunFrame();
+                ServerData.Waiting<TradeGetMarketCommand>().OnCommandResult(ServerData.Json("{\"success\":true,\"data\":[{\"baseId\":1,\"extraLots\":0," +
+                    "\"sellingLots\":[],\"autoPurchaseSlots\":[],\"lots\":[{\"id\":9,\"type\":600,\"price\":2,\"quantity\":10,\"username\":\"seller\"," +
+                    "\"base\":{\"id\":5,\"name\":\"Depot\"},\"expireAt\":0,\"global\":false}]}]}"));
 
-                    // The lot of minerals is bought from its window (its buy button, TradeUIController.OnMakePurchaseClick).
-                    PurchaseTradeLotInfo lot = Assert.Single(TradeController.Instance.model.CurrentMarket.purchaseLots);
-                    MakePurchasePopUpObserver.Show(new PurchasePopUpData(lot));
-                    PopUpController.Instance.getLastActivePopUp().GetComponent<MakePurchasePopUpObserver>().OnProcessPurchase();
+                // The lot of minerals is bought from its window (its buy button, TradeUIController.OnMakePurchaseClick).
+                PurchaseTradeLotInfo lot = Assert.Single(TradeController.Instance.model.CurrentMarket.purchaseLots);
+                MakePurchasePopUpObserver.Show(new PurchasePopUpData(lot));
+                PopUpController.Instance.getLastActivePopUp().GetComponent<MakePurchasePopUpObserver>().OnProcessPurchase();
 
-                    Assert.NotNull(ServerData.Waiting<TradeMakePurchaseCommand>());
-                }
-                finally
-                {
-                    AppGlobalVariables.MobileUI = mobile;
-                    Frames.LeaveScene();
-                    PlayerLoop.SceneLoader = null;
-                }
-            }
+                Assert.NotNull(ServerData.Waiting<TradeMakePurchaseCommand>());
+            },
+            // The server's new player with a market on its base; it is given 100 credits.
+            data => ((CommandData)data.GetArray("bases")[0]).GetArray("buildings").Add(ServerData.Json(
+                "{\"id\":4,\"buildingType\":" + (int)EntityType.Market + ",\"level\":1,\"processType\":5,\"enabled\":true,\"paused\":false,\"autoPaused\":false}")));
         }
 
         [Fact]
         public void TheAuctionWindowTakesTheLotsAndSendsABid()
         {
-            bool mobile = AppGlobalVariables.MobileUI;
-            using (var server = new SignedInServer())
+            // The desktop UI (SignedInServer.Windows): the lot's window opens over the auction.
+            SignedInServer.Windows(data =>
             {
-                try
-                {
-                    new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
-                    server.LoadConfigs();
-                    AppGlobalVariables.MobileUI = false; // the desktop UI: the lot's window opens over the auction
-                    Frames.SignedIn();
-                    // The server's new player, who has studied the auction, with 1000 credits.
-                    CommandData data = SignedInServer.NewPlayer(player => player.SetCommandData("sciences", ServerData.Json(
-                        "{\"sciences\":[{\"category\":1,\"name\":\"auction\",\"level\":1,\"state\":" + (int)ScienceState.ACTIVATED + "}],\"queue\":[]}")));
-                    ScienceService.instance.OnLogin();
-                    ScienceService.instance.OnServerReady(data);
-                    PlayerModel.CurrPlayer.ChangeEntitiesCount(EntityType.Credits, 1000);
-                    new GameObject("ui").AddComponent<UIRoot>();
-                    PopUpController.Instance.PopupsInitedNotBetweenScene = true;
+                ScienceService.instance.OnLogin();
+                ScienceService.instance.OnServerReady(data);
+                PlayerModel.CurrPlayer.ChangeEntitiesCount(EntityType.Credits, 1000);
 
-                    // The auction button opens the window, which asks for the lots.
-                    AuctionView.Show();
-                    var auction = PopUpController.Instance.getLastActivePopUp().GetComponent<AuctionController>();
-                    ServerData.Waiting<AuctionGetCommand>().OnCommandResult(ServerData.Json("{\"success\":true,\"data\":{\"lastUpdateTime\":5,\"lots\":[" +
-                        "{\"id\":\"a\",\"tritium\":100,\"initialCost\":300,\"expireAt\":" + (AppGlobalVariables.ServerTick + 60000) + "}]}}"));
+                // The auction button opens the window, which asks for the lots.
+                AuctionView.Show();
+                var auction = PopUpController.Instance.getLastActivePopUp().GetComponent<AuctionController>();
+                ServerData.Waiting<AuctionGetCommand>().OnCommandResult(ServerData.Json("{\"success\":true,\"data\":{\"lastUpdateTime\":5,\"lots\":[" +
+                    "{\"id\":\"a\",\"tritium\":100,\"initialCost\":300,\"expireAt\":" + (AppGlobalVariables.ServerTick + 60000) + "}]}}"));
 
-                    // A lot's details open its window (AuctionLot.OnLotDetailsClicked), whose bid is sent.
-                    AuctionLotView.Show(Assert.Single(auction.model.lots));
-                    PopUpController.Instance.getLastActivePopUp().GetComponent<AuctionLotView>().ConfirmBet();
+                // A lot's details open its window (AuctionLot.OnLotDetailsClicked), whose bid is sent.
+                AuctionLotView.Show(Assert.Single(auction.model.lots));
+                PopUpController.Instance.getLastActivePopUp().GetComponent<AuctionLotView>().ConfirmBet();
 
-                    Assert.NotNull(ServerData.Waiting<AuctionMakeBidCommand>());
-                }
-                finally
-                {
-                    AppGlobalVariables.MobileUI = mobile;
-                    Frames.LeaveScene();
-                    PlayerLoop.SceneLoader = null;
-                }
-            }
+                Assert.NotNull(ServerData.Waiting<AuctionMakeBidCommand>());
+            },
+            // The server's new player, who has studied the auction; it is given 1000 credits.
+            player => player.SetCommandData("sciences", ServerData.Json(
+                "{\"sciences\":[{\"category\":1,\"name\":\"auction\",\"level\":1,\"state\":" + (int)ScienceState.ACTIVATED + "}],\"queue\":[]}")));
         }
     }
 }
