@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Assets.Scripts.Base;
 using AstroLords.Buffs;
 using AstroLords.Buildings.View;
@@ -140,36 +141,15 @@ namespace AstroLords.Tests
         }
 
         [Fact]
-        public void TheServersMarketIsBuiltOnTheMainBuildingsConstructionLine()
+        public void TheConstructionWindowsMarketIsPlacedOnAHexAndPutOnTheMainBuildingsConstructionLine()
         {
             SignedInServer.Windows(data =>
             {
-                // The market placed on a hex of the new player's base (BaseAsteroid.OnBuildingPlacingConfirmed); the
-                // server's answer: the building under construction, on the main building's line.
-                bool? built = null;
-                AstroLords.Base.Buildings.BuildingModificationConveyorController.SendBuildBuilding(1, PlayerModel.CurrPlayer.Id, EntityType.Market,
-                    new[] { new AstroLords.Base.HexCoo(1, 1) }, success => built = success);
-                string construction = ",\"processType\":" + (int)ProcessType.CONSTRUCTION;
-                ServerData.Answer(ServerCommand.BuildBuilding, a =>
-                {
-                    a.SetCommandData("building", ServerData.Json("{\"id\":3,\"buildingType\":" + (int)EntityType.Market + ",\"level\":1" + construction +
-                        ",\"enabled\":true,\"paused\":false,\"autoPaused\":false}"));
-                    a.SetCommandData("conveyer", ServerData.Json("{\"constructionLine\":[{\"id\":9,\"buildingId\":3,\"type\":" + (int)EntityType.Market + construction + "}]}"));
-                });
-
-                Assert.True(built);
-                Assert.True(PlayerModel.CurrPlayer.GetBaseModel(1).ConstructionLine.LineContains(3));
-                Assert.Equal(EntityType.Market, PlayerModel.CurrPlayer.GetBaseModel(1).GetBuildingById(3).BuildingType);
-            });
-        }
-    
-        [Fact]
-        public void TheConstructionWindowOffersTheServersMarketWhosePreviewOpensItsBuildWindow()
-        {
-            SignedInServer.Windows(data =>
-            {
-                // On the base, loaded over a live connection (BaseClient.Start), its construction button (SceneButtonsView) opens
-                // the window; the market's preview opens its build window.
+                // On the base, loaded over a live connection (BaseClient.Start), with the sciences that the sign-in reads
+                // (ScienceService.OnServerReady), its construction button (SceneButtonsView) opens the window; the market's
+                // preview opens its build window.
+                AstroLords.Services.ScienceService.instance.OnLogin();
+                AstroLords.Services.ScienceService.instance.OnServerReady(data);
                 SignedInServer.LoadBase();
                 UIConstructionWindow.Show();
                 var previews = UnityEngine.Object.FindObjectOfType<UIConstructionWindow>().GetComponentsInChildren<UIBuildingPreview>();
@@ -179,6 +159,31 @@ namespace AstroLords.Tests
 
                 var build = PopUpController.Instance.getLastActivePopUp().GetComponent<UIBuildWindow>();
                 Assert.Equal(EntityType.Market, ((BaseLogic.BuildingConfig)Frames.Part(build, "_buildingConfig")).BuildingType);
+
+                // Its build button places the market on a free hex, and the placing window's build button sends it
+                // (BaseAsteroid.OnBuildingPlacingConfirmed); the server's answer: the building on that hex, under construction
+                // on the main building's line.
+                build.OnBuildClick();
+                PopUpController.Instance.getLastActivePopUp().GetComponent<BuildingSelectPlaceView>().OnBuildPressed();
+                string construction = ",\"processType\":" + (int)ProcessType.CONSTRUCTION;
+                ServerData.Answer(ServerCommand.BuildBuilding, a =>
+                {
+                    var hex = (CommandData)ALNetwork.CommandsUnderWaiting.First(c => c.GetServerCommand() == ServerCommand.BuildBuilding).GetCommandData("position").GetArray("hexes")[0];
+                    a.SetCommandData("building", ServerData.Json("{\"id\":3,\"buildingType\":" + (int)EntityType.Market + ",\"level\":1" + construction +
+                        ",\"enabled\":true,\"paused\":false,\"autoPaused\":false,\"position\":{\"first\":{\"line\":" + hex.GetInt("line") + ",\"position\":" + hex.GetInt("linePosition") + "}}}"));
+                    a.SetCommandData("conveyer", ServerData.Json("{\"constructionLine\":[{\"id\":9,\"buildingId\":3,\"type\":" + (int)EntityType.Market + construction + "}]}"));
+                });
+
+                Assert.True(PlayerModel.CurrPlayer.GetBaseModel(1).ConstructionLine.LineContains(3));
+                Assert.Equal(EntityType.Market, PlayerModel.CurrPlayer.GetBaseModel(1).GetBuildingById(3).BuildingType);
+            }, null,
+            // The server's market may stand on a common hex with the auction known at any level: its config names no hex
+            // type, and the client places a building only on a hex type whose sciences it names, one of them known (HexBuilder.cs:245-265).
+            data =>
+            {
+                string file = Path.Combine(data, "config", "common", "common", "configBuildings.json");
+                File.WriteAllText(file, File.ReadAllText(file).Replace("\"type\": \"MARKET\",",
+                    "\"type\": \"MARKET\", \"positionTypeRequirements\": {\"COMMON\": [{\"category\": \"PROTECTION\", \"name\": \"auction\", \"level\": 0}]},"));
             });
         }
     }
