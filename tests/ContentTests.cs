@@ -56,6 +56,9 @@ namespace AstroLords.Tests
                 Assert.DoesNotContain(requested, p => p.StartsWith("second/"));
                 Assert.Equal(0, Count(requested, "MusicBase" + q));
                 Assert.NotNull(DLC.Load("Buildings/Mine", "Buildings"));
+                // The login scene after a sign-out inits it again; the bundles loaded stay.
+                DLC.Instance.Init();
+                Assert.NotNull(DLC.Load("Buildings/Mine", "Buildings"));
             }
             finally
             {

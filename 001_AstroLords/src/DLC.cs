@@ -76,15 +76,24 @@ public class DLC : MonoBehaviour
     }
 
     /// <summary>
-    /// Called once the master config has given the bundle servers; the atlases are loaded here too,
-    /// before the loading scene or any view asks for them.
+    /// Called each time the master config has given the bundle servers (again after a sign-out); the
+    /// loaders, made the first time, keep the bundles they hold and take the first server again. The
+    /// atlases are loaded here too, before the loading scene or any view asks for them.
     /// </summary>
     public void Init()
     {
         _bundlesSetIndex = 0;
-        _sceneLoader = new StreamedSceneLoader(GetSceneBundlesRemotePath(), null);
-        _assetLoader = new StreamedAssetLoader(GetAssetBundlesRemotePath(), null);
-        _externalLoader = AppGlobalVariables.UseExternalDLC ? new StreamedAssetLoader(ExternalBundlesPath, null) : null;
+        if (_assetLoader != null)
+        {
+            _sceneLoader.SetRemotePath(GetSceneBundlesRemotePath());
+            _assetLoader.SetRemotePath(GetAssetBundlesRemotePath());
+        }
+        else
+        {
+            _sceneLoader = new StreamedSceneLoader(GetSceneBundlesRemotePath(), null);
+            _assetLoader = new StreamedAssetLoader(GetAssetBundlesRemotePath(), null);
+            _externalLoader = AppGlobalVariables.UseExternalDLC ? new StreamedAssetLoader(ExternalBundlesPath, null) : null;
+        }
         AtlasManager.PreloadAtlases();
         if (DetailedLog)
             Debug.Log("DLC initialized: scenes from " + GetSceneBundlesRemotePath() + ", assets from " + GetAssetBundlesRemotePath());
