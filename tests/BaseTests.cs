@@ -176,14 +176,6 @@ namespace AstroLords.Tests
 
                 Assert.True(PlayerModel.CurrPlayer.GetBaseModel(1).ConstructionLine.LineContains(3));
                 Assert.Equal(EntityType.Market, PlayerModel.CurrPlayer.GetBaseModel(1).GetBuildingById(3).BuildingType);
-            }, null,
-            // The server's market may stand on a common hex with the auction known at any level: its config names no hex
-            // type, and the client places a building only on a hex type whose sciences it names, one of them known (HexBuilder.cs:245-265).
-            data =>
-            {
-                string file = Path.Combine(data, "config", "common", "common", "configBuildings.json");
-                File.WriteAllText(file, File.ReadAllText(file).Replace("\"type\": \"MARKET\",",
-                    "\"type\": \"MARKET\", \"positionTypeRequirements\": {\"COMMON\": [{\"category\": \"PROTECTION\", \"name\": \"auction\", \"level\": 0}]},"));
             });
         }
     }
