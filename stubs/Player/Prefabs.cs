@@ -116,8 +116,8 @@ namespace EnginePlayer
             { typeof(EventsQuestsView), view => Pages(view, "_contentSlider", "Lists", "QuestDetails", "EventDetails", "TextDetails") },
             // Building buffs shown without a predicate (UIBuildWindow.cs:229, SwitchableBuildingView.cs:266) have no total limit
             // line, which is read from the predicate (BuffsView.cs:99-105) and which none gives (BuffConfig.cs:678-680).
-            { typeof(UIBuildWindow), window => NoPart((Component)Scenes.Get(window, "_buffsView"), "_totalLimit") },
-            { typeof(AstroLords.Buildings.View.SwitchableBuildingView), view => NoPart((Component)Scenes.Get(view, "_buffsView"), "_totalLimit") },
+            { typeof(UIBuildWindow), BuffsWithoutTotalLimit },
+            { typeof(AstroLords.Buildings.View.SwitchableBuildingView), BuffsWithoutTotalLimit },
             // A drop-down list's items open in a tweener, which its Awake and its opening move (PopupListWithIcons.cs:70-73,
             // 430-434, which names the TweenPosition), unless it opens the selection popup instead.
             { typeof(PopupListWithIcons), ListTweener },
@@ -247,6 +247,11 @@ namespace EnginePlayer
             Scenes.Set(tabs, "_panels", Children(tabs, "Panel", count));
         }
 
+        static void BuffsWithoutTotalLimit(Component view)
+        {
+            NoPart((Component)Scenes.Get(view, "_buffsView"), "_totalLimit");
+        }
+
         static void ListTweener(Component list)
         {
             if (!(bool)Scenes.Get(list, "_useSelectionPopup")) Scenes.Set(list, "_popupList", Part<TweenPosition>(list, "PopupList"));
@@ -261,7 +266,7 @@ namespace EnginePlayer
         }
 
         // A part that the fill made for a field and the prefab doesn't hold.
-        static void NoPart(Component owner, string field)
+        internal static void NoPart(Component owner, string field)
         {
             var part = (Component)Scenes.Get(owner, field);
             if (part != null) UnityEngine.Object.DestroyImmediate(part.gameObject);
