@@ -62,20 +62,12 @@ namespace AstroLords.Tests
         [Fact]
         public void InTheOortCloudThePlayersBaseIsSelectedAndAManeuverAnswerIsApplied()
         {
-            using (var server = new SignedInServer())
+            // The player as the server stand-in gives a new player (one base, id 1).
+            SignedInServer.Windows(data =>
             {
-                new GameObject("classes").AddComponent<Assets.Scripts.Clean.GlobalClassesUpdater>();
-                server.LoadConfigs();
-                Frames.SignedIn();
-                // The player as the server stand-in gives a new player (one base, id 1).
-                CommandData data = SignedInServer.NewPlayer();
-                BaseService<DiplomacyService>.instance.UpdateDiplomacy(data.GetCommandData("diplomacy"));
-                OortModel2.OnLogin();
                 try
                 {
-                    bool loaded = false;
-                    Scene.LoadScene("oortCloud", false, false, () => loaded = true);
-                    Frames.RunUntil(() => loaded);
+                    SignedInServer.LoadOortCloud(data);
                     Assert.NotNull(OortView2.Instance.SelectedObject);
                     Assert.Equal(1, AsteroidMovementView.OwnSelectedBase.Id);
 
@@ -87,9 +79,8 @@ namespace AstroLords.Tests
                     Assert.Equal(1, AsteroidMovementView.plannedManeuver.EndSpeed);
                     AsteroidMovementView.StartNormalManeur(AsteroidMovementView.OwnSelectedBase.Id, AsteroidMovementView.plannedManeuver, null);
                     // The command waits for the answer that carries its message id (CommandProcessor).
-                    var waiting = ServerData.Waiting();
-                    string messageId = waiting.Keys.Cast<string>().Single(id => waiting[id] is AstroLords.Commands.OortCloud.OortMakeManeuverCommand);
-                    ServerData.Push(ServerCommand.OortMakeManeuver, "{\"messageId\":\"" + messageId + "\",\"success\":true,\"data\":{\"movement\":{\"maneuver\":" +
+                    ServerData.Push(ServerCommand.OortMakeManeuver, "{\"messageId\":\"" + ServerData.WaitingId<AstroLords.Commands.OortCloud.OortMakeManeuverCommand>() +
+                        "\",\"success\":true,\"data\":{\"movement\":{\"maneuver\":" +
                         "{\"initialSpeed\":0,\"initialBearing\":0,\"accelerated\":false,\"speed\":1,\"bearing\":90,\"endTime\":400,\"steps\":{}}}}}");
                     IReadonlyManeurModel started = PlayerModel.CurrPlayer.GetBaseModel(1).Movement.CurrManeur;
                     Assert.Equal(1, started.EndSpeed);
@@ -97,11 +88,9 @@ namespace AstroLords.Tests
                 }
                 finally
                 {
-                    Frames.LeaveScene();
                     OortModel2.OnLogout();
-                    PlayerLoop.SceneLoader = null;
                 }
-            }
+            });
         }
 
         [Fact]

@@ -58,20 +58,24 @@ namespace AstroLords.Tests
             Assert.True(storage.IsScienceStudied("lasers", 2));
         }
 
+        // The sciences and premium services of the server's new player, as the sign-in reads them (BaseModel.OnLogin,
+        // InitPremiumServices, ScienceService.OnServerReady), and the tree shown: its item of the one science shown.
+        static ScienceItemView ShowTree(CommandData data)
+        {
+            ScienceService.instance.OnLogin();
+            SignedInServer.InitPremiumServices(data);
+            ScienceService.instance.OnServerReady(data);
+            ScienceViewPopup.Show();
+            return ScienceViewPopup.Instance.GetComponentsInChildren<ScienceItemView>().Single(view => view.ShownScience != null && view.gameObject.activeInHierarchy);
+        }
+
         [Fact]
         public void TheTreeOpensAndAStudyIsSentFromAScienceInfoPopup()
         {
             SignedInServer.Windows(data =>
             {
-                // The sciences and premium services of the server's new player, as the sign-in reads them (BaseModel.OnLogin,
-                // InitPremiumServices, ScienceService.OnServerReady).
-                ScienceService.instance.OnLogin();
-                SignedInServer.InitPremiumServices(data);
-                ScienceService.instance.OnServerReady(data);
-
                 // The tree shows the auction science; its item opens the info popup, whose learn button sends the study.
-                ScienceViewPopup.Show();
-                var item = ScienceViewPopup.Instance.GetComponentsInChildren<ScienceItemView>().Single(view => view.ShownScience != null && view.gameObject.activeInHierarchy);
+                var item = ShowTree(data);
                 Assert.Equal("auction", item.ShownScience.name);
                 item.OnClick();
                 PopUpController.Instance.getLastActivePopUp().GetComponent<ScienceItemView>().OnLearnPressed();
@@ -86,14 +90,9 @@ namespace AstroLords.Tests
         {
             SignedInServer.Windows(data =>
             {
-                ScienceService.instance.OnLogin();
-                SignedInServer.InitPremiumServices(data);
-                ScienceService.instance.OnServerReady(data);
-
                 // The auction science's item of the tree is dragged off its place onto the slot of the study in progress: the
                 // tree puts it back and the study is sent.
-                ScienceViewPopup.Show();
-                var item = ScienceViewPopup.Instance.GetComponentsInChildren<ScienceItemView>().Single(view => view.ShownScience != null && view.gameObject.activeInHierarchy);
+                var item = ShowTree(data);
                 Vector3 place = item.transform.localPosition;
                 item.transform.localPosition = new Vector3(500, 500, 0);
                 var dragging = Frames.Part(item, "_dragging");

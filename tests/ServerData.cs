@@ -41,6 +41,13 @@ namespace AstroLords.Tests
             return Waiting().Values.OfType<T>().Single();
         }
 
+        /// <summary>The message id of the client's command of the type that waits for its answer, which the answer carries.</summary>
+        public static string WaitingId<T>()
+        {
+            var waiting = Waiting();
+            return waiting.Keys.Cast<string>().Single(id => waiting[id] is T);
+        }
+
         /// <summary>
         /// Waits for the request to be sent (the connection stays closed) and hands the answer to
         /// the connection's commands through their own emulation entry.

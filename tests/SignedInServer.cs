@@ -5,7 +5,9 @@ using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.Client;
 using AstroLords.Configs;
+using AstroLords.OortCloud;
 using AstroLords.Player;
+using AstroLords.Services;
 using Astrolords.Datatypes;
 using UnityEngine;
 using Xunit;
@@ -158,6 +160,19 @@ namespace AstroLords.Tests
             Frames.RunUntil(() => ALNetwork.IsTCPConnected);
             bool loaded = false;
             Scene.LoadScene("base", false, false, () => loaded = true);
+            Frames.RunUntil(() => loaded);
+        }
+
+        /// <summary>
+        /// The Oort cloud scene loaded for the player, its diplomacy and Oort cloud read as the sign-in reads them
+        /// (OortModel2.OnLogin; the test signs out of it with OortModel2.OnLogout).
+        /// </summary>
+        public static void LoadOortCloud(CommandData data)
+        {
+            BaseService<DiplomacyService>.instance.UpdateDiplomacy(data.GetCommandData("diplomacy"));
+            OortModel2.OnLogin();
+            bool loaded = false;
+            Scene.LoadScene("oortCloud", false, false, () => loaded = true);
             Frames.RunUntil(() => loaded);
         }
 

@@ -1,9 +1,7 @@
-using System.Collections;
 using System.Linq;
 using Assets.Scripts.Utilities;
 using AstroLords.Domain.OortCloud;
 using AstroLords.OortCloud;
-using AstroLords.Services;
 using AstroLords.UI.Oort;
 using Astrolords.Datatypes;
 using UnityEngine;
@@ -46,17 +44,12 @@ namespace AstroLords.Tests
         {
             SignedInServer.Windows(data =>
             {
-                BaseService<DiplomacyService>.instance.UpdateDiplomacy(data.GetCommandData("diplomacy"));
-                OortModel2.OnLogin();
                 try
                 {
-                    bool loaded = false;
-                    Scene.LoadScene("oortCloud", false, false, () => loaded = true);
-                    Frames.RunUntil(() => loaded);
+                    SignedInServer.LoadOortCloud(data);
                     // The cloud's objects, asked for as the Oort cloud starts: a violet nebula, its kind in the server's configs.
-                    IDictionary waiting = ServerData.Waiting();
-                    string messageId = waiting.Keys.Cast<string>().Single(id => waiting[id] is AstroLords.Commands.OortCloud.OortGetObjectsCommand);
-                    ServerData.Push(ServerCommand.OortCloudGetObjectsInSectors, "{\"messageId\":\"" + messageId + "\",\"success\":true,\"data\":[" +
+                    ServerData.Push(ServerCommand.OortCloudGetObjectsInSectors, "{\"messageId\":\"" + ServerData.WaitingId<AstroLords.Commands.OortCloud.OortGetObjectsCommand>() +
+                        "\",\"success\":true,\"data\":[" +
                         "{\"type\":4,\"id\":\"n1\",\"nebulaType\":\"VIOLETE\",\"created\":100,\"location\":{\"lng\":10,\"lat\":20}}]}");
                     PlayerLoop.RunFrame();
 
