@@ -131,9 +131,9 @@ namespace GameServer
                 {
                     dataConfigServers.Add((string)section["config"]);
                     section["port"] = _tlsPort;
-                    section["config"] = _configServerUrl;
                 }
             }
+            // Each version's config server, and every address under it, as this server listens.
             string json = masterConfig.ToJson();
             foreach (string dataConfigServer in dataConfigServers)
                 json = json.Replace(dataConfigServer, _configServerUrl);
