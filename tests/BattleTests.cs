@@ -135,7 +135,9 @@ namespace AstroLords.Tests
         [Fact]
         public void TheLeaveButtonsPopupSendsTheRetreat()
         {
-            new ConfigBattleRetreat(ServerData.Json("{\"PvP\":{\"TDM\":{\"enabled\":true,\"maxHP\":1,\"duration\":1000,\"startTimeout\":0}}}"));
+            // The server's retreat config, which gives the battle's kind (team death match) its retreat.
+            new ConfigBattleRetreat(ServerData.Json(System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.Server.DefaultDataFolder,
+                "config", "common", "common", "configBattleRetreat.json"))));
             InBattle(ships =>
             {
                 using (var server = new GameServer.Server(GameServer.Server.DefaultDataFolder, 0, 0))

@@ -110,13 +110,17 @@ namespace AstroLords.Tests
         }
 
         [Fact]
-        public void TheTransportWindowTakesThePlayersBasesAndSendsTheChosenMinerals()
+        public void TheTransportWindowTakesThePlayersBasesReckonsTheCyborgsTravelTimeAndSendsTheChosenMinerals()
         {
             SignedInServer.Windows(data =>
             {
-                // The Oort cloud's transport button opens the window with the player's bases; a mineral is sent.
-                AstroLords.UI.Oort.OortUiController.OpenTransportationPopupIfPossible();
+                // The Oort cloud's cyborgs transport button opens the window with the player's bases on its cyborgs tab, which
+                // reckons the travel time to the far base within the bounds of the server's mission config; on the resources
+                // tab a mineral is sent.
+                AstroLords.UI.Oort.OortUiController.OpenTransportationCyborgsPopupIfPossible();
                 var popup = PopUpController.Instance.getLastActivePopUp().GetComponent<AstroLords.UI.Base.TransportationPopUpObserver>();
+                Assert.InRange(popup.GetData.Duration, 1, MissionConfig.Instance.GetMaxArrivalTime(AstroLords.Domain.Missions.MissionType.CYBORGS_TRANSPORTATION));
+                popup.SwitchToResources();
                 popup.OnIncreaseMineralsClick();
                 popup.OnTransportClick();
 
@@ -124,7 +128,7 @@ namespace AstroLords.Tests
                 Assert.Equal(1, transport.sourceBaseId);
                 Assert.Equal(2, transport.destinationBaseId);
             },
-            // The server's new player with 100 minerals at home and a second base, with its own starbase.
+            // The server's new player with 100 minerals at home and a second base away from it, with its own starbase.
             data =>
             {
                 var home = (CommandData)data.GetArray("bases")[0];
@@ -133,6 +137,7 @@ namespace AstroLords.Tests
                 outpost.SetLong("id", 2);
                 outpost.SetInt("index", 1);
                 outpost.SetString("name", "Outpost");
+                outpost.SetCommandData("movementStorage", ServerData.Json("{\"location\":{\"lng\":30,\"lat\":10}}"));
                 outpost.SetArray("buildings", new System.Collections.ArrayList { ServerData.Json(((CommandData)home.GetArray("buildings")[0]).ToJson()) });
                 ((CommandData)outpost.GetArray("buildings")[0]).SetLong("id", 3);
                 data.GetArray("bases").Add(outpost);
