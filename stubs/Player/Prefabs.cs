@@ -105,6 +105,9 @@ namespace EnginePlayer
             // A building's model has no animation of its own (BuildingView.cs:30-35): the clips that StartEndAnimationManager
             // plays are named by the kinds of it (BuildingAnimationManager.cs:8-12), and art is missing.
             { typeof(BuildingView), view => NoPart(view, "_animationView") },
+            // A building's status icons: the three slots that SetState fills in the order pause, overlimit, queue, all three
+            // when each is shown (BuildingStatusIcon.cs:20-21, 27-44).
+            { typeof(BuildingStatusIcon), icons => Scenes.Set(icons, "_icons", Parts<UISprite>(icons, "Icon", 3)) },
             // A tab control shows its first panel at its start and on each enable (UITabControl.cs:63-69, 79-81); the captain
             // window opens on its armory tab or its statistics tab, 0 or 3 of its four (CaptainPopup.cs:131-168).
             { typeof(UITabControl), tabs => Panels(tabs, 1) },
