@@ -118,8 +118,10 @@ namespace EnginePlayer
             { typeof(MissionsPopup), popup => Pages(popup, "_slider", "Headers", "Details") },
             { typeof(EventsQuestsView), view => Pages(view, "_contentSlider", "Lists", "QuestDetails", "EventDetails", "TextDetails") },
             // Building buffs shown without a predicate (UIBuildWindow.cs:229, SwitchableBuildingView.cs:266) have no total limit
-            // line, which is read from the predicate (BuffsView.cs:99-105) and which none gives (BuffConfig.cs:678-680).
-            { typeof(UIBuildWindow), BuffsWithoutTotalLimit },
+            // line, which is read from the predicate (BuffsView.cs:99-105) and which none gives (BuffConfig.cs:678-680). The build
+            // window's production item expands through its button tween's target, which holds a tweener (UIBuildWindow.cs:176-181);
+            // the code names no kind of it: it is the UI kit's scale tween.
+            { typeof(UIBuildWindow), BuildWindow },
             { typeof(AstroLords.Buildings.View.SwitchableBuildingView), BuffsWithoutTotalLimit },
             // A drop-down list's items open in a tweener, which its Awake and its opening move (PopupListWithIcons.cs:70-73,
             // 430-434, which names the TweenPosition), unless it opens the selection popup instead.
@@ -253,6 +255,13 @@ namespace EnginePlayer
         static void BuffsWithoutTotalLimit(Component view)
         {
             NoPart((Component)Scenes.Get(view, "_buffsView"), "_totalLimit");
+        }
+
+        static void BuildWindow(Component window)
+        {
+            BuffsWithoutTotalLimit(window);
+            var item = (Component)Scenes.Get(window, "_itemPrefabProduction");
+            Placeholders.AddFilled(Placeholders.AddFilled<UIButtonTween>(item.gameObject).tweenTarget, typeof(TweenScale));
         }
 
         static void ListTweener(Component list)
