@@ -47,7 +47,7 @@ namespace EnginePlayer
             // SkillInfoView.cs:248 asks for its generic base (Popup2Parameters.cs:72-75); UIConstructionWindow.cs:282, its
             // previews' clicks read its Instance (UIBuildingPreview.cs:190); GraphicsSettingBehaviour.cs:83, OnEnable fills
             // the settings (:237-240); LeaveBattlePopup.cs:35, OnEnable picks the retreat buttons (:81-104); RespawnWindow.cs:27,
-            // Update counts down (:48-61); StarbasePopup.cs:38, OnEnable shows the starbase (:45-50); ChatView.cs:49, OnEnable
+            // Update counts down (:48-61); ChatView.cs:49, OnEnable
             // makes it the visible chat (:57-58); OortSettingsTabView.cs:31, OnEnable shows the saved layers (:43-56);
             // OfferwallView.cs:23, OnEnable lists the offers (:32-38); PaymentMethodSelection.cs:32, its buttons (:35-41, 51-56);
             // ProfileComponentBehaviour.cs:347, ChooseGiftView's OnEnable fills tab 0 (:350-356); InventoryPopup.cs:26, OnEnable
@@ -58,7 +58,6 @@ namespace EnginePlayer
             { "Base/SettingsPopup", Root(typeof(GraphicsSettingBehaviour)) },
             { "Battle/LeaveBattlePopup", Root(typeof(LeaveBattlePopup)) },
             { "Battle/RespawnPopup", Root(typeof(RespawnWindow)) },
-            { "Hangar/StarbasePopup", Root(typeof(StarbasePopup)) },
             { "Chat/ChatPopup", Root(typeof(ChatView)) },
             { "OortCloud/LayersPopup", Root(typeof(OortSettingsTabView)) },
             { "Offerwall/OfferwallPopup", Root(typeof(OfferwallView)) },
@@ -66,6 +65,10 @@ namespace EnginePlayer
             { "Profile/ProfileChooseGiftPopUp", Root(typeof(ChooseGiftView)) },
             { "Profile/ProfileInventoryPopUp", Root(typeof(InventoryPopup)) },
             { "Premium/BuySubscriptionPopup", Root(typeof(BuySubscriptionPopup)) },
+            // StarbasePopup.cs:38 opens it; its OnEnable shows the starbase (StarbasePopup.cs:45-50) through its main info views
+            // (StarbasePopup.cs:21, 69-72), one here, whose switch is a StarbaseSwitchView (StarbaseMainInfo.cs:19, 112-114).
+            { "Hangar/StarbasePopup", popup => Scenes.Set(Placeholders.AddFilled(popup, typeof(StarbasePopup)),
+                "_mainInfoViews", Parts<StarbaseMainInfo>(popup.transform, "MainInfo", 1)) },
             // BuyPremiumAsteroidView.cs:156 opens it; its OnEnable shows a page of three asteroids, a preview button
             // each (BuyPremiumAsteroidView.cs:27-31, 55-60, 103-116); a bought one closes it through its Instance
             // (PremiumAsteroidView.cs:152).
