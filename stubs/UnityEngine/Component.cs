@@ -152,6 +152,11 @@ namespace UnityEngine
             if (go != null) go.SendMessageUpwards(methodName, value);
         }
 
+        public void SendMessageUpwards(string methodName, SendMessageOptions options)
+        {
+            if (go != null) go.SendMessageUpwards(methodName, options);
+        }
+
         public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
         {
             if (go != null) go.SendMessageUpwards(methodName, value, options);
