@@ -3,7 +3,10 @@ using System.Linq;
 using Assets.Scripts.Base;
 using AstroLords.Buffs;
 using AstroLords.Buildings.View;
+using AstroLords.OortCloud;
 using AstroLords.Player;
+using AstroLords.Services;
+using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Datatypes;
 using Astrolords.Datatypes;
 using UnityEngine;
@@ -96,8 +99,17 @@ namespace AstroLords.Tests
                 Looks("STARBASE") + "," + Looks("MAIN") + "," + Looks("WAREHOUSE") + "}}");
         }
 
+        // The first of a building's status icons, shown once the base refreshes them (every few seconds, Building.cs:455-463).
+        static string FirstStatusIcon(Building view)
+        {
+            Frames.RunUntil(() => Frames.Part(view, "_statusIcons") != null);
+            var icon = ((System.Collections.Generic.List<UISprite>)Frames.Part(Frames.Part(view, "_statusIcons"), "_icons"))[0];
+            Assert.True(icon.gameObject.activeSelf);
+            return icon.spriteName;
+        }
+
         [Fact]
-        public void TheBaseSceneShowsAViewOfEachBuildingOfTheServersPlayer()
+        public void TheBaseSceneShowsAViewOfEachBuildingOfTheServersPlayerAndThePausedAndQueuedOnesStatusIcons()
         {
             SignedInServer.Windows(data =>
             {
@@ -112,6 +124,21 @@ namespace AstroLords.Tests
                     Assert.NotNull(view);
                     Assert.Equal((EntityType)building.GetInt("buildingType"), view.ActualBuildingType);
                 }
+                Assert.Equal(AtlasManager.PausePicName, FirstStatusIcon(asteroid.GetBuildingView(3)));
+                Assert.Equal(AtlasManager.InQueuePicName, FirstStatusIcon(asteroid.GetBuildingView(4)));
+            },
+            // Beside its starbase and main building, two markets under construction: one paused on the starbase's construction
+            // line, after the line's minerals (the line's first place, ConveyorModelDeserializer.cs:95-97), one in its queue.
+            data =>
+            {
+                var home = (CommandData)data.GetArray("bases")[0];
+                string construction = ",\"type\":" + (int)EntityType.Market + ",\"processType\":" + (int)ProcessType.CONSTRUCTION;
+                foreach (int id in new[] { 3, 4 })
+                    home.GetArray("buildings").Add(ServerData.Json("{\"id\":" + id + ",\"buildingType\":" + (int)EntityType.Market + ",\"level\":1,\"processType\":" +
+                        (int)ProcessType.CONSTRUCTION + ",\"enabled\":true,\"paused\":false,\"autoPaused\":false,\"position\":{\"first\":{\"line\":2,\"position\":" + id + "}}}"));
+                ((CommandData)home.GetArray("buildings")[0]).SetCommandData("conveyer", ServerData.Json("{" +
+                    "\"constructionLine\":[{\"id\":8,\"type\":" + (int)EntityType.Minerals + "},{\"id\":9,\"buildingId\":3" + construction + ",\"paused\":true}]," +
+                    "\"constructionQueue\":[{\"id\":10,\"buildingId\":4" + construction + "}]}"));
             });
         }
 
@@ -138,6 +165,46 @@ namespace AstroLords.Tests
                 home.GetArray("buildings").Add(ServerData.Json("{\"id\":3,\"buildingType\":" + (int)EntityType.Warehouse +
                     ",\"level\":1,\"processType\":5,\"enabled\":true,\"paused\":false,\"autoPaused\":false}"));
             }, WithWarehouse);
+        }
+
+        // A button of the scene's navigation panel, once its Start has wired it, clicked; the scene that it loads.
+        static void Navigate(string button, string scene)
+        {
+            PlayerLoop.RunFrame();
+            ((UIEventListener)Frames.Part(BaseNavigationPanel.Instance, button)).gameObject.SendMessage("OnClick");
+            Frames.RunUntil(() => Scene.CurrentSceneName == scene);
+        }
+
+        [Fact]
+        public void TheBasesNavigationPanelLoadsTheHangarTheOortCloudAndTheArenaAndItsDebugButtonTheDebugPanel()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // A supporter's sign-in (BaseModel.DeserializeClientRoleAndId) gives the panel its debug button (BaseNavigationPanel.cs:170);
+                // the Oort cloud and the arena are read as the sign-in reads them.
+                AppGlobalVariables.ClientRole = ClientRoleType.SUPPORTER;
+                BaseService<DiplomacyService>.instance.UpdateDiplomacy(data.GetCommandData("diplomacy"));
+                OortModel2.OnLogin();
+                ArenaController.OnLogin();
+                try
+                {
+                    SignedInServer.LoadBase();
+                    // Each button of the base's panel loads its scene, whose panel's base button leads back.
+                    foreach (var button in new[] { new[] { "_hangarNavigationButton", "hangar" }, new[] { "_oortCloudNavigationButton", "oortCloud" },
+                        new[] { "_arenaNavigationButton", "fight" } })
+                    {
+                        Navigate(button[0], button[1]);
+                        Navigate("_baseNavigationButton", "base");
+                    }
+                    Navigate("_debugPanelNavigationButton", "debugPanel");
+                }
+                finally
+                {
+                    AppGlobalVariables.ClientRole = ClientRoleType.GAMER;
+                    OortModel2.OnLogout();
+                    ArenaController.OnLogout();
+                }
+            });
         }
 
         [Fact]
