@@ -47,7 +47,7 @@ namespace EnginePlayer
             // SkillInfoView.cs:248 asks for its generic base (Popup2Parameters.cs:72-75); UIConstructionWindow.cs:282, its
             // previews' clicks read its Instance (UIBuildingPreview.cs:190); GraphicsSettingBehaviour.cs:83, OnEnable fills
             // the settings (:237-240); LeaveBattlePopup.cs:35, OnEnable picks the retreat buttons (:81-104); RespawnWindow.cs:27,
-            // Update counts down (:48-61); StarbasePopup.cs:38, OnEnable shows the starbase (:45-50); ChatView.cs:49, OnEnable
+            // Update counts down (:48-61); ChatView.cs:49, OnEnable
             // makes it the visible chat (:57-58); OortSettingsTabView.cs:31, OnEnable shows the saved layers (:43-56);
             // OfferwallView.cs:23, OnEnable lists the offers (:32-38); PaymentMethodSelection.cs:32, its buttons (:35-41, 51-56);
             // ProfileComponentBehaviour.cs:347, ChooseGiftView's OnEnable fills tab 0 (:350-356); InventoryPopup.cs:26, OnEnable
@@ -58,7 +58,6 @@ namespace EnginePlayer
             { "Base/SettingsPopup", Root(typeof(GraphicsSettingBehaviour)) },
             { "Battle/LeaveBattlePopup", Root(typeof(LeaveBattlePopup)) },
             { "Battle/RespawnPopup", Root(typeof(RespawnWindow)) },
-            { "Hangar/StarbasePopup", Root(typeof(StarbasePopup)) },
             { "Chat/ChatPopup", Root(typeof(ChatView)) },
             { "OortCloud/LayersPopup", Root(typeof(OortSettingsTabView)) },
             { "Offerwall/OfferwallPopup", Root(typeof(OfferwallView)) },
@@ -66,6 +65,10 @@ namespace EnginePlayer
             { "Profile/ProfileChooseGiftPopUp", Root(typeof(ChooseGiftView)) },
             { "Profile/ProfileInventoryPopUp", Root(typeof(InventoryPopup)) },
             { "Premium/BuySubscriptionPopup", Root(typeof(BuySubscriptionPopup)) },
+            // StarbasePopup.cs:38 opens it; its OnEnable shows the starbase (StarbasePopup.cs:45-50) through its main info views
+            // (StarbasePopup.cs:21, 69-72), one here, whose switch is a StarbaseSwitchView (StarbaseMainInfo.cs:19, 112-114).
+            { "Hangar/StarbasePopup", popup => Scenes.Set(Placeholders.AddFilled(popup, typeof(StarbasePopup)),
+                "_mainInfoViews", Parts<StarbaseMainInfo>(popup.transform, "MainInfo", 1)) },
             // BuyPremiumAsteroidView.cs:156 opens it; its OnEnable shows a page of three asteroids, a preview button
             // each (BuyPremiumAsteroidView.cs:27-31, 55-60, 103-116); a bought one closes it through its Instance
             // (PremiumAsteroidView.cs:152).
@@ -105,6 +108,9 @@ namespace EnginePlayer
             // A building's model has no animation of its own (BuildingView.cs:30-35): the clips that StartEndAnimationManager
             // plays are named by the kinds of it (BuildingAnimationManager.cs:8-12), and art is missing.
             { typeof(BuildingView), view => NoPart(view, "_animationView") },
+            // A building's status icons: the three slots that SetState fills in the order pause, overlimit, queue, all three
+            // when each is shown (BuildingStatusIcon.cs:20-21, 27-44).
+            { typeof(BuildingStatusIcon), icons => Scenes.Set(icons, "_icons", Parts<UISprite>(icons, "Icon", 3)) },
             // A tab control shows its first panel at its start and on each enable (UITabControl.cs:63-69, 79-81); the captain
             // window opens on its armory tab or its statistics tab, 0 or 3 of its four (CaptainPopup.cs:131-168).
             { typeof(UITabControl), tabs => Panels(tabs, 1) },
@@ -115,8 +121,10 @@ namespace EnginePlayer
             { typeof(MissionsPopup), popup => Pages(popup, "_slider", "Headers", "Details") },
             { typeof(EventsQuestsView), view => Pages(view, "_contentSlider", "Lists", "QuestDetails", "EventDetails", "TextDetails") },
             // Building buffs shown without a predicate (UIBuildWindow.cs:229, SwitchableBuildingView.cs:266) have no total limit
-            // line, which is read from the predicate (BuffsView.cs:99-105) and which none gives (BuffConfig.cs:678-680).
-            { typeof(UIBuildWindow), BuffsWithoutTotalLimit },
+            // line, which is read from the predicate (BuffsView.cs:99-105) and which none gives (BuffConfig.cs:678-680). The build
+            // window's production item expands through its button tween's target, which holds a tweener (UIBuildWindow.cs:176-181);
+            // the code names no kind of it: it is the UI kit's scale tween.
+            { typeof(UIBuildWindow), BuildWindow },
             { typeof(AstroLords.Buildings.View.SwitchableBuildingView), BuffsWithoutTotalLimit },
             // A drop-down list's items open in a tweener, which its Awake and its opening move (PopupListWithIcons.cs:70-73,
             // 430-434, which names the TweenPosition), unless it opens the selection popup instead.
@@ -250,6 +258,13 @@ namespace EnginePlayer
         static void BuffsWithoutTotalLimit(Component view)
         {
             NoPart((Component)Scenes.Get(view, "_buffsView"), "_totalLimit");
+        }
+
+        static void BuildWindow(Component window)
+        {
+            BuffsWithoutTotalLimit(window);
+            var item = (Component)Scenes.Get(window, "_itemPrefabProduction");
+            Placeholders.AddFilled(Placeholders.AddFilled<UIButtonTween>(item.gameObject).tweenTarget, typeof(TweenScale));
         }
 
         static void ListTweener(Component list)
