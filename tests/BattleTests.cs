@@ -136,8 +136,7 @@ namespace AstroLords.Tests
         public void TheLeaveButtonsPopupSendsTheRetreat()
         {
             // The server's retreat config, which gives the battle's kind (team death match) its retreat.
-            new ConfigBattleRetreat(ServerData.Json(System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.Server.DefaultDataFolder,
-                "config", "common", "common", "configBattleRetreat.json"))));
+            new ConfigBattleRetreat(ServerData.Config("configBattleRetreat.json"));
             InBattle(ships =>
             {
                 using (var server = new GameServer.Server(GameServer.Server.DefaultDataFolder, 0, 0))

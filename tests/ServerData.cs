@@ -20,6 +20,12 @@ namespace AstroLords.Tests
             return CommandDataConverter.FromJsonStringToCommandData(json, "test");
         }
 
+        /// <summary>A config of the server's own data (its common configs), read as the client reads it.</summary>
+        public static CommandData Config(string file)
+        {
+            return Json(System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.Server.DefaultDataFolder, "config", "common", "common", file)));
+        }
+
         /// <summary>A message that the server pushes, handed to the client's network handlers.</summary>
         public static void Push(ServerCommand command, string json)
         {

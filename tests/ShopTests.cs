@@ -117,8 +117,7 @@ namespace AstroLords.Tests
             PlayerModel.CurrPlayer.ChangeEntitiesCount(EntityType.Tritium, 50);
             int deuterium = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium);
             // The server's rate: 3 tritium to 1 deuterium.
-            new ConfigCurrencyExchange(ServerData.Json(System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.Server.DefaultDataFolder,
-                "config", "common", "common", "configCurrencyExchange.json"))));
+            new ConfigCurrencyExchange(ServerData.Config("configCurrencyExchange.json"));
             // The connection stays closed: a sent command waits for its answer.
             new ALNetwork(new List<string> { "127.0.0.1" }, 9, 9, false);
 
