@@ -59,14 +59,14 @@ namespace AstroLords.Tests
         }
 
         // The sciences and premium services of the server's new player, as the sign-in reads them (BaseModel.OnLogin,
-        // InitPremiumServices, ScienceService.OnServerReady), and the tree shown: its item of the one science shown.
+        // InitPremiumServices, ScienceService.OnServerReady), and the tree shown: its item of the auction science.
         static ScienceItemView ShowTree(CommandData data)
         {
             ScienceService.instance.OnLogin();
             SignedInServer.InitPremiumServices(data);
             ScienceService.instance.OnServerReady(data);
             ScienceViewPopup.Show();
-            return ScienceViewPopup.Instance.GetComponentsInChildren<ScienceItemView>().Single(view => view.ShownScience != null && view.gameObject.activeInHierarchy);
+            return ScienceViewPopup.Instance.GetComponentsInChildren<ScienceItemView>().Single(view => view.ShownScience != null && view.ShownScience.name == "auction" && view.gameObject.activeInHierarchy);
         }
 
         [Fact]
