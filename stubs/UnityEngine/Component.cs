@@ -30,14 +30,15 @@ namespace UnityEngine
             set { if (go != null) go.tag = value; }
         }
 
+        // Asked through a behaviour, it is the behaviour's code asking of its own object (GameObject.GetComponent(Type, bool)).
         public T GetComponent<T>()
         {
-            return go == null ? default(T) : go.GetComponent<T>();
+            return go == null ? default(T) : (T)(object)go.GetComponent(typeof(T), this is MonoBehaviour);
         }
 
         public Component GetComponent(Type type)
         {
-            return go == null ? null : go.GetComponent(type);
+            return go == null ? null : go.GetComponent(type, this is MonoBehaviour);
         }
 
         public Component GetComponent(string type)

@@ -133,9 +133,15 @@ namespace UnityEngine
 
         public Component GetComponent(Type type)
         {
+            return GetComponent(type, false);
+        }
+
+        // Asked by one of its behaviours, a blank object answers as Placeholders.AddBlankComponent tells.
+        internal Component GetComponent(Type type, bool byBehaviour)
+        {
             foreach (var c in components)
                 if (!c.isDestroyed && type.IsInstanceOfType(c)) return c;
-            return blankAsset ? Placeholders.AddBlankComponent(this, type) : null;
+            return blankAsset ? Placeholders.AddBlankComponent(this, type, byBehaviour) : null;
         }
 
         public Component GetComponent(string type)

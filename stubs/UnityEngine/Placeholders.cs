@@ -130,15 +130,18 @@ namespace UnityEngine
         }
 
         // A blank object asked for a component it lacks gets a filled one, as if the missing prefab or scene
-        // had held it; a part asked for a behaviour that the blank objects above it have gets that one (they
-        // hold each once, so a behaviour whose part asks for it ends there).
-        internal static Component AddBlankComponent(GameObject go, Type type)
+        // had held it; but not a behaviour that an object above it holds. The engine looks at the object alone:
+        // code looking at it (through it or its transform, as a walk up the parents does) gets none, and finds
+        // that one above. A behaviour asking of its own object gets the one that the blank objects above it have:
+        // a part may be, in the prefab, its holder's own object (they hold each once, so a behaviour whose part
+        // asks for it ends there).
+        internal static Component AddBlankComponent(GameObject go, Type type, bool byBehaviour)
         {
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform)) return null;
             if (typeof(MonoBehaviour).IsAssignableFrom(type))
-                for (var t = go.transform.parent; !ReferenceEquals(t, null) && t.gameObject.blankAsset; t = t.parent)
+                for (var t = go.transform.parent; !ReferenceEquals(t, null) && (t.gameObject.blankAsset || !byBehaviour); t = t.parent)
                     foreach (var c in t.gameObject.components)
-                        if (!c.isDestroyed && type.IsInstanceOfType(c)) return c;
+                        if (!c.isDestroyed && type.IsInstanceOfType(c)) return byBehaviour ? c : null;
             return AddFilled(go, type);
         }
 
