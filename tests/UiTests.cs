@@ -1,4 +1,8 @@
 using System.Reflection;
+using AstroLords.Buildings.View;
+using AstroLords.Commands.OortCloud;
+using AstroLords.UI;
+using Astrolords.Datatypes;
 using UnityEngine;
 using Xunit;
 
@@ -48,6 +52,31 @@ namespace AstroLords.Tests
             {
                 facade.Dealloc();
             }
+        }
+
+        [Fact]
+        public void ALabelInsideTheMarketWindowShowsTheWindowsModelAndFollowsTheMarketsAnswer()
+        {
+            // The desktop UI (SignedInServer.Windows): a label on the market window's tabs shows its model's count of local lots.
+            SignedInServer.Windows(data =>
+            {
+                BuildingPopup.OpenMarket();
+                PlayerLoop.RunFrame();
+                GameObject tabs = ((Component)Frames.Part(TradeController.Instance, "_tabs")).gameObject;
+                tabs.SetActive(false);
+                UILabel label = AddLabel(tabs, "LocalMarketLotsCount").GetComponent<UILabel>();
+                tabs.SetActive(true);
+                Assert.Equal("0", label.text);
+
+                // The market's answer gives the base a local lot (TradeController.UpdateMeliorsGUI).
+                ServerData.Waiting<TradeGetMarketCommand>().OnCommandResult(ServerData.Json("{\"success\":true,\"data\":[{\"baseId\":1,\"extraLots\":0," +
+                    "\"sellingLots\":[],\"autoPurchaseSlots\":[],\"lots\":[{\"id\":9,\"type\":600,\"price\":2,\"quantity\":10,\"username\":\"seller\"," +
+                    "\"base\":{\"id\":5,\"name\":\"Depot\"},\"expireAt\":0,\"global\":false}]}]}"));
+                Frames.RunUntil(() => label.text == "1");
+            },
+            // The server's new player with a market on its base.
+            data => ((CommandData)data.GetArray("bases")[0]).GetArray("buildings").Add(ServerData.Json(
+                "{\"id\":4,\"buildingType\":" + (int)EntityType.Market + ",\"level\":1,\"processType\":5,\"enabled\":true,\"paused\":false,\"autoPaused\":false}")));
         }
     }
 }
