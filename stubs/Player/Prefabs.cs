@@ -3,10 +3,12 @@
 // for each part that a fill adds.
 using System;
 using System.Collections.Generic;
+using AstroLords.Domain;
 using AstroLords.Hangar;
 using AstroLords.InternalMail;
 using AstroLords.Premium;
 using AstroLords.Quests;
+using AstroLords.Services;
 using AstroLords.Shop;
 using AstroLords.UI;
 using AstroLords.UI.Base;
@@ -90,6 +92,10 @@ namespace EnginePlayer
             { "Missions/PirateRaid/send_spy_popupInProgess", Root(typeof(SendSpiesInProgressObserver)) },
             { "Missions/Explorers/send_explorers_popup", Root(typeof(SendExplorersPopUpDataBehaviour)) },
             { "Shop/ShopItemInfoPopup", Root(typeof(ShopItemInfoPopup)) },
+            // DiplomacyPopup.cs:18 opens it (the diplomacy buttons, SceneButtonsView.cs:122-124, ControlPanel.cs:200): its controller,
+            // DiplomacyController, whose model the binding assembly makes (BaseTypeSceneController.cs:18) and whose OnDiplomacyClose
+            // closes it (DiplomacyController.cs:619-622), and the relations screen, DiplomacyRelationsView, which no other window holds.
+            { "Diplomacy/DiplomacyPopup", DiplomacyPopup },
         };
 
         // What a part holds wherever a prefab has it, by its type.
@@ -185,6 +191,39 @@ namespace EnginePlayer
             Scenes.Set(tab, "_pageSize", 5);
         }
 
+        // The relations screen starts at item size 1 and indexes its item prefabs (DiplomacyRelationView) and its scale values by
+        // the size (DiplomacyRelationsView.cs:105-110, 162-164, 321-326): two sizes, the smaller one's positions drawn closer. Each
+        // group's position list holds a position for each slot that UpdateView places in it (:442-641): the slots that the
+        // diplomacy config gives, a locked one for each level of the group's science (:352, :383, :409) and one to buy more (:355,
+        // :385, :411); the aggressions, which no config limits, as many as the largest. Its - and + buttons send OnMinusClicked and
+        // OnPlusClicked (:201-209, 320-322), which no code line calls: the buttons' messages.
+        static void DiplomacyPopup(GameObject popup)
+        {
+            Placeholders.AddFilled(popup, typeof(DiplomacyController));
+            var view = Part<DiplomacyRelationsView>(popup.transform, "Relations");
+            Scenes.Set(view, "_itemPrefabsBySizes", Parts<DiplomacyRelationView>(view, "Item", 2));
+            Scenes.Set(view, "_scaleValues", new List<float> { 0.5f, 1f });
+            int unions = Slots(DiplomacyConfig.Instance.unionsNumLimit, ScienceConfig.UnionsScienceName);
+            int raids = Slots(DiplomacyConfig.Instance.raidSlotsLimit, ScienceConfig.PirateRaidsScienceName);
+            int espionages = Slots(DiplomacyConfig.Instance.warSlotsLimit, ScienceConfig.EspionageScienceName);
+            Positions(view, "_unionPositions", unions);
+            Positions(view, "_pirateRaidPositions", raids);
+            Positions(view, "_espionagePositions", espionages);
+            Positions(view, "_agressionPositions", Math.Max(unions, Math.Max(raids, espionages)));
+            ButtonMessage((Component)Scenes.Get(view, "_minusButton"), view, "OnMinusClicked");
+            ButtonMessage((Component)Scenes.Get(view, "_plusButton"), view, "OnPlusClicked");
+        }
+
+        static int Slots(int limit, string science)
+        {
+            return limit + ScienceService.GetScience(science).maxLevel + 1;
+        }
+
+        static void Positions(Component view, string group, int count)
+        {
+            Scenes.Set(view, group, Children(view, group, count).ConvertAll(position => position.transform));
+        }
+
         static void TritiumConverterPopup(GameObject popup)
         {
             var converter = Placeholders.AddFilled(popup, typeof(TritiumConverter));
@@ -270,6 +309,14 @@ namespace EnginePlayer
         static void ListTweener(Component list)
         {
             if (!(bool)Scenes.Get(list, "_useSelectionPopup")) Scenes.Set(list, "_popupList", Part<TweenPosition>(list, "PopupList"));
+        }
+
+        // A button that sends its click to a method of the window's, by its name (the UI kit's button message).
+        static void ButtonMessage(Component button, Component target, string method)
+        {
+            var message = button.gameObject.AddComponent<UIButtonMessage>();
+            message.target = target.gameObject;
+            message.functionName = method;
         }
 
         // A part's field that the prefab points at the object holding the part, in place of the blank one of its own.
