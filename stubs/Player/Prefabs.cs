@@ -96,6 +96,12 @@ namespace EnginePlayer
             // DiplomacyController, whose model the binding assembly makes (BaseTypeSceneController.cs:18) and whose OnDiplomacyClose
             // closes it (DiplomacyController.cs:619-622), and the relations screen, DiplomacyRelationsView, which no other window holds.
             { "Diplomacy/DiplomacyPopup", DiplomacyPopup },
+            // AccountSettingsView2.cs:20 opens it (the profile's settings and avatar buttons, ProfileView2.cs:565, :638) on a tab of its
+            // TabButtonsView, whose tabs follow AccountSettingsView2.Tabs (:21-30): the login and password (ChangePersonalInfoView), the
+            // avatar (ChangeAvatarView) and the name (ChangeNameView). AccountSettingsBehaviour.cs:52 opens the name's view alone.
+            { "Profile/ProfileAccountSettingsPopup", popup => Tabs((Component)Scenes.Get(Placeholders.AddFilled(popup, typeof(AccountSettingsView2)), "_tabs"),
+                popup, typeof(ChangePersonalInfoView), typeof(ChangeAvatarView), typeof(ChangeNameView)) },
+            { "Profile/ProfileChangeNamePopUp", Root(typeof(ChangeNameView)) },
         };
 
         // What a part holds wherever a prefab has it, by its type.
@@ -126,6 +132,9 @@ namespace EnginePlayer
             // 558, 581, 598); a slide reads both pages (ContentSlider.cs:129-130).
             { typeof(MissionsPopup), popup => Pages(popup, "_slider", "Headers", "Details") },
             { typeof(EventsQuestsView), view => Pages(view, "_contentSlider", "Lists", "QuestDetails", "EventDetails", "TextDetails") },
+            // The login and password view slides between its four contents in the order of its ContentTypes (ChangePersonalInfoView.cs:13-19,
+            // 71, 111-129).
+            { typeof(ChangePersonalInfoView), view => Pages(view, "_contentSlider", "Overview", "SetLogin", "ChangePass", "ChangeMail") },
             // Building buffs shown without a predicate (UIBuildWindow.cs:229, SwitchableBuildingView.cs:266) have no total limit
             // line, which is read from the predicate (BuffsView.cs:99-105) and which none gives (BuffConfig.cs:678-680). The build
             // window's production item expands through its button tween's target, which holds a tweener (UIBuildWindow.cs:176-181);
@@ -287,6 +296,17 @@ namespace EnginePlayer
         {
             var slides = (Component)Scenes.Get(owner, slider);
             Scenes.Set(slides, "_contents", new List<Transform>(Array.ConvertAll(pages, page => Child(slides, page).transform)));
+        }
+
+        // A TabButtonsView's tabs, in order, each with its button and, where the code names one, its content (TabButtonsView.cs:11-17,
+        // 84-97), a part of the window.
+        static void Tabs(Component tabs, GameObject window, params Type[] contents)
+        {
+            var list = new List<TabButtonsView.Tab>();
+            for (int i = 0; i < contents.Length; i++)
+                list.Add(new TabButtonsView.Tab { Button = Part<UIEventListener>(tabs, "Tab" + i),
+                    Content = contents[i] == null ? null : Placeholders.AddFilled(Child(window.transform, "Content" + i), contents[i]).gameObject });
+            Scenes.Set(tabs, "_tabs", list);
         }
 
         static void Panels(Component tabs, int count)
