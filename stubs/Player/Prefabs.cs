@@ -42,8 +42,9 @@ namespace EnginePlayer
             { "Diplomacy/SabotagePopup", Root(typeof(SabotagePopUpObserver)) },
             // BuildingPopup.cs:337 and AuctionView.cs:31 open them; their controllers run them: the market's purchases go
             // through TradeController.Instance (MakePurchasePopUpObserver.cs:100), the auction's lots are asked for in
-            // AuctionController.Init (AuctionController.cs:15-32).
-            { "Market/MarketPopup", Root(typeof(TradeController)) },
+            // AuctionController.Init (AuctionController.cs:15-32). The market's tabs are its global, local, selling and auto lots
+            // (TradeController.cs:190-208).
+            { "Market/MarketPopup", popup => TabButtons((Component)Scenes.Get(Placeholders.AddFilled(popup, typeof(TradeController)), "_tabs"), 4) },
             { "Auction/AuctionPopup", Root(typeof(AuctionController)) },
             // Opened plain, each runs by itself (its OnEnable, Start or Update) or through its Instance:
             // SkillInfoView.cs:248 asks for its generic base (Popup2Parameters.cs:72-75); UIConstructionWindow.cs:282, its
@@ -52,7 +53,7 @@ namespace EnginePlayer
             // Update counts down (:48-61); ChatView.cs:49, OnEnable
             // makes it the visible chat (:57-58); OortSettingsTabView.cs:31, OnEnable shows the saved layers (:43-56);
             // OfferwallView.cs:23, OnEnable lists the offers (:32-38); PaymentMethodSelection.cs:32, its buttons (:35-41, 51-56);
-            // ProfileComponentBehaviour.cs:347, ChooseGiftView's OnEnable fills tab 0 (:350-356); InventoryPopup.cs:26, OnEnable
+            // InventoryPopup.cs:26, OnEnable
             // shows the cards (:29-40); PremiumServicesController.cs:469, whose check BuySubscriptionPopup.cs:95 runs again to
             // bring it back, OnEnable picks its texts (BuySubscriptionPopup.cs:24-39).
             { "Hangar/SkillInfoPopup", Root(typeof(SkillInfoView)) },
@@ -64,7 +65,6 @@ namespace EnginePlayer
             { "OortCloud/LayersPopup", Root(typeof(OortSettingsTabView)) },
             { "Offerwall/OfferwallPopup", Root(typeof(OfferwallView)) },
             { "DeuteriumExchangeGUI/PaymentMethodSelectionPopup", Root(typeof(PaymentMethodSelection)) },
-            { "Profile/ProfileChooseGiftPopUp", Root(typeof(ChooseGiftView)) },
             { "Profile/ProfileInventoryPopUp", Root(typeof(InventoryPopup)) },
             { "Premium/BuySubscriptionPopup", Root(typeof(BuySubscriptionPopup)) },
             // StarbasePopup.cs:38 opens it; its OnEnable shows the starbase (StarbasePopup.cs:45-50) through its main info views
@@ -102,6 +102,9 @@ namespace EnginePlayer
             { "Profile/ProfileAccountSettingsPopup", popup => Tabs((Component)Scenes.Get(Placeholders.AddFilled(popup, typeof(AccountSettingsView2)), "_tabs"),
                 popup, typeof(ChangePersonalInfoView), typeof(ChangeAvatarView), typeof(ChangeNameView)) },
             { "Profile/ProfileChangeNamePopUp", Root(typeof(ChangeNameView)) },
+            // ProfileComponentBehaviour.cs:347 opens the gift choice; ChooseGiftView's OnEnable fills tab 0 (:350-356), and its tabs
+            // are the friends', the enemies' and the holiday gifts, shown in its one table (:370-382, 393-401).
+            { "Profile/ProfileChooseGiftPopUp", popup => TabButtons((Component)Scenes.Get(Placeholders.AddFilled(popup, typeof(ChooseGiftView)), "_tabs"), 3) },
         };
 
         // What a part holds wherever a prefab has it, by its type.
@@ -307,6 +310,12 @@ namespace EnginePlayer
                 list.Add(new TabButtonsView.Tab { Button = Part<UIEventListener>(tabs, "Tab" + i),
                     Content = contents[i] == null ? null : Placeholders.AddFilled(Child(window.transform, "Content" + i), contents[i]).gameObject });
             Scenes.Set(tabs, "_tabs", list);
+        }
+
+        // Tabs whose content the window shows in its own parts: a button each.
+        static void TabButtons(Component tabs, int count)
+        {
+            Tabs(tabs, null, new Type[count]);
         }
 
         static void Panels(Component tabs, int count)
