@@ -102,6 +102,9 @@ namespace EnginePlayer
             { "Profile/ProfileAccountSettingsPopup", popup => Tabs((Component)Scenes.Get(Placeholders.AddFilled(popup, typeof(AccountSettingsView2)), "_tabs"),
                 popup, typeof(ChangePersonalInfoView), typeof(ChangeAvatarView), typeof(ChangeNameView)) },
             { "Profile/ProfileChangeNamePopUp", Root(typeof(ChangeNameView)) },
+            // VersionController.cs:58 shows the old-version notice (OldVersionPopup.cs:7) when the master config names a newer version;
+            // its update button opens the update address (:10-14).
+            { "OldVersionPopup", Root(typeof(OldVersionPopup)) },
             // ProfileComponentBehaviour.cs:347 opens the gift choice; ChooseGiftView's OnEnable fills tab 0 (:350-356), and its tabs
             // are the friends', the enemies' and the holiday gifts, shown in its one table (:370-382, 393-401).
             { "Profile/ProfileChooseGiftPopUp", popup => TabButtons((Component)Scenes.Get(Placeholders.AddFilled(popup, typeof(ChooseGiftView)), "_tabs"), 3) },
