@@ -105,6 +105,12 @@ namespace EnginePlayer
             // VersionController.cs:58 shows the old-version notice (OldVersionPopup.cs:7) when the master config names a newer version;
             // its update button opens the update address (:10-14).
             { "OldVersionPopup", Root(typeof(OldVersionPopup)) },
+            // SendExplorersPopUpDataBehaviour.cs:75 opens the deuterium confirmation with a OneTimePremiumPopUpData, the price and its
+            // receiver (MissionConfig.cs:230-235), which reaches the data observer at its root (PopUpController.cs:305); the root passes
+            // it on to its accept and cancel buttons (DataReferenceObserverBehaviour.cs:8-13; "." takes the parent's data,
+            // DataBindingController.cs:74-77), data buttons that send onOneTimePremiumAcceptClick and onOneTimePremiumCancelClick to the
+            // data's receiver (DataButtonObserverBehaviour.cs:91-95; SendExplorersPopUpDataBehaviour.cs:85, :96).
+            { "Premium/Deuterium_confirm", DeuteriumConfirm },
             // ProfileComponentBehaviour.cs:347 opens the gift choice; ChooseGiftView's OnEnable fills tab 0 (:350-356), and its tabs
             // are the friends', the enemies' and the holiday gifts, shown in its one table (:370-382, 393-401).
             { "Profile/ProfileChooseGiftPopUp", popup => TabButtons((Component)Scenes.Get(Placeholders.AddFilled(popup, typeof(ChooseGiftView)), "_tabs"), 3) },
@@ -237,6 +243,21 @@ namespace EnginePlayer
         static void Positions(Component view, string group, int count)
         {
             Scenes.Set(view, group, Children(view, group, count).ConvertAll(position => position.transform));
+        }
+
+        static void DeuteriumConfirm(GameObject popup)
+        {
+            Placeholders.AddFilled(popup, typeof(DataReferenceObserverBehaviour));
+            DataButton(popup, "Accept", "onOneTimePremiumAcceptClick");
+            DataButton(popup, "Cancel", "onOneTimePremiumCancelClick");
+        }
+
+        // A button that sends a message with the data that its parent passes on.
+        static void DataButton(GameObject popup, string name, string method)
+        {
+            var button = Child(popup.transform, name).AddComponent<DataButtonObserverBehaviour>();
+            Scenes.Set(button, "EventName", ".");
+            button.functionName = method;
         }
 
         static void TritiumConverterPopup(GameObject popup)
