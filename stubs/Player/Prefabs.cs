@@ -111,6 +111,9 @@ namespace EnginePlayer
             // DataBindingController.cs:74-77), data buttons that send onOneTimePremiumAcceptClick and onOneTimePremiumCancelClick to the
             // data's receiver (DataButtonObserverBehaviour.cs:91-95; SendExplorersPopUpDataBehaviour.cs:85, :96).
             { "Premium/Deuterium_confirm", DeuteriumConfirm },
+            // A supporter's debug button opens the debug object popup (BaseNavigationPanel.cs:186), whose inputs name what it turns off
+            // or on (DisableGameObjectPopup.cs:9-10, 24-32).
+            { "Debug/DisableGameObjectPopup", Root(typeof(DisableGameObjectPopup)) },
             // ProfileComponentBehaviour.cs:347 opens the gift choice; ChooseGiftView's OnEnable fills tab 0 (:350-356), and its tabs
             // are the friends', the enemies' and the holiday gifts, shown in its one table (:370-382, 393-401).
             { "Profile/ProfileChooseGiftPopUp", popup => TabButtons((Component)Scenes.Get(Placeholders.AddFilled(popup, typeof(ChooseGiftView)), "_tabs"), 3) },
