@@ -114,6 +114,11 @@ namespace EnginePlayer
             // A supporter's debug button opens the debug object popup (BaseNavigationPanel.cs:186), whose inputs name what it turns off
             // or on (DisableGameObjectPopup.cs:9-10, 24-32).
             { "Debug/DisableGameObjectPopup", Root(typeof(DisableGameObjectPopup)) },
+            // When the master config forces it, a player with a login is sent to the update link and one without sets a login and
+            // password first (ForceLoginPassUpdateController.cs:22-31): both windows hold the view of its link and apply buttons
+            // (ForceLoginPassUpdatePopupView.cs:14-28).
+            { "Profile/ForceLinkUpdatePopup", Root(typeof(ForceLoginPassUpdatePopupView)) },
+            { "Profile/ForceLoginPassUpdatePopup", Root(typeof(ForceLoginPassUpdatePopupView)) },
             // ProfileComponentBehaviour.cs:347 opens the gift choice; ChooseGiftView's OnEnable fills tab 0 (:350-356), and its tabs
             // are the friends', the enemies' and the holiday gifts, shown in its one table (:370-382, 393-401).
             { "Profile/ProfileChooseGiftPopUp", popup => TabButtons((Component)Scenes.Get(Placeholders.AddFilled(popup, typeof(ChooseGiftView)), "_tabs"), 3) },
