@@ -221,11 +221,11 @@ namespace EnginePlayer
         }
 
         // The relations screen starts at item size 1 and indexes its item prefabs (DiplomacyRelationView) and its scale values by
-        // the size (DiplomacyRelationsView.cs:105-110, 162-164, 321-326): two sizes, the smaller one's positions drawn closer. Each
-        // group's position list holds a position for each slot that UpdateView places in it (:442-641): the slots that the
+        // the size (DiplomacyRelationsView.cs:57-63, 105-109, 162-164, 321-326): two sizes, the smaller one's positions drawn closer.
+        // Each group's position list holds a position for each slot that UpdateView places in it (:445-641): the slots that the
         // diplomacy config gives, a locked one for each level of the group's science (:352, :383, :409) and one to buy more (:355,
-        // :385, :411); the aggressions, which no config limits, as many as the largest. Its - and + buttons send OnMinusClicked and
-        // OnPlusClicked (:201-209, 320-322), which no code line calls: the buttons' messages.
+        // :385, :410); the aggressions, which no config limits (:427-429), as many as the largest. Its - and + buttons send
+        // OnMinusClicked and OnPlusClicked (:201-209, 320-322), which no code line calls: the buttons' messages.
         static void DiplomacyPopup(GameObject popup)
         {
             Placeholders.AddFilled(popup, typeof(DiplomacyController));
