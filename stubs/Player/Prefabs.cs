@@ -3,10 +3,12 @@
 // for each part that a fill adds.
 using System;
 using System.Collections.Generic;
+using AstroLords.Domain;
 using AstroLords.Hangar;
 using AstroLords.InternalMail;
 using AstroLords.Premium;
 using AstroLords.Quests;
+using AstroLords.Services;
 using AstroLords.Shop;
 using AstroLords.UI;
 using AstroLords.UI.Base;
@@ -40,8 +42,9 @@ namespace EnginePlayer
             { "Diplomacy/SabotagePopup", Root(typeof(SabotagePopUpObserver)) },
             // BuildingPopup.cs:337 and AuctionView.cs:31 open them; their controllers run them: the market's purchases go
             // through TradeController.Instance (MakePurchasePopUpObserver.cs:100), the auction's lots are asked for in
-            // AuctionController.Init (AuctionController.cs:15-32).
-            { "Market/MarketPopup", Root(typeof(TradeController)) },
+            // AuctionController.Init (AuctionController.cs:15-32). The market's tabs are its global, local, selling and auto lots
+            // (TradeController.cs:190-208).
+            { "Market/MarketPopup", popup => TabButtons((Component)Scenes.Get(Placeholders.AddFilled(popup, typeof(TradeController)), "_tabs"), 4) },
             { "Auction/AuctionPopup", Root(typeof(AuctionController)) },
             // Opened plain, each runs by itself (its OnEnable, Start or Update) or through its Instance:
             // SkillInfoView.cs:248 asks for its generic base (Popup2Parameters.cs:72-75); UIConstructionWindow.cs:282, its
@@ -50,7 +53,7 @@ namespace EnginePlayer
             // Update counts down (:48-61); ChatView.cs:49, OnEnable
             // makes it the visible chat (:57-58); OortSettingsTabView.cs:31, OnEnable shows the saved layers (:43-56);
             // OfferwallView.cs:23, OnEnable lists the offers (:32-38); PaymentMethodSelection.cs:32, its buttons (:35-41, 51-56);
-            // ProfileComponentBehaviour.cs:347, ChooseGiftView's OnEnable fills tab 0 (:350-356); InventoryPopup.cs:26, OnEnable
+            // InventoryPopup.cs:26, OnEnable
             // shows the cards (:29-40); PremiumServicesController.cs:469, whose check BuySubscriptionPopup.cs:95 runs again to
             // bring it back, OnEnable picks its texts (BuySubscriptionPopup.cs:24-39).
             { "Hangar/SkillInfoPopup", Root(typeof(SkillInfoView)) },
@@ -62,7 +65,6 @@ namespace EnginePlayer
             { "OortCloud/LayersPopup", Root(typeof(OortSettingsTabView)) },
             { "Offerwall/OfferwallPopup", Root(typeof(OfferwallView)) },
             { "DeuteriumExchangeGUI/PaymentMethodSelectionPopup", Root(typeof(PaymentMethodSelection)) },
-            { "Profile/ProfileChooseGiftPopUp", Root(typeof(ChooseGiftView)) },
             { "Profile/ProfileInventoryPopUp", Root(typeof(InventoryPopup)) },
             { "Premium/BuySubscriptionPopup", Root(typeof(BuySubscriptionPopup)) },
             // StarbasePopup.cs:38 opens it; its OnEnable shows the starbase (StarbasePopup.cs:45-50) through its main info views
@@ -90,6 +92,36 @@ namespace EnginePlayer
             { "Missions/PirateRaid/send_spy_popupInProgess", Root(typeof(SendSpiesInProgressObserver)) },
             { "Missions/Explorers/send_explorers_popup", Root(typeof(SendExplorersPopUpDataBehaviour)) },
             { "Shop/ShopItemInfoPopup", Root(typeof(ShopItemInfoPopup)) },
+            // DiplomacyPopup.cs:18 opens it (the diplomacy buttons, SceneButtonsView.cs:122-124, ControlPanel.cs:200): its controller,
+            // DiplomacyController, whose model the binding assembly makes (BaseTypeSceneController.cs:18) and whose OnDiplomacyClose
+            // closes it (DiplomacyController.cs:619-622), and the relations screen, DiplomacyRelationsView, which no other window holds.
+            { "Diplomacy/DiplomacyPopup", DiplomacyPopup },
+            // AccountSettingsView2.cs:20 opens it (the profile's settings and avatar buttons, ProfileView2.cs:565, :638) on a tab of its
+            // TabButtonsView, whose tabs follow AccountSettingsView2.Tabs (:21-30): the login and password (ChangePersonalInfoView), the
+            // avatar (ChangeAvatarView) and the name (ChangeNameView). AccountSettingsBehaviour.cs:52 opens the name's view alone.
+            { "Profile/ProfileAccountSettingsPopup", popup => Tabs((Component)Scenes.Get(Placeholders.AddFilled(popup, typeof(AccountSettingsView2)), "_tabs"),
+                popup, typeof(ChangePersonalInfoView), typeof(ChangeAvatarView), typeof(ChangeNameView)) },
+            { "Profile/ProfileChangeNamePopUp", Root(typeof(ChangeNameView)) },
+            // VersionController.cs:58 shows the old-version notice (OldVersionPopup.cs:7) when the master config names a newer version;
+            // its update button opens the update address (:10-14).
+            { "OldVersionPopup", Root(typeof(OldVersionPopup)) },
+            // SendExplorersPopUpDataBehaviour.cs:75 opens the deuterium confirmation with a OneTimePremiumPopUpData, the price and its
+            // receiver (MissionConfig.cs:230-235), which reaches the data observer at its root (PopUpController.cs:305); the root passes
+            // it on to its accept and cancel buttons (DataReferenceObserverBehaviour.cs:8-13; "." takes the parent's data,
+            // DataBindingController.cs:74-77), data buttons that send onOneTimePremiumAcceptClick and onOneTimePremiumCancelClick to the
+            // data's receiver (DataButtonObserverBehaviour.cs:91-95; SendExplorersPopUpDataBehaviour.cs:85, :96).
+            { "Premium/Deuterium_confirm", DeuteriumConfirm },
+            // A supporter's debug button opens the debug object popup (BaseNavigationPanel.cs:186), whose inputs name what it turns off
+            // or on (DisableGameObjectPopup.cs:9-10, 24-32).
+            { "Debug/DisableGameObjectPopup", Root(typeof(DisableGameObjectPopup)) },
+            // When the master config forces it, a player with a login is sent to the update link and one without sets a login and
+            // password first (ForceLoginPassUpdateController.cs:22-31): both windows hold the view of its link and apply buttons
+            // (ForceLoginPassUpdatePopupView.cs:14-28).
+            { "Profile/ForceLinkUpdatePopup", Root(typeof(ForceLoginPassUpdatePopupView)) },
+            { "Profile/ForceLoginPassUpdatePopup", Root(typeof(ForceLoginPassUpdatePopupView)) },
+            // ProfileComponentBehaviour.cs:347 opens the gift choice; ChooseGiftView's OnEnable fills tab 0 (:350-356), and its tabs
+            // are the friends', the enemies' and the holiday gifts, shown in its one table (:370-382, 393-401).
+            { "Profile/ProfileChooseGiftPopUp", popup => TabButtons((Component)Scenes.Get(Placeholders.AddFilled(popup, typeof(ChooseGiftView)), "_tabs"), 3) },
         };
 
         // What a part holds wherever a prefab has it, by its type.
@@ -120,6 +152,9 @@ namespace EnginePlayer
             // 558, 581, 598); a slide reads both pages (ContentSlider.cs:129-130).
             { typeof(MissionsPopup), popup => Pages(popup, "_slider", "Headers", "Details") },
             { typeof(EventsQuestsView), view => Pages(view, "_contentSlider", "Lists", "QuestDetails", "EventDetails", "TextDetails") },
+            // The login and password view slides between its four contents in the order of its ContentTypes (ChangePersonalInfoView.cs:13-19,
+            // 71, 111-129).
+            { typeof(ChangePersonalInfoView), view => Pages(view, "_contentSlider", "Overview", "SetLogin", "ChangePass", "ChangeMail") },
             // Building buffs shown without a predicate (UIBuildWindow.cs:229, SwitchableBuildingView.cs:266) have no total limit
             // line, which is read from the predicate (BuffsView.cs:99-105) and which none gives (BuffConfig.cs:678-680). The build
             // window's production item expands through its button tween's target, which holds a tweener (UIBuildWindow.cs:176-181);
@@ -183,6 +218,54 @@ namespace EnginePlayer
             Holder(((QuestsTabView)tab).QuestViewPrefab, "QuestsTabViewObject", tab);
             NoPart(tab, "DynamicContentPanel");
             Scenes.Set(tab, "_pageSize", 5);
+        }
+
+        // The relations screen starts at item size 1 and indexes its item prefabs (DiplomacyRelationView) and its scale values by
+        // the size (DiplomacyRelationsView.cs:57-63, 105-109, 162-164, 321-326): two sizes, the smaller one's positions drawn closer.
+        // Each group's position list holds a position for each slot that UpdateView places in it (:445-641): the slots that the
+        // diplomacy config gives, a locked one for each level of the group's science (:352, :383, :409) and one to buy more (:355,
+        // :385, :410); the aggressions, which no config limits (:427-429), as many as the largest. Its - and + buttons send
+        // OnMinusClicked and OnPlusClicked (:201-209, 320-322), which no code line calls: the buttons' messages.
+        static void DiplomacyPopup(GameObject popup)
+        {
+            Placeholders.AddFilled(popup, typeof(DiplomacyController));
+            var view = Part<DiplomacyRelationsView>(popup.transform, "Relations");
+            Scenes.Set(view, "_itemPrefabsBySizes", Parts<DiplomacyRelationView>(view, "Item", 2));
+            Scenes.Set(view, "_scaleValues", new List<float> { 0.5f, 1f });
+            int unions = Slots(DiplomacyConfig.Instance.unionsNumLimit, ScienceConfig.UnionsScienceName);
+            int raids = Slots(DiplomacyConfig.Instance.raidSlotsLimit, ScienceConfig.PirateRaidsScienceName);
+            int espionages = Slots(DiplomacyConfig.Instance.warSlotsLimit, ScienceConfig.EspionageScienceName);
+            Positions(view, "_unionPositions", unions);
+            Positions(view, "_pirateRaidPositions", raids);
+            Positions(view, "_espionagePositions", espionages);
+            Positions(view, "_agressionPositions", Math.Max(unions, Math.Max(raids, espionages)));
+            ButtonMessage((Component)Scenes.Get(view, "_minusButton"), view, "OnMinusClicked");
+            ButtonMessage((Component)Scenes.Get(view, "_plusButton"), view, "OnPlusClicked");
+        }
+
+        static int Slots(int limit, string science)
+        {
+            return limit + ScienceService.GetScience(science).maxLevel + 1;
+        }
+
+        static void Positions(Component view, string group, int count)
+        {
+            Scenes.Set(view, group, Children(view, group, count).ConvertAll(position => position.transform));
+        }
+
+        static void DeuteriumConfirm(GameObject popup)
+        {
+            Placeholders.AddFilled(popup, typeof(DataReferenceObserverBehaviour));
+            DataButton(popup, "Accept", "onOneTimePremiumAcceptClick");
+            DataButton(popup, "Cancel", "onOneTimePremiumCancelClick");
+        }
+
+        // A button that sends a message with the data that its parent passes on.
+        static void DataButton(GameObject popup, string name, string method)
+        {
+            var button = Child(popup.transform, name).AddComponent<DataButtonObserverBehaviour>();
+            Scenes.Set(button, "EventName", ".");
+            button.functionName = method;
         }
 
         static void TritiumConverterPopup(GameObject popup)
@@ -250,6 +333,23 @@ namespace EnginePlayer
             Scenes.Set(slides, "_contents", new List<Transform>(Array.ConvertAll(pages, page => Child(slides, page).transform)));
         }
 
+        // A TabButtonsView's tabs, in order, each with its button and, where the code names one, its content (TabButtonsView.cs:11-17,
+        // 84-97), a part of the window.
+        static void Tabs(Component tabs, GameObject window, params Type[] contents)
+        {
+            var list = new List<TabButtonsView.Tab>();
+            for (int i = 0; i < contents.Length; i++)
+                list.Add(new TabButtonsView.Tab { Button = Part<UIEventListener>(tabs, "Tab" + i),
+                    Content = contents[i] == null ? null : Placeholders.AddFilled(Child(window.transform, "Content" + i), contents[i]).gameObject });
+            Scenes.Set(tabs, "_tabs", list);
+        }
+
+        // Tabs whose content the window shows in its own parts: a button each.
+        static void TabButtons(Component tabs, int count)
+        {
+            Tabs(tabs, null, new Type[count]);
+        }
+
         static void Panels(Component tabs, int count)
         {
             Scenes.Set(tabs, "_panels", Children(tabs, "Panel", count));
@@ -270,6 +370,14 @@ namespace EnginePlayer
         static void ListTweener(Component list)
         {
             if (!(bool)Scenes.Get(list, "_useSelectionPopup")) Scenes.Set(list, "_popupList", Part<TweenPosition>(list, "PopupList"));
+        }
+
+        // A button that sends its click to a method of the window's, by its name (the UI kit's button message).
+        static void ButtonMessage(Component button, Component target, string method)
+        {
+            var message = button.gameObject.AddComponent<UIButtonMessage>();
+            message.target = target.gameObject;
+            message.functionName = method;
         }
 
         // A part's field that the prefab points at the object holding the part, in place of the blank one of its own.
