@@ -110,5 +110,58 @@ namespace AstroLords.Tests
                 Assert.NotNull(ServerData.Waiting<CreateSabotageCommand>());
             });
         }
+
+        [Fact]
+        public void TheDiplomacyButtonShowsTheUnionsAndRaidsWithTheirCountsAndMinusAndPlusChangeTheItemSize()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // What the sign-in sets up that the screen reads (BaseModel.OnLogin, OnLoginAfterPlayerCreated): the player's
+                // diplomacy and own relation, its premium services and its sciences.
+                DiplomacyService.instance.UpdateDiplomacy(data.GetCommandData("diplomacy"));
+                DiplomacyService.OnLoginAfterPlayerCreated();
+                SignedInServer.InitPremiumServices(data);
+                ScienceService.instance.OnLogin();
+                ScienceService.instance.OnServerReady(data);
+
+                // The base's diplomacy button (SceneButtonsView.OnDiplomacyPressed) opens the window, whose model the binding
+                // assembly makes, on its relations screen (those the window holds: GetComponent would add one to a blank part).
+                DiplomacyPopup.Show();
+                GameObject popup = PopUpController.Instance.getLastActivePopUp();
+                var controller = Assert.Single(popup.GetComponents<DiplomacyController>());
+                Assert.Equal("BindingDynamicAssembly.BindingDiplomacyModel", controller.model.GetType().FullName);
+                var relations = Assert.Single(popup.GetComponentsInChildren<DiplomacyRelationsView>());
+                var itemsBySize = (List<List<DiplomacyRelationView>>)Frames.Part(relations, "_shownItems");
+                System.Func<int, IEnumerable<string>> shownAt = size => itemsBySize[size]
+                    .Where(item => item.gameObject.activeSelf && Frames.Part(item, "_relation") != null)
+                    .Select(item => ((DiplomacyRelationInfo)Frames.Part(item, "_relation")).userName);
+
+                // The ally and the raided player are shown in items of the second size, and each group's label counts it against
+                // the one slot that the server's diplomacy config gives.
+                Assert.Equal("1/1", ((UILabel)Frames.Part(relations, "_unionsCount")).text);
+                Assert.Equal("1/1", ((UILabel)Frames.Part(relations, "_raidsCount")).text);
+                Assert.Contains("ALLY", shownAt(1));
+                Assert.Contains("RAIDED", shownAt(1));
+
+                // Minus shows them in the first size's items, plus in the second's again.
+                ((Component)Frames.Part(relations, "_minusButton")).gameObject.SendMessage("OnClick");
+                Assert.Contains("ALLY", shownAt(0));
+                Assert.Empty(shownAt(1));
+                ((Component)Frames.Part(relations, "_plusButton")).gameObject.SendMessage("OnClick");
+                Assert.Contains("ALLY", shownAt(1));
+                Assert.Empty(shownAt(0));
+            },
+            // The server's new player, in a union with one player and raiding another, each with a base (an item shows its
+            // first, DiplomacyRelationView.cs:316-323).
+            data =>
+            {
+                CommandData diplomacy = data.GetCommandData("diplomacy");
+                diplomacy.GetArray("unions").Add(ServerData.Json("{\"playerName\":\"ally\",\"playerType\":0,\"bases\":[{\"id\":7,\"name\":\"Haven\"," +
+                    "\"location\":{\"lat\":10,\"lng\":20},\"starbase\":{\"level\":1,\"cannons\":[],\"slots\":[]}}],\"statistics\":{\"incomingAssists\":0," +
+                    "\"outcomingAssists\":0,\"incomingCounterespionage\":0,\"outcomingCounterespionage\":0,\"spies\":0}}"));
+                diplomacy.GetArray("conflicts").Add(ServerData.Json("{\"playerName\":\"raided\",\"playerType\":0," +
+                    "\"bases\":[{\"id\":8,\"name\":\"Far\",\"location\":{\"lat\":30,\"lng\":10}}]}"));
+            });
+        }
     }
 }
