@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Assets.Scripts.AstroLords.Config;
 using AstroLords.AccountSettings;
+using AstroLords.Commands;
 using Astrolords.Datatypes;
 using UnityEngine;
 using Xunit;
@@ -42,6 +43,37 @@ namespace AstroLords.Tests
                 ALNetwork.Disconnect();
                 AuthMethodsModel.ResetCurrPlayerInstance();
             }
+        }
+
+        [Fact]
+        public void TheNameTabRefusesATwoLetterNameAndSendsALongerOneOnceItsPriceIsConfirmed()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The profile's settings button (ProfileView2.OnAccountSettingsClick) opens the window; its name tab's button shows the
+                // name's view (the one the window holds: GetComponent would add one to a blank part).
+                AccountSettingsView2.Show();
+                GameObject window = PopUpController.Instance.getLastActivePopUp();
+                var tabs = (List<TabButtonsView.Tab>)Frames.Part(Frames.Part(window.GetComponent<AccountSettingsView2>(), "_tabs"), "_tabs");
+                tabs[(int)AccountSettingsView2.Tabs.Name].Button.gameObject.SendMessage("OnClick");
+                var name = Assert.Single(window.GetComponentsInChildren<ChangeNameView>());
+                var input = (UIInput)Frames.Part(name, "_newName");
+                input.selected = true;
+
+                // Two letters are refused with an alert, before any price is asked.
+                input.gameObject.SendMessage("OnInput", "Ab");
+                name.OnApplyPressed();
+                Assert.Equal(AstroLordsLocalization.getValue("INVALID_NAME"), AlertsManager.GetTopAlert());
+                Assert.Same(window, PopUpController.Instance.getLastActivePopUp());
+
+                // Five letters are sent once the server's price, 100 deuterium, is confirmed.
+                input.gameObject.SendMessage("OnInput", "ner");
+                name.OnApplyPressed();
+                var confirmation = PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>();
+                Assert.Equal("100", ((UILabel)Frames.Part(confirmation, "_price")).text);
+                confirmation.OnOkPressed();
+                Assert.Equal("Abner", ServerData.Waiting<ProfileChangeUserName>().name);
+            });
         }
     }
 }
