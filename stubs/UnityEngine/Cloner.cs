@@ -1,6 +1,7 @@
 // Stands in for the Unity engine's Instantiate: a plain stand-in, not the engine.
-// Clones a GameObject with its children and components; fields are copied shallowly, and a field
-// that names an object inside the cloned tree is pointed at its clone.
+// Clones a GameObject with its children and components; a field that names an object inside the cloned
+// tree is pointed at its clone, what the engine serializes by value (a [Serializable] object, a list, an
+// array) is the copy's own, and other fields are copied shallowly.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -72,13 +73,24 @@ namespace UnityEngine
         {
             var b = from as Behaviour;
             if (b != null) ((Behaviour)to).enabled = b.enabled;
+            CopyFields(from, to, map, true);
+        }
+
+        // The fields of a component, all of them, or of a [Serializable] object, those that the engine serializes.
+        static void CopyFields(object from, object to, Dictionary<Object, Object> map, bool all)
+        {
             for (var type = from.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(Behaviour)
                  && type != typeof(Component); type = type.BaseType)
                 foreach (var f in type.GetFields(Flags))
-                    f.SetValue(to, Remap(f.GetValue(from), map));
+                    if (all || Placeholders.IsSerialized(f))
+                        f.SetValue(to, Remap(f.GetValue(from), map, Placeholders.IsSerialized(f)));
         }
 
-        static object Remap(object value, Dictionary<Object, Object> map)
+        // An engine object inside the cloned tree is its clone, in a list or array too. In a field that the engine serializes
+        // (public or [SerializeField]) a [Serializable] object, and a list or array, is the copy's own, as the engine serializes
+        // them by value: a new one whose serialized fields are copied in turn (the project's classes hold none of their own
+        // kind, so this ends).
+        static object Remap(object value, Dictionary<Object, Object> map, bool serialized)
         {
             var o = value as Object;
             if (!ReferenceEquals(o, null))
@@ -87,21 +99,43 @@ namespace UnityEngine
                 return map.TryGetValue(o, out mapped) ? mapped : value;
             }
             var array = value as Array;
-            if (array != null && typeof(Object).IsAssignableFrom(array.GetType().GetElementType()))
+            if (array != null && Copied(array.GetType().GetElementType(), serialized))
             {
                 var copy = (Array)array.Clone();
-                for (int i = 0; i < copy.Length; i++) copy.SetValue(Remap(copy.GetValue(i), map), i);
+                for (int i = 0; i < copy.Length; i++) copy.SetValue(Remap(copy.GetValue(i), map, serialized), i);
                 return copy;
             }
             var list = value as IList;
             if (list != null && value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(List<>)
-                && typeof(Object).IsAssignableFrom(value.GetType().GetGenericArguments()[0]))
+                && Copied(value.GetType().GetGenericArguments()[0], serialized))
             {
                 var copy = (IList)Activator.CreateInstance(value.GetType());
-                foreach (var item in list) copy.Add(Remap(item, map));
+                foreach (var item in list) copy.Add(Remap(item, map, serialized));
+                return copy;
+            }
+            if (serialized && value != null && ByValue(value.GetType()))
+            {
+                var copy = Activator.CreateInstance(value.GetType(), true);
+                CopyFields(value, copy, map, false);
                 return copy;
             }
             return value;
+        }
+
+        // A list or array that the copy holds as its own: of engine objects, or, in a field that the engine serializes, of
+        // what it serializes by value (numbers, strings and other values too).
+        static bool Copied(Type element, bool serialized)
+        {
+            return typeof(Object).IsAssignableFrom(element) || serialized && (element.IsValueType || element == typeof(string) || ByValue(element));
+        }
+
+        // A class that the engine serializes by value: the project's own [Serializable] one, neither an engine object, a
+        // delegate nor generic (a list is copied above; the system's classes, object and string among them, are not).
+        static bool ByValue(Type type)
+        {
+            return type.IsClass && !type.IsAbstract && !type.IsGenericType && type.Assembly != typeof(object).Assembly
+                && !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type)
+                && type.IsDefined(typeof(SerializableAttribute), false);
         }
 
         static void Wake(GameObject copy)

@@ -195,9 +195,15 @@ namespace UnityEngine
             var list = new List<FieldInfo>();
             for (; type != null && type != typeof(MonoBehaviour) && type != typeof(Component) && type != typeof(object); type = type.BaseType)
                 foreach (var f in type.GetFields(flags))
-                    if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
+                    if (IsSerialized(f))
                         list.Add(f);
             return list;
+        }
+
+        // A field that the engine serializes: public or [SerializeField], neither readonly nor [NonSerialized].
+        internal static bool IsSerialized(FieldInfo f)
+        {
+            return !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
         }
 
         static object Make(Type type, string name, Transform parent, List<object> owners)
