@@ -91,6 +91,12 @@ namespace AstroLords.Tests
                     "\"sellingLots\":[],\"autoPurchaseSlots\":[],\"lots\":[{\"id\":9,\"type\":600,\"price\":2,\"quantity\":10,\"username\":\"seller\"," +
                     "\"base\":{\"id\":5,\"name\":\"Depot\"},\"expireAt\":0,\"global\":false}]}]}"));
 
+                // The window's local tab button shows the local lot in the products filter's count (TradeController.OnTabChanged).
+                var tabs = (TabButtonsView)Frames.Part(TradeController.Instance, "_tabs");
+                ((List<TabButtonsView.Tab>)Frames.Part(tabs, "_tabs"))[1].Button.gameObject.SendMessage("OnClick");
+                var counts = (List<System.Func<string>>)Frames.Part(Frames.Part(TradeController.Instance, "_productsFilterCombobox"), "_secondaryTexts");
+                Assert.Equal("1", counts[0]());
+
                 // The lot of minerals is bought from its window (its buy button, TradeUIController.OnMakePurchaseClick).
                 PurchaseTradeLotInfo lot = Assert.Single(TradeController.Instance.model.CurrentMarket.purchaseLots);
                 MakePurchasePopUpObserver.Show(new PurchasePopUpData(lot));
