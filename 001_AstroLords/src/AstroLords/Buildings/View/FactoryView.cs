@@ -56,7 +56,6 @@ namespace AstroLords.Buildings.View
                 slots.Insert(counter, config);
             }
 
-			int numConvs = 0;
             // Assumes _productViews and _conveyorViews hold at least as many entries as there are
             // slots.
             for (int i = 0; i < conf.ConveyorSlots.Count; i++)
@@ -73,20 +72,17 @@ namespace AstroLords.Buildings.View
                         _conveyorDetailButtons[i - 1].SetActive(!currentLocked);
                     }
                 }
-			    // Only slots with a producing conveyor count towards numConvs; the rest keep
-			    // whatever active state they had.
+			    // Slots without a producing conveyor keep whatever active state they had.
 			    IReadonlyConveyorModel conv = _factory.GetProducingConveyor(slots[i].Product.ProductType);
 				if (conv != null)
 				{
-					numConvs++;
 					_conveyorViews[i].gameObject.SetActive(true);
 					_conveyorViews[i].Init(conv, initial);
 				}
             }
 
-            // Hides views from numConvs on; this starts at 1 or more only when a conveyor exists,
-            // since _levelLocks[i - 1] needs i > 0.
-            for (int i = numConvs; i < _conveyorViews.Count; i++)
+            // Hides the views beyond the factory's slots.
+            for (int i = conf.ConveyorSlots.Count; i < _conveyorViews.Count; i++)
             {
                 _productViews[i].gameObject.SetActive(false);
                 _conveyorViews[i].gameObject.SetActive(false);
