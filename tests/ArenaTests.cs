@@ -61,9 +61,7 @@ namespace AstroLords.Tests
                 ArenaController.OnLogin();
                 try
                 {
-                    bool loaded = false;
-                    Scene.LoadScene("base", false, false, () => loaded = true);
-                    Frames.RunUntil(() => loaded);
+                    SignedInServer.LoadBase();
                     // The base's arena button (SceneButtonsView.OnFightButtonPressed).
                     BattleLobbyView.ShowFromCreateBattle();
 
