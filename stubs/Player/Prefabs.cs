@@ -171,6 +171,23 @@ namespace EnginePlayer
             { typeof(ChatDesktopView), desktop => Holder((Component)Scenes.Get(desktop, "_view"), "_desktopView", desktop) },
             { typeof(QuestsTabView), QuestsTab },
             { typeof(ScienceItemView), view => Holder((Component)Scenes.Get(view, "_dragging"), "_view", view) },
+            // A building's info shows one block at a time, all switched off before one is shown (CurrentBuildingInfoContent.cs:5-7,
+            // 64-133): in the prefab they are off, as a panel's rows read the building that the popup's Init sets only after its parts
+            // are enabled (BuildingBuffView.cs:41; BuildingPopup.cs:57-59, 76). Each block shown holds the panel of its kind, which
+            // lists its rows in its OnEnable: a mine's crystal production (FilteredCrystalsProductionPanel.cs:37-95), the weapon
+            // production of the weapon support (FilteredWeaponProductionPanel.cs:36-94), a power plant's consumers
+            // (FilteredEnergyConsumptionPanel.cs:24-55) and the starbase support's bonuses, the one FilteredBuffsPanel, which the
+            // content also refreshes (StarbaseSupportFilteredBuffsPanel.cs:14, 27-88; CurrentBuildingInfoContent.cs:34, 191-196).
+            // The nano block is never shown (CurrentBuildingInfoContent.cs:181-185 has no caller).
+            { typeof(CurrentBuildingInfoContent), BuildingInfoPanels },
+            // A building buff row fills a value label and an icon for each buff of its source, the first on Show and the others as
+            // a panel adds them to the row of their source (BuildingBuffView.cs:16-17, 58, 63-94; FilteredPanel.cs:35-43): two, the
+            // starbase's health and weapon bonuses that the starbase support shows (StarbaseSupportFilteredBuffsPanel.cs:50-71).
+            { typeof(AstroLords.Buildings.View.BuildingBuffView), BuffRow },
+            // A factory shows a product and a conveyor for each conveyor slot of its last level and a level lock for each slot
+            // after the first (FactoryView.cs:19-21, 45-75, 89-98): as many as the most slots of a production building of the
+            // buildings config (BuildingModelDeserializer.cs:46-52). Its detail buttons are optional (FactoryView.cs:71, 94).
+            { typeof(AstroLords.Buildings.View.FactoryView), FactorySlots },
         };
 
         public static void Contents(string path, GameObject prefab)
@@ -296,6 +313,35 @@ namespace EnginePlayer
         {
             var view = Placeholders.AddFilled(popup, typeof(HireLordView));
             Scenes.Set(view, "_lordsPositionsIcons", Parts<UISprite>(view, "LordIcon", 7));
+        }
+
+        static void BuildingInfoPanels(Component info)
+        {
+            foreach (var block in new[] { "EnergyProduction", "MineCrystalProduction", "Science", "Academy", "MDIWeaponryProduction",
+                "StarbaseSupportInfo", "NanoProduction", "ArmoryInfo", "MinibotsWarehouseInfo" })
+                ((GameObject)Scenes.Get(info, block)).SetActive(false);
+            Part<FilteredCrystalsProductionPanel>(((GameObject)Scenes.Get(info, "MineCrystalProduction")).transform, "Panel");
+            Part<FilteredWeaponProductionPanel>(((GameObject)Scenes.Get(info, "MDIWeaponryProduction")).transform, "Panel");
+            Part<FilteredEnergyConsumptionPanel>(((GameObject)Scenes.Get(info, "EnergyProduction")).transform, "Panel");
+            Scenes.Set(info, "_buffsPanels", new List<FilteredBuffsPanel> {
+                Part<StarbaseSupportFilteredBuffsPanel>(((GameObject)Scenes.Get(info, "StarbaseSupportInfo")).transform, "Panel") });
+        }
+
+        static void BuffRow(Component row)
+        {
+            Scenes.Set(row, "_valueLabels", Parts<UILabel>(row, "Value", 2));
+            Scenes.Set(row, "_displayedEntityTypePics", Parts<UISprite>(row, "Pic", 2));
+        }
+
+        static void FactorySlots(Component factory)
+        {
+            int slots = 0;
+            foreach (var config in Assets.Scripts.Clean.Configuration.BasesConfig.Instance.GetBuildingsListCopy())
+                if (config.IsProductionBuilding && config.BuildingType != EntityType.MainBuilding)
+                    slots = Math.Max(slots, config.GetLevelConfig(config.MaxLevel).ConveyorSlots.Count);
+            Scenes.Set(factory, "_conveyorViews", Parts<AstroLords.Buildings.View.ConveyorView>(factory, "Conveyor", slots));
+            Scenes.Set(factory, "_productViews", Parts<AstroLords.Buildings.View.ProductInfoView>(factory, "Product", slots));
+            Scenes.Set(factory, "_levelLocks", Children(factory, "LevelLock", Math.Max(0, slots - 1)));
         }
 
         static void ShopStorage(Component shop)
