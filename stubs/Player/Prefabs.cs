@@ -188,6 +188,13 @@ namespace EnginePlayer
             // after the first (FactoryView.cs:19-21, 45-75, 89-98): as many as the most slots of a production building of the
             // buildings config (BuildingModelDeserializer.cs:46-52). Its detail buttons are optional (FactoryView.cs:71, 94).
             { typeof(AstroLords.Buildings.View.FactoryView), FactorySlots },
+            // The branch chooser: a button and a title for each of its three branch clicks, in their order (BuildingChooseBranchView.cs:
+            // 31-33, 109-137, 140-151; the building and at most two branches, BuildingUpgradeIcons.cs:11-21); a title's parent shows it
+            // when there are two or more to choose from (BuildingChooseBranchView.cs:118), so each title has a parent of its own.
+            { typeof(AstroLords.Buildings.View.BuildingChooseBranchView), BranchButtons },
+            // The upgrade icons of a branching building: one for each branch that the chooser shows (BuildingUpgradeIconsRow.cs:9, 17-31).
+            { typeof(AstroLords.Buildings.View.BuildingUpgradeIconsRow), row => Scenes.Set(row, "_branchViews",
+                Parts<AstroLords.Buildings.View.BuildingUpgradeIconWithLevels>(row, "Branch", 3)) },
         };
 
         public static void Contents(string path, GameObject prefab)
@@ -342,6 +349,14 @@ namespace EnginePlayer
             Scenes.Set(factory, "_conveyorViews", Parts<AstroLords.Buildings.View.ConveyorView>(factory, "Conveyor", slots));
             Scenes.Set(factory, "_productViews", Parts<AstroLords.Buildings.View.ProductInfoView>(factory, "Product", slots));
             Scenes.Set(factory, "_levelLocks", Children(factory, "LevelLock", Math.Max(0, slots - 1)));
+        }
+
+        static void BranchButtons(Component view)
+        {
+            Scenes.Set(view, "_branchButtons", Parts<AstroLords.Buildings.View.BuildingBranchButton>(view, "Branch", 3));
+            var titles = new List<UILabel>();
+            foreach (var parent in Children(view, "BranchTitle", 3)) titles.Add(Part<UILabel>(parent.transform, "Title"));
+            Scenes.Set(view, "_branchTitles", titles);
         }
 
         static void ShopStorage(Component shop)
