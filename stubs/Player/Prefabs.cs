@@ -195,6 +195,8 @@ namespace EnginePlayer
             // The upgrade icons of a branching building: one for each branch that the chooser shows (BuildingUpgradeIconsRow.cs:9, 17-31).
             { typeof(AstroLords.Buildings.View.BuildingUpgradeIconsRow), row => Scenes.Set(row, "_branchViews",
                 Parts<AstroLords.Buildings.View.BuildingUpgradeIconWithLevels>(row, "Branch", 3)) },
+            // A ship's presets: a slot whose index is its place in the list (PresetsView.cs:11, 28-36); no code fixes their number.
+            { typeof(PresetsView), view => Scenes.Set(view, "_presets", Parts<PresetItemView>(view, "Preset", 1)) },
         };
 
         public static void Contents(string path, GameObject prefab)
