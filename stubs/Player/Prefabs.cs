@@ -119,6 +119,10 @@ namespace EnginePlayer
             // (ForceLoginPassUpdatePopupView.cs:14-28).
             { "Profile/ForceLinkUpdatePopup", Root(typeof(ForceLoginPassUpdatePopupView)) },
             { "Profile/ForceLoginPassUpdatePopup", Root(typeof(ForceLoginPassUpdatePopupView)) },
+            // EventsQuestsView.cs:454 opens it; its events tab's controller takes the window's Instance when the tab is enabled
+            // (EventsController.cs:61-75), which the window sets in its own OnEnable (EventsQuestsView.cs:116-117), so the
+            // window's behaviour is at its root.
+            { "EventsQuests/EventsQuests", Root(typeof(EventsQuestsView)) },
             // ProfileComponentBehaviour.cs:347 opens the gift choice; ChooseGiftView's OnEnable fills tab 0 (:350-356), and its tabs
             // are the friends', the enemies' and the holiday gifts, shown in its one table (:370-382, 393-401).
             { "Profile/ProfileChooseGiftPopUp", popup => TabButtons((Component)Scenes.Get(Placeholders.AddFilled(popup, typeof(ChooseGiftView)), "_tabs"), 3) },
@@ -149,9 +153,18 @@ namespace EnginePlayer
             { typeof(CaptainPopup), popup => Panels((Component)Scenes.Get(popup, "_tabButtons"), 4) },
             // Sliders that hold a page for each of their indices, in order: the missions' headers and details
             // (MissionsPopup.cs:15-16, 537, 569), the quests' lists and the quest, event and text details (EventsQuestsView.cs:22-25,
-            // 558, 581, 598); a slide reads both pages (ContentSlider.cs:129-130).
+            // 558, 581, 598); a slide reads both pages (ContentSlider.cs:129-130). The events tab holds the events' controller, which
+            // takes the window's Instance as it is enabled, lists the player's events and writes the window's total
+            // (EventsController.cs:61-86, 143-208; EventsQuestsView.cs:54, 243-248).
             { typeof(MissionsPopup), popup => Pages(popup, "_slider", "Headers", "Details") },
-            { typeof(EventsQuestsView), view => Pages(view, "_contentSlider", "Lists", "QuestDetails", "EventDetails", "TextDetails") },
+            { typeof(EventsQuestsView), view =>
+                {
+                    Pages(view, "_contentSlider", "Lists", "QuestDetails", "EventDetails", "TextDetails");
+                    Placeholders.AddFilled(((EventsQuestsView)view).EventsTab, typeof(AstroLords.UI.Events.EventsController));
+                } },
+            // A quest's progress bars, one for each that its data gives, the rest disabled (QuestView.cs:121, 1118-1139; QuestModel.cs:
+            // 247-283); its layout marks three (QuestView.cs:302).
+            { typeof(QuestView), view => Scenes.Set(view, "_progessbars", Parts<ProgressbarView>(view, "Progressbar", 3)) },
             // The login and password view slides between its four contents in the order of its ContentTypes (ChangePersonalInfoView.cs:13-19,
             // 71, 111-129).
             { typeof(ChangePersonalInfoView), view => Pages(view, "_contentSlider", "Overview", "SetLogin", "ChangePass", "ChangeMail") },
