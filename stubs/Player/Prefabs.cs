@@ -210,6 +210,9 @@ namespace EnginePlayer
                 Parts<AstroLords.Buildings.View.BuildingUpgradeIconWithLevels>(row, "Branch", 3)) },
             // A ship's presets: a slot whose index is its place in the list (PresetsView.cs:11, 28-36); no code fixes their number.
             { typeof(PresetsView), view => Scenes.Set(view, "_presets", Parts<PresetItemView>(view, "Preset", 1)) },
+            // A replay team's ship views: a starbase's or boss's large view takes the first two, the others one per ship, the last
+            // giving way to the "too many" mark (ReplayTeamView.cs:39, 92-122); no code fixes their number: two and one ship.
+            { typeof(ReplayTeamView), team => Scenes.Set(team, "_shipViews", Parts<ReplayShipView>(team, "Ship", 3)) },
         };
 
         public static void Contents(string path, GameObject prefab)
