@@ -123,6 +123,10 @@ namespace EnginePlayer
             // (EventsController.cs:61-75), which the window sets in its own OnEnable (EventsQuestsView.cs:116-117), so the
             // window's behaviour is at its root.
             { "EventsQuests/EventsQuests", Root(typeof(EventsQuestsView)) },
+            // FractionConfigView.cs:222-238 opens it (a fraction's OnClick); the window lists the fraction's allies and enemies in fixed
+            // slots, one for each of the most that a fraction of the fractions config has (FractionConfigView.cs:24, 30, 118-157;
+            // FractionsConfig.cs:97-122).
+            { "Fractions/FractionInfoPopup", FractionInfoPopup },
             // ProfileComponentBehaviour.cs:347 opens the gift choice; ChooseGiftView's OnEnable fills tab 0 (:350-356), and its tabs
             // are the friends', the enemies' and the holiday gifts, shown in its one table (:370-382, 393-401).
             { "Profile/ProfileChooseGiftPopUp", popup => TabButtons((Component)Scenes.Get(Placeholders.AddFilled(popup, typeof(ChooseGiftView)), "_tabs"), 3) },
@@ -375,6 +379,19 @@ namespace EnginePlayer
             var titles = new List<UILabel>();
             foreach (var parent in Children(view, "BranchTitle", 3)) titles.Add(Part<UILabel>(parent.transform, "Title"));
             Scenes.Set(view, "_branchTitles", titles);
+        }
+
+        static void FractionInfoPopup(GameObject popup)
+        {
+            var view = Placeholders.AddFilled(popup, typeof(AstroLords.Fractions.FractionConfigView));
+            int allies = 0, enemies = 0;
+            foreach (var fraction in AstroLords.Fractions.FractionsConfig.Instance.Fractions.Values)
+            {
+                allies = Math.Max(allies, fraction.Union.Count);
+                enemies = Math.Max(enemies, fraction.War.Count);
+            }
+            Scenes.Set(view, "_alliancesViews", Parts<AstroLords.Fractions.FractionConfigView>(view, "Ally", allies));
+            Scenes.Set(view, "_warViews", Parts<AstroLords.Fractions.FractionConfigView>(view, "Enemy", enemies));
         }
 
         static void ShopStorage(Component shop)
