@@ -1,6 +1,6 @@
-// Stands in for the engine's prefab files: what a prefab that the client loads by path holds beyond blank parts.
-// Set on the engine stand-in with the scene table (Scenes.Use): Contents for each prefab loaded by path, PartContents
-// for each part that a fill adds.
+// Stands in for the engine's prefab files: what a prefab that the client loads by path holds beyond blank parts, its windows
+// (through PopUpController) and its models (through DLC.Load). Set on the engine stand-in with the scene table (Scenes.Use):
+// Contents for each prefab loaded by path, PartContents for each part that a fill adds.
 using System;
 using System.Collections.Generic;
 using AstroLords.Domain;
@@ -132,6 +132,16 @@ namespace EnginePlayer
             { "Profile/ProfileChooseGiftPopUp", popup => TabButtons((Component)Scenes.Get(Placeholders.AddFilled(popup, typeof(ChooseGiftView)), "_tabs"), 3) },
         };
 
+        // Prefabs that the client loads by path through DLC.Load (DLC.cs:189-191): from Resources under "<quality>/Full/", or from a
+        // bundle by the path itself (StreamedAssetLoader.cs:22-28, 36-50, 59-67).
+        static readonly Dictionary<string, Action<GameObject>> PrefabsByPath = new Dictionary<string, Action<GameObject>>
+        {
+            // BaseResourceContainer.cs:319-326: a building's workers, each a copy of the single worker, which plays a clip of the list of
+            // its state and footprint (WorkersBunchView.cs:16-25, 57-109), one each; a worker's animation is its active child's
+            // (WorkerHolderView.cs:9-13, WorkerView.cs:7).
+            { "Buildings/Other/WorkersBunchHolder", WorkersBunchHolder },
+        };
+
         // What a part holds wherever a prefab has it, by its type.
         static readonly Dictionary<Type, Action<Component>> PartsByType = new Dictionary<Type, Action<Component>>
         {
@@ -221,6 +231,8 @@ namespace EnginePlayer
 
         public static void Contents(string path, GameObject prefab)
         {
+            foreach (var asset in PrefabsByPath)
+                if (path == asset.Key || path.EndsWith("/Full/" + asset.Key, StringComparison.Ordinal)) asset.Value(prefab);
             foreach (var ui in new[] { PopUpController.DesktopUIPath, PopUpController.MobileUIPath })
             {
                 Action<GameObject> contents;
@@ -392,6 +404,14 @@ namespace EnginePlayer
             }
             Scenes.Set(view, "_alliancesViews", Parts<AstroLords.Fractions.FractionConfigView>(view, "Ally", allies));
             Scenes.Set(view, "_warViews", Parts<AstroLords.Fractions.FractionConfigView>(view, "Enemy", enemies));
+        }
+
+        static void WorkersBunchHolder(GameObject holder)
+        {
+            var view = Placeholders.AddFilled(holder, typeof(WorkersBunchView));
+            foreach (var clips in new[] { "_working1Hex", "_working3Hex", "_working7Hex", "_idle7Hex" })
+                Scenes.Set(view, clips, new List<AnimationClip> { (AnimationClip)Placeholders.Blank(typeof(AnimationClip), clips, null) });
+            Part<WorkerView>((Component)Scenes.Get(view, "_singleWorkerPrefab"), "Worker");
         }
 
         static void ShopStorage(Component shop)
