@@ -227,6 +227,10 @@ namespace EnginePlayer
             // A replay team's ship views: a starbase's or boss's large view takes the first two, the others one per ship, the last
             // giving way to the "too many" mark (ReplayTeamView.cs:39, 92-122); no code fixes their number: two and one ship.
             { typeof(ReplayTeamView), team => Scenes.Set(team, "_shipViews", Parts<ReplayShipView>(team, "Ship", 3)) },
+            // An avatar's clan badge shows the clan's name (AvatarView.cs:51, 296-301; ClanView.cs:80-82): it holds none of the clan
+            // window's parts that its null checks leave out, its members' counts, list and rows and the leave and dismiss buttons, which
+            // read the player's own membership (ClanView.cs:86-119).
+            { typeof(AvatarView), avatar => ClanBadge((Component)Scenes.Get(avatar, "_clanView")) },
         };
 
         public static void Contents(string path, GameObject prefab)
@@ -414,6 +418,13 @@ namespace EnginePlayer
             Part<WorkerView>((Component)Scenes.Get(view, "_singleWorkerPrefab"), "Worker");
         }
 
+        static void ClanBadge(Component badge)
+        {
+            foreach (var part in new[] { "_membersCount", "_invitesCount", "_memberViewPrefab", "_invitationViewPrefab", "_membersParent",
+                "_leaveClanButton", "_dismissClanButton" })
+                NoPart(badge, part);
+        }
+
         static void ShopStorage(Component shop)
         {
             var storage = (Component)Scenes.Get(shop, "_storage");
@@ -507,8 +518,9 @@ namespace EnginePlayer
         // A part that the fill made for a field and the prefab doesn't hold.
         internal static void NoPart(Component owner, string field)
         {
-            var part = (Component)Scenes.Get(owner, field);
-            if (part != null) UnityEngine.Object.DestroyImmediate(part.gameObject);
+            var part = Scenes.Get(owner, field);
+            var go = part as GameObject ?? (part is Component ? ((Component)part).gameObject : null);
+            if (go != null) UnityEngine.Object.DestroyImmediate(go);
             Scenes.Set(owner, field, null);
         }
 
