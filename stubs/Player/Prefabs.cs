@@ -1,6 +1,6 @@
-// Stands in for the engine's prefab files: what a prefab that the client loads by path holds beyond blank parts.
-// Set on the engine stand-in with the scene table (Scenes.Use): Contents for each prefab loaded by path, PartContents
-// for each part that a fill adds.
+// Stands in for the engine's prefab files: what a prefab that the client loads by path holds beyond blank parts, its windows
+// (through PopUpController) and its models (through DLC.Load). Set on the engine stand-in with the scene table (Scenes.Use):
+// Contents for each prefab loaded by path, PartContents for each part that a fill adds.
 using System;
 using System.Collections.Generic;
 using AstroLords.Domain;
@@ -119,9 +119,27 @@ namespace EnginePlayer
             // (ForceLoginPassUpdatePopupView.cs:14-28).
             { "Profile/ForceLinkUpdatePopup", Root(typeof(ForceLoginPassUpdatePopupView)) },
             { "Profile/ForceLoginPassUpdatePopup", Root(typeof(ForceLoginPassUpdatePopupView)) },
+            // EventsQuestsView.cs:454 opens it; its events tab's controller takes the window's Instance when the tab is enabled
+            // (EventsController.cs:61-75), which the window sets in its own OnEnable (EventsQuestsView.cs:116-117), so the
+            // window's behaviour is at its root.
+            { "EventsQuests/EventsQuests", Root(typeof(EventsQuestsView)) },
+            // FractionConfigView.cs:222-238 opens it (a fraction's OnClick); the window lists the fraction's allies and enemies in fixed
+            // slots, one for each of the most that a fraction of the fractions config has (FractionConfigView.cs:24, 30, 118-157;
+            // FractionsConfig.cs:97-122).
+            { "Fractions/FractionInfoPopup", FractionInfoPopup },
             // ProfileComponentBehaviour.cs:347 opens the gift choice; ChooseGiftView's OnEnable fills tab 0 (:350-356), and its tabs
             // are the friends', the enemies' and the holiday gifts, shown in its one table (:370-382, 393-401).
             { "Profile/ProfileChooseGiftPopUp", popup => TabButtons((Component)Scenes.Get(Placeholders.AddFilled(popup, typeof(ChooseGiftView)), "_tabs"), 3) },
+        };
+
+        // Prefabs that the client loads by path through DLC.Load (DLC.cs:189-191): from Resources under "<quality>/Full/", or from a
+        // bundle by the path itself (StreamedAssetLoader.cs:22-28, 36-50, 59-67).
+        static readonly Dictionary<string, Action<GameObject>> PrefabsByPath = new Dictionary<string, Action<GameObject>>
+        {
+            // BaseResourceContainer.cs:319-326: a building's workers, each a copy of the single worker, which plays a clip of the list of
+            // its state and footprint (WorkersBunchView.cs:16-25, 57-109), one each; a worker's animation is its active child's
+            // (WorkerHolderView.cs:9-13, WorkerView.cs:7).
+            { "Buildings/Other/WorkersBunchHolder", WorkersBunchHolder },
         };
 
         // What a part holds wherever a prefab has it, by its type.
@@ -149,9 +167,18 @@ namespace EnginePlayer
             { typeof(CaptainPopup), popup => Panels((Component)Scenes.Get(popup, "_tabButtons"), 4) },
             // Sliders that hold a page for each of their indices, in order: the missions' headers and details
             // (MissionsPopup.cs:15-16, 537, 569), the quests' lists and the quest, event and text details (EventsQuestsView.cs:22-25,
-            // 558, 581, 598); a slide reads both pages (ContentSlider.cs:129-130).
+            // 558, 581, 598); a slide reads both pages (ContentSlider.cs:129-130). The events tab holds the events' controller, which
+            // takes the window's Instance as it is enabled, lists the player's events and writes the window's total
+            // (EventsController.cs:61-86, 143-208; EventsQuestsView.cs:54, 243-248).
             { typeof(MissionsPopup), popup => Pages(popup, "_slider", "Headers", "Details") },
-            { typeof(EventsQuestsView), view => Pages(view, "_contentSlider", "Lists", "QuestDetails", "EventDetails", "TextDetails") },
+            { typeof(EventsQuestsView), view =>
+                {
+                    Pages(view, "_contentSlider", "Lists", "QuestDetails", "EventDetails", "TextDetails");
+                    Placeholders.AddFilled(((EventsQuestsView)view).EventsTab, typeof(AstroLords.UI.Events.EventsController));
+                } },
+            // A quest's progress bars, one for each that its data gives, the rest disabled (QuestView.cs:121, 1118-1139; QuestModel.cs:
+            // 247-283); its layout marks three (QuestView.cs:302).
+            { typeof(QuestView), view => Scenes.Set(view, "_progessbars", Parts<ProgressbarView>(view, "Progressbar", 3)) },
             // The login and password view slides between its four contents in the order of its ContentTypes (ChangePersonalInfoView.cs:13-19,
             // 71, 111-129).
             { typeof(ChangePersonalInfoView), view => Pages(view, "_contentSlider", "Overview", "SetLogin", "ChangePass", "ChangeMail") },
@@ -171,10 +198,45 @@ namespace EnginePlayer
             { typeof(ChatDesktopView), desktop => Holder((Component)Scenes.Get(desktop, "_view"), "_desktopView", desktop) },
             { typeof(QuestsTabView), QuestsTab },
             { typeof(ScienceItemView), view => Holder((Component)Scenes.Get(view, "_dragging"), "_view", view) },
+            // A building's info shows one block at a time, all switched off before one is shown (CurrentBuildingInfoContent.cs:5-7,
+            // 64-133): in the prefab they are off, as a panel's rows read the building that the popup's Init sets only after its parts
+            // are enabled (BuildingBuffView.cs:41; BuildingPopup.cs:57-59, 76). Each block shown holds the panel of its kind, which
+            // lists its rows in its OnEnable: a mine's crystal production (FilteredCrystalsProductionPanel.cs:37-95), the weapon
+            // production of the weapon support (FilteredWeaponProductionPanel.cs:36-94), a power plant's consumers
+            // (FilteredEnergyConsumptionPanel.cs:24-55) and the starbase support's bonuses, the one FilteredBuffsPanel, which the
+            // content also refreshes (StarbaseSupportFilteredBuffsPanel.cs:14, 27-88; CurrentBuildingInfoContent.cs:34, 191-196).
+            // The nano block is never shown (CurrentBuildingInfoContent.cs:181-185 has no caller).
+            { typeof(CurrentBuildingInfoContent), BuildingInfoPanels },
+            // A building buff row fills a value label and an icon for each buff of its source, the first on Show and the others as
+            // a panel adds them to the row of their source (BuildingBuffView.cs:16-17, 58, 63-94; FilteredPanel.cs:35-43): two, the
+            // starbase's health and weapon bonuses that the starbase support shows (StarbaseSupportFilteredBuffsPanel.cs:50-71).
+            { typeof(AstroLords.Buildings.View.BuildingBuffView), BuffRow },
+            // A factory shows a product and a conveyor for each conveyor slot of its last level and a level lock for each slot
+            // after the first (FactoryView.cs:19-21, 45-75, 89-98): as many as the most slots of a production building of the
+            // buildings config (BuildingModelDeserializer.cs:46-52). Its detail buttons are optional (FactoryView.cs:71, 94).
+            { typeof(AstroLords.Buildings.View.FactoryView), FactorySlots },
+            // The branch chooser: a button and a title for each of its three branch clicks, in their order (BuildingChooseBranchView.cs:
+            // 31-33, 109-137, 140-151; the building and at most two branches, BuildingUpgradeIcons.cs:11-21); a title's parent shows it
+            // when there are two or more to choose from (BuildingChooseBranchView.cs:118), so each title has a parent of its own.
+            { typeof(AstroLords.Buildings.View.BuildingChooseBranchView), BranchButtons },
+            // The upgrade icons of a branching building: one for each branch that the chooser shows (BuildingUpgradeIconsRow.cs:9, 17-31).
+            { typeof(AstroLords.Buildings.View.BuildingUpgradeIconsRow), row => Scenes.Set(row, "_branchViews",
+                Parts<AstroLords.Buildings.View.BuildingUpgradeIconWithLevels>(row, "Branch", 3)) },
+            // A ship's presets: a slot whose index is its place in the list (PresetsView.cs:11, 28-36); no code fixes their number.
+            { typeof(PresetsView), view => Scenes.Set(view, "_presets", Parts<PresetItemView>(view, "Preset", 1)) },
+            // A replay team's ship views: a starbase's or boss's large view takes the first two, the others one per ship, the last
+            // giving way to the "too many" mark (ReplayTeamView.cs:39, 92-122); no code fixes their number: two and one ship.
+            { typeof(ReplayTeamView), team => Scenes.Set(team, "_shipViews", Parts<ReplayShipView>(team, "Ship", 3)) },
+            // An avatar's clan badge shows the clan's name (AvatarView.cs:51, 296-301; ClanView.cs:80-82): it holds none of the clan
+            // window's parts that its null checks leave out, its members' counts, list and rows and the leave and dismiss buttons, which
+            // read the player's own membership (ClanView.cs:86-119).
+            { typeof(AvatarView), avatar => ClanBadge((Component)Scenes.Get(avatar, "_clanView")) },
         };
 
         public static void Contents(string path, GameObject prefab)
         {
+            foreach (var asset in PrefabsByPath)
+                if (path == asset.Key || path.EndsWith("/Full/" + asset.Key, StringComparison.Ordinal)) asset.Value(prefab);
             foreach (var ui in new[] { PopUpController.DesktopUIPath, PopUpController.MobileUIPath })
             {
                 Action<GameObject> contents;
@@ -298,6 +360,71 @@ namespace EnginePlayer
             Scenes.Set(view, "_lordsPositionsIcons", Parts<UISprite>(view, "LordIcon", 7));
         }
 
+        static void BuildingInfoPanels(Component info)
+        {
+            foreach (var block in new[] { "EnergyProduction", "MineCrystalProduction", "Science", "Academy", "MDIWeaponryProduction",
+                "StarbaseSupportInfo", "NanoProduction", "ArmoryInfo", "MinibotsWarehouseInfo" })
+                ((GameObject)Scenes.Get(info, block)).SetActive(false);
+            Part<FilteredCrystalsProductionPanel>(((GameObject)Scenes.Get(info, "MineCrystalProduction")).transform, "Panel");
+            Part<FilteredWeaponProductionPanel>(((GameObject)Scenes.Get(info, "MDIWeaponryProduction")).transform, "Panel");
+            Part<FilteredEnergyConsumptionPanel>(((GameObject)Scenes.Get(info, "EnergyProduction")).transform, "Panel");
+            Scenes.Set(info, "_buffsPanels", new List<FilteredBuffsPanel> {
+                Part<StarbaseSupportFilteredBuffsPanel>(((GameObject)Scenes.Get(info, "StarbaseSupportInfo")).transform, "Panel") });
+        }
+
+        static void BuffRow(Component row)
+        {
+            Scenes.Set(row, "_valueLabels", Parts<UILabel>(row, "Value", 2));
+            Scenes.Set(row, "_displayedEntityTypePics", Parts<UISprite>(row, "Pic", 2));
+        }
+
+        static void FactorySlots(Component factory)
+        {
+            int slots = 0;
+            foreach (var config in Assets.Scripts.Clean.Configuration.BasesConfig.Instance.GetBuildingsListCopy())
+                if (config.IsProductionBuilding && config.BuildingType != EntityType.MainBuilding)
+                    slots = Math.Max(slots, config.GetLevelConfig(config.MaxLevel).ConveyorSlots.Count);
+            Scenes.Set(factory, "_conveyorViews", Parts<AstroLords.Buildings.View.ConveyorView>(factory, "Conveyor", slots));
+            Scenes.Set(factory, "_productViews", Parts<AstroLords.Buildings.View.ProductInfoView>(factory, "Product", slots));
+            Scenes.Set(factory, "_levelLocks", Children(factory, "LevelLock", Math.Max(0, slots - 1)));
+        }
+
+        static void BranchButtons(Component view)
+        {
+            Scenes.Set(view, "_branchButtons", Parts<AstroLords.Buildings.View.BuildingBranchButton>(view, "Branch", 3));
+            var titles = new List<UILabel>();
+            foreach (var parent in Children(view, "BranchTitle", 3)) titles.Add(Part<UILabel>(parent.transform, "Title"));
+            Scenes.Set(view, "_branchTitles", titles);
+        }
+
+        static void FractionInfoPopup(GameObject popup)
+        {
+            var view = Placeholders.AddFilled(popup, typeof(AstroLords.Fractions.FractionConfigView));
+            int allies = 0, enemies = 0;
+            foreach (var fraction in AstroLords.Fractions.FractionsConfig.Instance.Fractions.Values)
+            {
+                allies = Math.Max(allies, fraction.Union.Count);
+                enemies = Math.Max(enemies, fraction.War.Count);
+            }
+            Scenes.Set(view, "_alliancesViews", Parts<AstroLords.Fractions.FractionConfigView>(view, "Ally", allies));
+            Scenes.Set(view, "_warViews", Parts<AstroLords.Fractions.FractionConfigView>(view, "Enemy", enemies));
+        }
+
+        static void WorkersBunchHolder(GameObject holder)
+        {
+            var view = Placeholders.AddFilled(holder, typeof(WorkersBunchView));
+            foreach (var clips in new[] { "_working1Hex", "_working3Hex", "_working7Hex", "_idle7Hex" })
+                Scenes.Set(view, clips, new List<AnimationClip> { (AnimationClip)Placeholders.Blank(typeof(AnimationClip), clips, null) });
+            Part<WorkerView>((Component)Scenes.Get(view, "_singleWorkerPrefab"), "Worker");
+        }
+
+        static void ClanBadge(Component badge)
+        {
+            foreach (var part in new[] { "_membersCount", "_invitesCount", "_memberViewPrefab", "_invitationViewPrefab", "_membersParent",
+                "_leaveClanButton", "_dismissClanButton" })
+                NoPart(badge, part);
+        }
+
         static void ShopStorage(Component shop)
         {
             var storage = (Component)Scenes.Get(shop, "_storage");
@@ -391,8 +518,9 @@ namespace EnginePlayer
         // A part that the fill made for a field and the prefab doesn't hold.
         internal static void NoPart(Component owner, string field)
         {
-            var part = (Component)Scenes.Get(owner, field);
-            if (part != null) UnityEngine.Object.DestroyImmediate(part.gameObject);
+            var part = Scenes.Get(owner, field);
+            var go = part as GameObject ?? (part is Component ? ((Component)part).gameObject : null);
+            if (go != null) UnityEngine.Object.DestroyImmediate(go);
             Scenes.Set(owner, field, null);
         }
 
