@@ -1,4 +1,7 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Arena;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Common;
@@ -80,6 +83,54 @@ namespace AstroLords.Tests
                     AppGlobalVariables.MobileUI = mobile;
                 }
             }
+        }
+
+        // A battle of the server's arena list (ArenaController.OnUpdateBattlesResponse), ending an hour from now.
+        static CommandData Battle(string id)
+        {
+            return ServerData.Json("{\"battleId\":\"" + id + "\",\"type\":0,\"bet\":{},\"reward\":{},\"level\":3,\"time\":" + (AppGlobalVariables.ServerTick + 3600000) + "}");
+        }
+
+        [Fact]
+        public void TheArenaListsTheServersBattlesEachWithItsPortalLitAndItsExpiry()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The arena read as the sign-in reads it, its list not asked for yet as at the program's start (the sign-in's reset leaves
+                // the last list's time, ArenaModel.cs:364-384), at the server's time, which every answer carries (NetworkClient.cs:395)
+                // and the battles' ends and the list's refresh are counted in (BattleIconInArena.cs:84, ArenaController.cs:281).
+                ArenaController.OnLogin();
+                ArenaModel.LastArenaBattlesUpdateTime = 0;
+                AppGlobalVariables.SyncWithServerTime((long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds);
+                try
+                {
+                    // The base navigation panel's arena button, once its Start has wired it, loads the arena, which asks the server for
+                    // its battles: two.
+                    SignedInServer.LoadBase();
+                    PlayerLoop.RunFrame();
+                    ((UIEventListener)Frames.Part(BaseNavigationPanel.Instance, "_arenaNavigationButton")).gameObject.SendMessage("OnClick");
+                    Frames.RunUntil(() => Scene.CurrentSceneName == "fight");
+                    ServerData.Answer(ServerCommand.GetBattles, a => a.SetArray("data", new ArrayList { Battle("b1"), Battle("b2") }));
+                    PlayerLoop.RunFrame();
+
+                    // An icon for each, showing the time left; the first two portals of the ring lit in the common colour, the others off.
+                    var icons = (List<BattleIconInArena>)Frames.Part(ArenaButtons.Instance, "_battleIcons");
+                    Assert.Equal(new[] { "b1", "b2" }, icons.Select(icon => icon.BattleId));
+                    foreach (var icon in icons)
+                    {
+                        Assert.True(icon.gameObject.activeInHierarchy);
+                        Assert.NotEmpty(((UILabel)Frames.Part(icon, "_expireLabel")).text);
+                    }
+                    var portals = ArenaStarbaseView.Instance.Portals;
+                    Assert.Equal(new[] { true, true, false, false, false, false, false, false }, portals.Select(portal => portal.activeSelf));
+                    Assert.Equal(new Color(9f / 255f, 27f / 255f, 140f / 255f, 0.5f),
+                        portals[0].GetComponentsInChildren<Renderer>(true).First().material.GetColor("_TintColor"));
+                }
+                finally
+                {
+                    ArenaController.OnLogout();
+                }
+            });
         }
 
         [Fact]

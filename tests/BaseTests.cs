@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using Assets.Scripts.Base;
 using AstroLords.Buffs;
+using AstroLords.Base.Buildings;
 using AstroLords.Buildings.View;
 using AstroLords.OortCloud;
 using AstroLords.Player;
@@ -99,6 +100,31 @@ namespace AstroLords.Tests
                 Looks("STARBASE") + "," + Looks("MAIN") + "," + Looks("WAREHOUSE") + "}}");
         }
 
+        // The server's configs with a minibots plant (levels 1 and 2) whose conveyor slots open at level 1 (minibots) and 2 (microchips).
+        static void WithFactory(string data)
+        {
+            string common = Path.Combine(data, "config", "common", "common");
+            File.WriteAllText(Path.Combine(common, "configBuildings.json"), "{\"buildingConfigs\":{" +
+                "\"STARBASE\":{\"type\":\"STARBASE\",\"positionType\":\"NONE\",\"minLevel\":1,\"maxLevel\":1,\"buildingLevelConfigs\":{\"1\":{}}}," +
+                "\"MAIN\":{\"type\":\"MAIN\",\"positionType\":\"SEVEN\",\"minLevel\":1,\"maxLevel\":1,\"buildingLevelConfigs\":{\"1\":{}}}," +
+                "\"MINIBOTS_PLANT\":{\"type\":\"MINIBOTS_PLANT\",\"positionType\":\"ONE\",\"minLevel\":1,\"maxLevel\":2,\"buildingLevelConfigs\":{\"1\":{},\"2\":{}}}}}");
+            File.WriteAllText(Path.Combine(common, "configBuildingsLifeCycle.json"), "{\"buildingLifeCycleConfigs\":{" +
+                "\"STARBASE\":{\"buildingLifeCycleLevelConfigs\":{\"1\":{\"processDescription\":{}}}}," +
+                "\"MAIN\":{\"buildingLifeCycleLevelConfigs\":{\"1\":{\"processDescription\":{}}}}," +
+                "\"MINIBOTS_PLANT\":{\"buildingLifeCycleLevelConfigs\":{\"1\":{\"processDescription\":{}},\"2\":{\"processDescription\":{}}}}}," +
+                "\"instantCompletionPricePerInterval\":{\"duration\":60000,\"price\":{}}}");
+            File.WriteAllText(Path.Combine(common, "configBuildingConveyers.json"), "{\"buildingConveyersConfig\":{" +
+                "\"MAIN\":{\"buildingConveyerConfigLevels\":{\"1\":{\"constructionLineCapacity\":2,\"waitingQueueCapacity\":2,\"capacity\":1," +
+                "\"conveyerConstructionSlotConfigs\":{" + Slot("MINERALS") + "}}}}," +
+                "\"MINIBOTS_PLANT\":{\"buildingConveyerConfigLevels\":{\"1\":{\"conveyerConstructionSlotConfigs\":{" + Slot("MINIBOT") + "}}," +
+                "\"2\":{\"conveyerConstructionSlotConfigs\":{" + Slot("MICROCHIP") + "}}}}},\"premiumSlotPrice\":{}}");
+            File.WriteAllText(Path.Combine(common, "configConveyerProductions.json"), "{\"productionRequirements\":{" +
+                "\"MINERALS\":{\"points\":1,\"consumption\":{\"energy\":0,\"workers\":0}},\"MINIBOT\":{\"points\":1,\"consumption\":{\"energy\":0,\"workers\":0}}," +
+                "\"MICROCHIP\":{\"points\":1,\"consumption\":{\"energy\":0,\"workers\":0}}}}");
+            File.WriteAllText(Path.Combine(data, "config", "ui", "EN", "configBuildingsUI.json"), "{\"buildingUI\":{" +
+                Looks("STARBASE") + "," + Looks("MAIN") + "," + Looks("MINIBOTS_PLANT") + "}}");
+        }
+
         // The first of a building's status icons, shown once the base refreshes them (every few seconds, Building.cs:455-463).
         static string FirstStatusIcon(Building view)
         {
@@ -165,6 +191,32 @@ namespace AstroLords.Tests
                 home.GetArray("buildings").Add(ServerData.Json("{\"id\":3,\"buildingType\":" + (int)EntityType.Warehouse +
                     ",\"level\":1,\"processType\":5,\"enabled\":true,\"paused\":false,\"autoPaused\":false}"));
             }, WithWarehouse);
+        }
+
+        [Fact]
+        public void AFactorysPopupShowsTheConveyorOfEachSlotThatItsLevelOpens()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // On the base, a tap on the plant (BaseClient.CheckBuildingClick) opens its building's popup.
+                SignedInServer.LoadBase();
+                BaseClient.ShowBuildingPopup(3);
+
+                // The popup's factory part shows the level-1 slot: its product and the plant's minibot conveyor.
+                var factory = (IReadonlyProducingBuildingModel)PlayerModel.CurrPlayer.GetBaseModel(1).GetBuildingById(3);
+                FactoryView view = BuildingPopup.Instance.FactoryView;
+                Assert.True(view.gameObject.activeInHierarchy);
+                var product = ((System.Collections.Generic.List<ProductInfoView>)Frames.Part(view, "_productViews"))[0];
+                Assert.True(product.gameObject.activeSelf);
+                Assert.Equal(AtlasManager.GetEntityPicName(EntityType.Minibot), ((UISprite)Frames.Part(product, "_itemPic")).spriteName);
+                var conveyor = ((System.Collections.Generic.List<ConveyorView>)Frames.Part(view, "_conveyorViews"))[0];
+                Assert.True(conveyor.gameObject.activeSelf);
+                Assert.Same(factory.GetProducingConveyor(EntityType.Minibot), Frames.Part(conveyor, "_conveyor"));
+            },
+            // The new player's base, beside its main building a minibots plant at level 1.
+            data => ((CommandData)data.GetArray("bases")[0]).GetArray("buildings").Add(ServerData.Json("{\"id\":3,\"buildingType\":" +
+                (int)EntityType.MinibotsPlant + ",\"level\":1,\"processType\":5,\"enabled\":true,\"paused\":false,\"autoPaused\":false," +
+                "\"position\":{\"first\":{\"line\":2,\"position\":3}}}")), WithFactory);
         }
 
         // A button of the scene's navigation panel, once its Start has wired it, clicked; the scene that it loads.
