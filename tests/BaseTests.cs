@@ -194,7 +194,7 @@ namespace AstroLords.Tests
         }
 
         [Fact]
-        public void AFactorysPopupShowsTheConveyorOfEachSlotThatItsLevelOpens()
+        public void AFactorysPopupShowsTheConveyorOfEachSlotThatItsLevelOpensAndLocksTheOthers()
         {
             SignedInServer.Windows(data =>
             {
@@ -212,6 +212,9 @@ namespace AstroLords.Tests
                 var conveyor = ((System.Collections.Generic.List<ConveyorView>)Frames.Part(view, "_conveyorViews"))[0];
                 Assert.True(conveyor.gameObject.activeSelf);
                 Assert.Same(factory.GetProducingConveyor(EntityType.Minibot), Frames.Part(conveyor, "_conveyor"));
+                // The level-2 slot shows its product under its lock.
+                Assert.True(((System.Collections.Generic.List<ProductInfoView>)Frames.Part(view, "_productViews"))[1].gameObject.activeSelf);
+                Assert.True(((System.Collections.Generic.List<GameObject>)Frames.Part(view, "_levelLocks"))[0].activeSelf);
             },
             // The new player's base, beside its main building a minibots plant at level 1.
             data => ((CommandData)data.GetArray("bases")[0]).GetArray("buildings").Add(ServerData.Json("{\"id\":3,\"buildingType\":" +
