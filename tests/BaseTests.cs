@@ -76,53 +76,43 @@ namespace AstroLords.Tests
                 "\"models\":{\"MAIN_DEFAULT\":[{\"level\":1,\"spriteName\":\"\"}]}}";
         }
 
-        // The server's configs with a warehouse (levels 1 and 2) that the main building's line builds.
-        static void WithWarehouse(string data)
+        // The server's configs with a starbase, a main building whose line builds minerals and the products of mainLine, and a building
+        // of levels 1 and 2: its level 2's process description and its own conveyor slots by level, if any.
+        static void WithBuilding(string data, string building, string level2Process, string[] mainLine, string conveyors, params string[] products)
         {
             string common = Path.Combine(data, "config", "common", "common");
             File.WriteAllText(Path.Combine(common, "configBuildings.json"), "{\"buildingConfigs\":{" +
                 "\"STARBASE\":{\"type\":\"STARBASE\",\"positionType\":\"NONE\",\"minLevel\":1,\"maxLevel\":1,\"buildingLevelConfigs\":{\"1\":{}}}," +
                 "\"MAIN\":{\"type\":\"MAIN\",\"positionType\":\"SEVEN\",\"minLevel\":1,\"maxLevel\":1,\"buildingLevelConfigs\":{\"1\":{}}}," +
-                "\"WAREHOUSE\":{\"type\":\"WAREHOUSE\",\"positionType\":\"ONE\",\"minLevel\":1,\"maxLevel\":2,\"buildingLevelConfigs\":{\"1\":{},\"2\":{}}}}}");
-            // Upgrading to level 2 costs 30 minerals.
+                "\"" + building + "\":{\"type\":\"" + building + "\",\"positionType\":\"ONE\",\"minLevel\":1,\"maxLevel\":2,\"buildingLevelConfigs\":{\"1\":{},\"2\":{}}}}}");
             File.WriteAllText(Path.Combine(common, "configBuildingsLifeCycle.json"), "{\"buildingLifeCycleConfigs\":{" +
                 "\"STARBASE\":{\"buildingLifeCycleLevelConfigs\":{\"1\":{\"processDescription\":{}}}}," +
                 "\"MAIN\":{\"buildingLifeCycleLevelConfigs\":{\"1\":{\"processDescription\":{}}}}," +
-                "\"WAREHOUSE\":{\"buildingLifeCycleLevelConfigs\":{\"1\":{\"processDescription\":{}},\"2\":{\"processDescription\":{\"UPGRADE\":{\"requirement\":" +
-                "{\"points\":60,\"consumption\":{\"energy\":0,\"workers\":0},\"price\":{\"countables\":{\"MINERALS\":30}}}}}}}}}," +
+                "\"" + building + "\":{\"buildingLifeCycleLevelConfigs\":{\"1\":{\"processDescription\":{}},\"2\":{\"processDescription\":" + level2Process + "}}}}," +
                 "\"instantCompletionPricePerInterval\":{\"duration\":60000,\"price\":{}}}");
             File.WriteAllText(Path.Combine(common, "configBuildingConveyers.json"), "{\"buildingConveyersConfig\":{\"MAIN\":{\"buildingConveyerConfigLevels\":{\"1\":{" +
-                "\"constructionLineCapacity\":2,\"waitingQueueCapacity\":2,\"capacity\":1,\"conveyerConstructionSlotConfigs\":{" + Slot("MINERALS") + "," + Slot("WAREHOUSE") +
-                "}}}}},\"premiumSlotPrice\":{}}");
-            File.WriteAllText(Path.Combine(common, "configConveyerProductions.json"), "{\"productionRequirements\":{" +
-                "\"MINERALS\":{\"points\":1,\"consumption\":{\"energy\":0,\"workers\":0}},\"WAREHOUSE\":{\"points\":1,\"consumption\":{\"energy\":0,\"workers\":0}}}}");
+                "\"constructionLineCapacity\":2,\"waitingQueueCapacity\":2,\"capacity\":1,\"conveyerConstructionSlotConfigs\":{" +
+                string.Join(",", new[] { "MINERALS" }.Concat(mainLine).Select(Slot)) + "}}}}" + conveyors + "},\"premiumSlotPrice\":{}}");
+            File.WriteAllText(Path.Combine(common, "configConveyerProductions.json"), "{\"productionRequirements\":{" + string.Join(",",
+                new[] { "MINERALS" }.Concat(products).Select(product => "\"" + product + "\":{\"points\":1,\"consumption\":{\"energy\":0,\"workers\":0}}")) + "}}");
             File.WriteAllText(Path.Combine(data, "config", "ui", "EN", "configBuildingsUI.json"), "{\"buildingUI\":{" +
-                Looks("STARBASE") + "," + Looks("MAIN") + "," + Looks("WAREHOUSE") + "}}");
+                Looks("STARBASE") + "," + Looks("MAIN") + "," + Looks(building) + "}}");
+        }
+
+        // The server's configs with a warehouse (levels 1 and 2) that the main building's line builds; upgrading it to level 2 costs
+        // 30 minerals.
+        static void WithWarehouse(string data)
+        {
+            WithBuilding(data, "WAREHOUSE", "{\"UPGRADE\":{\"requirement\":{\"points\":60,\"consumption\":{\"energy\":0,\"workers\":0}," +
+                "\"price\":{\"countables\":{\"MINERALS\":30}}}}}", new[] { "WAREHOUSE" }, "", "WAREHOUSE");
         }
 
         // The server's configs with a minibots plant (levels 1 and 2) whose conveyor slots open at level 1 (minibots) and 2 (microchips).
         static void WithFactory(string data)
         {
-            string common = Path.Combine(data, "config", "common", "common");
-            File.WriteAllText(Path.Combine(common, "configBuildings.json"), "{\"buildingConfigs\":{" +
-                "\"STARBASE\":{\"type\":\"STARBASE\",\"positionType\":\"NONE\",\"minLevel\":1,\"maxLevel\":1,\"buildingLevelConfigs\":{\"1\":{}}}," +
-                "\"MAIN\":{\"type\":\"MAIN\",\"positionType\":\"SEVEN\",\"minLevel\":1,\"maxLevel\":1,\"buildingLevelConfigs\":{\"1\":{}}}," +
-                "\"MINIBOTS_PLANT\":{\"type\":\"MINIBOTS_PLANT\",\"positionType\":\"ONE\",\"minLevel\":1,\"maxLevel\":2,\"buildingLevelConfigs\":{\"1\":{},\"2\":{}}}}}");
-            File.WriteAllText(Path.Combine(common, "configBuildingsLifeCycle.json"), "{\"buildingLifeCycleConfigs\":{" +
-                "\"STARBASE\":{\"buildingLifeCycleLevelConfigs\":{\"1\":{\"processDescription\":{}}}}," +
-                "\"MAIN\":{\"buildingLifeCycleLevelConfigs\":{\"1\":{\"processDescription\":{}}}}," +
-                "\"MINIBOTS_PLANT\":{\"buildingLifeCycleLevelConfigs\":{\"1\":{\"processDescription\":{}},\"2\":{\"processDescription\":{}}}}}," +
-                "\"instantCompletionPricePerInterval\":{\"duration\":60000,\"price\":{}}}");
-            File.WriteAllText(Path.Combine(common, "configBuildingConveyers.json"), "{\"buildingConveyersConfig\":{" +
-                "\"MAIN\":{\"buildingConveyerConfigLevels\":{\"1\":{\"constructionLineCapacity\":2,\"waitingQueueCapacity\":2,\"capacity\":1," +
-                "\"conveyerConstructionSlotConfigs\":{" + Slot("MINERALS") + "}}}}," +
-                "\"MINIBOTS_PLANT\":{\"buildingConveyerConfigLevels\":{\"1\":{\"conveyerConstructionSlotConfigs\":{" + Slot("MINIBOT") + "}}," +
-                "\"2\":{\"conveyerConstructionSlotConfigs\":{" + Slot("MICROCHIP") + "}}}}},\"premiumSlotPrice\":{}}");
-            File.WriteAllText(Path.Combine(common, "configConveyerProductions.json"), "{\"productionRequirements\":{" +
-                "\"MINERALS\":{\"points\":1,\"consumption\":{\"energy\":0,\"workers\":0}},\"MINIBOT\":{\"points\":1,\"consumption\":{\"energy\":0,\"workers\":0}}," +
-                "\"MICROCHIP\":{\"points\":1,\"consumption\":{\"energy\":0,\"workers\":0}}}}");
-            File.WriteAllText(Path.Combine(data, "config", "ui", "EN", "configBuildingsUI.json"), "{\"buildingUI\":{" +
-                Looks("STARBASE") + "," + Looks("MAIN") + "," + Looks("MINIBOTS_PLANT") + "}}");
+            WithBuilding(data, "MINIBOTS_PLANT", "{}", new string[0], ",\"MINIBOTS_PLANT\":{\"buildingConveyerConfigLevels\":{" +
+                "\"1\":{\"conveyerConstructionSlotConfigs\":{" + Slot("MINIBOT") + "}},\"2\":{\"conveyerConstructionSlotConfigs\":{" + Slot("MICROCHIP") + "}}}}",
+                "MINIBOT", "MICROCHIP");
         }
 
         // The first of a building's status icons, shown once the base refreshes them (every few seconds, Building.cs:455-463).
