@@ -53,9 +53,8 @@ namespace EnginePlayer
             // Update counts down (:48-61); ChatView.cs:49, OnEnable
             // makes it the visible chat (:57-58); OortSettingsTabView.cs:31, OnEnable shows the saved layers (:43-56);
             // OfferwallView.cs:23, OnEnable lists the offers (:32-38); PaymentMethodSelection.cs:32, its buttons (:35-41, 51-56);
-            // InventoryPopup.cs:26, OnEnable
-            // shows the cards (:29-40); PremiumServicesController.cs:469, whose check BuySubscriptionPopup.cs:95 runs again to
-            // bring it back, OnEnable picks its texts (BuySubscriptionPopup.cs:24-39).
+            // InventoryPopup.cs:26, OnEnable shows the cards (:29-40); PremiumServicesController.cs:469, whose check
+            // BuySubscriptionPopup.cs:95 runs again to bring it back, OnEnable picks its texts (BuySubscriptionPopup.cs:24-39).
             { "Hangar/SkillInfoPopup", Root(typeof(SkillInfoView)) },
             { "Base/Buildings/SelectBuilding", Root(typeof(UIConstructionWindow)) },
             { "Base/SettingsPopup", Root(typeof(GraphicsSettingBehaviour)) },
