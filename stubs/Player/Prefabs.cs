@@ -530,7 +530,7 @@ namespace EnginePlayer
             return owner.transform.Find(name).gameObject;
         }
 
-        static List<GameObject> Children(Component owner, string name, int count)
+        internal static List<GameObject> Children(Component owner, string name, int count)
         {
             var list = new List<GameObject>();
             for (int i = 0; i < count; i++) list.Add(Child(owner, name + i));
