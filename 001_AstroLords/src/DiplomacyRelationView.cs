@@ -129,6 +129,7 @@ public class DiplomacyRelationView : MonoBehaviour
 
     public void ShowUnionOffer(string playerName, bool isIncoming)
     {
+        _relation = null;
         _unionOfferPlayerName = playerName;
         _unionOfferIsIncoming = isIncoming;
         
