@@ -419,6 +419,7 @@ namespace EnginePlayer
 
         static void ClanBadge(Component badge)
         {
+            if (badge == null) return;
             foreach (var part in new[] { "_membersCount", "_invitesCount", "_memberViewPrefab", "_invitationViewPrefab", "_membersParent",
                 "_leaveClanButton", "_dismissClanButton" })
                 NoPart(badge, part);

@@ -159,7 +159,8 @@ namespace UnityEngine
         // the type of an object being filled (or of the scene's objects) is that object: each object is made
         // once, so a cycle of references ends. But a part is never its own holder: a field of the type of an
         // object above it (a prefab that the code copies, a part that it shows or hides) gets a blank prefab of
-        // its own, out of the scene, filled in turn; under nothing, its fields of those objects' types are them.
+        // its own, out of the scene, filled in turn; as a prefab refers to nothing outside itself, its fields of the types of
+        // objects outside it stay unset.
         public static void Fill(Component c)
         {
             Fill(c, c.transform, new List<object>());
@@ -216,7 +217,8 @@ namespace UnityEngine
             var holder = false;
             for (var t = parent; owner is Component && !holder && !ReferenceEquals(t, null); t = t.parent)
                 holder = ReferenceEquals(t, ((Component)owner).transform);
-            if (owner != null && !holder) return owner is Component ? owner : null;
+            if (owner != null && !holder)
+                return owner is Component && (parent.gameObject.inScene || ReferenceEquals(((Component)owner).transform.root, parent.root)) ? owner : null;
             if (!typeof(Object).IsAssignableFrom(type))
             {
                 if (!IsSerializableClass(type) || type.IsAbstract) return null;
