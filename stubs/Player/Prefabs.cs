@@ -285,7 +285,8 @@ namespace EnginePlayer
         // the size (DiplomacyRelationsView.cs:57-63, 105-109, 162-164, 321-326): two sizes, the smaller one's positions drawn closer.
         // Each group's position list holds a position for each slot that UpdateView places in it (:445-641): the slots that the
         // diplomacy config gives, a locked one for each level of the group's science (:352, :383, :409) and one to buy more (:355,
-        // :385, :410); the aggressions, which no config limits (:427-429), as many as the largest. Its - and + buttons send
+        // :385, :410), and in the unions' group the offers in and out that the config allows, placed after the unions (:343-356,
+        // :477-483); the aggressions, which no config limits (:427-429), as many as the largest. Its - and + buttons send
         // OnMinusClicked and OnPlusClicked (:201-209, 320-322), which no code line calls: the buttons' messages.
         static void DiplomacyPopup(GameObject popup)
         {
@@ -293,7 +294,8 @@ namespace EnginePlayer
             var view = Part<DiplomacyRelationsView>(popup.transform, "Relations");
             Scenes.Set(view, "_itemPrefabsBySizes", Parts<DiplomacyRelationView>(view, "Item", 2));
             Scenes.Set(view, "_scaleValues", new List<float> { 0.5f, 1f });
-            int unions = Slots(DiplomacyConfig.Instance.unionsNumLimit, ScienceConfig.UnionsScienceName);
+            int unions = Slots(DiplomacyConfig.Instance.unionsNumLimit + DiplomacyConfig.Instance.inputUnionOffersNumLimit
+                + DiplomacyConfig.Instance.outputUnionOffersNumLimit, ScienceConfig.UnionsScienceName);
             int raids = Slots(DiplomacyConfig.Instance.raidSlotsLimit, ScienceConfig.PirateRaidsScienceName);
             int espionages = Slots(DiplomacyConfig.Instance.warSlotsLimit, ScienceConfig.EspionageScienceName);
             Positions(view, "_unionPositions", unions);
