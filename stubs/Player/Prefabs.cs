@@ -108,7 +108,10 @@ namespace EnginePlayer
             // receiver (MissionConfig.cs:230-235), which reaches the data observer at its root (PopUpController.cs:305); the root passes
             // it on to its accept and cancel buttons (DataReferenceObserverBehaviour.cs:8-13; "." takes the parent's data,
             // DataBindingController.cs:74-77), data buttons that send onOneTimePremiumAcceptClick and onOneTimePremiumCancelClick to the
-            // data's receiver (DataButtonObserverBehaviour.cs:91-95; SendExplorersPopUpDataBehaviour.cs:85, :96).
+            // data's receiver (DataButtonObserverBehaviour.cs:91-95; SendExplorersPopUpDataBehaviour.cs:85, :96), and to the label of its
+            // price, which no code reads but a bound label (PremiumPopUpData.cs:11-18): a label observer whose ".deuterium" takes that
+            // field of the parent's data (BaseRecursiveDataTypeObserverBehaviour.cs:26-59, BaseDataTypeObserverBehaviour.cs:103-108) and
+            // writes it to its label (LabelObserverBehaviour.cs:24-34).
             { "Premium/Deuterium_confirm", DeuteriumConfirm },
             // A supporter's debug button opens the debug object popup (BaseNavigationPanel.cs:186), whose inputs name what it turns off
             // or on (DisableGameObjectPopup.cs:9-10, 24-32).
@@ -321,6 +324,7 @@ namespace EnginePlayer
             Placeholders.AddFilled(popup, typeof(DataReferenceObserverBehaviour));
             DataButton(popup, "Accept", "onOneTimePremiumAcceptClick");
             DataButton(popup, "Cancel", "onOneTimePremiumCancelClick");
+            Scenes.Set(Child(popup.transform, "Price").AddComponent<LabelObserverBehaviour>(), "EventName", ".deuterium");
         }
 
         // A button that sends a message with the data that its parent passes on.
