@@ -108,7 +108,10 @@ namespace EnginePlayer
             // receiver (MissionConfig.cs:230-235), which reaches the data observer at its root (PopUpController.cs:305); the root passes
             // it on to its accept and cancel buttons (DataReferenceObserverBehaviour.cs:8-13; "." takes the parent's data,
             // DataBindingController.cs:74-77), data buttons that send onOneTimePremiumAcceptClick and onOneTimePremiumCancelClick to the
-            // data's receiver (DataButtonObserverBehaviour.cs:91-95; SendExplorersPopUpDataBehaviour.cs:85, :96).
+            // data's receiver (DataButtonObserverBehaviour.cs:91-95; SendExplorersPopUpDataBehaviour.cs:85, :96), and to the label of its
+            // price, which no code reads but a bound label (PremiumPopUpData.cs:11-18): a label observer whose ".deuterium" takes that
+            // field of the parent's data (BaseRecursiveDataTypeObserverBehaviour.cs:26-59, BaseDataTypeObserverBehaviour.cs:103-108) and
+            // writes it to its label (LabelObserverBehaviour.cs:24-34).
             { "Premium/Deuterium_confirm", DeuteriumConfirm },
             // A supporter's debug button opens the debug object popup (BaseNavigationPanel.cs:186), whose inputs name what it turns off
             // or on (DisableGameObjectPopup.cs:9-10, 24-32).
@@ -285,7 +288,8 @@ namespace EnginePlayer
         // the size (DiplomacyRelationsView.cs:57-63, 105-109, 162-164, 321-326): two sizes, the smaller one's positions drawn closer.
         // Each group's position list holds a position for each slot that UpdateView places in it (:445-641): the slots that the
         // diplomacy config gives, a locked one for each level of the group's science (:352, :383, :409) and one to buy more (:355,
-        // :385, :410); the aggressions, which no config limits (:427-429), as many as the largest. Its - and + buttons send
+        // :385, :410), and in the unions' group the offers in and out that the config allows, placed after the unions (:343-356,
+        // :477-483); the aggressions, which no config limits (:427-429), as many as the largest. Its - and + buttons send
         // OnMinusClicked and OnPlusClicked (:201-209, 320-322), which no code line calls: the buttons' messages.
         static void DiplomacyPopup(GameObject popup)
         {
@@ -293,7 +297,8 @@ namespace EnginePlayer
             var view = Part<DiplomacyRelationsView>(popup.transform, "Relations");
             Scenes.Set(view, "_itemPrefabsBySizes", Parts<DiplomacyRelationView>(view, "Item", 2));
             Scenes.Set(view, "_scaleValues", new List<float> { 0.5f, 1f });
-            int unions = Slots(DiplomacyConfig.Instance.unionsNumLimit, ScienceConfig.UnionsScienceName);
+            int unions = Slots(DiplomacyConfig.Instance.unionsNumLimit + DiplomacyConfig.Instance.inputUnionOffersNumLimit
+                + DiplomacyConfig.Instance.outputUnionOffersNumLimit, ScienceConfig.UnionsScienceName);
             int raids = Slots(DiplomacyConfig.Instance.raidSlotsLimit, ScienceConfig.PirateRaidsScienceName);
             int espionages = Slots(DiplomacyConfig.Instance.warSlotsLimit, ScienceConfig.EspionageScienceName);
             Positions(view, "_unionPositions", unions);
@@ -319,6 +324,7 @@ namespace EnginePlayer
             Placeholders.AddFilled(popup, typeof(DataReferenceObserverBehaviour));
             DataButton(popup, "Accept", "onOneTimePremiumAcceptClick");
             DataButton(popup, "Cancel", "onOneTimePremiumCancelClick");
+            Scenes.Set(Child(popup.transform, "Price").AddComponent<LabelObserverBehaviour>(), "EventName", ".deuterium");
         }
 
         // A button that sends a message with the data that its parent passes on.
@@ -419,6 +425,7 @@ namespace EnginePlayer
 
         static void ClanBadge(Component badge)
         {
+            if (badge == null) return;
             foreach (var part in new[] { "_membersCount", "_invitesCount", "_memberViewPrefab", "_invitationViewPrefab", "_membersParent",
                 "_leaveClanButton", "_dismissClanButton" })
                 NoPart(badge, part);
