@@ -1,6 +1,8 @@
 // Stands in for the game's server: the answers to the client's commands.
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using LitJson;
 
 namespace GameServer
@@ -27,6 +29,9 @@ namespace GameServer
     {
         // The numbers of the client's ServerCommand members that this server answers.
         const int ChatSubscribe = 41;
+        const int ClanBuySkill = 44;
+        const int ClanInviteWithdraw = 50;
+        const int GetCurrentUserInRating = 111;
         const int Heartbeat = 135;
         const int InternalMailGetStorage = 144;
         const int Login = 157;
@@ -42,8 +47,12 @@ namespace GameServer
         const string ExpiredSession = "EXPIRED_SESSION";
         const string UnsupportedRequest = "UNSUPPORTED_REQUEST";
         const string RegistrationInvalidData = "REGISTRATION_INVALID_DATA";
+        const string UnknownError = "UNKNOWN_ERROR";
+        const string NotEnoughResources = "NOT_ENOUGH_RESOURCES";
 
         readonly PlayerStore _players;
+        // The clan skills config that the server serves (configClanSkills.json): the skills' levels and prices.
+        readonly JsonData _clanSkills;
         // Session ids given at sign-in ("clientID"), by which a dropped connection signs in again.
         readonly Dictionary<string, PlayerRecord> _sessions = new Dictionary<string, PlayerRecord>();
         // The connections with a signed-in player, to which chat messages are passed.
@@ -54,9 +63,11 @@ namespace GameServer
         const int PushChatMessage = 239;
         const int PersonalChat = 1;
 
-        public Commands(PlayerStore players)
+        /// <param name="configFolder">The folder of the configs served as common.zip.</param>
+        public Commands(PlayerStore players, string configFolder)
         {
             _players = players;
+            _clanSkills = JsonMapper.ToObject(File.ReadAllText(Path.Combine(configFolder, "configClanSkills.json")))["clanSkills"];
         }
 
         public JsonData Answer(JsonData request, Session session)
@@ -85,6 +96,15 @@ namespace GameServer
                     break;
                 case SendMessageOnChat:
                     answer = AnswerChatMessage(request, session);
+                    break;
+                case ClanInviteWithdraw:
+                    answer = AnswerClanInviteWithdraw(request, session);
+                    break;
+                case ClanBuySkill:
+                    answer = AnswerClanBuySkill(request, session);
+                    break;
+                case GetCurrentUserInRating:
+                    answer = AnswerRatingPage(request, session);
                     break;
                 default:
                     Console.Error.WriteLine("Game server: no answer for command " + command);
@@ -171,7 +191,14 @@ namespace GameServer
 
         /// <summary>
         /// The signed-in player's data: its name and e-mail, its bases, resources and the rest
-        /// that the client's models read at sign-in.
+        /// that the client's models read at sign-in. Of what the accounts of players.json hold beyond a
+        /// new player's: "clan" (its name, "clanMembers" and outgoing "clanInvites": ClanController.UpdateClan,
+        /// shown by the clan window, ClanView.Init; its name is the player's clan on a rating row, RatingPage.cs:98);
+        /// "diplomacy"'s "unions" (with a base, which the union's item shows, DiplomacyRelationView.UpdateAsteroidView)
+        /// and "unionOffers" (DiplomacyService.UpdateDiplomacy, shown by the diplomacy screen,
+        /// DiplomacyRelationsView.UpdateView); "quests" (a started quest not yet viewed is listed for a notification,
+        /// QuestNotificationsManager.OnLogin, with its config in configQuests.json and its texts in the quests'
+        /// localization, QuestModel.Config and ViewConfig); credits in "resources" (the clan skills' price).
         /// </summary>
         JsonData AnswerServerReady(Session session)
         {
@@ -250,6 +277,135 @@ namespace GameServer
             foreach (var reader in readers)
                 reader.Push(message);
             return Success();
+        }
+
+        /// <summary>
+        /// An invite of the player's clan withdrawn (ClanController.SendInviteWithdraw, from the invite's row,
+        /// ClanInviteView.OnWithdrawConfirmed): the invited player's "username" leaves the clan's "clanInvites",
+        /// the clan's outgoing invites that the sign-in reads (ClanController.UpdateClan).
+        /// </summary>
+        JsonData AnswerClanInviteWithdraw(JsonData request, Session session)
+        {
+            if (session.Player == null)
+                return Failure(ExpiredSession);
+
+            string name = GetString(request, "username");
+            string error = _players.Change(session.Player, data =>
+            {
+                JsonData invites = data.ContainsKey("clan") && data["clan"].ContainsKey("clanInvites") ? data["clan"]["clanInvites"] : null;
+                for (int i = 0; invites != null && i < invites.Count; i++)
+                {
+                    if (string.Equals((string)invites[i], name, StringComparison.OrdinalIgnoreCase))
+                    {
+                        ((IList)invites).RemoveAt(i);
+                        return null;
+                    }
+                }
+                return UnknownError;
+            });
+            return error == null ? Success() : Failure(error);
+        }
+
+        /// <summary>
+        /// A level of a clan skill bought for the player's clan (ClanController.SendBuySkill: "clanSkill" and the
+        /// "level" after the clan's), at the price of that level in the clan skills config (the one that the
+        /// client's confirmation shows, ClanView.OnBuySkillClick), paid from the player's "resources" (the
+        /// config's price is in credits, which the player holds, Entity.cs:372): the clan's "clanSkills", which
+        /// the sign-in reads (ClanController.UpdateClan), get the level.
+        /// </summary>
+        JsonData AnswerClanBuySkill(JsonData request, Session session)
+        {
+            if (session.Player == null)
+                return Failure(ExpiredSession);
+
+            string skill = GetString(request, "clanSkill");
+            string level = GetString(request, "level");
+            if (!_clanSkills.ContainsKey(skill) || !_clanSkills[skill]["clanSkillLevels"].ContainsKey(level))
+                return Failure(UnknownError);
+            JsonData price = _clanSkills[skill]["clanSkillLevels"][level]["price"]["countables"];
+
+            string error = _players.Change(session.Player, data =>
+            {
+                if (!data.ContainsKey("clan"))
+                    return UnknownError;
+                JsonData countables = data["resources"]["countables"];
+                foreach (string kind in price.Keys)
+                {
+                    if (!countables.ContainsKey(kind) || (int)countables[kind] < (int)price[kind])
+                        return NotEnoughResources;
+                }
+                foreach (string kind in price.Keys)
+                    countables[kind] = (int)countables[kind] - (int)price[kind];
+
+                JsonData clan = data["clan"];
+                if (!clan.ContainsKey("clanSkills"))
+                {
+                    clan["clanSkills"] = new JsonData();
+                    clan["clanSkills"].SetJsonType(JsonType.Array);
+                }
+                foreach (JsonData bought in clan["clanSkills"])
+                {
+                    if ((string)bought["name"] == skill)
+                    {
+                        bought["level"] = int.Parse(level);
+                        return null;
+                    }
+                }
+                var entry = new JsonData();
+                entry["name"] = skill;
+                entry["level"] = int.Parse(level);
+                clan["clanSkills"].Add(entry);
+                return null;
+            });
+            return error == null ? Success() : Failure(error);
+        }
+
+        /// <summary>
+        /// The rating's page that holds the player, which the rating window asks for as it opens and as its filter or
+        /// sorting changes (RatingController.RequestPage, RatingView.InitInstance): the accounts of the store in their
+        /// order, as many as the page holds ("count") from the start of the player's page, which the client works out
+        /// from the player's place ("index", RatingPage.cs:56-70); "count" in the answer is the number of accounts.
+        /// Each row holds what the page reads of it (RatingPage.cs:97-125): the name, the name of the player's clan
+        /// ("clanName", which the row shows, RatingRecordView.Show), its generals' levels summed, its first base's
+        /// place, and no victories, robberies, captures or destroyed alien bases, of which the store keeps no count.
+        /// </summary>
+        JsonData AnswerRatingPage(JsonData request, Session session)
+        {
+            if (session.Player == null)
+                return Failure(ExpiredSession);
+
+            List<PlayerRecord> players = _players.All();
+            int index = players.IndexOf(session.Player);
+            int pageSize = (int)request["count"];
+            var rows = new JsonData();
+            rows.SetJsonType(JsonType.Array);
+            for (int i = index / pageSize * pageSize; i < players.Count && rows.Count < pageSize; i++)
+            {
+                JsonData data = _players.GetData(players[i]);
+                var row = new JsonData();
+                row["name"] = players[i].Name;
+                if (data.ContainsKey("clan"))
+                    row["clanName"] = data["clan"]["name"];
+                int lords = 0;
+                foreach (JsonData lord in data["lords"])
+                    lords += (int)lord["level"];
+                row["lords"] = lords;
+                JsonData location = data["bases"][0]["location"];
+                row["lat"] = location["lat"];
+                row["lng"] = location["lng"];
+                row["overall"] = 0;
+                row["arenaWins"] = 0;
+                row["enemyBaseSuccessfulAttacks"] = 0;
+                row["capturedAsteroids"] = 0;
+                row["destroyedAlienBases"] = 0;
+                rows.Add(row);
+            }
+
+            JsonData answer = Success();
+            answer["index"] = index;
+            answer["count"] = players.Count;
+            answer["ratingRows"] = rows;
+            return answer;
         }
 
         static long Now()

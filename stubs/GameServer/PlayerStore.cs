@@ -14,16 +14,21 @@ namespace GameServer
         public string Email;
         public int ClientRole;
         /// <summary>
-        /// The player's own data; null while it is the starting data of every new player.
+        /// What the player's data holds beyond or instead of the starting data of every new player
+        /// (null for none); once Changed (by a command), the player's whole data.
         /// </summary>
         public JsonData Data;
+        public bool Changed;
     }
 
     /// <summary>
     /// players.json: {"players": [{"login", "password", "name", "email", "clientRole", "data"}]},
     /// where "clientRole" (0, a plain player, when missing) is the number of the client's
-    /// ClientRoleType and "data" the player's bases, resources and the rest (when missing, the
-    /// starting data in newPlayer.json). A registration is written back to the file.
+    /// ClientRoleType and "data" what the player's data (its bases, resources and the rest) holds
+    /// beyond or instead of the starting data in newPlayer.json: each of its objects is laid over the
+    /// object of the same key there, anything else (a list, a number) takes the place of the
+    /// starting data's. A registration is written back to the file; the changes that the commands
+    /// make are kept while the server runs (written only with a registration).
     /// </summary>
     public sealed class PlayerStore
     {
@@ -57,6 +62,13 @@ namespace GameServer
                 return _players.Find(player => player.Login == login);
         }
 
+        /// <summary>The accounts, in the order of the file and then of registration.</summary>
+        public List<PlayerRecord> All()
+        {
+            lock (_players)
+                return new List<PlayerRecord>(_players);
+        }
+
         /// <summary>
         /// A new account, or null when the login or the name is taken or either is empty.
         /// </summary>
@@ -83,7 +95,7 @@ namespace GameServer
         /// </summary>
         public JsonData GetServerReadyData(PlayerRecord player)
         {
-            JsonData data = JsonMapper.ToObject(player.Data != null ? player.Data.ToJson() : File.ReadAllText(_newPlayerPath));
+            JsonData data = GetData(player);
             var personalData = new JsonData();
             personalData["name"] = player.Name;
             personalData["email"] = player.Email;
@@ -98,8 +110,9 @@ namespace GameServer
         /// </summary>
         public JsonData GetMail(PlayerRecord player)
         {
-            if (player.Data != null && player.Data.ContainsKey("mail"))
-                return JsonMapper.ToObject(player.Data["mail"].ToJson());
+            JsonData data = GetData(player);
+            if (data.ContainsKey("mail"))
+                return data["mail"];
 
             var contacts = new JsonData();
             contacts["COMMON"] = new JsonData();
@@ -111,6 +124,48 @@ namespace GameServer
             mail["mailBoxes"] = new JsonData();
             mail["mailBoxes"].SetJsonType(JsonType.Object);
             return mail;
+        }
+
+        /// <summary>
+        /// A copy of the player's data: the starting data with the player's own laid over it.
+        /// </summary>
+        public JsonData GetData(PlayerRecord player)
+        {
+            JsonData data = JsonMapper.ToObject(File.ReadAllText(_newPlayerPath));
+            lock (_players)
+            {
+                if (player.Data != null)
+                    LayOver(data, JsonMapper.ToObject(player.Data.ToJson()));
+            }
+            return data;
+        }
+
+        /// <summary>
+        /// Changes the player's data: the change is given the player's whole data, which it edits, and
+        /// gives back an error code (null when it has changed it).
+        /// </summary>
+        public string Change(PlayerRecord player, Func<JsonData, string> change)
+        {
+            lock (_players)
+            {
+                if (!player.Changed)
+                {
+                    player.Data = GetData(player);
+                    player.Changed = true;
+                }
+                return change(player.Data);
+            }
+        }
+
+        static void LayOver(JsonData data, JsonData own)
+        {
+            foreach (string key in own.Keys)
+            {
+                if (own[key] != null && own[key].IsObject && data.ContainsKey(key) && data[key] != null && data[key].IsObject)
+                    LayOver(data[key], own[key]);
+                else
+                    data[key] = own[key];
+            }
         }
 
         void Save()

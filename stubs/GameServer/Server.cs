@@ -56,7 +56,7 @@ namespace GameServer
             _trustFile = Path.Combine(trustFolder, (string)settings["trustFileName"]);
 
             Players = new PlayerStore(Path.Combine(dataFolder, "players.json"), Path.Combine(dataFolder, "newPlayer.json"));
-            Commands = new Commands(Players);
+            Commands = new Commands(Players, Path.Combine(dataFolder, "config", "common", "common"));
         }
 
         public int TlsPort { get; private set; }
