@@ -36,6 +36,8 @@ namespace GameServer
         const int InternalMailGetStorage = 144;
         const int Login = 157;
         const int LoginBasedOnWebSessionId = 158;
+        const int ProfileGetPersonalData = 232;
+        const int ProfileGetProfileData = 233;
         const int SendMessageOnChat = 265;
         const int ServerReady = 266;
 
@@ -105,6 +107,12 @@ namespace GameServer
                     break;
                 case GetCurrentUserInRating:
                     answer = AnswerRatingPage(request, session);
+                    break;
+                case ProfileGetPersonalData:
+                    answer = AnswerPersonalData(session);
+                    break;
+                case ProfileGetProfileData:
+                    answer = AnswerProfileData(session);
                     break;
                 default:
                     Console.Error.WriteLine("Game server: no answer for command " + command);
@@ -405,6 +413,57 @@ namespace GameServer
             answer["index"] = index;
             answer["count"] = players.Count;
             answer["ratingRows"] = rows;
+            return answer;
+        }
+
+        /// <summary>
+        /// The player's own personal data, which the player's profile asks for first as it opens (ProfileView2.Init,
+        /// ProfileController2.SendGetPersonalData): its "name", "email" and "avatar" (PersonalData.cs:21-22), no avatar
+        /// here.
+        /// </summary>
+        JsonData AnswerPersonalData(Session session)
+        {
+            if (session.Player == null)
+                return Failure(ExpiredSession);
+
+            var data = new JsonData();
+            data["name"] = session.Player.Name;
+            data["email"] = session.Player.Email;
+            data["avatar"] = string.Empty;
+            JsonData answer = Success();
+            answer["data"] = data;
+            return answer;
+        }
+
+        /// <summary>
+        /// The player's own profile, which the profile asks for next (ProfileController2.SendGetProfileData): what
+        /// ProfileData reads of it (ProfileData.cs:20-47), the player's place among the accounts, as the rating gives it
+        /// ("index"), no statistics, of which the store keeps no count, and no awards or gifts. (The profile shows the
+        /// player's own clan from the sign-in's, ProfileView2.cs:399, and its clan button opens the clan's window,
+        /// ProfileView2.cs:434-440, as the general visualization config has a "Clans" section, without which clans are
+        /// under development, ConfigGeneralVisualization.cs:625-632.)
+        /// </summary>
+        JsonData AnswerProfileData(Session session)
+        {
+            if (session.Player == null)
+                return Failure(ExpiredSession);
+
+            var statistics = new JsonData();
+            statistics["index"] = _players.All().IndexOf(session.Player);
+            statistics["overall"] = 0;
+            statistics["arenaWins"] = 0;
+            statistics["baseSuccessfulDefenses"] = 0;
+            statistics["enemyBaseSuccessfulAttacks"] = 0;
+            statistics["destroyedAlienBases"] = 0;
+            statistics["capturedAsteroids"] = 0;
+            var data = new JsonData();
+            data["statistics"] = statistics;
+            data["awards"] = new JsonData();
+            data["awards"].SetJsonType(JsonType.Array);
+            data["gifts"] = new JsonData();
+            data["gifts"].SetJsonType(JsonType.Array);
+            JsonData answer = Success();
+            answer["data"] = data;
             return answer;
         }
 
