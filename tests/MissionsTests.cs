@@ -93,6 +93,22 @@ namespace AstroLords.Tests
         }
 
         [Fact]
+        public void TheAcceleratedExplorationsConfirmationShowsItsPriceInDeuterium()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // A sector's explore button opens the exploration window (OortExplorableUIView.cs:217); its accelerated send, the
+                // handler that the prefab connects to the button, asks to confirm the price of the server's mission config.
+                SendMissionWithCyborgsPopup.ShowSendExplorers(1, 5);
+                PopUpController.Instance.getLastActivePopUp().GetComponent<AstroLords.UI.Missions.SendExplorersPopUpDataBehaviour>().onTeleportPilotsPopUpClick();
+                GameObject confirm = PopUpController.Instance.getLastActivePopUp();
+
+                Assert.Equal("Premium/Deuterium_confirm", confirm.name);
+                Assert.Contains(confirm.GetComponentsInChildren<UILabel>(), label => label.text == "10");
+            });
+        }
+
+        [Fact]
         public void OnTheBaseTheMissionsWindowsStatusListTakesAClickOnAnItem()
         {
             SignedInServer.Windows(data =>

@@ -91,6 +91,24 @@ namespace AstroLords.Tests
         }
 
         [Fact]
+        public void OnTheBaseAQuestsNotificationOpensItsQuest()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The server's player's quests and their notifications, as the sign-in reads them (BaseModel.OnLoginAfterPlayerCreated),
+                // listed on the base; the row's open button opens the quest's details.
+                QuestsController.InitQuests(data);
+                QuestNotificationsManager.OnLogin();
+                SignedInServer.LoadBase();
+                var rows = (List<QuestNotificationView>)Frames.Part(Object.FindObjectOfType<QuestsNotificationView>(), "_shownQuests");
+                rows.Single().OnOpenPressed();
+
+                Assert.Equal(QuestNotificationsManager.Quests.Single(), ((QuestView)Frames.Part(EventsQuestsView.Instance, "_questDetails")).Quest.Id);
+                QuestNotificationsManager.OnLogout();
+            });
+        }
+
+        [Fact]
         public void AnAdvisorNoticeQueuedOnTheBaseIsShownByTheAdvisorPanel()
         {
             FieldInfo loggedIn = typeof(Assets.Scripts.Base.Logic.BaseModel).GetField("_loggedIn", BindingFlags.NonPublic | BindingFlags.Static);

@@ -57,5 +57,32 @@ namespace AstroLords.Tests
                 }
             });
         }
+
+        [Fact]
+        public void OnTheBaseTheMuteButtonUnmutesAndMutes()
+        {
+            bool mute = GraphicsSettingBehaviour.Mute;
+            SignedInServer.Windows(data =>
+            {
+                try
+                {
+                    // The base's mute button, its icon shown for the sound at 0 (SoundController's new model), clicked twice.
+                    SignedInServer.LoadBase();
+                    var button = Object.FindObjectOfType<MuteButton>();
+                    foreach (float volume in new[] { 0.3f, 0f })
+                    {
+                        PlayerLoop.RunFrame();
+                        button.SendMessage("OnClick");
+                        Assert.Equal(volume, SoundModel.Instance.MusicVolume);
+                        Assert.Equal(volume, SoundModel.Instance.SoundVolume);
+                        Assert.Equal(volume == 0, GraphicsSettingBehaviour.Mute);
+                    }
+                }
+                finally
+                {
+                    GraphicsSettingBehaviour.Mute = mute;
+                }
+            });
+        }
     }
 }
