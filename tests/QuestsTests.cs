@@ -95,7 +95,7 @@ namespace AstroLords.Tests
         {
             SignedInServer.Windows(data =>
             {
-                // The server's player's quests and their notifications, as the sign-in reads them (BaseModel.OnLoginAfterPlayerCreated),
+                // The server's pilot's quests and their notifications, as the sign-in reads them (BaseModel.OnLoginAfterPlayerCreated),
                 // listed on the base; the row's open button opens the quest's details.
                 QuestsController.InitQuests(data);
                 QuestNotificationsManager.OnLogin();
@@ -105,7 +105,7 @@ namespace AstroLords.Tests
 
                 Assert.Equal(QuestNotificationsManager.Quests.Single(), ((QuestView)Frames.Part(EventsQuestsView.Instance, "_questDetails")).Quest.Id);
                 QuestNotificationsManager.OnLogout();
-            });
+            }, player => player.SetArray("quests", ServerData.Account("pilot").GetArray("quests")));
         }
 
         [Fact]
