@@ -95,9 +95,10 @@ namespace AstroLords.Tests
         {
             SignedInServer.Windows(data =>
             {
-                // The server's pilot's quests and their notifications, as the sign-in reads them (BaseModel.OnLoginAfterPlayerCreated),
-                // listed on the base; the row's open button opens the quest's details.
+                // The server's pilot's quests and their notifications, and the news, as the sign-in reads them (BaseModel.OnLoginAfterPlayerCreated,
+                // MailController.OnLogin), listed on the base; the row's open button opens the quest's details.
                 QuestsController.InitQuests(data);
+                AstroLords.News.NewsController.OnLogin();
                 QuestNotificationsManager.OnLogin();
                 SignedInServer.LoadBase();
                 var rows = (List<QuestNotificationView>)Frames.Part(Object.FindObjectOfType<QuestsNotificationView>(), "_shownQuests");

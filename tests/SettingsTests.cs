@@ -59,17 +59,17 @@ namespace AstroLords.Tests
         }
 
         [Fact]
-        public void OnTheBaseTheMuteButtonUnmutesAndMutes()
+        public void OnTheBaseTheMuteButtonMutesAndUnmutes()
         {
             bool mute = GraphicsSettingBehaviour.Mute;
             SignedInServer.Windows(data =>
             {
                 try
                 {
-                    // The base's mute button, its icon shown for the sound at 0 (SoundController's new model), clicked twice.
+                    // The base's mute button, the sound at its saved volume (SoundController.LoadSoundVolume), clicked twice.
                     SignedInServer.LoadBase();
                     var button = Object.FindObjectOfType<MuteButton>();
-                    foreach (float volume in new[] { 0.3f, 0f })
+                    foreach (float volume in new[] { 0f, 0.3f })
                     {
                         PlayerLoop.RunFrame();
                         button.SendMessage("OnClick");
