@@ -95,12 +95,14 @@ namespace AstroLords.Tests
         {
             SignedInServer.Windows(data =>
             {
-                // The server's pilot's quests and their notifications, and the news, as the sign-in reads them (BaseModel.OnLoginAfterPlayerCreated,
-                // MailController.OnLogin), listed on the base; the row's open button opens the quest's details.
+                // The base loaded, then the sign-in's reads of the server's pilot's quests, the news and the notifications, and its
+                // EnableOnLogin (BaseModel.OnLoginAfterPlayerCreated, MailController.OnLogin, OnLoginAfterBasesCreated), which shows the
+                // base's list; the row's open button opens the quest's details.
+                SignedInServer.LoadBase();
                 QuestsController.InitQuests(data);
                 AstroLords.News.NewsController.OnLogin();
                 QuestNotificationsManager.OnLogin();
-                SignedInServer.LoadBase();
+                EnableOnLogin.OnLogin();
                 var rows = (List<QuestNotificationView>)Frames.Part(Object.FindObjectOfType<QuestsNotificationView>(), "_shownQuests");
                 rows.Single().OnOpenPressed();
 
