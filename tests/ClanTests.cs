@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using AstroLords.Buffs;
 using AstroLords.Clans;
@@ -63,23 +64,30 @@ namespace AstroLords.Tests
             Assert.False(sent);
         }
 
-        // The leader's avatar in the window shows a clan of its own: showing the leader leaves the window open.
+        // The player's own clan window (ProfileView2.cs:440) lists the stand-in's members and invites, the leader's avatar
+        // showing a badge of its own; an invite is withdrawn from its row and the window's count follows.
         [Fact]
-        public void TheClanWindowStaysOpenAndItsInviteCountFollowsAnInvite()
+        public void TheClanWindowListsItsMembersAndInvitesAndAnInviteIsWithdrawnFromItsRow()
         {
-            ClanModel clan = LogIn();
-            PlayerLoop.Reset();
-            PopUpController.CreateInstance();
-            PopUpController.Instance.PopupsInitedNotBetweenScene = true;
-            new GameObject("ui").AddComponent<UIRoot>();
-            AstroLordsLocalization.updateLanguage();
+            SignedInServer.Windows(data =>
+            {
+                ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
+                ALNetwork.Connect(null);
+                ClanView.Show(ClansModel.Instance.CurrClan);
+                GameObject window = PopUpController.Instance.getLastActivePopUp();
+                System.Func<IEnumerable<MonoBehaviour>> rows = () => window.GetComponentsInChildren<MonoBehaviour>(true)
+                    .Where(row => (row is ClanMemberView || row is ClanInviteView) && row.gameObject.activeSelf);
+                Assert.Equal(ClansModel.Instance.CurrClan.Members.Count, rows().OfType<ClanMemberView>().Count());
+                ClanInviteView invite = Assert.Single(rows().OfType<ClanInviteView>());
 
-            ClanView.Show(clan);
-            GameObject window = PopUpController.Instance.getLastActivePopUp();
-            ClansModel.Instance.AddOutcomingInvite("ACE");
-
-            Assert.True(window.activeInHierarchy);
-            Assert.Contains(window.GetComponentsInChildren<UILabel>(true), label => label.text == "2/2");
+                invite.SendMessage("OnWithdrawPressed");
+                PopUpController.Instance.getLastActivePopUp().GetComponent<ConfirmationPopup>().OnYesPressed();
+                Frames.RunUntil(() => !rows().OfType<ClanInviteView>().Any());
+                Assert.True(window.activeInHierarchy);
+                Assert.Contains(window.GetComponentsInChildren<UILabel>(true), label => label.text == "0/10");
+            },
+            data => data.SetCommandData("clan", ServerData.Json("{\"name\":\"VEGA\",\"clanInvites\":[\"ROOKIE\"]," +
+                "\"clanMembers\":[{\"clanMemberName\":\"pilot\",\"clanMemberRole\":\"LEADER\"},{\"clanMemberName\":\"wing\",\"clanMemberRole\":\"MEMBER\"}],\"clanSkills\":[]}")));
         }
     }
 }

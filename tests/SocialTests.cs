@@ -138,7 +138,7 @@ namespace AstroLords.Tests
 
                 // The ally and the raided player are shown in items of the second size, and each group's label counts it against
                 // the one slot that the server's diplomacy config gives.
-                Assert.Equal("1/1", ((UILabel)Frames.Part(relations, "_unionsCount")).text);
+                Assert.Equal("3/1", ((UILabel)Frames.Part(relations, "_unionsCount")).text);
                 Assert.Equal("1/1", ((UILabel)Frames.Part(relations, "_raidsCount")).text);
                 Assert.Contains("ALLY", shownAt(1));
                 Assert.Contains("RAIDED", shownAt(1));
@@ -150,6 +150,17 @@ namespace AstroLords.Tests
                 ((Component)Frames.Part(relations, "_plusButton")).gameObject.SendMessage("OnClick");
                 Assert.Contains("ALLY", shownAt(1));
                 Assert.Empty(shownAt(0));
+
+                // The union ends: its item shows the incoming offer, and a click on it opens the offer's proposal.
+                var unionItem = itemsBySize[1].Single(item => item.gameObject.activeSelf
+                    && (Frames.Part(item, "_relation") as DiplomacyRelationInfo)?.userName == "ALLY");
+                CommandData diplomacy = data.GetCommandData("diplomacy");
+                diplomacy.GetArray("unions").Clear();
+                DiplomacyService.instance.UpdateDiplomacy(diplomacy);
+                unionItem.gameObject.SendMessage("OnClick");
+                var proposal = Assert.Single(PopUpController.Instance.getLastActivePopUp().GetComponents<UnionProposalPopup>());
+                Assert.Equal("friend", Frames.Part(proposal, "_player"));
+                Assert.True((bool)Frames.Part(proposal, "_incoming"));
             },
             // The server's new player, in a union with one player and raiding another, each with a base (an item shows its
             // first, DiplomacyRelationView.cs:316-323).
@@ -161,6 +172,8 @@ namespace AstroLords.Tests
                     "\"outcomingAssists\":0,\"incomingCounterespionage\":0,\"outcomingCounterespionage\":0,\"spies\":0}}"));
                 diplomacy.GetArray("conflicts").Add(ServerData.Json("{\"playerName\":\"raided\",\"playerType\":0," +
                     "\"bases\":[{\"id\":8,\"name\":\"Far\",\"location\":{\"lat\":30,\"lng\":10}}]}"));
+                diplomacy.GetArray("unionOffers").Add(ServerData.Json("{\"username\":\"friend\",\"offerToMe\":true}"));
+                diplomacy.GetArray("unionOffers").Add(ServerData.Json("{\"username\":\"asked\",\"offerToMe\":false}"));
             });
         }
     }
