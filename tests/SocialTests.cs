@@ -159,7 +159,7 @@ namespace AstroLords.Tests
                 DiplomacyService.instance.UpdateDiplomacy(diplomacy);
                 unionItem.gameObject.SendMessage("OnClick");
                 var proposal = Assert.Single(PopUpController.Instance.getLastActivePopUp().GetComponents<UnionProposalPopup>());
-                Assert.Equal("friend", Frames.Part(proposal, "_player"));
+                Assert.Equal("FRIEND", Frames.Part(proposal, "_player"));
                 Assert.True((bool)Frames.Part(proposal, "_incoming"));
             },
             // The server's new player, in a union with one player and raiding another, each with a base (an item shows its
