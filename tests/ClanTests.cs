@@ -64,8 +64,8 @@ namespace AstroLords.Tests
             Assert.False(sent);
         }
 
-        // The player's own clan window (ProfileView2.cs:440) lists the stand-in's members and invites, the leader's avatar
-        // showing a badge of its own; an invite is withdrawn from its row and the window's count follows.
+        // The own clan window (ProfileView2.cs:440) lists the members and invites of the server's pilot account, its rows' avatars
+        // with badges of their own; an invite withdrawn from its row (ClanInviteView.cs:23-37) leaves, and the count follows.
         [Fact]
         public void TheClanWindowListsItsMembersAndInvitesAndAnInviteIsWithdrawnFromItsRow()
         {
@@ -73,21 +73,20 @@ namespace AstroLords.Tests
             {
                 ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
                 ALNetwork.Connect(null);
+                Frames.RunUntil(() => ALNetwork.IsAuthenticated);
                 ClanView.Show(ClansModel.Instance.CurrClan);
                 GameObject window = PopUpController.Instance.getLastActivePopUp();
-                System.Func<IEnumerable<MonoBehaviour>> rows = () => window.GetComponentsInChildren<MonoBehaviour>(true)
-                    .Where(row => (row is ClanMemberView || row is ClanInviteView) && row.gameObject.activeSelf);
-                Assert.Equal(ClansModel.Instance.CurrClan.Members.Count, rows().OfType<ClanMemberView>().Count());
-                ClanInviteView invite = Assert.Single(rows().OfType<ClanInviteView>());
+                IEnumerable<T> Rows<T>() where T : Component => window.GetComponentsInChildren<T>(true).Where(row => row.gameObject.activeSelf);
+                Assert.Equal(3, Rows<ClanMemberView>().Count());
+                Assert.Equal(2, Rows<ClanInviteView>().Count());
 
-                invite.SendMessage("OnWithdrawPressed");
+                Rows<ClanInviteView>().First().SendMessage("OnWithdrawPressed");
                 PopUpController.Instance.getLastActivePopUp().GetComponent<ConfirmationPopup>().OnYesPressed();
-                Frames.RunUntil(() => !rows().OfType<ClanInviteView>().Any());
+                Frames.RunUntil(() => Rows<ClanInviteView>().Count() == 1);
                 Assert.True(window.activeInHierarchy);
-                Assert.Contains(window.GetComponentsInChildren<UILabel>(true), label => label.text == "0/10");
+                Assert.Contains(window.GetComponentsInChildren<UILabel>(true), label => label.text == "1/10");
             },
-            data => data.SetCommandData("clan", ServerData.Json("{\"name\":\"VEGA\",\"clanInvites\":[\"ROOKIE\"]," +
-                "\"clanMembers\":[{\"clanMemberName\":\"pilot\",\"clanMemberRole\":\"LEADER\"},{\"clanMemberName\":\"wing\",\"clanMemberRole\":\"MEMBER\"}],\"clanSkills\":[]}")));
+            data => data.SetCommandData("clan", ServerData.Account("pilot").GetCommandData("clan")));
         }
     }
 }

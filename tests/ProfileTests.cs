@@ -1,9 +1,7 @@
 using System.Linq;
-using System.Reflection;
 using AstroLords.Domain;
 using AstroLords.Player;
 using AstroLords.UI.Rating;
-using Astrolords.Datatypes;
 using UnityEngine;
 using Xunit;
 
@@ -54,33 +52,22 @@ namespace AstroLords.Tests
             Assert.Equal(5, failed.PageState.Offset);
         }
 
+        // On the base, the rating button (SceneButtonsView.cs:134) opens the rating on the page that holds the player, which
+        // the server gives with its other accounts, players of three other clans: a row for each, with its place and clan.
         [Fact]
-        public void RatingWindowAsksForThePagesOfThePlayerAndShowsTheAnswer()
+        public void RatingWindowShowsThePageOfThePlayerWithEachRowsClan()
         {
-            PlayerLoop.Reset();
-            AstroLordsLocalization.ClearLocalization();
-            PopUpController.CreateInstance();
-            PopUpController.Instance.PopupsInitedNotBetweenScene = true;
-            new GameObject("ui").AddComponent<UIRoot>();
-            new UserConfig(ServerData.Json("{\"storageCapacity\":10,\"lordSlotsInitialCount\":1}"));
-            if (PlayerModel.CurrPlayer == null)
-                PlayerModel.AddPlayer("pilot", false, true);
-            PlayerShortInfoManager.OnLogin();
-            AstroLords.Configs.ConfigController.Instance.AddConfig(new RatingConfig(ServerData.Json("{}")));
-            // The base scene's rating controller (stubs/Player/Scenes.cs).
-            new GameObject("rating").AddComponent<RatingController>();
+            SignedInServer.Windows(data =>
+            {
+                ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
+                SignedInServer.LoadBase();
+                RatingView.Show(null);
+                Frames.RunUntil(() => RatingView.Instance.PagesCountLabel.text == "1");
 
-            RatingView.Show(null);
-            // The page holding the player was asked for; the server's answer names its place (index 0 of 1).
-            var asked = (System.Collections.IDictionary)typeof(RatingController).GetField("_pageRequests", BindingFlags.Instance | BindingFlags.NonPublic)
-                .GetValue(RatingController.Instance);
-            ServerData.Push(ServerCommand.GetCurrentUserInRating, "{\"messageId\":\"" + asked.Keys.Cast<System.Guid>().Single() + "\",\"success\":true," +
-                "\"index\":0,\"count\":1,\"ratingRows\":[{\"name\":\"pilot\",\"overall\":2.5,\"enemyBaseSuccessfulAttacks\":1,\"capturedAsteroids\":2," +
-                "\"lords\":3,\"destroyedAlienBases\":4,\"arenaWins\":5,\"lat\":0,\"lng\":0}]}");
-
-            Assert.Equal("1", RatingView.Instance.PagesCountLabel.text);
-            RatingRecordView row = Assert.Single(RatingView.Instance.RowsGrid.GetComponentsInChildren<RatingRecordView>(), r => r.gameObject.activeSelf);
-            Assert.Equal("1", ((UILabel)typeof(RatingRecordView).GetField("_index", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(row)).text);
+                var rows = RatingView.Instance.RowsGrid.GetComponentsInChildren<RatingRecordView>(true).Where(r => r.gameObject.activeSelf);
+                Assert.Equal(new[] { "1 AURORA", "2 ZENITH", "3 NADIR", "4 APEX" }, rows.Select(row =>
+                    ((UILabel)Frames.Part(row, "_index")).text + " " + ((UILabel)Frames.Part(row, "_clanName")).text));
+            });
         }
     }
 }

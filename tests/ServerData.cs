@@ -26,6 +26,14 @@ namespace AstroLords.Tests
             return Json(System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.Server.DefaultDataFolder, "config", "common", "common", file)));
         }
 
+        /// <summary>The data of the server's account of the login, as its sign-in gives it (players.json's laid over newPlayer.json's).</summary>
+        public static CommandData Account(string login)
+        {
+            string folder = GameServer.Server.DefaultDataFolder;
+            var players = new GameServer.PlayerStore(System.IO.Path.Combine(folder, "players.json"), System.IO.Path.Combine(folder, "newPlayer.json"));
+            return Json(players.GetServerReadyData(players.Find(login)).ToJson());
+        }
+
         /// <summary>A message that the server pushes, handed to the client's network handlers.</summary>
         public static void Push(ServerCommand command, string json)
         {

@@ -112,7 +112,7 @@ namespace AstroLords.Tests
         }
 
         [Fact]
-        public void TheDiplomacyButtonShowsTheUnionsAndRaidsWithTheirCountsAndMinusAndPlusChangeTheItemSize()
+        public void TheDiplomacyButtonShowsTheUnionsOffersAndRaidsInEitherSizeAndAUnionsItemThenOpensAnOffersProposal()
         {
             SignedInServer.Windows(data =>
             {
@@ -136,44 +136,40 @@ namespace AstroLords.Tests
                     .Where(item => item.gameObject.activeSelf && Frames.Part(item, "_relation") != null)
                     .Select(item => ((DiplomacyRelationInfo)Frames.Part(item, "_relation")).userName);
 
-                // The ally and the raided player are shown in items of the second size, and each group's label counts it against
-                // the one slot that the server's diplomacy config gives.
+                // The ally, the offers and the raided player are shown in items of the second size, and each group's label counts
+                // them against the one slot that the server's diplomacy config gives.
                 Assert.Equal("3/1", ((UILabel)Frames.Part(relations, "_unionsCount")).text);
                 Assert.Equal("1/1", ((UILabel)Frames.Part(relations, "_raidsCount")).text);
-                Assert.Contains("ALLY", shownAt(1));
+                Assert.Contains("VANGUARD", shownAt(1));
                 Assert.Contains("RAIDED", shownAt(1));
 
                 // Minus shows them in the first size's items, plus in the second's again.
                 ((Component)Frames.Part(relations, "_minusButton")).gameObject.SendMessage("OnClick");
-                Assert.Contains("ALLY", shownAt(0));
+                Assert.Contains("VANGUARD", shownAt(0));
                 Assert.Empty(shownAt(1));
                 ((Component)Frames.Part(relations, "_plusButton")).gameObject.SendMessage("OnClick");
-                Assert.Contains("ALLY", shownAt(1));
+                Assert.Contains("VANGUARD", shownAt(1));
                 Assert.Empty(shownAt(0));
 
-                // The union ends: its item shows the incoming offer, and a click on it opens the offer's proposal.
+                // The union ends (the server's diplomacy without it): its item shows the incoming offer, and a click on it opens the
+                // offer's proposal (DiplomacyRelationView.cs:130-141, 525-528), not the union.
                 var unionItem = itemsBySize[1].Single(item => item.gameObject.activeSelf
-                    && (Frames.Part(item, "_relation") as DiplomacyRelationInfo)?.userName == "ALLY");
+                    && (Frames.Part(item, "_relation") as DiplomacyRelationInfo)?.userName == "VANGUARD");
                 CommandData diplomacy = data.GetCommandData("diplomacy");
                 diplomacy.GetArray("unions").Clear();
                 DiplomacyService.instance.UpdateDiplomacy(diplomacy);
                 unionItem.gameObject.SendMessage("OnClick");
                 var proposal = Assert.Single(PopUpController.Instance.getLastActivePopUp().GetComponents<UnionProposalPopup>());
-                Assert.Equal("FRIEND", Frames.Part(proposal, "_player"));
+                Assert.Equal("ENVOY", Frames.Part(proposal, "_player"));
                 Assert.True((bool)Frames.Part(proposal, "_incoming"));
             },
-            // The server's new player, in a union with one player and raiding another, each with a base (an item shows its
-            // first, DiplomacyRelationView.cs:316-323).
+            // The server's pilot's diplomacy: a union with a base (an item shows its first, DiplomacyRelationView.cs:316-323) and
+            // an offer in and one out; and a raided player with a base.
             data =>
             {
-                CommandData diplomacy = data.GetCommandData("diplomacy");
-                diplomacy.GetArray("unions").Add(ServerData.Json("{\"playerName\":\"ally\",\"playerType\":0,\"bases\":[{\"id\":7,\"name\":\"Haven\"," +
-                    "\"location\":{\"lat\":10,\"lng\":20},\"starbase\":{\"level\":1,\"cannons\":[],\"slots\":[]}}],\"statistics\":{\"incomingAssists\":0," +
-                    "\"outcomingAssists\":0,\"incomingCounterespionage\":0,\"outcomingCounterespionage\":0,\"spies\":0}}"));
-                diplomacy.GetArray("conflicts").Add(ServerData.Json("{\"playerName\":\"raided\",\"playerType\":0," +
+                data.SetCommandData("diplomacy", ServerData.Account("pilot").GetCommandData("diplomacy"));
+                data.GetCommandData("diplomacy").GetArray("conflicts").Add(ServerData.Json("{\"playerName\":\"raided\",\"playerType\":0," +
                     "\"bases\":[{\"id\":8,\"name\":\"Far\",\"location\":{\"lat\":30,\"lng\":10}}]}"));
-                diplomacy.GetArray("unionOffers").Add(ServerData.Json("{\"username\":\"friend\",\"offerToMe\":true}"));
-                diplomacy.GetArray("unionOffers").Add(ServerData.Json("{\"username\":\"asked\",\"offerToMe\":false}"));
             });
         }
     }
