@@ -91,6 +91,25 @@ namespace AstroLords.Tests
         }
 
         [Fact]
+        public void OnTheBaseAQuestsNotificationOpensItsQuest()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The server's pilot's quests and their notifications, and the news, as the sign-in reads them (BaseModel.OnLoginAfterPlayerCreated,
+                // MailController.OnLogin), listed on the base; the row's open button opens the quest's details.
+                QuestsController.InitQuests(data);
+                AstroLords.News.NewsController.OnLogin();
+                QuestNotificationsManager.OnLogin();
+                SignedInServer.LoadBase();
+                var rows = (List<QuestNotificationView>)Frames.Part(Object.FindObjectOfType<QuestsNotificationView>(), "_shownQuests");
+                rows.Single().OnOpenPressed();
+
+                Assert.Equal(QuestNotificationsManager.Quests.Single(), ((QuestView)Frames.Part(EventsQuestsView.Instance, "_questDetails")).Quest.Id);
+                QuestNotificationsManager.OnLogout();
+            }, player => player.SetArray("quests", ServerData.Account("pilot").GetArray("quests")));
+        }
+
+        [Fact]
         public void AnAdvisorNoticeQueuedOnTheBaseIsShownByTheAdvisorPanel()
         {
             FieldInfo loggedIn = typeof(Assets.Scripts.Base.Logic.BaseModel).GetField("_loggedIn", BindingFlags.NonPublic | BindingFlags.Static);

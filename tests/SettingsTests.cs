@@ -57,5 +57,32 @@ namespace AstroLords.Tests
                 }
             });
         }
+
+        [Fact]
+        public void OnTheBaseTheMuteButtonMutesAndUnmutes()
+        {
+            bool mute = GraphicsSettingBehaviour.Mute;
+            SignedInServer.Windows(data =>
+            {
+                try
+                {
+                    // The base's mute button, the sound at its saved volume (SoundController.LoadSoundVolume), clicked twice.
+                    SignedInServer.LoadBase();
+                    var button = Object.FindObjectOfType<MuteButton>();
+                    foreach (float volume in new[] { 0f, 0.3f })
+                    {
+                        PlayerLoop.RunFrame();
+                        button.SendMessage("OnClick");
+                        Assert.Equal(volume, SoundModel.Instance.MusicVolume);
+                        Assert.Equal(volume, SoundModel.Instance.SoundVolume);
+                        Assert.Equal(volume == 0, GraphicsSettingBehaviour.Mute);
+                    }
+                }
+                finally
+                {
+                    GraphicsSettingBehaviour.Mute = mute;
+                }
+            });
+        }
     }
 }
