@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using AstroLords.Buffs;
 using AstroLords.Clans;
@@ -63,23 +64,29 @@ namespace AstroLords.Tests
             Assert.False(sent);
         }
 
-        // The leader's avatar in the window shows a clan of its own: showing the leader leaves the window open.
+        // The own clan window (ProfileView2.cs:440) lists the members and invites of the server's pilot account, its rows' avatars
+        // with badges of their own; an invite withdrawn from its row (ClanInviteView.cs:23-37) leaves, and the count follows.
         [Fact]
-        public void TheClanWindowStaysOpenAndItsInviteCountFollowsAnInvite()
+        public void TheClanWindowListsItsMembersAndInvitesAndAnInviteIsWithdrawnFromItsRow()
         {
-            ClanModel clan = LogIn();
-            PlayerLoop.Reset();
-            PopUpController.CreateInstance();
-            PopUpController.Instance.PopupsInitedNotBetweenScene = true;
-            new GameObject("ui").AddComponent<UIRoot>();
-            AstroLordsLocalization.updateLanguage();
+            SignedInServer.Windows(data =>
+            {
+                ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
+                ALNetwork.Connect(null);
+                Frames.RunUntil(() => ALNetwork.IsAuthenticated);
+                ClanView.Show(ClansModel.Instance.CurrClan);
+                GameObject window = PopUpController.Instance.getLastActivePopUp();
+                IEnumerable<T> Rows<T>() where T : Component => window.GetComponentsInChildren<T>(true).Where(row => row.gameObject.activeSelf);
+                Assert.Equal(3, Rows<ClanMemberView>().Count());
+                Assert.Equal(2, Rows<ClanInviteView>().Count());
 
-            ClanView.Show(clan);
-            GameObject window = PopUpController.Instance.getLastActivePopUp();
-            ClansModel.Instance.AddOutcomingInvite("ACE");
-
-            Assert.True(window.activeInHierarchy);
-            Assert.Contains(window.GetComponentsInChildren<UILabel>(true), label => label.text == "2/2");
+                Rows<ClanInviteView>().First().SendMessage("OnWithdrawPressed");
+                PopUpController.Instance.getLastActivePopUp().GetComponent<ConfirmationPopup>().OnYesPressed();
+                Frames.RunUntil(() => Rows<ClanInviteView>().Count() == 1);
+                Assert.True(window.activeInHierarchy);
+                Assert.Contains(window.GetComponentsInChildren<UILabel>(true), label => label.text == "1/10");
+            },
+            data => data.SetCommandData("clan", ServerData.Account("pilot").GetCommandData("clan")));
         }
     }
 }
