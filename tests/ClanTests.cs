@@ -85,8 +85,25 @@ namespace AstroLords.Tests
                 Frames.RunUntil(() => Rows<ClanInviteView>().Count() == 1);
                 Assert.True(window.activeInHierarchy);
                 Assert.Contains(window.GetComponentsInChildren<UILabel>(true), label => label.text == "1/10");
+
+                // The clan's two skills, each bought from its button after the price's confirmation, raise the limits.
+                foreach (string buy in new[] { "OnEnlargeClanClick", "OnMoreInvitesClick" })
+                {
+                    window.SendMessage(buy);
+                    PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>().OnOkPressed();
+                }
+                Frames.RunUntil(() => window.GetComponentsInChildren<UILabel>(true).Any(label => label.text == "1/15"));
+                Assert.Contains(window.GetComponentsInChildren<UILabel>(true), label => label.text == "3/60");
             },
-            data => data.SetCommandData("clan", ServerData.Account("pilot").GetCommandData("clan")));
+            data =>
+            {
+                // A clan known from an earlier sign-in in this process keeps the limits read for that sign-in's player (ClansModel.UpdateClans
+                // merges, ClansModel.cs:91-94): the clans are read as a run's first sign-in reads them.
+                typeof(ClansModel).GetProperty("Instance").SetValue(null, null);
+                CommandData pilot = ServerData.Account("pilot");
+                data.SetCommandData("clan", pilot.GetCommandData("clan"));
+                data.SetCommandData("resources", pilot.GetCommandData("resources"));
+            });
         }
     }
 }
