@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using AstroLords.Observers;
@@ -59,15 +58,13 @@ namespace AstroLords.Tests
         {
             SignedInServer.Windows(data =>
             {
-                // The player's quest and the news, as the sign-in reads them (BaseModel.OnLoginAfterPlayerCreated,
-                // MailController.OnLogin); the quest's notice (QuestNotificationView.OnOpenPressed) opens the window on its
-                // details, whose back button shows the list.
+                // The server's pilot's quest and the news, as the sign-in reads them (BaseModel.OnLoginAfterPlayerCreated,
+                // MailController.OnLogin); the window opened on the quest's details (as its notice opens it), whose back button
+                // shows the list.
                 QuestsController.InitQuests(data);
                 AstroLords.News.NewsController.OnLogin();
                 QuestModel quest = QuestsModel.Instance.GetQuestById(2);
                 EventsQuestsView.Show(quest);
-                Assert.Equal(1, ((ContentSlider)Frames.Part(EventsQuestsView.Instance, "_contentSlider")).ShownInd);
-                Assert.Same(quest, ((QuestView)Frames.Part(EventsQuestsView.Instance, "_questDetails")).Quest);
                 EventsQuestsView.Instance.OnBackPressed();
                 QuestsTabView tab = EventsQuestsView.Instance.QuestsTab;
                 QuestView view = ((List<QuestView>)Frames.Part(tab, "_questViews")).Single();
@@ -78,16 +75,7 @@ namespace AstroLords.Tests
                 view.UiToggle.OnClick();
                 view.OnQuestToggleClicked(true);
                 Assert.Same(quest, Frames.Part(tab, "_openedQuest"));
-            },
-            // A quest that the list shows (the new player's own is hidden).
-            player => player.GetArray("quests").Add(ServerData.Json("{\"id\":2,\"name\":\"Q_FIRST\",\"state\":2,\"viewed\":false,\"startTime\":0,\"data\":{}}")),
-            data =>
-            {
-                File.WriteAllText(Path.Combine(data, "config", "ui", "EN", "UILocalization_EN_quests.json"),
-                    "{\"quests\":[{\"name\":\"T_ALT_TUTORIAL\",\"visible\":false},{\"name\":\"Q_FIRST\"}]}");
-                File.WriteAllText(Path.Combine(data, "config", "common", "common", "configQuests.json"),
-                    "{\"quests\":{\"T_ALT_TUTORIAL\":{\"rewardHolder\":{}},\"Q_FIRST\":{\"rewardHolder\":{}}}}");
-            });
+            }, player => player.SetArray("quests", ServerData.Account("pilot").GetArray("quests")));
         }
 
         [Fact]

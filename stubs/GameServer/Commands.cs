@@ -374,7 +374,7 @@ namespace GameServer
         /// order, as many as the page holds ("count") from the start of the player's page, which the client works out
         /// from the player's place ("index", RatingPage.cs:56-70); "count" in the answer is the number of accounts.
         /// Each row holds what the page reads of it (RatingPage.cs:97-125): the name, the name of the player's clan
-        /// ("clanName", which the row shows, RatingRecordView.Show), its generals' levels summed, its first base's
+        /// ("clanName", which the row shows, RatingRecordView.Show), its generals' levels summed (RatingField.cs:16), its first base's
         /// place, and no victories, robberies, captures or destroyed alien bases, of which the store keeps no count.
         /// </summary>
         JsonData AnswerRatingPage(JsonData request, Session session)
@@ -418,8 +418,7 @@ namespace GameServer
 
         /// <summary>
         /// The player's own personal data, which the player's profile asks for first as it opens (ProfileView2.Init,
-        /// ProfileController2.SendGetPersonalData): its "name", "email" and "avatar" (PersonalData.cs:21-22), no avatar
-        /// here.
+        /// ProfileController2.SendGetPersonalData): its "name" and "email" (PersonalData.cs:21-22).
         /// </summary>
         JsonData AnswerPersonalData(Session session)
         {
@@ -429,7 +428,6 @@ namespace GameServer
             var data = new JsonData();
             data["name"] = session.Player.Name;
             data["email"] = session.Player.Email;
-            data["avatar"] = string.Empty;
             JsonData answer = Success();
             answer["data"] = data;
             return answer;
