@@ -425,11 +425,8 @@ namespace GameServer
             if (session.Player == null)
                 return Failure(ExpiredSession);
 
-            var data = new JsonData();
-            data["name"] = session.Player.Name;
-            data["email"] = session.Player.Email;
             JsonData answer = Success();
-            answer["data"] = data;
+            answer["data"] = _players.GetPersonalData(session.Player);
             return answer;
         }
 

@@ -96,11 +96,19 @@ namespace GameServer
         public JsonData GetServerReadyData(PlayerRecord player)
         {
             JsonData data = GetData(player);
+            data["personalData"] = GetPersonalData(player);
+            return data;
+        }
+
+        /// <summary>
+        /// The player's personal data from its account: its "name" and "email".
+        /// </summary>
+        public JsonData GetPersonalData(PlayerRecord player)
+        {
             var personalData = new JsonData();
             personalData["name"] = player.Name;
             personalData["email"] = player.Email;
-            data["personalData"] = personalData;
-            return data;
+            return personalData;
         }
 
         /// <summary>
