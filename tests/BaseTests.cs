@@ -115,6 +115,13 @@ namespace AstroLords.Tests
                 "MINIBOT", "MICROCHIP");
         }
 
+        // The new player's base, beside its main building a minibots plant at level 1 (id 3).
+        static void Plant(CommandData data)
+        {
+            ((CommandData)data.GetArray("bases")[0]).GetArray("buildings").Add(ServerData.Json("{\"id\":3,\"buildingType\":" + (int)EntityType.MinibotsPlant +
+                ",\"level\":1,\"processType\":5,\"enabled\":true,\"paused\":false,\"autoPaused\":false,\"position\":{\"first\":{\"line\":2,\"position\":3}}}"));
+        }
+
         // The first of a building's status icons, shown once the base refreshes them (every few seconds, Building.cs:455-463).
         static string FirstStatusIcon(Building view)
         {
@@ -156,6 +163,28 @@ namespace AstroLords.Tests
                     "\"constructionLine\":[{\"id\":8,\"type\":" + (int)EntityType.Minerals + "},{\"id\":9,\"buildingId\":3" + construction + ",\"paused\":true}]," +
                     "\"constructionQueue\":[{\"id\":10,\"buildingId\":4" + construction + "}]}"));
             });
+        }
+
+        [Fact]
+        public void AfterTheShownBaseIsSetAgainTheNewAsteroidHasAViewOfEachBuildingAndATapOpensItsWindow()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The base shown again, as a base switch sets it (BaseModel.SelectBase) and the sign-in likewise (BaseModel.cs:582): the
+                // blank asteroid is replaced (BaseView2.cs:112), and the replaced one is destroyed at the frame's end.
+                SignedInServer.LoadBase();
+                Assets.Scripts.Base.Logic.BaseModel.SelectBase(1);
+                PlayerLoop.RunFrame();
+
+                var asteroid = UnityEngine.Object.FindObjectOfType<BaseAsteroid>();
+                foreach (CommandData building in ((CommandData)data.GetArray("bases")[0]).GetArray("buildings"))
+                    Assert.NotNull(asteroid.GetBuildingView(building.GetLong("id")));
+                // A tap on the plant opens its window, which shows the plant's view (BuildingPopup.cs:91).
+                BaseClient.ShowBuildingPopup(3);
+                Assert.Equal(3L, BuildingPopup.ShownBuilding.Id);
+                Assert.True(BuildingPopup.Instance.gameObject.activeInHierarchy);
+            },
+            Plant, WithFactory);
         }
 
         [Fact]
@@ -206,10 +235,7 @@ namespace AstroLords.Tests
                 Assert.True(((System.Collections.Generic.List<ProductInfoView>)Frames.Part(view, "_productViews"))[1].gameObject.activeSelf);
                 Assert.True(((System.Collections.Generic.List<GameObject>)Frames.Part(view, "_levelLocks"))[0].activeSelf);
             },
-            // The new player's base, beside its main building a minibots plant at level 1.
-            data => ((CommandData)data.GetArray("bases")[0]).GetArray("buildings").Add(ServerData.Json("{\"id\":3,\"buildingType\":" +
-                (int)EntityType.MinibotsPlant + ",\"level\":1,\"processType\":5,\"enabled\":true,\"paused\":false,\"autoPaused\":false," +
-                "\"position\":{\"first\":{\"line\":2,\"position\":3}}}")), WithFactory);
+            Plant, WithFactory);
         }
 
         // A button of the scene's navigation panel, once its Start has wired it, clicked; the scene that it loads.

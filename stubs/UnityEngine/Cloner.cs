@@ -1,7 +1,7 @@
 // Stands in for the Unity engine's Instantiate: a plain stand-in, not the engine.
-// Clones a GameObject with its children and components; a field that names an object inside the cloned
-// tree is pointed at its clone, what the engine serializes by value (a [Serializable] object, a list, an
-// array) is the copy's own, and other fields are copied shallowly.
+// Clones a GameObject with its children and components; a copy gets the fields that the engine serializes, a
+// field that names an object inside the cloned tree pointed at its clone, what the engine serializes by value
+// (a [Serializable] object, a list, an array) the copy's own; other fields keep their initial values.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -68,29 +68,24 @@ namespace UnityEngine
             return copy;
         }
 
-        // Copies the fields of the component's own classes (the engine's base classes keep their state).
-        static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
+        // Copies the fields that the engine serializes (public or [SerializeField], of a kind that it serializes) of a component's own
+        // classes (the engine's base classes keep their state) or of a [Serializable] object; the others keep what the new one's
+        // field initialisers gave them, as the engine's copy is made from what it serializes.
+        static void CopyFields(object from, object to, Dictionary<Object, Object> map)
         {
             var b = from as Behaviour;
             if (b != null) ((Behaviour)to).enabled = b.enabled;
-            CopyFields(from, to, map, true);
-        }
-
-        // The fields of a component, all of them, or of a [Serializable] object, those that the engine serializes.
-        static void CopyFields(object from, object to, Dictionary<Object, Object> map, bool all)
-        {
             for (var type = from.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(Behaviour)
                  && type != typeof(Component); type = type.BaseType)
                 foreach (var f in type.GetFields(Flags))
-                    if (all || Placeholders.IsSerialized(f))
-                        f.SetValue(to, Remap(f.GetValue(from), map, Placeholders.IsSerialized(f)));
+                    if (Placeholders.IsSerialized(f) && Serialized(f.FieldType))
+                        f.SetValue(to, Remap(f.GetValue(from), map));
         }
 
-        // An engine object inside the cloned tree is its clone, in a list or array too. In a field that the engine serializes
-        // (public or [SerializeField]) a [Serializable] object, and a list or array, is the copy's own, as the engine serializes
-        // them by value: a new one whose serialized fields are copied in turn (the project's classes hold none of their own
-        // kind, so this ends).
-        static object Remap(object value, Dictionary<Object, Object> map, bool serialized)
+        // An engine object inside the cloned tree is its clone, in a list or array too. A [Serializable] object, and a list or array,
+        // is the copy's own, as the engine serializes them by value: a new one whose serialized fields are copied in turn (the
+        // project's classes hold none of their own kind, so this ends).
+        static object Remap(object value, Dictionary<Object, Object> map)
         {
             var o = value as Object;
             if (!ReferenceEquals(o, null))
@@ -99,34 +94,36 @@ namespace UnityEngine
                 return map.TryGetValue(o, out mapped) ? mapped : value;
             }
             var array = value as Array;
-            if (array != null && Copied(array.GetType().GetElementType(), serialized))
+            if (array != null)
             {
                 var copy = (Array)array.Clone();
-                for (int i = 0; i < copy.Length; i++) copy.SetValue(Remap(copy.GetValue(i), map, serialized), i);
+                for (int i = 0; i < copy.Length; i++) copy.SetValue(Remap(copy.GetValue(i), map), i);
                 return copy;
             }
             var list = value as IList;
-            if (list != null && value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(List<>)
-                && Copied(value.GetType().GetGenericArguments()[0], serialized))
+            if (list != null)
             {
                 var copy = (IList)Activator.CreateInstance(value.GetType());
-                foreach (var item in list) copy.Add(Remap(item, map, serialized));
+                foreach (var item in list) copy.Add(Remap(item, map));
                 return copy;
             }
-            if (serialized && value != null && ByValue(value.GetType()))
+            if (value != null && ByValue(value.GetType()))
             {
                 var copy = Activator.CreateInstance(value.GetType(), true);
-                CopyFields(value, copy, map, false);
+                CopyFields(value, copy, map);
                 return copy;
             }
             return value;
         }
 
-        // A list or array that the copy holds as its own: of engine objects, or, in a field that the engine serializes, of
-        // what it serializes by value (numbers, strings and other values too).
-        static bool Copied(Type element, bool serialized)
+        // A kind that the engine serializes: a number, an enum, a string, an engine object or value (a vector, a colour), a class that
+        // it serializes by value, or a list or array of one of these (a dictionary, a delegate, an interface or object it does not).
+        static bool Serialized(Type type)
         {
-            return typeof(Object).IsAssignableFrom(element) || serialized && (element.IsValueType || element == typeof(string) || ByValue(element));
+            if (type.IsArray) return Serialized(type.GetElementType());
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Serialized(type.GetGenericArguments()[0]);
+            return type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type)
+                || type.IsValueType && type.Assembly == typeof(Object).Assembly || ByValue(type);
         }
 
         // A class that the engine serializes by value: the project's own [Serializable] one, neither an engine object, a
