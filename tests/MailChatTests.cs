@@ -114,5 +114,42 @@ namespace AstroLords.Tests
                 Assert.False(writing.gameObject.activeSelf);
             });
         }
+
+        [Fact]
+        public void ALetterDeletedFromTheArchivePageLeavesIt()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The mail storage that the server sends at sign-in; the deletion waits for its answer.
+                bool? connected = null;
+                ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
+                ALNetwork.Connect(success => connected = success);
+                Frames.RunUntil(() => connected != null);
+                MailController.OnLogin();
+                Frames.RunUntil(() => MailModel.Instance.Contacts != null);
+                ALNetwork.Disconnect();
+
+                // The mail window's archive page shows the letter; its delete button deletes it, and the server answers. (A dialog's
+                // delete button and the selected dialogs' delete their letters the same way: MailController.RemoveDialog, RemoveLetters.)
+                MailPopupView.Show();
+                MailPopupView.Instance.OnShowSavedPressed();
+                var letters = (List<MailLetterView>)Frames.Part(Frames.Part(MailPopupView.Instance, "_savedView"), "_shownLetters");
+                Assert.True(Assert.Single(letters).gameObject.activeSelf);
+                letters[0].OnDeleteLetterPressed();
+                ServerData.Answer(ServerCommand.InternalMailDelete, answer => { });
+
+                Assert.Equal(0, MailModel.Instance.GetSavedMessagesCount());
+                Assert.False(letters[0].gameObject.activeSelf);
+            },
+            // The pilot's mail on the server: a letter from Wingman in the archive (MailBoxType.ARCHIVED).
+            changeData: folder =>
+            {
+                string file = System.IO.Path.Combine(folder, "players.json");
+                LitJson.JsonData players = LitJson.JsonMapper.ToObject(System.IO.File.ReadAllText(file));
+                players["players"][0]["data"]["mail"] = LitJson.JsonMapper.ToObject("{\"contactLists\":{\"COMMON\":[],\"IGNORE\":[]},\"mailBoxes\":" +
+                    "{\"" + (int)MailBoxType.ARCHIVED + "\":{\"items\":[{\"letterId\":\"a1\",\"username\":\"Wingman\",\"text\":\"kept\",\"date\":1,\"checked\":true}]}}}");
+                System.IO.File.WriteAllText(file, players.ToJson());
+            });
+        }
     }
 }

@@ -378,7 +378,7 @@ namespace AstroLords.InternalMail
                     if (NetworkCommandsProcessor.ShowErrorIfExists(responseData) == false)
                     {
                         // Batch brackets group the per-letter removals into one change for
-                        // observers.
+                        // observers; RemoveLetter tells them nothing, so the change is marked here.
                         MailModel.Instance.StartBatchChange();
                         // ids is enumerated a second time here, so a lazy sequence must yield the
                         // same ids both times.
@@ -386,6 +386,7 @@ namespace AstroLords.InternalMail
                         {
                             MailModel.Instance.RemoveLetter(id);
                         }
+                        MailModel.Instance.NotifyObservers();
                         MailModel.Instance.EndBatchChange();
                     }
 
