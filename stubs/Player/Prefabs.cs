@@ -233,6 +233,10 @@ namespace EnginePlayer
             // window's parts that its null checks leave out, its members' counts, list and rows and the leave and dismiss buttons, which
             // read the player's own membership (ClanView.cs:86-119).
             { typeof(AvatarView), avatar => ClanBadge((Component)Scenes.Get(avatar, "_clanView")) },
+            // The diplomacy window's fractions part, which its controller covers while the configs keep fractions under development
+            // (DiplomacyController.cs:626-633), shows the player's fraction, its attack aftereffects and its change button, the only
+            // opener of the change window (FractionView.cs:14-15, 53-132; ChangeFractionView.cs:26-28); no code makes it.
+            { typeof(DiplomacyController), controller => Part<AstroLords.Fractions.FractionView>(controller, "Fraction") },
         };
 
         public static void Contents(string path, GameObject prefab)
