@@ -35,7 +35,7 @@ namespace AstroLords.Tests
 
                 Assert.True(serverReady.GetBool("success"));
                 Assert.Equal("Pilot", serverReady.GetCommandData("personalData").GetString("name"));
-                Assert.Equal(1, serverReady.GetArray("bases").Count);
+                Assert.Equal(2, serverReady.GetArray("bases").Count);
             }
         }
 
