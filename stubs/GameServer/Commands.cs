@@ -433,7 +433,9 @@ namespace GameServer
         /// <summary>
         /// The player's own profile, which the profile asks for next (ProfileController2.SendGetProfileData): what
         /// ProfileData reads of it (ProfileData.cs:20-47), the player's place among the accounts, as the rating gives it
-        /// ("index"), no statistics, of which the store keeps no count, and no awards or gifts. (The profile shows the
+        /// ("index"), no statistics, of which the store keeps no count, no awards or gifts, and the avatars that the player
+        /// uploaded ("customAvatars" in its data, none for a new player; see HttpFiles.UploadAvatar), which the avatar tab
+        /// lists (ProfileData.cs:70-83). (The profile shows the
         /// player's own clan from the sign-in's, ProfileView2.cs:399, and its clan button opens the clan's window,
         /// ProfileView2.cs:434-440, as the general visualization config has a "Clans" section, without which clans are
         /// under development, ConfigGeneralVisualization.cs:625-632.)
@@ -457,6 +459,7 @@ namespace GameServer
             data["awards"].SetJsonType(JsonType.Array);
             data["gifts"] = new JsonData();
             data["gifts"].SetJsonType(JsonType.Array);
+            data["customAvatars"] = _players.GetData(session.Player)["customAvatars"];
             JsonData answer = Success();
             answer["data"] = data;
             return answer;

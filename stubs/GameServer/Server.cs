@@ -12,7 +12,7 @@ namespace GameServer
 {
     /// <summary>
     /// Listens on 127.0.0.1 for the client's game connection (TLS, see ClientConnection) and for
-    /// its HTTP requests (the master config and the configs, see HttpFiles). The data folder holds
+    /// its HTTP requests (the master config, the configs and the avatars, see HttpFiles). The data folder holds
     /// the certificate, the player store and the files served.
     /// Mono trusts the self-signed certificate through the user's trust folder: while the server
     /// runs, the certificate is written there under OpenSSL's subject hash of its name (the name
@@ -74,7 +74,7 @@ namespace GameServer
 
         public void Start()
         {
-            _files = new HttpFiles(_dataFolder);
+            _files = new HttpFiles(_dataFolder, Players);
             int masterTlsPort, masterHttpPort;
             _files.ReadMasterConfigPorts(out masterTlsPort, out masterHttpPort);
 
