@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
+using System.Text;
 using LitJson;
 
 namespace GameServer
@@ -91,12 +93,25 @@ namespace GameServer
 
         /// <summary>
         /// The server-ready answer's data for the player: its data with "personalData" (name and
-        /// e-mail) from its account.
+        /// e-mail) from its account, and its "buffs" packed as the client reads them: "buffsCompressed",
+        /// base64 of their gzipped JSON (BuffsDeserializer.cs:31-43).
         /// </summary>
         public JsonData GetServerReadyData(PlayerRecord player)
         {
             JsonData data = GetData(player);
             data["personalData"] = GetPersonalData(player);
+            if (data.ContainsKey("buffs"))
+            {
+                var buffs = new JsonData();
+                buffs["buffs"] = data["buffs"];
+                var packed = new MemoryStream();
+                using (var gzip = new GZipStream(packed, CompressionMode.Compress))
+                {
+                    byte[] json = Encoding.UTF8.GetBytes(buffs.ToJson());
+                    gzip.Write(json, 0, json.Length);
+                }
+                data["buffsCompressed"] = Convert.ToBase64String(packed.ToArray());
+            }
             return data;
         }
 
