@@ -40,6 +40,11 @@ namespace EnginePlayer
             // OortUiController.cs:208 and SabotagePopUpObserver.cs:27 open them with data, which reaches their observer.
             { "OortCloud/TransportationPopup", Root(typeof(TransportationPopUpObserver)) },
             { "Diplomacy/SabotagePopup", Root(typeof(SabotagePopUpObserver)) },
+            // OortAsteroidUIView.cs:779-791 opens the maneuver-only window, an asteroid view that keeps a refused flight's plan and
+            // closes after a started flight or maneuver, on its cancel and when another own base is selected (OortAsteroidUIView.cs:
+            // 105, 632-639, 706-708, 723-731, 813-815).
+            { "OortCloud/AsteroidManeuringPopup", popup => Scenes.Set(Placeholders.AddFilled(popup,
+                typeof(AstroLords.Domain.OortCloud.OortAsteroidUIView)), "_onlyManeuringWindow", true) },
             // BuildingPopup.cs:337 and AuctionView.cs:31 open them; their controllers run them: the market's purchases go
             // through TradeController.Instance (MakePurchasePopUpObserver.cs:100), the auction's lots are asked for in
             // AuctionController.Init (AuctionController.cs:15-32). The market's tabs are its global, local, selling and auto lots
@@ -66,10 +71,20 @@ namespace EnginePlayer
             { "DeuteriumExchangeGUI/PaymentMethodSelectionPopup", Root(typeof(PaymentMethodSelection)) },
             { "Profile/ProfileInventoryPopUp", Root(typeof(InventoryPopup)) },
             { "Premium/BuySubscriptionPopup", Root(typeof(BuySubscriptionPopup)) },
+            // PremiumServicesView.cs:169-171 opens it on its tabs, the account, global and local services (:31-36, 88-152); a service
+            // that a tab shows is an item of its activated item prefab, a global item in the global tab and a local one in the local
+            // tab (PremiumServicesTabView.cs:96-113).
+            { "Premium/PremiumServicesPopup", PremiumServicesPopup },
             // StarbasePopup.cs:38 opens it; its OnEnable shows the starbase (StarbasePopup.cs:45-50) through its main info views
-            // (StarbasePopup.cs:21, 69-72), one here, whose switch is a StarbaseSwitchView (StarbaseMainInfo.cs:19, 112-114).
-            { "Hangar/StarbasePopup", popup => Scenes.Set(Placeholders.AddFilled(popup, typeof(StarbasePopup)),
-                "_mainInfoViews", Parts<StarbaseMainInfo>(popup.transform, "MainInfo", 1)) },
+            // (StarbasePopup.cs:21, 69-72), one here, whose switch is a StarbaseSwitchView (StarbaseMainInfo.cs:19, 112-114). Its
+            // tabs are the armory, the cards and the radars (StarbasePopup.cs:12-15), the armory first (:52-56), each a panel and
+            // a button (UITabControl.cs:34-38, 103-109); the cards' and radars' buttons send OnCardsTabShown and OnRadarsTabShown,
+            // which fill those tabs (:121-131) and which no code line calls: the buttons' messages.
+            { "Hangar/StarbasePopup", StarbaseWindow },
+            // PopUpTrainingLordInProgress.cs:35 opens it; its cancel button asks the question of its serialized key (:31, 122), the
+            // hangar texts' CANCEL_TRAINING_QUESTION.
+            { "Hangar/GeneralTrainingInProgressPopup", popup => Scenes.Set(Placeholders.AddFilled(popup,
+                typeof(AstroLords.Hangar.Training.PopUpTrainingLordInProgress)), "cancelTrainingQuestionKey", "CANCEL_TRAINING_QUESTION") },
             // BuyPremiumAsteroidView.cs:156 opens it; its OnEnable shows a page of three asteroids, a preview button
             // each (BuyPremiumAsteroidView.cs:27-31, 55-60, 103-116); a bought one closes it through its Instance
             // (PremiumAsteroidView.cs:152).
@@ -142,6 +157,11 @@ namespace EnginePlayer
             // its state and footprint (WorkersBunchView.cs:16-25, 57-109), one each; a worker's animation is its active child's
             // (WorkerHolderView.cs:9-13, WorkerView.cs:7).
             { "Buildings/Other/WorkersBunchHolder", WorkersBunchHolder },
+            // BaseResourceContainer.cs:264-284: the scaffolding of a building under construction or upgrade, by its footprint,
+            // which its Awake requires (ConstructionScaffoldingView.cs:21-27).
+            { "Buildings/Other/Scaffolding1Hex", Scaffolding(BaseLogic.BuildingPositionType.SingleHex) },
+            { "Buildings/Other/Scaffolding3Hex", Scaffolding(BaseLogic.BuildingPositionType.TripleHex) },
+            { "Buildings/Other/Scaffolding7Hex", Scaffolding(BaseLogic.BuildingPositionType.SevenHex) },
         };
 
         // What a part holds wherever a prefab has it, by its type.
@@ -155,7 +175,9 @@ namespace EnginePlayer
             // 190-197; ContentSlider.cs:59-68).
             { typeof(MailPopupView), MailPages },
             // An asteroid's hexes: line 0 is the centre hex, line L (up to MAP_MAX_LINES - 1) has L * 6 (Hexagon.cs:46-52,
-            // 142-215); HexBuilder.Start finds the first two (HexBuilder.cs:654-658).
+            // 142-215); HexBuilder.Start finds the first two (HexBuilder.cs:654-658). Each holds its neighbours (Hexagon.cs:13-14),
+            // which placing a three-hex building reads (HexBuilder.cs:174-180) and no code computes at run time: as the client's
+            // own method computes them (Hexagon.cs:142-215).
             { typeof(HexBuilder), Hexes },
             // A building's model has no animation of its own (BuildingView.cs:30-35): the clips that StartEndAnimationManager
             // plays are named by the kinds of it (BuildingAnimationManager.cs:8-12), and art is missing.
@@ -171,12 +193,14 @@ namespace EnginePlayer
             // (MissionsPopup.cs:15-16, 537, 569), the quests' lists and the quest, event and text details (EventsQuestsView.cs:22-25,
             // 558, 581, 598); a slide reads both pages (ContentSlider.cs:129-130). The events tab holds the events' controller, which
             // takes the window's Instance as it is enabled, lists the player's events and writes the window's total
-            // (EventsController.cs:61-86, 143-208; EventsQuestsView.cs:54, 243-248).
+            // (EventsController.cs:61-86, 143-208; EventsQuestsView.cs:54, 243-248). The quest details tell the window's quests tab
+            // of their toggle, as the list's quests do (QuestView.cs:77, 917; EventsQuestsView.cs:55, 71).
             { typeof(MissionsPopup), popup => Pages(popup, "_slider", "Headers", "Details") },
             { typeof(EventsQuestsView), view =>
                 {
                     Pages(view, "_contentSlider", "Lists", "QuestDetails", "EventDetails", "TextDetails");
                     Placeholders.AddFilled(((EventsQuestsView)view).EventsTab, typeof(AstroLords.UI.Events.EventsController));
+                    Holder((Component)Scenes.Get(view, "_questDetails"), "QuestsTabViewObject", ((EventsQuestsView)view).QuestsTab);
                 } },
             // A quest's progress bars, one for each that its data gives, the rest disabled (QuestView.cs:121, 1118-1139; QuestModel.cs:
             // 247-283); its layout marks three (QuestView.cs:302).
@@ -184,12 +208,13 @@ namespace EnginePlayer
             // The login and password view slides between its four contents in the order of its ContentTypes (ChangePersonalInfoView.cs:13-19,
             // 71, 111-129).
             { typeof(ChangePersonalInfoView), view => Pages(view, "_contentSlider", "Overview", "SetLogin", "ChangePass", "ChangeMail") },
-            // Building buffs shown without a predicate (UIBuildWindow.cs:229, SwitchableBuildingView.cs:266) have no total limit
-            // line, which is read from the predicate (BuffsView.cs:99-105) and which none gives (BuffConfig.cs:678-680). The build
-            // window's production item expands through its button tween's target, which holds a tweener (UIBuildWindow.cs:176-181);
-            // the code names no kind of it: it is the UI kit's scale tween.
+            // Building buffs and a card's shown without a predicate (UIBuildWindow.cs:229, SwitchableBuildingView.cs:266,
+            // SetUnsetCardPopup.cs:120) have no total limit line, which is read from the predicate (BuffsView.cs:99-105) and which
+            // none gives (BuffConfig.cs:678-680). The build window's production item expands through its button tween's target,
+            // which holds a tweener (UIBuildWindow.cs:176-181); the code names no kind of it: it is the UI kit's scale tween.
             { typeof(UIBuildWindow), BuildWindow },
             { typeof(AstroLords.Buildings.View.SwitchableBuildingView), BuffsWithoutTotalLimit },
+            { typeof(SetUnsetCardPopup), popup => NoPart((Component)Scenes.Get(popup, "_buffs"), "_totalLimit") },
             // A drop-down list's items open in a tweener, which its Awake and its opening move (PopupListWithIcons.cs:70-73,
             // 430-434, which names the TweenPosition), unless it opens the selection popup instead.
             { typeof(PopupListWithIcons), ListTweener },
@@ -345,6 +370,8 @@ namespace EnginePlayer
 
         // The view reads a day's state for each of its 5 days, the activate button of each day from the second on
         // (DailyPrizeView.cs:356, 612-615, 856-873), and a grid for each of its 5 slot machines (DailyPrizeView.cs:354, 639-650).
+        // Its multiplier's blocks light in turn, those of the first half failing and the others succeeding (DailyPrizeView.cs:
+        // 1100-1172); no code fixes their number: one of each.
         static void DailyPrizePopup(GameObject popup)
         {
             var view = Placeholders.AddFilled(popup, typeof(DailyPrizeView));
@@ -355,6 +382,7 @@ namespace EnginePlayer
             Scenes.Set(view, "dayActivateButton", Children(view, "DayActivate", 4));
             Scenes.Set(view, "dayStateActivateButtons", Parts<Collider>(view, "DayActivateCollider", 4));
             Scenes.Set(view, "_slotParentGrids", Parts<UIGrid>(view, "Slot", 5));
+            Scenes.Set(view, "_blocks", Parts<UISprite>(view, "Block", 2));
         }
 
         // The view reads only the icon at a position by class, one for each of the 7 captain classes that it
@@ -423,6 +451,36 @@ namespace EnginePlayer
             Part<WorkerView>((Component)Scenes.Get(view, "_singleWorkerPrefab"), "Worker");
         }
 
+        static void PremiumServicesPopup(GameObject popup)
+        {
+            var view = Placeholders.AddFilled(popup, typeof(PremiumServicesView));
+            ActivatedItem((Component)Scenes.Get(view, "_globalTab"), typeof(PremiumServiceGlobalItemView));
+            ActivatedItem((Component)Scenes.Get(view, "_localTab"), typeof(PremiumServiceLocalItemView));
+        }
+
+        static void ActivatedItem(Component tab, Type item)
+        {
+            NoPart(tab, "_activatedItemPrefab");
+            Scenes.Set(tab, "_activatedItemPrefab", Placeholders.AddFilled(Child(tab, "ActivatedItem"), item));
+        }
+
+        static void StarbaseWindow(GameObject popup)
+        {
+            var view = Placeholders.AddFilled(popup, typeof(StarbasePopup));
+            Scenes.Set(view, "_mainInfoViews", Parts<StarbaseMainInfo>(popup.transform, "MainInfo", 1));
+            var tabs = (Component)Scenes.Get(view, "_tabButtons");
+            Panels(tabs, 3);
+            var buttons = Parts<UIEventListener>(tabs, "Tab", 3);
+            Scenes.Set(tabs, "_tab_buttons", buttons);
+            ButtonMessage(buttons[1], view, "OnCardsTabShown");
+            ButtonMessage(buttons[2], view, "OnRadarsTabShown");
+        }
+
+        static Action<GameObject> Scaffolding(BaseLogic.BuildingPositionType footprint)
+        {
+            return scaffolding => Scenes.Set(Placeholders.AddFilled(scaffolding, typeof(ConstructionScaffoldingView)), "_positionType", footprint);
+        }
+
         static void ClanBadge(Component badge)
         {
             if (badge == null) return;
@@ -458,6 +516,7 @@ namespace EnginePlayer
                     hexes.Add(hex);
                 }
             Scenes.Set(builder, "_hexes", hexes);
+            foreach (var hex in hexes) hex.CalculateNeighbours((HexBuilder)builder);
         }
 
         static void Pages(Component owner, string slider, params string[] pages)
@@ -513,7 +572,8 @@ namespace EnginePlayer
             message.functionName = method;
         }
 
-        // A part's field that the prefab points at the object holding the part, in place of the blank one of its own.
+        // A part's field that the prefab points at the object holding the part (or at another part of it), in place of the blank
+        // one of its own.
         static void Holder(Component part, string field, Component holder)
         {
             if (part == null) return;
