@@ -32,7 +32,7 @@ public class ReplayView : MonoBehaviour
 
     public void OnSaveClick()
     {
-        AppFacade.PopUpController.showPopUpWithData("Profile/ProfileSaveRepeatPopUp", _replay);
+        BattleRepeatSlot.OnSaveRepeatPressed(_replay.id);
     }
 
     #region play repeats
