@@ -20,6 +20,27 @@ namespace AstroLords.Tests
             public void UpdateData(IObservable data) { Changes++; }
         }
 
+        /// <summary>
+        /// The mail storage that the server sends at sign-in to the account; the connection is then closed, so that the
+        /// commands that follow wait for the answers that the test gives as the server would.
+        /// </summary>
+        static void MailOf(string login)
+        {
+            bool? connected = null;
+            ALNetwork.SetLoginPassword(login, login + "-password", null);
+            ALNetwork.Connect(success => connected = success);
+            Frames.RunUntil(() => connected != null);
+            MailController.OnLogin();
+            Frames.RunUntil(() => MailModel.Instance.Contacts != null);
+            ALNetwork.Disconnect();
+        }
+
+        /// <summary>The texts of the letters that a page shows.</summary>
+        static string[] Shown(List<MailLetterView> letters)
+        {
+            return letters.FindAll(l => l.gameObject.activeSelf).ConvertAll(l => ((UILabel)Frames.Part(l, "_text")).text).ToArray();
+        }
+
         [Fact]
         public void LettersJoinTheirPartnersDialogInTimeOrderAndStayUnreadUntilViewed()
         {
@@ -86,17 +107,11 @@ namespace AstroLords.Tests
         {
             SignedInServer.Windows(data =>
             {
-                // The mail storage that the server sends at sign-in sets up the mail with the limits of the player's role.
-                bool? connected = null;
-                ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
-                ALNetwork.Connect(success => connected = success);
-                Frames.RunUntil(() => connected != null);
-                MailController.OnLogin();
-                Frames.RunUntil(() => MailModel.Instance.Contacts != null);
+                // The mail storage that the server sends at sign-in to an account without mail sets up the mail with the limits of
+                // the player's role.
+                MailOf("scout");
                 Assert.Equal(ClientRoleType.GAMER, AppGlobalVariables.ClientRole);
                 Assert.Equal(20, MailModel.Instance.ContactsLimit);
-                // The letter waits for its answer.
-                ALNetwork.Disconnect();
 
                 // A letter to a player, written in the mail window, is sent; the server keeps it.
                 MailPopupView.ShowMessageTo("Wingman");
@@ -112,43 +127,70 @@ namespace AstroLords.Tests
                 Assert.Equal(1, MailModel.Instance.GetDialogLength("Wingman"));
                 Assert.True(((MailDialogView)Frames.Part(MailPopupView.Instance, "_dialogView")).gameObject.activeSelf);
                 Assert.False(writing.gameObject.activeSelf);
+
+                // Its archive page shows no letter.
+                MailPopupView.Instance.OnShowSavedPressed();
+                Assert.Empty(Shown((List<MailLetterView>)Frames.Part(Frames.Part(MailPopupView.Instance, "_savedView"), "_shownLetters")));
             });
         }
 
         [Fact]
-        public void ALetterDeletedFromTheArchivePageLeavesIt()
+        public void DeletedLettersAndDialogsLeaveTheMailWindowsPages()
         {
             SignedInServer.Windows(data =>
             {
-                // The mail storage that the server sends at sign-in; the deletion waits for its answer.
-                bool? connected = null;
-                ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
-                ALNetwork.Connect(success => connected = success);
-                Frames.RunUntil(() => connected != null);
-                MailController.OnLogin();
-                Frames.RunUntil(() => MailModel.Instance.Contacts != null);
-                ALNetwork.Disconnect();
-
-                // The mail window's archive page shows the letter; its delete button deletes it, and the server answers. (A dialog's
-                // delete button and the selected dialogs' delete their letters the same way: MailController.RemoveDialog, RemoveLetters.)
+                // The server's pilot's mail: the archive page's delete button deletes its letter (MailLetterView.OnDeleteLetterPressed).
+                MailOf("pilot");
                 MailPopupView.Show();
-                MailPopupView.Instance.OnShowSavedPressed();
-                var letters = (List<MailLetterView>)Frames.Part(Frames.Part(MailPopupView.Instance, "_savedView"), "_shownLetters");
-                Assert.True(Assert.Single(letters).gameObject.activeSelf);
-                letters[0].OnDeleteLetterPressed();
+                MailPopupView window = MailPopupView.Instance;
+                window.OnShowSavedPressed();
+                var saved = (List<MailLetterView>)Frames.Part(Frames.Part(window, "_savedView"), "_shownLetters");
+                Assert.Equal(new[] { "Our alliance treaty." }, Shown(saved));
+                saved[0].OnDeleteLetterPressed();
                 ServerData.Answer(ServerCommand.InternalMailDelete, answer => { });
+                Assert.Empty(Shown(saved));
 
-                Assert.Equal(0, MailModel.Instance.GetSavedMessagesCount());
-                Assert.False(letters[0].gameObject.activeSelf);
-            },
-            // The pilot's mail on the server: a letter from Wingman in the archive (MailBoxType.ARCHIVED).
-            changeData: folder =>
+                // Wingman's dialog page's delete button deletes the dialog (MailDialogView.OnDeletePressed).
+                window.OnShowDialogPressed("WINGMAN");
+                var dialog = (MailDialogView)Frames.Part(window, "_dialogView");
+                var letters = (List<MailLetterView>)Frames.Part(dialog, "_shownLetters");
+                Assert.Equal(2, Shown(letters).Length);
+                dialog.OnDeletePressed();
+                ServerData.Answer(ServerCommand.InternalMailDelete, answer => { });
+                Assert.Empty(Shown(letters));
+
+                // The dialog list, in its edit mode: Scout's and Ranger's dialogs selected and deleted (MailDialogsView.OnDeletePressed).
+                window.OnBackPressed();
+                var list = (MailDialogsView)Frames.Part(window, "_dialogsListView");
+                var rows = (List<MailDialogView>)Frames.Part(list, "_shownDialogs");
+                Assert.Equal(new[] { "ADMINISTRATION", "RANGER", "SCOUT" }, rows.FindAll(r => r.gameObject.activeSelf).ConvertAll(r => r.PlayerName));
+                list.OnEditPressed();
+                ((UICheckbox)Frames.Part(rows[1], "_selection")).isChecked = true;
+                ((UICheckbox)Frames.Part(rows[2], "_selection")).isChecked = true;
+                list.OnDeletePressed();
+                ServerData.Answer(ServerCommand.InternalMailDelete, answer => { });
+                ServerData.Answer(ServerCommand.InternalMailDelete, answer => { });
+                Assert.Equal(new[] { "ADMINISTRATION" }, rows.FindAll(r => r.gameObject.activeSelf).ConvertAll(r => r.PlayerName));
+            });
+        }
+
+        [Fact]
+        public void TheAdministrationCantBeAddedToContacts()
+        {
+            SignedInServer.Windows(data =>
             {
-                string file = System.IO.Path.Combine(folder, "players.json");
-                LitJson.JsonData players = LitJson.JsonMapper.ToObject(System.IO.File.ReadAllText(file));
-                players["players"][0]["data"]["mail"] = LitJson.JsonMapper.ToObject("{\"contactLists\":{\"COMMON\":[],\"IGNORE\":[]},\"mailBoxes\":" +
-                    "{\"" + (int)MailBoxType.ARCHIVED + "\":{\"items\":[{\"letterId\":\"a1\",\"username\":\"Wingman\",\"text\":\"kept\",\"date\":1,\"checked\":true}]}}}");
-                System.IO.File.WriteAllText(file, players.ToJson());
+                // The server's pilot's letter from the administration: its dialog page names the sender by its text, and its add to
+                // contacts button (MailDialogView.OnAddToContactsPressed) is refused with the alert, nothing sent.
+                MailOf("pilot");
+                MailPopupView.Show();
+                MailPopupView.Instance.OnShowDialogPressed(MailPopupView.Administration);
+                var dialog = (MailDialogView)Frames.Part(MailPopupView.Instance, "_dialogView");
+                Assert.Equal("Administration", ((UILabel)Frames.Part(dialog, "_interactingPlayerLocalizedName")).text);
+                dialog.OnAddToContactsPressed();
+
+                Assert.Equal("The administration can't be added to contacts.", AlertsManager.GetTopAlert());
+                Assert.Empty(ALNetwork.CommandsUnderWaiting);
+                Assert.Empty(MailModel.Instance.Contacts);
             });
         }
     }

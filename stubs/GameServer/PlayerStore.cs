@@ -129,7 +129,8 @@ namespace GameServer
         /// <summary>
         /// The player's mail storage: "mail" in its data, with "contactLists" (the "COMMON" and
         /// "IGNORE" names) and "mailBoxes" (letters by the number of the client's MailBoxType);
-        /// empty lists and no mailboxes when it has none.
+        /// when it has none, empty lists and an empty archive, the box whose list the client keeps only when it comes
+        /// (MailController.cs:104-113, read by MailModel.cs:175, 295).
         /// </summary>
         public JsonData GetMail(PlayerRecord player)
         {
@@ -145,7 +146,7 @@ namespace GameServer
             var mail = new JsonData();
             mail["contactLists"] = contacts;
             mail["mailBoxes"] = new JsonData();
-            mail["mailBoxes"].SetJsonType(JsonType.Object);
+            mail["mailBoxes"]["2"] = JsonMapper.ToObject("{\"items\": []}"); // MailBoxType.ARCHIVED
             return mail;
         }
 
