@@ -123,6 +123,48 @@ namespace AstroLords.Tests
             });
         }
 
+        [Fact]
+        public void AModeratorBansAPlayerForTheChosenDurationAndCause()
+        {
+            ClientRoleType role = AppGlobalVariables.ClientRole;
+            SignedInServer.Windows(data =>
+            {
+                if (ArenaModel.PlayersListObservable == null)
+                    ArenaModel.Reset();
+                ChatController.OnLogin();
+                try
+                {
+                    // A moderator (the role that a moderator's sign-in sets, BaseModel.DeserializeClientRoleAndId) clicks a line of
+                    // Wingman's (ChatMessageView.OnClick): the menu shows its ban button, which opens the ban window.
+                    AppGlobalVariables.ClientRole = ClientRoleType.CHAT_MODERATOR;
+                    ChatManageUI.Show(Push("{\"type\":0,\"from\":\"Wingman\",\"body\":\"buy buy buy\",\"date\":100}"), null);
+                    var menu = PopUpController.Instance.getLastActivePopUp().GetComponent<ChatManageUI>();
+                    Assert.True(((GameObject)Frames.Part(menu, "_banButton")).activeSelf);
+                    menu.OnBanPressed();
+                    var ban = PopUpController.Instance.getLastActivePopUp().GetComponent<ChatBanWindow>();
+
+                    // Its lists show the server's durations and causes; a day for insults is chosen and sent.
+                    var durations = (UIPopupList)Frames.Part(ban, "_durationList");
+                    var causes = (UIPopupList)Frames.Part(ban, "_causeList");
+                    Assert.Equal(new[] { "1 hour", "1 day" }, durations.items);
+                    Assert.Equal(new[] { "Spam", "Insults" }, causes.items);
+                    durations.selection = "1 day";
+                    causes.selection = "Insults";
+                    ((Component)Frames.Part(ban, "_okBan")).gameObject.SendMessage("OnClick");
+                    CommandData sent = ServerData.Answer(ServerCommand.ChatLock, answer => { });
+                    Assert.Equal("Wingman", sent.GetString("username"));
+                    Assert.Equal("DAY", sent.GetString("lockDuration"));
+                    Assert.Equal("CHAT_CAUSE_INSULT", sent.GetString("description"));
+                }
+                finally
+                {
+                    AppGlobalVariables.ClientRole = role;
+                    ChatController.UnSubscribeFromActions();
+                    ChatModel.OnLogout();
+                }
+            });
+        }
+
         // Two players signed in to the game server stand-in, this client and another on its own
         // connection: each sees the other's broadcast message and its own; a personal message
         // reaches its addressee and comes back to its sender, in the talk with the addressee.
