@@ -28,6 +28,26 @@ namespace AstroLords.Tests
                 PlayerModel.AddPlayer("pilot", false, true);
         }
 
+        /// <summary>The player's home base (id 1) with a market.</summary>
+        static void WithMarket(CommandData player)
+        {
+            ((CommandData)player.GetArray("bases")[0]).GetArray("buildings").Add(ServerData.Json(
+                "{\"id\":4,\"buildingType\":" + (int)EntityType.Market + ",\"level\":1,\"processType\":5,\"enabled\":true,\"paused\":false,\"autoPaused\":false}"));
+        }
+
+        /// <summary>
+        /// The market button opens the window (BuildingPopup.OpenMarket), which asks for the markets of the player's bases; the
+        /// home base's comes with the lots given.
+        /// </summary>
+        static TradeController OpenMarket(string lots)
+        {
+            BuildingPopup.OpenMarket();
+            PlayerLoop.RunFrame();
+            ServerData.Waiting<TradeGetMarketCommand>().OnCommandResult(ServerData.Json("{\"success\":true,\"data\":[{\"baseId\":1,\"extraLots\":0," +
+                "\"sellingLots\":[],\"autoPurchaseSlots\":[],\"lots\":[" + lots + "]}]}"));
+            return TradeController.Instance;
+        }
+
         [Fact]
         public void AuctionAnswerSortsLotsByCurrentPriceAndMarksThePlayersBid()
         {
@@ -84,12 +104,9 @@ namespace AstroLords.Tests
             {
                 PlayerModel.CurrPlayer.ChangeEntitiesCount(EntityType.Credits, 100);
 
-                // The market button opens the window, which asks for the markets of the player's bases.
-                BuildingPopup.OpenMarket();
-                PlayerLoop.RunFrame();
-                ServerData.Waiting<TradeGetMarketCommand>().OnCommandResult(ServerData.Json("{\"success\":true,\"data\":[{\"baseId\":1,\"extraLots\":0," +
-                    "\"sellingLots\":[],\"autoPurchaseSlots\":[],\"lots\":[{\"id\":9,\"type\":600,\"price\":2,\"quantity\":10,\"username\":\"seller\"," +
-                    "\"base\":{\"id\":5,\"name\":\"Depot\"},\"expireAt\":0,\"global\":false}]}]}"));
+                // The market window, with a local lot of minerals.
+                OpenMarket("{\"id\":9,\"type\":600,\"price\":2,\"quantity\":10,\"username\":\"seller\",\"base\":{\"id\":5,\"name\":\"Depot\"}," +
+                    "\"expireAt\":0,\"global\":false}");
 
                 // The window's local tab button shows the local lot in the products filter's count (TradeController.OnTabChanged).
                 var tabs = (TabButtonsView)Frames.Part(TradeController.Instance, "_tabs");
@@ -105,8 +122,68 @@ namespace AstroLords.Tests
                 Assert.NotNull(ServerData.Waiting<TradeMakePurchaseCommand>());
             },
             // The server's new player with a market on its base; it is given 100 credits.
-            data => ((CommandData)data.GetArray("bases")[0]).GetArray("buildings").Add(ServerData.Json(
-                "{\"id\":4,\"buildingType\":" + (int)EntityType.Market + ",\"level\":1,\"processType\":5,\"enabled\":true,\"paused\":false,\"autoPaused\":false}")));
+            WithMarket);
+        }
+
+        [Fact]
+        public void TheGlobalRefreshAsksItsPriceAndIsRefusedWithoutEnoughDeuterium()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The market window's global refresh (TradeController.OnUpdateGlobalMarketPressed) asks to confirm the server's price,
+                // which the new player's 10 deuterium pays.
+                TradeController market = OpenMarket("");
+                market.OnUpdateGlobalMarketPressed();
+                var confirmation = PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>();
+                Assert.Equal("6", ((UILabel)Frames.Part(confirmation, "_price")).text);
+                confirmation.OnOkPressed();
+                ServerData.Answer(ServerCommand.MarketGlobalLotsUpdate, answer => { });
+                Assert.Equal(4, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
+
+                // The 4 left are too little for another: it is refused, nothing sent.
+                market.OnUpdateGlobalMarketPressed();
+                Assert.Equal("General/PlayThroughPopup", PopUpController.Instance.getLastActivePopUp().name);
+                Assert.DoesNotContain(ALNetwork.CommandsUnderWaiting, c => c.GetServerCommand() == ServerCommand.MarketGlobalLotsUpdate);
+            }, WithMarket);
+        }
+
+        [Fact]
+        public void AnAutoPurchaseIsAddedOnThePilotsOwnSlotAndCancelled()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The market window's add button (TradeUIController.OnAddAutoPurchaseLotClick) opens the auto-purchase window while
+                // the pilot's slot is free; 10 minerals are asked for there.
+                SignedInServer.InitPremiumServices(data);
+                TradeController market = OpenMarket("");
+                var ui = (TradeUIController)Frames.Part(market, "_uiController");
+                ui.OnAddAutoPurchaseLotClick();
+                GameObject window = PopUpController.Instance.getLastActivePopUp();
+                Assert.Equal("Market/MarketAutopurchasePopup", window.name);
+                window.GetComponent<MakeAutoPurchasePopUpObserver>().OnSetQuantity(10);
+                window.GetComponent<MakeAutoPurchasePopUpObserver>().OnMakeAutoPurchaseClick();
+                ServerData.Waiting<TradeAddAutoPurchaseSlotCommand>().OnCommandResult(ServerData.Json("{\"success\":true,\"data\":{\"id\":7,\"type\":" +
+                    (int)EntityType.Minerals + ",\"quantity\":10,\"price\":2,\"purchasedQuantity\":0}}"));
+                AutoTradeLotInfo slot = Assert.Single(market.model.CurrentMarket.autoLots);
+
+                // The slot taken, the add button asks to buy more slots instead (TradeUIController.OnBuyAutoPurchasePremiumClick).
+                ui.OnAddAutoPurchaseLotClick();
+                Assert.Equal("General/SpendingConfirmationPopup", PopUpController.Instance.getLastActivePopUp().name);
+
+                // The slot's cancel button (TradeController.OnCancelAutoPurchaseLotClick) cancels it; the server gives back its credits.
+                market.OnCancelAutoPurchaseLotClick(slot);
+                ServerData.Waiting<TradeCancelAutoPurchaseSlotCommand>().OnCommandResult(ServerData.Json("{\"success\":true,\"data\":2}"));
+                Assert.Empty(market.model.CurrentMarket.autoLots);
+                Assert.Equal(0, market.model.AutoSlotsCount);
+            },
+            // The server's pilot (its credits and its buffs, which hold its auto-purchase slot), with a market on its home base.
+            player =>
+            {
+                CommandData pilot = ServerData.Account("pilot");
+                foreach (string key in pilot.GetKeys())
+                    player.SetObject(key, pilot.GetRawValue(key));
+                WithMarket(player);
+            });
         }
 
         [Fact]
