@@ -54,19 +54,36 @@ namespace AstroLords.Tests
         }
     
         [Fact]
-        public void TheQuestsWindowListsAQuestOfThePlayerWhoseToggleOpensIt()
+        public void TheQuestsWindowShowsAQuestsDetailsAndTheListWithoutAnExceptionAndTheQuestsToggleOpensIt()
         {
             SignedInServer.Windows(data =>
             {
-                // The server's pilot's quest and the news, as the sign-in reads them (BaseModel.OnLoginAfterPlayerCreated,
+                // The server's pilot's events, quest and the news, as the sign-in reads them (BaseModel.OnLoginAfterPlayerCreated,
                 // MailController.OnLogin); the window opened on the quest's details (as its notice opens it), whose back button
-                // shows the list.
+                // shows the list, a few frames each, which log no exception. The details tell the window's one quests tab of
+                // their toggle.
+                AstroLords.Services.BaseService<AstroLords.Services.EventService>.instance.OnLogin();
+                AstroLords.Services.BaseService<AstroLords.Services.EventService>.instance.InitEvents(data);
                 QuestsController.InitQuests(data);
                 AstroLords.News.NewsController.OnLogin();
                 QuestModel quest = QuestsModel.Instance.GetQuestById(2);
-                EventsQuestsView.Show(quest);
-                EventsQuestsView.Instance.OnBackPressed();
-                QuestsTabView tab = EventsQuestsView.Instance.QuestsTab;
+                var log = new System.IO.StringWriter();
+                System.IO.TextWriter errors = System.Console.Error;
+                System.Console.SetError(log);
+                try
+                {
+                    EventsQuestsView.Show(quest);
+                    for (int frame = 0; frame < 3; frame++) PlayerLoop.RunFrame();
+                    EventsQuestsView.Instance.OnBackPressed();
+                    for (int frame = 0; frame < 3; frame++) PlayerLoop.RunFrame();
+                }
+                finally
+                {
+                    System.Console.SetError(errors);
+                }
+                Assert.DoesNotContain("Exception: ", log.ToString());
+                QuestsTabView tab = Assert.Single(EventsQuestsView.Instance.GetComponentsInChildren<QuestsTabView>(true));
+                Assert.Same(tab, ((QuestView)Frames.Part(EventsQuestsView.Instance, "_questDetails")).QuestsTabViewObject);
                 QuestView view = ((List<QuestView>)Frames.Part(tab, "_questViews")).Single();
                 Assert.Same(quest, view.Quest);
 
