@@ -1,6 +1,10 @@
+using System.Collections.Generic;
 using System.Linq;
 using AstroLords.Domain;
+using AstroLords.Fractions;
 using AstroLords.Player;
+using AstroLords.Services;
+using Astrolords.Datatypes;
 using AstroLords.UI.Rating;
 using UnityEngine;
 using Xunit;
@@ -67,6 +71,46 @@ namespace AstroLords.Tests
                 var rows = RatingView.Instance.RowsGrid.GetComponentsInChildren<RatingRecordView>(true).Where(r => r.gameObject.activeSelf);
                 Assert.Equal(new[] { "1 AURORA", "2 ZENITH", "3 NADIR", "4 APEX" }, rows.Select(row =>
                     ((UILabel)Frames.Part(row, "_index")).text + " " + ((UILabel)Frames.Part(row, "_clanName")).text));
+            });
+        }
+
+        // The diplomacy window (SceneButtonsView.OnDiplomacyPressed) shows the player's fraction, no longer under development; its
+        // change button opens the change window, which lists the two other fractions at the change's price, and a change to one
+        // is sent and paid for.
+        [Fact]
+        public void TheFractionViewOpensTheChangeWindowWhichChangesToAnotherFractionForItsPrice()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // What the sign-in sets up that the window reads (BaseModel.OnLogin, OnLoginAfterPlayerCreated).
+                DiplomacyService.instance.UpdateDiplomacy(data.GetCommandData("diplomacy"));
+                DiplomacyService.OnLoginAfterPlayerCreated();
+                SignedInServer.InitPremiumServices(data);
+                ScienceService.instance.OnLogin();
+                ScienceService.instance.OnServerReady(data);
+                int deuterium = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium);
+                // On the base, whose UI camera the change window's list takes (PopupListWithIcons.cs:417); the change then waits for
+                // the test's answer, given as the server would.
+                SignedInServer.LoadBase();
+                ALNetwork.Disconnect();
+
+                DiplomacyPopup.Show();
+                GameObject popup = PopUpController.Instance.getLastActivePopUp();
+                Assert.False(((GameObject)Frames.Part(Assert.Single(popup.GetComponents<DiplomacyController>()), "_diplomacyUnderDevelopment")).activeSelf);
+                var fraction = Assert.Single(popup.GetComponentsInChildren<FractionView>());
+
+                fraction.OnChangeFractionPressed();
+                var change = PopUpController.Instance.getLastActivePopUp().GetComponent<ChangeFractionView>();
+                Assert.Equal("5", ((UILabel)Frames.Part(change, "_price")).text);
+                var list = (PopupListWithIcons)Frames.Part(change, "_popupList");
+                Assert.Equal(new[] { "ALPHA", "OMEGA" }.Select(name => FractionsConfig.Instance.Fractions[name].LocalizedName),
+                    (List<string>)Frames.Part(list, "_textsForPopup"));
+
+                list.OnItemClicked(((List<PopupListWithIconsItem>)Frames.Part(list, "_itemsInPopup"))[1].gameObject);
+                change.OnChangePressed();
+                Assert.Equal("OMEGA", ServerData.Answer(ServerCommand.ChageFraction, answer => { }).GetString("fraction"));
+                Assert.True(PlayerModel.CurrPlayer.Fraction.IsChanging);
+                Assert.Equal(deuterium - 5, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
             });
         }
     }
