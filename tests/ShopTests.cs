@@ -48,22 +48,139 @@ namespace AstroLords.Tests
             Assert.Equal(10000, service.EndTime);
         }
 
+        // The premium window opens on its account tab, at the premium account's month price; its global tab holds the new player's
+        // unlimited chat, whose item suspends and resumes it, and offers the limits' services; the replays' limit, met at a save,
+        // offers its service for its price.
         [Fact]
-        public void TheDailyPrizeWindowShowsTheDaysPrizesAtSignIn()
+        public void ThePremiumWindowShowsItsTabsSuspendsAndResumesAServiceFromItsItemAndTheReplaysLimitOffersItsService()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The sign-in's premium services (BaseModel.cs:876).
+                SignedInServer.InitPremiumServices(data);
+                var window = PremiumServicesView.Show();
+                var account = (PremiumAccountTabView)Frames.Part(window, "_accountTab");
+                Assert.True(account.gameObject.activeSelf);
+                Assert.Equal("30", ((UILabel)Frames.Part(account, "_price")).text);
+
+                // The local tab has no service; the global tab lists the unlimited chat as an item and offers the two limits.
+                window.OnLocalTabClicked();
+                var local = (PremiumServicesTabView)Frames.Part(window, "_localTab");
+                Assert.True(local.gameObject.activeSelf);
+                Assert.False(account.gameObject.activeSelf);
+                window.OnGlobalTabClicked();
+                var global = (PremiumServicesTabView)Frames.Part(window, "_globalTab");
+                Assert.False(local.gameObject.activeSelf);
+                var item = Assert.Single(global.GetComponentsInChildren<PremiumServiceGlobalItemView>());
+                Assert.Equal(new[] { "INCREASING_AUTO_PURCHASE_SLOTS_LIMIT", "INCREASING_BATTLE_REPLAY_LIMIT" },
+                    global.GetComponentsInChildren<PremiumServicePropositionItemView>().Select(offer => (string)Frames.Part(offer, "_serviceName")).OrderBy(name => name));
+
+                // The item's manage button opens the service's window, whose switch suspends it and resumes it once the server agrees.
+                var chat = (DurablePremiumService)Assets.Scripts.Base.Logic.BaseModel.PremiumServices.GetServices("UNLIMITED_CHAT_MODE").Single();
+                item.OnManageClicked();
+                var manage = PopUpController.Instance.getLastActivePopUp().GetComponent<ManagePremiumServicePopup>();
+                foreach (bool suspend in new[] { true, false })
+                {
+                    manage.OnSuspendChanged();
+                    Assert.Equal(suspend, ServerData.Answer(ServerCommand.ChangePremiumServiceSuspendState, answer => { }).GetBool("suspend"));
+                    Assert.Equal(suspend, chat.IsSuspended);
+                    Assert.Equal(suspend, ((GameObject)Frames.Part(manage, "_off")).activeSelf);
+                }
+                PopUpController.Instance.closeAllPopups();
+
+                // The market, whose one auto-purchase slot (the player's buff) the server's market answer fills, offers the limit's
+                // service for its price at its auto-purchase button (TradeUIController.cs:229-252). No player of the server's data has
+                // a market, which the market button asks for (TradeController.cs:79-89): the window opens as the button opens it
+                // past that check (BuildingPopup.cs:337).
+                PopUpController.Instance.showPopUp("Market/MarketPopup");
+                PlayerLoop.RunFrame();
+                ServerData.Waiting<AstroLords.Commands.OortCloud.TradeGetMarketCommand>().OnCommandResult(ServerData.Json("{\"success\":true,\"data\":" +
+                    "[{\"baseId\":1,\"extraLots\":0,\"sellingLots\":[],\"lots\":[]," +
+                    "\"autoPurchaseSlots\":[{\"id\":9,\"type\":600,\"price\":2,\"quantity\":10,\"purchasedQuantity\":0}]}]}"));
+                ((AstroLords.UI.Oort.TradeUIController)Frames.Part(AstroLords.UI.TradeController.Instance, "_uiController")).OnAddAutoPurchaseLotClick();
+                Assert.Equal("5", ((UILabel)Frames.Part(PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>(), "_price")).text);
+                PopUpController.Instance.closeAllPopups();
+
+                // A replay saved past the replays' limit (a replay's save button, BattleRepeatSlot.cs:177-216) offers the limit's service
+                // on the global tab, for its price.
+                BattleRepeatSlot.OnSaveRepeatPressed("replay1");
+                var name = PopUpController.Instance.getLastActivePopUp().GetComponent<InputStringPopup>();
+                ((UIInput)Frames.Part(name, "_input")).label.text = "duel";
+                name.OnApplyClick();
+                ServerData.Answer(ServerCommand.ProfileSaveBattleRepeat, answer =>
+                {
+                    answer.SetBool("success", false);
+                    answer.SetString("error", "BATTLE_REPEAT_LIMIT");
+                });
+                var offer = Object.FindObjectOfType<SpendingConfirmationPopup>();
+                Assert.Equal("5", ((UILabel)Frames.Part(offer, "_price")).text);
+                Assert.True(((PremiumServicesTabView)Frames.Part(Object.FindObjectOfType<PremiumServicesView>(), "_globalTab")).gameObject.activeSelf);
+            });
+        }
+
+        // The daily prize, shown at sign-in on the base, rolls and stops; it is rolled again for its price, moved to the next day
+        // for that day's price, rolled, multiplied x2 for its price and collected, which gives the multiplied prizes.
+        [Fact]
+        public void TheDailyPrizeRollsStopsIsRolledAgainMovedToTheNextDayMultipliedAndCollected()
         {
             FieldInfo loggedIn = typeof(Assets.Scripts.Base.Logic.BaseModel).GetField("_loggedIn", BindingFlags.NonPublic | BindingFlags.Static);
             SignedInServer.Windows(data =>
             {
                 try
                 {
+                    // The base, whose UI camera the window's sounds take (SoundController.cs:537); the client's commands then wait for the
+                    // test's answers, given as the server would (the reroll and the next day come as the server's messages).
+                    SignedInServer.LoadBase();
+                    ALNetwork.Disconnect();
+                    int deuterium = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium);
+                    int minerals = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1);
+                    System.Func<int, string> slots = amount => "\"dailyGiftSlots\":[" + string.Join(",", Enumerable.Repeat(
+                        "{\"resources\":{\"countables\":{\"MINERALS\":" + amount + "}}}", 5)) + "]";
+                    System.Action<string> pay = price =>
+                    {
+                        var confirmation = PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>();
+                        Assert.Equal(price, ((UILabel)Frames.Part(confirmation, "_price")).text);
+                        confirmation.OnOkPressed();
+                    };
+
+                    // The sign-in hands the server's first day, with a prize in each slot, to the daily prize (BaseModel.cs:881-882), which
+                    // is made once the player is logged in (DailyPrizeController.2.cs:45).
                     loggedIn.SetValue(null, true);
-
-                    // The sign-in hands the server's first day, with a prize in each slot, to the daily prize (BaseModel.cs:881-882).
                     DailyPrizeController.Instance.DeserializeDailyBonus(data.GetCommandData("dailyGiftSlotContent"));
+                    loggedIn.SetValue(null, false);
                     Frames.RunUntil(() => DailyPrizeView.Instance != null);
-
+                    DailyPrizeView view = DailyPrizeView.Instance;
                     Assert.Equal("DailyPrize/DailyPrizePopup", PopUpController.Instance.getLastActivePopUp().name);
-                    Assert.True(DailyPrizeView.Opened);
+
+                    // The roll stops and shows the collect and roll-again buttons; rolled again for 1 deuterium, it stops again.
+                    view.OnRollPressed();
+                    Frames.RunUntil(() => view.collectButton.activeSelf);
+                    view.OnRollAgainPressed();
+                    pay("1");
+                    ServerData.Push(ServerCommand.DailyBonusReroll, "{\"success\":true," + slots(6) + "}");
+                    Assert.False(view.collectButton.activeSelf);
+                    Frames.RunUntil(() => view.rerollButton.activeSelf);
+
+                    // The next day opens for 2 deuterium with its own prizes, rolled in turn.
+                    view.OnActivateNextSlotPressed();
+                    pay("2");
+                    ServerData.Push(ServerCommand.DailyBonusActivateNextDay, "{\"success\":true,\"day\":2," + slots(7) + "}");
+                    Assert.True(view.rollButton.activeSelf);
+                    view.OnRollPressed();
+                    Frames.RunUntil(() => view.collectButton.activeSelf);
+
+                    // The x2 multiplier, for 2 deuterium, succeeds: the window shows each prize doubled.
+                    view.OnMultiplier0Pressed();
+                    pay("2");
+                    ServerData.Answer(ServerCommand.DailyGiftMultiply, answer => answer.SetBool("multiplied", true));
+                    Frames.RunUntil(() => view.GetComponentsInChildren<DailyPrizeItemView>().Count(prize => ((UILabel)Frames.Part(prize, "_caption")).text == "14") == 5);
+
+                    // Collected, the window closes and the player has the multiplied prizes, having paid 1, 2 and 2 deuterium.
+                    view.OnCollectPressed();
+                    ServerData.Answer(ServerCommand.DailyBonusCollect, answer => { });
+                    Assert.False(DailyPrizeView.Opened);
+                    Assert.Equal(minerals + 5 * 14, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1));
+                    Assert.Equal(deuterium - 5, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
                 }
                 finally
                 {
@@ -74,7 +191,7 @@ namespace AstroLords.Tests
         }
 
         [Fact]
-        public void TheShopWindowShowsTheServersLotsAndBuysOne()
+        public void TheShopWindowShowsTheServersLotsBuysOneAndShowsItsSaleRefreshAndSurpriseBoxPrices()
         {
             SignedInServer.Windows(data =>
             {
@@ -97,6 +214,29 @@ namespace AstroLords.Tests
                 Assert.Equal(5, request.GetLong("lotId"));
                 Assert.Equal(minerals + 100, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1));
                 Assert.Equal(deuterium - 20, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium, 1));
+
+                // The base's microchip, pressed in the storage, is offered for sale at 3 credits.
+                var storage = Frames.Part(ShopView2.Instance, "_storage");
+                System.Func<string, EntityType, StorageSlotView> item = (list, type) =>
+                    ((List<StorageSlotView>)Frames.Part(storage, list)).Single(view => view.gameObject.activeSelf && ((ShopLot)Frames.Part(view, "_lot")).Type == type);
+                item("_slotViewsCountable", EntityType.Microchip).OnClick();
+                Assert.Equal("3", ((UILabel)Frames.Part(PopUpController.Instance.getLastActivePopUp().GetComponent<ShopSellLotPopup>(), "_price")).text);
+                PopUpController.Instance.closePopup();
+
+                // Each tab shows its refresh price, 1, 2 and 3 deuterium, which the refresh button asks to spend.
+                var refresh = (UILabel)Frames.Part(ShopView2.Instance, "_updatePrice");
+                Assert.Equal("1", refresh.text);
+                ShopView2.Instance.OnUniqueTabPressed();
+                Assert.Equal("2", refresh.text);
+                ShopView2.Instance.OnImprovesTabPressed();
+                Assert.Equal("3", refresh.text);
+                ShopView2.Instance.OnUpdateAssortmentPressed();
+                Assert.Equal("3", ((UILabel)Frames.Part(PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>(), "_price")).text);
+                PopUpController.Instance.closePopup();
+
+                // The improvements tab's storage holds the player's surprise box, which opens for 4 deuterium.
+                item("_slotViewsIdentifyable", EntityType.Surprise).OnActivateSurprizeClick();
+                Assert.Equal("4", ((UILabel)Frames.Part(PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>(), "_price")).text);
             });
         }
 
