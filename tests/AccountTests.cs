@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using Assets.Scripts.AstroLords.Config;
 using AstroLords.AccountSettings;
 using AstroLords.Commands;
+using AstroLords.Player;
 using Astrolords.Datatypes;
 using UnityEngine;
 using Xunit;
@@ -43,6 +45,98 @@ namespace AstroLords.Tests
                 ALNetwork.Disconnect();
                 AuthMethodsModel.ResetCurrPlayerInstance();
             }
+        }
+
+        // The account window's avatar tab (the profile's avatar button, ProfileView2.cs:565) lists the server's standard and premium
+        // avatars after the player's own (the profile's customAvatars); a standard one is applied, a premium one offers the premium
+        // account first, and a picked picture is posted to the configured address, where the server keeps it.
+        [Fact]
+        public void TheAvatarTabListsTheServersAvatarsAppliesOneOffersThePremiumAccountAndUploadsOne()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The sign-in's avatar model and premium services (BaseModel.cs:804); the tab reads the player's profile from the server.
+                ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
+                ALNetwork.Connect(null);
+                Frames.RunUntil(() => ALNetwork.IsAuthenticated);
+                ChangeAvatarController.OnLogin();
+                SignedInServer.InitPremiumServices(data);
+                AccountSettingsView2.Show(AccountSettingsView2.Tabs.Avatar);
+                GameObject window = PopUpController.Instance.getLastActivePopUp();
+                var tab = Assert.Single(window.GetComponentsInChildren<ChangeAvatarView>());
+                Frames.RunUntil(() => Frames.Part(tab, "_itemsToShow") != null);
+                Assert.Equal(new[] { "standard1.png", "standard2.png", "premium1.png", "premium2.png" },
+                    ((List<AvailableAvatarModel>)Frames.Part(tab, "_itemsToShow")).ConvertAll(avatar => avatar.Id));
+                ALNetwork.Disconnect();
+
+                // A standard avatar is applied once the server takes it.
+                var items = (List<AvailableAvatarItemView>)Frames.Part(tab, "_shownItems");
+                tab.OnItemClick(items[0].gameObject);
+                tab.OnApplyAvatarPressed();
+                Assert.Equal("standard1.png", ServerData.Answer(ServerCommand.ProfileChangeUserAvatar, a => { }).GetString("avatar"));
+
+                // A premium one, without the premium account, opens the premium window on its account tab, and nothing is sent.
+                tab.OnItemClick(items[2].gameObject);
+                tab.OnApplyAvatarPressed();
+                Assert.Equal("Premium/PremiumServicesPopup", PopUpController.Instance.getLastActivePopUp().name);
+                Assert.DoesNotContain(ALNetwork.CommandsUnderWaiting, c => c.GetServerCommand() == ServerCommand.ProfileChangeUserAvatar);
+
+                // A picked picture goes to the upload address; the server answers its id, which the tab lists first and the
+                // download address serves.
+                string picture = System.IO.Path.GetTempFileName();
+                System.IO.File.WriteAllBytes(picture, new byte[] { 137, 80, 78, 71, 1, 2, 3 });
+                tab.GetType().GetMethod("OnPicturePicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tab, new object[] { true, "file://" + picture });
+                Frames.RunUntil(() => ChangeAvatarModel.CustomAvatars.Count == 1);
+                string id = ChangeAvatarModel.CustomAvatars[0];
+                Assert.Equal(id, ((List<AvailableAvatarModel>)Frames.Part(tab, "_itemsToShow"))[0].Id);
+                var served = new WWW(AstroLords.Configs.ConfigController.Instance.getConfig<ProfileConfig>().downloadurl + id);
+                Frames.RunUntil(() => served.isDone);
+                Assert.Equal(System.IO.File.ReadAllBytes(picture), served.bytes);
+                System.IO.File.Delete(picture);
+            });
+        }
+
+        // The account window's first tab (the profile's settings button, ProfileView2.cs:638) shows the login and password part with
+        // the player's login, and the e-mail part, whose change refuses a text that is no address and sends an address.
+        [Fact]
+        public void TheLoginPartShowsTheLoginAndTheEmailPartRefusesABadAddressAndSendsAGoodOne()
+        {
+            AuthMethodsModel.ResetCurrPlayerInstance();
+            SignedInServer.Windows(data =>
+            {
+                // The profile window reads the player's personal data and profile from the server before its settings button
+                // opens the account window (ProfileController2.GetRecentModel; the sign-in's models, BaseModel.cs:804, :829).
+                ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
+                ALNetwork.Connect(null);
+                Frames.RunUntil(() => ALNetwork.IsAuthenticated);
+                ChangeAvatarController.OnLogin();
+                ProfileController2.OnLogin();
+                ProfileModel profile = null;
+                ProfileController2.GetRecentModel(PlayerModel.CurrPlayerName, false, (model, error) => profile = model);
+                Frames.RunUntil(() => profile != null);
+                ALNetwork.Disconnect();
+
+                // The login part asks for the player's sign-in methods (answered by the test as the server would).
+                AccountSettingsView2.Show();
+                var part = Assert.Single(PopUpController.Instance.getLastActivePopUp().GetComponentsInChildren<ChangePersonalInfoView>());
+                ServerData.Answer(ServerCommand.ListAuthTypesPerUser, a => a.SetString("login", "pilot"));
+                Assert.True(((GameObject)Frames.Part(part, "_loginPassShownParent")).activeSelf);
+                Assert.Equal("pilot", ((UILabel)Frames.Part(part, "_login")).text);
+                Assert.True(((GameObject)Frames.Part(part, "_emailShownParent")).activeSelf);
+
+                // A text that is no address is refused with an alert, and an address is sent and shown.
+                part.OnShowChangeEmailPressed();
+                var input = (UIInput)Frames.Part(part, "_mailInput");
+                input.text = "pilot at home";
+                part.OnChangeEmailPressed();
+                Assert.Equal(AstroLordsLocalization.getValue("PROFILE_ALERTS_WRONG_EMAIL"), AlertsManager.GetTopAlert());
+                Assert.DoesNotContain(ALNetwork.CommandsUnderWaiting, c => c.GetServerCommand() == ServerCommand.ProfileChangeUserEmail);
+                input.text = "pilot@example.com";
+                part.OnChangeEmailPressed();
+                Assert.Equal("pilot@example.com", ServerData.Answer(ServerCommand.ProfileChangeUserEmail, a => { }).GetString("email"));
+                Assert.Equal("pilot@example.com", ((UILabel)Frames.Part(part, "_email")).text);
+            });
+            AuthMethodsModel.ResetCurrPlayerInstance();
         }
 
         [Fact]
