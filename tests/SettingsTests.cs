@@ -32,17 +32,23 @@ namespace AstroLords.Tests
         }
     
         [Fact]
-        public void TheSettingsWindowShowsTheSavedSettingsAndAppliesAChangedOne()
+        public void TheCurrencyBarsSettingsButtonOpensTheSettingsWindowWhichShowsTheSavedSettingsAndAppliesAChangedOne()
         {
             bool battleMessages = GraphicsSettingBehaviour.BattleMessagesOn;
             SignedInServer.Windows(data =>
             {
                 try
                 {
-                    // The quality levels' names, as the sign-in reads them (BaseModel.OnLogin); the control panel's button opens the window.
+                    // The quality levels' names and the player's portal, as the sign-in reads them (BaseModel.cs:810, :891); the hangar's
+                    // currency bar's settings button opens the window (CurrenciesView.cs:63).
                     GraphicsSettingBehaviour.OnLogin();
+                    AstroLords.AccountSettings.AccountSettingsController.OnLogin();
                     GraphicsSettingBehaviour.BattleMessagesOn = false;
-                    ControlPanel.ShowSettings(null);
+                    bool loaded = false;
+                    Scene.LoadScene("hangar", false, false, () => loaded = true);
+                    Frames.RunUntil(() => loaded);
+                    ((UIEventListener)Frames.Part(Object.FindObjectOfType<CurrenciesView>(), "_settingsButton")).gameObject.SendMessage("OnClick");
+                    Assert.Equal("Base/SettingsPopup", PopUpController.Instance.getLastActivePopUp().name);
                     var window = Object.FindObjectOfType<GraphicsSettingBehaviour>();
                     var checkbox = (UICheckbox)Frames.Part(window, "_battleMessages");
                     Assert.False(checkbox.isChecked);
