@@ -165,26 +165,62 @@ namespace AstroLords.Tests
             });
         }
 
-        [Fact]
-        public void AfterTheShownBaseIsSetAgainTheNewAsteroidHasAViewOfEachBuildingAndATapOpensItsWindow()
+        // Each building of the shown base has its view on the asteroid, and a tap on it opens its window (BaseClient.cs:198-217): the
+        // starbase's or the building's.
+        static void TapEachBuilding(CommandData home)
         {
-            SignedInServer.Windows(data =>
+            var asteroid = UnityEngine.Object.FindObjectOfType<BaseAsteroid>();
+            foreach (CommandData building in home.GetArray("buildings"))
             {
-                // The base shown again, as a base switch sets it (BaseModel.SelectBase) and the sign-in likewise (BaseModel.cs:582): the
-                // blank asteroid is replaced (BaseView2.cs:112), and the replaced one is destroyed at the frame's end.
-                SignedInServer.LoadBase();
-                Assets.Scripts.Base.Logic.BaseModel.SelectBase(1);
-                PlayerLoop.RunFrame();
+                long id = building.GetLong("id");
+                Assert.NotNull(asteroid.GetBuildingView(id));
+                BaseClient.ShowBuildingPopup(id);
+                GameObject window = PopUpController.Instance.getLastActivePopUp();
+                if (building.GetInt("buildingType") == (int)EntityType.Starbase)
+                    Assert.NotNull(window.GetComponent<StarbasePopup>());
+                else
+                {
+                    Assert.NotNull(window.GetComponent<BuildingPopup>());
+                    Assert.Equal(id, BuildingPopup.ShownBuilding.Id);
+                }
+                PopUpController.Instance.closeAllPopups();
+            }
+        }
 
-                var asteroid = UnityEngine.Object.FindObjectOfType<BaseAsteroid>();
-                foreach (CommandData building in ((CommandData)data.GetArray("bases")[0]).GetArray("buildings"))
-                    Assert.NotNull(asteroid.GetBuildingView(building.GetLong("id")));
-                // A tap on the plant opens its window, which shows the plant's view (BuildingPopup.cs:91).
-                BaseClient.ShowBuildingPopup(3);
-                Assert.Equal(3L, BuildingPopup.ShownBuilding.Id);
-                Assert.True(BuildingPopup.Instance.gameObject.activeInHierarchy);
-            },
-            Plant, WithFactory);
+        [Fact]
+        public void EachOfThePilotsBuildingsOpensItsWindowOnItsHomeAndOnTheOutpostThatTheAsteroidSelectionPanelShows()
+        {
+            SignedInServer.Pilot(data =>
+            {
+                // The connection signed in as the pilot, and what the sign-in reads before the bases show (BaseModel.cs:840, 887).
+                ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
+                ALNetwork.Connect(null);
+                Frames.RunUntil(() => ALNetwork.IsAuthenticated);
+                BaseService<DiplomacyService>.instance.UpdateDiplomacy(data.GetCommandData("diplomacy"));
+                OortModel2.OnLogin();
+                try
+                {
+                    // The base shown again once it has loaded, as the sign-in shows it (BaseModel.cs:582): the blank asteroid is
+                    // replaced (BaseView2.cs:112), and the replaced one is destroyed at the frame's end.
+                    SignedInServer.LoadBase();
+                    Assets.Scripts.Base.Logic.BaseModel.SelectBase(1);
+                    PlayerLoop.RunFrame();
+                    TapEachBuilding((CommandData)data.GetArray("bases")[0]);
+
+                    // The panel, opened, shows the outpost's icon, whose click shows the outpost (index 1) on a new asteroid (BaseView2.cs:112).
+                    AsteroidSelectionPanelView.UpdateAsteroidSelectionPanel();
+                    var panel = UnityEngine.Object.FindObjectOfType<AsteroidSelectionPanelView>();
+                    panel.OnShowHideSwitchPressed();
+                    panel.GetComponentsInChildren<AsteroidIconView>().Single(icon => icon.AsteroidId == 2).OnClick();
+                    PlayerLoop.RunFrame();
+                    Assert.Equal(1, Assets.Scripts.Base.Logic.BaseModel.CurrentIndexBase);
+                    TapEachBuilding((CommandData)data.GetArray("bases")[1]);
+                }
+                finally
+                {
+                    OortModel2.OnLogout();
+                }
+            });
         }
 
         [Fact]
@@ -278,42 +314,216 @@ namespace AstroLords.Tests
             });
         }
 
-        [Fact]
-        public void TheConstructionWindowsMarketIsPlacedOnAHexAndPutOnTheMainBuildingsConstructionLine()
+        // The scaffoldings under a building's view (BuildingStateVisualizationView.cs:47-60), once the view has shown the base's
+        // changes, as the game controller has it do each frame after the sign-in (GameController.cs:80-93).
+        static ConstructionScaffoldingView[] Scaffoldings(long id)
         {
-            SignedInServer.Windows(data =>
+            var until = System.DateTime.UtcNow.AddMilliseconds(50);
+            Frames.RunUntil(() => System.DateTime.UtcNow > until);
+            BuildingStateVisualizationView.Instance.Update();
+            PlayerLoop.RunFrame();
+            return UnityEngine.Object.FindObjectOfType<BaseAsteroid>().GetBuildingView(id).GetComponentsInChildren<ConstructionScaffoldingView>();
+        }
+
+        [Fact]
+        public void TheMarketIsBuiltUnderItsScaffoldingAndFinishedNowAndTheMineIsUpgraded()
+        {
+            SignedInServer.Pilot(data =>
             {
-                // On the base, loaded over a live connection (BaseClient.Start), with the sciences that the sign-in reads
-                // (ScienceService.OnServerReady), its construction button (SceneButtonsView) opens the window; the market's
-                // preview opens its build window.
-                AstroLords.Services.ScienceService.instance.OnLogin();
-                AstroLords.Services.ScienceService.instance.OnServerReady(data);
+                // On the base, with the sciences that the sign-in reads (ScienceService.OnServerReady), the construction window's
+                // market opens its build window, whose build button places it on a free hex, and the placing window's build
+                // button sends it (BaseAsteroid.OnBuildingPlacingConfirmed).
+                ScienceService.instance.OnLogin();
+                ScienceService.instance.OnServerReady(data);
                 SignedInServer.LoadBase();
                 UIConstructionWindow.Show();
-                var previews = UnityEngine.Object.FindObjectOfType<UIConstructionWindow>().GetComponentsInChildren<UIBuildingPreview>();
-                UIBuildingPreview preview = Assert.Single(previews);
-                Assert.Equal(EntityType.Market, preview.Configuration.BuildingType);
-                preview.OnClick();
-
-                var build = PopUpController.Instance.getLastActivePopUp().GetComponent<UIBuildWindow>();
-                Assert.Equal(EntityType.Market, ((BaseLogic.BuildingConfig)Frames.Part(build, "_buildingConfig")).BuildingType);
-
-                // Its build button places the market on a free hex, and the placing window's build button sends it
-                // (BaseAsteroid.OnBuildingPlacingConfirmed); the server's answer: the building on that hex, under construction
-                // on the main building's line.
-                build.OnBuildClick();
+                UnityEngine.Object.FindObjectOfType<UIConstructionWindow>().GetComponentsInChildren<UIBuildingPreview>()
+                    .Single(preview => preview.Configuration.BuildingType == EntityType.Market).OnClick();
+                PopUpController.Instance.getLastActivePopUp().GetComponent<UIBuildWindow>().OnBuildClick();
                 PopUpController.Instance.getLastActivePopUp().GetComponent<BuildingSelectPlaceView>().OnBuildPressed();
-                string construction = ",\"processType\":" + (int)ProcessType.CONSTRUCTION;
-                ServerData.Answer(ServerCommand.BuildBuilding, a =>
+                // The server's answer: the market on that hex, under construction on the main building's line, under its scaffolding.
+                CommandData request = ServerData.Answer(ServerCommand.BuildBuilding, a =>
                 {
                     var hex = (CommandData)ALNetwork.CommandsUnderWaiting.First(c => c.GetServerCommand() == ServerCommand.BuildBuilding).GetCommandData("position").GetArray("hexes")[0];
-                    a.SetCommandData("building", ServerData.Json("{\"id\":3,\"buildingType\":" + (int)EntityType.Market + ",\"level\":1" + construction +
-                        ",\"enabled\":true,\"paused\":false,\"autoPaused\":false,\"position\":{\"first\":{\"line\":" + hex.GetInt("line") + ",\"position\":" + hex.GetInt("linePosition") + "}}}"));
-                    a.SetCommandData("conveyer", ServerData.Json("{\"constructionLine\":[{\"id\":9,\"buildingId\":3,\"type\":" + (int)EntityType.Market + construction + "}]}"));
+                    a.SetCommandData("building", ServerData.Json("{\"id\":8,\"buildingType\":" + (int)EntityType.Market + ",\"level\":1,\"processType\":0," +
+                        "\"enabled\":true,\"paused\":false,\"autoPaused\":false,\"position\":{\"first\":{\"line\":" + hex.GetInt("line") + ",\"position\":" + hex.GetInt("linePosition") + "}}}"));
+                    a.SetCommandData("conveyer", ServerData.Json("{\"constructionLine\":[{\"id\":9,\"buildingId\":8,\"type\":" + (int)EntityType.Market +
+                        ",\"processType\":0,\"lastUpdateTime\":" + AppGlobalVariables.ServerTick + "}]}"));
                 });
+                Assert.Equal((int)EntityType.Market, request.GetInt("type"));
+                var home = PlayerModel.CurrPlayer.GetBaseModel(1);
+                Assert.True(home.ConstructionLine.LineContains(8));
+                Assert.Single(Scaffoldings(8));
 
-                Assert.True(PlayerModel.CurrPlayer.GetBaseModel(1).ConstructionLine.LineContains(3));
-                Assert.Equal(EntityType.Market, PlayerModel.CurrPlayer.GetBaseModel(1).GetBuildingById(3).BuildingType);
+                // A tap on it opens its construction's window, whose finish-now button, confirmed, finishes it for a minute's
+                // deuterium; its scaffolding goes.
+                BaseClient.ShowBuildingPopup(8);
+                ((BuildingModificationView)Frames.Part(UpgradeBuildingView.Instance, "_buildingModificationView")).OnInstantCompleteButtonClick();
+                PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>().OnOkPressed();
+                ServerData.Answer(ServerCommand.FinishBuilding, a => { });
+                Assert.Equal(ProcessType.NORMAL, home.GetBuildingById(8).CurrentProcessType);
+                Assert.Equal(99, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
+                Assert.Empty(Scaffoldings(8));
+
+                // On the outpost, the mine's window's upgrade button opens its upgrade window, whose button sends the upgrade;
+                // the server's answer puts it on the line, under its scaffolding.
+                Assets.Scripts.Base.Logic.BaseModel.SelectBase(2);
+                BaseClient.ShowBuildingPopup(5);
+                BuildingPopup.Instance.UpgradeButtonClick(null);
+                ((BuildingModificationView)Frames.Part(UpgradeBuildingView.Instance, "_buildingModificationView")).OnUpgradeButtonClick();
+                ServerData.Answer(ServerCommand.UpgradeBuilding, a => a.SetCommandData("conveyer", ServerData.Json("{\"constructionLine\":[" +
+                    "{\"id\":10,\"buildingId\":5,\"type\":" + (int)EntityType.Mine + ",\"processType\":1,\"lastUpdateTime\":" + AppGlobalVariables.ServerTick + "}]}")));
+                Assert.True(PlayerModel.CurrPlayer.GetBaseModel(2).ConstructionLine.LineContains(5));
+                Assert.Single(Scaffoldings(5));
+            });
+        }
+
+        [Fact]
+        public void ThePowerPlantIsMovedToThreeFreeNeighbouringHexes()
+        {
+            SignedInServer.Pilot(data =>
+            {
+                // On the outpost, with the sciences that the sign-in reads (the plant's hexes need one, configBuildings.json), the
+                // plant's window's move button, confirmed, puts it in placing mode on the first hexes that hold it (HexBuilder.cs:390-406,
+                // 443), and the placing window's build button sends the move.
+                ScienceService.instance.OnLogin();
+                ScienceService.instance.OnServerReady(data);
+                SignedInServer.LoadBase();
+                Assets.Scripts.Base.Logic.BaseModel.SelectBase(2);
+                var outpost = PlayerModel.CurrPlayer.GetBaseModel(2);
+                var before = outpost.GetBuildingById(6).Positions.Select(hex => hex.Line + "," + hex.PositionInLine).ToArray();
+                BaseClient.ShowBuildingPopup(6);
+                BuildingPopup.Instance.MoveButtonClick(null);
+                PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>().OnOkPressed();
+                PopUpController.Instance.getLastActivePopUp().GetComponent<BuildingSelectPlaceView>().OnBuildPressed();
+                CommandData request = ServerData.Answer(ServerCommand.MoveBuilding, a => { });
+
+                // The plant stands on the three hexes sent, each beside the other two and none under another building.
+                var moved = outpost.GetBuildingById(6).Positions.Select(hex => hex.Line + "," + hex.PositionInLine).ToArray();
+                Assert.NotEqual(before, moved);
+                Assert.Equal(request.GetCommandData("newPosition").GetArray("hexes").Cast<CommandData>().Select(hex => hex.GetInt("line") + "," + hex.GetInt("linePosition")), moved);
+                HexBuilder hexes = UnityEngine.Object.FindObjectOfType<BaseAsteroid>().HexBuilder;
+                var placed = outpost.GetBuildingById(6).Positions.Select(hex => hexes.GetHex(hex.Line, hex.PositionInLine)).ToArray();
+                Assert.Equal(3, placed.Distinct().Count());
+                foreach (Hexagon hex in placed)
+                    Assert.Equal(2, placed.Count(other => hex.neighbours.Contains(other)));
+                Assert.DoesNotContain(outpost.Buildings, building => building.Id != 6 && building.Positions != null &&
+                    building.Positions.Any(hex => moved.Contains(hex.Line + "," + hex.PositionInLine)));
+            });
+        }
+
+        [Fact]
+        public void TheLaserPlantProducesALaserThatIsFinishedNow()
+        {
+            SignedInServer.Pilot(data =>
+            {
+                // On the outpost, a tap on the laser plant opens its window, whose laser conveyor orders one: the server's answer
+                // puts the order on the plant's conveyor.
+                SignedInServer.LoadBase();
+                Assets.Scripts.Base.Logic.BaseModel.SelectBase(2);
+                BaseClient.ShowBuildingPopup(7);
+                var conveyor = ((System.Collections.Generic.List<ConveyorView>)Frames.Part(BuildingPopup.Instance.FactoryView, "_conveyorViews"))[0];
+                conveyor.OnPlusClicked();
+                conveyor.OrderButtonClick();
+                ServerData.Answer(ServerCommand.Produce, a => a.SetCommandData("conveyer", ServerData.Json("{\"constructionLine\":[{\"id\":11,\"type\":" +
+                    (int)EntityType.MomentalLaser + ",\"count\":1,\"lastUpdateTime\":" + AppGlobalVariables.ServerTick + "}]}")));
+                var plant = (IReadonlyProducingBuildingModel)PlayerModel.CurrPlayer.GetBaseModel(2).GetBuildingById(7);
+                Assert.True(plant.GetProducingConveyor(EntityType.MomentalLaser).IsAssigned);
+
+                // Its finish-now button, confirmed, finishes the laser for a minute's deuterium.
+                conveyor.InstantButtonClick();
+                PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>().OnOkPressed();
+                ServerData.Answer(ServerCommand.CompleteOneProduction, a => { });
+                Assert.False(plant.GetProducingConveyor(EntityType.MomentalLaser).IsAssigned);
+                Assert.Equal(1, PlayerModel.CurrPlayer.EntitiesCount(EntityType.MomentalLaser, 2));
+                Assert.Equal(99, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
+            });
+        }
+
+        // A starbase row's repair button, once the row has wired it (StarBaseRadarItemUI.cs:36-40, StarBaseCannonItemUI.cs:51-60), opens the repair window, whose button
+        // sends the repair; the server's answer starts it, a minute long. The row's finish button, confirmed, finishes it now.
+        static void RepairAndFinishNow(Component row, ServerCommand repair, ServerCommand instantRepair)
+        {
+            PlayerLoop.RunFrame();
+            ((UIEventListener)Frames.Part(row, "_repairBtn")).gameObject.SendMessage("OnClick");
+            PopUpController.Instance.getLastActivePopUp().GetComponent<StarbaseEquipmentRepairPopup>().OnRepairPressed();
+            ServerData.Answer(repair, a => a.SetCommandData("data", ServerData.Json("{\"startDate\":" + AppGlobalVariables.ServerTick +
+                ",\"endDate\":" + (AppGlobalVariables.ServerTick + 60000) + "}")));
+            row.SendMessage("OnFinishRepairingClick");
+            PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>().OnOkPressed();
+            ServerData.Answer(instantRepair, a => { });
+        }
+
+        [Fact]
+        public void TheStarbasesRadarTabListsItsRadarsAndABrokenCannonAndRadarAreRepairedAndFinishedNowFromTheirRows()
+        {
+            SignedInServer.Pilot(data =>
+            {
+                // A tap on the home's starbase opens its window on the armory, whose broken cannon's row repairs it.
+                SignedInServer.LoadBase();
+                BaseClient.ShowBuildingPopup(1);
+                var starbase = PlayerModel.CurrPlayer.GetBaseModel(1).Starbase;
+                var window = StarbasePopup.Instance;
+                RepairAndFinishNow(((System.Collections.Generic.List<StarBaseCannonItemUI>)Frames.Part(Frames.Part(window, "_cannonsView"), "_shownCannons"))[0],
+                    ServerCommand.RepairCannon, ServerCommand.CannonInstantRepair);
+                Assert.False(starbase.GetCannonByIndex(0).broken);
+
+                // The radar tab's button shows a row for each radar slot; the broken one's row repairs it.
+                var tabs = (UITabControl)Frames.Part(window, "_tabButtons");
+                ((System.Collections.Generic.List<UIEventListener>)Frames.Part(tabs, "_tab_buttons"))[2].gameObject.SendMessage("OnClick");
+                Assert.Equal(2, tabs.SelectedTabInd);
+                var radars = (System.Collections.Generic.List<StarBaseRadarItemUI>)Frames.Part(Frames.Part(window, "_radars"), "_shownRadars");
+                Assert.Equal(2, radars.Count(row => row.gameObject.activeInHierarchy));
+                RepairAndFinishNow(radars[0], ServerCommand.RepairRadar, ServerCommand.RadarInstantRepair);
+                Assert.False(starbase.GetRadarByIndex(0).broken);
+                Assert.Equal(98, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
+            });
+        }
+
+        // The asteroid window that the outpost's main building's window opens, with its extend, change and abandon parts shown.
+        static AsteroidPopup ShowAsteroidWindow()
+        {
+            BaseClient.ShowBuildingPopup(4);
+            ((MainBuildingPopupView)Frames.Part(BuildingPopup.Instance, "_mainBuildingView")).OnShowAsteroidPressed();
+            var window = PopUpController.Instance.getLastActivePopUp().GetComponent<AsteroidPopup>();
+            foreach (var part in new[] { "_extendLifeTimeParent", "_changeModelParent", "_destroyAsteroidParent" })
+                Assert.True(((GameObject)Frames.Part(window, part)).activeSelf);
+            return window;
+        }
+
+        [Fact]
+        public void TheOutpostsLifetimeIsExtendedItIsAbandonedAndItsPremiumTypeIsBoughtFromTheAsteroidWindow()
+        {
+            SignedInServer.Pilot(data =>
+            {
+                SignedInServer.LoadBase();
+                Assets.Scripts.Base.Logic.BaseModel.SelectBase(2);
+                var outpost = PlayerModel.CurrPlayer.GetBaseModel(2);
+                long expiry = outpost.ExpirationTime;
+
+                // Its extend button, confirmed, adds a week for 20 deuterium.
+                AsteroidPopup window = ShowAsteroidWindow();
+                window.OnExtendLifeTimePressed();
+                PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>().OnOkPressed();
+                ServerData.Answer(ServerCommand.BaseExtendLifeTime, a => { });
+                Assert.Equal(expiry + 604800000L, outpost.ExpirationTime);
+
+                // Its abandon button, confirmed, leaves the outpost a day for 10 deuterium.
+                window.OnRejectAsteroidPressed();
+                PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>().OnOkPressed();
+                ServerData.Answer(ServerCommand.BaseRejectAction, a => { });
+                Assert.InRange(outpost.ExpirationTime, AppGlobalVariables.ServerTick, AppGlobalVariables.ServerTick + 86400000L);
+                Assert.Equal(70, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
+
+                // Its change button offers the premium type, whose buy button, confirmed, sends the change; the answer has the
+                // client ask for its bases anew (BaseClient.cs:431-442).
+                window.OnChangeAsteroidPressed();
+                PremiumAsteroidView offer = ((System.Collections.Generic.List<PremiumAsteroidView>)Frames.Part(BuyPremiumAsteroidView.Instance, "_asteroidSelections"))[0];
+                Assert.Equal("50", ((UILabel)Frames.Part(offer, "_price")).text);
+                offer.OnBuyButtonPressed();
+                PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>().OnOkPressed();
+                Assert.Equal((int)Assets.Scripts.Clean.Configuration.BasesConfig.BaseType.SECONDARY_PREMIUM_1, ServerData.Answer(ServerCommand.ChangeAsteroidType, a => { }).GetInt("type"));
+                Frames.RunUntil(() => ALNetwork.CommandsUnderWaiting.Any(c => c.GetServerCommand() == ServerCommand.LoadBasesData));
             });
         }
     }

@@ -150,6 +150,30 @@ namespace AstroLords.Tests
         }
 
         /// <summary>
+        /// Runs a test of windows (Windows) with the server's account pilot as the player: its data as the sign-in gives it, the
+        /// player made from it, its bases registered (BaseModel.cs:558-567) and its premium services set up (:876) as the sign-in does them.
+        /// The test is given the data.
+        /// </summary>
+        public static void Pilot(Action<CommandData> test)
+        {
+            Windows(newPlayer =>
+            {
+                CommandData data = ServerData.Account("pilot");
+                MakePlayer(data);
+                BasesService.instance.ClearBases();
+                PlayerModel player = PlayerModel.CurrPlayer;
+                foreach (CommandData description in data.GetArray("bases"))
+                {
+                    var model = player.GetBaseModel(description.GetLong("id"));
+                    BasesService.instance.AddBase(description, model.Id, player.Id, model.Index, model.Name, model.Type,
+                        new AstroLords.Domain.Base.BaseLocationInfo(model.Location.Longitude, model.Location.Latitude));
+                }
+                InitPremiumServices(data);
+                test(data);
+            });
+        }
+
+        /// <summary>
         /// The base scene loaded over a live connection (BaseClient.Start), the sign-in's answer already read (BaseClient.Start reads
         /// one that an earlier login left, and signs out).
         /// </summary>
