@@ -103,5 +103,32 @@ namespace AstroLords.Tests
                 Assert.NotNull(ServerData.Waiting<AstroLords.Commands.Science.StudyScienceCommand>());
             });
         }
+
+        // The queue's item at the index, its info popup opened (ScienceItemView.cs:407-410), whose button sends the changed queue; the
+        // server's answer (UpdateScienceQueueCommand, 1996) sets it.
+        static void ChangeQueue(int index, string button)
+        {
+            ((System.Collections.Generic.List<ScienceItemView>)Frames.Part(ScienceViewPopup.Instance, "_shownQueuedItems"))[index].OnClick();
+            PopUpController.Instance.getLastActivePopUp().SendMessage(button);
+            ServerData.Answer((ServerCommand)1996, a => { });
+        }
+
+        [Fact]
+        public void ThePilotsTwoQueuedSciencesChangePlacesAndOneIsRemovedFromTheQueue()
+        {
+            SignedInServer.Pilot(data =>
+            {
+                // Over a live connection, the tree's queue shows the pilot's two; the first's move-right button swaps them, the new
+                // first's remove button takes it out.
+                ALNetwork.Connect(null);
+                Frames.RunUntil(() => ALNetwork.IsTCPConnected);
+                ShowTree(data);
+                Assert.Equal(new[] { "pirateraid", "espionage" }, ScienceService.GetQueue());
+                ChangeQueue(0, "OnMoveRightPressed");
+                Assert.Equal(new[] { "espionage", "pirateraid" }, ScienceService.GetQueue());
+                ChangeQueue(0, "OnRemoveFromQueuePressed");
+                Assert.Equal(new[] { "pirateraid" }, ScienceService.GetQueue());
+            });
+        }
     }
 }
