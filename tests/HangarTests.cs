@@ -1,7 +1,11 @@
+using System;
+using System.Linq;
 using AstroLords.Buffs;
 using AstroLords.Domain;
 using AstroLords.Generals;
 using AstroLords.Player;
+using AstroLords.Services;
+using AstroLords.Shop;
 using Assets.Scripts.AstroLords.Config;
 using Astrolords.Datatypes;
 using Battle.Weapons;
@@ -94,11 +98,8 @@ namespace AstroLords.Tests
         {
             SignedInServer.Windows(data =>
             {
-                // The captain's view (CaptainView.OnClick) opens the window, with the ship's presets and the premium services
-                // that the sign-in sets up (BaseModel.OnLogin, InitPremiumServices); away from its base the captain can't be equipped.
-                PresetsManager.OnLogin();
-                SignedInServer.InitPremiumServices(data);
-                CaptainPopup.ShowPopup(PlayerModel.CurrPlayer.GetGeneralById(1, false));
+                // Away from its base the captain can't be equipped.
+                CaptainWindow(data);
 
                 Assert.Equal(3, ((UITabControl)Frames.Part(CaptainPopup.Instance, "_tabButtons")).SelectedTabInd);
             }, data => ((CommandData)data.GetArray("lords")[0]).GetCommandData("position").SetInt("type", 4));
@@ -128,6 +129,184 @@ namespace AstroLords.Tests
 
                 Assert.Same(starbase, Frames.Part(StarbasePopup.Instance, "_starbase"));
                 Assert.Equal(0, ((UITabControl)Frames.Part(StarbasePopup.Instance, "_tabButtons")).SelectedTabInd);
+            });
+        }
+
+        // The server's new player's captain in its window (CaptainView.OnClick), with the ship's presets and the premium services
+        // that the sign-in sets up (BaseModel.OnLogin, InitPremiumServices).
+        static LordInfo CaptainWindow(CommandData data)
+        {
+            PresetsManager.OnLogin();
+            SignedInServer.InitPremiumServices(data);
+            CaptainPopup.ShowPopup(PlayerModel.CurrPlayer.GetGeneralById(1, false));
+            return CaptainPopup.Instance.Captain;
+        }
+
+        // The row that shows the card in a cards view of the window clicked (StorageSlotView.OnClick, its button; an empty slot's row
+        // keeps the lot that it showed before, StorageSlotView.cs:150-157): the card's window.
+        static GameObject ClickCard(Component window, string view, long id)
+        {
+            ((CardHolderView)Frames.Part(window, view)).GetComponentsInChildren<StorageSlotView>().Single(row =>
+                ((GameObject)Frames.Part(row, "_existingItemParent")).activeSelf && ((ShopLot)Frames.Part(row, "_lot")).Id == id).OnClick();
+            return PopUpController.Instance.getLastActivePopUp();
+        }
+
+        // The one button that the card's window shows.
+        static string Button(SetUnsetCardPopup window)
+        {
+            return new[] { "_setButtonParent", "_unsetButtonParent", "_cantUnsetButtonParent" }.Single(button => ((GameObject)Frames.Part(window, button)).activeSelf);
+        }
+
+        // The server's new player's cards (the officer 1, the artifact 2, the improve 3), each put on from the inventory of the cards tab
+        // with its window's set button; then each taken off with its unset button but the improve, whose window shows it can't be.
+        static void FitAndTakeOff(CardsDraggingView cards, Func<long, bool, ServerCommand> command, params long[] ids)
+        {
+            foreach (long id in ids)
+            {
+                var window = ClickCard(cards, "_inventoryView", id).GetComponent<SetUnsetCardPopup>();
+                Assert.Equal("_setButtonParent", Button(window));
+                window.OnSetPressed();
+                ServerData.Answer(command(id, true), answer => { });
+            }
+            foreach (long id in ids)
+            {
+                var window = ClickCard(cards, "_cardsInUseView", id).GetComponent<SetUnsetCardPopup>();
+                Assert.Equal(id == 3 ? "_cantUnsetButtonParent" : "_unsetButtonParent", Button(window));
+                if (id == 3)
+                {
+                    window.OnClosePressed();
+                    continue;
+                }
+                window.OnUnsetPressed();
+                ServerData.Answer(command(id, false), answer => { });
+            }
+        }
+
+        [Fact]
+        public void CardsArePutOnACaptainAndTheStarbaseAndTakenOffFromTheirWindowsShowingOnlyTheRightButton()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The captain's window on its cards tab, the handler of its tab button; the starbase's cards read the player's own
+                // relation, which the sign-in makes (DiplomacyService.OnLoginAfterPlayerCreated).
+                LordInfo captain = CaptainWindow(data);
+                CaptainPopup.Instance.OnCardsTabShown();
+                DiplomacyService.OnLoginAfterPlayerCreated();
+                FitAndTakeOff((CardsDraggingView)Frames.Part(CaptainPopup.Instance, "_cardsDragging"), (id, set) => id == 1 ?
+                    (set ? ServerCommand.HangarApplyLordOfficer : ServerCommand.HangarUnapplyLordOfficer) : id == 2 ?
+                    (set ? ServerCommand.HangarApplyLordArtefact : ServerCommand.HangarUnapplyLordArtefact) : ServerCommand.HangarApplyLordImprove, 1, 2, 3);
+                Assert.Equal(new[] { 3 }, captain.CardsHolder.Select(card => card.id));
+                CaptainPopup.Instance.OnClosePressed();
+
+                // The starbase's window (BaseClient.OnBuildingClick) on its cards tab, through the tab's button.
+                AstroLords.Buildings.View.BuildingPopup.Show(PlayerModel.CurrPlayer.GetBaseModel(1).Starbase.Id);
+                ((System.Collections.Generic.List<UIEventListener>)Frames.Part(Frames.Part(StarbasePopup.Instance, "_tabButtons"), "_tab_buttons"))[1].gameObject.SendMessage("OnClick");
+                FitAndTakeOff((CardsDraggingView)Frames.Part(StarbasePopup.Instance, "_cardsDragging"), (id, set) => set ? ServerCommand.StarbaseSetCard : ServerCommand.StarbaseUnsetCard, 1, 2);
+                Assert.Empty(PlayerModel.CurrPlayer.GetBaseModel(1).Starbase.CardsHolder);
+                Assert.Equal(new[] { 1, 2, 4 }, PlayerModel.CurrPlayer.Cards.Select(card => card.id).OrderBy(id => id));
+            });
+        }
+
+        [Fact]
+        public void AContractIsAppliedFromTheOfficersContractsAndProlongsTheOfficerByItsDuration()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The officer's window from the captain's cards tab opens its contracts, which list the player's contract; its row opens
+                // the contract's window, whose apply button sends it; the server's answer prolongs the officer by the contract's day.
+                CaptainWindow(data);
+                CaptainPopup.Instance.OnCardsTabShown();
+                var officer = ClickCard((Component)Frames.Part(CaptainPopup.Instance, "_cardsDragging"), "_inventoryView", 1).GetComponent<SetUnsetCardPopup>();
+                officer.OnOpenContractsClicked();
+                GameObject contract = ClickCard(officer, "_contractsView", 4);
+                Assert.Equal("Hangar/PopupContractApply", contract.name);
+                contract.GetComponent<ContractApplyPopupView>().OnApplyPressed();
+                CommandData request = ServerData.Answer(ServerCommand.HangarApplyContractStore, answer => { });
+
+                Assert.Equal(new[] { 1L, 4L }, new[] { request.GetLong("officerId"), request.GetLong("contractId") });
+                Assert.Equal(2 * 86400000L, PlayerModel.CurrPlayer.Cards.GetCard(1).Duration);
+                Assert.Null(PlayerModel.CurrPlayer.Cards.GetCard(4));
+            });
+        }
+
+        // The confirmation of a price, as the window's last popup: its price checked and confirmed.
+        static void ConfirmPrice(string price)
+        {
+            var confirmation = PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>();
+            Assert.Equal(price, ((UILabel)Frames.Part(confirmation, "_price")).text);
+            confirmation.OnOkPressed();
+        }
+
+        [Fact]
+        public void ACaptainIsRenamedForItsPriceAndASecondRenameIsRefusedForWantOfDeuterium()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The window's name button asks for the name, then confirms the server's price, 6 of the new player's 10 deuterium; the
+                // server's answer renames the captain and takes the price.
+                LordInfo captain = CaptainWindow(data);
+                CaptainPopup.Instance.OnEditNamePressed();
+                var name = PopUpController.Instance.getLastActivePopUp().GetComponent<InputStringPopup>();
+                var input = (UIInput)Frames.Part(name, "_input");
+                input.selected = true;
+                input.gameObject.SendMessage("OnInput", "Nova");
+                input.selected = false; // the click on the apply button takes the selection, and the caret, from the input
+                name.OnApplyClick();
+                ConfirmPrice("6");
+                Assert.Equal("Nova", ServerData.Answer(ServerCommand.HangarChangeLordname, answer => { }).GetString("name"));
+                Assert.Equal("Nova", captain.name);
+                Assert.Equal(4, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
+
+                // The 4 left are refused before a name is asked, with the popup that tells of too little deuterium.
+                CaptainPopup.Instance.OnEditNamePressed();
+                var refusal = PopUpController.Instance.getLastActivePopUp().GetComponent<PlayThroughPopup>();
+                Assert.Equal(AstroLordsLocalization.getValue("NOT_ENOUGH_DEUTERIUM"), ((UILabel)Frames.Part(refusal, "_messageLabel")).text);
+            });
+        }
+
+        [Fact]
+        public void ACaptainsSkillsAreResetAndTheCaptainFiredEachForItsConfirmedPrice()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The window's reset button confirms the server's price, 2 and 1 for the captain's level; the server's answer takes it.
+                CaptainWindow(data);
+                CaptainPopup.Instance.OnResetSkillsClicked();
+                ConfirmPrice("3");
+                Assert.Equal(1, ServerData.Answer(ServerCommand.ResetGeneralSkills, answer => { }).GetLong("lordId"));
+                Assert.Equal(7, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
+
+                // Its fire button confirms the firing's price, 3; the server's answer takes it and closes the window.
+                CaptainPopup.Instance.OnFireCaptainClicked();
+                ConfirmPrice("3");
+                Assert.Equal(1, ServerData.Answer(ServerCommand.FireGeneral, answer => { }).GetLong("lordId"));
+                Assert.Equal(4, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
+                Assert.False(CaptainPopup.Instance.gameObject.activeInHierarchy);
+            });
+        }
+
+        [Fact]
+        public void ACancelledTrainingAsksItsQuestionAndPaysBackHalfItsPrice()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The window's training button (CaptainTrainingView.OnTrainingClicked) opens the training, 5 intervals of the slider's
+                // start at the server's 2 deuterium each; its start is confirmed and answered, which opens the training in progress.
+                LordInfo captain = CaptainWindow(data);
+                CaptainTrainingView.OnTrainingClicked(captain);
+                PopUpController.Instance.getLastActivePopUp().GetComponent<AstroLords.Hangar.Training.PopUpLordTraining>().OnTrainPressed();
+                ConfirmPrice("10");
+                ServerData.Answer(ServerCommand.HangarStartTraining, answer => { });
+                Assert.Equal(0, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
+
+                // Its cancel button asks the hangar texts' question with half the price paid back; the server's answer pays it.
+                PopUpController.Instance.getLastActivePopUp().GetComponent<AstroLords.Hangar.Training.PopUpTrainingLordInProgress>().OnCancelTrainPressed();
+                var question = (UILabel)Frames.Part(PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>(), "_question");
+                Assert.Equal("Cancel the training? Part of its price is paid back:", question.text);
+                ConfirmPrice("5");
+                ServerData.Answer(ServerCommand.HangarCancelTraining, answer => { });
+                Assert.Null(captain.Training);
+                Assert.Equal(5, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
             });
         }
     }
