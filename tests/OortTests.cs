@@ -1,6 +1,7 @@
 using System.Linq;
 using AstroLords.Base;
 using AstroLords.Commands;
+using AstroLords.Commands.OortCloud;
 using AstroLords.OortCloud;
 using AstroLords.Player;
 using AstroLords.Services;
@@ -141,6 +142,47 @@ namespace AstroLords.Tests
                 outpost.SetArray("buildings", new System.Collections.ArrayList { ServerData.Json(((CommandData)home.GetArray("buildings")[0]).ToJson()) });
                 ((CommandData)outpost.GetArray("buildings")[0]).SetLong("id", 3);
                 data.GetArray("bases").Add(outpost);
+            });
+        }
+
+        [Fact]
+        public void TheManeuverOnlyWindowKeepsARefusedFlightsPlanAndClosesOnAStartedOne()
+        {
+            SignedInServer.Windows(data =>
+            {
+                try
+                {
+                    // The selected base's asteroid in the maneuver-only window, on a flight (OortAsteroidUIView.ShowManeuring, which the
+                    // asteroid views' plan buttons open when they maneuver in a separate window: no code says which do). Its start button
+                    // sends the flight to the planned point; the server's refusal keeps the window on the plan. The window reads the
+                    // player's own relation and shows the captains' ships, which read what the sign-in sets up (DiplomacyService.
+                    // OnLoginAfterPlayerCreated; BaseModel.OnLogin: the ships' presets and the premium services).
+                    SignedInServer.LoadOortCloud(data);
+                    DiplomacyService.OnLoginAfterPlayerCreated();
+                    PresetsManager.OnLogin();
+                    SignedInServer.InitPremiumServices(data);
+                    AstroLords.Domain.OortCloud.OortAsteroidUIView.ShowManeuring(OortView2.Instance.SelectedObject.AsteroidModel, false);
+                    GameObject window = PopUpController.Instance.getLastActivePopUp();
+                    var view = window.GetComponent<AstroLords.Domain.OortCloud.OortAsteroidUIView>();
+                    view.OnStartFlightPressed();
+                    // The command waits for the answer that carries its message id (CommandProcessor).
+                    ServerData.Push(ServerCommand.CreateManeuverToSpecificPoint, "{\"messageId\":\"" + ServerData.WaitingId<CreateManeuverToSpecificPointCommand>() +
+                        "\",\"success\":false,\"error\":\"NOT_ENOUGH_MINERALS\"}");
+                    Assert.Same(window, PopUpController.Instance.getLastActivePopUp());
+                    Assert.True(((GameObject)Frames.Part(view, "_startFlightParent")).activeSelf);
+                    Assert.NotNull(AsteroidMovementView.plannedManeuver.TargetLocation);
+
+                    // Sent again, the flight that the server starts closes the window.
+                    view.OnStartFlightPressed();
+                    ServerData.Push(ServerCommand.CreateManeuverToSpecificPoint, "{\"messageId\":\"" + ServerData.WaitingId<CreateManeuverToSpecificPointCommand>() +
+                        "\",\"success\":true,\"data\":{\"movement\":{\"maneuver\":" +
+                        "{\"initialSpeed\":0,\"initialBearing\":0,\"accelerated\":false,\"speed\":1,\"bearing\":90,\"endTime\":400,\"steps\":{}}}}}");
+                    Assert.False(window.activeSelf);
+                }
+                finally
+                {
+                    OortModel2.OnLogout();
+                }
             });
         }
     }
