@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Utilities;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain.Missions;
@@ -127,6 +128,24 @@ namespace AstroLords.Tests
                 Assert.Equal(2, statuses.SelectedInd);
                 Assert.Equal("Finished", Frames.Part(popup, "_shownStatus").ToString());
             });
+        }
+
+        [Fact]
+        public void TheBaseListsThePilotsMissionWaitingForBattleAndItsRowOpensTheLobby()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The base's list of missions waiting for battle shows the pilot's robbery waiting to join its battle; the row's join button
+                // opens the mission's battle lobby, whose requests take the servers' addresses that the network's start keeps
+                // (NetworkClient.InitNetwork).
+                AppGlobalVariables.SetIPLoader(new RandomIpFromURLLoader(ConfigMaster.Instance.GetServerIPS()));
+                SignedInServer.LoadBase();
+                WaitingMissionBattleView row = null;
+                Frames.RunUntil(() => (row = WaitingMissionBattlesView.Instance.GetComponentsInChildren<WaitingMissionBattleView>().SingleOrDefault()) != null);
+                row.OnJoinBattleClick();
+
+                Assert.Equal("Missions/MissionBattleLobbyPopup", PopUpController.Instance.getLastActivePopUp().name);
+            }, data => data.SetArray("missions", ServerData.Account("pilot").GetArray("missions")));
         }
     }
 }
