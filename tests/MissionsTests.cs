@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Utilities;
+using Astrolords.Datatypes;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain.Missions;
 using AstroLords.Player;
@@ -146,6 +147,35 @@ namespace AstroLords.Tests
 
                 Assert.Equal("Missions/MissionBattleLobbyPopup", PopUpController.Instance.getLastActivePopUp().name);
             }, data => data.SetArray("missions", ServerData.Account("pilot").GetArray("missions")));
+        }
+
+        [Fact]
+        public void AReplayOfThePilotsNewsIsSavedUnderTheTypedName()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // Signed in as the pilot, the sign-in's mail and profile (BaseModel.cs:828-829) read the pilot's news. The news window (its
+                // button, MainBuildingPopupView.cs:878) lists the battles of the news from its replay button; a row's save button asks for
+                // a name and sends the replay's save under it.
+                ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
+                ALNetwork.Connect(null);
+                Frames.RunUntil(() => ALNetwork.IsAuthenticated);
+                AstroLords.InternalMail.MailController.OnLogin();
+                ProfileController2.OnLogin();
+                Frames.RunUntil(() => AstroLords.News.NewsModel.Instance.NewsCount(true) == 1);
+                AstroLords.News.NewsView.Show();
+                AstroLords.News.NewsView.Instance.OnWatchReplayClick();
+                PopUpController.Instance.getLastActivePopUp().GetComponentsInChildren<ReplayView>()[1].OnSaveClick();
+                var name = PopUpController.Instance.getLastActivePopUp().GetComponent<InputStringPopup>();
+                var input = (UIInput)Frames.Part(name, "_input");
+                input.selected = true;
+                input.gameObject.SendMessage("OnInput", "Best final");
+                input.selected = false; // the click on the apply button takes the selection, and the caret, from the input
+                name.OnApplyClick();
+                CommandData save = ServerData.Answer(ServerCommand.ProfileSaveBattleRepeat, answer => { });
+
+                Assert.Equal(new[] { "b2", "Best final" }, new[] { save.GetString("battleId"), save.GetString("name") });
+            });
         }
     }
 }
