@@ -168,6 +168,8 @@ namespace AstroLords.Tests
                 window.OnSetPressed();
                 ServerData.Answer(command(id, true), answer => { });
             }
+            // The officer fills the one officer slot of the cards in use.
+            Assert.Equal("1/1", ((UILabel)Frames.Part(Frames.Part(cards, "_cardsInUseView"), "_officersCountAndLimit")).text);
             foreach (long id in ids)
             {
                 var window = ClickCard(cards, "_cardsInUseView", id).GetComponent<SetUnsetCardPopup>();
