@@ -293,10 +293,13 @@ namespace AstroLords.Tests
             SignedInServer.Windows(data =>
             {
                 // The window's training button (CaptainTrainingView.OnTrainingClicked) opens the training, 5 intervals of the slider's
-                // start at the server's 2 deuterium each; its start is confirmed and answered, which opens the training in progress.
+                // start at the server's 2 deuterium each; its start asks its question, is confirmed and answered, which opens the
+                // training in progress.
                 LordInfo captain = CaptainWindow(data);
                 CaptainTrainingView.OnTrainingClicked(captain);
                 PopUpController.Instance.getLastActivePopUp().GetComponent<AstroLords.Hangar.Training.PopUpLordTraining>().OnTrainPressed();
+                Assert.Equal("Train the captain for:", ((UILabel)Frames.Part(PopUpController.Instance.getLastActivePopUp()
+                    .GetComponent<SpendingConfirmationPopup>(), "_question")).text);
                 ConfirmPrice("10");
                 ServerData.Answer(ServerCommand.HangarStartTraining, answer => { });
                 Assert.Equal(0, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));

@@ -81,6 +81,10 @@ namespace EnginePlayer
             // a button (UITabControl.cs:34-38, 103-109); the cards' and radars' buttons send OnCardsTabShown and OnRadarsTabShown,
             // which fill those tabs (:121-131) and which no code line calls: the buttons' messages.
             { "Hangar/StarbasePopup", StarbaseWindow },
+            // PopUpLordTraining.cs:22 opens it; its training button asks the question of its serialized key (:18, 96), the hangar
+            // texts' TRAINING_QUESTION.
+            { "Hangar/GeneralTrainingPopup", popup => Scenes.Set(Placeholders.AddFilled(popup,
+                typeof(AstroLords.Hangar.Training.PopUpLordTraining)), "_trainingConfirmationQuestionKey", "TRAINING_QUESTION") },
             // PopUpTrainingLordInProgress.cs:35 opens it; its cancel button asks the question of its serialized key (:31, 122), the
             // hangar texts' CANCEL_TRAINING_QUESTION.
             { "Hangar/GeneralTrainingInProgressPopup", popup => Scenes.Set(Placeholders.AddFilled(popup,
