@@ -48,16 +48,15 @@ namespace AstroLords.Tests
             Assert.Equal(10000, service.EndTime);
         }
 
-        // The premium window opens on its account tab, at the premium account's month price; its global tab holds the new player's
+        // The premium window opens on its account tab, at the premium account's month price; its global tab holds the pilot's
         // unlimited chat, whose item suspends and resumes it, and offers the limits' services; the replays' limit, met at a save,
         // offers its service for its price.
         [Fact]
         public void ThePremiumWindowShowsItsTabsSuspendsAndResumesAServiceFromItsItemAndTheReplaysLimitOffersItsService()
         {
-            SignedInServer.Windows(data =>
+            // The pilot with the sign-in's premium services (BaseModel.cs:876).
+            SignedInServer.Pilot(data =>
             {
-                // The sign-in's premium services (BaseModel.cs:876).
-                SignedInServer.InitPremiumServices(data);
                 var window = PremiumServicesView.Show();
                 var account = (PremiumAccountTabView)Frames.Part(window, "_accountTab");
                 Assert.True(account.gameObject.activeSelf);
@@ -88,14 +87,14 @@ namespace AstroLords.Tests
                 }
                 PopUpController.Instance.closeAllPopups();
 
-                // The market, whose one auto-purchase slot (the player's buff) the server's market answer fills, offers the limit's
-                // service for its price at its auto-purchase button (TradeUIController.cs:229-252). No player of the server's data has
-                // a market, which the market button asks for (TradeController.cs:79-89): the window opens as the button opens it
-                // past that check (BuildingPopup.cs:337).
-                PopUpController.Instance.showPopUp("Market/MarketPopup");
+                // The market of the pilot's outpost, shown, which its market button opens (TradeController.cs:79-89), and whose one
+                // auto-purchase slot (the player's buff) the server's market answer fills, offers the limit's service for its price at
+                // its auto-purchase button (TradeUIController.cs:229-252).
+                Assets.Scripts.Base.Logic.BaseModel.SelectBase(2);
+                AstroLords.Buildings.View.BuildingPopup.OpenMarket();
                 PlayerLoop.RunFrame();
                 ServerData.Waiting<AstroLords.Commands.OortCloud.TradeGetMarketCommand>().OnCommandResult(ServerData.Json("{\"success\":true,\"data\":" +
-                    "[{\"baseId\":1,\"extraLots\":0,\"sellingLots\":[],\"lots\":[]," +
+                    "[{\"baseId\":2,\"extraLots\":0,\"sellingLots\":[],\"lots\":[]," +
                     "\"autoPurchaseSlots\":[{\"id\":9,\"type\":600,\"price\":2,\"quantity\":10,\"purchasedQuantity\":0}]}]}"));
                 ((AstroLords.UI.Oort.TradeUIController)Frames.Part(AstroLords.UI.TradeController.Instance, "_uiController")).OnAddAutoPurchaseLotClick();
                 Assert.Equal("5", ((UILabel)Frames.Part(PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>(), "_price")).text);

@@ -28,22 +28,17 @@ namespace AstroLords.Tests
                 PlayerModel.AddPlayer("pilot", false, true);
         }
 
-        /// <summary>The player's home base (id 1) with a market.</summary>
-        static void WithMarket(CommandData player)
-        {
-            ((CommandData)player.GetArray("bases")[0]).GetArray("buildings").Add(ServerData.Json(
-                "{\"id\":4,\"buildingType\":" + (int)EntityType.Market + ",\"level\":1,\"processType\":5,\"enabled\":true,\"paused\":false,\"autoPaused\":false}"));
-        }
-
         /// <summary>
-        /// The market button opens the window (BuildingPopup.OpenMarket), which asks for the markets of the player's bases; the
-        /// home base's comes with the lots given.
+        /// The pilot's outpost (base 2), which has the pilot's market, shown (BaseModel.SelectBase) and its market button pressed
+        /// (BuildingPopup.OpenMarket, which opens the window for the shown base's market, TradeController.cs:79-89); the window asks
+        /// for the markets of the player's bases, and the outpost's comes with the lots given.
         /// </summary>
         static TradeController OpenMarket(string lots)
         {
+            Assets.Scripts.Base.Logic.BaseModel.SelectBase(2);
             BuildingPopup.OpenMarket();
             PlayerLoop.RunFrame();
-            ServerData.Waiting<TradeGetMarketCommand>().OnCommandResult(ServerData.Json("{\"success\":true,\"data\":[{\"baseId\":1,\"extraLots\":0," +
+            ServerData.Waiting<TradeGetMarketCommand>().OnCommandResult(ServerData.Json("{\"success\":true,\"data\":[{\"baseId\":2,\"extraLots\":0," +
                 "\"sellingLots\":[],\"autoPurchaseSlots\":[],\"lots\":[" + lots + "]}]}"));
             return TradeController.Instance;
         }
@@ -99,12 +94,10 @@ namespace AstroLords.Tests
         [Fact]
         public void TheMarketWindowTakesTheBasesLotsAndSendsAPurchase()
         {
-            // The desktop UI (SignedInServer.Windows): the purchase window opens over the market.
-            SignedInServer.Windows(data =>
+            // The desktop UI (SignedInServer.Pilot): the purchase window opens over the market.
+            SignedInServer.Pilot(data =>
             {
-                PlayerModel.CurrPlayer.ChangeEntitiesCount(EntityType.Credits, 100);
-
-                // The market window, with a local lot of minerals.
+                // The market window, with a local lot of minerals, which the pilot's 200 credits pay.
                 OpenMarket("{\"id\":9,\"type\":600,\"price\":2,\"quantity\":10,\"username\":\"seller\",\"base\":{\"id\":5,\"name\":\"Depot\"}," +
                     "\"expireAt\":0,\"global\":false}");
 
@@ -120,41 +113,42 @@ namespace AstroLords.Tests
                 PopUpController.Instance.getLastActivePopUp().GetComponent<MakePurchasePopUpObserver>().OnProcessPurchase();
 
                 Assert.NotNull(ServerData.Waiting<TradeMakePurchaseCommand>());
-            },
-            // The server's new player with a market on its base; it is given 100 credits.
-            WithMarket);
+            });
         }
 
         [Fact]
         public void TheGlobalRefreshAsksItsPriceAndIsRefusedWithoutEnoughDeuterium()
         {
-            SignedInServer.Windows(data =>
+            SignedInServer.Pilot(data =>
             {
                 // The market window's global refresh (TradeController.OnUpdateGlobalMarketPressed) asks to confirm the server's price,
-                // which the new player's 10 deuterium pays.
+                // which each refresh takes from the pilot's 100 deuterium, 16 times.
                 TradeController market = OpenMarket("");
-                market.OnUpdateGlobalMarketPressed();
-                var confirmation = PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>();
-                Assert.Equal("6", ((UILabel)Frames.Part(confirmation, "_price")).text);
-                confirmation.OnOkPressed();
-                ServerData.Answer(ServerCommand.MarketGlobalLotsUpdate, answer => { });
-                Assert.Equal(4, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
+                for (int deuterium = 100; deuterium >= 6; deuterium -= 6)
+                {
+                    market.OnUpdateGlobalMarketPressed();
+                    var confirmation = PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>();
+                    Assert.Equal("6", ((UILabel)Frames.Part(confirmation, "_price")).text);
+                    confirmation.OnOkPressed();
+                    ServerData.Answer(ServerCommand.MarketGlobalLotsUpdate, answer => { });
+                    Assert.Equal(deuterium - 6, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
+                }
 
                 // The 4 left are too little for another: it is refused, nothing sent.
                 market.OnUpdateGlobalMarketPressed();
                 Assert.Equal("General/PlayThroughPopup", PopUpController.Instance.getLastActivePopUp().name);
                 Assert.DoesNotContain(ALNetwork.CommandsUnderWaiting, c => c.GetServerCommand() == ServerCommand.MarketGlobalLotsUpdate);
-            }, WithMarket);
+            });
         }
 
         [Fact]
         public void AnAutoPurchaseIsAddedOnThePilotsOwnSlotAndCancelled()
         {
-            SignedInServer.Windows(data =>
+            // The pilot's buffs hold its auto-purchase slot.
+            SignedInServer.Pilot(data =>
             {
                 // The market window's add button (TradeUIController.OnAddAutoPurchaseLotClick) opens the auto-purchase window while
                 // the pilot's slot is free; 10 minerals are asked for there.
-                SignedInServer.InitPremiumServices(data);
                 TradeController market = OpenMarket("");
                 var ui = (TradeUIController)Frames.Part(market, "_uiController");
                 ui.OnAddAutoPurchaseLotClick();
@@ -175,14 +169,6 @@ namespace AstroLords.Tests
                 ServerData.Waiting<TradeCancelAutoPurchaseSlotCommand>().OnCommandResult(ServerData.Json("{\"success\":true,\"data\":2}"));
                 Assert.Empty(market.model.CurrentMarket.autoLots);
                 Assert.Equal(0, market.model.AutoSlotsCount);
-            },
-            // The server's pilot (its credits and its buffs, which hold its auto-purchase slot), with a market on its home base.
-            player =>
-            {
-                CommandData pilot = ServerData.Account("pilot");
-                foreach (string key in pilot.GetKeys())
-                    player.SetObject(key, pilot.GetRawValue(key));
-                WithMarket(player);
             });
         }
 
