@@ -95,6 +95,41 @@ namespace AstroLords.Tests
         }
 
         [Fact]
+        public void ARobberyOfRangersBaseTakesItsFractionFromTheServerAndIsSentOnceTheAttackOnTheOwnFractionIsConfirmed()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // What the sign-in sets up that a captain's ship view reads (BaseModel.OnLogin, InitPremiumServices).
+                PresetsManager.OnLogin();
+                SignedInServer.InitPremiumServices(data);
+                // Ranger in war, with the base of the pilot's robbery (its mission r1), which the radar has brought; the pilot signed in.
+                DiplomacyService.instance.UpdateDiplomacy(ServerData.Json("{\"aggressions\":[],\"wars\":[{\"playerName\":\"Ranger\",\"playerType\":0,\"bases\":[]}]," +
+                    "\"unions\":[],\"unionOffers\":[],\"conflicts\":[],\"bases\":[]}"));
+                var rangersBase = new WarBaseInfo(8);
+                rangersBase.SetLocation(new AstroLords.Domain.Base.BaseLocationInfo(30, 10));
+                DiplomacyService.instance.getRelation("Ranger").ApplyBase(rangersBase);
+                ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
+                ALNetwork.Connect(null);
+                Frames.RunUntil(() => ALNetwork.IsAuthenticated);
+
+                // With fractions in the general visualization config, the send asks the server for Ranger's fraction
+                // (SendMissionWithCaptainsPopup.cs:554), through the short info's update that the game controller runs each frame after
+                // the sign-in (GameController.cs:98); Ranger is NEUTRAL as the pilot, so the attack on the own fraction is confirmed
+                // first (:560-575), and then the robbery's create is sent.
+                SendMissionWithCaptainsPopup.Show(new MissionAttackPopUpInfo("Ranger", PlayerType.USER));
+                PopUpController.Instance.getLastActivePopUp().GetComponent<SendMissionWithCaptainsPopup>().OnSendPressed();
+                Frames.RunUntil(() =>
+                {
+                    PlayerShortInfoManager.Update();
+                    return PopUpController.Instance.getLastActivePopUp().name == "General/ConfirmPopup";
+                });
+                PopUpController.Instance.getLastActivePopUp().GetComponent<ConfirmationPopup>().OnYesPressed();
+
+                Assert.NotNull(ServerData.Waiting<AstroLords.Commands.Mission.MissionCreateRobberyCommand>());
+            });
+        }
+
+        [Fact]
         public void TheAcceleratedExplorationsConfirmationShowsItsPriceInDeuterium()
         {
             SignedInServer.Windows(data =>

@@ -36,6 +36,7 @@ namespace GameServer
         const int InternalMailGetStorage = 144;
         const int Login = 157;
         const int LoginBasedOnWebSessionId = 158;
+        const int ProfileGetOtherUserAvatars = 231;
         const int ProfileGetPersonalData = 232;
         const int ProfileGetProfileData = 233;
         const int SendMessageOnChat = 265;
@@ -107,6 +108,9 @@ namespace GameServer
                     break;
                 case GetCurrentUserInRating:
                     answer = AnswerRatingPage(request, session);
+                    break;
+                case ProfileGetOtherUserAvatars:
+                    answer = AnswerOtherUsers(request, session);
                     break;
                 case ProfileGetPersonalData:
                     answer = AnswerPersonalData(session);
@@ -462,6 +466,40 @@ namespace GameServer
             data["customAvatars"] = _players.GetData(session.Player)["customAvatars"];
             JsonData answer = Success();
             answer["data"] = data;
+            return answer;
+        }
+
+        /// <summary>
+        /// Other players' short info, which the client asks for by their names ("users", upper-cased) to show their avatars, clans
+        /// and fractions (PlayerShortInfoManager.UpdateIdsDownloading), and before a robbery, capture or attack assistance to check
+        /// the target's fraction (SendMissionWithCaptainsPopup.cs:539-575): for each name that is an account's (its case aside, as the
+        /// client compares names upper-cased), what OnAvatarIdsReceived reads (PlayerShortInfoManager.cs:275-282): the account's
+        /// name, the name of its clan (as on its rating row) and its fraction ("fraction" in its data); no avatar, of which the store
+        /// keeps no choice, and no guild or rank. A name that is no account's is left out (the client then gives it no info).
+        /// </summary>
+        JsonData AnswerOtherUsers(JsonData request, Session session)
+        {
+            if (session.Player == null)
+                return Failure(ExpiredSession);
+
+            List<PlayerRecord> players = _players.All();
+            var users = new JsonData();
+            users.SetJsonType(JsonType.Array);
+            foreach (JsonData name in request["users"])
+            {
+                PlayerRecord player = players.Find(account => string.Equals(account.Name, name.ToString(), StringComparison.OrdinalIgnoreCase));
+                if (player == null)
+                    continue;
+                JsonData data = _players.GetData(player);
+                var user = new JsonData();
+                user["name"] = player.Name;
+                if (data.ContainsKey("clan"))
+                    user["clan"] = data["clan"]["name"];
+                user["fraction"] = data["fraction"]["fraction"];
+                users.Add(user);
+            }
+            JsonData answer = Success();
+            answer["data"] = users;
             return answer;
         }
 
