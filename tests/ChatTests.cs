@@ -131,12 +131,18 @@ namespace AstroLords.Tests
             {
                 if (ArenaModel.PlayersListObservable == null)
                     ArenaModel.Reset();
+                // The server's moderator signs in: the sign-in takes its role from the login's answer (LoginClient.cs:598).
+                Action<CommandData> onLogin = Assets.Scripts.Base.Logic.BaseModel.DeserializeClientRoleAndId;
+                NetworkCommandsProcessor.Instance.OnLogin += onLogin;
+                ALNetwork.SetLoginPassword("moderator", "moderator-password", null);
+                ALNetwork.Connect(null);
+                Frames.RunUntil(() => ALNetwork.IsAuthenticated);
+                NetworkCommandsProcessor.Instance.OnLogin -= onLogin;
                 ChatController.OnLogin();
                 try
                 {
-                    // A moderator (the role that a moderator's sign-in sets, BaseModel.DeserializeClientRoleAndId) clicks a line of
-                    // Wingman's (ChatMessageView.OnClick): the menu shows its ban button, which opens the ban window.
-                    AppGlobalVariables.ClientRole = ClientRoleType.CHAT_MODERATOR;
+                    // The moderator clicks a line of Wingman's (ChatMessageView.OnClick): the menu shows its ban button, which
+                    // opens the ban window.
                     ChatManageUI.Show(Push("{\"type\":0,\"from\":\"Wingman\",\"body\":\"buy buy buy\",\"date\":100}"), null);
                     var menu = PopUpController.Instance.getLastActivePopUp().GetComponent<ChatManageUI>();
                     Assert.True(((GameObject)Frames.Part(menu, "_banButton")).activeSelf);

@@ -57,7 +57,8 @@ namespace AstroLords.Tests
         }
 
         // On the base, the rating button (SceneButtonsView.cs:134) opens the rating on the page that holds the player, which
-        // the server gives with its other accounts, players of three other clans: a row for each, with its place and clan.
+        // the server gives with its other accounts, players of three other clans and a moderator of none: a row for each, with its
+        // place and clan (or the client's text for none, RatingRecordView.cs:59-62).
         [Fact]
         public void RatingWindowShowsThePageOfThePlayerWithEachRowsClan()
         {
@@ -69,7 +70,7 @@ namespace AstroLords.Tests
                 Frames.RunUntil(() => RatingView.Instance.PagesCountLabel.text == "1");
 
                 var rows = RatingView.Instance.RowsGrid.GetComponentsInChildren<RatingRecordView>(true).Where(r => r.gameObject.activeSelf);
-                Assert.Equal(new[] { "1 AURORA", "2 ZENITH", "3 NADIR", "4 APEX" }, rows.Select(row =>
+                Assert.Equal(new[] { "1 AURORA", "2 ZENITH", "3 NADIR", "4 APEX", "5 " + AstroLordsLocalization.getValue("PROFILE_NO_CLAN") }, rows.Select(row =>
                     ((UILabel)Frames.Part(row, "_index")).text + " " + ((UILabel)Frames.Part(row, "_clanName")).text));
             });
         }
