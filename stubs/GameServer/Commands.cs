@@ -378,7 +378,8 @@ namespace GameServer
         /// order, as many as the page holds ("count") from the start of the player's page, which the client works out
         /// from the player's place ("index", RatingPage.cs:56-70); "count" in the answer is the number of accounts.
         /// Each row holds what the page reads of it (RatingPage.cs:97-125): the name, the name of the player's clan
-        /// ("clanName", which the row shows, RatingRecordView.Show), its generals' levels summed (RatingField.cs:16), its first base's
+        /// ("clanName", which the row shows, RatingRecordView.Show), its fraction, which the page keeps as the player's
+        /// (RatingPage.cs:98, 133), its generals' levels summed (RatingField.cs:16), its first base's
         /// place, and no victories, robberies, captures or destroyed alien bases, of which the store keeps no count.
         /// </summary>
         JsonData AnswerRatingPage(JsonData request, Session session)
@@ -398,6 +399,7 @@ namespace GameServer
                 row["name"] = players[i].Name;
                 if (data.ContainsKey("clan"))
                     row["clanName"] = data["clan"]["name"];
+                row["fraction"] = data["fraction"]["fraction"];
                 int lords = 0;
                 foreach (JsonData lord in data["lords"])
                     lords += (int)lord["level"];
