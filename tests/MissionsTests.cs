@@ -68,34 +68,7 @@ namespace AstroLords.Tests
         }
 
         [Fact]
-        public void TheRobberyWindowShowsTheServersCaptainWithItsShip()
-        {
-            SignedInServer.Windows(data =>
-            {
-                // What the sign-in sets up that a captain's ship view reads (BaseModel.OnLogin, InitPremiumServices).
-                PresetsManager.OnLogin();
-                SignedInServer.InitPremiumServices(data);
-                // An enemy in war, whose base the radar has brought.
-                DiplomacyService.instance.UpdateDiplomacy(ServerData.Json("{\"aggressions\":[],\"wars\":[{\"playerName\":\"foe\",\"playerType\":0,\"bases\":[]}]," +
-                    "\"unions\":[],\"unionOffers\":[],\"conflicts\":[],\"bases\":[]}"));
-                var enemyBase = new WarBaseInfo(8);
-                enemyBase.SetLocation(new AstroLords.Domain.Base.BaseLocationInfo(30, 10));
-                DiplomacyService.instance.getRelation("foe").ApplyBase(enemyBase);
-
-                // The enemy's attack button (DiplomacyController.OnAttackBtn) opens the robbery window, which reckons the
-                // travel times and the captain's ship level from the server's configs and shows the captain's row with its ship.
-                SendMissionWithCaptainsPopup.Show(new MissionAttackPopUpInfo("foe", PlayerType.USER));
-                GameObject popup = PopUpController.Instance.getLastActivePopUp();
-
-                Assert.Equal("Diplomacy/SendMissionWithCaptains", popup.name);
-                var captain = popup.GetComponentsInChildren<SelectingCaptainForMissionView>().Single(view => view.CaptainId == 1);
-                Assert.True(captain.IsSelected);
-                Assert.NotEmpty(captain.GetComponentsInChildren<AstroLords.Hangar.ShipViewNotBattle>());
-            });
-        }
-
-        [Fact]
-        public void ARobberyOfRangersBaseTakesItsFractionFromTheServerAndIsSentOnceTheAttackOnTheOwnFractionIsConfirmed()
+        public void TheRobberyWindowShowsTheServersCaptainAndARobberyOfRangersBaseTakesItsFractionFromTheServerAndIsSentOnceConfirmed()
         {
             SignedInServer.Windows(data =>
             {
@@ -116,8 +89,15 @@ namespace AstroLords.Tests
                 // (SendMissionWithCaptainsPopup.cs:554), through the short info's update that the game controller runs each frame after
                 // the sign-in (GameController.cs:98); Ranger is NEUTRAL as the pilot, so the attack on the own fraction is confirmed
                 // first (:560-575), and then the robbery's create is sent.
+                // The enemy's attack button (DiplomacyController.OnAttackBtn) opens the robbery window, which reckons the travel times
+                // and the captain's ship level from the server's configs and shows the captain's row with its ship.
                 SendMissionWithCaptainsPopup.Show(new MissionAttackPopUpInfo("Ranger", PlayerType.USER));
-                PopUpController.Instance.getLastActivePopUp().GetComponent<SendMissionWithCaptainsPopup>().OnSendPressed();
+                GameObject popup = PopUpController.Instance.getLastActivePopUp();
+                Assert.Equal("Diplomacy/SendMissionWithCaptains", popup.name);
+                var captain = popup.GetComponentsInChildren<SelectingCaptainForMissionView>().Single(view => view.CaptainId == 1);
+                Assert.True(captain.IsSelected);
+                Assert.NotEmpty(captain.GetComponentsInChildren<AstroLords.Hangar.ShipViewNotBattle>());
+                popup.GetComponent<SendMissionWithCaptainsPopup>().OnSendPressed();
                 Frames.RunUntil(() =>
                 {
                     PlayerShortInfoManager.Update();
