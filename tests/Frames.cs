@@ -65,5 +65,16 @@ namespace AstroLords.Tests
             typeof(LoginController).GetMethod("AddState", BindingFlags.NonPublic | BindingFlags.Static)
                 .Invoke(null, new object[] { LoginController.State.ReadyToShowBase });
         }
+
+        /// <summary>The open question for a text (InputStringPopup): the text typed into its input and applied.</summary>
+        public static void TypeAnswer(string text)
+        {
+            var question = PopUpController.Instance.getLastActivePopUp().GetComponent<InputStringPopup>();
+            var input = (UIInput)Part(question, "_input");
+            input.selected = true;
+            input.gameObject.SendMessage("OnInput", text);
+            input.selected = false; // the click on the apply button takes the selection, and the caret, from the input
+            question.OnApplyClick();
+        }
     }
 }

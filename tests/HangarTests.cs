@@ -248,12 +248,7 @@ namespace AstroLords.Tests
                 // server's answer renames the captain and takes the price.
                 LordInfo captain = CaptainWindow(data);
                 CaptainPopup.Instance.OnEditNamePressed();
-                var name = PopUpController.Instance.getLastActivePopUp().GetComponent<InputStringPopup>();
-                var input = (UIInput)Frames.Part(name, "_input");
-                input.selected = true;
-                input.gameObject.SendMessage("OnInput", "Nova");
-                input.selected = false; // the click on the apply button takes the selection, and the caret, from the input
-                name.OnApplyClick();
+                Frames.TypeAnswer("Nova");
                 ConfirmPrice("6");
                 Assert.Equal("Nova", ServerData.Answer(ServerCommand.HangarChangeLordname, answer => { }).GetString("name"));
                 Assert.Equal("Nova", captain.name);

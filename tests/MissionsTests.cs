@@ -181,12 +181,7 @@ namespace AstroLords.Tests
                 AstroLords.News.NewsView.Show();
                 AstroLords.News.NewsView.Instance.OnWatchReplayClick();
                 PopUpController.Instance.getLastActivePopUp().GetComponentsInChildren<ReplayView>()[1].OnSaveClick();
-                var name = PopUpController.Instance.getLastActivePopUp().GetComponent<InputStringPopup>();
-                var input = (UIInput)Frames.Part(name, "_input");
-                input.selected = true;
-                input.gameObject.SendMessage("OnInput", "Best final");
-                input.selected = false; // the click on the apply button takes the selection, and the caret, from the input
-                name.OnApplyClick();
+                Frames.TypeAnswer("Best final");
                 CommandData save = ServerData.Answer(ServerCommand.ProfileSaveBattleRepeat, answer => { });
 
                 Assert.Equal(new[] { "b2", "Best final" }, new[] { save.GetString("battleId"), save.GetString("name") });

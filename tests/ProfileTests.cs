@@ -83,12 +83,7 @@ namespace AstroLords.Tests
         {
             SignedInServer.Windows(data =>
             {
-                // What the sign-in sets up that the window reads (BaseModel.OnLogin, OnLoginAfterPlayerCreated).
-                DiplomacyService.instance.UpdateDiplomacy(data.GetCommandData("diplomacy"));
-                DiplomacyService.OnLoginAfterPlayerCreated();
-                SignedInServer.InitPremiumServices(data);
-                ScienceService.instance.OnLogin();
-                ScienceService.instance.OnServerReady(data);
+                SignedInServer.InitDiplomacy(data);
                 int deuterium = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium);
                 // On the base, whose UI camera the change window's list takes (PopupListWithIcons.cs:417); the change then waits for
                 // the test's answer, given as the server would.

@@ -200,6 +200,19 @@ namespace AstroLords.Tests
             Frames.RunUntil(() => loaded);
         }
 
+        /// <summary>
+        /// What the sign-in sets up that the diplomacy window reads (BaseModel.OnLogin, OnLoginAfterPlayerCreated): the player's
+        /// diplomacy and own relation, its premium services and its sciences.
+        /// </summary>
+        public static void InitDiplomacy(CommandData data)
+        {
+            BaseService<DiplomacyService>.instance.UpdateDiplomacy(data.GetCommandData("diplomacy"));
+            DiplomacyService.OnLoginAfterPlayerCreated();
+            InitPremiumServices(data);
+            ScienceService.instance.OnLogin();
+            ScienceService.instance.OnServerReady(data);
+        }
+
         /// <summary>The player's premium services, as the sign-in sets them up (BaseModel.OnLogin).</summary>
         public static void InitPremiumServices(CommandData data)
         {

@@ -116,13 +116,7 @@ namespace AstroLords.Tests
         {
             SignedInServer.Windows(data =>
             {
-                // What the sign-in sets up that the screen reads (BaseModel.OnLogin, OnLoginAfterPlayerCreated): the player's
-                // diplomacy and own relation, its premium services and its sciences.
-                DiplomacyService.instance.UpdateDiplomacy(data.GetCommandData("diplomacy"));
-                DiplomacyService.OnLoginAfterPlayerCreated();
-                SignedInServer.InitPremiumServices(data);
-                ScienceService.instance.OnLogin();
-                ScienceService.instance.OnServerReady(data);
+                SignedInServer.InitDiplomacy(data);
 
                 // The base's diplomacy button (SceneButtonsView.OnDiplomacyPressed) opens the window, whose model the binding
                 // assembly makes, on its relations screen (those the window holds: GetComponent would add one to a blank part).
