@@ -61,7 +61,7 @@ namespace AstroLords.Tests
         }
 
         [Fact]
-        public void InTheOortCloudThePlayersBaseIsSelectedAndAManeuverAnswerIsApplied()
+        public void InTheOortCloudThePlayersBaseIsSelectedAndAManeuverAnswerIsAppliedAndAcceleratedForItsPrice()
         {
             // The player as the server stand-in gives a new player (one base, id 1).
             SignedInServer.Windows(data =>
@@ -86,6 +86,17 @@ namespace AstroLords.Tests
                     IReadonlyManeurModel started = PlayerModel.CurrPlayer.GetBaseModel(1).Movement.CurrManeur;
                     Assert.Equal(1, started.EndSpeed);
                     Assert.Equal(90, started.EndBearing);
+
+                    // Its acceleration asks the Oort cloud config's price in deuterium (AsteroidMovementView.cs:1123) and, confirmed
+                    // and answered, takes it (AsteroidMovementView.cs:1091).
+                    AsteroidMovementView.AccelerateManeurAfterConfirmation(null);
+                    var confirmation = PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>();
+                    Assert.Equal("5", ((UILabel)Frames.Part(confirmation, "_price")).text);
+                    confirmation.OnOkPressed();
+                    ServerData.Push(ServerCommand.OortAccelerateManeuver, "{\"messageId\":\"" + ServerData.WaitingId<OortAccelerateManeuverCommand>() +
+                        "\",\"success\":true,\"data\":{\"movement\":{\"maneuver\":" +
+                        "{\"initialSpeed\":0,\"initialBearing\":0,\"accelerated\":true,\"speed\":1,\"bearing\":90,\"endTime\":400,\"steps\":{}}}}}");
+                    Assert.Equal(5, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
                 }
                 finally
                 {
