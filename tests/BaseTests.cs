@@ -326,31 +326,32 @@ namespace AstroLords.Tests
         }
 
         [Fact]
-        public void TheMarketIsBuiltUnderItsScaffoldingAndFinishedNowAndTheMineIsUpgraded()
+        public void TheMineIsBuiltUnderItsScaffoldingAndFinishedNowAndTheOutpostsMineIsUpgraded()
         {
             SignedInServer.Pilot(data =>
             {
-                // On the base, with the sciences that the sign-in reads (ScienceService.OnServerReady), the construction window's
-                // market opens its build window, whose build button places it on a free hex, and the placing window's build
-                // button sends it (BaseAsteroid.OnBuildingPlacingConfirmed).
+                // On the base, with the sciences that the sign-in reads (ScienceService.OnServerReady), the construction window offers
+                // the mine and the market (UIConstructionWindow.cs:177); the mine opens its build window, whose build button places it
+                // on a free hex, and the placing window's build button sends it (BaseAsteroid.OnBuildingPlacingConfirmed).
                 ScienceService.instance.OnLogin();
                 ScienceService.instance.OnServerReady(data);
                 SignedInServer.LoadBase();
                 UIConstructionWindow.Show();
-                UnityEngine.Object.FindObjectOfType<UIConstructionWindow>().GetComponentsInChildren<UIBuildingPreview>()
-                    .Single(preview => preview.Configuration.BuildingType == EntityType.Market).OnClick();
+                var previews = UnityEngine.Object.FindObjectOfType<UIConstructionWindow>().GetComponentsInChildren<UIBuildingPreview>();
+                Assert.Equal(new[] { EntityType.Mine, EntityType.Market }, previews.Select(preview => preview.Configuration.BuildingType).OrderBy(type => type).ToArray());
+                previews.Single(preview => preview.Configuration.BuildingType == EntityType.Mine).OnClick();
                 PopUpController.Instance.getLastActivePopUp().GetComponent<UIBuildWindow>().OnBuildClick();
                 PopUpController.Instance.getLastActivePopUp().GetComponent<BuildingSelectPlaceView>().OnBuildPressed();
-                // The server's answer: the market on that hex, under construction on the main building's line, under its scaffolding.
+                // The server's answer: the mine on that hex, under construction on the main building's line, under its scaffolding.
                 CommandData request = ServerData.Answer(ServerCommand.BuildBuilding, a =>
                 {
                     var hex = (CommandData)ALNetwork.CommandsUnderWaiting.First(c => c.GetServerCommand() == ServerCommand.BuildBuilding).GetCommandData("position").GetArray("hexes")[0];
-                    a.SetCommandData("building", ServerData.Json("{\"id\":8,\"buildingType\":" + (int)EntityType.Market + ",\"level\":1,\"processType\":0," +
+                    a.SetCommandData("building", ServerData.Json("{\"id\":8,\"buildingType\":" + (int)EntityType.Mine + ",\"level\":1,\"processType\":0," +
                         "\"enabled\":true,\"paused\":false,\"autoPaused\":false,\"position\":{\"first\":{\"line\":" + hex.GetInt("line") + ",\"position\":" + hex.GetInt("linePosition") + "}}}"));
-                    a.SetCommandData("conveyer", ServerData.Json("{\"constructionLine\":[{\"id\":9,\"buildingId\":8,\"type\":" + (int)EntityType.Market +
+                    a.SetCommandData("conveyer", ServerData.Json("{\"constructionLine\":[{\"id\":9,\"buildingId\":8,\"type\":" + (int)EntityType.Mine +
                         ",\"processType\":0,\"lastUpdateTime\":" + AppGlobalVariables.ServerTick + "}]}"));
                 });
-                Assert.Equal((int)EntityType.Market, request.GetInt("type"));
+                Assert.Equal((int)EntityType.Mine, request.GetInt("type"));
                 var home = PlayerModel.CurrPlayer.GetBaseModel(1);
                 Assert.True(home.ConstructionLine.LineContains(8));
                 Assert.Single(Scaffoldings(8));
