@@ -190,17 +190,18 @@ namespace AstroLords.Tests
         }
 
         [Fact]
-        public void TheShopWindowShowsTheServersLotsBuysOneAndShowsItsSaleRefreshAndSurpriseBoxPrices()
+        public void TheShopWindowShowsTheServersLotsAndCardsBuysOneOfEachAndShowsItsSaleRefreshAndSurpriseBoxPrices()
         {
             SignedInServer.Windows(data =>
             {
                 int minerals = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1);
                 int deuterium = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium, 1);
 
-                // The shop asks for its lots; the server offers 100 minerals.
+                // The shop asks for its lots; the server offers 100 minerals and, among the improvements, a card of each kind.
                 ShopView2.Show();
                 ServerData.Answer(ServerCommand.ShopGet, answer => answer.SetCommandData("shop", ServerData.Json(
-                    "{\"basics\":[{\"sector\":1,\"lots\":[{\"id\":5,\"type\":\"MINERALS\",\"quantity\":100}]}],\"unique\":[],\"improves\":[]}")));
+                    "{\"basics\":[{\"sector\":1,\"lots\":[{\"id\":5,\"type\":\"MINERALS\",\"quantity\":100}]}],\"unique\":[],\"improves\":[{\"sector\":1,\"lots\":[" +
+                    "{\"id\":6,\"type\":\"OFFICER\",\"name\":\"navigator\"},{\"id\":7,\"type\":\"ARTIFACT\",\"name\":\"compass\"},{\"id\":8,\"type\":\"IMPROVE\",\"name\":\"armor\"}]}]}")));
                 PlayerLoop.RunFrame();
                 var slot = ((List<ShopSlotView>)Frames.Part(ShopView2.Instance, "_shopItemViewsCountable")).Single();
 
@@ -232,6 +233,15 @@ namespace AstroLords.Tests
                 ShopView2.Instance.OnUpdateAssortmentPressed();
                 Assert.Equal("3", ((UILabel)Frames.Part(PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>(), "_price")).text);
                 PopUpController.Instance.closePopup();
+
+                // The improvements tab shows the cards at their prices, 5, 6 and 7 deuterium; the officer's purchase takes its 5.
+                var cards = (List<ShopSlotView>)Frames.Part(ShopView2.Instance, "_shopItemViewsIdentifyable");
+                Assert.Equal(new[] { "5", "6", "7" }, cards.Select(card => ((UILabel)Frames.Part(Frames.Part(card, "_priceView"), "_currencyPrice")).text));
+                cards[0].OnClick();
+                PopUpController.Instance.getLastActivePopUp().GetComponent<ShopBuyLotPopup>().OnOkPressed();
+                PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>().OnOkPressed();
+                ServerData.Answer(ServerCommand.ShopBuy, answer => answer.SetCommandData("resources", ServerData.Json("{\"identifiables\":{\"OFFICER\":[{\"id\":6,\"name\":\"navigator\"}]}}")));
+                Assert.Equal(deuterium - 25, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium, 1));
 
                 // The improvements tab's storage holds the player's surprise box, which opens for 4 deuterium.
                 item("_slotViewsIdentifyable", EntityType.Surprise).OnActivateSurprizeClick();
