@@ -283,6 +283,36 @@ namespace AstroLords.Tests
         }
 
         [Fact]
+        public void ACaptainLearnsAPilotingSkillLevelAndBuysItsPremiumShipForItsPrice()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The skills tab's piloting skill opens its window, whose learn button spends the captain's free point on its level 1; the
+                // server's answer gives the level.
+                LordInfo captain = CaptainWindow(data);
+                CaptainPopup.Instance.OnSkillsTabShown();
+                var skill = ((System.Collections.Generic.List<SkillView>)Frames.Part(Frames.Part(Frames.Part(CaptainPopup.Instance, "_skillsView"),
+                    "_pilotingSkills"), "_skillViews")).Single();
+                skill.OnClick();
+                Assert.True(((UIButton)Frames.Part(SkillInfoView.Instance, "_learnButton")).isEnabled);
+                SkillInfoView.Instance.SendMessage("OnLearnPressed", SkillInfoView.Instance.gameObject);
+                Assert.Equal(1, ServerData.Answer(ServerCommand.HangarLearnLordSkill, answer => { }).GetInt("level"));
+                Assert.Equal(1, captain.GetSkill(TreeSkillCategory.PILOT, "SCOUT_PILOTING").Level);
+                Assert.Equal(0, captain.freeSkillPoints);
+
+                // The skill's premium ship button shows the ship's price, 8 of the new player's 10 deuterium, which its purchase takes.
+                skill.OnClick();
+                ((BuyPremiumShipButton)Frames.Part(SkillInfoView.Instance, "_buyPremiumButton")).OnClick();
+                var premium = PopUpController.Instance.getLastActivePopUp().GetComponent<BuyPremiumShipPopup>();
+                Assert.Equal("8", ((UILabel)Frames.Part(premium, "_requiredDeuterium")).text);
+                premium.SendMessage("OnBuyPressed", premium.gameObject);
+                ServerData.Answer(ServerCommand.BuyPremiumShip, answer => { });
+                Assert.Equal(ShipType.PREMIUM_SCOUT, captain.ship.shipType);
+                Assert.Equal(2, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
+            });
+        }
+
+        [Fact]
         public void ACancelledTrainingAsksItsQuestionAndPaysBackHalfItsPrice()
         {
             SignedInServer.Windows(data =>
