@@ -106,6 +106,22 @@ namespace AstroLords.Tests
         }
 
         [Fact]
+        public void TheScoutsShipViewShowsItsShellsLimitAndItsRepairButtonLoadsTheBasesMinibots()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The captain's window opens on its armory tab, whose ship view shows the scout's shells, none of its 20, and its repair
+                // button uncovered, the ship having room for the base's minibots; the button sends the loading of minibots.
+                CaptainWindow(data);
+                var ship = (AstroLords.Hangar.ShipViewNotBattle)Frames.Part(Frames.Part(CaptainPopup.Instance, "_captainView"), "_shipView");
+                Assert.Equal("0/20", ((UILabel)Frames.Part(ship, "_shellsCountAndLimit")).text);
+                Assert.False(((UISprite)Frames.Part(ship, "_repairBlackout")).gameObject.activeSelf);
+                ship.OnEquipMinibotsPressed();
+                Assert.True(ServerData.Answer(ServerCommand.HangarEquipAction, answer => { }).GetBool("minibots"));
+            });
+        }
+
+        [Fact]
         public void ACaptainReachingALevelAtTheEndOfAFightGetsTheLevelUpPopupWithItsNewLevel()
         {
             SignedInServer.Windows(data =>
