@@ -197,23 +197,23 @@ namespace AstroLords.Tests
                 int minerals = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1);
                 int deuterium = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium, 1);
 
-                // The shop asks for its lots; the server offers 100 minerals and, among the improvements, a card of each kind.
+                // The shop asks for its lots; the server offers 10 minerals and, among the improvements, a card of each kind.
                 ShopView2.Show();
                 ServerData.Answer(ServerCommand.ShopGet, answer => answer.SetCommandData("shop", ServerData.Json(
-                    "{\"basics\":[{\"sector\":1,\"lots\":[{\"id\":5,\"type\":\"MINERALS\",\"quantity\":100}]}],\"unique\":[],\"improves\":[{\"sector\":1,\"lots\":[" +
+                    "{\"basics\":[{\"sector\":1,\"lots\":[{\"id\":5,\"type\":\"MINERALS\",\"quantity\":10}]}],\"unique\":[],\"improves\":[{\"sector\":1,\"lots\":[" +
                     "{\"id\":6,\"type\":\"OFFICER\",\"name\":\"navigator\"},{\"id\":7,\"type\":\"ARTIFACT\",\"name\":\"compass\"},{\"id\":8,\"type\":\"IMPROVE\",\"name\":\"armor\"}]}]}")));
                 PlayerLoop.RunFrame();
                 var slot = ((List<ShopSlotView>)Frames.Part(ShopView2.Instance, "_shopItemViewsCountable")).Single();
 
-                // Its slot opens the lot's window, whose button asks to spend 20 deuterium, and the purchase is sent.
+                // Its slot opens the lot's window, whose button asks to spend 2 of the new player's 10 deuterium, and the purchase is sent.
                 slot.OnClick();
                 PopUpController.Instance.getLastActivePopUp().GetComponent<ShopBuyLotPopup>().OnOkPressed();
                 PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>().OnOkPressed();
-                CommandData request = ServerData.Answer(ServerCommand.ShopBuy, answer => answer.SetCommandData("resources", ServerData.Json("{\"countables\":{\"MINERALS\":100}}")));
+                CommandData request = ServerData.Answer(ServerCommand.ShopBuy, answer => answer.SetCommandData("resources", ServerData.Json("{\"countables\":{\"MINERALS\":10}}")));
 
                 Assert.Equal(5, request.GetLong("lotId"));
-                Assert.Equal(minerals + 100, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1));
-                Assert.Equal(deuterium - 20, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium, 1));
+                Assert.Equal(minerals + 10, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1));
+                Assert.Equal(deuterium - 2, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium, 1));
 
                 // The base's microchip, pressed in the storage, is offered for sale at 3 credits.
                 var storage = Frames.Part(ShopView2.Instance, "_storage");
@@ -241,7 +241,7 @@ namespace AstroLords.Tests
                 PopUpController.Instance.getLastActivePopUp().GetComponent<ShopBuyLotPopup>().OnOkPressed();
                 PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>().OnOkPressed();
                 ServerData.Answer(ServerCommand.ShopBuy, answer => answer.SetCommandData("resources", ServerData.Json("{\"identifiables\":{\"OFFICER\":[{\"id\":6,\"name\":\"navigator\"}]}}")));
-                Assert.Equal(deuterium - 25, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium, 1));
+                Assert.Equal(deuterium - 7, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium, 1));
 
                 // The improvements tab's storage holds the player's surprise box, which opens for 4 deuterium.
                 item("_slotViewsIdentifyable", EntityType.Surprise).OnActivateSurprizeClick();
