@@ -51,23 +51,28 @@ namespace AstroLords.Tests
         // avatars after the player's own (the profile's customAvatars); a standard one is applied, a premium one offers the premium
         // account first, and a picked picture is posted to the configured address, where the server keeps it.
         [Fact]
-        public void TheAvatarTabListsTheServersAvatarsAppliesOneOffersThePremiumAccountAndUploadsOne()
+        public void TheAvatarTabListsTheServersAvatarsAppliesOneOffersThePremiumAccountAndUploadsTwoThatANewSignInLists()
         {
             SignedInServer.Windows(data =>
             {
-                // The sign-in's avatar model and premium services (BaseModel.cs:804); the tab reads the player's profile from the server.
-                ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
-                ALNetwork.Connect(null);
-                Frames.RunUntil(() => ALNetwork.IsAuthenticated);
-                ChangeAvatarController.OnLogin();
+                // The sign-in's premium services and, at each sign-in, its avatar model (BaseModel.cs:804); the tab reads the player's
+                // profile from the server.
                 SignedInServer.InitPremiumServices(data);
-                AccountSettingsView2.Show(AccountSettingsView2.Tabs.Avatar);
-                GameObject window = PopUpController.Instance.getLastActivePopUp();
-                var tab = Assert.Single(window.GetComponentsInChildren<ChangeAvatarView>());
-                Frames.RunUntil(() => Frames.Part(tab, "_itemsToShow") != null);
+                Func<ChangeAvatarView> signInAndOpenTab = () =>
+                {
+                    ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
+                    ALNetwork.Connect(null);
+                    Frames.RunUntil(() => ALNetwork.IsAuthenticated);
+                    ChangeAvatarController.OnLogin();
+                    AccountSettingsView2.Show(AccountSettingsView2.Tabs.Avatar);
+                    var shown = Assert.Single(PopUpController.Instance.getLastActivePopUp().GetComponentsInChildren<ChangeAvatarView>());
+                    Frames.RunUntil(() => ChangeAvatarModel.CustomAvatarsInited);
+                    ALNetwork.Disconnect();
+                    return shown;
+                };
+                var tab = signInAndOpenTab();
                 Assert.Equal(new[] { "standard1.png", "standard2.png", "premium1.png", "premium2.png" },
                     ((List<AvailableAvatarModel>)Frames.Part(tab, "_itemsToShow")).ConvertAll(avatar => avatar.Id));
-                ALNetwork.Disconnect();
 
                 // A standard avatar is applied once the server takes it.
                 var items = (List<AvailableAvatarItemView>)Frames.Part(tab, "_shownItems");
@@ -85,13 +90,19 @@ namespace AstroLords.Tests
                 // download address serves.
                 string picture = System.IO.Path.GetTempFileName();
                 System.IO.File.WriteAllBytes(picture, new byte[] { 137, 80, 78, 71, 1, 2, 3 });
-                tab.GetType().GetMethod("OnPicturePicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tab, new object[] { true, "file://" + picture });
+                MethodInfo pick = typeof(ChangeAvatarView).GetMethod("OnPicturePicked", BindingFlags.NonPublic | BindingFlags.Instance);
+                pick.Invoke(tab, new object[] { true, "file://" + picture });
                 Frames.RunUntil(() => ChangeAvatarModel.CustomAvatars.Count == 1);
                 string id = ChangeAvatarModel.CustomAvatars[0];
                 Assert.Equal(id, ((List<AvailableAvatarModel>)Frames.Part(tab, "_itemsToShow"))[0].Id);
                 var served = new WWW(AstroLords.Configs.ConfigController.Instance.getConfig<ProfileConfig>().downloadurl + id);
                 Frames.RunUntil(() => served.isDone);
                 Assert.Equal(System.IO.File.ReadAllBytes(picture), served.bytes);
+
+                // One more uploaded after a new sign-in is listed with it after another: the server keeps both.
+                pick.Invoke(signInAndOpenTab(), new object[] { true, "file://" + picture });
+                Frames.RunUntil(() => ChangeAvatarModel.CustomAvatars.Count == 2);
+                Assert.Equal(6, ((List<AvailableAvatarModel>)Frames.Part(signInAndOpenTab(), "_itemsToShow")).Count);
                 System.IO.File.Delete(picture);
             });
         }

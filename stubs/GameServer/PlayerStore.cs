@@ -151,15 +151,20 @@ namespace GameServer
         }
 
         /// <summary>
-        /// A copy of the player's data: the starting data with the player's own laid over it.
+        /// A copy of the player's data: the starting data with the player's own laid over it. The player's own is
+        /// written anew each time: JsonData.ToJson() keeps the text of its first call, without the later changes deeper in it.
         /// </summary>
         public JsonData GetData(PlayerRecord player)
         {
             JsonData data = JsonMapper.ToObject(File.ReadAllText(_newPlayerPath));
+            var own = new JsonWriter();
             lock (_players)
             {
                 if (player.Data != null)
-                    LayOver(data, JsonMapper.ToObject(player.Data.ToJson()));
+                {
+                    player.Data.ToJson(own);
+                    LayOver(data, JsonMapper.ToObject(own.ToString()));
+                }
             }
             return data;
         }
