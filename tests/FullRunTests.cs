@@ -97,13 +97,7 @@ namespace AstroLords.Tests
         public void WithTwoLanguagesOfferedAndNoneSavedTheLoginWaitsForThePickAndGoesOnWithIt()
         {
             // The server's data with a second language offered by its master config.
-            string data = Path.Combine(Path.GetTempPath(), "astrolords-langs");
-            foreach (string file in Directory.GetFiles(GameServer.Server.DefaultDataFolder, "*", SearchOption.AllDirectories))
-            {
-                string copy = Path.Combine(data, file.Substring(GameServer.Server.DefaultDataFolder.Length).TrimStart(Path.DirectorySeparatorChar));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy, true);
-            }
+            string data = CopyOfTheServersData();
             string master = Path.Combine(data, "config/master/configMaster.json");
             File.WriteAllText(master, File.ReadAllText(master).Replace("{\"EN\": \"TEST\"}", "{\"EN\": \"TEST\", \"RU\": \"TEST\"}"));
             try
@@ -129,6 +123,53 @@ namespace AstroLords.Tests
             {
                 Directory.Delete(data, true);
             }
+        }
+
+        [Fact]
+        public void ANewPlayerRegistersFromTheFormAndReachesTheBase()
+        {
+            // A registration is written to the server's players.json: the run's server has a copy of its data.
+            string data = CopyOfTheServersData();
+            try
+            {
+                using (new Run("pilot-password", false, data))
+                {
+                    // The master config's registration button shows the form's register button (LoginClient.cs:248); the registration's
+                    // login, password, e-mail and nick are sent as a sign-in that makes the account (LoginClient.cs:561-577,
+                    // LoginPassAuthManager.cs:166-170), and the new player's data comes and its base is loaded.
+                    Frames.RunUntil(() => LoginClient.Instance != null && LoginController.IsReadyToAuthenticate, 30);
+                    var view = LoginClient.Instance.View;
+                    Assert.True(view._registerButtonParent.activeSelf);
+                    view._registrationLoginInput.text = "newcomer";
+                    view._registrationPasswordInput.text = "newcomer-password";
+                    view._registrationEmailInput.text = "newcomer@127.0.0.1";
+                    view._registrationNicknameInput.text = "Newcomer";
+                    string name = null;
+                    Action<CommandData> onServerReady = answer => name = answer.GetCommandData("personalData").GetString("name");
+                    NetworkCommandsProcessor.Instance.OnServerReady += onServerReady;
+                    view._registerButton.gameObject.SendMessage("OnClick");
+                    Frames.RunUntil(() => Application.loadedLevelName == "base", 30);
+                    NetworkCommandsProcessor.Instance.OnServerReady -= onServerReady;
+                    Assert.Equal("Newcomer", name);
+                }
+            }
+            finally
+            {
+                Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>A copy of the server's data folder, for a run that changes it; the caller deletes it.</summary>
+        static string CopyOfTheServersData()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "astrolords-" + Guid.NewGuid().ToString("N"));
+            foreach (string file in Directory.GetFiles(GameServer.Server.DefaultDataFolder, "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(data, file.Substring(GameServer.Server.DefaultDataFolder.Length).TrimStart(Path.DirectorySeparatorChar));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy, true);
+            }
+            return data;
         }
 
         /// <summary>
