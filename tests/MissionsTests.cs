@@ -153,14 +153,21 @@ namespace AstroLords.Tests
             {
                 // The base's list of missions waiting for battle shows the pilot's robbery waiting to join its battle; the row's join button
                 // opens the mission's battle lobby, whose requests take the servers' addresses that the network's start keeps
-                // (NetworkClient.InitNetwork).
+                // (NetworkClient.InitNetwork). The pilot is signed in, whose answers give the server's time (NetworkClient.cs:393-395).
                 AppGlobalVariables.SetIPLoader(new RandomIpFromURLLoader(ConfigMaster.Instance.GetServerIPS()));
+                ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
+                ALNetwork.Connect(null);
+                Frames.RunUntil(() => ALNetwork.IsAuthenticated);
                 SignedInServer.LoadBase();
                 WaitingMissionBattleView row = null;
                 Frames.RunUntil(() => (row = WaitingMissionBattlesView.Instance.GetComponentsInChildren<WaitingMissionBattleView>().SingleOrDefault()) != null);
                 row.OnJoinBattleClick();
+                PlayerLoop.RunFrame();
 
                 Assert.Equal("Missions/MissionBattleLobbyPopup", PopUpController.Instance.getLastActivePopUp().name);
+                // The row counts down the seconds to the battle (WaitingMissionBattleView.cs:101), the lobby its minutes (MissionBattleLobbyView.cs:149-155).
+                Assert.InRange(int.Parse(((UILabel)Frames.Part(row, "_timer")).text), 1, 600);
+                Assert.Matches(@"^0\d:\d\d\.\d\d$", ((UILabel)Frames.Part(MissionBattleLobbyView.Instance, "_remainingTime")).text);
             }, data => data.SetArray("missions", ServerData.Account("pilot").GetArray("missions")));
         }
 

@@ -505,7 +505,7 @@ namespace GameServer
             return answer;
         }
 
-        static long Now()
+        internal static long Now()
         {
             return (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds;
         }

@@ -93,13 +93,19 @@ namespace GameServer
 
         /// <summary>
         /// The server-ready answer's data for the player: its data with "personalData" (name and
-        /// e-mail) from its account, and its "buffs" packed as the client reads them: "buffsCompressed",
+        /// e-mail) from its account, each mission's "nextUpdateIn" (milliseconds after the answer) given as its
+        /// "nextUpdateDate", the time that a waiting mission's timer counts down (WaitingMissionBattleView.cs:101),
+        /// and its "buffs" packed as the client reads them: "buffsCompressed",
         /// base64 of their gzipped JSON (BuffsDeserializer.cs:31-43).
         /// </summary>
         public JsonData GetServerReadyData(PlayerRecord player)
         {
             JsonData data = GetData(player);
             data["personalData"] = GetPersonalData(player);
+            if (data.ContainsKey("missions"))
+                foreach (JsonData mission in data["missions"])
+                    if (mission.ContainsKey("nextUpdateIn"))
+                        mission["nextUpdateDate"] = Commands.Now() + (int)mission["nextUpdateIn"];
             if (data.ContainsKey("buffs"))
             {
                 var buffs = new JsonData();
