@@ -93,13 +93,19 @@ namespace GameServer
 
         /// <summary>
         /// The server-ready answer's data for the player: its data with "personalData" (name and
-        /// e-mail) from its account, and its "buffs" packed as the client reads them: "buffsCompressed",
+        /// e-mail) from its account, each mission's "nextUpdateIn" (milliseconds after the answer) given as its
+        /// "nextUpdateDate", the time that a waiting mission's timer counts down (WaitingMissionBattleView.cs:101),
+        /// and its "buffs" packed as the client reads them: "buffsCompressed",
         /// base64 of their gzipped JSON (BuffsDeserializer.cs:31-43).
         /// </summary>
         public JsonData GetServerReadyData(PlayerRecord player)
         {
             JsonData data = GetData(player);
             data["personalData"] = GetPersonalData(player);
+            if (data.ContainsKey("missions"))
+                foreach (JsonData mission in data["missions"])
+                    if (mission.ContainsKey("nextUpdateIn"))
+                        mission["nextUpdateDate"] = Commands.Now() + (int)mission["nextUpdateIn"];
             if (data.ContainsKey("buffs"))
             {
                 var buffs = new JsonData();
@@ -151,15 +157,20 @@ namespace GameServer
         }
 
         /// <summary>
-        /// A copy of the player's data: the starting data with the player's own laid over it.
+        /// A copy of the player's data: the starting data with the player's own laid over it. The player's own is
+        /// written anew each time: JsonData.ToJson() keeps the text of its first call, without the later changes deeper in it.
         /// </summary>
         public JsonData GetData(PlayerRecord player)
         {
             JsonData data = JsonMapper.ToObject(File.ReadAllText(_newPlayerPath));
+            var own = new JsonWriter();
             lock (_players)
             {
                 if (player.Data != null)
-                    LayOver(data, JsonMapper.ToObject(player.Data.ToJson()));
+                {
+                    player.Data.ToJson(own);
+                    LayOver(data, JsonMapper.ToObject(own.ToString()));
+                }
             }
             return data;
         }
