@@ -105,5 +105,44 @@ namespace AstroLords.Tests
                 data.SetCommandData("resources", pilot.GetCommandData("resources"));
             });
         }
+
+        // On the base, whose list of missions waiting for battle shows the pilot's robbery with its target's clan badge (AvatarView.cs:
+        // 296-301), the pilot dismisses its clan from the clan window and accepts the scout's invitation to NADIR (its event's handler,
+        // EventService.cs:61) from the invitations window; the test answers the dismissal, the acceptance and the clan's update that
+        // follows it (ClanController.cs:198) as the server would. The pilot is NADIR's member, with the acceptance's alert.
+        [Fact]
+        public void OnTheBaseThePilotDismissesItsClanAndJoinsTheScoutsByItsInvitation()
+        {
+            SignedInServer.Pilot(data =>
+            {
+                ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
+                SignedInServer.LoadBase();
+                // The row's avatar asks its player's short info, which the logged-in game controller sends (GameController.cs:98).
+                Frames.RunUntil(() =>
+                {
+                    PlayerShortInfoManager.Update();
+                    return WaitingMissionBattlesView.Instance.GetComponentsInChildren<ClanView>().Any(badge => ((UILabel)Frames.Part(badge, "_name")).text == "APEX");
+                });
+                ALNetwork.Disconnect();
+
+                ClanView.Show(ClansModel.Instance.CurrClan);
+                PopUpController.Instance.getLastActivePopUp().GetComponent<ClanView>().OnDismissClanPressed();
+                PopUpController.Instance.getLastActivePopUp().GetComponent<ConfirmationPopup>().OnYesPressed();
+                ServerData.Answer(ServerCommand.ClanDismiss, answer => { });
+                ClanController.OnInviteReceived(ServerData.Json("{\"clan\":\"NADIR\"}"));
+                ClanInvitationsView.Show();
+                PopUpController.Instance.getLastActivePopUp().GetComponentsInChildren<ClanInvitationView>().Single().OnAcceptPressed();
+                ServerData.Answer(ServerCommand.ClanInviteAccept, answer => { });
+                ServerData.Answer(ServerCommand.LoadBasesData, answer =>
+                {
+                    answer.SetBool("isPartial", true);
+                    answer.SetArray("data", new System.Collections.ArrayList { ServerData.Json("{\"clan\":{\"name\":\"NADIR\",\"clanMembers\":[" +
+                        "{\"clanMemberName\":\"Scout\",\"clanMemberRole\":\"LEADER\"},{\"clanMemberName\":\"Pilot\",\"clanMemberRole\":\"MEMBER\"}]}}") });
+                });
+
+                Assert.Equal("NADIR", PlayerModel.CurrPlayer.ClanName);
+                Assert.Equal(AstroLordsLocalization.getValue("CLAN_INVITE_ACCEPTED"), AlertsManager.GetTopAlert());
+            });
+        }
     }
 }
