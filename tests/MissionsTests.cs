@@ -147,20 +147,31 @@ namespace AstroLords.Tests
         }
 
         [Fact]
-        public void TheBaseListsThePilotsMissionWaitingForBattleAndItsRowOpensTheLobby()
+        public void TheBaseListsThePilotsMissionWaitingForBattleOnceAndItsRowOpensTheLobby()
         {
             SignedInServer.Windows(data =>
             {
-                // The base's list of missions waiting for battle shows the pilot's robbery waiting to join its battle; the row's join button
-                // opens the mission's battle lobby, whose requests take the servers' addresses that the network's start keeps
-                // (NetworkClient.InitNetwork).
+                // The base's list of missions waiting for battle, signed in as the pilot, shows the pilot's robbery waiting to join its battle;
+                // the row's join button opens the mission's battle lobby, whose requests take the servers' addresses that the network's
+                // start keeps (NetworkClient.InitNetwork).
                 AppGlobalVariables.SetIPLoader(new RandomIpFromURLLoader(ConfigMaster.Instance.GetServerIPS()));
+                ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
                 SignedInServer.LoadBase();
                 WaitingMissionBattleView row = null;
                 Frames.RunUntil(() => (row = WaitingMissionBattlesView.Instance.GetComponentsInChildren<WaitingMissionBattleView>().SingleOrDefault()) != null);
                 row.OnJoinBattleClick();
 
                 Assert.Equal("Missions/MissionBattleLobbyPopup", PopUpController.Instance.getLastActivePopUp().name);
+
+                // The row's avatar asks its target's short info, which the logged-in game controller sends (GameController.cs:98); back on
+                // the base, a new row takes it at once (AvatarView.cs:266-301), and the list, adding every two seconds
+                // (WaitingMissionBattlesView.cs:114-119), shows the robbery once.
+                Frames.RunUntil(() => { PlayerShortInfoManager.Update(); return PlayerShortInfoManager.GetIfAlreadyDownloaded("Ranger") != null; });
+                Frames.LeaveScene();
+                SignedInServer.LoadBase();
+                long loaded = AppGlobalVariables.ServerTick;
+                Frames.RunUntil(() => AppGlobalVariables.ServerTick > loaded + 4000);
+                Assert.Single(WaitingMissionBattlesView.Instance.GetComponentsInChildren<WaitingMissionBattleView>());
             }, data => data.SetArray("missions", ServerData.Account("pilot").GetArray("missions")));
         }
 
