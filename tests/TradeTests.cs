@@ -175,26 +175,25 @@ namespace AstroLords.Tests
         [Fact]
         public void TheAuctionWindowTakesTheLotsAndSendsABid()
         {
-            // The desktop UI (SignedInServer.Windows): the lot's window opens over the auction.
             SignedInServer.Windows(data =>
             {
                 ScienceService.instance.OnLogin();
                 ScienceService.instance.OnServerReady(data);
-                PlayerModel.CurrPlayer.ChangeEntitiesCount(EntityType.Credits, 1000);
 
-                // The auction button opens the window, which asks for the lots.
+                // The auction button opens the window, which asks for the lots and lists them in rows once the binding tells its list.
                 AuctionView.Show();
-                var auction = PopUpController.Instance.getLastActivePopUp().GetComponent<AuctionController>();
+                var lots = Assert.Single(PopUpController.Instance.getLastActivePopUp().GetComponentsInChildren<AuctionMainBehaviors>());
                 ServerData.Waiting<AuctionGetCommand>().OnCommandResult(ServerData.Json("{\"success\":true,\"data\":{\"lastUpdateTime\":5,\"lots\":[" +
                     "{\"id\":\"a\",\"tritium\":100,\"initialCost\":300,\"expireAt\":" + (AppGlobalVariables.ServerTick + 60000) + "}]}}"));
+                Frames.RunUntil(() => lots.allLots.Count == 1);
 
-                // A lot's details open its window (AuctionLot.OnLotDetailsClicked), whose bid is sent.
-                AuctionLotView.Show(Assert.Single(auction.model.lots));
-                PopUpController.Instance.getLastActivePopUp().GetComponent<AuctionLotView>().ConfirmBet();
+                // The row's bid slot sends the lot's bid.
+                lots.allLots[0].fullInfSlot.OnApplyClick();
 
-                Assert.NotNull(ServerData.Waiting<AuctionMakeBidCommand>());
+                AuctionMakeBidCommand bid = ServerData.Waiting<AuctionMakeBidCommand>();
+                Assert.Equal(("a", 300), (bid.lotId, bid.lotBid));
             },
-            // The server's new player, who has studied the auction; it is given 1000 credits.
+            // The server's new player, who has studied the auction.
             player => player.SetCommandData("sciences", ServerData.Json(
                 "{\"sciences\":[{\"category\":1,\"name\":\"auction\",\"level\":1,\"state\":" + (int)ScienceState.ACTIVATED + "}],\"queue\":[]}")));
         }

@@ -47,10 +47,13 @@ namespace EnginePlayer
                 typeof(AstroLords.Domain.OortCloud.OortAsteroidUIView)), "_onlyManeuringWindow", true) },
             // BuildingPopup.cs:337 and AuctionView.cs:31 open them; their controllers run them: the market's purchases go
             // through TradeController.Instance (MakePurchasePopUpObserver.cs:100), the auction's lots are asked for in
-            // AuctionController.Init (AuctionController.cs:15-32). The market's tabs are its global, local, selling and auto lots
-            // (TradeController.cs:190-208).
+            // AuctionController.Init (AuctionController.cs:15-32) and given to its model's lots (:45-52), to which the window's lots
+            // list is bound (AuctionModel.cs:18-28), whose rows are copies of its lot row, each with its bid slot
+            // (AuctionMainBehaviors.cs:61-67, 96-146; AuctionLot.cs:62-69). The market's tabs are its global, local, selling and
+            // auto lots (TradeController.cs:190-208).
             { "Market/MarketPopup", popup => TabButtons((Component)Scenes.Get(Placeholders.AddFilled(popup, typeof(TradeController)), "_tabs"), 4) },
-            { "Auction/AuctionPopup", Root(typeof(AuctionController)) },
+            { "Auction/AuctionPopup", popup => Scenes.Set(Part<AuctionMainBehaviors>(Placeholders.AddFilled(popup, typeof(AuctionController)), "Lots"),
+                "EventName", "lots") },
             // Opened plain, each runs by itself (its OnEnable, Start or Update) or through its Instance:
             // SkillInfoView.cs:248 asks for its generic base (Popup2Parameters.cs:72-75); UIConstructionWindow.cs:282, its
             // previews' clicks read its Instance (UIBuildingPreview.cs:190); GraphicsSettingBehaviour.cs:83, OnEnable fills
