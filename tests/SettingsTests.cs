@@ -39,11 +39,13 @@ namespace AstroLords.Tests
             {
                 try
                 {
-                    // The quality levels' names and the player's portal, as the sign-in reads them (BaseModel.cs:810, :891); the hangar's
-                    // currency bar's settings button opens the window (CurrenciesView.cs:63).
+                    // The quality levels' names and the player's portal, as the sign-in reads them (BaseModel.cs:810, :891), and the engine at
+                    // quality 1, which the window's list shows first (GraphicsSettingBehaviour.cs:154); the hangar's currency bar's settings
+                    // button opens the window (CurrenciesView.cs:63).
                     GraphicsSettingBehaviour.OnLogin();
                     AstroLords.AccountSettings.AccountSettingsController.OnLogin();
                     GraphicsSettingBehaviour.BattleMessagesOn = false;
+                    QualitySettings.SetQualityLevel(1);
                     bool loaded = false;
                     Scene.LoadScene("hangar", false, false, () => loaded = true);
                     Frames.RunUntil(() => loaded);
@@ -53,9 +55,14 @@ namespace AstroLords.Tests
                     var checkbox = (UICheckbox)Frames.Part(window, "_battleMessages");
                     Assert.False(checkbox.isChecked);
 
+                    // With 'Good' picked in its quality list, the quality applied is Good, kept for the next start (SettingsController.cs:94-95).
+                    var qualities = (PopupListWithIcons)Frames.Part(window, "_qualityList");
+                    qualities.OnItemClicked(((System.Collections.Generic.List<PopupListWithIconsItem>)Frames.Part(qualities, "_itemsInPopup"))[2].gameObject);
                     checkbox.isChecked = true;
                     window.OnApplyClick();
                     Assert.True(GraphicsSettingBehaviour.BattleMessagesOn);
+                    Assert.Equal(2, QualitySettings.GetQualityLevel());
+                    Assert.Equal(2, SettingsController.GetSettingInt(SettingsController.SettingsEnum.SelectedQualityLevel));
                 }
                 finally
                 {

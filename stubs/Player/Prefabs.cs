@@ -57,15 +57,16 @@ namespace EnginePlayer
             // Opened plain, each runs by itself (its OnEnable, Start or Update) or through its Instance:
             // SkillInfoView.cs:248 asks for its generic base (Popup2Parameters.cs:72-75); UIConstructionWindow.cs:282, its
             // previews' clicks read its Instance (UIBuildingPreview.cs:190); GraphicsSettingBehaviour.cs:83, OnEnable fills
-            // the settings (:237-240); LeaveBattlePopup.cs:35, OnEnable picks the retreat buttons (:81-104); RespawnWindow.cs:27,
-            // Update counts down (:48-61); ChatView.cs:49, OnEnable
+            // the settings (:237-240), its quality list sending its selection to the window's OnSelectionChange (PopupListWithIcons.cs:
+            // 19-21, 360-362; GraphicsSettingBehaviour.cs:45, 451-454); LeaveBattlePopup.cs:35, OnEnable picks the retreat buttons
+            // (:81-104); RespawnWindow.cs:27, Update counts down (:48-61); ChatView.cs:49, OnEnable
             // makes it the visible chat (:57-58); OortSettingsTabView.cs:31, OnEnable shows the saved layers (:43-56);
             // OfferwallView.cs:23, OnEnable lists the offers (:32-38); PaymentMethodSelection.cs:32, its buttons (:35-41, 51-56);
             // InventoryPopup.cs:26, OnEnable shows the cards (:29-40); PremiumServicesController.cs:469, whose check
             // BuySubscriptionPopup.cs:95 runs again to bring it back, OnEnable picks its texts (BuySubscriptionPopup.cs:24-39).
             { "Hangar/SkillInfoPopup", Root(typeof(SkillInfoView)) },
             { "Base/Buildings/SelectBuilding", Root(typeof(UIConstructionWindow)) },
-            { "Base/SettingsPopup", Root(typeof(GraphicsSettingBehaviour)) },
+            { "Base/SettingsPopup", popup => ListReceiver(Placeholders.AddFilled(popup, typeof(GraphicsSettingBehaviour)), "_qualityList", "OnSelectionChange") },
             { "Battle/LeaveBattlePopup", Root(typeof(LeaveBattlePopup)) },
             { "Battle/RespawnPopup", Root(typeof(RespawnWindow)) },
             { "Chat/ChatPopup", Root(typeof(ChatView)) },
@@ -581,6 +582,16 @@ namespace EnginePlayer
             var message = button.gameObject.AddComponent<UIButtonMessage>();
             message.target = target.gameObject;
             message.functionName = method;
+        }
+
+        // A drop-down list of the view's that sends its selection to a method of the view's, by its name (PopupListWithIcons.cs:
+        // 19-21, 360-362).
+        static void ListReceiver(Component view, string list, string method)
+        {
+            var popupList = (Component)Scenes.Get(view, list);
+            NoPart(popupList, "_eventReceiver");
+            Scenes.Set(popupList, "_eventReceiver", view.gameObject);
+            Scenes.Set(popupList, "_functionName", method);
         }
 
         // A part's field that the prefab points at the object holding the part (or at another part of it), in place of the blank
