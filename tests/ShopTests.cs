@@ -48,19 +48,26 @@ namespace AstroLords.Tests
             Assert.Equal(10000, service.EndTime);
         }
 
-        // The premium window opens on its account tab, at the premium account's month price; its global tab holds the pilot's
-        // unlimited chat, whose item suspends and resumes it, and offers the limits' services; the replays' limit, met at a save,
-        // offers its service for its price.
+        // The premium window opens on its account tab, at the premium account's month price, and shows the week's once it is picked;
+        // its global tab holds the pilot's unlimited chat, whose item suspends and resumes it, and offers the limits' services; the
+        // replays' limit, met at a save, offers its service for its price.
         [Fact]
         public void ThePremiumWindowShowsItsTabsSuspendsAndResumesAServiceFromItsItemAndTheReplaysLimitOffersItsService()
         {
-            // The pilot with the sign-in's premium services (BaseModel.cs:876).
+            // The pilot with the sign-in's premium services (BaseModel.cs:876), on the base, whose UI camera the interval list takes
+            // (PopupListWithIcons.cs:417); the client's commands then wait for the test's answers.
             SignedInServer.Pilot(data =>
             {
+                SignedInServer.LoadBase();
+                ALNetwork.Disconnect();
                 var window = PremiumServicesView.Show();
                 var account = (PremiumAccountTabView)Frames.Part(window, "_accountTab");
                 Assert.True(account.gameObject.activeSelf);
                 Assert.Equal("30", ((UILabel)Frames.Part(account, "_price")).text);
+                var intervals = (PopupListWithIcons)Frames.Part(account, "_intervalCombobox");
+                int week = ((List<string>)Frames.Part(intervals, "_textsForPopup")).IndexOf(AstroLordsLocalization.getValue("PREMIUM_INTERVALS_WEEK"));
+                intervals.OnItemClicked(((List<PopupListWithIconsItem>)Frames.Part(intervals, "_itemsInPopup"))[week].gameObject);
+                Assert.Equal("10", ((UILabel)Frames.Part(account, "_price")).text);
 
                 // The local tab has no service; the global tab lists the unlimited chat as an item and offers the two limits.
                 window.OnLocalTabClicked();

@@ -77,7 +77,8 @@ namespace EnginePlayer
             { "Premium/BuySubscriptionPopup", Root(typeof(BuySubscriptionPopup)) },
             // PremiumServicesView.cs:169-171 opens it on its tabs, the account, global and local services (:31-36, 88-152); a service
             // that a tab shows is an item of its activated item prefab, a global item in the global tab and a local one in the local
-            // tab (PremiumServicesTabView.cs:96-113).
+            // tab (PremiumServicesTabView.cs:96-113). The account tab's interval list sends its selection to the tab's
+            // OnIntervalSelectionChanged, which shows the interval's price (PremiumAccountTabView.cs:75-76, 422-430).
             { "Premium/PremiumServicesPopup", PremiumServicesPopup },
             // StarbasePopup.cs:38 opens it; its OnEnable shows the starbase (StarbasePopup.cs:45-50) through its main info views
             // (StarbasePopup.cs:21, 69-72), one here, whose switch is a StarbaseSwitchView (StarbaseMainInfo.cs:19, 112-114). Its
@@ -468,6 +469,7 @@ namespace EnginePlayer
             var view = Placeholders.AddFilled(popup, typeof(PremiumServicesView));
             ActivatedItem((Component)Scenes.Get(view, "_globalTab"), typeof(PremiumServiceGlobalItemView));
             ActivatedItem((Component)Scenes.Get(view, "_localTab"), typeof(PremiumServiceLocalItemView));
+            ListReceiver((Component)Scenes.Get(view, "_accountTab"), "_intervalCombobox", "OnIntervalSelectionChanged");
         }
 
         static void ActivatedItem(Component tab, Type item)
