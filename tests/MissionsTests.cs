@@ -147,7 +147,7 @@ namespace AstroLords.Tests
         }
 
         [Fact]
-        public void TheBaseListsThePilotsMissionWaitingForBattleAndItsRowOpensTheLobby()
+        public void TheBaseListsThePilotsMissionWaitingForBattleOnceAndItsRowOpensTheLobby()
         {
             SignedInServer.Windows(data =>
             {
@@ -168,6 +168,16 @@ namespace AstroLords.Tests
                 // The row counts down the seconds to the battle (WaitingMissionBattleView.cs:101), the lobby its minutes (MissionBattleLobbyView.cs:149-155).
                 Assert.InRange(int.Parse(((UILabel)Frames.Part(row, "_timer")).text), 1, 600);
                 Assert.Matches(@"^0\d:\d\d\.\d\d$", ((UILabel)Frames.Part(MissionBattleLobbyView.Instance, "_remainingTime")).text);
+
+                // The row's avatar asks its target's short info, which the logged-in game controller sends (GameController.cs:98); back on
+                // the base, a new row takes it at once (AvatarView.cs:266-301), and the list, adding every two seconds
+                // (WaitingMissionBattlesView.cs:114-119), shows the robbery once.
+                Frames.RunUntil(() => { PlayerShortInfoManager.Update(); return PlayerShortInfoManager.GetIfAlreadyDownloaded("Ranger") != null; });
+                Frames.LeaveScene();
+                SignedInServer.LoadBase();
+                long loaded = AppGlobalVariables.ServerTick;
+                Frames.RunUntil(() => AppGlobalVariables.ServerTick > loaded + 4000);
+                Assert.Single(WaitingMissionBattlesView.Instance.GetComponentsInChildren<WaitingMissionBattleView>());
             }, data => data.SetArray("missions", ServerData.Account("pilot").GetArray("missions")));
         }
 

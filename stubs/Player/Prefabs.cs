@@ -47,22 +47,26 @@ namespace EnginePlayer
                 typeof(AstroLords.Domain.OortCloud.OortAsteroidUIView)), "_onlyManeuringWindow", true) },
             // BuildingPopup.cs:337 and AuctionView.cs:31 open them; their controllers run them: the market's purchases go
             // through TradeController.Instance (MakePurchasePopUpObserver.cs:100), the auction's lots are asked for in
-            // AuctionController.Init (AuctionController.cs:15-32). The market's tabs are its global, local, selling and auto lots
-            // (TradeController.cs:190-208).
+            // AuctionController.Init (AuctionController.cs:15-32) and given to its model's lots (:45-52), to which the window's lots
+            // list is bound (AuctionModel.cs:18-28), whose rows are copies of its lot row, each with its bid slot
+            // (AuctionMainBehaviors.cs:61-67, 96-146; AuctionLot.cs:62-69). The market's tabs are its global, local, selling and
+            // auto lots (TradeController.cs:190-208).
             { "Market/MarketPopup", popup => TabButtons((Component)Scenes.Get(Placeholders.AddFilled(popup, typeof(TradeController)), "_tabs"), 4) },
-            { "Auction/AuctionPopup", Root(typeof(AuctionController)) },
+            { "Auction/AuctionPopup", popup => Scenes.Set(Part<AuctionMainBehaviors>(Placeholders.AddFilled(popup, typeof(AuctionController)), "Lots"),
+                "EventName", "lots") },
             // Opened plain, each runs by itself (its OnEnable, Start or Update) or through its Instance:
             // SkillInfoView.cs:248 asks for its generic base (Popup2Parameters.cs:72-75); UIConstructionWindow.cs:282, its
             // previews' clicks read its Instance (UIBuildingPreview.cs:190); GraphicsSettingBehaviour.cs:83, OnEnable fills
-            // the settings (:237-240); LeaveBattlePopup.cs:35, OnEnable picks the retreat buttons (:81-104); RespawnWindow.cs:27,
-            // Update counts down (:48-61); ChatView.cs:49, OnEnable
+            // the settings (:237-240), its quality list sending its selection to the window's OnSelectionChange (PopupListWithIcons.cs:
+            // 19-21, 360-362; GraphicsSettingBehaviour.cs:45, 451-454); LeaveBattlePopup.cs:35, OnEnable picks the retreat buttons
+            // (:81-104); RespawnWindow.cs:27, Update counts down (:48-61); ChatView.cs:49, OnEnable
             // makes it the visible chat (:57-58); OortSettingsTabView.cs:31, OnEnable shows the saved layers (:43-56);
             // OfferwallView.cs:23, OnEnable lists the offers (:32-38); PaymentMethodSelection.cs:32, its buttons (:35-41, 51-56);
             // InventoryPopup.cs:26, OnEnable shows the cards (:29-40); PremiumServicesController.cs:469, whose check
             // BuySubscriptionPopup.cs:95 runs again to bring it back, OnEnable picks its texts (BuySubscriptionPopup.cs:24-39).
             { "Hangar/SkillInfoPopup", Root(typeof(SkillInfoView)) },
             { "Base/Buildings/SelectBuilding", Root(typeof(UIConstructionWindow)) },
-            { "Base/SettingsPopup", Root(typeof(GraphicsSettingBehaviour)) },
+            { "Base/SettingsPopup", popup => ListReceiver(Placeholders.AddFilled(popup, typeof(GraphicsSettingBehaviour)), "_qualityList", "OnSelectionChange") },
             { "Battle/LeaveBattlePopup", Root(typeof(LeaveBattlePopup)) },
             { "Battle/RespawnPopup", Root(typeof(RespawnWindow)) },
             { "Chat/ChatPopup", Root(typeof(ChatView)) },
@@ -73,7 +77,8 @@ namespace EnginePlayer
             { "Premium/BuySubscriptionPopup", Root(typeof(BuySubscriptionPopup)) },
             // PremiumServicesView.cs:169-171 opens it on its tabs, the account, global and local services (:31-36, 88-152); a service
             // that a tab shows is an item of its activated item prefab, a global item in the global tab and a local one in the local
-            // tab (PremiumServicesTabView.cs:96-113).
+            // tab (PremiumServicesTabView.cs:96-113). The account tab's interval list sends its selection to the tab's
+            // OnIntervalSelectionChanged, which shows the interval's price (PremiumAccountTabView.cs:75-76, 422-430).
             { "Premium/PremiumServicesPopup", PremiumServicesPopup },
             // StarbasePopup.cs:38 opens it; its OnEnable shows the starbase (StarbasePopup.cs:45-50) through its main info views
             // (StarbasePopup.cs:21, 69-72), one here, whose switch is a StarbaseSwitchView (StarbaseMainInfo.cs:19, 112-114). Its
@@ -464,6 +469,7 @@ namespace EnginePlayer
             var view = Placeholders.AddFilled(popup, typeof(PremiumServicesView));
             ActivatedItem((Component)Scenes.Get(view, "_globalTab"), typeof(PremiumServiceGlobalItemView));
             ActivatedItem((Component)Scenes.Get(view, "_localTab"), typeof(PremiumServiceLocalItemView));
+            ListReceiver((Component)Scenes.Get(view, "_accountTab"), "_intervalCombobox", "OnIntervalSelectionChanged");
         }
 
         static void ActivatedItem(Component tab, Type item)
@@ -578,6 +584,16 @@ namespace EnginePlayer
             var message = button.gameObject.AddComponent<UIButtonMessage>();
             message.target = target.gameObject;
             message.functionName = method;
+        }
+
+        // A drop-down list of the view's that sends its selection to a method of the view's, by its name (PopupListWithIcons.cs:
+        // 19-21, 360-362).
+        static void ListReceiver(Component view, string list, string method)
+        {
+            var popupList = (Component)Scenes.Get(view, list);
+            NoPart(popupList, "_eventReceiver");
+            Scenes.Set(popupList, "_eventReceiver", view.gameObject);
+            Scenes.Set(popupList, "_functionName", method);
         }
 
         // A part's field that the prefab points at the object holding the part (or at another part of it), in place of the blank
