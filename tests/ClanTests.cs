@@ -107,9 +107,9 @@ namespace AstroLords.Tests
         }
 
         // On the base, whose list of missions waiting for battle shows the pilot's robbery with its target's clan badge (AvatarView.cs:
-        // 296-301), the pilot dismisses its clan from the clan window and accepts the scout's invitation to NADIR (its event's handler,
-        // EventService.cs:61) from the invitations window; the test answers the dismissal, the acceptance and the clan's update that
-        // follows it (ClanController.cs:198) as the server would. The pilot is NADIR's member, with the acceptance's alert.
+        // 296-301), the pilot dismisses its clan from the clan window and accepts the scout's invitation to NADIR (the sign-in's
+        // "clanInvites", ClanController.cs:322-329) from the invitations window; the test answers the dismissal, the acceptance and the
+        // clan's update that follows it (ClanController.cs:198) as the server would. The pilot is NADIR's member, with the acceptance's alert.
         [Fact]
         public void OnTheBaseThePilotDismissesItsClanAndJoinsTheScoutsByItsInvitation()
         {
@@ -129,7 +129,6 @@ namespace AstroLords.Tests
                 PopUpController.Instance.getLastActivePopUp().GetComponent<ClanView>().OnDismissClanPressed();
                 PopUpController.Instance.getLastActivePopUp().GetComponent<ConfirmationPopup>().OnYesPressed();
                 ServerData.Answer(ServerCommand.ClanDismiss, answer => { });
-                ClanController.OnInviteReceived(ServerData.Json("{\"clan\":\"NADIR\"}"));
                 ClanInvitationsView.Show();
                 PopUpController.Instance.getLastActivePopUp().GetComponentsInChildren<ClanInvitationView>().Single().OnAcceptPressed();
                 ServerData.Answer(ServerCommand.ClanInviteAccept, answer => { });
