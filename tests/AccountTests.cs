@@ -132,6 +132,10 @@ namespace AstroLords.Tests
                 var part = Assert.Single(PopUpController.Instance.getLastActivePopUp().GetComponentsInChildren<ChangePersonalInfoView>());
                 ServerData.Answer(ServerCommand.ListAuthTypesPerUser, a => a.SetString("login", "pilot"));
                 Assert.True(((GameObject)Frames.Part(part, "_loginPassShownParent")).activeSelf);
+                // Its list of sign-in methods to link asks for them too, and shows the one that the master config allows.
+                ServerData.Answer(ServerCommand.ListAuthTypesPerUser, a => a.SetString("login", "pilot"));
+                var linking = Assert.Single(PopUpController.Instance.getLastActivePopUp().GetComponentsInChildren<AuthTypesLinkingView>());
+                Assert.False(((GameObject)Frames.Part(linking, "_noItems")).activeSelf);
                 Assert.Equal("pilot", ((UILabel)Frames.Part(part, "_login")).text);
                 Assert.True(((GameObject)Frames.Part(part, "_emailShownParent")).activeSelf);
 

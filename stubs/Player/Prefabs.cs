@@ -122,8 +122,7 @@ namespace EnginePlayer
             // AccountSettingsView2.cs:20 opens it (the profile's settings and avatar buttons, ProfileView2.cs:565, :638) on a tab of its
             // TabButtonsView, whose tabs follow AccountSettingsView2.Tabs (:21-30): the login and password (ChangePersonalInfoView), the
             // avatar (ChangeAvatarView) and the name (ChangeNameView). AccountSettingsBehaviour.cs:52 opens the name's view alone.
-            { "Profile/ProfileAccountSettingsPopup", popup => Tabs((Component)Scenes.Get(Placeholders.AddFilled(popup, typeof(AccountSettingsView2)), "_tabs"),
-                popup, typeof(ChangePersonalInfoView), typeof(ChangeAvatarView), typeof(ChangeNameView)) },
+            { "Profile/ProfileAccountSettingsPopup", AccountSettingsPopup },
             { "Profile/ProfileChangeNamePopUp", Root(typeof(ChangeNameView)) },
             // VersionController.cs:58 shows the old-version notice (OldVersionPopup.cs:7) when the master config names a newer version;
             // its update button opens the update address (:10-14).
@@ -294,6 +293,20 @@ namespace EnginePlayer
         static Action<GameObject> Root(Type type)
         {
             return popup => Placeholders.AddFilled(popup, type);
+        }
+
+        // The login tab holds the list of sign-in methods to link, which no line places: it is the account window's (its controller,
+        // AccountSettingsController, and the link and unlink of its items, AuthTypeLinkingView.cs:42, 71). Its item is the one method
+        // that the linking takes, STEAM (AccountSettingsController.cs:414-420), shown where the master config allows it
+        // (AuthTypesLinkingView.cs:40-55).
+        static void AccountSettingsPopup(GameObject popup)
+        {
+            Tabs((Component)Scenes.Get(Placeholders.AddFilled(popup, typeof(AccountSettingsView2)), "_tabs"),
+                popup, typeof(ChangePersonalInfoView), typeof(ChangeAvatarView), typeof(ChangeNameView));
+            var linking = Part<AuthTypesLinkingView>(Child(popup.transform, "Content0").transform, "Linking");
+            var steam = Part<AuthTypeLinkingView>(linking, "STEAM");
+            Scenes.Set(steam, "_auth", Assets.Scripts.AstroLords.Config.AuthType.STEAM);
+            Scenes.Set(linking, "_authItems", new List<AuthTypeLinkingView> { steam });
         }
 
         static void SciencePopup(GameObject popup)
