@@ -60,9 +60,7 @@ namespace AstroLords.Tests
                 SignedInServer.InitPremiumServices(data);
                 Func<ChangeAvatarView> signInAndOpenTab = () =>
                 {
-                    ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
-                    ALNetwork.Connect(null);
-                    Frames.RunUntil(() => ALNetwork.IsAuthenticated);
+                    SignedInServer.SignInAsPilot();
                     ChangeAvatarController.OnLogin();
                     AccountSettingsView2.Show(AccountSettingsView2.Tabs.Avatar);
                     var shown = Assert.Single(PopUpController.Instance.getLastActivePopUp().GetComponentsInChildren<ChangeAvatarView>());
@@ -117,9 +115,7 @@ namespace AstroLords.Tests
             {
                 // The profile window reads the player's personal data and profile from the server before its settings button
                 // opens the account window (ProfileController2.GetRecentModel; the sign-in's models, BaseModel.cs:804, :829).
-                ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
-                ALNetwork.Connect(null);
-                Frames.RunUntil(() => ALNetwork.IsAuthenticated);
+                SignedInServer.SignInAsPilot();
                 ChangeAvatarController.OnLogin();
                 ProfileController2.OnLogin();
                 ProfileModel profile = null;

@@ -193,9 +193,7 @@ namespace AstroLords.Tests
             SignedInServer.Pilot(data =>
             {
                 // The connection signed in as the pilot, and what the sign-in reads before the bases show (BaseModel.cs:840, 887).
-                ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
-                ALNetwork.Connect(null);
-                Frames.RunUntil(() => ALNetwork.IsAuthenticated);
+                SignedInServer.SignInAsPilot();
                 BaseService<DiplomacyService>.instance.UpdateDiplomacy(data.GetCommandData("diplomacy"));
                 OortModel2.OnLogin();
                 try

@@ -71,9 +71,7 @@ namespace AstroLords.Tests
         {
             SignedInServer.Windows(data =>
             {
-                ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
-                ALNetwork.Connect(null);
-                Frames.RunUntil(() => ALNetwork.IsAuthenticated);
+                SignedInServer.SignInAsPilot();
                 ClanView.Show(ClansModel.Instance.CurrClan);
                 GameObject window = PopUpController.Instance.getLastActivePopUp();
                 IEnumerable<T> Rows<T>() where T : Component => window.GetComponentsInChildren<T>(true).Where(row => row.gameObject.activeSelf);

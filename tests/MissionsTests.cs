@@ -81,9 +81,7 @@ namespace AstroLords.Tests
                 var rangersBase = new WarBaseInfo(8);
                 rangersBase.SetLocation(new AstroLords.Domain.Base.BaseLocationInfo(30, 10));
                 DiplomacyService.instance.getRelation("Ranger").ApplyBase(rangersBase);
-                ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
-                ALNetwork.Connect(null);
-                Frames.RunUntil(() => ALNetwork.IsAuthenticated);
+                SignedInServer.SignInAsPilot();
 
                 // With fractions in the general visualization config, the send asks the server for Ranger's fraction
                 // (SendMissionWithCaptainsPopup.cs:554), through the short info's update that the game controller runs each frame after
@@ -155,9 +153,7 @@ namespace AstroLords.Tests
                 // opens the mission's battle lobby, whose requests take the servers' addresses that the network's start keeps
                 // (NetworkClient.InitNetwork). The pilot is signed in, whose answers give the server's time (NetworkClient.cs:393-395).
                 AppGlobalVariables.SetIPLoader(new RandomIpFromURLLoader(ConfigMaster.Instance.GetServerIPS()));
-                ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
-                ALNetwork.Connect(null);
-                Frames.RunUntil(() => ALNetwork.IsAuthenticated);
+                SignedInServer.SignInAsPilot();
                 SignedInServer.LoadBase();
                 WaitingMissionBattleView row = null;
                 Frames.RunUntil(() => (row = WaitingMissionBattlesView.Instance.GetComponentsInChildren<WaitingMissionBattleView>().SingleOrDefault()) != null);
@@ -189,9 +185,7 @@ namespace AstroLords.Tests
                 // Signed in as the pilot, the sign-in's mail and profile (BaseModel.cs:828-829) read the pilot's news. The news window (its
                 // button, MainBuildingPopupView.cs:878) lists the battles of the news from its replay button; a row's save button asks for
                 // a name and sends the replay's save under it.
-                ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
-                ALNetwork.Connect(null);
-                Frames.RunUntil(() => ALNetwork.IsAuthenticated);
+                SignedInServer.SignInAsPilot();
                 AstroLords.InternalMail.MailController.OnLogin();
                 ProfileController2.OnLogin();
                 Frames.RunUntil(() => AstroLords.News.NewsModel.Instance.NewsCount(true) == 1);

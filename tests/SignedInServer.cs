@@ -73,6 +73,14 @@ namespace AstroLords.Tests
             Assert.True(LoginController.SetAuthType(AuthType.LOGIN));
         }
 
+        /// <summary>The connection signed in as the server's account pilot, through the client's login and password sign-in.</summary>
+        public static void SignInAsPilot()
+        {
+            ALNetwork.SetLoginPassword("pilot", "pilot-password", null);
+            ALNetwork.Connect(null);
+            Frames.RunUntil(() => ALNetwork.IsAuthenticated);
+        }
+
         /// <summary>
         /// The configs read from the server as the login's loading step reads them, in the language
         /// picked before it (the default one here). Unsigned, they
