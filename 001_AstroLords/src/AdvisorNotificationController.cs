@@ -76,6 +76,7 @@ public class AdvisorNotificationController : IAdvisorNotificationSoundSource
                 // Once the view is free, the previously shown item is dropped so the head of the
                 // queue is a new one.
                 _notifications.Remove(_shownNotification);
+                _shownNotification = null;
             }
             // When the head cannot be shown yet, the whole queue waits behind it.
             if (_notifications.Count > 0 && _notifications[0].CanBeShown)
@@ -137,8 +138,8 @@ public class AdvisorNotificationController : IAdvisorNotificationSoundSource
             return;
         }
         BaseEventItemData data = EventsController.getEventItemDataByItem(eventInfo);
-        // The id is not decremented here, so game events reuse the last client id; they are
-        // removed through StringId instead.
+        // Each game event gets its own client id; it is removed through StringId.
+        _idOnClient--;
         AdvisorNotificationModel notification = new AdvisorNotificationModel(AdvisorNotificationModel.SourceType.GameEvent, _idOnClient, data.localizationInfo.Description,
             data.localizationInfo.Advisor, eventInfo.id);
         AddNotification(notification);
