@@ -667,6 +667,7 @@ public static class AppUtils
 			// those views are hidden instead of bound.
 			if (viewInd >= 0 && viewInd < items.Count)
 			{
+				switchViews[i].gameObject.SetActive(true);
 				setView(items[viewInd], switchViews[i]);
 			}
 			else
