@@ -317,12 +317,14 @@ public class ArenaModel: Observable
     }
 
     /// <summary>
-    /// Unlike the other player accessors, this one has no null check and throws while _players is
-    /// null after SetJoinedBattle.
+    /// Like the other player accessors, this one returns zero while _players is null after
+    /// SetJoinedBattle.
     /// </summary>
     public static int GetPlayersCountByLobbyId(string lobbyId)
     {
         var res = 0;
+        if (_players == null)
+            return res;
         foreach(var player in _players)
         {
             if (player.LobbyId == lobbyId)
@@ -545,6 +547,7 @@ public class ArenaModel: Observable
 
     public static void SetKicked(string username, long servt)
     {
+        if (_players != null)
         for (int i = 0; i < _players.Count; ++i)
             if (_players[i].UserName == username)
                 _players[i].SetKicked(servt);
@@ -555,6 +558,7 @@ public class ArenaModel: Observable
 
     public static void RemovePlayer(string username)
     {
+        if (_players != null)
         for (int i = 0; i < _players.Count; ++i)
             if (_players[i].UserName == username)
                 _players.RemoveAt(i);
