@@ -215,13 +215,15 @@ public abstract class AssetBundleLoader
                     else
                     {
                         AssetBundle bundle = download.assetBundle;  
-                        if (loadContentsToMemory)
+                        if (loadContentsToMemory && bundle != null)
                         {
                             bundle.LoadAll();
                         }
                         if (assetBundleName == null || bundle == null)
                         {
                             Debug.LogError("Loaded bundle is null.");
+                            if (assetBundleName != null)
+                                LoadingAssetBundles.Remove(assetBundleName);
                             break;
                         }
 
@@ -231,7 +233,7 @@ public abstract class AssetBundleLoader
                             AssetBundleLoadedEvent(assetBundleName);
                     }
                     tryInd++;
-                    if (tryInd >= 5) { Debug.LogError("Tried to download bundle " + assetBundleName + " " + tryInd + " times with no success"); break; }
+                    if (tryInd >= 5) { Debug.LogError("Tried to download bundle " + assetBundleName + " " + tryInd + " times with no success"); LoadingAssetBundles.Remove(assetBundleName); break; }
                 }
             }
         }
