@@ -50,9 +50,9 @@ namespace Assets.Scripts.AstroLords.Config
 
         public const string ConfigPremiumServicesUrl = "configPremiumServices." + FileExt;
         /// <summary>
-        /// This value starts with a space, unlike the others.
+        /// This value names the battle-repeat settings file.
         /// </summary>
-        public const string ConfigBattleRepeatURL = " configBattleRepeat." + FileExt;
+        public const string ConfigBattleRepeatURL = "configBattleRepeat." + FileExt;
 
         public const string ConfigMobileInAppUrl = "configMobileInApp." + FileExt;
         public const string ConfigVersionUrl = "configVersion." + FileExt;
