@@ -73,12 +73,15 @@ namespace Assets.Scripts.Base
         }
 
         /// <summary>
-        /// This also runs on a duplicate destroyed in Awake, which clears Instance even though the
-        /// first container still exists.
+        /// This also runs on a duplicate destroyed in Awake, which leaves Instance pointing at the
+        /// first container.
         /// </summary>
         void OnDestroy()
         {
-            Instance = null;
+            if (Instance == this)
+            {
+                Instance = null;
+            }
         }
 
         public Building GetBuildingGameObjectPrefab(EntityType entityType)
