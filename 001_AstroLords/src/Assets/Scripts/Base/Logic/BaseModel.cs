@@ -966,9 +966,15 @@ namespace Assets.Scripts.Base.Logic
 
             UnsubscribeServerNotifications();
 
-            SoundController.Instance.RemoveQuestsSoundSource(QuestsController.Instance);
+            if (null != SoundController.Instance)
+            {
+                SoundController.Instance.RemoveQuestsSoundSource(QuestsController.Instance);
+            }
             TutorialController.OnLogout();
-            SoundController.Instance.RemoveScienceSoundSource(global::AstroLords.Services.BaseService<ScienceService>.instance);
+            if (null != SoundController.Instance)
+            {
+                SoundController.Instance.RemoveScienceSoundSource(global::AstroLords.Services.BaseService<ScienceService>.instance);
+            }
             global::AstroLords.Notifications.NotificationManager.UnRegisterHandlers();
             ProfileController2.OnLogout();
             if (gotoLoginScene)
