@@ -13,14 +13,15 @@ namespace Assets.Scripts.Clean
     {
         private void Awake()
         {
-            // _instance is set only in LateUpdate, so two copies awakened in the same frame both
-            // survive this check.
-            if (null != _instance)
+            // _survivor is set here in Awake, so only the first copy passes this check even before
+            // its first LateUpdate or after DestroyServices.
+            if (null != _survivor && _survivor != this)
             {
                 Destroy(base.gameObject);
             }
             else
             {
+                _survivor = this;
                 Entity.InitEntities();
                 // The surviving object is kept across scene loads through BaseClient.
                 BaseClient.DontDestroyOnLoad(base.gameObject, false);
@@ -70,6 +71,10 @@ namespace Assets.Scripts.Clean
             NetworkClient.OnLostConnection -= OnLostConnection;
             NetworkClient.Instance.OnRestoreConnection -= OnRestoreConnection;
             NetworkCommandsProcessor.Instance.OnReloadConfigurationEvent -= BaseClient.OnReloadConfigurationEvent;
+            if (_survivor == this)
+            {
+                _survivor = null;
+            }
         }
 
         private void OnLostConnection()
@@ -98,5 +103,7 @@ namespace Assets.Scripts.Clean
         }
 
         private static GlobalClassesUpdater _instance = null;
+
+        private static GlobalClassesUpdater _survivor = null;
     }
 }
