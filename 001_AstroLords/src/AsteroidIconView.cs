@@ -229,7 +229,7 @@ public class AsteroidIconView : MonoBehaviour
                     PopUpController.Instance.showAlertWithMessageKey("STARBASE_DISABLED");
                 }
             }
-            else
+            else if (baseInfo != null)
             {
                 AppGlobalVariables.getUIStrategy.selectBase(baseInfo);
                 AsteroidSelectionPanelView.SetSelectedEntity(new OortAsteroidModel(OortEntityType.USER_ASTEROID, PlayerModel.CurrPlayerName, baseInfo.id, string.Empty));
