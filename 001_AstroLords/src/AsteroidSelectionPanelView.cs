@@ -198,9 +198,17 @@ public class AsteroidSelectionPanelView : MonoBehaviour {
             return;
         }
 
-        // The index counts into _modelsToShow, but the popup list held only asteroid models, so
-        // the two line up only when every model is an asteroid.
-        AsteroidIconView.OnAsteroidIconClick(_modelsToShow[selectedInd]);
+        // The index counts only the asteroid models of _modelsToShow, as the popup list did.
+        foreach (var model in _modelsToShow)
+        {
+            if (!(model is OortAsteroidModel))
+                continue;
+            if (selectedInd-- == 0)
+            {
+                AsteroidIconView.OnAsteroidIconClick(model);
+                return;
+            }
+        }
 
     }
 
