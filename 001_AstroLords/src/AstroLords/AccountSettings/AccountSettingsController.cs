@@ -628,7 +628,7 @@ namespace AstroLords.AccountSettings
         }
 
         /// <summary>
-        /// onResponse is never called here; callers receive no result.
+        /// onResponse receives the unlink result and may be null.
         /// </summary>
         public static void UnlinkLoginPassAuth(string login, string pass, Action<bool> onResponse)
         {
@@ -641,11 +641,15 @@ namespace AstroLords.AccountSettings
             (success) =>
             {
                 Debug.Log("UnlinkSteamAuth success = " + success);
+                if (onResponse != null)
+                {
+                    onResponse(success);
+                }
             });
         }
 
         /// <summary>
-        /// onResponse is never called here either.
+        /// onResponse receives the link result and may be null.
         /// </summary>
         public static void LinkLoginPassAuth(string login, string pass, Action<bool> onResponse)
         {
@@ -658,6 +662,10 @@ namespace AstroLords.AccountSettings
             (success) =>
             {
                 Debug.Log("LinkSteamAuth success = " + success);
+                if (onResponse != null)
+                {
+                    onResponse(success);
+                }
             });
         }
 
