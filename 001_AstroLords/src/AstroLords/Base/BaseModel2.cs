@@ -255,9 +255,9 @@ namespace AstroLords.Base
             {
                 buildings.Add(baseModel_building.Key, baseModel_building.Value.Clone());
             }
-            // The construction line is cloned from this model, not from the source, so an update
-            // keeps the local line and Init then updates it from that copy and destroys the copy.
-            var constructionLine = _constructionLine == null ? null : _constructionLine.Clone();
+            // The construction line is cloned from the source model; Init then updates the local
+            // line from that copy and destroys the copy.
+            var constructionLine = baseModel._constructionLine == null ? null : baseModel._constructionLine.Clone();
             var movement = baseModel._movement == null ? null : baseModel._movement.Clone();
             var resourcesToBeRobbed = baseModel.ResourcesToBeRobbed == null ? null : baseModel.ResourcesToBeRobbed.Clone();
             
