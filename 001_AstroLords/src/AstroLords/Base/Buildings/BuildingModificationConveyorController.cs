@@ -405,8 +405,8 @@ namespace AstroLords.Base.Buildings
 
 
             CommandData command = new CommandData(ServerCommand.CancelConveyor);
-            // The base id sent is the one currently shown, not the baseId argument.
-            command.SetLong("baseId", BaseView2.ShownBaseId);
+            // The base id sent is the baseId argument.
+            command.SetLong("baseId", baseId);
             command.SetLong("buildingId", mainBuildingId);
             command.SetLong("slotId", conveyorId);
 
