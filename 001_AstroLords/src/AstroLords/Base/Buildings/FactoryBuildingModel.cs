@@ -126,7 +126,7 @@ namespace AstroLords.Base.Buildings
 				_conveyors = new List<ConveyorModel>();
 				_conveyorsReadonly = new List<IReadonlyConveyorModel>();
 			}
-			else
+			else if (existingConveyors == null)
 			{
 				foreach (var conv in _conveyors)
 				{
@@ -173,6 +173,12 @@ namespace AstroLords.Base.Buildings
 					_conveyors.Add(conv);
 					_conveyorsReadonly.Add(conv);
 					conv.AddObserver(this);
+				}
+				else if (model == null)
+				{
+					var placeholder = new ConveyorModel(-1, BaseId, PlayerId, Id, conveyor.Product.ProductType, 0, 0, false, false, 0, BuildingType, Level, false);
+					_conveyors[convIndex].UpdateFrom(placeholder);
+					placeholder.Destroy();
 				}
 				else
 				{
