@@ -585,6 +585,7 @@ namespace AstroLords.Base.Buildings
             if (_radarRadius != null)
             {
                 wasRadiusValue = RadarRadius;
+                _radarRadius.Destroy();
             }
             var result = 0;
             foreach (var current in _radars)
