@@ -448,8 +448,11 @@ namespace AstroLords.Base
 		private void Init(long id, long buildingId, long baseId, EntityType resultType, ProcessType processType, int orderedCount, long lastUpdateTime, bool manualPaused, bool autoPaused, long completedPoints, EntityType parentBuildingType, int parentBuildingLevel, bool isInQueue)
 		{
 			// Old buffables are destroyed before replacements are created. The performance and
-			// consumption objects are destroyed here and then reused via UpdateInitialValue.
+			// consumption objects are destroyed here and then recreated.
 			DestroyBuffables();
+			_performance = null;
+			_workersConsumption = null;
+			_energyConsumption = null;
 			_id = id;
 			_buildingId = buildingId;
 			_resultType = resultType;
@@ -461,7 +464,7 @@ namespace AstroLords.Base
 			_processType = processType;
 			_parentBuildingType = parentBuildingType;
 			_parentBuildingLevel = parentBuildingLevel;
-			// Performance is created once and afterwards only has its base value refreshed.
+			// Performance is created when absent; otherwise only its base value is refreshed.
 			if (_performance == null)
 			{
 				_performance = GetConstractionPerformanceBuffable(PlayerId, _baseId, _buildingId, parentBuildingType, parentBuildingLevel, resultType);
@@ -643,9 +646,8 @@ namespace AstroLords.Base
 			int defaultEnergyConsumption = Config.EnergyConsumption;
 			if (_workersConsumption == null)
 			{
-				// Id is passed as the building id, so these buffs match by order id rather than
-				// _buildingId.
-				GetConsumptionBuffables(defaultWorkersConsumption, defaultEnergyConsumption, PlayerId, baseId, Id, _parentBuildingType, productType, processType, out _workersConsumption, out _energyConsumption);
+				// These buffs match by _buildingId.
+				GetConsumptionBuffables(defaultWorkersConsumption, defaultEnergyConsumption, PlayerId, baseId, _buildingId, _parentBuildingType, productType, processType, out _workersConsumption, out _energyConsumption);
 			}
 			else
 			{
