@@ -69,13 +69,13 @@ namespace AstroLords.Base {
         }
 
         /// <summary>
-        /// The first and last steps are left out of the search, so a time beyond the last step
-        /// returns the one before it; the -1 and out-of-range branches cannot be reached from this
+        /// The search starts at the first step, and a time beyond the last step returns the
+        /// last step; the -1 and out-of-range branches cannot be reached from this
         /// loop.
         /// </summary>
         public void GetBearingShift(long time, out int speed, out int bearing) {
             int i = 0;
-            while(i + 1 < _steps.Count - 1 && _steps[i+1].Time < time) {
+            while(i + 1 < _steps.Count && _steps[i+1].Time < time) {
                 i++;
             }
             if (i == -1) {
