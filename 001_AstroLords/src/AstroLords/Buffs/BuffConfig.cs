@@ -92,7 +92,7 @@ namespace AstroLords.Buffs
 		
 		/// <summary>
 		/// Any exception during parsing is logged and swallowed, leaving the fields set so far;
-		/// InitSuccessfull stays true in that case.
+		/// InitSuccessfull becomes false in that case.
 		/// </summary>
 		public BuffConfig(CommandData data)
 		{
@@ -167,6 +167,7 @@ namespace AstroLords.Buffs
 			}
 			catch
 			{
+				_initSuccessfull = false;
 				Debug.LogError("Wrong buff config = " + data.ToJson());
 			}
 		}
@@ -988,8 +989,8 @@ namespace AstroLords.Buffs
 					// Какое-то значение может дать true, - проверяем чтоыб это было то, которое нам нужно.
 					if (_predicateTypes[i] == MacrosConfigType.Constant && _predicateConstValues[i] != config._predicateConstValues[i])
 					{
-						// Returns at once and skips the checks for the remaining macros.
-						return true;
+						// This macro matches; the remaining macros are still checked.
+						continue;
 					}
 
 					return false;
