@@ -21,13 +21,12 @@ namespace AstroLords.Buffs
         }
 
         /// <summary>
-        /// Passes no force flag, so a clone with initial 0 skips recalculation and keeps Value at 0
-        /// until something else refreshes it.
+        /// Passes the force flag, so a clone always recalculates its value on creation.
         /// </summary>
         private BuffableLong(long initial, string name, long playerId, Dictionary<BuffConfig.MacrosPredicate, long> predicatesValues)
             : base(predicatesValues, name, playerId)
         {
-            UpdateInitialValue(initial);
+            UpdateInitialValue(initial, true);
         }
 
         protected override void CopyInitialToModified()
