@@ -1070,18 +1070,13 @@ namespace AstroLords.Buffs
 
         #region Clans
         /// <summary>
-        /// With no clan found, it returns before removing anything, so old clan buffs stay in place
+        /// With no clan found, old clan buffs are removed and none are added, so they are cleared
         /// after the player leaves a clan.
         /// </summary>
         public static void UpdateClanBuffs(long playerId)
         {
             var clanName = PlayerModel.GetPlayer(playerId).ClanName;
             var clanModel = ClansModel.Instance.GetClan(clanName);
-
-            if (clanModel == null)
-            {
-                return;
-            }
 
             BuffsController.StartBuffsBatchChange(playerId);
             var buffsModel = BuffsController.GetBuffsControllable(playerId);
@@ -1091,6 +1086,12 @@ namespace AstroLords.Buffs
                 var descriptor = buff.Descriptor as ClanSkillDescriptor;
                 if (descriptor == null) continue;
                 buffsModel.RemoveBuffAt(i);
+            }
+
+            if (clanModel == null)
+            {
+                BuffsController.EndBuffsBatchChange(playerId);
+                return;
             }
 
             var valuesToResolve = new Dictionary<BuffConfig.MacrosPredicate, long>();
