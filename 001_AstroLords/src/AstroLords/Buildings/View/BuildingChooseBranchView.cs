@@ -117,10 +117,10 @@ namespace AstroLords.Buildings.View
                 // option needs no label.
                 _branchTitles[i].transform.parent.gameObject.SetActive(_shownBuildingTypes.Count > i && _shownBuildingTypes.Count > 1);
                 _branchButtons[i].SetSelected(false);
-                // With no branches at this level the buttons keep their old active state and only
-                // lose their selection.
+                // With no branches at this level the buttons are hidden and lose their selection.
                 if (configLevel.BranchesCount == 0)
                 {
+                    _branchButtons[i].gameObject.SetActive(false);
                     continue;
                 }
                 if (_shownBuildingTypes.Count > i)
