@@ -255,7 +255,7 @@ namespace AstroLords.Buildings.View
 			GameObjectUtils.setActive(_queueButton, onlyQueueIsAvailable);
 			// Building a new structure only applies when there is no building yet.
 			GameObjectUtils.setActive(_buildButton, hasFullAccess && !onlyQueueIsAvailable && (_building == null));
-			GameObjectUtils.setActive(_upgradeButton, hasFullAccess);
+			GameObjectUtils.setActive(_upgradeButton, hasFullAccess && (_building != null));
 			
 			if (_buildUpgradeButtonsRow != null)
 				_buildUpgradeButtonsRow.SetVisible(_buildButton.activeSelf || _upgradeButton.activeSelf, _queueButton != null && _queueButton.activeSelf);
