@@ -38,9 +38,9 @@ namespace AstroLords.Buildings.View {
             }
 
             GameObjectUtils.setActive(_model2Branch1, branchChackConfig != null);
-            GameObjectUtils.setActive(_model2Branch3, branchChackConfig != null);
+            GameObjectUtils.setActive(_model2Branch3, branchChackConfig != null && branchChackConfig.Branches.Count() > 1);
             GameObjectUtils.setActive(_model3Branch1, branchChackConfig != null);
-            GameObjectUtils.setActive(_model3Branch3, branchChackConfig != null);
+            GameObjectUtils.setActive(_model3Branch3, branchChackConfig != null && branchChackConfig.Branches.Count() > 1);
 
             if (branchChackConfig == null) {
                 return;
@@ -54,7 +54,7 @@ namespace AstroLords.Buildings.View {
                 }
             }
             // The second side column is filled only when a second branch exists; with one branch
-            // it stays active but keeps its previous contents.
+            // it is hidden.
             if (_model2Branch3 != null && branchChackConfig.Branches.Count() > 1)
             {
                 _model2Branch3.Init(0, branchChackConfig.GetBranch(1), selectedBranch, level);
