@@ -334,9 +334,9 @@ namespace AstroLords.Buildings.View
             // Cleared again after a redraw. The next Update then sets it again only if a process
             // is still running.
             _processExisted = false;
-            // On mobile, this dereferences _building. The construction preview (Show(EntityType))
-            // would throw here.
-            if( AppGlobalVariables.MobileUI )
+            // On mobile, the camera follows the shown building. The construction preview
+            // (Show(EntityType)) has no building to follow.
+            if( AppGlobalVariables.MobileUI && _building != null )
             {
                 MainCameraOnBase.InstanceOnBase.FollowBuilding(_building.Id);
             }
@@ -814,14 +814,14 @@ namespace AstroLords.Buildings.View
         }
 
         /// <summary>
-        /// For an existing building this returns the raw config consumption of the next level,
-        /// without buffs, so it can differ from the buffed current value with no real change. The
-        /// buffed branch below needs building.BaseId and is never reached with a non-null building.
+        /// Without a building this returns the raw config consumption of the next level, without
+        /// buffs. The buffed branch below needs building.BaseId and is reached only with a
+        /// non-null building.
         /// </summary>
         private static int GetNextEnergyConsumption(
             IReadonlyBuildingModel building, EntityType type, int level)
         {
-            if (building != null)
+            if (building == null)
             {
                 return BaseLogic.BuildingConfig.GetBuildingConfig(type).GetLevelConfig(level + 1).
                     EnergyConsumption;
@@ -839,7 +839,7 @@ namespace AstroLords.Buildings.View
         private static int GetNextWorkersConsumption(
             IReadonlyBuildingModel building, EntityType type, int level)
         {
-            if (building != null)
+            if (building == null)
             {
                 return BaseLogic.BuildingConfig.GetBuildingConfig(type).GetLevelConfig(level + 1).
                     WorkersConsumption;
@@ -861,7 +861,7 @@ namespace AstroLords.Buildings.View
         /// </summary>
         private void InitGenericBuilding()
         {
-            if (_upgradeViewTable == null || _shownProcess == ProcessType.SALVAGE)
+            if (_upgradeViewTable == null || _shownProcess == ProcessType.SALVAGE || _building == null)
             {
                 return;
             }
