@@ -137,8 +137,9 @@ namespace AstroLords.Buildings.View
                 AddBuff(buffConfig, _currCannonsBuffsGrid.gameObject);
             }
 
-            // The next level is read from the selected branch, so this needs a level config for
-            // Level + 1 to exist, even at max level.
+            // The next level is read from the selected branch, so it is only read below the
+            // branch's max level; at max level the next grid stays empty.
+            if (ShownBase.Starbase.Level + 1 <= BaseLogic.BuildingConfig.GetBuildingConfig(_selectedBranch).MaxLevel)
             foreach (BuffConfig buffConfig in BaseLogic.BuildingConfig.GetBuildingConfig(_selectedBranch).GetLevelConfig(ShownBase.Starbase.Level + 1).BuffConfigs())
             {
                 if (buffConfig.Name != "DAMAGE_FACTOR"
