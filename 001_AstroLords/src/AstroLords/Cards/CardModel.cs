@@ -172,12 +172,12 @@ namespace AstroLords.Cards
             get { return false; }
         }
         /// <summary>
-        /// Unlike cardCoverType, this does not check that the config entry exists.
+        /// Uses cardCoverType, so a missing config entry falls back to the empty cover.
         /// </summary>
         public string CardCoverSprite
         {
             get { return AstroLordsLocalization.getFormat("cardCoverType_{0}_picture", 
-                                                     AppFacade.ConfigController.enhancementConfigByKey(name).cardCoverType); }
+                                                     cardCoverType); }
         }
         public string SpriteName
         {
