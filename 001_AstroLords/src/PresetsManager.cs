@@ -148,7 +148,7 @@ public static class PresetsManager
             // Cards are rebuilt from type and name only, so anything else the saved card held is
             // not restored.
             CardModel card = CardModel.CreateCard(type, name);
-            cards.Add(card);
+            if (card != null) cards.Add(card);
         }
 
         valueReader.Close();

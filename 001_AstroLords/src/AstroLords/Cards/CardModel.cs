@@ -103,8 +103,8 @@ namespace AstroLords.Cards
         }
 
         /// <summary>
-        /// Returns null for any type without a case, and callers add the result to a holder
-        /// unchecked. QuestCard and Quest both map to QuestCardModel.
+        /// Returns null for any type without a case; callers that add the result to a holder
+        /// skip it. QuestCard and Quest both map to QuestCardModel.
         /// </summary>
         public static CardModel CreateCard(EntityType type, CommandData identifiableData, bool inUse)
         {

@@ -362,7 +362,8 @@ namespace AstroLords.Cards
             // InvalidCastException.
             foreach (CommandData cardConfigMap in cardsArrayData) 
             {
-                cardsHolder.Add(CardModel.CreateCard(cardsType, cardConfigMap, inUse));
+                CardModel createdCard = CardModel.CreateCard(cardsType, cardConfigMap, inUse);
+                if (createdCard != null) cardsHolder.Add(createdCard);
             }
         }
 
@@ -372,10 +373,10 @@ namespace AstroLords.Cards
             {
                 CommandData cardDefinition = cardConfigMap.GetCommandData(artifactKey);
                 CardModel createdCard = CardModel.CreateCard(cardsType, cardDefinition, inUse);
-                // Logging here does not stop a null card from being added, and a null holder still
-                // throws on the next line.
+                // Cards the factory cannot build are logged and skipped; a null holder still
+                // throws when a card is added.
                 if(createdCard == null || cardsHolder == null) Debug.Log("hi");
-                cardsHolder.Add(createdCard);
+                if (createdCard != null) cardsHolder.Add(createdCard);
             }
         }
     }

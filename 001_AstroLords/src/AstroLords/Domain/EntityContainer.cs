@@ -304,7 +304,8 @@ namespace AstroLords.Domain
                     type = Entity.NameToEntityType(nameObject as string);
                 }
                 AppUtils.Assert(Identifiables != null, "Cant add card where cards cant be hold");
-                Identifiables.Add(CardModel.CreateCard(type, idata, _inUse));
+                CardModel card = CardModel.CreateCard(type, idata, _inUse);
+                if (card != null) Identifiables.Add(card);
             }
         }
 
