@@ -28,9 +28,12 @@ namespace AstroLords.Cards
 				return;
 
 			bool isInUse = data.IsInUse;
-			// Nothing to do when the in-use state has not changed.
+			// Sprites need no change when the in-use state has not changed.
 			if(isInUse == _isActive)
+			{
+				UpdateRemainingDuration();
 				return;
+			}
 			if(isInUse)
 				enable();
 			else
