@@ -273,6 +273,8 @@ namespace AstroLords.Clans
 				var success = NetworkCommandsProcessor.GetSuccess(responseData);
 				if(!NetworkCommandsProcessor.ShowErrorIfExists(responseData))
 				{
+					PlayerModel.CurrPlayer.UpdateClan(string.Empty);
+					PlayerShortInfoManager.UpdateOwnClan(string.Empty);
 				}
 				
 				if(onResponse != null)
@@ -384,6 +386,11 @@ namespace AstroLords.Clans
 			{
 				PlayerModel.CurrPlayer.UpdateClan(clanModel.Name);
 				PlayerShortInfoManager.UpdateOwnClan(clanModel != null? clanModel.Name : string.Empty);
+			}
+			else
+			{
+				PlayerModel.CurrPlayer.UpdateClan(string.Empty);
+				PlayerShortInfoManager.UpdateOwnClan(string.Empty);
 			}
 		}
 
