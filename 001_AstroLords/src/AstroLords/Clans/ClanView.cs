@@ -109,13 +109,13 @@ namespace AstroLords.Clans {
 
                     _membersParent.repositionNow = true;
                 }
+                var currMember = _clan.GetMember(PlayerModel.CurrPlayerName);
                 if (_leaveClanButton != null) {
-                    // Assumes the current player is a member of this clan; otherwise GetMember's
-                    // result is dereferenced directly.
-                    _leaveClanButton.SetActive(_clan.GetMember(PlayerModel.CurrPlayerName).Role != ClanConfig.Instance.LeaderRole);
+                    // Both buttons stay hidden when the current player is not a member of this clan.
+                    _leaveClanButton.SetActive(currMember != null && currMember.Role != ClanConfig.Instance.LeaderRole);
                 }
                 if (_dismissClanButton != null) {
-                    _dismissClanButton.SetActive(_clan.GetMember(PlayerModel.CurrPlayerName).Role == (ClanConfig.Instance.LeaderRole));
+                    _dismissClanButton.SetActive(currMember != null && currMember.Role == (ClanConfig.Instance.LeaderRole));
                 }
             } else {
                 _name.text = string.Empty;
