@@ -57,6 +57,7 @@ namespace AstroLords.Clans {
         private void UpdateReadonlyLists() {
             InvitesIncoming = new ReadonlyList<string>(_invitesIncoming);
             InvitesOutcoming = new ReadonlyList<string>(_invitesOutcoming);
+            KnownClans = new ReadonlyList<ClanModel>(_knownClans);
         }
 
         /// <summary>
