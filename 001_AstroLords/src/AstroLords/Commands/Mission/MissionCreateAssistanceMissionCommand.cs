@@ -36,10 +36,7 @@ namespace AstroLords.Commands.Mission
 
         protected override Response DoProcessResponse(CommandData data)
         {
-            // The base result is discarded. The base call still runs for its side effects, then a
-            // MissionCreateResponse is returned.
-            base.DoProcessResponse(data);
-            return new MissionCreateResponse(this, data);
+            return base.DoProcessResponse(data);
         }
     }
 }

@@ -50,7 +50,7 @@ namespace AstroLords.Commands.Mission
 			// The base call stores missionId and nextUpdateData before the typed response is
 			// built.
 			base.DoProcessResponse(data);
-			return new MissionCreateCaptureResponse(this, data);
+			return new MissionCreateCaptureResponse(this, data.GetCommandData("data"));
 		}
 	}
 }

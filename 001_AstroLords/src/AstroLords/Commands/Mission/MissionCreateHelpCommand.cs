@@ -51,8 +51,7 @@ namespace AstroLords.Commands.Mission
 
 		protected override Response DoProcessResponse(CommandData data)
 		{
-			base.DoProcessResponse(data);
-			return new MissionCreateResponse(this, data);
+			return base.DoProcessResponse(data);
 		}
 	}
 }

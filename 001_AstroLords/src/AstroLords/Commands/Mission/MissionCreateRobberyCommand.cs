@@ -64,7 +64,7 @@ namespace AstroLords.Commands.Mission
         protected override Services.Response DoProcessResponse(CommandData data)
         {
             base.DoProcessResponse(data);
-            return new MissionCreateRobberyResponse(this, data);
+            return new MissionCreateRobberyResponse(this, data.GetCommandData("data"));
         }
     }
 }

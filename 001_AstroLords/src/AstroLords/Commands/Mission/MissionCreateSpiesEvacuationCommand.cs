@@ -50,10 +50,10 @@ namespace AstroLords.Commands.Mission
 
         protected override Services.Response DoProcessResponse(CommandData data)
         {
-            // The base call fills missionId first; the evacuation response then wraps the same
-            // outer data.
+            // The base call fills missionId first; the evacuation response then wraps the inner
+            // data block, as the base's response does.
             base.DoProcessResponse(data);
-            return new MissionCreateSpiesEvacuationResponse(this, data);
+            return new MissionCreateSpiesEvacuationResponse(this, data.GetCommandData("data"));
         }
     }
 }
