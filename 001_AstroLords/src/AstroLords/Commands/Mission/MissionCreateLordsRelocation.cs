@@ -39,8 +39,7 @@ namespace AstroLords.Commands.Mission
 
 		protected override AstroLords.Services.Response DoProcessResponse(CommandData data)
 		{
-			base.DoProcessResponse(data);
-			return new MissionCreateResponse(this, data);
+			return base.DoProcessResponse(data);
 		}
 	}
 }
