@@ -47,7 +47,7 @@ namespace AstroLords.Domain.Diplomacy
 			ApplyCommandData(data);
 
 			// Applied only when ApplyCommandData did not already set a starbase.
-			if(starBase == null && data.ContainsKey("starbase"))
+			if(starBase == null && data != null && data.ContainsKey("starbase"))
 			{
 				ApplyStarBase(data.GetCommandData("starbase"));
 			}
@@ -60,7 +60,7 @@ namespace AstroLords.Domain.Diplomacy
 			// The relation is looked up by owner name. The base registers itself there unless that
 			// id is already present, in which case the stored entry is kept.
 			relationship = BaseService<DiplomacyService>.instance.getRelation(owner, PlayerType.ANY);
-			if(!_relationship.isExistBase(id))
+			if(_relationship != null && !_relationship.isExistBase(id))
 			{
 				_relationship.ApplyBase(this);
 			}
