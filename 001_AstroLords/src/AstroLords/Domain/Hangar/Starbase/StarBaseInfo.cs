@@ -77,9 +77,9 @@ namespace AstroLords.Domain.Hangar.Starbase {
                 // Server cannons overwrite the configured slots by position, so the data must not
                 // hold more entries than cannonSlots or this indexer throws.
                 cannons[i] = cannonsFromData[i];
-                // Only cannons whose accessibleLevel is at least the current Level count as
+                // Only cannons whose accessibleLevel is at most the current Level count as
                 // existing; e.g. Level 2 and accessible levels 1, 2, 3 give a count of 2.
-                if (cannonsFromData[i].accessibleLevel >= Level) {
+                if (cannonsFromData[i].accessibleLevel <= Level) {
                     _cannonCount++;
                 }
             }
@@ -91,7 +91,9 @@ namespace AstroLords.Domain.Hangar.Starbase {
                 }
                 // Writes the raw radar block into the live model, which is reached only when both
                 // ids were given.
-                StarbaseModifyable.RadarData2 = data.GetCommandData("radar");
+                if (StarbaseModifyable != null) {
+                    StarbaseModifyable.RadarData2 = data.GetCommandData("radar");
+                }
             }else {
                 radars = new List<IReadonlyStarbaseRadarModel>();
             }
