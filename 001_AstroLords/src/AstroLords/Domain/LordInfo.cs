@@ -57,6 +57,7 @@ namespace AstroLords.Domain
 		public LordInfo(EntityType lordType)
 			: this()
 		{
+			_type = lordType;
 			initSkills();
 		}
 
@@ -422,7 +423,7 @@ namespace AstroLords.Domain
 
             // The ship is rebuilt on every apply and observed again, so ship changes are passed on
             // to this lord's observers through IObserver.UpdateData.
-            _ship = new ShipModel(data.GetCommandData("ship"), data, position.BaseId, Id, playerId, _type);
+            _ship = new ShipModel(data.GetCommandData("ship"), data, position.BaseId, Id, PlayerId, _type);
             _ship.AddObserver(this);
 
             // Caches the hungry state taken from server data, so the skill-buff toggles in
