@@ -16,6 +16,7 @@ namespace AstroLords.Domain.Missions
         {
             UpdateFrom(lord);
             this.playerType = playerType;
+            _playerName = playerName;
         }
 
         public ExtendedLordInfo(CommandData data, long playerId) : base(data, playerId) { }
@@ -33,6 +34,7 @@ namespace AstroLords.Domain.Missions
                     playerName = data.GetString("playerName").ToUpper();
                 }
 
+                _playerName = playerName;
                 playerId = PlayerModel.GetPlayerAddIfNotExists(playerName).Id;
             }
             base.ApplyCommandData (data, playerId);
