@@ -102,7 +102,7 @@ namespace AstroLords.Domain.Missions.Result
 						robbed = item.SummarizeRobbed(robbed);
 					}
 
-					robbed = attacker.SummarizeRobbed(robbed);
+					if (attacker != null) robbed = attacker.SummarizeRobbed(robbed);
 
 					microchips = defender.microchips;
 
@@ -132,7 +132,7 @@ namespace AstroLords.Domain.Missions.Result
 				{
 					CalculateSpendAndExp(item.lords);
 
-					robbed = attacker.SummarizeRobbed(robbed);
+					if (attacker != null) robbed = attacker.SummarizeRobbed(robbed);
 
 					microchips = item.microchips;
 
