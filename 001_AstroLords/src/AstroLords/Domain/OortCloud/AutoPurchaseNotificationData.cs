@@ -24,8 +24,8 @@ namespace AstroLords.Domain.OortCloud
             Quantity = commandData.GetInt("quantity");
             // The buyer name is read from the "lastSellerUserName" key and upper-cased.
             lastBuyerUserName = commandData.GetString("lastSellerUserName").ToUpper();
-            // The price arrives as an integer, so rounding it to two places never changes it.
-            PricePerUnit = commandData.GetInt("price");
+            // The price may carry a fractional part, so it is read as a float.
+            PricePerUnit = commandData.GetFloat("price");
 
             // The message is formatted with the quantity as the first argument and the rounded
             // unit price as the second.
