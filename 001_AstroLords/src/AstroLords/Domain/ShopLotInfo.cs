@@ -28,6 +28,7 @@ namespace AstroLords.Domain
 
 		public ShopLotInfo(Astrolords.Datatypes.CommandData lotData)
 		{
+			Buffs = new List<BuffInfo>();
 			Id = lotData.GetInt("id");
 			LotType = Entity.NameToEntityType(lotData.GetString("type"));
 			LotCategory = Entity.EntityTypeToCategory(LotType);
@@ -61,9 +62,9 @@ namespace AstroLords.Domain
 					this.Time = 86400000L;
 				if(this.Name == "WEEK")
 					this.Time = 7 * 86400000L;
-				// This gives 30 weeks (181,440,000,000 ms), not 30 days.
+				// This gives 30 days (2,592,000,000 ms).
 				if(this.Name == "MONTH")
-					this.Time = 30 * 7 * 86400000L;
+					this.Time = 30 * 86400000L;
 			}
 
 			// A missing quantity defaults to one item.
