@@ -91,8 +91,9 @@ namespace AstroLords.Domain
                 if(bc == null || bc.getBuffs == null)
                 {
                     UnityEngine.Debug.Log("hi");
+                    continue;
                 }
-                // bc must be non-null and have buffs. The check above only logs and does not skip.
+                // bc must be non-null and have buffs. The check above logs and skips the rest.
                 foreach (var buff in bc.getBuffs)
                 {
                     // Buffs without visible localization are left out of the totals.
