@@ -987,7 +987,7 @@ namespace AstroLords.Domain
                 // config has none.
                 foreach (SkillInfo inf in pilotSkills.skills)
                 {
-                    if (inf.Level > 0 && inf.GetConfig().SkillIndInTree > curBestIndex)
+                    if (inf.Level > 0 && inf.GetConfig() != null && inf.GetConfig().SkillIndInTree > curBestIndex)
                     {
                         candidate = inf.GetConfig();
                         curBestIndex = candidate.SkillIndInTree;

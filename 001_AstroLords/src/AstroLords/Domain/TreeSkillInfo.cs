@@ -54,9 +54,11 @@ namespace AstroLords.Domain
                 foreach (var skill in skills)
                 {
                     if (skill.Level <= 0) continue;
-                    // Skills at level 0 or below add nothing; the others add the total points
-                    // needed to reach their level.
-                    counter += skill.GetConfig().GetTotalSkillPointsToReachLevel(skill.Level);
+                    // Skills at level 0 or below, or without a config, add nothing; the others add
+                    // the total points needed to reach their level.
+                    var config = skill.GetConfig();
+                    if (config == null) continue;
+                    counter += config.GetTotalSkillPointsToReachLevel(skill.Level);
                 }
                 return counter;
             }
