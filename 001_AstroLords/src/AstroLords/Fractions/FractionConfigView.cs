@@ -262,11 +262,14 @@ namespace AstroLords.Fractions
 		}
 
 		/// <summary>
-		/// Any view being disabled clears the static reference, not only the popup instance.
+		/// Only the popup instance clears the static reference when it is disabled.
 		/// </summary>
 		void OnDisable()
 		{
-			_window = null;
+			if (_window == this)
+			{
+				_window = null;
+			}
 		}
 
 		#region GeneralInfoClicked
