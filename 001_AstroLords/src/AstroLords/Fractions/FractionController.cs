@@ -151,9 +151,9 @@ namespace AstroLords.Fractions
         {
             FractionModel.AttackAfterEffect outdatedAftereffect = null;
 
-            // Penalties are only checked when at least one bonus exists. A penalty found there
-            // replaces any expired bonus found first.
-            if (PlayerModel.CurrPlayer.Fraction.BonusesFractions.Count > 0)
+            // Bonuses and penalties are checked when at least one of either exists. A penalty found
+            // there replaces any expired bonus found first.
+            if (PlayerModel.CurrPlayer.Fraction.BonusesFractions.Count > 0 || PlayerModel.CurrPlayer.Fraction.PenaltiesFractions.Count > 0)
             {
                 foreach (var attackAfterEffect in PlayerModel.CurrPlayer.Fraction.BonusesFractions)
                 {
