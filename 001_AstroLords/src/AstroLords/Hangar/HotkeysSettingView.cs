@@ -30,8 +30,9 @@ namespace AstroLords.Hangar
             // Disable hotkeys on hide
             if(this._hotkeysEnabled)
             {
-                // With the toggle already unchecked, this call hides the hotkey panel and clears
+                // Once the toggle is unchecked, this call hides the hotkey panel and clears
                 // _hotkeysEnabled, so Update stops listening.
+                this._enableHotkeysToggle.isChecked = false;
                 this.HotkeysToggleChanged();
             }
         }  
