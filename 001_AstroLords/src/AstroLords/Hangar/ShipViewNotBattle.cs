@@ -72,6 +72,7 @@ namespace AstroLords.Hangar
 		[SerializeField] private List<GameObject> _slot13Parents;
 
 		private Action<DragDropContainer, int> _onSlotItemDropped;
+		private Action<DragDropContainer, int> _requestedSlotItemDropped;
 		private Action<int> _onShipShellsItemClicked;
 		[SerializeField] private bool _shipIconPixelPerfect = true;
         [SerializeField] private GameObject _unloadAllShellsParent;
@@ -125,6 +126,7 @@ namespace AstroLords.Hangar
 
 			if (_observedLord != null)
 			{
+				_requestedSlotItemDropped = onDragItemDrop;
 				UpdateView();
 				InitAutoEquipButtons(shownLord.Id);
 				EnableDragging(onDragItemDrop, onShipShellsItemClicked);
@@ -195,7 +197,7 @@ namespace AstroLords.Hangar
 
 		private void UpdateView()
 		{
-			Action<DragDropContainer, int> onDragItemDrop = _onSlotItemDropped;
+			Action<DragDropContainer, int> onDragItemDrop = _requestedSlotItemDropped;
 			// A null drop callback turns dragging off for every slot when the lord may not equip.
 			if (_observedLord == null || !_observedLord.EquippingAllowed)
 				onDragItemDrop = null;
