@@ -336,7 +336,7 @@ namespace AstroLords.InternalMail
             // whatever its result.
             RemoveLetters(incomingIds, MailBoxType.INBOX, success =>
             {
-                RemoveLetters(outcomingIds, MailBoxType.INBOX, success2 =>
+                RemoveLetters(outcomingIds, MailBoxType.OUTBOX, success2 =>
                 {
                     if (onResponse != null)
                     {
@@ -402,9 +402,8 @@ namespace AstroLords.InternalMail
         {
             CommandData request = new CommandData(ServerCommand.InternalMailArchive);
             LetterModel letter = MailModel.Instance.GetLetter(id, false);
-            // A letter whose partner name equals the current player is treated as outgoing;
-            // otherwise it is taken as inbox.
-            MailBoxType mailbox = (letter.Username == PlayerModel.CurrPlayerName) ? MailBoxType.OUTBOX : MailBoxType.INBOX;
+            // An incoming letter is taken from the inbox; otherwise it is treated as outgoing.
+            MailBoxType mailbox = letter.Incoming ? MailBoxType.INBOX : MailBoxType.OUTBOX;
             request.SetInt("mailBoxTypeId", (int)mailbox);
 
             ArrayList idsArray = new ArrayList();
