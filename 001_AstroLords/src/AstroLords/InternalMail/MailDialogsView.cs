@@ -181,9 +181,9 @@ namespace AstroLords.InternalMail
 					return;
 
 				List<string> namesToDelete = new List<string>();
-				foreach (var view in this._shownDialogs)
+				foreach (var dialogName in _orderedDialogs)
 				{
-					namesToDelete.Add(view.PlayerName);
+					namesToDelete.Add(dialogName);
 				}
 
 				_removeAllWaiting.ShowWaiting();
@@ -193,7 +193,7 @@ namespace AstroLords.InternalMail
 					EnableEditMode(false, false);
 				});
 
-			}, string.Format(AstroLordsLocalization.getValue("MAIL_DELETE_DIALOGS_CONFIRMATION"), _shownDialogs.Count));
+			}, string.Format(AstroLordsLocalization.getValue("MAIL_DELETE_DIALOGS_CONFIRMATION"), _orderedDialogs.Count));
 		}
 
 		private void RemoveDialogs(List<string> namesToDelete, System.Action onComplete)
