@@ -332,7 +332,7 @@ namespace AstroLords.News
         var date = iData.time;
         var replayId = iData.battleId;
 
-        var newsItemModel = new NewsItemModel(text, title, date, isViewed, id, new List<string> { replayId }, new List<string>(), new List<string>(), new ConfigurableSprite("military", "MainGUIAtlas", string.Empty), null, new ConfigurableSprite("news_events", "MissionsAtlas", string.Empty), iData.username);
+        var newsItemModel = new NewsItemModel(text, title, date, isViewed, id, new List<string> { string.Empty }, new List<string> { replayId }, new List<string> { string.Empty }, new ConfigurableSprite("military", "MainGUIAtlas", string.Empty), null, new ConfigurableSprite("news_events", "MissionsAtlas", string.Empty), iData.username);
         NewsModel.Instance.Add(newsItemModel, false);
       }
     }
