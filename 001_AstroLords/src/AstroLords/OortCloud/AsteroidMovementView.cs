@@ -353,7 +353,10 @@ namespace AstroLords.OortCloud
             OortView2.OnSelectedObjectChanged -= OnSelectedObjChanged;
             
             if(_observedOwnAsteroid != null)
+            {
                 _observedOwnAsteroid.Movement.RemoveObserver(this);
+                _observedOwnAsteroid = null;
+            }
         }
         
         void UpdateSelectedAsteroidMovementSubscription()
@@ -1085,7 +1088,7 @@ namespace AstroLords.OortCloud
         {
             var serverCommand = data.GetServerCommand();
             if (serverCommand == ServerCommand.OortMakeManeuver || serverCommand == ServerCommand.CreateManeuverToSpecificPoint) 
-                OwnSelectedBase.SubtractEntitiesCountOnBase(EntityType.Minerals, plannedManeurNeededMinerals);
+                PlayerModel.CurrPlayer.GetBaseModel(baseId).SubtractEntitiesCountOnBase(EntityType.Minerals, plannedManeurNeededMinerals);
             else if (serverCommand == ServerCommand.OortAccelerateManeuver) 
             {
                 int price = OortCloudConfig.Instance.maneuverAccelerationPriceInDeuterium;
