@@ -204,7 +204,8 @@ namespace AstroLords.OortCloud
 			if (type == OortEntityType.USER_ASTEROID
 			    && ownerName != PlayerModel.CurrPlayer.Name)
 			{
-				DiplomacyRelationship relationWithUser = DiplomacyService.instance.getRelation(ownerName, PlayerType.USER).relationship;
+				DiplomacyRelationInfo relationInfo = DiplomacyService.instance.getRelation(ownerName, PlayerType.USER);
+				DiplomacyRelationship relationWithUser = relationInfo != null ? relationInfo.relationship : DiplomacyRelationship.NEUTRAL;
 
 				switch (relationWithUser)
 				{
