@@ -223,7 +223,7 @@ namespace AstroLords.OortCloud
         /// </summary>
         public void SetDistanceState(OortEntityView selectedObject, DistanceState state, bool rotateToSelected)
         {
-            if (_selectedObject == selectedObject && state == _currDistanceState && _rotateToSelected == rotateToSelected)
+            if (_selectedObject == selectedObject && state == _currDistanceState && _rotateToSelected == rotateToSelected && _phase1StartTime == -1)
                 return;
 
             _selectedObject = selectedObject;
