@@ -108,11 +108,11 @@ namespace AstroLords.OortCloud
                     // then set before the one-second delay so later frames skip.
                     if (!_radarIsCurrentlyUpdating)
                     {
+                        long checkedBaseId = BaseView2.ShownBaseId;
                         MonoBehaviourInstance.ExecuteAfterDelay(1f, () =>
                         {
-                            // The shown base is read again when the delay fires, so it may not be
-                            // the base that was checked.
-                            SendUpdateRadarMultiplayerContent(BaseView2.ShownBaseId);
+                            // The base checked above is the one refreshed when the delay fires.
+                            SendUpdateRadarMultiplayerContent(checkedBaseId);
                         });
                     }
                     _radarIsCurrentlyUpdating = true;
@@ -127,9 +127,10 @@ namespace AstroLords.OortCloud
 
         public static void SendUpdateRadarMultiplayerContent(long baseId, Action<CommandData> onResponse = null)
         {
-            // The send time is marked on the currently shown base, even when baseId refers to
-            // another base.
-            BaseView2.ShownBase.Starbase.RadarContents.OnMultiPlayerContentsUpdateSent();
+            // The send time is marked on the requested base, if the player still owns it.
+            IReadonlyBaseModel sentBase = PlayerModel.CurrPlayer.GetBaseModel(baseId);
+            if (sentBase != null)
+                sentBase.Starbase.RadarContents.OnMultiPlayerContentsUpdateSent();
             CommandData request = new CommandData(ServerCommand.RadarGetDynamicContent);
             request.SetLong("baseId", baseId);
             _radarIsCurrentlyUpdating = true;
@@ -290,11 +291,11 @@ namespace AstroLords.OortCloud
             request.SetArray("requestedEntities", basesList);
             NetworkCommandsProcessor.SendToServer(request, (responseData, requestData) =>
             {
-                System.Collections.ArrayList rawData = responseData.GetArray("data");
+                System.Collections.ArrayList rawData = NetworkCommandsProcessor.ShowErrorIfExists(responseData) ? null : responseData.GetArray("data");
                 // Only the first entry is checked; when its id differs from the request, nothing
                 // is applied but onResponse still runs.
-                CommandData baseData = rawData[0] as CommandData;
-                if (baseData.GetLong("id") == baseId)
+                CommandData baseData = rawData != null && rawData.Count > 0 ? rawData[0] as CommandData : null;
+                if (baseData != null && baseData.GetLong("id") == baseId)
                 {
                     System.Collections.ArrayList buildsInfoList = baseData.GetArray("buildings");
                     foreach (CommandData buildData in buildsInfoList)
