@@ -37,7 +37,8 @@ namespace AstroLords.OortCloud
         private void UpdatePos()
         {
             Vector3 start, end;
-            _missionModel.CalcSourceAndDestination(out start, out end);
+            if (!_missionModel.CalcSourceAndDestination(out start, out end))
+                return;
             var moving = _missionModel.Mission.isMovingToDestination;
             Vector3 from = moving ? start : end;
             Vector3 to   = moving ? end   : start;
