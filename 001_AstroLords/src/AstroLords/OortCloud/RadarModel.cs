@@ -575,7 +575,12 @@ namespace AstroLords.OortCloud
 				}
 				else
 				{
+					bool staysInHex = !currMultiContentAsteroids[i].IsMultiplayerContent;
 					currMultiContentAsteroids[i].UpdateFrom(found);
+					if (staysInHex)
+					{
+						currMultiContentAsteroids.RemoveAt(i);
+					}
 				}
 			}
 			//adds new asteroids to result
