@@ -105,11 +105,11 @@ namespace AstroLords.Player
             if (string.IsNullOrEmpty(name))
                 return null;
 
-            // Linear search. Names are stored in upper case, so a lower-case name never matches
-            // here.
+            // Linear search. Names are stored in upper case, so the given name is upper-cased
+            // before matching.
             foreach (var player in _players.Values)
             {
-                if (player.Name == name)
+                if (player.Name == name.ToUpper())
                 {
                     return player;
                 }
@@ -566,8 +566,8 @@ namespace AstroLords.Player
             if (Entity.IsUserStorable(type))
                 return _playerStorableResources.GetQuantityInEntityType(type);
 
-            IReadonlyBaseModel baseModel = GetBaseModel(baseId);
-            // An unknown base id, including -1, gives 0 instead of throwing.
+            IReadonlyBaseModel baseModel = GetBaseModel(baseId == -1 ? GetBaseIdByIndex(0) : baseId);
+            // An unknown base id gives 0 instead of throwing; -1 stands for the first base.
             if (baseModel != null)
                 return baseModel.EntitiesCountOnBase(type);
             else
@@ -584,7 +584,7 @@ namespace AstroLords.Player
         /// </summary>
         public int EntitiesCount(EntityType type)
         {
-            return EntitiesCount(type, -1);
+            return EntitiesCount(type, GetBaseIdByIndex(0));
         }
 
         /// <summary>
@@ -608,7 +608,7 @@ namespace AstroLords.Player
                 return _playerStorableResources.GetQuantityInEntityType(type);
             }
             else
-                return (GetBaseModel(baseId) as Base.BaseModel2).AddToEntitiesCountOnBase(type, addition);
+                return (GetBaseModel(baseId == -1 ? GetBaseIdByIndex(0) : baseId) as Base.BaseModel2).AddToEntitiesCountOnBase(type, addition);
         }
 
         /// <summary>
@@ -616,7 +616,7 @@ namespace AstroLords.Player
         /// </summary>
         public int AddToEntitiesCount(EntityType type, int addition)
         {
-            return AddToEntitiesCount(type, addition, -1);
+            return AddToEntitiesCount(type, addition, GetBaseIdByIndex(0));
         }
 
         /// <summary>
@@ -637,12 +637,13 @@ namespace AstroLords.Player
             }
             else
             {
-                BaseModel2 baseModel = GetBaseModel(baseId) as Base.BaseModel2;
+                BaseModel2 baseModel = GetBaseModel(baseId == -1 ? GetBaseIdByIndex(0) : baseId) as Base.BaseModel2;
                 if(baseModel == null)
                 {
                     UnityEngine.Debug.Log("hi");
+                    return 0;
                 }
-                // A null base still reaches this call and throws.
+                // Only a base that was found reaches this call.
                 return baseModel.ChangeEntitiesCountOnBase(type, count);
             }
         }
@@ -673,7 +674,7 @@ namespace AstroLords.Player
                 return _playerStorableResources.GetQuantityInEntityType(type);
             }
             else
-                return (GetBaseModel(baseId) as Base.BaseModel2).SubtractEntitiesCountOnBase(type, subtraction);
+                return (GetBaseModel(baseId == -1 ? GetBaseIdByIndex(0) : baseId) as Base.BaseModel2).SubtractEntitiesCountOnBase(type, subtraction);
         }
 
         /// <summary>
