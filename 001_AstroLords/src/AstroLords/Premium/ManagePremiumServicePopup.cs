@@ -249,7 +249,10 @@ namespace AstroLords.Premium
 			PremiumService service = _service;
 			// The service is captured before the popup closes, and the close happens before the
 			// response or prolong request is sent.
-			PopUpController.Instance.closePopup();
+			if (service != null || _response == null)
+			{
+				PopUpController.Instance.closePopup();
+			}
 			if (service == null)
 			{
 				this.CallResponseAction(true);
