@@ -109,6 +109,18 @@ namespace AstroLords.Premium
 		}
 
 		/// <summary>
+		/// Возобновляем подписку при открытии
+		/// </summary>
+		protected virtual void OnEnable()
+		{
+			if (this._service != null)
+			{
+				this._service.AddObserver(this);
+				UpdateView();
+			}
+		}
+
+		/// <summary>
 		/// Деактивируем при закрытии
 		/// </summary>
 		protected virtual void OnDisable()
