@@ -183,6 +183,10 @@ namespace AstroLords.Quests
             // The combobox allows only a single selection, so every change counts as checking the
             // chosen advisor.
             ChangeFilter(SelectedAdvisor, true);
+            if (allowMultiFilterCheck && !_lock && OnAdvisorFilterChanged != null)
+            {
+                OnAdvisorFilterChanged(SelectedAdvisor);
+            }
         }
 
         public Advisors SelectedAdvisor
@@ -463,7 +467,7 @@ namespace AstroLords.Quests
             Instance.OnQuestDetailsPressed(shownQuest);
             if (Instance._contentSlider == null)
             {
-				Instance._tabButtons.SetSelected(0);
+				Instance._tabButtons.SetSelected(1);
             }
             else
             {
@@ -538,7 +542,7 @@ namespace AstroLords.Quests
             }
             else
             {
-				_tabButtons.SetSelected(0);
+				_tabButtons.SetSelected(_eventsTabActive ? 2 : 0);
             }
 	    }
 
