@@ -64,6 +64,10 @@ namespace AstroLords.Quests
 
 		public void OnOpenPressed()
 		{
+			if (this._quest == null)
+			{
+				return;
+			}
 			EventsQuestsView.Show(this._quest);
 		}
 
@@ -83,7 +87,11 @@ namespace AstroLords.Quests
 
 		private void UpdateView()
 		{
-			// Assumes Show found the quest; a null _quest fails here.
+			// Show may not find the quest; a null _quest leaves the row as it is.
+			if (this._quest == null)
+			{
+				return;
+			}
 			this._advisor.spriteName = AtlasManager.GetAdvisorPicName(this._quest.ViewConfig.Advisor);
 			this._title.text = this._quest.LocalizedTitle;
 			this._status.spriteName = this.GetNotificationType(this._quest);
