@@ -248,9 +248,10 @@ namespace AstroLords.Quests
                 QuestViewConfig questViewConfig = new QuestViewConfig(name, title, description, associatedServerURL, scienceData, buildingData, bulletData, advisor, exPicName, exAtlasName, visible);
                 if (_questsViewConfigs.ContainsKey(name))
                 {
-                    // A duplicate is only logged here. The Add that follows still throws on the
-                    // repeated name.
+                    // A duplicate is logged and skipped here. The first entry with the name is
+                    // kept.
                     Debug.Log("_questsViewConfigs has duplicate key " + name);
+                    continue;
                 }
                 _questsViewConfigs.Add(name, questViewConfig);
             }
