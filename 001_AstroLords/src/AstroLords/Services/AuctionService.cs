@@ -107,6 +107,9 @@ namespace AstroLords.Services
                     OnAuctionChange();
 
                 _isLoading = false;
+            }, (exception) =>
+            {
+                _isLoading = false;
             });
         }
         public void MakeBid(LotInfo lot, int lotBid, Action onResponse)
