@@ -321,7 +321,7 @@ namespace AstroLords.Services
             // limit, the loop does not run and false is returned.
             for (int i = Events.Count - _storageSizeLimit.Value -1; i >= 0; i--)
             {
-                var evIndex = _storageSizeLimit.Value + i - 1;
+                var evIndex = _storageSizeLimit.Value + i;
                 // The id is dropped from _eventIds together with the event so the same id can be
                 // accepted again later.
                 _eventIds.Remove(Events[evIndex].id);
