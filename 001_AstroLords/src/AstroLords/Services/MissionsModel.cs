@@ -1577,6 +1577,7 @@ namespace AstroLords.Services
 		/// </summary>
 		private void onMissionGetFault(ServiceException exception, Action<MissionInfo> onResponse = null)
 		{
+			_isLoadingMissions = false;
 			if(onResponse != null)
 				onResponse(null);
 			// MISSION_NOT_FOUND drops the id from the cache. Any other failure is only logged.
@@ -1603,6 +1604,7 @@ namespace AstroLords.Services
                 loadMissions();
                 return;
             }
+            _playerName = newName;
             foreach (MissionInfo info in _missionsMap.Values)
 			{
 				MissionUtils.applyOwnUserName(info, _playerName);
