@@ -64,6 +64,7 @@ namespace AstroLords.Services
             // Stopping first removes any handler from an earlier session before startMonitoring
             // registers it again.
             stopMonitoring();
+            _oortObjects.Clear();
             startMonitoring();
         }
 
