@@ -25,9 +25,8 @@ namespace AstroLords.Services
     public class ScienceService : BaseService<ScienceService>, IScienceSoundSource
     {
         /// <summary>
-        /// Raised after every change to Storage. Listeners also gate the observer and guild
-        /// notifications, because fireScienceStorageUpdated returns early when this has no
-        /// subscribers.
+        /// Raised after every change to Storage. The observer and guild notifications follow it
+        /// whether or not this has subscribers.
         /// </summary>
         public static event Action OnScienceStorageUpdated;
 
@@ -552,13 +551,11 @@ namespace AstroLords.Services
 
         private void fireScienceStorageUpdated()
         {
-            // With no static subscribers, the observers and guild are not notified either.
-            if( null == OnScienceStorageUpdated )
+            // The observers and guild are notified even when the static event has no subscribers.
+            if( null != OnScienceStorageUpdated )
             {
-                return;
+                OnScienceStorageUpdated.Invoke();
             }
-
-            OnScienceStorageUpdated.Invoke();
 
             _scienceObservable.NotifyObservers();
 
