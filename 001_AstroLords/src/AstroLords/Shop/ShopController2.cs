@@ -118,10 +118,11 @@ namespace AstroLords.Shop
 
 		private void OnUpdateResponse(CommandData responseData, CommandData requestData)
 		{
-            // On error only an alert is shown and the stored update callback is not invoked, so a
-            // waiting caller such as the interval refresh is never told.
+            // On error an alert is shown and the stored update callback is not invoked; the
+            // interval flag is cleared so the interval refresh can be sent again.
             if (NetworkCommandsProcessor.GetError(responseData) != AppGlobalConstants.ErrorCodes.None)
 			{
+                _isUpdatingShopByInterval = false;
                 PopUpController.Instance.showAlertWithMessageKey(NetworkCommandsProcessor.GetError(responseData));
 			}
 			else
