@@ -1054,7 +1054,7 @@ namespace AstroLords.Shop
                 {
                     continue;
                 }
-                if (shellFilter != WeaponCategory.NONE && info.category != shellFilter)
+                if (shellFilter != WeaponCategory.NONE && (info == null || info.category != shellFilter))
                 {
                     continue;
                 }
