@@ -50,7 +50,8 @@ namespace AstroLords.Tutorial
 				// Re-registering under the new name: disable removes the entry, enable adds it
 				// again, so the model's duplicate check sees the current Id and Name pair.
 				OnDisable();
-				OnEnable();
+				if (isActiveAndEnabled)
+					OnEnable();
     		}
     	}
 
@@ -125,11 +126,16 @@ namespace AstroLords.Tutorial
                 size = Vector3.zero;
             }
             
-            // Two opposite corners of the collider box give an axis-aligned rectangle in UI camera
-            // space; with no collider both corners collapse to the pivot and the bounds have zero
-            // size.
-            bounds.Encapsulate(UITransformCooToScreen(transform, center + size * 0.5f));
-            bounds.Encapsulate(UITransformCooToScreen(transform, center - size * 0.5f));
+            // The four corners of the collider box, scaled and rotated like the transform, give an
+            // axis-aligned rectangle in UI camera space; with no collider all corners collapse to
+            // the pivot and the bounds have zero size.
+            var scaledCenter = Vector3.Scale(center, transform.localScale);
+            var half = Vector3.Scale(size * 0.5f, transform.localScale);
+            var flipped = new Vector3(half.x, -half.y, half.z);
+            bounds.Encapsulate(UITransformCooToScreen(transform, transform.localRotation * (scaledCenter + half)));
+            bounds.Encapsulate(UITransformCooToScreen(transform, transform.localRotation * (scaledCenter - half)));
+            bounds.Encapsulate(UITransformCooToScreen(transform, transform.localRotation * (scaledCenter + flipped)));
+            bounds.Encapsulate(UITransformCooToScreen(transform, transform.localRotation * (scaledCenter - flipped)));
             return bounds;
         }
 
