@@ -41,6 +41,15 @@ namespace AstroLords.Tutorial
 
         private void OnDestroy()
         {
+            if (TutorialControlsModel.Instance != null)
+            {
+                TutorialControlsModel.Instance.OnControlActivated -= ShowControlLabel;
+                TutorialControlsModel.Instance.OnControlDeactivated -= HideControlLabelWithDelays;
+            }
+            TutorialHideableButtonsModel.OnShowableAdded -= ShowShowable;
+            TutorialHideableButtonsModel.OnShowableRemoved -= HideShowable;
+            TutorialHideableButtonsModel.OnHideableAdded -= ShowHideable;
+            TutorialHideableButtonsModel.OnHideableRemoved -= HideHideable;
             Instance = null;
         }
 
