@@ -138,6 +138,10 @@ namespace AstroLords.Tutorial
 				return;
 			}
 			List<TutorialStep> steps = QuestsVisualizationConfig.Instance.GetVisualizationSteps(quest.Name, QuestsVisualizationConfig.QuestTutorialPlayType.PlayedAfterAccept);
+			if (steps == null)
+			{
+				return;
+			}
 			PlayQuestsTutorial(steps, quest.Name);
 		}
 		
