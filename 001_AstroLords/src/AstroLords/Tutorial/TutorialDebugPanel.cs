@@ -213,35 +213,35 @@ namespace AstroLords.Tutorial
                                                                   new HighlightSettings(), string.Empty, Advisors.MAIN, -1);
                 // Created steps are inserted before the selected step, and the selection index is
                 // not moved, so the new step becomes the selected one.
-                _recordedSteps.Insert(_selectedStep, buttonPressStep);
+                _recordedSteps.Insert(Math.Max(_selectedStep, 0), buttonPressStep);
 
             }
 
             if (GUILayout.Button("Create wait for seconds step"))
             {
                 var waitStep = new TutorialWaitForSecondsStep(string.Empty, false, false, false, string.Empty, Advisors.MAIN, 5);
-                _recordedSteps.Insert(_selectedStep, waitStep);
+                _recordedSteps.Insert(Math.Max(_selectedStep, 0), waitStep);
 
             }
 
             if (GUILayout.Button("Create go to scene"))
             {
                 var goToStep = new TutorialGoToSpecificSceneStep(string.Empty, true, false, false, string.Empty, Advisors.MAIN, Scene.CurrentScene, -1);
-                _recordedSteps.Insert(_selectedStep, goToStep);
+                _recordedSteps.Insert(Math.Max(_selectedStep, 0), goToStep);
             }
 
             if (GUILayout.Button("Create show popup"))
             {
                 var popupStep = new TutorialShowPopupStep(string.Empty, false, false, false, string.Empty, Advisors.MAIN,
                                                                   TutorialShowPopupStep.TutorialPopupType.AsteroidName, "Title", "Text", -1);
-                _recordedSteps.Insert(_selectedStep, popupStep);
+                _recordedSteps.Insert(Math.Max(_selectedStep, 0), popupStep);
 
             }
             if (GUILayout.Button("Create press building"))
             {
                 var buttonPressStep = new TutorialPressOnBuildingStep(string.Empty, false, false, false, string.Empty, Advisors.MAIN,
                                                                       EntityType.PowerPlant, 1, -1);
-                _recordedSteps.Insert(_selectedStep, buttonPressStep);
+                _recordedSteps.Insert(Math.Max(_selectedStep, 0), buttonPressStep);
 
             }
 
@@ -249,7 +249,7 @@ namespace AstroLords.Tutorial
             {
                 var step = new TutorialWaitForLearningScienceStep(string.Empty, false, false, false, string.Empty, Advisors.MAIN,
                                                                   "construct", 1, -1);
-                _recordedSteps.Insert(_selectedStep, step);
+                _recordedSteps.Insert(Math.Max(_selectedStep, 0), step);
 
             }
 
@@ -257,7 +257,7 @@ namespace AstroLords.Tutorial
             {
                 var step = new TutorialCompleteQuestStep(string.Empty, false, false, false, string.Empty, Advisors.MAIN,
                                                          "Quest name", -1);
-                _recordedSteps.Insert(_selectedStep, step);
+                _recordedSteps.Insert(Math.Max(_selectedStep, 0), step);
 
             }
 
@@ -265,7 +265,7 @@ namespace AstroLords.Tutorial
             {
                 var step = new TutorialPressOnHexStep(string.Empty, false, false, false, 2038, string.Empty,
                                                       new HighlightSettings(), string.Empty, Advisors.MAIN, -1, OortEntityType.UNKNOWN, false, false);
-                _recordedSteps.Insert(_selectedStep, step);
+                _recordedSteps.Insert(Math.Max(_selectedStep, 0), step);
             }
 
             GUILayout.EndHorizontal();
@@ -276,21 +276,21 @@ namespace AstroLords.Tutorial
             {
                 var step = new TutorialDraggingStep(string.Empty, false, false, false, new HighlightSettings(),
                                                     string.Empty, Advisors.MAIN, new Vector2(50, 50), 0, string.Empty, 0, string.Empty, -1);
-                _recordedSteps.Insert(_selectedStep, step);
+                _recordedSteps.Insert(Math.Max(_selectedStep, 0), step);
 
             }
 
             if (GUILayout.Button("Create unlock button step"))
             {
                 var step = new TutorialUnblockButtonStep(string.Empty, false, false, false, string.Empty, Advisors.MAIN, "HideableName", -1);
-                _recordedSteps.Insert(_selectedStep, step);
+                _recordedSteps.Insert(Math.Max(_selectedStep, 0), step);
 
             }
 
             if (GUILayout.Button("Create wait for command step"))
             {
                 var step = new TutorialWaitForSentCommandStep(string.Empty, true, false, false, string.Empty, Advisors.MAIN, 1000, -1);
-                _recordedSteps.Insert(_selectedStep, step);
+                _recordedSteps.Insert(Math.Max(_selectedStep, 0), step);
 
             }
 
@@ -298,7 +298,7 @@ namespace AstroLords.Tutorial
             {
                 var step = new TutorialInputTextStep(string.Empty, false, false, false, -1, string.Empty, -1, string.Empty,
                                                      new HighlightSettings(), string.Empty, Advisors.MAIN, 3, -1);
-                _recordedSteps.Insert(_selectedStep, step);
+                _recordedSteps.Insert(Math.Max(_selectedStep, 0), step);
 
             }
 
@@ -306,40 +306,40 @@ namespace AstroLords.Tutorial
             {
                 var step = new TutorialGOTOStep(string.Empty, false, false, false, string.Empty, Advisors.MAIN, -1, string.Empty,
                                                 string.Empty, string.Empty, -1);
-                _recordedSteps.Insert(_selectedStep, step);
+                _recordedSteps.Insert(Math.Max(_selectedStep, 0), step);
             }
 
             if (GUILayout.Button("Create send command"))
             {
                 var step = new TutorialSendCommandStep(string.Empty, false, false, false, string.Empty, Advisors.MAIN,
                                                        "{\"cmd\":1000}", -1);
-                _recordedSteps.Insert(_selectedStep, step);
+                _recordedSteps.Insert(Math.Max(_selectedStep, 0), step);
             }
             if (GUILayout.Button("Create start quest fight"))
             {
                 var step = new TutorialStartQuestFightStep(string.Empty, false, false, false, string.Empty, Advisors.MAIN,
                     "QB_TEST01", -1);
-                _recordedSteps.Insert(_selectedStep, step);
+                _recordedSteps.Insert(Math.Max(_selectedStep, 0), step);
             }
 
             if (GUILayout.Button("Create show object"))
             {
                 var step = new TutorialShowObjectStep(string.Empty, false, false, false, string.Empty, Advisors.MAIN,
                                                        "ShowableName", true, -1);
-                _recordedSteps.Insert(_selectedStep, step);
+                _recordedSteps.Insert(Math.Max(_selectedStep, 0), step);
             }
             if (GUILayout.Button("Create wait for shooting"))
             {
                 var step = new TutorialWaitForShootingStep(string.Empty, false, false, false, string.Empty, Advisors.MAIN,
                                                            new Vector2(50, 50), 0, string.Empty, EntityType.Bazooka, -1, new HighlightSettings());
-                _recordedSteps.Insert(_selectedStep, step);
+                _recordedSteps.Insert(Math.Max(_selectedStep, 0), step);
             }
 
             if (GUILayout.Button("Create open browser"))
             {
                 var step = new TutorialOpenBrowserStep(string.Empty, false, false, false, string.Empty, Advisors.MAIN,
                                                        "UrlOniPhone", false, "nameOfFunction", "FunctionWithParametr", -1);
-                _recordedSteps.Insert(_selectedStep, step);
+                _recordedSteps.Insert(Math.Max(_selectedStep, 0), step);
             }
 
             GUILayout.EndHorizontal();
@@ -456,7 +456,7 @@ namespace AstroLords.Tutorial
             TutorialInputNumberStep step = null;
             // Repeated submits while an input-number step is selected update that step's minimum
             // in place instead of adding a new step each time.
-            if (_recordedSteps != null && _selectedStep < _recordedSteps.Count)
+            if (_recordedSteps != null && _selectedStep >= 0 && _selectedStep < _recordedSteps.Count)
             {
                 step = _recordedSteps[_selectedStep] as TutorialInputNumberStep;
             }
