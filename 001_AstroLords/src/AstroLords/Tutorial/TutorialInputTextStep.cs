@@ -44,9 +44,9 @@ namespace AstroLords.Tutorial
 
         protected override void OnInputSubmitted(int id, string name, string text)
         {
-            if (id == TutorialControlId)
+            if (id == InputControlId)
             {
-                if (string.IsNullOrEmpty(TutorialButtonName) || TutorialButtonName == name)
+                if (string.IsNullOrEmpty(InputButtonName) || InputButtonName == name)
                 {
                     // Null text never completes. With minInput 0, empty text does.
                     if(text != null && text.Length >= minInput)
