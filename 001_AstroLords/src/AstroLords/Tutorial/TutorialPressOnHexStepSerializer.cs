@@ -31,7 +31,7 @@ namespace AstroLords.Tutorial {
 			TutorialPressButtonStepSerializer.DeserializePressButtonParams(data, out controlId, out controlName, out highlightSettings);
 			
 			return new TutorialPressOnHexStep(name, isMilestone, isOptional, isFacultative, controlId, 
-				controlName, highlightSettings, onCurrentTipKey, onCurrentTipAdvisor, duration, requiredEntity, isExplored, hatExploredParameter);
+				controlName, highlightSettings, onCurrentTipKey, onCurrentTipAdvisor, duration, requiredEntity, isExplored, hatExploredParameter && !isExplored);
 		}
 		
 		public static CommandData Serialize(TutorialPressOnHexStep step, CommandData data) {
@@ -42,7 +42,7 @@ namespace AstroLords.Tutorial {
 			if (step.RequiredEntity != OortEntityType.UNKNOWN) {
 				data.SetString("RequiredEntity", step.RequiredEntity.ToString());
 			}
-			if (step.NotExploredRequired) {
+			if (step.NotExploredRequired || step.ExploredRequired) {
 				data.SetBool("IsExplored", step.ExploredRequired);
 			}
 			
