@@ -33,7 +33,7 @@ namespace AstroLords.Tutorial {
 			}
 		}
 		public override TutorialStep Clone() {
-			return new TutorialSendCommandStep(Name, false, false, false, string.Empty, Advisors.ALL, string.Empty, -1f);
+			return new TutorialSendCommandStep(Name, IsMilestone, IsOptional, IsFacultative, OnCurrentTipKey, OnCurrentTipAdvisor, CommandJson, Duration);
 		}
 
 		public override void OnEditingGUI() {
