@@ -58,8 +58,8 @@ namespace AstroLords.Tutorial
         public override void OnBecameCurrentStep()
         {
             base.OnBecameCurrentStep();
-            // Unlike Update, this call does not check the service or storage for null first.
-            if (ScienceService.instance.Storage.IsScienceStudied(scienceName, scienceLevel))
+            // Like Update, this call checks the service and storage for null first.
+            if (ScienceService.instance != null && ScienceService.instance.Storage != null && ScienceService.instance.Storage.IsScienceStudied(scienceName, scienceLevel))
             {
                 TutorialController.PlayedChapter.OnStepCompleted(this);
             }
