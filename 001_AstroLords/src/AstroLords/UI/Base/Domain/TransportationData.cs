@@ -29,8 +29,8 @@ namespace AstroLords.UI.Base.Domain
 
         public int QuantityToReceive
         {
-            // Uses the whole source stock, not the chosen amount: 100 units at tax 0.25 gives 75.
-            get { return Mathf.FloorToInt(sourceQuantity * (1 - tax)); }
+            // Uses the chosen amount after tax: 100 units at tax 0.25 gives 75.
+            get { return currentQuantityWithoutTax; }
         }
 
         public int currentQuantity
