@@ -190,7 +190,7 @@ namespace AstroLords.UI.Events
             if (String.IsNullOrEmpty(eventInfo.username) || !String.IsNullOrEmpty(data.GetAssociatedPicName()))
             {
                 if (_sourceIcon != null)
-                    _sourceIcon.gameObject.SetActive(true);
+                    _sourceIcon.gameObject.SetActive(!String.IsNullOrEmpty(data.GetAssociatedPicName()));
                 if (_userBlock != null)
                     _userBlock.SetActive(false);
                 return;
