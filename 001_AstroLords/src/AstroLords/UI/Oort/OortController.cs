@@ -242,10 +242,10 @@ namespace AstroLords.UI.Oort
 
         public DiplomacyBaseInfo getFirstBase(FilterOortBasesFlags filterFlag)
         {
-            if(AppUtils.isExistCurrentUser)
+            if(AppUtils.isExistCurrentUser && model.relationshipMap.ContainsKey(PlayerModel.CurrPlayer.Name))
             {
-                // The base shown in the base view takes priority. This indexer throws if the
-                // current user has no entry in the map.
+                // The base shown in the base view takes priority when the current user has an
+                // entry in the map.
                 DiplomacyBaseInfo secondBaseInfo = model.relationshipMap[PlayerModel.CurrPlayer.Name].baseById(BaseView2.ShownBase.Id);
 
                 if(secondBaseInfo != null)
