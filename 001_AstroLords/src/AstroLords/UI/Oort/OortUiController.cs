@@ -190,7 +190,7 @@ namespace AstroLords.UI.Oort
             List<IReadonlyBaseModel> enabledBases = new List<IReadonlyBaseModel>(PlayerModel.CurrPlayer.BasesCount);
             foreach (IReadonlyBaseModel baseModel in PlayerModel.CurrPlayer.Bases)
             {
-                if (baseModel.Starbase.Switch.Enabled)
+                if (baseModel.Starbase.Switch.Enabled && !baseModel.Starbase.Switch.Switching)
                 {
                     enabledBases.Add(baseModel);
                 }
