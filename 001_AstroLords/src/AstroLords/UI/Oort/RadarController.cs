@@ -264,6 +264,9 @@ namespace AstroLords.UI.Oort
 				controller.model.actualBasesMap.Add(key, baseData.GetCommandDataOrNull("starbase"));
 			}
 
+			if (controller.model.selectedSector == null)
+				return;
+
 			DiplomacyBaseInfo selectedBase = null;
 			if (selectedItem is SectorWithBaseEntity)
 			{
