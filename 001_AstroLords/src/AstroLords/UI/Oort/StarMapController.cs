@@ -103,13 +103,14 @@ namespace AstroLords.UI.Oort
                
                 _starMapPrefabsMap = new Dictionary<StarMapEntity, Transform>();
 
-                // Only nebula and trade-station prefabs are registered here. updateBases and
+                // Only nebula, trade-station and base asteroid prefabs are registered here. updateBases and
                 // OnOortObjectsUpdated skip or fail for any resource type missing from this map.
                 foreach (StarMapPrefabResource res in controller.view.starMapResources)
                 {
                     if (res.type == StarMapEntity.BLUE_NEBULA || res.type == StarMapEntity.CYAN_NEBULA ||
                         res.type == StarMapEntity.GREEN_NEBULA || res.type == StarMapEntity.VIOLETE_NEBULA ||
-                        res.type == StarMapEntity.TRADE_STATION)
+                        res.type == StarMapEntity.TRADE_STATION ||
+                        res.type == StarMapEntity.ALIEN_ASTEROID || res.type == StarMapEntity.USER_ASTEROID)
                     {
                         _starMapPrefabsMap.Add(res.type, res.Prefab);
                     }
@@ -371,7 +372,10 @@ namespace AstroLords.UI.Oort
             
             //Select start sector after knowing which resource is going to show
             //And if we want to show some start sector
-            tryToSelectStartSector(baseInfo);
+            if (tryToSelectStartSector(baseInfo))
+            {
+                return;
+            }
             
             //Normal case
             _selectedResource.zoomedType = _selectedResource.type == StarMapEntity.USER_ASTEROID ? StarMapUtility.starMapEntityByBaseType(baseInfo.Type, _baseTypeToStarMapEntityMap) : _selectedResource.type;
