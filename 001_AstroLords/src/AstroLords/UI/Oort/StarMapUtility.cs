@@ -370,7 +370,7 @@ namespace AstroLords.UI.Oort {
             resource.zoomedPrefab.localPosition = Vector3.Lerp(movementInfo.startPosition, movementInfo.endPosition, Mathf.Clamp01(movementInfo.k * 2));
 
             GameObjectUtils.setZScale(resource.prefab, Vector3.Distance(movementInfo.startPosition, resource.location));
-            resource.prefab.LookAt(endPosition);
+            resource.prefab.LookAt(movementInfo.endPosition);
             GameObjectUtils.setActive(resource.prefab, isShowedMissions);
             GameObjectUtils.setActive(resource.zoomedPrefab, isShowedMissions);
         }
