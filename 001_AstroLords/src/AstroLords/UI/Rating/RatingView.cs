@@ -443,6 +443,13 @@ namespace AstroLords.UI.Rating
 
 				RatingField sortedColumn = _tabSelectionItems[_tabSelection.SelectedInd];
 				TabEnum chosenTab = TabEnum.AliensDestroyed;
+				foreach (TabEnum tab in Enum.GetValues(typeof(TabEnum)))
+				{
+					if (GetSortColumnByTab(tab) == sortedColumn)
+					{
+						chosenTab = tab;
+					}
+				}
                 ChangeSortColumn(sortedColumn, false, true, chosenTab);
 			}
 
