@@ -492,7 +492,7 @@ public class AstroLordsLocalization : Localization
                 replacement = millisecondsDuration.ToDayHourMinutesSecondsString();
                 break;
             case LocalizationSubstitutes.PERCENTS:
-                float rateValue = float.Parse(substituteElementOption);
+                float rateValue = float.Parse(substituteElementOption, System.Globalization.CultureInfo.InvariantCulture);
                 // Rate is a fraction: 0.255 becomes "26%".
                 replacement = (Mathf.RoundToInt(rateValue * 100)) + "%";
                 break;
