@@ -364,7 +364,7 @@ public static class AtlasManager
     /// </summary>
     public static string GetEntityPicName(EntityType entity)
     {
-        bool bMobile = true;
+        bool bMobile = false;
         if (Entity.EntityTypeToCategory(entity) == EntityCategory.Shell)
         {
             return GetShellIcon(entity);
