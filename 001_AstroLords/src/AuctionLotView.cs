@@ -95,8 +95,8 @@ public class AuctionLotView : MonoBehaviour
 		// unchanged.
 		if (bid <= _lot.initionalCost)
 			return;
-		// Only a lower bound is applied, so a bid can exceed the player's credits.
-		_bid = Mathf.Clamp (bid, _minBid, int.MaxValue);
+		// The bid is kept between the minimum bid and the player's credits.
+		_bid = Mathf.Clamp (bid, _minBid, Mathf.Max (_minBid, _maxBid));
 
 		// Raised while the slider is moved from code, so OnSliderChanged skips the echo and does
 		// not feed back into SetBet.
