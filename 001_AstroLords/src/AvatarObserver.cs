@@ -14,10 +14,10 @@ public sealed class AvatarObserver: BaseDataTypeObserverBehaviour<object>
     
     public override void Init()
     {
-        // When a view is assigned in the inspector, base initialisation is skipped.
-        if (_view != null)
+        // When no view is assigned in the inspector, it is taken from this game object.
+        if (_view == null)
         {
-            return;
+            _view = GetComponent<AvatarView>();
         }
         base.Init();
     }
