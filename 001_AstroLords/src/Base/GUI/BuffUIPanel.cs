@@ -53,13 +53,12 @@ namespace Base.GUI
         /// </summary>
         public void TangleToBuffs(BuffConfig inCurrentBuff, BuffConfig inFutureBuff)
         {
-            if (inCurrentBuff != null)
+            if ((inCurrentBuff != null) && (this._description != null))
             {
                 this._description.text = AstroLordsLocalization.getFormat("predicate_{0}_title", new object[] { inCurrentBuff.FullPredicate });
             }
             if (inFutureBuff != null)
             {
-                this._description.text = AstroLordsLocalization.getFormat("predicate_{0}_title", new object[] { inFutureBuff.FullPredicate });
                 if (this._description != null)
                 {
                     this._description.gameObject.SetActive(true);
@@ -170,7 +169,6 @@ namespace Base.GUI
         /// </summary>
         public void TangleToStartProduction(EntityType productType, int amount)
         {
-            this._description.text = AstroLordsLocalization.getFormat("CONVEYER_ORDER_{0}", new object[] { Entity.EntityTypeToName(productType) });
             if (this._description != null)
             {
                 this._description.gameObject.SetActive(true);
