@@ -96,6 +96,9 @@ namespace BaseLogic
 			{
 				WorkersConsumption = inPreviousLevel.WorkersConsumption; 
 				EnergyConsumption = inPreviousLevel.EnergyConsumption;
+				_branches = new List<EntityType>();
+				_buffConfigs = inPreviousLevel._buffConfigs;
+				CapacitiesBeingBuffed.UnionWith(inPreviousLevel.CapacitiesBeingBuffed);
 			}
 			if (inConveyorLevels != null)
 			{
