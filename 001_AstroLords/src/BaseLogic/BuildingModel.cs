@@ -341,7 +341,7 @@ namespace BaseLogic
 
         private string PriceToString()
         {
-			return _price.ToString();
+			return Price.ToString();
         }
     }
 
