@@ -29,7 +29,7 @@ public class BaseTypeSceneController<T1, T2> : BaseSceneController where T1 : ID
             _view.Dealloc();
         }
 
-        // The view stays null after disable, so OnClose after a disable would fail on _view.
+        // The view stays null after disable; OnClose then has no view objects to destroy.
         _view = null;
 
         base.OnDisable();
@@ -43,7 +43,7 @@ public class BaseTypeSceneController<T1, T2> : BaseSceneController where T1 : ID
         base.OnClose();
         // The view's objects are destroyed before this controller's own GameObject, which disables
         // this component and calls OnDisable.
-        var gameObjects = _view.getViewObjects;
+        var gameObjects = null == _view ? new GameObject[0] : _view.getViewObjects;
         foreach (var viewObject in gameObjects)
         {
             GameObjectUtils.setActive(viewObject, false);
