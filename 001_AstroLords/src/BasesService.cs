@@ -75,9 +75,9 @@ public class BasesService : BaseService<BasesService>
     /// <value><c>true</c> if this instance has enemy spies; otherwise, <c>false</c>.</value>
     public bool isCurrentBaseContainsSpies
     {
-        // CurrentBase is null when the shown base id is not registered, so this getter then throws
-        // instead of returning false.
-        get { return DiplomacyService.instance.getTotalEnemySpiesOnBase(CurrentBase.id) > 0; }
+        // CurrentBase is null when the shown base id is not registered, so this getter then returns
+        // false.
+        get { ExtendedBaseInfo currentBase = CurrentBase; return currentBase != null && DiplomacyService.instance.getTotalEnemySpiesOnBase(currentBase.id) > 0; }
     }
     #endregion
 
