@@ -34,10 +34,10 @@ namespace Battle.BattleEvents {
                 return; //during replying or zeoing events can occur, that is normal.
             }
 
-            int prevHP = ship.CurrShieldHP;
-            int prevShield = ship.CurrHP;
-            int deltaHP = prevHP - _shiled;
-            int deltaShield = prevShield - _hp;
+            int prevHP = ship.CurrHP;
+            int prevShield = ship.CurrShieldHP;
+            int deltaHP = _hp != -1 ? prevHP - _hp : 0;
+            int deltaShield = _shiled != -1 ? prevShield - _shiled : 0;
 
             if (_hp != -1) {
                 ship.HealHP(_hp);
@@ -47,7 +47,7 @@ namespace Battle.BattleEvents {
                 ship.HealShield(_shiled);
             }
 
-            DamageNotificationView.Create(deltaHP, deltaShield, ship.transform.position);
+            DamageNotificationView.Create(deltaShield, deltaHP, ship.transform.position);
         }
 
         /// <summary>
