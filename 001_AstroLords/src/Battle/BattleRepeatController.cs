@@ -7,6 +7,7 @@ using Assets.Scripts.Utilities;
 using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.Base.Database;
 using System.Collections.Generic;
+using System.Linq;
 using AstroLords.BaseLib.Database;
 using Assets.Scripts.AstroLords.Player;
 using AstroLords.Player;
@@ -122,7 +123,9 @@ namespace Battle
 
 			// Commands arrive in chunks and are sorted by time before playback, since firing stops
 			// at the first command that is still in the future.
-			commandsList.Sort((op1, op2) => op1.TimeStamp.CompareTo(op2.TimeStamp));
+			var orderedCommands = commandsList.OrderBy(op => op.TimeStamp).ToList();
+			commandsList.Clear();
+			commandsList.AddRange(orderedCommands);
 
 			BattleClient.EnterBattleReplay();
 		}
