@@ -82,17 +82,17 @@ namespace Battle.TrajectoryMath
 			if (d < 0)
 			{
 				if (pt.x > 0)
-					angle = 2578;
+					angle = 45;
 				else 
-					angle = 7734;
+					angle = 135;
 
 				power = maxPower;
 				return;
 			}
 			float srd = Mathf.Sqrt(d);
 
-			float r1 = (b + srd)/(2*a);
-			float r2 = (b - srd)/(2*a);
+			float r1 = Mathf.Sqrt((b + srd)/(2*a));
+			float r2 = Mathf.Sqrt((b - srd)/(2*a));
 			// r3 is the fourth root of c/a, the flight time that needs the least launch speed. The
 			// smallest positive of r1, r2 and r3 is used, so the shot takes the fastest path that
 			// is still within reach.
