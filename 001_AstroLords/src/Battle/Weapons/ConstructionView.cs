@@ -37,6 +37,10 @@ namespace Battle.Weapons
 		/// </summary>
 		public virtual void Destroy()
 		{
+			if (IsDestroyed)
+			{
+				return;
+			}
 			IsDestroyed = true;
 			Pool.Instance.Push(this);
 		}
