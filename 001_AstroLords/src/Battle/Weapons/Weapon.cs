@@ -147,7 +147,7 @@ namespace Battle.Weapons
 		}
 
 		/// <summary>
-		/// The default -1 subtracts one shot's worth (RoundsPerShot). Ammo can go negative here
+		/// The default -1 subtracts one shot's worth (RoundsPerShot). Ammo is clamped at zero here
 		/// because the Ammo setter check is bypassed.
 		/// </summary>
 		public void SubtractAmmo(int shells = -1)
@@ -156,11 +156,11 @@ namespace Battle.Weapons
 			{
 				if (shells == -1)
 				{
-					_ammo -= RoundsPerShot;
+					_ammo = Math.Max(0, _ammo - RoundsPerShot);
 				}
 				else
 				{
-					_ammo -= shells;
+					_ammo = Math.Max(0, _ammo - shells);
 				}
 			}
 		}
