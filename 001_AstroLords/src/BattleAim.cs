@@ -62,8 +62,8 @@ public class BattleAimGoToDestination : BattleAim
             foreach (string bla in ships)
                 temp.Add((ShipType)Enum.Parse(typeof(ShipType), bla));
         }
-        // Always a list, empty when shipTypes is absent.
-        this.ShipTypes = new ReadonlyList<ShipType>(temp);
+        // Null when shipTypes is absent, so any ship type fits.
+        this.ShipTypes = ships != null ? new ReadonlyList<ShipType>(temp) : null;
     }
 
     public bool ShipFits(Battle.ShipBase ship)
@@ -73,7 +73,7 @@ public class BattleAimGoToDestination : BattleAim
             return false;
         }
 
-        // ShipTypes is never null once built, so an empty list matches no ship type.
+        // ShipTypes is null when no list was given, so any ship type matches.
         if(this.ShipTypes == null || this.ShipTypes.Contains(ship.TypeOnServer))
         {
             return true;
