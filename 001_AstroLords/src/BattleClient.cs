@@ -186,7 +186,7 @@ public sealed class BattleClient : MonoBehaviour, IBattleSoundSource
             OnGetConfig(responseData);
 
             if (onResponse != null)
-                onResponse(responseData != null);
+                onResponse(responseData != null && string.IsNullOrEmpty(NetworkCommandsProcessor.GetError(responseData)));
         });
     }
 
