@@ -127,12 +127,12 @@ public class BattleFreezeLogger : ProblemLogger
                 _currFreeze.CommandsStatistics = CommandsStatistics.GetCommandStatistics();
                 _currFreeze.Timestamp = Assets.Scripts.AstroLords.Config.AppGlobalVariables.ServerTick;
 
-                // The reply callback writes into the FreezeDesc object that is current when the
-                // reply arrives. If the freeze has ended by then, that is a newer object and the
-                // delay is recorded there.
+                // The reply callback writes into the FreezeDesc object of this freeze, even if the
+                // freeze has ended by the time the reply arrives.
+                var freeze = _currFreeze;
                 Assets.Scripts.AstroLords.Net.NetworkCommandsProcessor.SendToServer(
                     new Astrolords.Datatypes.CommandData(Astrolords.Datatypes.ServerCommand.Heartbeat),
-                    (responseData, requestData) => { _currFreeze.HeartbeatDelay = Assets.Scripts.AstroLords.Config.AppGlobalVariables.ServerTick - _currFreeze.Timestamp; });
+                    (responseData, requestData) => { freeze.HeartbeatDelay = Assets.Scripts.AstroLords.Config.AppGlobalVariables.ServerTick - freeze.Timestamp; });
 
                 // Added at the start, so a freeze that is still going when the battle ends is
                 // reported too.
@@ -146,8 +146,7 @@ public class BattleFreezeLogger : ProblemLogger
             if (_freezedNow)
             {
                 _freezedNow = false;
-                // A new empty object is used so later writes, such as the heartbeat callback, do
-                // not change the stored freeze.
+                // A new empty object is used so later writes do not change the stored freeze.
                 _currFreeze = new FreezeDesc();
             }
         }
