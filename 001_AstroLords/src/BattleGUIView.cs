@@ -474,6 +474,11 @@ public class BattleGUIView : MonoBehaviour, AstroLords.Observers.IObserver
             return;
         }
 
+        if (_programmaticalChangesEnabled)
+        {
+            return;
+        }
+
         if (BattleInstance.Instance == null || BattleInstance.Instance.shipManager == null
             || BattleInstance.Instance.shipManager.CurrentShip == null
             || BattleInstance.Instance.shipManager.CurrentShip.IsDestroyed
