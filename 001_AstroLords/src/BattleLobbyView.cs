@@ -646,7 +646,11 @@ public class BattleLobbyView : MonoBehaviour, IObserver
 			selectedInd = 0;
 		}
 		// Wraps in both directions. Example: 3 types, index 0, shift -1 gives (0 - 1 + 3) % 3 = 2.
-		// An empty list would divide by zero.
+		// An empty list leaves the shown type as it is.
+		if (availableTypes.Count == 0)
+		{
+			return;
+		}
 		selectedInd = (selectedInd + shift + availableTypes.Count) % availableTypes.Count;
 
 		SetShownBattleType(availableTypes[selectedInd]);
@@ -1017,6 +1021,7 @@ public class BattleLobbyView : MonoBehaviour, IObserver
 	GameObject _selectCaptainParent;
 	[SerializeField]
 	List<UISprite> _backCaptains;
+	Dictionary<UISprite, Vector3> _backCaptainsBaseScales = new Dictionary<UISprite, Vector3>();
 
 	[SerializeField]
 	GameObject _playersListParent;
@@ -1725,11 +1730,14 @@ public class BattleLobbyView : MonoBehaviour, IObserver
 				_backCaptains[i].spriteName = AtlasManager.
 					GetLordIconFullHeight(PlayerModel.CurrPlayer.GetGeneralById(generalIds[i]).type);
 				_backCaptains[i].gameObject.SetActive(true);
+				if (!_backCaptainsBaseScales.ContainsKey(_backCaptains[i]))
+				{
+					_backCaptainsBaseScales[_backCaptains[i]] = _backCaptains[i].transform.localScale;
+				}
 				if (QualityResourcesController.GetCurrResourceQualityInd() == 0)
 				{
-					// This multiplies the current scale rather than setting it, so every refresh
-					// at quality index 0 doubles the portrait again.
-					_backCaptains[i].transform.localScale *= 2;
+					// Doubles the portrait's original scale, so repeated refreshes keep the same size.
+					_backCaptains[i].transform.localScale = _backCaptainsBaseScales[_backCaptains[i]] * 2;
 				}
 			}
 			else
