@@ -281,7 +281,7 @@ public class BattleMapConfigEditor : MonoBehaviour
 		// the origin. A negative count clears the list.
 		var val = spawnPoints.Count;
 		DebugPanel.NumericTextField(ref val);
-		while (spawnPoints.Count > val)
+		while (spawnPoints.Count > val && spawnPoints.Count > 0)
 		{
 			spawnPoints.RemoveAt(spawnPoints.Count - 1);
 		}
@@ -386,7 +386,7 @@ public class BattleMapConfigEditor : MonoBehaviour
 		DebugPanel.NumericTextField(ref count);
 		// Works like the spawn point count: the list is trimmed from the end or padded with empty
 		// lines, which start with zero asteroids.
-		while (_asteroids.Count > count)
+		while (_asteroids.Count > count && _asteroids.Count > 0)
 		{
 			_asteroids.RemoveAt(_asteroids.Count - 1);
 		}
