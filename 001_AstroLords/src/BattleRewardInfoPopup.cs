@@ -84,12 +84,12 @@ public class BattleRewardInfoPopup : MonoBehaviour {
             var baseId = PlayerModel.CurrPlayer.GetBaseIdByName(baseName);
             if (baseId == -1)
             {
-                AtlasManager.GetBuildingPictureName(EntityType.Starbase, 1);
+                _shipIcon.spriteName = AtlasManager.GetBuildingPictureName(EntityType.Starbase, 1);
             }
             else
             {
                 var starbase = PlayerModel.CurrPlayer.GetBaseModel(baseId).Starbase;
-                AtlasManager.GetBuildingPictureName(starbase.BuildingType, starbase.Level);
+                _shipIcon.spriteName = AtlasManager.GetBuildingPictureName(starbase.BuildingType, starbase.Level);
             }
         }
        
