@@ -23,8 +23,9 @@ public class BattleVisualizationConfig : BaseDataConfigInfo {
         _botPresetVisualizations = new Dictionary<string, BotPresetVisualization>();
         _questBattleVisualizations = new Dictionary<string, QuestBattleVisualization>();
         // With null data the dictionaries stay empty, so lookups return null or the default. The
-        // rotation list stays null, though, so IsShipRotatable would throw.
+        // rotation list stays empty, so every ship counts as rotatable.
         if (data == null) {
+            _notRotatableShips = new List<ShipType>();
             return;
         }
         if (data.ContainsKey("BotPresets")) {
