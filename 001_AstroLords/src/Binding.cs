@@ -25,7 +25,15 @@ public static class Binding
         // The type is looked up by name in the dynamic assembly, so generateType must already have
         // run for this type.
         ObjectHandle myInstance = Activator.CreateInstance(Binding.assemblyName, bindingNameByType(bindableObject.GetType()));
-        return (T)myInstance.Unwrap();
+        object result = myInstance.Unwrap();
+        for (Type t = bindableObject.GetType(); t != null; t = t.BaseType)
+        {
+            foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                field.SetValue(result, field.GetValue(bindableObject));
+            }
+        }
+        return (T)result;
     }
 
     /// <summary>
