@@ -179,9 +179,8 @@ public class BuffsContainer
 			return FullPredicate.Equals(anotherObj.FullPredicate);
 		}
 		bool flag = FullPredicate.Equals(anotherObj.FullPredicate) && Descriptor.Equals(anotherObj.Descriptor);
-		// Requires anotherObj.Descriptor to be a BuildingDescriptor; any other descriptor type
-		// makes the cast yield null and this line throws.
-		return flag && (anotherObj.Descriptor as BuildingDescriptor).descriptorType == EntityType.MainBuilding;
+		// Only a BuildingDescriptor can match; any other descriptor type gives false.
+		return flag && (anotherObj.Descriptor as BuildingDescriptor)?.descriptorType == EntityType.MainBuilding;
 	}
 
 	public static string ApplyOrderToString(BuffApplyOrder inOrder)
