@@ -68,9 +68,9 @@ public class BuffsListPanel : MonoBehaviour
             {
                 if (inBuilding.GetProcessType() == ProcessType.CONSTRUCTION)
                 {
-                    // Null list2 would throw in the foreach below; config is non-null only when
-                    // isConstruction is false.
-                    list2 = null;
+                    // While constructing, the buffs in effect are those of the previous level;
+                    // config is non-null only when isConstruction is false.
+                    list2 = (config3 != null) ? config3.GetBuffConfigsCopy() : new List<BuffConfig>();
                 }
                 else
                 {
