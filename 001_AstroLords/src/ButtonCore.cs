@@ -47,6 +47,7 @@ public abstract class ButtonCore : MonoBehaviour
                     }
                     else 
                     {
+                        _isTouch = false;
                         OnUpAction ();
                     }
                     break;
