@@ -43,11 +43,11 @@ public class CameraZoomController : MonoBehaviour
 			y = ClampAngle(y, yMinLimit, yMaxLimit);
 			Quaternion quaternion = Quaternion.Euler(y, x, 0f);
 			distance = Mathf.Clamp(distance - AstroInput.GetAxis("Mouse ScrollWheel") * 5f, distanceMin, distanceMax);
-			// Any collider between the target and the camera pulls the camera in by the hit
+			// Any collider between the target and the camera pulls the camera in to the hit
 			// distance. This runs after the clamp, so distance can drop below distanceMin.
 			if (Physics.Linecast(target.position, base.transform.position, out var hitInfo))
 			{
-				distance -= hitInfo.distance;
+				distance = hitInfo.distance;
 			}
 			Vector3 position = new Vector3(0f, 0f, 0f - distance);
 			Vector3 position2 = quaternion * position + target.position;
