@@ -27,6 +27,10 @@ public class CaptainTrainingView : MonoBehaviour, IObserver
 	{
 		// The last initialised view becomes the static Instance.
 		Instance = this;
+		if (gameObject.activeInHierarchy && _captain != null)
+		{
+			_captain.RemoveObserver(this);
+		}
 		_captain = captain;
 		// Observers are added only while active; OnEnable adds the captain later, and OnDisable
 		// removes it, keeping the pairing balanced.
