@@ -88,7 +88,7 @@ public class CaptainsMissionDetails : MonoBehaviour
         if (_missionResult != null)
         {
             // The main side's lords come first, followed by each allied participant's lords.
-            _shownLords.Clear();
+            _shownLords = new List<LordInfo>();
             if(_attackerLordsShown)
             {
                 foreach (MissionResutLordInfo attackerLordInfo in _missionResult.attacker.lords)
