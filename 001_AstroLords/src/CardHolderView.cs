@@ -751,6 +751,7 @@ public class CardHolderView : MonoBehaviour, IObserver
             // The duration counts always count contracts only, whatever card type is selected. The
             // type filter is left on Contract from here to the end of the method.
             cardFilter.SetCardTypeFilter(new List<EntityType> {EntityType.Contract});
+            cardFilter.SetContractsDurationFilter(GetSelectedContractDuration(contractDurations.Count - 1));
             AddToCounts(contractDurationCounts, cards, owner, cardFilter);
 
             foreach (string contractDuration in ConfigContracts.DurationNames)
@@ -861,10 +862,15 @@ public class CardHolderView : MonoBehaviour, IObserver
         {
             return -1;
         }
+
+        if (selectedInd == 2)
+        {
+            return -2;
+        }
         
-        // Indices 0 and 1 are "all" and "free". Lords come next in OwnLords order, then bases in
+        // Indices 0, 1 and 2 are "all", "free" and "in use". Lords come next in OwnLords order, then bases in
         // Bases order, and an unknown index falls back to 0.
-        int currInd = 2;
+        int currInd = 3;
 
         foreach(LordInfo lordInfo in owner.OwnLords)
         {
