@@ -156,8 +156,10 @@ public class ChangeAvatarView : MonoBehaviour, IObserver
 
     public void OnApplyAvatarPressed()
     {
+        // Uses _selectedInd directly; with nothing selected it is -1 and nothing is applied.
+        if (_selectedInd < 0)
+            return;
         _applyWaiting.ShowWaiting();
-        // Uses _selectedInd directly; with nothing selected it is -1.
         ChangeAvatarController.SelectAvatar(_itemsToShow[_selectedInd].Id, success => _applyWaiting.Hide());
     }
 
