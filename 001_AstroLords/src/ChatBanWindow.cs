@@ -49,8 +49,10 @@ public class ChatBanWindow : BaseDataTypeObserverBehaviour<ChatUser>
 		_causeList.items = _causeArray.Values.ToList();
 		_causeList.selection = _causeArray.Values.ToList().First();
 
-		// Handlers are added on each data change, so repeated changes send the ban more than once.
+		// Handlers are re-attached on each data change; removing them first keeps a single one of each.
+		_closeBan.onClick -= CloseClick;
 		_closeBan.onClick += CloseClick;
+		_okBan.onClick -= SendBan;
 		_okBan.onClick += SendBan;
 	}
 
