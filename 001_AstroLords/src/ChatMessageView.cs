@@ -50,8 +50,8 @@ public class ChatMessageView : MonoBehaviour
 			_time.text = timeString;
 		}
 
-		// _name is used here before its null check below.
-		if (_buttonColor == null)
+		// _name is checked here as well as below.
+		if (_buttonColor == null && _name != null)
 		{
 			_buttonColor = _name.GetComponent<UIButtonColor>();
 		}
