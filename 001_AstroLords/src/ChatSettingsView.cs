@@ -109,10 +109,16 @@ public class ChatSettingsView : MonoBehaviour
 
 		_shownLangs = new List<UISprite>();
 
-		// One sprite fewer than the configured languages, on the assumption that the client
-		// language is in the list and skipped. Max keeps the count at zero or above for an empty
-		// list.
-		AppUtils.AdjustViewsCount(_shownLangs, _shownLangsTable.gameObject, _shownLangsPrefab, Mathf.Max(0, ConfigGeneralVisualization.Instance.ChatShownLanguages.Count - 1), false);
+		// One sprite per configured language other than the client language, which is skipped.
+		var shownCount = 0;
+		foreach (var lang in ConfigGeneralVisualization.Instance.ChatShownLanguages)
+		{
+			if (lang != AppGlobalVariables.ClientLanguage)
+			{
+				shownCount++;
+			}
+		}
+		AppUtils.AdjustViewsCount(_shownLangs, _shownLangsTable.gameObject, _shownLangsPrefab, shownCount, false);
 
 		var index = 0;
 
