@@ -266,9 +266,8 @@ public static class ClassUtils
 
 	public static bool firstStaticBoolMethodInvoke(Type type, params object[] argParams)
 	{
-		// BindingFlags.Static alone, without Public or NonPublic, matches no methods, so this
-		// always returns false.
-		foreach (var methodInfo in type.GetMethods(BindingFlags.Static))
+		// Invokes the first static method found, public or not; returns false if there is none.
+		foreach (var methodInfo in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 		{
 			return (bool) methodInfo.Invoke(null, argParams);
 		}
