@@ -32,6 +32,11 @@ public class ConfigMaster
 			// Narrows to the entry for the current platform; the lookups below assume that entry
 			// exists.
 			data = data.GetCommandDataOrNull(Application.platform.ToString());
+			if (data == null)
+			{
+				TutorialVersion = string.Empty;
+				return;
+			}
 
 			TutorialVersion = data.GetString("TutorialVersion", string.Empty);
 			// "RandomVersions" maps a version name to an integer weight and overrides
@@ -178,8 +183,8 @@ public class ConfigMaster
 		// Set before any early return, so Instance can point at an object that failed to parse.
 		Instance = this;
 		CommandData masterConfigData = null;
-		// With "success" present and true, masterConfigData stays null, and the reads below depend
-		// on it being set.
+		// A "success" set to false carries an error; otherwise the section for this client
+		// version is required, and the reads below depend on it being set.
 		if (data.ContainsKey("success"))
 		{
 			if (!data.GetBool("success"))
@@ -188,14 +193,11 @@ public class ConfigMaster
 				return;
 			}
 		}
-		else
+		masterConfigData = data.GetCommandDataOrNull(AppGlobalVariables.VersionForMasterConfig);
+		if (masterConfigData == null)
 		{
-			masterConfigData = data.GetCommandDataOrNull(AppGlobalVariables.VersionForMasterConfig);
-			if (masterConfigData == null)
-			{
-				Error = AppGlobalConstants.ErrorCodes.NoMasterConfigVersion;
-				return;
-			}
+			Error = AppGlobalConstants.ErrorCodes.NoMasterConfigVersion;
+			return;
 		}
 
 		// The blocked-version texts are only refreshed when blocking is enabled; otherwise they
