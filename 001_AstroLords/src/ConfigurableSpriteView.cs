@@ -84,6 +84,10 @@ public class ConfigurableSpriteView : MonoBehaviour
 			{
 				_texture.gameObject.SetActive(false);
 			}
+			if(_textureDownloadingWaiting != null)
+			{
+				_textureDownloadingWaiting.Hide();
+			}
 			if(_frame != null)
 			{
 				_frame.gameObject.SetActive(true);
