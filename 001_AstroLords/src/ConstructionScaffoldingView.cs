@@ -67,6 +67,7 @@ public class ConstructionScaffoldingView : StartEndAnimationManager
 		}
 		_smoke.gameObject.SetActive(true);
 		_smoke.Clear();
+		_smoke.enableEmission = true;
 		_smoke.Play();
 	}
 
