@@ -81,7 +81,7 @@ public class CurrShipGuiAnim : MonoBehaviour {
         foreach (var item in firstSlots)
         {
             var f = Battle.BattleInstance.CurrentShip.WeaponManager.IsEmptySlot(i);
-            if (!f)
+            if (!f && item != null)
             {
                 item.SetActive(true);
                 iTween.ScaleFrom(item, iTween.Hash("time", 0.1, "scale", Vector3.zero));
@@ -93,7 +93,8 @@ public class CurrShipGuiAnim : MonoBehaviour {
                 iTween.ScaleFrom(slots[i], iTween.Hash("time", 0.2, "scale", Vector3.zero));
             }
             yield return new WaitForSeconds(0.055f);
-            item.SetActive(false);
+            if (item != null)
+                item.SetActive(false);
             i++;
         }
     }
