@@ -94,7 +94,7 @@ public class DataBindingController : BaseSingletonController<DataBindingControll
 		listenerKeys = new List<string>(key.Split('.'));
 		var lastType = listenerKeys.getLastTypeByKey(model);
 
-		if (!key.StartsWith(".") && !lastType.IsAssignableFrom(typeof(IEnumerable)))
+		if (!key.StartsWith(".") && !typeof(IEnumerable).IsAssignableFrom(lastType))
 		{
 			Debug.LogError(key + " path not exists in " + model + " from listener " + listener.globalChildName(), listener);
 			return ObserverLinkType.Error;
@@ -185,7 +185,7 @@ public class DataBindingController : BaseSingletonController<DataBindingControll
         }
         _time = 0;
 
-		var allModels = _listenerForModelsMap.Keys;
+		var allModels = _listenerForModelsMap.Keys.ToList();
 		foreach (var model in allModels)
 		{
 			// Guards against a model being removed while the keys are iterated.
