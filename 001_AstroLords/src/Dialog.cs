@@ -30,6 +30,7 @@ public class Dialog : MonoBehaviour
     public event System.EventHandler onShown;
 
     protected static Dialog _previous = null;
+    private static Dialog _current = null;
 
     public static int DialogCount
     {
@@ -147,8 +148,12 @@ public class Dialog : MonoBehaviour
         {
             return;
         }
-        // The dialog being shown becomes the target of a later back button.
-        _previous = this;
+        // The dialog shown before this one becomes the target of a later back button.
+        if (_current != this)
+        {
+            _previous = _current;
+            _current = this;
+        }
         gameObject.SetActive(true);
         AddOpenedDialog(this);
         FireShown();
@@ -165,7 +170,7 @@ public class Dialog : MonoBehaviour
         if (onClosed != null)
             onClosed(this, System.EventArgs.Empty);
 
-        // Since Show sets _previous to itself, going back reopens the most recently shown dialog.
+        // Going back reopens the dialog that was shown before this one.
         if (goBack)
         {
             if (_previous == null)
