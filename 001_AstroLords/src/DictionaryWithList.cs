@@ -62,6 +62,13 @@ public class DictionaryWithList<T, T1> : IEnumerable
 
     public void Remove(T key, T1 data)
     {
+        int pendingIndex = _addedValues.FindLastIndex(p => EqualityComparer<T>.Default.Equals(p.Key, key)
+            && EqualityComparer<T1>.Default.Equals(p.Value, data));
+        if (pendingIndex >= 0)
+        {
+            _addedValues.RemoveAt(pendingIndex);
+            return;
+        }
         _removedValues.Add(new DictionaryKeyPair<T, T1>(key, data));
     }
 
@@ -146,8 +153,8 @@ public class DictionaryWithList<T, T1> : IEnumerable
     }
 
     /// <summary>
-    /// Removes run before adds. Add(k, x) followed by Remove(k, x) in the same batch therefore
-    /// leaves x stored.
+    /// Removes run before adds. Remove(k, x) after a queued Add(k, x) cancels that add, so x is
+    /// not stored.
     /// </summary>
     private void processValues()
     {
