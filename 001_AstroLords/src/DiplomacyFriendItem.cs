@@ -84,13 +84,14 @@ public class DiplomacyFriendItem : MonoBehaviour, AstroLords.Observers.IObserver
             return;
         }
         _inviteWaiting.ShowWaiting();
-        // The callback can run after the row is reused or disabled, and then acts on the friend at
-        // that moment.
-        FacebookController.Instance.InviteFriend(_friend.Id, success => {
+        // The callback can run after the row is reused or disabled, and then acts on the friend that
+        // was invited.
+        SocialFriendModel invitedFriend = _friend;
+        FacebookController.Instance.InviteFriend(invitedFriend.Id, success => {
             _inviteWaiting.Hide();
             if(success)
             {
-                _friend.OnRequestSent();
+                invitedFriend.OnRequestSent();
             }
             else
             {
