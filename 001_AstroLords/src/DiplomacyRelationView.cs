@@ -132,6 +132,7 @@ public class DiplomacyRelationView : MonoBehaviour
         _relation = null;
         _unionOfferPlayerName = playerName;
         _unionOfferIsIncoming = isIncoming;
+        _expireAt = long.MaxValue;
         
         _type = DiplomacyRelationshipType.None;
         _blockedByScience = false;
