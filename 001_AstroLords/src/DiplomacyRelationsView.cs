@@ -739,29 +739,39 @@ public class DiplomacyRelationsView : MonoBehaviour, AstroLords.Observers.IObser
     }
 
     /// <summary>
-    /// Requests short info for every relation and shows the waiting overlay until all callbacks
-    /// have come back.
+    /// Requests short info for every relation not yet downloaded and shows the waiting overlay until
+    /// all callbacks have come back, then redraws so the filters apply when any info came.
     /// </summary>
     private void InitFilterWaiting()
     {
         _filterWaiting.ShowWaiting();
         _relationsToDownloadFraction = 0;
+        bool anyDownloaded = false;
         foreach (var rel in DiplomacyService.instance.getAllRelations)
         {
+            if (PlayerShortInfoManager.GetIfAlreadyDownloaded(rel.userName) != null)
+            {
+                continue;
+            }
             ++_relationsToDownloadFraction;
             PlayerShortInfoManager.Get(rel.userName,
                                         (info) =>
                                         {
+                                            anyDownloaded |= info != null;
                                             --_relationsToDownloadFraction;
                                             if (_relationsToDownloadFraction == 0)
                                             {
                                                 _filterWaiting.Hide();
+                                                if (anyDownloaded && isActiveAndEnabled)
+                                                {
+                                                    UpdateView();
+                                                }
                                             }
                                         });
         }
 
-        // With no relations the overlay would never close through a callback, so it is hidden
-        // here.
+        // With nothing to download the overlay would never close through a callback, so it is
+        // hidden here.
         if (_relationsToDownloadFraction == 0)
         {
             _filterWaiting.Hide();
