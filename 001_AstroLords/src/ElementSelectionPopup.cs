@@ -45,7 +45,7 @@ public class ElementSelectionPopup : MonoBehaviour
 
     public static void Show(List<string> icons, List<string> secondaryIcons, List<string> names, List<Func<string>> secondaryNames, List<object> values, int selectedInd, Action<int> onResponse, bool cancelleable, string atlasName)
     {
-        Show("General/ChooseElementPopup", icons, secondaryIcons, names, secondaryNames, values, selectedInd, onResponse, null, true, atlasName);
+        Show("General/ChooseElementPopup", icons, secondaryIcons, names, secondaryNames, values, selectedInd, onResponse, null, cancelleable, atlasName);
     }
     
     /// <summary>
