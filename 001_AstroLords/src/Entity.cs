@@ -615,6 +615,18 @@ public class Entity
 				return EntityType.Minibot;
 			case "HABITAT":
 				return EntityType.Habitat;
+			case "STADIUM":
+				return EntityType.Stadium;
+			case "TURRET":
+				return EntityType.Turret;
+			case "NUKE_PLANT":
+				return EntityType.NukePlant;
+			case "NUKE_PLANT_2":
+				return EntityType.NukePlant2;
+			case "NUKE_PLANT_3":
+				return EntityType.NukePlant3;
+			case "RECREATOR":
+				return EntityType.Recreator;
 			case "MAIN":
 				return EntityType.MainBuilding;
 			case "MINE":
@@ -790,7 +802,7 @@ public class Entity
 			case "TRITIUM_OUTGOING":
 				return EntityType.TritiumOutgoing;
 			case "TRITIUM_WITHDREW":
-				return EntityType.TritiumOutgoing;
+				return EntityType.TritiumWithdrew;
 			case "PACK":
 				return EntityType.Pack;
 			case "IMPROVE":
@@ -815,6 +827,8 @@ public class Entity
 				return EntityType.Defender;
 			case "SCIENTIST":
 				return EntityType.Scientist;
+			case "BOSS":
+				return EntityType.Boss;
             case "SURPRISE":
                 return EntityType.Surprise;
             // The text "QUEST" resolves to QuestCard, not EntityType.Quest.
