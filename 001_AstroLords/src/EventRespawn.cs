@@ -25,8 +25,12 @@ public class EventRespawn : BattleEvent
     {
         var ship = Battle.BattleInstance.Instance.shipManager.GetDestroyedShipForRespawn(_shipId, true);
         
-        // The assert runs before the null check below, but ship.Respawn is called with no guard.
+        // The assert reports a missing ship, and the respawn is skipped when none is found.
         AppUtils.Assert(ship != null, "Ship wasn't found! Id: " + _shipId + ", coords: " + _position);
+        if (ship == null)
+        {
+            return;
+        }
         // A zero-HP respawn is rejected, so the ship stays destroyed.
         if (_hp == 0)
         {
