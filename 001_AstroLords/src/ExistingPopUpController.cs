@@ -113,10 +113,10 @@ public class ExistingPopUpController : BasePopUpController {
     }
 
     public void UnRegisterPopUp(string key) {
+        TryDeleteFromStack(key);
         if (_map.ContainsKey(key)) {
             _map.Remove(key);
         }
-        TryDeleteFromStack(key);
         Log();
     }
 
@@ -163,6 +163,7 @@ public class ExistingPopUpController : BasePopUpController {
             return;
         }
         var collection = _map[key];
+        collection.RemoveAll(popup => popup == null);
         for (int i = 0; i < registeredPopUp.Length; i++) {
             bool isAddToMap = true;
             for (int j = 0; j < collection.Count; ++j) {
@@ -188,7 +189,7 @@ public class ExistingPopUpController : BasePopUpController {
         // from the stack.
         foreach (var popupCollection in _map.Values) {
             foreach (var showingPopUp in popupCollection) {
-                if (!_popUpStackMap.ContainsKey(showingPopUp.name))continue;
+                if (null == showingPopUp || !_popUpStackMap.ContainsKey(showingPopUp.name))continue;
                 _popUpStack.Remove(_popUpStackMap[showingPopUp.name]);
                 _popUpStackMap.Remove(showingPopUp.name);
             }
