@@ -64,11 +64,20 @@ public class ExplorationMissionDetails : MonoBehaviour
 
         _resultsParent.SetActive(true);
 
-        // With no result yet, only the lost count is reset to 0. The returned count, the found
-        // type and the model keep whatever the previous Show set.
+        // With no result yet, the lost and returned counts are reset to 0 and the found type,
+        // the model and the result panels are cleared.
         if (explorationMission.result == null)
         {
             _lostCount.text = "0";
+            if (_returnedCount != null)
+            {
+                _returnedCount.text = "0";
+            }
+            _foundObjectType.text = string.Empty;
+            _resultModel.gameObject.SetActive(false);
+            _foundParent.SetActive(false);
+            _foundNothingParent.SetActive(false);
+            _failedParent.SetActive(false);
             return;
         }
         else
@@ -86,8 +95,7 @@ public class ExplorationMissionDetails : MonoBehaviour
         _foundObjectType.text = explorationMission.result.GetFormatedResultType;
 
         // A card view left over from an earlier Show is hidden when this result carries no
-        // identifiables. It is not reactivated later in this method, so a later card result relies
-        // on the view still being active.
+        // identifiables. It is reactivated below whenever a card result needs it.
         if(_foundCardView != null)
         {
             if (explorationMission.result.Identifiables == null || explorationMission.result.Identifiables.Count == 0)
@@ -176,6 +184,7 @@ public class ExplorationMissionDetails : MonoBehaviour
                         {
                             _foundCardView = NGUITools.AddChild(_foundCardParent, _foundCardPrefab.gameObject).GetComponent<StorageSlotView>();
                         }
+                        _foundCardView.gameObject.SetActive(true);
                         _foundCardView.transform.localPosition = Vector3.zero;
 
                         ShopLot lot;
@@ -231,6 +240,8 @@ public class ExplorationMissionDetails : MonoBehaviour
                     {
                         _foundCardView = NGUITools.AddChild(_foundCardParent, _foundCardPrefab.gameObject).GetComponent<StorageSlotView>();
                     }
+
+                    _foundCardView.gameObject.SetActive(true);
 
                     // A boss result is expected to carry at least one identifiable. Index 0 throws
                     // on an empty list.
