@@ -129,7 +129,7 @@ public class ExtendedUITable : MonoBehaviour
             else
             {
                 v.y = y + b.extents.y - b.center.y;
-                v.y += ((b.max.y - b.min.y) - (bRow.max.y - bRow.min.y)) * 0.5f - padding.y;
+                v.y -= ((b.max.y - b.min.y) - (bRow.max.y - bRow.min.y)) * 0.5f - padding.y;
             }
 
             x += (bMax.max.x - bMax.min.x) + padding.x * 2f;
