@@ -114,8 +114,8 @@ public class FontStylesApplier : MonoBehaviour
         }
 
         // Loads only when the name differs, to avoid calling Resources.Load every editor frame. A
-        // label with no font throws here.
-        if (ApplyFont && theLabel.font.name != currStyle.FontName)
+        // label with no font loads one here.
+        if (ApplyFont && (theLabel.font == null || theLabel.font.name != currStyle.FontName))
         {
             theLabel.font = Resources.Load(FontsFolder + currStyle.FontName, typeof(UIFont)) as UIFont;
         }
