@@ -166,16 +166,17 @@ public class GameController : MonoBehaviour
 
         private void CallMethods()
         {
-            foreach (Action msg in _actions)
+            // Cleared before running so each action runs only once.
+            List<Action> actions = new List<Action>(_actions);
+            _actions.Clear();
+
+            foreach (Action msg in actions)
             {
                 if (msg != null)
                 {
                     msg();
                 }
             }
-
-            // Cleared after running so each action runs only once.
-            _actions.Clear();
         }
     }
 }
