@@ -127,11 +127,11 @@ public static class GeometryUtils
         float correctedLongitude = location.longitude;
         float correctedLatitude = location.latitude;
 
-        // Crossing a pole flips longitude; example: latitude 100 becomes 80 with the longitude
-        // negated.
+        // Crossing a pole moves to the opposite meridian; example: latitude 100 becomes 80 with the
+        // longitude shifted by 180.
         if (Mathf.Abs(correctedLatitude) > 90)
         {
-            correctedLongitude = -correctedLongitude;
+            correctedLongitude = correctedLongitude + 180;
         }
 
         correctedLatitude = Mathf.Abs(correctedLatitude) > 90 ? MathUtil.sign(correctedLatitude) * (180 - MathUtil.sign(correctedLatitude) * correctedLatitude) : correctedLatitude;
@@ -142,14 +142,13 @@ public static class GeometryUtils
     }
 
     /// <summary>
-    /// Values above 360 map to 360 - angle, which is negative, and then get 360 added; example: 400
-    /// gives -40 and then 320, not 40.
+    /// Values above 360 are reduced by one full turn; example: 400 gives 40.
     /// </summary>
     public static float correctAngle(float angle)
     {
         if (angle > 360)
         {
-            angle = 360 - angle;
+            angle = angle - 360;
         }
 
         if (angle < 0)
@@ -478,7 +477,7 @@ public static class GeometryUtils
         // A negative maxDist means no limit. maxDist is squared because the comparison uses
         // squared distances; the search returns -1 if nothing is closer.
         var curMinDist = maxDist*maxDist;
-        if (curMinDist < 0)
+        if (maxDist < 0)
         {
             curMinDist = float.MaxValue;
         }
