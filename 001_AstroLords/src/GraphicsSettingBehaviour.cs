@@ -72,6 +72,7 @@ public class GraphicsSettingBehaviour : MonoBehaviour
     /// </summary>
     private string _qualitySettings;
     private Resolution _selectedResolution;
+    private bool _buttonsSubscribed;
 
     [SerializeField]
     private GameObject LegalLine;
@@ -165,6 +166,8 @@ public class GraphicsSettingBehaviour : MonoBehaviour
 		    for (int i = 0; i < resolutions.Length; ++i)
 		    {
 			    string strRes = GetResolutionString(resolutions[i]);
+			    if (_resolutions.ContainsKey(strRes))
+			        continue;
 			    _resolutions.Add(strRes, resolutions[i]);
 			    _resolutionPopUpList.items.Add(strRes);
 		    }
@@ -207,8 +210,9 @@ public class GraphicsSettingBehaviour : MonoBehaviour
 
         // Only _privacyButton is null-checked. _supportButton and _moreGamesButton are expected to
         // be assigned whenever it is.
-        if (_privacyButton != null)
+        if (_privacyButton != null && !_buttonsSubscribed)
         {
+            _buttonsSubscribed = true;
             SubscribeButtons();
 
             _moreGamesButton.gameObject.SetActive(!string.IsNullOrEmpty(ConfigGamePortals.GetCurr().ForumURL));
