@@ -439,6 +439,44 @@ namespace AstroLords.Tests
             });
         }
 
+        [Fact]
+        public void TheBasesSyncPutsTheServersConstructionLineOnTheBaseAndKeepsTheConveyorsThatTheFactorysWindowShows()
+        {
+            SignedInServer.Pilot(data =>
+            {
+                // On the outpost, a tap on the laser plant opens its window, whose conveyor shows the plant's laser conveyor.
+                SignedInServer.LoadBase();
+                Assets.Scripts.Base.Logic.BaseModel.SelectBase(2);
+                BaseClient.ShowBuildingPopup(7);
+                var outpost = PlayerModel.CurrPlayer.GetBaseModel(2);
+                var plant = (IReadonlyProducingBuildingModel)outpost.GetBuildingById(7);
+                var conveyor = ((System.Collections.Generic.List<ConveyorView>)Frames.Part(BuildingPopup.Instance.FactoryView, "_conveyorViews"))[0];
+                Assert.Same(plant.GetProducingConveyor(EntityType.MomentalLaser), Frames.Part(conveyor, "_conveyor"));
+
+                // The base's sync (BaseModel.cs:385) answered with what the player's data reads (its bases, resources and shop,
+                // PlayerModelDeserializer.cs:52-91; the shown outpost's resources, BaseModel.cs:699) as the server has them once the
+                // outpost's mine is upgrading: on the starbase's construction line, after the line's minerals.
+                SyncCommand.Send(null);
+                ServerData.Answer(ServerCommand.LoadBasesData, a =>
+                {
+                    CommandData bases = ServerData.Account("pilot");
+                    var outpostData = (CommandData)bases.GetArray("bases")[1];
+                    outpostData.SetCommandData("resources", ServerData.Json("{\"countables\":{}}"));
+                    var buildings = outpostData.GetArray("buildings");
+                    ((CommandData)buildings[0]).SetCommandData("conveyer", ServerData.Json("{\"constructionLine\":[{\"id\":8,\"type\":" + (int)EntityType.Minerals +
+                        "},{\"id\":10,\"buildingId\":5,\"type\":" + (int)EntityType.Mine + ",\"processType\":" + (int)ProcessType.UPGRADE +
+                        ",\"lastUpdateTime\":" + AppGlobalVariables.ServerTick + "}]}"));
+                    ((CommandData)buildings[2]).SetInt("processType", (int)ProcessType.UPGRADE);
+                    foreach (string key in new[] { "bases", "resources", "shop" })
+                        a.SetObject(key, bases.GetRawValue(key));
+                });
+
+                // The outpost's line holds the mine, and the plant keeps the conveyor that its window shows.
+                Assert.True(outpost.ConstructionLine.LineContains(5));
+                Assert.Same(plant.GetProducingConveyor(EntityType.MomentalLaser), Frames.Part(conveyor, "_conveyor"));
+            });
+        }
+
         // A starbase row's repair button, once the row has wired it (StarBaseRadarItemUI.cs:36-40, StarBaseCannonItemUI.cs:51-60), opens the repair window, whose button
         // sends the repair; the server's answer starts it, a minute long. The row's finish button, confirmed, finishes it now.
         static void RepairAndFinishNow(Component row, ServerCommand repair, ServerCommand instantRepair)
