@@ -116,6 +116,28 @@ namespace AstroLords.Tests
         }
 
         [Fact]
+        public void AHealOfTheShieldAloneShowsTheShieldsGainAlone()
+        {
+            InBattle(ships =>
+            {
+                ShipBase rival = ships.GetShip(2);
+                Event(6, "\"shipId\":2,\"hp\":100,\"shield\":20,\"epicenter\":{\"x\":500,\"y\":0},\"damagerId\":1");
+                Frames.RunUntil(() => rival.CurrShieldHP == 20);
+                var shown = new HashSet<UnityEngine.Object>(UnityEngine.Object.FindObjectsOfType(typeof(DamageNotificationView)));
+
+                // The server heals the rival's shield from 20 to 35 and leaves its HP out, which stays.
+                Event(19, "\"shipId\":2,\"shield\":35");
+                Frames.RunUntil(() => rival.CurrShieldHP == 35);
+                Assert.Equal(100, rival.CurrHP);
+                var healed = Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(DamageNotificationView)), view => !shown.Contains(view));
+                var label = (UILabel)Frames.Part(healed, "_label");
+                Assert.Equal("+15", label.text);
+                // The shield's heal colour (DamageNotificationView.cs:11), as the label fades.
+                Assert.Equal(new Color(0f, 162f / 255, 0f), new Color(label.color.r, label.color.g, label.color.b));
+            });
+        }
+
+        [Fact]
         public void TheDestroyedShipsRespawnWindowCountsDownAndLeavesByItself()
         {
             InBattle(ships =>
