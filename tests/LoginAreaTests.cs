@@ -36,5 +36,21 @@ namespace AstroLords.Tests
             Assert.Equal("maintenance", Parse("{\"success\":false,\"error\":\"maintenance\"}").Error);
             Assert.Equal(AppGlobalConstants.ErrorCodes.NoMasterConfigVersion, Parse("{\"other\":{}}").Error);
         }
+
+        [Fact]
+        public void MasterConfigWithASuccessFlagOrWithPlatformSettingsForOtherPlatformsOnlyIsParsed()
+        {
+            ConfigMaster master = Parse("{\"success\":true,\"test\":{\"port\":7443,\"GamePortals\":{\"en\":\"TEST\"}}}");
+            Assert.Equal(string.Empty, master.Error);
+            Assert.Equal(7443, ConfigMaster.Port);
+
+            // A player of this platform finds no entry of its own and keeps the plain defaults.
+            master = Parse("{\"test\":{\"port\":9339,\"GamePortals\":{\"en\":\"TEST\"}," +
+                "\"PlatformDependant\":{\"Android\":{\"TutorialVersion\":\"B\",\"UpdaterURL\":\"http://127.0.0.1/\"}}}}");
+            Assert.Equal(string.Empty, master.Error);
+            Assert.Equal(9339, ConfigMaster.Port);
+            Assert.Equal(string.Empty, ConfigMaster.PlatformDependant.TutorialVersion);
+            Assert.Null(ConfigMaster.PlatformDependant.UpdaterURL);
+        }
     }
 }
