@@ -69,6 +69,59 @@ namespace AstroLords.Tests
         }
 
         [Fact]
+        public void AStarterBundleWhoseDownloadsAllFailedIsDownloadedAgainByTheNextSignIn()
+        {
+            PlayerLoop.Reset();
+            string q = QualityResourcesController.GetCurrResourceQuality();
+            string held = "base,BuildingsQualityIndependent,AsteroidsBase" + q + ",AsteroidsOther" + q +
+                ",StarbasesBase" + q + ",StarbaseWeaponsSmall" + q + ",StarbaseWeaponsCommon" + q;
+            // The server lists the asteroids' bundle but fails to send it until it is back.
+            var missing = new List<string> { "AsteroidsBase" + q };
+            var requested = new List<string>();
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+            var server = new HttpListener();
+            server.Prefixes.Add(url);
+            server.Start();
+            new Thread(() => Serve(server, held, requested, missing)) { IsBackground = true }.Start();
+            bool mobile = AppGlobalVariables.MobileUI, useDlc = AppGlobalVariables.UseDLC;
+            try
+            {
+                AppGlobalVariables.MobileUI = false;
+                AppGlobalVariables.UseDLC = true;
+                ConfigMaster.BundlesSets = new[] { new ConfigMaster.BundlesSet { SceneBundlesRemotePathWindows = url, AssetBundlesRemotePathWindows = url } };
+                new GameObject("main").AddComponent<MonoBehaviourInstance>();
+                new GameObject("DLC").AddComponent<DLC>().Init();
+                Frames.RunUntil(() => Count(requested, "checksums") == 2);
+                DateTime answered = DateTime.UtcNow.AddSeconds(0.5);
+                Frames.RunUntil(() => DateTime.UtcNow > answered);
+
+                bool done = false;
+                MonoBehaviourInstance.Instance.StartCoroutine(Then(LoadingSceneController.Instance.LoadingBaseStarterBundles(), () => done = true));
+                Frames.RunUntil(() => done);
+                Assert.Equal(5, Count(requested, "AsteroidsBase" + q));
+                Assert.False(LoadingSceneController.IsBaseStarterAvailable);
+
+                // The login scene after a sign-out inits the content again and loads the starter set.
+                lock (requested) missing.Clear();
+                DLC.Instance.Init();
+                done = false;
+                MonoBehaviourInstance.Instance.StartCoroutine(Then(LoadingSceneController.Instance.LoadingBaseStarterBundles(), () => done = true));
+                Frames.RunUntil(() => done);
+                Assert.Equal(6, Count(requested, "AsteroidsBase" + q));
+                Assert.True(LoadingSceneController.IsBaseStarterAvailable);
+            }
+            finally
+            {
+                AppGlobalVariables.UseDLC = useDlc;
+                AppGlobalVariables.MobileUI = mobile;
+                server.Close();
+            }
+        }
+
+        [Fact]
         public void OnlyTheLowestGraphicsLevelTakesLowResourcesAndASetOverrideWins()
         {
             // The build settings of a run set the override; -1 leaves it unset.
@@ -97,8 +150,8 @@ namespace AstroLords.Tests
             lock (requested) return requested.FindAll(p => p == name).Count;
         }
 
-        // The bundle server: "<name>.txt" for each bundle it holds, and their checksums.
-        static void Serve(HttpListener server, string held, List<string> requested)
+        // The bundle server: "<name>.txt" for each bundle it holds, and their checksums; a missing one is listed but not sent.
+        static void Serve(HttpListener server, string held, List<string> requested, List<string> missing = null)
         {
             var names = new List<string>(held.Split(','));
             while (server.IsListening)
@@ -106,8 +159,13 @@ namespace AstroLords.Tests
                 HttpListenerContext context;
                 try { context = server.GetContext(); } catch (Exception) { return; }
                 string name = context.Request.Url.AbsolutePath.Trim('/').Replace(".txt", "");
-                lock (requested) requested.Add(name);
-                string body = name == "checksums" ? "{\"" + string.Join("\":1,\"", names.ToArray()) + "\":1}" : names.Contains(name) ? name : null;
+                bool gone;
+                lock (requested)
+                {
+                    requested.Add(name);
+                    gone = missing != null && missing.Contains(name);
+                }
+                string body = name == "checksums" ? "{\"" + string.Join("\":1,\"", names.ToArray()) + "\":1}" : names.Contains(name) && !gone ? name : null;
                 context.Response.StatusCode = body == null ? 404 : 200;
                 byte[] bytes = Encoding.UTF8.GetBytes(body ?? "");
                 context.Response.OutputStream.Write(bytes, 0, bytes.Length);
