@@ -68,6 +68,42 @@ namespace AstroLords.Tests
         }
 
         [Fact]
+        public void AfterTheServerRefusesAMissionsRefreshTheTimerStillRefreshesTheNextMission()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The missions' timer (MissionsModel.update, once a second) reloads the mission whose update time has come, m1 (its
+                // command 1305, MissionGetCommand.cs:18); the server no longer has it, and the timer goes on to m2.
+                Frames.RunUntil(() => ServerData.Waiting().Values.OfType<AstroLords.Commands.MissionGetCommand>().Any());
+                Assert.Equal("m1", ServerData.Waiting<AstroLords.Commands.MissionGetCommand>().missionId);
+                ServerData.Push((ServerCommand)1305, "{\"messageId\":\"" + ServerData.WaitingId<AstroLords.Commands.MissionGetCommand>() +
+                    "\",\"success\":false,\"error\":\"MISSION_NOT_FOUND\"}");
+                Assert.Null(PlayerModel.CurrPlayer.Missions.getMissionById("m1"));
+
+                Frames.RunUntil(() => ServerData.Waiting().Values.OfType<AstroLords.Commands.MissionGetCommand>().Any(get => get.missionId == "m2"));
+            }, data => data.SetArray("missions", new ArrayList {
+                ServerData.Json("{\"id\":\"m1\",\"type\":0,\"accelerated\":false,\"canceled\":false,\"spies\":5,\"status\":0,\"nextUpdateDate\":1," +
+                    "\"sourceBase\":{\"id\":1,\"name\":\"Home\"},\"destination\":{\"username\":\"foe\",\"base\":{\"id\":8,\"name\":\"Far\"}}}"),
+                ServerData.Json("{\"id\":\"m2\",\"type\":0,\"accelerated\":false,\"canceled\":false,\"spies\":5,\"status\":0,\"nextUpdateDate\":2," +
+                    "\"sourceBase\":{\"id\":1,\"name\":\"Home\"},\"destination\":{\"username\":\"foe\",\"base\":{\"id\":8,\"name\":\"Far\"}}}") }));
+        }
+
+        [Fact]
+        public void ASupportMissionsResultWithoutAMainAttackerGivesThePlayerItsOwnShare()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The pilot's support of Wingman, back from a battle whose result names no main attacker (SupportMissionInfo.cs:192):
+                // the pilot's share is read from the defenders as the sign-in's mission list is read.
+                var support = (SupportMissionInfo)PlayerModel.CurrPlayer.Missions.getMissionById("s1");
+                Assert.Equal(3, support.result.microchips);
+            }, data => data.SetArray("missions", new ArrayList {
+                ServerData.Json("{\"id\":\"s1\",\"type\":5,\"accelerated\":false,\"canceled\":false,\"status\":5,\"retreatPercentage\":0,\"assistanceTime\":0," +
+                    "\"lords\":[],\"sourceBase\":{\"id\":1,\"name\":\"Home\"},\"destination\":{\"username\":\"Wingman\",\"base\":{\"id\":8,\"name\":\"Far\"}}," +
+                    "\"result\":{\"users\":{\"attackers\":[],\"defenders\":[{\"playerName\":\"pilot\",\"playerType\":0,\"isWin\":true,\"microchips\":3,\"lords\":[]}]}}}") }));
+        }
+
+        [Fact]
         public void TheRobberyWindowShowsTheServersCaptainAndARobberyOfRangersBaseTakesItsFractionFromTheServerAndIsSentOnceConfirmed()
         {
             SignedInServer.Windows(data =>
