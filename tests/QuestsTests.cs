@@ -96,6 +96,52 @@ namespace AstroLords.Tests
         }
 
         [Fact]
+        public void TheQuestsWindowsAdvisorChoiceListsOnlyThatAdvisorsQuests()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The window opened on the list of the server's pilot's quests, as the sign-in reads them; the advisor chosen in
+                // its combobox, the test calls the handler that the prefab connects to it (no line of code names it). The pilot's
+                // quest is the main advisor's (its localization gives none).
+                AstroLords.Services.BaseService<AstroLords.Services.EventService>.instance.OnLogin();
+                AstroLords.Services.BaseService<AstroLords.Services.EventService>.instance.InitEvents(data);
+                QuestsController.InitQuests(data);
+                AstroLords.News.NewsController.OnLogin();
+                QuestModel quest = QuestsModel.Instance.GetQuestById(2);
+                EventsQuestsView.Show(true);
+                PlayerLoop.RunFrame();
+                QuestsTabView tab = EventsQuestsView.Instance.QuestsTab;
+                var combobox = (PopupListWithIcons)Frames.Part(EventsQuestsView.Instance, "_advisorFilterCombobox");
+                Assert.Same(quest, Assert.Single((List<QuestModel>)Frames.Part(tab, "_viewedQuestList")));
+
+                combobox.SelectedInd = (int)Advisors.SPY;
+                EventsQuestsView.Instance.OnFilterComboboxChanged();
+                Assert.Empty((List<QuestModel>)Frames.Part(tab, "_viewedQuestList"));
+
+                combobox.SelectedInd = (int)Advisors.MAIN;
+                EventsQuestsView.Instance.OnFilterComboboxChanged();
+                Assert.Same(quest, Assert.Single((List<QuestModel>)Frames.Part(tab, "_viewedQuestList")));
+            }, player => player.SetArray("quests", ServerData.Account("pilot").GetArray("quests")));
+        }
+
+        [Fact]
+        public void AQuestListedTwiceInTheQuestsTextsLeavesTheQuestsAfterItTheirTexts()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The server's quests texts, read as the login's loading step reads them, list the tutorial's quest twice; the
+                // pilot's quest, listed after it, keeps its title and is shown.
+                QuestsController.InitQuests(data);
+                QuestModel quest = QuestsModel.Instance.GetQuestById(2);
+                Assert.Equal("First steps", quest.LocalizedTitle);
+                Assert.True(quest.Visible);
+            }, player => player.SetArray("quests", ServerData.Account("pilot").GetArray("quests")),
+            data => System.IO.File.WriteAllText(System.IO.Path.Combine(data, "config", "ui", "EN", "UILocalization_EN_quests.json"),
+                "{\"quests\": [{\"name\": \"T_ALT_TUTORIAL\", \"visible\": false}, {\"name\": \"T_ALT_TUTORIAL\", \"visible\": false}, " +
+                "{\"name\": \"Q_FIRST_STEPS\", \"title\": \"First steps\", \"description\": \"Look around your base.\"}]}"));
+        }
+
+        [Fact]
         public void OnTheBaseAQuestsNotificationOpensItsQuest()
         {
             SignedInServer.Windows(data =>
