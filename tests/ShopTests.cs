@@ -124,6 +124,31 @@ namespace AstroLords.Tests
             });
         }
 
+        // The new player without its unlimited chat is offered it on the premium window's global tab; the offer's window, confirmed,
+        // asks the server to activate it for its first interval, the month, and only the offer's window closes: the premium window
+        // stays open below it (ManagePremiumServicePopup.OnOkPressed, CallResponseAction).
+        [Fact]
+        public void AnOfferedServiceConfirmedInItsWindowIsActivatedAndThePremiumWindowStaysOpen()
+        {
+            SignedInServer.Windows(data =>
+            {
+                SignedInServer.LoadBase();
+                ALNetwork.Disconnect();
+                SignedInServer.InitPremiumServices(data);
+                var window = PremiumServicesView.Show();
+                window.OnGlobalTabClicked();
+                ((PremiumServicesTabView)Frames.Part(window, "_globalTab")).GetComponentsInChildren<PremiumServicePropositionItemView>()
+                    .Single(offer => (string)Frames.Part(offer, "_serviceName") == "UNLIMITED_CHAT_MODE").OnManageClicked();
+                PopUpController.Instance.getLastActivePopUp().GetComponent<ManagePremiumServicePopup>().OnOkPressed();
+
+                CommandData request = ServerData.Answer(ServerCommand.ActivatePremiumService, answer => answer.SetCommandData("premiumService",
+                    ServerData.Json("{\"id\":2,\"name\":\"UNLIMITED_CHAT_MODE\",\"endTime\":4070908800000,\"autoprolong\":false,\"suspend\":false}")));
+                Assert.Equal("UNLIMITED_CHAT_MODE", request.GetString("name"));
+                Assert.Equal("MONTH", request.GetString("intervalName"));
+                Assert.Same(window.gameObject, PopUpController.Instance.getLastActivePopUp());
+            }, player => player.SetArray("premiumServices", new System.Collections.ArrayList()));
+        }
+
         // The daily prize, shown at sign-in on the base, rolls and stops; it is rolled again for its price, moved to the next day
         // for that day's price, rolled, multiplied x2 for its price and collected, which gives the multiplied prizes.
         [Fact]
