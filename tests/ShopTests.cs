@@ -281,6 +281,39 @@ namespace AstroLords.Tests
             });
         }
 
+        // A day after the shop's assortment was last updated, the game's update asks the server for the shop; when that answer is an
+        // error, the next update asks again, and its answer brings the new assortment.
+        [Fact]
+        public void TheShopIsAskedForItsAssortmentAgainAfterAnUpdateThatFailed()
+        {
+            FieldInfo loggedIn = typeof(Assets.Scripts.Base.Logic.BaseModel).GetField("_loggedIn", BindingFlags.NonPublic | BindingFlags.Static);
+            SignedInServer.Windows(data =>
+            {
+                try
+                {
+                    // On the base, signed in as BaseModel.OnLogin leaves it, the game controller updates the shop every frame
+                    // (GameController.cs:81, 94-97); the client's commands then wait for the test's answers.
+                    SignedInServer.LoadBase();
+                    ALNetwork.Disconnect();
+                    SignedInServer.InitPremiumServices(data);
+                    loggedIn.SetValue(null, true);
+                    ServerData.Answer(ServerCommand.ShopGet, answer =>
+                    {
+                        answer.SetBool("success", false);
+                        answer.SetString("error", "INTERNAL_ERROR");
+                    });
+                    long updated = AppGlobalVariables.ServerTick;
+                    ServerData.Answer(ServerCommand.ShopGet, answer => answer.SetCommandData("shop",
+                        ServerData.Json("{\"basics\":[],\"unique\":[],\"improves\":[],\"lastUpdateTime\":" + updated + "}")));
+                    Assert.Equal(updated, ShopModel2.Instance.LastUpdateTime);
+                }
+                finally
+                {
+                    loggedIn.SetValue(null, false);
+                }
+            }, player => player.GetCommandData("shop").SetLong("lastUpdateTime", AppGlobalVariables.ServerTick - ShopConfig.Instance.AssortmentUpdateInterval - 1));
+        }
+
         [Fact]
         public void TritiumConverterShowsTheDeuteriumAtTheRateSendsTheConversionAndItsAnswerMovesTheCurrencies()
         {
