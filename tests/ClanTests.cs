@@ -104,6 +104,28 @@ namespace AstroLords.Tests
             });
         }
 
+        // A member of Wingman's clan, not its leader, leaves it from the clan window (ClanView.OnLeavePressed, whose button the window
+        // shows it); the test answers the leave as the server would. The player is then in no clan, as its own profile reads it
+        // (ProfileView2.cs:399).
+        [Fact]
+        public void AMemberLeavesItsClanFromTheClanWindowAndIsThenInNone()
+        {
+            SignedInServer.Windows(data =>
+            {
+                ClanView.Show(ClansModel.Instance.CurrClan);
+                var window = PopUpController.Instance.getLastActivePopUp().GetComponent<ClanView>();
+                Assert.True(((GameObject)Frames.Part(window, "_leaveClanButton")).activeSelf);
+                window.OnLeavePressed();
+                PopUpController.Instance.getLastActivePopUp().GetComponent<ConfirmationPopup>().OnYesPressed();
+                ServerData.Answer(ServerCommand.ClanMemberLeave, answer => { });
+
+                Assert.Equal(AstroLordsLocalization.getValue("CLAN_LEFT"), AlertsManager.GetTopAlert());
+                Assert.Equal(string.Empty, PlayerModel.CurrPlayer.ClanName);
+            },
+            data => data.SetCommandData("clan", ServerData.Json("{\"name\":\"ZENITH\",\"clanMembers\":[" +
+                "{\"clanMemberName\":\"Wingman\",\"clanMemberRole\":\"LEADER\"},{\"clanMemberName\":\"Pilot\",\"clanMemberRole\":\"MEMBER\"}]}")));
+        }
+
         // On the base, whose list of missions waiting for battle shows the pilot's robbery with its target's clan badge (AvatarView.cs:
         // 296-301), the pilot dismisses its clan from the clan window and accepts the scout's invitation to NADIR (the sign-in's
         // "clanInvites", ClanController.cs:322-329) from the invitations window; the test answers the dismissal, the acceptance and the

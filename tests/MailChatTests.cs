@@ -175,6 +175,36 @@ namespace AstroLords.Tests
         }
 
         [Fact]
+        public void DeletingADialogDeletesItsReceivedLettersFromTheInboxAndItsSentOnesFromTheOutbox()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The server's pilot answers Scout's letter from its dialog page (MailDialogView.OnReplyPressed); the server keeps it.
+                MailOf("pilot");
+                MailPopupView.Show();
+                MailPopupView window = MailPopupView.Instance;
+                window.OnShowDialogPressed("SCOUT");
+                var dialog = (MailDialogView)Frames.Part(window, "_dialogView");
+                dialog.OnReplyPressed();
+                var writing = (MailWriteMessageView)Frames.Part(window, "_writeMessageView");
+                ((UIInput)Frames.Part(writing, "_input")).text = "On my way.";
+                writing.OnSendPressed();
+                ServerData.Answer(ServerCommand.InternalMailSend, answer => answer.SetCommandData("data", ServerData.Json(
+                    "{\"letterId\":\"s1\",\"text\":\"On my way.\",\"date\":6000,\"checked\":true}")));
+                var slider = (ContentSlider)Frames.Part(window, "_contentSlider");
+                Frames.RunUntil(() => !slider.InTransition);
+                Assert.Equal(2, MailModel.Instance.GetDialogLength("SCOUT"));
+
+                // The dialog page's delete button: the received letter goes from the inbox, the sent one from the outbox.
+                dialog.OnDeletePressed();
+                CommandData received = ServerData.Answer(ServerCommand.InternalMailDelete, answer => { });
+                CommandData sent = ServerData.Answer(ServerCommand.InternalMailDelete, answer => { });
+                Assert.Equal(new object[] { (int)MailBoxType.INBOX, "m3" }, new object[] { received.GetInt("mailBoxTypeId"), received.GetArray("letters")[0] });
+                Assert.Equal(new object[] { (int)MailBoxType.OUTBOX, "s1" }, new object[] { sent.GetInt("mailBoxTypeId"), sent.GetArray("letters")[0] });
+            });
+        }
+
+        [Fact]
         public void TheAdministrationCantBeAddedToContacts()
         {
             SignedInServer.Windows(data =>
