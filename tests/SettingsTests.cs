@@ -72,6 +72,43 @@ namespace AstroLords.Tests
         }
 
         [Fact]
+        public void TheSettingsWindowOpenedAgainOpensThePrivacyPageOncePerClick()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The window opened from the hangar's currency bar, closed, and opened again (the popup is kept and enabled anew,
+                // GraphicsSettingBehaviour.OnEnable); its privacy button, shown for the portal's privacy page, clicked once.
+                GraphicsSettingBehaviour.OnLogin();
+                AstroLords.AccountSettings.AccountSettingsController.OnLogin();
+                bool loaded = false;
+                Scene.LoadScene("hangar", false, false, () => loaded = true);
+                Frames.RunUntil(() => loaded);
+                var settingsButton = (UIEventListener)Frames.Part(Object.FindObjectOfType<CurrenciesView>(), "_settingsButton");
+                settingsButton.gameObject.SendMessage("OnClick");
+                PopUpController.Instance.closePopup();
+                settingsButton.gameObject.SendMessage("OnClick");
+                Assert.Equal("Base/SettingsPopup", PopUpController.Instance.getLastActivePopUp().name);
+                var privacy = (UIEventListener)Frames.Part(Object.FindObjectOfType<GraphicsSettingBehaviour>(), "_privacyButton");
+                var log = new System.IO.StringWriter();
+                System.IO.TextWriter output = System.Console.Out;
+                System.Console.SetOut(log);
+                try
+                {
+                    privacy.gameObject.SendMessage("OnClick");
+                }
+                finally
+                {
+                    System.Console.SetOut(output);
+                }
+                string opened = "OpenURL called for https://privacy.example/";
+                Assert.Single(log.ToString().Split('\n'), line => line.TrimEnd() == opened);
+            },
+            // The player's portal with a privacy page.
+            changeData: data => System.IO.File.WriteAllText(System.IO.Path.Combine(data, "config", "ui", "EN", "configGamePortals.json"),
+                "{\"GamePortals\": {\"TEST\": {\"PrivacyPolicyURL\": \"https://privacy.example/\"}}}"));
+        }
+
+        [Fact]
         public void OnTheBaseTheMuteButtonMutesAndUnmutes()
         {
             bool mute = GraphicsSettingBehaviour.Mute;
