@@ -194,8 +194,7 @@ namespace AstroLords.Tests
                 WaitingMissionBattleView row = null;
                 Frames.RunUntil(() => (row = WaitingMissionBattlesView.Instance.GetComponentsInChildren<WaitingMissionBattleView>().SingleOrDefault()) != null);
                 row.OnJoinBattleClick();
-                PlayerLoop.RunFrame();
-
+                // Read before a frame runs: the stand-in refuses the lobby's captains request, and the refusal closes it (MissionBattleLobbyView.cs:228-231).
                 Assert.Equal("Missions/MissionBattleLobbyPopup", PopUpController.Instance.getLastActivePopUp().name);
                 // The row counts down the seconds to the battle (WaitingMissionBattleView.cs:101), the lobby its minutes (MissionBattleLobbyView.cs:149-155).
                 Assert.InRange(int.Parse(((UILabel)Frames.Part(row, "_timer")).text), 1, 600);
