@@ -124,6 +124,31 @@ namespace AstroLords.Tests
             });
         }
 
+        // The new player without its unlimited chat is offered it on the premium window's global tab; the offer's window, confirmed,
+        // asks the server to activate it for its first interval, the month, and only the offer's window closes: the premium window
+        // stays open below it (ManagePremiumServicePopup.OnOkPressed, CallResponseAction).
+        [Fact]
+        public void AnOfferedServiceConfirmedInItsWindowIsActivatedAndThePremiumWindowStaysOpen()
+        {
+            SignedInServer.Windows(data =>
+            {
+                SignedInServer.LoadBase();
+                ALNetwork.Disconnect();
+                SignedInServer.InitPremiumServices(data);
+                var window = PremiumServicesView.Show();
+                window.OnGlobalTabClicked();
+                ((PremiumServicesTabView)Frames.Part(window, "_globalTab")).GetComponentsInChildren<PremiumServicePropositionItemView>()
+                    .Single(offer => (string)Frames.Part(offer, "_serviceName") == "UNLIMITED_CHAT_MODE").OnManageClicked();
+                PopUpController.Instance.getLastActivePopUp().GetComponent<ManagePremiumServicePopup>().OnOkPressed();
+
+                CommandData request = ServerData.Answer(ServerCommand.ActivatePremiumService, answer => answer.SetCommandData("premiumService",
+                    ServerData.Json("{\"id\":2,\"name\":\"UNLIMITED_CHAT_MODE\",\"endTime\":4070908800000,\"autoprolong\":false,\"suspend\":false}")));
+                Assert.Equal("UNLIMITED_CHAT_MODE", request.GetString("name"));
+                Assert.Equal("MONTH", request.GetString("intervalName"));
+                Assert.Same(window.gameObject, PopUpController.Instance.getLastActivePopUp());
+            }, player => player.SetArray("premiumServices", new System.Collections.ArrayList()));
+        }
+
         // The daily prize, shown at sign-in on the base, rolls and stops; it is rolled again for its price, moved to the next day
         // for that day's price, rolled, multiplied x2 for its price and collected, which gives the multiplied prizes.
         [Fact]
@@ -254,6 +279,39 @@ namespace AstroLords.Tests
                 item("_slotViewsIdentifyable", EntityType.Surprise).OnActivateSurprizeClick();
                 Assert.Equal("4", ((UILabel)Frames.Part(PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>(), "_price")).text);
             });
+        }
+
+        // A day after the shop's assortment was last updated, the game's update asks the server for the shop; when that answer is an
+        // error, the next update asks again, and its answer brings the new assortment.
+        [Fact]
+        public void TheShopIsAskedForItsAssortmentAgainAfterAnUpdateThatFailed()
+        {
+            FieldInfo loggedIn = typeof(Assets.Scripts.Base.Logic.BaseModel).GetField("_loggedIn", BindingFlags.NonPublic | BindingFlags.Static);
+            SignedInServer.Windows(data =>
+            {
+                try
+                {
+                    // On the base, signed in as BaseModel.OnLogin leaves it, the game controller updates the shop every frame
+                    // (GameController.cs:81, 94-97); the client's commands then wait for the test's answers.
+                    SignedInServer.LoadBase();
+                    ALNetwork.Disconnect();
+                    SignedInServer.InitPremiumServices(data);
+                    loggedIn.SetValue(null, true);
+                    ServerData.Answer(ServerCommand.ShopGet, answer =>
+                    {
+                        answer.SetBool("success", false);
+                        answer.SetString("error", "INTERNAL_ERROR");
+                    });
+                    long updated = AppGlobalVariables.ServerTick;
+                    ServerData.Answer(ServerCommand.ShopGet, answer => answer.SetCommandData("shop",
+                        ServerData.Json("{\"basics\":[],\"unique\":[],\"improves\":[],\"lastUpdateTime\":" + updated + "}")));
+                    Assert.Equal(updated, ShopModel2.Instance.LastUpdateTime);
+                }
+                finally
+                {
+                    loggedIn.SetValue(null, false);
+                }
+            }, player => player.GetCommandData("shop").SetLong("lastUpdateTime", AppGlobalVariables.ServerTick - ShopConfig.Instance.AssortmentUpdateInterval - 1));
         }
 
         [Fact]

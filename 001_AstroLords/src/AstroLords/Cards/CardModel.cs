@@ -103,8 +103,8 @@ namespace AstroLords.Cards
         }
 
         /// <summary>
-        /// Returns null for any type without a case, and callers add the result to a holder
-        /// unchecked. QuestCard and Quest both map to QuestCardModel.
+        /// Returns null for any type without a case; callers that add the result to a holder
+        /// skip it. QuestCard and Quest both map to QuestCardModel.
         /// </summary>
         public static CardModel CreateCard(EntityType type, CommandData identifiableData, bool inUse)
         {
@@ -172,12 +172,12 @@ namespace AstroLords.Cards
             get { return false; }
         }
         /// <summary>
-        /// Unlike cardCoverType, this does not check that the config entry exists.
+        /// Uses cardCoverType, so a missing config entry falls back to the empty cover.
         /// </summary>
         public string CardCoverSprite
         {
             get { return AstroLordsLocalization.getFormat("cardCoverType_{0}_picture", 
-                                                     AppFacade.ConfigController.enhancementConfigByKey(name).cardCoverType); }
+                                                     cardCoverType); }
         }
         public string SpriteName
         {
