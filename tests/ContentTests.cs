@@ -23,14 +23,8 @@ namespace AstroLords.Tests
             string held = "base,BuildingsQualityIndependent,MusicBase" + q + ",AsteroidsBase" + q + ",AsteroidsOther" + q +
                 ",StarbasesBase" + q + ",StarbaseWeaponsSmall" + q + ",StarbaseWeaponsCommon" + q;
             var requested = new List<string>();
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
-            var server = new HttpListener();
-            server.Prefixes.Add(url);
-            server.Start();
-            new Thread(() => Serve(server, held, requested)) { IsBackground = true }.Start();
+            string url;
+            HttpListener server = StartServer(held, requested, null, out url);
             bool mobile = AppGlobalVariables.MobileUI, useDlc = AppGlobalVariables.UseDLC;
             try
             {
@@ -78,14 +72,8 @@ namespace AstroLords.Tests
             // The server lists the asteroids' bundle but fails to send it until it is back.
             var missing = new List<string> { "AsteroidsBase" + q };
             var requested = new List<string>();
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
-            var server = new HttpListener();
-            server.Prefixes.Add(url);
-            server.Start();
-            new Thread(() => Serve(server, held, requested, missing)) { IsBackground = true }.Start();
+            string url;
+            HttpListener server = StartServer(held, requested, missing, out url);
             bool mobile = AppGlobalVariables.MobileUI, useDlc = AppGlobalVariables.UseDLC;
             try
             {
@@ -148,6 +136,20 @@ namespace AstroLords.Tests
         static int Count(List<string> requested, string name)
         {
             lock (requested) return requested.FindAll(p => p == name).Count;
+        }
+
+        // Starts the bundle server on a free port of this machine and gives its address.
+        static HttpListener StartServer(string held, List<string> requested, List<string> missing, out string url)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+            var server = new HttpListener();
+            server.Prefixes.Add(url);
+            server.Start();
+            new Thread(() => Serve(server, held, requested, missing)) { IsBackground = true }.Start();
+            return server;
         }
 
         // The bundle server: "<name>.txt" for each bundle it holds, and their checksums; a missing one is listed but not sent.

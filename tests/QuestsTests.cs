@@ -12,6 +12,17 @@ namespace AstroLords.Tests
     [Collection("PlayerLoop")]
     public class QuestsTests
     {
+        // The server's pilot's events, quests and news, as the sign-in reads them (BaseModel.OnLoginAfterPlayerCreated,
+        // MailController.OnLogin); gives the pilot's quest.
+        static QuestModel ReadPilotsQuests(CommandData data)
+        {
+            AstroLords.Services.BaseService<AstroLords.Services.EventService>.instance.OnLogin();
+            AstroLords.Services.BaseService<AstroLords.Services.EventService>.instance.InitEvents(data);
+            QuestsController.InitQuests(data);
+            AstroLords.News.NewsController.OnLogin();
+            return QuestsModel.Instance.GetQuestById(2);
+        }
+
         class Counter : IObserver
         {
             public int Count;
@@ -62,11 +73,7 @@ namespace AstroLords.Tests
                 // MailController.OnLogin); the window opened on the quest's details (as its notice opens it), whose back button
                 // shows the list, a few frames each, which log no exception. The details tell the window's one quests tab of
                 // their toggle.
-                AstroLords.Services.BaseService<AstroLords.Services.EventService>.instance.OnLogin();
-                AstroLords.Services.BaseService<AstroLords.Services.EventService>.instance.InitEvents(data);
-                QuestsController.InitQuests(data);
-                AstroLords.News.NewsController.OnLogin();
-                QuestModel quest = QuestsModel.Instance.GetQuestById(2);
+                QuestModel quest = ReadPilotsQuests(data);
                 var log = new System.IO.StringWriter();
                 System.IO.TextWriter errors = System.Console.Error;
                 System.Console.SetError(log);
@@ -103,11 +110,7 @@ namespace AstroLords.Tests
                 // The window opened on the list of the server's pilot's quests, as the sign-in reads them; the advisor chosen in
                 // its combobox, the test calls the handler that the prefab connects to it (no line of code names it). The pilot's
                 // quest is the main advisor's (its localization gives none).
-                AstroLords.Services.BaseService<AstroLords.Services.EventService>.instance.OnLogin();
-                AstroLords.Services.BaseService<AstroLords.Services.EventService>.instance.InitEvents(data);
-                QuestsController.InitQuests(data);
-                AstroLords.News.NewsController.OnLogin();
-                QuestModel quest = QuestsModel.Instance.GetQuestById(2);
+                QuestModel quest = ReadPilotsQuests(data);
                 EventsQuestsView.Show(true);
                 PlayerLoop.RunFrame();
                 QuestsTabView tab = EventsQuestsView.Instance.QuestsTab;
