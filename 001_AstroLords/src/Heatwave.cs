@@ -13,12 +13,14 @@ public class Heatwave : MonoBehaviour {
     public bool Repeatable = true;
     private float size;
     private bool GoDown;
+    private float baseSize;
 
     private void Start () {
         t = grow;
         delay = 0;
         GoDown = false;
         size = this.transform.localScale.x;
+        baseSize = size;
     }
 
     private void Update () {
@@ -36,15 +38,20 @@ public class Heatwave : MonoBehaviour {
             DownScale();
         }
 
-        // DownScale sets delay to 1000, so growing resumes only after t passes that value.
+        // DownScale sets delay to the growth since start, so growing resumes once the object is back at its starting size.
         if (t > delay) {
+            if (GoDown) {
+                size = transform.localScale.x;
+                t = 0f;
+                delay = 0f;
+            }
             GrowScale();
             GoDown = false;
         }
     }
 
     private void DownScale () {
-        delay = 1000;
+        delay = size - baseSize;
         transform.localScale = new Vector3(size - t, size - t, size - t);
     }
 
