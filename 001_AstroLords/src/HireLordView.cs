@@ -187,6 +187,7 @@ using UnityEngine;
 				{
 					_uniqueSkillNames[i].text = _uniqueSkills[i].GetLocalizedTitle();
 					_uniqueSkillIcons[i].spriteName = _uniqueSkills[i].GetLocalizedPicName(false);
+					_uniqueSkillIcons[i].gameObject.SetActive(true);
 				}
 				else
 				{
