@@ -525,7 +525,7 @@ public class InertialCameraManager : MonoBehaviour
         {
             // The push is added every frame while outside the stopping cosine, so it builds up
             // until the damping zone.
-            AddInertia(cross.normalized * _rotateToTargetSpeed);
+            AddInertia(cross.normalized * _rotateToTargetSpeed * Time.deltaTime);
         }
 
         if (cos > _rotateToObjectStoppedCos)
