@@ -153,7 +153,7 @@ public class Input2 : MonoBehaviour
         while (true)
         {
             curPos += step;
-            if (curPos <= 0 || curPos >= text.Length)
+            if (curPos < 0 || curPos >= text.Length)
             {
                 break;
             }
