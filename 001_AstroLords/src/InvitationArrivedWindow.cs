@@ -88,11 +88,15 @@ public class InvitationArrivedWindow : MonoBehaviour
     public void OnAcceptPressed()
     {
         PopUpController.Instance.closePopup();
-        // The lobby is opened whatever the success value is, unlike InvitationItem, which returns
+        // The lobby is opened only on success, as in InvitationItem, which returns
         // early on failure.
         ArenaController.JoinBattle(_invitation.ExistingId,
             delegate(bool success)
             {
+                if (!success)
+                {
+                    return;
+                }
                 BattleLobbyView.ShowFromPresetBattle();
             });
     }
