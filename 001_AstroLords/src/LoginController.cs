@@ -499,6 +499,13 @@ public class LoginController
                 Stop();
                 return;
             }
+            if (!success)
+            {
+                if (!string.IsNullOrEmpty(error))
+                    PopUpController.Instance.showAlertWithMessageKey(error);
+                Stop();
+                return;
+            }
             OnReadyForShowBase();
         }
     }
