@@ -40,16 +40,16 @@ public class MathHlp
     {
         // t1 parametrises segment pt1-pt2 and t2 parametrises pt3-pt4. Both must lie in [0,1] for
         // the segments to cross.
-        float t1 = ((pt1.y - pt3.y) / (pt4.y - pt3.y) - (pt1.x - pt3.x) / (pt4.x - pt3.x))
-            / ((pt2.x - pt1.x) / (pt4.x - pt3.x) - (pt2.y - pt1.y) / (pt4.y - pt3.y));
-        if ((t1 < 0) || (t1 > 1))
+        float denom = (pt2.x - pt1.x) * (pt4.y - pt3.y) - (pt2.y - pt1.y) * (pt4.x - pt3.x);
+        float t1 = ((pt3.x - pt1.x) * (pt4.y - pt3.y) - (pt3.y - pt1.y) * (pt4.x - pt3.x)) / denom;
+        if (!((t1 >= 0) && (t1 <= 1)))
         {
             stretchesIntersection = Vector2.zero;
             stretchesIntetrsectionExists = false;
             return;
         }
-        float t2 = ((pt2.x - pt1.x) * t1 + pt1.x - pt3.x) / (pt4.x - pt3.x);
-        if ((t2 < 0) || (t2 > 1))
+        float t2 = ((pt3.x - pt1.x) * (pt2.y - pt1.y) - (pt3.y - pt1.y) * (pt2.x - pt1.x)) / denom;
+        if (!((t2 >= 0) && (t2 <= 1)))
         {
             stretchesIntersection = Vector2.zero;
             stretchesIntetrsectionExists = false;
