@@ -46,9 +46,8 @@ public class MathUtil {
     /// </summary>
     public static int randomSign {
         get {
-            // Range(-1, 2) gives -1, 0 or 1; zero maps to 1, so the odds are 2/3 for 1 and 1/3 for
-            // -1.
-            return sign(Random.Range(-1, 2));
+            // Range(0, 2) gives 0 or 1; 0 maps to -1 and 1 maps to 1, so the odds are even.
+            return Random.Range(0, 2) == 0 ? -1 : 1;
         }
     }
 
@@ -73,9 +72,8 @@ public class MathUtil {
             cumutativeSums[i] += sum;
         }
 
-        // Range is exclusive of sum + 1, so rand can equal sum, which no entry exceeds, and then 0
-        // is returned.
-        int rand = Random.Range(0, sum + 1);
+        // Range is exclusive of sum, so rand is always below the last cumulative sum.
+        int rand = Random.Range(0, sum);
         for (int i = min; i <= max; i++) {
             if (rand < cumutativeSums[i])
                 return i;
