@@ -373,6 +373,7 @@ public class MissionView2 : MonoBehaviour
 		_robberyIncomingBack.SetActive(_robberyIncomingBack == gameObject);
 		_pirateRaidBack.SetActive(_pirateRaidBack == gameObject);
 		_espionageBack.SetActive(_espionageBack == gameObject);
+		_assistBack.SetActive(_assistBack == gameObject);
 		_supportBack.SetActive(_supportBack == gameObject);
 		_counterEspionageBack.SetActive(_counterEspionageBack == gameObject);
 		_captureEmptyBack.SetActive(_captureEmptyBack == gameObject);
@@ -610,7 +611,7 @@ public class MissionView2 : MonoBehaviour
 		{
 			text = _missionInfo.FlightSourceUsername;
 		}
-		else if (BaseService<DiplomacyService>.instance.getRelation(_missionInfo.FlightSourceUsername, PlayerType.USER).relationship == DiplomacyRelationship.UNION)
+		else if (BaseService<DiplomacyService>.instance.getRelation(_missionInfo.FlightSourceUsername, PlayerType.USER)?.relationship == DiplomacyRelationship.UNION)
 		{
 			text = _missionInfo.FlightDestinationUsername;
 		}
