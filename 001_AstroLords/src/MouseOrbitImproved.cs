@@ -86,6 +86,7 @@ public class MouseOrbitImproved : MonoBehaviour
 		if (((!AstroInput.anyKey && !(AstroInput.GetAxis("Roll") != 0f)) || _isTouchedOnGui || InertialCameraManager.IsCursorOverInterfaces()) && Time.time > lastShotTime + stopTime)
 		{
 			base.transform.RotateAround(target.position, Vector3.up, (0f - angularSpeed) * Time.deltaTime);
+			x = base.transform.eulerAngles.y;
 		}
 		else
 		{
