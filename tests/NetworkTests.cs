@@ -55,6 +55,37 @@ namespace AstroLords.Tests
             }
         }
 
+        // A command whose answer is late is sent again under a new message id, after the pause between sends that the configs set
+        // (BaseModel.cs:801), and the answer to that copy ends its waiting: it is not sent once more (NetworkCommands.cs:401-410).
+        [Fact]
+        public void ACommandAnsweredAfterItIsSentAgainIsNotSentOnceMore()
+        {
+            PlayerLoop.Reset();
+            if (MonoBehaviourInstance.Instance == null)
+                new GameObject("network").AddComponent<MonoBehaviourInstance>();
+            new ALNetwork(new List<string> { "127.0.0.1" }, 9, 9, false);
+            try
+            {
+                ALNetwork.SetWaitingCommandsTimeout(0.3f);
+                ALNetwork.SetMinDelayBetweenCommands(0.4f);
+                var request = new CommandData(ServerCommand.ProfileGetPersonalData);
+                ALNetwork.Send(request);
+                Frames.RunUntil(() => request.ContainsKey("messageId"));
+                string first = request.GetString("messageId");
+                Frames.RunUntil(() => request.GetString("messageId") != first && ALNetwork.GetSentTime(request.GetString("messageId")) >= 0);
+
+                ServerData.Answer(ServerCommand.ProfileGetPersonalData, answer => { });
+                string answered = request.GetString("messageId");
+                float until = Time.time + 1f;
+                Frames.RunUntil(() => Time.time > until);
+                Assert.Equal(answered, request.GetString("messageId"));
+            }
+            finally
+            {
+                ALNetwork.Disconnect();
+            }
+        }
+
         /// <summary>
         /// A server on 127.0.0.1 that speaks the client's wire format: TLS, then one deflate stream
         /// each way, each message JSON text ended by "\r\n". It answers each command with its cmd and

@@ -131,14 +131,14 @@ public class NetworkCommands
         // here.
         if (prevData == null) return;
 
+        // Sent data and its timestamp are removed for every reply, with or without callbacks.
+        _sentData.Remove(messageId);
+        _sentDataTimeStamps.Remove(messageId);
+
         if (_callbacksByMessageId.ContainsKey(messageId))
         {
             var callbacks = _callbacksByMessageId[messageId];
             _callbacksByMessageId.Remove(messageId);
-            // Sent data and its timestamp are removed only when callbacks exist for the id, so
-            // replies with no callbacks leave their entries in _sentData.
-            _sentData.Remove(messageId);
-            _sentDataTimeStamps.Remove(messageId);
 
             if (callbacks != null)
                 foreach (var callback in callbacks)
@@ -271,8 +271,8 @@ public class NetworkCommands
             _sentDataTimeStamps.Add(messageId, ALNetwork.RealtimeSinceStartup);
 
             var command = data.GetServerCommand();
-            // Resends go through Send with _isResending set, which skips adding a second waiter;
-            // the existing waiter gets a new deadline instead.
+            // Resends run with _isResending set, which skips adding a second waiter; the existing
+            // waiter gets a new deadline instead.
             if (!_commandsWithoutResending.Contains(command) && !AppGlobalVariables.DoNotResendCommands &&
                 !_isResending)
                 StartWaitingResponse(messageId, data);
@@ -398,12 +398,16 @@ public class NetworkCommands
         var newMessageId = waiter.SentData.GetString("messageId");
         waiter.MessageId = newMessageId;
 
-        // The flag only covers queueing, because Send defers the real send, so the flag is already
-        // false when SendNoTimeouts runs; the new id then gets a waiter of its own, next to this
-        // one.
-        _isResending = true;
-        Send(waiter.SentData);
-        _isResending = false;
+        // The flag is set around the throttled send itself, so SendNoTimeouts sees it and the
+        // new id gets no second waiter; this one keeps tracking it.
+        var sentData = waiter.SentData;
+        GameController.ExecuteAfterConditionSatisfied(() => ALNetwork.RealtimeSinceStartup > _lastSendingTime + _minDelayBetweenSending,
+            () =>
+            {
+                _isResending = true;
+                SendNoTimeouts(sentData);
+                _isResending = false;
+            });
         waiter.EndWaitingTime = Time.time + _timeout;
 
         List<SendToServerResponseDelegate> handlers;
