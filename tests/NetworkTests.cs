@@ -55,6 +55,32 @@ namespace AstroLords.Tests
             }
         }
 
+        // A server that closes the connection in the TLS handshake: the connect answers that it failed (NetworkConnection.cs:136-152).
+        [Fact]
+        public void AConnectionClosedInTheHandshakeIsReportedFailed()
+        {
+            PlayerLoop.Reset();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            new Thread(() => { try { listener.AcceptTcpClient().Close(); } catch (Exception) { } }) { IsBackground = true }.Start();
+            try
+            {
+                if (MonoBehaviourInstance.Instance == null)
+                    new GameObject("network").AddComponent<MonoBehaviourInstance>();
+                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                new ALNetwork(new List<string> { "127.0.0.1" }, port, port, false);
+                bool? connected = null;
+                ALNetwork.Connect(success => connected = success);
+                Frames.RunUntil(() => connected != null);
+                Assert.False(connected);
+            }
+            finally
+            {
+                ALNetwork.Disconnect();
+                listener.Stop();
+            }
+        }
+
         // A command whose answer is late is sent again under a new message id, after the pause between sends that the configs set
         // (BaseModel.cs:801), and the answer to that copy ends its waiting: it is not sent once more (NetworkCommands.cs:401-410).
         [Fact]

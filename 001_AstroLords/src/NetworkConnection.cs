@@ -133,8 +133,23 @@ public class NetworkConnection
             // ssl - call in main thread, NetworkStream constructor is a member of MarshalByRefObject class and must be run only in main thread
             MonoBehaviourInstance.ExecuteInMainThread(() =>
             {
-                _sslStream = new SslStream(_connection.GetStream(), false);
-                _sslStream.AuthenticateAsClient(ip);
+                try
+                {
+                    _sslStream = new SslStream(_connection.GetStream(), false);
+                    _sslStream.AuthenticateAsClient(ip);
+                }
+                catch (Exception e)
+                {
+                    if (_logging)
+                        Debug.Log("NetworkConnection.Connect failed. TLS handshake error, exception = " + e.Message);
+
+                    CloseStreams();
+
+                    if (onResponse != null)
+                        onResponse(false);
+
+                    return;
+                }
 
                 // init vars
                 _socketReadFailed = false;
