@@ -11,12 +11,13 @@ public class NoiseText : MonoBehaviour {
 
     Transform transformClone;
     /// <summary>
-    /// Copies the public fields of the label's runtime type onto a new object. transformClone is
-    /// never assigned here.
+    /// Copies the public fields of the label's runtime type onto a new object. transformClone
+    /// holds the new object's transform.
     /// </summary>
     void OnEnable()
     {
         GameObject clone = new GameObject();       
+        transformClone = clone.transform;
         var type = gameObject.GetComponent<UILabel>().GetType();
         var comp = clone.AddComponent(type);
 
@@ -26,7 +27,7 @@ public class NoiseText : MonoBehaviour {
         }
     }
 
-    void OnDiable()
+    void OnDisable()
     {
         Destroy(transformClone.gameObject);
     }
