@@ -230,21 +230,37 @@ public static class PicturesDownloadManager
 
         if (_pics.Count > MaxCachedPicturesCount)
         {
-            int indToRemove = _pics.Count - 1;
+            int indToRemove = -1;
+            int indUnused = -1;
 
-            // Picks the highest index with no active views, which is the oldest unused entry. If
-            // every entry is in use, the last and oldest one goes. The new entry at 0 is picked
-            // only when all older ones are in use.
-            for (int i = 0; i < _pics.Count; i++)
+            // Skips the new entry at 0 and entries still downloading. Picks the highest index with
+            // no active views, which is the oldest unused entry. If every remaining entry is in
+            // use, the oldest of them goes; if none remains, nothing is removed.
+            for (int i = 1; i < _pics.Count; i++)
             {
+                if (_pics[i].IsDownloading)
+                {
+                    continue;
+                }
+
+                indToRemove = i;
+
                 if (!_pics[i].ActiveViewsExist())
                 {
-                    indToRemove = i;
+                    indUnused = i;
                 }
             }
-            
-            _pics[indToRemove].Destroy();
-            _pics.RemoveAt(indToRemove);
+
+            if (indUnused >= 0)
+            {
+                indToRemove = indUnused;
+            }
+
+            if (indToRemove >= 0)
+            {
+                _pics[indToRemove].Destroy();
+                _pics.RemoveAt(indToRemove);
+            }
         }
 
         MonoBehaviourInstance.Instance.StartCoroutine(
