@@ -24,6 +24,33 @@ public class PlatformDependent : MonoBehaviour
         bool disable = false;
         bool enable = false;
 
+        if (!(Application.isEditor && enableInEditor))
+        {
+#if UNITY_IOS
+            if (disableOnIOS)
+            {
+                _objToControl.SetActive(false);
+                disable = true;
+            }
+            if (enableOnIOS)
+            {
+                _objToControl.SetActive(true);
+                enable = true;
+            }
+#elif UNITY_ANDROID
+            if (disableOnAndroid)
+            {
+                _objToControl.SetActive(false);
+                disable = true;
+            }
+            if (enableOnAndroid)
+            {
+                _objToControl.SetActive(true);
+                enable = true;
+            }
+#endif
+        }
+
         // On a non-Pro license the object is hidden, and the enable-by-default step below is
         // skipped.
         if (disableInUnityPersonal && !Application.HasProLicense())
