@@ -363,8 +363,8 @@ public class PlayerShortInfoManager : MonoBehaviour {
 
   public static void UpdateOwnClan (string clanName) {
     PlayerShortModel playerInfo;
-    // Looks up the current name as is, without upper-casing.
-    if (!_nameToShortInfo.TryGetValue(PlayerModel.CurrPlayerName, out playerInfo)) {
+    // Looks up the current name upper-cased, like every cache key.
+    if (!_nameToShortInfo.TryGetValue(PlayerModel.CurrPlayerName.ToUpper(), out playerInfo)) {
       return;
     }
     playerInfo.UpdateClan(clanName);
@@ -372,7 +372,7 @@ public class PlayerShortInfoManager : MonoBehaviour {
 
   public static void UpdateOwnFraction (string fractionName) {
     PlayerShortModel playerInfo;
-    if (!_nameToShortInfo.TryGetValue(PlayerModel.CurrPlayerName, out playerInfo)) {
+    if (!_nameToShortInfo.TryGetValue(PlayerModel.CurrPlayerName.ToUpper(), out playerInfo)) {
       return;
     }
     playerInfo.UpdateFraction(fractionName);
@@ -380,7 +380,7 @@ public class PlayerShortInfoManager : MonoBehaviour {
 
   public static void UpdateOwnGuild (int guildInd) {
     PlayerShortModel playerInfo;
-    if (!_nameToShortInfo.TryGetValue(PlayerModel.CurrPlayerName, out playerInfo)) {
+    if (!_nameToShortInfo.TryGetValue(PlayerModel.CurrPlayerName.ToUpper(), out playerInfo)) {
       return;
     }
     playerInfo.UpdateGuild(guildInd);
@@ -388,17 +388,18 @@ public class PlayerShortInfoManager : MonoBehaviour {
 
   public static void UpdateOwnRank (int rankInd) {
     PlayerShortModel playerInfo;
-    if (!_nameToShortInfo.TryGetValue(PlayerModel.CurrPlayerName, out playerInfo)) {
+    if (!_nameToShortInfo.TryGetValue(PlayerModel.CurrPlayerName.ToUpper(), out playerInfo)) {
       return;
     }
     playerInfo.UpdateRank(rankInd);
   }
 
   /// <summary>
-  /// The name is used as given, not upper-cased.
+  /// The name is upper-cased before use, like every cache key.
   /// </summary>
   public static void UpdatePlayer (string name, string clan, string fraction, string avatarId, int guildInd, int rankInd) {
     AppUtils.Assert(!string.IsNullOrEmpty(name), "Name cant be null");
+    name = name.ToUpper();
     var info = new PlayerShortModel(name, avatarId, fraction, clan, guildInd, rankInd);
     if (_nameToShortInfo.ContainsKey(name)) {
       _nameToShortInfo[name] = info;
@@ -415,9 +416,9 @@ public class PlayerShortInfoManager : MonoBehaviour {
   public static void UpdateOwnAvatar (string newAvatar) {
     PlayerShortModel player;
     ResetPlayersAvatar();
-    if (!_nameToShortInfo.TryGetValue(PlayerModel.CurrPlayerName, out player)) {
+    if (!_nameToShortInfo.TryGetValue(PlayerModel.CurrPlayerName.ToUpper(), out player)) {
       GetAvatar(PlayerModel.CurrPlayerName, null, (avatar) => {
-        if (_nameToShortInfo.TryGetValue(PlayerModel.CurrPlayerName, out player)) {
+        if (_nameToShortInfo.TryGetValue(PlayerModel.CurrPlayerName.ToUpper(), out player)) {
           player.UpdateAvatarId((newAvatar));
           if (OnOwnAvatarChanged != null) {
             OnOwnAvatarChanged();
