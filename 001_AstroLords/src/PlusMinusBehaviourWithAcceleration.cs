@@ -132,7 +132,8 @@ public class PlusMinusBehaviourWithAcceleration : MonoBehaviour
     public void OnUIInput()
     {
         int value;
-        if (!int.TryParse(_input.text, out value))
+        UIInput input = _input != null ? _input : (_realtimeInput != null ? _realtimeInput.GetComponent<UIInput>() : null);
+        if (input == null || !int.TryParse(input.text, out value))
         {
             return;
         }
