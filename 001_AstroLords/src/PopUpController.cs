@@ -649,9 +649,12 @@ public class PopUpController : BaseBehaviour
         if (message.Contains("ObserverException"))
         {
             var alertWindow = ShowAlertWithButton(message);
-            alertWindow.InitReportToDevelopers("ObserverException", message);
+            if (alertWindow != null)
+            {
+                alertWindow.InitReportToDevelopers("ObserverException", message);
 
-            return;
+                return;
+            }
         }
         //hack end
         AlertsManager.ShowAlert(message);
@@ -684,6 +687,10 @@ public class PopUpController : BaseBehaviour
         else
         {
             popup = showPopUpWithData("General/AlertWithButton", message);
+        }
+        if (popup == null)
+        {
+            return null;
         }
         AlertWithButton script = popup.GetComponent<AlertWithButton>();
         return script;
@@ -813,6 +820,11 @@ public class PopUpController : BaseBehaviour
             }
 
             BaseObserverBehaviour observerBehaviour = gameObject.GetComponent<BaseObserverBehaviour>();
+            if (null == observerBehaviour)
+            {
+                continue;
+            }
+
             observerBehaviour.DataChanged(observerBehaviour.Key, data);
         }
     }
@@ -820,7 +832,15 @@ public class PopUpController : BaseBehaviour
     public void updatePopUpWithData(string name, object data)
     {
         var gameObject = GetActivePopUpByName(name);
+        if (gameObject == null)
+        {
+            return;
+        }
         BaseObserverBehaviour observerBehaviour = gameObject.GetComponent<BaseObserverBehaviour>();
+        if (null == observerBehaviour)
+        {
+            return;
+        }
         observerBehaviour.DataChanged(observerBehaviour.Key, data);
     }
 
