@@ -145,10 +145,16 @@ public class PopUpListDataObserverBehaviour : BaseDataObserverBehaviour
         }
 
         _list.items = items;
+        if (items.Count == 0)
+        {
+            _selectedIndex = -1;
+            _list.selection = string.Empty;
+            return;
+        }
         // A -1 from the lookup clamps to 0, so the first item is shown. With zero items the range
         // is 0..-1, and the indexing below needs at least one item.
         _selectedIndex = Mathf.Clamp(selectedIndex, 0, items.Count - 1);        
-        _list.selection = ConvertValue(_list.items[_selectedIndex]);
+        _list.selection = _list.items[_selectedIndex];
         _list.textLabel.text = _list.selection;     
     }
 
