@@ -64,7 +64,7 @@ public class PopUpListReferenceObserverBehaviour : BaseDataObserverBehaviour
             i++;
         }
 
-        if (i == _selectedIndex)
+        if (i == _values.Length || i == _selectedIndex)
         {
             return;
         }
