@@ -167,13 +167,15 @@ public class PopupListWithIcons : MonoBehaviour
                 _iconsForPopup.Add(str);
         }
 
-        // _secondaryIcons is replaced only when a list is given. A null keeps the previous copy.
+        // _secondaryIcons is replaced when a list is given. A null clears the previous copy.
         if (secondaryIcons != null)
         {
             _secondaryIcons = new List<string>();
             foreach (string str in secondaryIcons)
                 _secondaryIcons.Add(str);
         }
+        else
+            _secondaryIcons = null;
 
         _itemsCount = texts.Count;
 
@@ -425,7 +427,7 @@ public class PopupListWithIcons : MonoBehaviour
         var yOffset = originalBounds.size.y*(_itemsCount + 1);
         var directionOffset = Vector3.up*yOffset;
         if (openDown)
-            directionOffset = -directionOffset;
+            directionOffset = Vector3.zero;
 
         _popupList.transform.localPosition = _defaultTweenerOpenedPos + directionOffset;
         // For a TweenPosition the end point moves too, so the tween finishes at the shifted spot.
