@@ -17,7 +17,7 @@ public class PrefabInstantiator : MonoBehaviour
 	void OnEnable()
 	{
 		if (!string.IsNullOrEmpty(_prefabPathInResources)) {
-			if (_bundle != DLC.AssetBundlesEnum.None) {
+			if (_bundle == DLC.AssetBundlesEnum.None) {
 				_prefab = Resources.Load(_prefabPathInResources) as GameObject;
 			} else {
 				_prefab = DLC.Load(_prefabPathInResources, _bundle.ToString()) as GameObject;
