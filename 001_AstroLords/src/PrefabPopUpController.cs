@@ -12,11 +12,11 @@ public class PrefabPopUpController : BasePopUpController {
     #region  overriders
 
     public override bool IsPopUpExistByName(string name) {
+        // Backslashes are normalised because Resources paths use forward slashes.
+        name = name.Replace("\\", "/");
         if (_cachedPopUp.ContainsKey(name) && _cachedPopUp[name] != null) {
             return true;
         }
-        // Backslashes are normalised because Resources paths use forward slashes.
-        name = name.Replace("\\", "/");
         var popup = Resources.Load(PopUpController.UIPath + name) as GameObject;
         if (popup == null) {
             popup = Resources.Load(PopUpController.UIPathAlt + name) as GameObject;
@@ -42,10 +42,11 @@ public class PrefabPopUpController : BasePopUpController {
     public GameObject GetPopUpByName(string name) {
         // Throws if IsPopUpExistByName has not cached the name first; OpenPopUp has the same
         // requirement.
-        return _cachedPopUp[name];
+        return _cachedPopUp[name.Replace("\\", "/")];
     }
 
     public override GameObject OpenPopUp(string name, List<GameObject> popUpStack, params object[] args) {
+        name = name.Replace("\\", "/");
         if (_popUpStack.Count > 0 && _popUpStack[_popUpStack.Count - 1].name.Equals(name)) {
             return _popUpStack[_popUpStack.Count - 1];
         }
