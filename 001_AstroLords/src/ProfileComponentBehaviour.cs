@@ -116,11 +116,11 @@ public class PageBehaviour : MonoBehaviour{
     }
     //DO NOT FORGET "RepositionContent"
     public void GoToPage(int index){
-        // Converts a 1-based input to an index. The index-0 check below means page 1 can't be
-        // reached this way, and an index equal to the count is clamped to the last page.
+        // Converts a 1-based input to an index. An index equal to the count is clamped to the
+        // last page.
         index--;
         
-        if (index > _pages.Count || index < 1)
+        if (index > _pages.Count || index < 0)
         {
             return;
         }
@@ -223,14 +223,18 @@ public class ProfileToggleContainer : MonoBehaviour {
             if (!_isAlwaysOpenOne)
             {
                 _currentOpenSlot.OnSlotClick(true);
+                _currentOpenSlot = null;
             }
 		}
 		else{
 			if (_currentOpenSlot != null){
 				_currentOpenSlot.OnSlotClick(false);
-				// The new slot opens from this callback. If nothing was open before, it is only
-				// recorded here and is not opened.
+				// The new slot opens from this callback. If nothing was open before, it opens
+				// immediately.
 				_currentOpenSlot.OnAnimationFinished += OnClickedSlotAnimationFinish;
+			}
+			else{
+				clickedSlot.OnSlotClick(true);
 			}
             _currentOpenSlot = clickedSlot;
             _nextSlot = clickedSlot;
