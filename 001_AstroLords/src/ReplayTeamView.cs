@@ -109,7 +109,7 @@ public class ReplayTeamView : MonoBehaviour
             }
             shipInd++;
         }
-        var shipCount = ships.Count + (starbase != null ? skipCout : 0);
+        var shipCount = ships.Count + (starbase != null || boss != null ? skipCout : 0);
         // On overflow, the last view is replaced by the "too many ships" indicator.
         if (shipCount > _shipViews.Count)
         {
