@@ -22,9 +22,9 @@ public class SabotagePopUpData
         this.userName = userName;
         this.destinationBaseInfo = destinationBaseInfo;
         this.mySpies = spiesOnEnemyBase;
-        // Surviving spies: the loss fraction times spies, truncated toward zero. With 10 spies and
-        // 0.3 the result is 3.
-        this.spiesAfter = (int)(ConfigController.Instance.getConfig<MissionConfig>().spiesLossInPercentage * mySpies);
+        // Surviving spies: spies minus the loss fraction times spies, truncated toward zero. With 10 spies and
+        // 0.3 the result is 7.
+        this.spiesAfter = mySpies - (int)(ConfigController.Instance.getConfig<MissionConfig>().spiesLossInPercentage * mySpies);
         // Stored one lower than passed in and never below zero, so level 0 and level 1 both give
         // 0.
         this.accessLevel = Mathf.Max(0, accessLevel - 1);
