@@ -160,6 +160,20 @@ namespace AstroLords.Tests
         }
 
         [Fact]
+        public void APirateRaidIsSentFromABaseThatNoEnemySpiesHaveVisited()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The Oort cloud's pirate raid button (OortUiController.cs:148) opens the window for the shown base, for which the
+                // diplomacy keeps no espionage activity; its send asks the server for the raid.
+                SendMissionWithCyborgsPopup.ShowSendPirateRaid(1);
+                PopUpController.Instance.getLastActivePopUp().GetComponent<SendMissionWithCyborgsPopup>().OnSendPressed();
+
+                Assert.NotNull(ServerData.Waiting<AstroLords.Commands.Mission.MissionCreatePirateRaid>());
+            }, data => data.GetArray("bases").Cast<CommandData>().First().GetCommandData("resources").GetCommandData("countables").SetInt("SPY", 4));
+        }
+
+        [Fact]
         public void OnTheBaseTheMissionsWindowsStatusListTakesAClickOnAnItem()
         {
             SignedInServer.Windows(data =>

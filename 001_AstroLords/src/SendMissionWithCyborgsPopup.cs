@@ -63,6 +63,7 @@ public class SendMissionWithCyborgsPopup : MonoBehaviour
 	private MissionType _type;
 	private long _sourceBaseId;
 	private DiplomacyBaseInfo _destination;
+	private DiplomacyBaseInfo _openedDestination;
 	private long _hexId;
 	private int _amountToSend;
 	private long _nextAttemptTime;
@@ -134,6 +135,7 @@ public class SendMissionWithCyborgsPopup : MonoBehaviour
 		_type = type;
 		_sourceBaseId = sourceBaseId;
 		_destination = destination;
+		_openedDestination = destination;
 		_hexId = hexId;
 		_allyCounterEspionageInfo = null;
 		InitView();
@@ -277,13 +279,12 @@ public class SendMissionWithCyborgsPopup : MonoBehaviour
 			_title.text = AstroLordsLocalization.getFormat("MISSION_TYPE_TITLE_{0}", _type);
 		}
 		string username = _destination != null ? _destination.relationship.userName : DiplomacyService.instance.getFirstUserNameWithActivity;
-		// The indexer expects a storage entry for the source base; a base without espionage
-		// activity is not guarded against here.
-		var baseStorage = DiplomacyService.instance.getAllStoragesWithActivity[_sourceBaseId];
+		// The storage entry for the source base is only read for self counter-espionage.
+		var baseStorages = DiplomacyService.instance.getAllStoragesWithActivity;
 		if (_type == MissionType.COUNTER_ESPIONAGE_SELF) {
 			// Self counter-espionage may be retried only after the cooldown counted from the last
 			// banish attempt.
-			_nextAttemptTime = baseStorage.banishAttemptDate + DiplomacyConfig.Instance.espionageBanishCooldownInterval;
+			_nextAttemptTime = baseStorages[_sourceBaseId].banishAttemptDate + DiplomacyConfig.Instance.espionageBanishCooldownInterval;
 		} else if (_type == MissionType.COUNTER_ESPIONAGE_ON_ALLY) {
 			_nextAttemptTime = GetPrevCounterEspionageTimeOnPlayer(username, _destination.id);
 		} else {
@@ -323,7 +324,7 @@ public class SendMissionWithCyborgsPopup : MonoBehaviour
 		if (_type == MissionType.COUNTER_ESPIONAGE_SELF) {
 			if (_amountOnDestParent != null) {
 				_amountOnDestParent.SetActive(true);
-				_amountOnDestBase.text = baseStorage.totalEnemySpies.ToString();
+				_amountOnDestBase.text = baseStorages[_sourceBaseId].totalEnemySpies.ToString();
 			}
 		} else if (_type == MissionType.COUNTER_ESPIONAGE_ON_ALLY) {
 			if (_amountOnDestParent != null) {
@@ -586,9 +587,10 @@ public class SendMissionWithCyborgsPopup : MonoBehaviour
 	{
 		// Spy info is cleared so a new lookup is sent for the newly chosen base.
 		_allyCounterEspionageInfo = null;
-		// Assumes the dropdown order matches relationship.bases; an appended destination would lie
-		// past its end.
-		_destination = _destination.relationship.bases[_destAsterSelection.SelectedInd] as DiplomacyBaseInfo;
+		// Assumes the dropdown order matches relationship.bases; past its end lies the appended
+		// destination, the one the popup was opened with.
+		_destination = _destAsterSelection.SelectedInd < _destination.relationship.basesCount
+			? _destination.relationship.bases[_destAsterSelection.SelectedInd] as DiplomacyBaseInfo : _openedDestination;
 		UpdateView();
 	}
 
