@@ -297,9 +297,11 @@ public class SetUnsetCardPopup : MonoBehaviour {
                 long captainId = _captain != null ? _captain.Id : -1;
                 StarbaseController.SendApplyContract(_card.id, contractId, starbaseId, PlayerModel.CurrPlayer.Id, captainId,
                     delegate (CommandData responseData, CommandData requestData) {
-                        _contractsParent.SetActive(false);
-                        _closeButton.SetActive(true);
-                        _contractsOpened = false;
+                        if (_contractsParent != null) {
+                            _contractsParent.SetActive(false);
+                            _closeButton.SetActive(true);
+                            _contractsOpened = false;
+                        }
                         _applyContractWaiting.Hide();
                     });
             }, AstroLordsLocalization.getValue("CONTRACT_APPLY_CONFIRMATION"));
