@@ -66,8 +66,8 @@ public class SettingsController
         MoveScreenArrowBorders = 26,
         ShowFPS,
 
-        RatingFilter,
-        RatingSortedColumn,
+        RatingFilter = 30,
+        RatingSortedColumn = 29,
         RatingSortAscending = 31,
         RatingOffset,
         RatingTab
@@ -203,7 +203,7 @@ public class SettingsController
         InitSetting(SettingsEnum.BattleLobbySelectedBattleModePvP, -2);
         InitSetting(SettingsEnum.BattleResetWeaponAfterShot, false);
         InitSetting(SettingsEnum.MoveScreenArrowBorders, true);
-        InitSetting(SettingsEnum.BattleFullscreenMode, 0);
+        InitSetting(SettingsEnum.RatingFilter, 0);
         InitSetting(SettingsEnum.RatingSortedColumn, 9);
         InitSetting(SettingsEnum.RatingSortAscending, false);
         InitSetting(SettingsEnum.RatingOffset, -1);
@@ -344,7 +344,7 @@ public class SettingsController
             _smallFPSDuration = 0;
         }
 
-        if (_fpsCounterPresize.FPS > ConfigGeneralVisualization.Instance.BigFPSTreshold * 0 && QualitySettings.GetQualityLevel() < QualityResourcesController.GetGraphicsQualityLevelsCountForDevice() - 1)
+        if (_fpsCounterPresize.FPS > ConfigGeneralVisualization.Instance.BigFPSTreshold && QualitySettings.GetQualityLevel() < QualityResourcesController.GetGraphicsQualityLevelsCountForDevice() - 1)
         {
             _bigFPSDuration += Time.deltaTime;
             if (_bigFPSDuration > ConfigGeneralVisualization.Instance.BigFPSDuration)

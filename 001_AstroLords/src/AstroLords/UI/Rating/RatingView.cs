@@ -1127,7 +1127,7 @@ namespace AstroLords.UI.Rating
             private void LoadPageState(out RatingPageState state, out TabEnum tab)
             {
                 state = new RatingPageState(
-                    (RatingFilter)SettingsController.GetSettingInt(SettingsController.SettingsEnum.BattleFullscreenMode),
+                    (RatingFilter)SettingsController.GetSettingInt(SettingsController.SettingsEnum.RatingFilter),
                     (RatingField)SettingsController.GetSettingInt(SettingsController.SettingsEnum.RatingSortedColumn),
                     PlayerModel.CurrPlayerName,
                     SettingsController.GetSetting(SettingsController.SettingsEnum.RatingSortAscending),
@@ -1143,7 +1143,7 @@ namespace AstroLords.UI.Rating
             /// </summary>
             private void SaveShownState(RatingPageState state, TabEnum tab)
             {
-                SettingsController.SetSetting(SettingsController.SettingsEnum.BattleFullscreenMode, (int)state.Filter);
+                SettingsController.SetSetting(SettingsController.SettingsEnum.RatingFilter, (int)state.Filter);
                 SettingsController.SetSetting(SettingsController.SettingsEnum.RatingSortedColumn, (int)state.SortedColumn);
                 SettingsController.SetSetting(SettingsController.SettingsEnum.RatingSortAscending, state.SortAscending);
                 SettingsController.SetSetting(SettingsController.SettingsEnum.RatingOffset, state.Offset);
