@@ -100,6 +100,9 @@ public class ShellTrajectoryPreview : MonoBehaviour
 			return;
 		}
 
+		if (Instance._renderer == null)
+			return;
+
 		int newPositionsCount = Instance.CalcPositionsCount();
 
 		// Rebuilds the buffers when TimeHorizon or TimeEps were changed in the inspector.
