@@ -10,6 +10,8 @@ public class ShipFlight : MonoBehaviour {
 
     private float currentPathPercent;
 
+    private bool _flashing;
+
     public bool moving = true;
 
     private Camera _currentCamera;
@@ -54,13 +56,21 @@ public class ShipFlight : MonoBehaviour {
             percentsPerSecond = 0.08f;
         }
 
-        // Past 85% a Flash coroutine starts every frame until the coroutine resets progress one
+        // Past 85% a single Flash coroutine starts; it resets progress one
         // second later.
         if (currentPathPercent > 0.85) {
             percentsPerSecond = 0.18f;
-            StartCoroutine(Flash());
+            if (!_flashing) {
+                _flashing = true;
+                StartCoroutine(Flash());
+            }
         }
 	}
+
+    // Disabling stops the Flash coroutine, so the next enable may start a new one.
+    void OnDisable() {
+        _flashing = false;
+    }
 
     void OnDrawGizmos() {
         iTween.DrawPath(path, mycolor);
@@ -76,6 +86,7 @@ public class ShipFlight : MonoBehaviour {
         yield return new WaitForSeconds(1f);
         // Progress resets to the path start; the ship waits ten seconds before moving again.
         currentPathPercent = 0f;
+        _flashing = false;
         moving = false;
         yield return new WaitForSeconds(10f);
         moving = true;
