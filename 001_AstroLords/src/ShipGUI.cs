@@ -90,12 +90,12 @@ public class ShipGUI : MonoBehaviour
 
 		// Name is ALLY_ or ENEMY_ plus the ship type, e.g. "ENEMY_" followed by the type name.
 		string showableName = string.Format("{0}_{1}", (_ship.UserTeam == BattleInstance.Instance.shipManager.PlayerTeam ? "ALLY" : "ENEMY"), _ship.Type.ToString());
-		TutorialShowableControl control = GetComponent<TutorialShowableControl>();
+		// The ship's own control is on the ship; the arrow's is on this overlay.
+		TutorialShowableControl control = _ship.GetComponent<TutorialShowableControl>();
 		if (control != null)
 			control.SetShowableName(showableName);
 
 		showableName += "_ARROW";
-		// This is the same component as above, so its final name ends in "_ARROW".
 		TutorialShowableControl arrowControl = GetComponent<TutorialShowableControl>();
 		if (arrowControl != null)
 			arrowControl.SetShowableName(showableName);
