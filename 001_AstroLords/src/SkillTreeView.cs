@@ -69,7 +69,9 @@ public class SkillTreeView : MonoBehaviour {
   private void ShowNotScrolledView() {
     if (_notScrolledParent != null) {
       _notScrolledParent.SetActive(true);
-      _scrolledParent.SetActive(false);
+      if (_scrolledParent != null) {
+        _scrolledParent.SetActive(false);
+      }
     }
 
     // The fixed grid shows at most seven skills; extra ones are never drawn.
@@ -110,8 +112,8 @@ public class SkillTreeView : MonoBehaviour {
 
     AppUtils.AdjustViewsCount(_skillViewsScrolled, _skillsGridScrolled.gameObject, _skillViewPrefab, ShownSkillsCount);
     for (int i = 0; i < ShownSkillsCount; i++) {
-      // The lord is set on skills[i], while the view shows skills[i + _scrollShift].
-      _skillsTree.skills[i].lord = _lord;
+      // The lord is set on the same skill the view shows, skills[i + _scrollShift].
+      _skillsTree.skills[i + _scrollShift].lord = _lord;
       _skillViewsScrolled[i].Show(_skillsTree.skills[i + _scrollShift]);
       _skillViewsScrolled[i].transform.localScale = Vector3.one * 0.9f;
     }
