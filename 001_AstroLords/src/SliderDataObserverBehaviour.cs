@@ -105,7 +105,7 @@ public class SliderDataObserverBehaviour : BaseDataObserverBehaviour
         string keysMask = Key.StartsWith(".") ? StringUtils.removeFirstStringBySeparator(Key, ".") : Key;
 
         // Example: val 0.333 with a maximum of 10 rounds to 3.
-        var result = Mathf.RoundToInt(val * sourceData);
+        object result = string.IsNullOrEmpty(_sourceDataEventName) ? (object)val : Mathf.RoundToInt(val * sourceData);
 
         try
         {
