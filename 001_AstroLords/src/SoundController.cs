@@ -21,6 +21,7 @@ public class SoundController : MonoBehaviour, IObserver
 	public static SoundController Instance;
 	[HideInInspector]
 	bool _soundConfigStopped = true;
+	bool _musicFadingOut;
 	AudioSource _musicAudioSource;
 	AudioClip _currAudioClip;
 	AudioClip _nextAudioClip;
@@ -105,7 +106,9 @@ public class SoundController : MonoBehaviour, IObserver
 	/// </summary>
 	IEnumerator StartFadingOutInMusicOnSceneChange()
 	{
+		_musicFadingOut = true;
 		yield return StartCoroutine(StopBackgroundMusic());
+		_musicFadingOut = false;
 		
 		TryPlayMusic ();
 	}
@@ -359,6 +362,11 @@ public class SoundController : MonoBehaviour, IObserver
 				if (_musicAudioSource == null)
 				{
 					DebugLog ("PlayMusic failed, _musicAudioSource = null");
+					yield break;
+				}
+				
+				if (_musicFadingOut)
+				{
 					yield break;
 				}
 				
