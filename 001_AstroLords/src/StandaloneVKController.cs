@@ -97,7 +97,7 @@ public static class StandaloneVKController
     }
 
     /// <summary>
-    /// Builds the query without URL-encoding keys or values; order follows dictionary enumeration.
+    /// Builds the query with URL-encoded keys and values; order follows dictionary enumeration.
     /// </summary>
     static string GetAPICallURL(string methodName, Dictionary<string, string> parameters)
     {
@@ -114,9 +114,9 @@ public static class StandaloneVKController
                 else
                     firstTime = false;
 
-                sb.Append(param.Key);
+                sb.Append(WWW.EscapeURL(param.Key));
                 sb.Append("=");
-                sb.Append(param.Value);
+                sb.Append(param.Value == null ? null : WWW.EscapeURL(param.Value));
             }
         }
 

@@ -162,6 +162,11 @@ namespace UnityEngine
             get { return new AssetBundle(); }
         }
 
+        public static string EscapeURL(string s)
+        {
+            return Uri.EscapeDataString(s);
+        }
+
         public static WWW LoadFromCacheOrDownload(string url, int version)
         {
             return new WWW(url);
