@@ -142,6 +142,9 @@ public class StarBaseCannonItemUI : MonoBehaviour
         else
         {
             _weaponCount.text = cannonData.quantity.ToString();
+            _weaponCount.gameObject.SetActive(true);
+            if (_weaponCountFrame != null)
+                _weaponCountFrame.SetActive(true);
         }
 
         _cannonIcon.spriteName = cannonData.Ico;
