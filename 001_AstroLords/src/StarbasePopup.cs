@@ -181,7 +181,9 @@ public class StarbasePopup : MonoBehaviour, IObserver {
     // Adding BasesCount keeps the sum non-negative so % wraps both ways. Example: index 0, 3
     // bases, shift -1 gives 2.
     shipInd = (shipInd + PlayerModel.CurrPlayer.BasesCount + shift) % PlayerModel.CurrPlayer.BasesCount;
+    _starbase.RemoveObserver(this);
     SetStarbase(PlayerModel.CurrPlayer.GetBaseIdByIndex(shipInd));
+    _starbase.AddObserver(this);
 
     // After a switch the armory tab reopens and loads the new starbase.
     SetArmoryTabActive();
