@@ -25,7 +25,7 @@ public class StarbaseView : ShipView
 	{
 		foreach (StarbaseWeaponView weapon in _weapons)
 		{
-			if (weapon.Weapon.Id == weaponId)
+			if (weapon.Weapon != null && weapon.Weapon.Id == weaponId)
 			{
 				return weapon;
 			}
