@@ -40,7 +40,7 @@ public class StartEndAnimationManager : MonoBehaviour
 		{
 			StopEffects();
 		}
-		else
+		else if (!_playingEndingAnimation)
 		{
 			PlayEffects();
 		}
