@@ -402,7 +402,8 @@ public class SteamController : MonoBehaviour
 
     public static void SendUpgradeMainBuidingToLevel(int level)
     {
-        SetAchievement("UpgradeMainBuidingToLevel10");
+        if (level == 10)
+            SetAchievement("UpgradeMainBuidingToLevel10");
     }
 
     public static void SendCompletedQuest(string quest)
@@ -446,6 +447,7 @@ public class SteamController : MonoBehaviour
 
         if (ret)
         {
+            Instance.StoreStats();
             Instance.localSendedDictionary.Add(achi, 1);
             QuestsController.SaveClientDataOnServer(achi, 1);
         }
