@@ -426,6 +426,6 @@ public class StorageSellSlot : UIBuilder
         }
         
         _currencyIconGameObject = NGUIToolsHelper.AddUISlicedSprite(kIconName, kScale, kPosition, currencyPopupList.gameObject, kDepth).gameObject;
-        UpdateFinalPrice(_sellSlotInfo);
+        UpdateFinalPrice(SelectedAmountToSell);
     }
 }
