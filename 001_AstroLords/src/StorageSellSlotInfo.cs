@@ -248,9 +248,9 @@ public class SellSlotInfo
         kClone.SlotType = SlotType;
         kClone.IconName = IconName;
         kClone.SlotDescription = SlotDescription;
-        // This assigns BuffConfigs on the source, not on the clone, so the clone's BuffConfigs
-        // stays null. It also needs SlotName to be an enhancement config key.
-        BuffConfigs = AppFacade.ConfigController.enhancementConfigByKey(SlotName).BuffsConfig;
+        // This assigns BuffConfigs on the clone from the enhancement config.
+        // It also needs SlotName to be an enhancement config key.
+        kClone.BuffConfigs = AppFacade.ConfigController.enhancementConfigByKey(SlotName).BuffsConfig;
         return kClone;
     }
 }
