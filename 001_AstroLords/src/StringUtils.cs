@@ -143,7 +143,7 @@ public static class StringUtils
         if (result == null)
             return result;
         
-        var splitResults = new List<string>(result.Split(separator[0]));
+        var splitResults = new List<string>(result.Split(new[]{separator}, StringSplitOptions.None));
         if (splitResults.Count == 0)
             return result;
         
