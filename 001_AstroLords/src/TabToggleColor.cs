@@ -47,7 +47,7 @@ public class TabToggleColor :   MonoBehaviour
         if(-1 != selectedInd && selectedInd < _sprites.Count)
         {
             this.ChangeButtonColor(_sprites[selectedInd], typeOfColor.ACTIVE);
-            _defaultActive = _sprites[selectedInd].gameObject;
+            _defaultActive = _sprites[selectedInd].transform.parent.gameObject;
         }
     }
 
