@@ -123,6 +123,7 @@ public class TapJoyController : MonoBehaviour {
 		
 		if (viewType == TapjoyViewType.OffersView) {
 			// The gain is read on the next base load rather than at close.
+			BaseModel.OnLoadBases -= OnLoadBases;
 			BaseModel.OnLoadBases += OnLoadBases;
 		}
 		isTapJoyActive = false;
@@ -130,6 +131,7 @@ public class TapJoyController : MonoBehaviour {
 	
 	private void OnLoadBases()
 	{
+		BaseModel.OnLoadBases -= OnLoadBases;
 		int curDeuteriumAmount = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium);
 		// Example: 150 before the wall and 200 after the reload gives a popup for 50. No gain, or
 		// a loss, shows nothing.
