@@ -5,7 +5,7 @@ using Assets.Scripts.Utilities;
 public class TwitterAuthManager : AuthTypeManager
 {
 	/// <summary>
-	/// Each poll is one HTTP request and the polls run back to back, so this caps the number of
+	/// Each poll is one HTTP request and the polls are spaced one second apart, so this caps the number of
 	/// requests, not seconds.
 	/// </summary>
 	const int MaxWaitTokenCount = 60;
@@ -84,7 +84,10 @@ public class TwitterAuthManager : AuthTypeManager
 			SendLogin();
 
 		} else
+		{
+			yield return new UnityEngine.WaitForSeconds(1f);
 			MonoBehaviourInstance.Instance.StartCoroutine( WaitingToken(waitTokenUrl) );
+		}
 	}
 
 	// ============================================================================
