@@ -185,8 +185,8 @@ public class UIBuildingPreview : MonoBehaviour
 
     public void OnClick()
     {
-        // The click reports the root config's type. In branch mode that is the branch root, not
-        // the chosen branch.
-        UIConstructionWindow.Instance.OnBuildingClick(Configuration.BuildingType);
+        // The click reports the chosen building's type. In branch mode that is the chosen branch,
+        // not the branch root.
+        UIConstructionWindow.Instance.OnBuildingClick(BranchConfiguration.BuildingType);
     }
 }
