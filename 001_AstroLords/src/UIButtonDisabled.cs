@@ -6,9 +6,9 @@ public class UIButtonDisabled : BaseBehaviour {
 
     public override void Init()
     {
-        // The button's enabled state is set to _isDisabled as it stands, and the collider is
+        // The button's enabled state is set to the inverse of _isDisabled, and the collider is
         // always turned off.
-        GetComponent<UIButton>().isEnabled = _isDisabled;
+        GetComponent<UIButton>().isEnabled = !_isDisabled;
         GetComponent<Collider>().enabled = false;
         base.Init();
     }
