@@ -252,9 +252,11 @@ public class UILabelExtended : MonoBehaviour{
 	/// <param name="text">Original Text</param>
 	/// <param name="fromAstroInput">If set to <c>true</c>, returns the label text instead of the processed text</param>
 	private string mFormatted, mFText;
+	private bool mFRaw;
 	public string	GetFormattedText	(string text, bool fromAstroInput){
-		// The result is cached by input text alone.
-		if(mFText != text){
+		// The result is cached by input text and by fromAstroInput.
+		if(mFText != text || mFRaw != fromAstroInput){
+			mFRaw = fromAstroInput;
 			if(fromAstroInput){
 				
 				// The label's own wrapping and markup are reused by briefly assigning the text,
@@ -394,7 +396,7 @@ public class UILabelExtended : MonoBehaviour{
 			
 			// Held-key repeat: this fires only after the initial hold delay, and then every
 			// mKeyRate seconds.
-			if(AstroInput.GetKey(KeyCode.LeftArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress){
+			if(AstroInput.GetKey(KeyCode.LeftArrow) && !AstroInput.GetKeyDown(KeyCode.LeftArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress){
 				mKeyUpdate = Time.time + mKeyRate;
 				MoveCaratLeft();
 			}
@@ -406,7 +408,7 @@ public class UILabelExtended : MonoBehaviour{
 				MoveCaratLeft();
 			}
 			
-			if(AstroInput.GetKey(KeyCode.RightArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress){
+			if(AstroInput.GetKey(KeyCode.RightArrow) && !AstroInput.GetKeyDown(KeyCode.RightArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress){
 				mKeyUpdate = Time.time + mKeyRate;
 				MoveCaratRight();
 			}
@@ -416,7 +418,7 @@ public class UILabelExtended : MonoBehaviour{
 				MoveCaratRight();
 			}
 			
-			if(AstroInput.GetKey(KeyCode.UpArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress){
+			if(AstroInput.GetKey(KeyCode.UpArrow) && !AstroInput.GetKeyDown(KeyCode.UpArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress){
 				mKeyUpdate = Time.time + mKeyRate;
 				MoveCaratUp();
 			}
@@ -426,7 +428,7 @@ public class UILabelExtended : MonoBehaviour{
 				MoveCaratUp();
 			}
 			
-			if(AstroInput.GetKey(KeyCode.DownArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress){
+			if(AstroInput.GetKey(KeyCode.DownArrow) && !AstroInput.GetKeyDown(KeyCode.DownArrow) && Time.time > mKeyUpdate && Time.time > mKeyPress){
 				mKeyUpdate = Time.time + mKeyRate;
 				MoveCaratDown();
 			}
@@ -708,7 +710,7 @@ public class UILabelExtended : MonoBehaviour{
 			int[] sPos = WorldToTextPos(pos);
 			if(sPos != null && sPos.Length == 2){
 				selectionStart = index;
-				SetCaratTo(LinePosToStringPos(sPos[0], sPos[1], true));
+				SetCaratTo(LinePosToStringPos(sPos[0], sPos[1], false));
 				mMouseSelect = true;
 			}
 		}else{
