@@ -96,8 +96,11 @@ namespace UnitTest
                         StopRecording();
                     // Actions are loaded before playing because StartPlaying copies
                     // CurrRecording.Actions.
-                    CurrRecording.LoadContents();
-                    StartPlaying(CurrRecording);
+                    if (CurrRecording != null)
+                    {
+                        CurrRecording.LoadContents();
+                        StartPlaying(CurrRecording);
+                    }
                 }
 
                 else
@@ -415,6 +418,8 @@ namespace UnitTest
 
         private static void StartRecording()
         {
+            if (CurrRecording == null)
+                return;
             if (_isPlaying)
                 StopPlaying();
             // Starting to record discards the actions already in the current recording.
