@@ -56,6 +56,7 @@ public class VisualizationModeDependant : MonoBehaviour {
 
     void OnDestroy() {
         _instances.Remove(this);
+        ConfigMaster.OnMasterConfigParsed -= Init;
     }
 
     void Init() {
