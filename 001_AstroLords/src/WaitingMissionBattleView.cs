@@ -97,7 +97,12 @@ public class WaitingMissionBattleView : MonoBehaviour
             return;
         }
         // Remaining time is clamped at zero; for example 4300 ms shows "4".
-        var remainingTime = MathHlp.Max(0, Mission.nextUpdateDate - AppGlobalVariables.ServerTick);
+        var mission = Mission;
+        if (mission == null)
+        {
+            return;
+        }
+        var remainingTime = MathHlp.Max(0, mission.nextUpdateDate - AppGlobalVariables.ServerTick);
         _timer.text = ((int)Mathf.Max(0, remainingTime * 0.001f)).ToString();
 
         // The sound plays once, on the update that crosses below 5 s from at or above it.
