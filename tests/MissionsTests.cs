@@ -227,6 +227,25 @@ namespace AstroLords.Tests
         }
 
         [Fact]
+        public void TheBasesListOfMissionsWaitingForBattleHiddenAndShownAgainKeepsOneRowAMission()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The list keeps its rows while hidden (WaitingMissionBattlesView.cs:38-46); shown again, its next adding pass, every two
+                // seconds (:114-119), finds the robbery's row and adds none.
+                SignedInServer.SignInAsPilot();
+                SignedInServer.LoadBase();
+                WaitingMissionBattlesView list = WaitingMissionBattlesView.Instance;
+                Frames.RunUntil(() => list.GetComponentsInChildren<WaitingMissionBattleView>().Any());
+                list.gameObject.SetActive(false);
+                list.gameObject.SetActive(true);
+                long shown = AppGlobalVariables.ServerTick;
+                Frames.RunUntil(() => AppGlobalVariables.ServerTick > shown + 4000);
+                Assert.Single(list.GetComponentsInChildren<WaitingMissionBattleView>());
+            }, data => data.SetArray("missions", ServerData.Account("pilot").GetArray("missions")));
+        }
+
+        [Fact]
         public void AReplayOfThePilotsNewsIsSavedUnderTheTypedName()
         {
             SignedInServer.Windows(data =>

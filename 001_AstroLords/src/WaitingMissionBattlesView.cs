@@ -32,13 +32,16 @@ public class WaitingMissionBattlesView : MonoBehaviour
     public static WaitingMissionBattlesView Instance { get; private set; }
 
     /// <summary>
-    /// The item map is rebuilt on each enable, so buttons created before a disable are no longer
-    /// tracked and will not be removed by this view.
+    /// The item map is created once and kept across disables, so buttons created before a disable
+    /// stay tracked and are still removed by this view.
     /// </summary>
     public void OnEnable() 
     {
         Instance = this;
-        _items = new Dictionary<String, WaitingMissionBattleView>();
+        if (_items == null)
+        {
+            _items = new Dictionary<String, WaitingMissionBattleView>();
+        }
         _itemPrefab.gameObject.SetActive(false);
     }
 
