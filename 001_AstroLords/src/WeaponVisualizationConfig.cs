@@ -1157,9 +1157,10 @@ public class WeaponVisualizationConfig : BaseDataConfigInfo
 				BuffableFloat estimatedDuration = GetWeaponsBuffable(WeaponConfigProperty.effectDurationTime, playerId,
 					baseId, lordOrStarbaseId, isStarbase, shell, customBuffs);
 
-				// dur is computed, but propertyValue is never set in this branch, so the value
-				// stays empty and only the formula is filled.
+				// The duration is configured in milliseconds and scaled by both damageFactor and
+				// factor.
 				var dur = estimatedDuration.Value * damageFactor.Value * rawFactor.Value / 1000f;
+				propertyValue = dur.ToString("0.##");
 				propertyFormula = string.Format("{0:0.##}/1000*{1:0.##}*{2:0.##}", estimatedDuration.Value, damageFactor.Value, rawFactor.Value);
 
 				buffablesInFormula.Add(estimatedDuration, GetBuffableLocalizedName(WeaponConfigProperty.effectDurationTime));
