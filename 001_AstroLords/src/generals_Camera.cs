@@ -51,9 +51,9 @@ public class generals_Camera : MonoBehaviour {
 
 	private IEnumerator Rotation(float speed) {
 		float angle = 0;
-		// Each turn steps 0.5 degrees per fixed update until one slot, 360/n degrees, is passed; 4
-		// characters take 181 steps.
-		while(angle <= 360 / generals.Length) {
+		// Each turn steps 0.5 degrees per fixed update until one slot, 360/n degrees, is reached; 4
+		// characters take 180 steps.
+		while(angle < 360 / generals.Length) {
 			transform.Rotate(new Vector3(0, speed, 0));
 			foreach (Transform general in generals) {
 				float distance = Vector3.Distance(general.localPosition, new Vector3(transform.localPosition.x, look_at.localPosition.y, look_at.localPosition.z));
