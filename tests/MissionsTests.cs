@@ -160,6 +160,20 @@ namespace AstroLords.Tests
         }
 
         [Fact]
+        public void APirateRaidIsSentFromABaseThatNoEnemySpiesHaveVisited()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The Oort cloud's pirate raid button (OortUiController.cs:148) opens the window for the shown base, for which the
+                // diplomacy keeps no espionage activity; its send asks the server for the raid.
+                SendMissionWithCyborgsPopup.ShowSendPirateRaid(1);
+                PopUpController.Instance.getLastActivePopUp().GetComponent<SendMissionWithCyborgsPopup>().OnSendPressed();
+
+                Assert.NotNull(ServerData.Waiting<AstroLords.Commands.Mission.MissionCreatePirateRaid>());
+            }, data => data.GetArray("bases").Cast<CommandData>().First().GetCommandData("resources").GetCommandData("countables").SetInt("SPY", 4));
+        }
+
+        [Fact]
         public void OnTheBaseTheMissionsWindowsStatusListTakesAClickOnAnItem()
         {
             SignedInServer.Windows(data =>
@@ -209,6 +223,25 @@ namespace AstroLords.Tests
                 long loaded = AppGlobalVariables.ServerTick;
                 Frames.RunUntil(() => AppGlobalVariables.ServerTick > loaded + 4000);
                 Assert.Single(WaitingMissionBattlesView.Instance.GetComponentsInChildren<WaitingMissionBattleView>());
+            }, data => data.SetArray("missions", ServerData.Account("pilot").GetArray("missions")));
+        }
+
+        [Fact]
+        public void TheBasesListOfMissionsWaitingForBattleHiddenAndShownAgainKeepsOneRowAMission()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The list keeps its rows while hidden (WaitingMissionBattlesView.cs:38-46); shown again, its next adding pass, every two
+                // seconds (:114-119), finds the robbery's row and adds none.
+                SignedInServer.SignInAsPilot();
+                SignedInServer.LoadBase();
+                WaitingMissionBattlesView list = WaitingMissionBattlesView.Instance;
+                Frames.RunUntil(() => list.GetComponentsInChildren<WaitingMissionBattleView>().Any());
+                list.gameObject.SetActive(false);
+                list.gameObject.SetActive(true);
+                long shown = AppGlobalVariables.ServerTick;
+                Frames.RunUntil(() => AppGlobalVariables.ServerTick > shown + 4000);
+                Assert.Single(list.GetComponentsInChildren<WaitingMissionBattleView>());
             }, data => data.SetArray("missions", ServerData.Account("pilot").GetArray("missions")));
         }
 
