@@ -34,16 +34,10 @@ namespace AstroLords.Tests
                 // The second bundle server is for a failed download from the first; none fails here.
                 ConfigMaster.BundlesSets = new[] { new ConfigMaster.BundlesSet { SceneBundlesRemotePathWindows = url, AssetBundlesRemotePathWindows = url },
                     new ConfigMaster.BundlesSet { SceneBundlesRemotePathWindows = url + "second/", AssetBundlesRemotePathWindows = url + "second/" } };
-                new GameObject("main").AddComponent<MonoBehaviourInstance>();
-                new GameObject("DLC").AddComponent<DLC>().Init();
-                Frames.RunUntil(() => Count(requested, "checksums") == 2);
-                DateTime answered = DateTime.UtcNow.AddSeconds(0.5);
-                Frames.RunUntil(() => DateTime.UtcNow > answered);
+                InitContent(requested);
                 Assert.False(LoadingSceneController.IsBaseStarterAvailable);
 
-                bool done = false;
-                MonoBehaviourInstance.Instance.StartCoroutine(Then(LoadingSceneController.Instance.LoadingBaseStarterBundles(), () => done = true));
-                Frames.RunUntil(() => done);
+                LoadStarterBundles();
 
                 Assert.True(LoadingSceneController.IsBaseStarterAvailable);
                 Assert.Equal(1, Count(requested, "BuildingsQualityIndependent"));
@@ -80,24 +74,16 @@ namespace AstroLords.Tests
                 AppGlobalVariables.MobileUI = false;
                 AppGlobalVariables.UseDLC = true;
                 ConfigMaster.BundlesSets = new[] { new ConfigMaster.BundlesSet { SceneBundlesRemotePathWindows = url, AssetBundlesRemotePathWindows = url } };
-                new GameObject("main").AddComponent<MonoBehaviourInstance>();
-                new GameObject("DLC").AddComponent<DLC>().Init();
-                Frames.RunUntil(() => Count(requested, "checksums") == 2);
-                DateTime answered = DateTime.UtcNow.AddSeconds(0.5);
-                Frames.RunUntil(() => DateTime.UtcNow > answered);
+                InitContent(requested);
 
-                bool done = false;
-                MonoBehaviourInstance.Instance.StartCoroutine(Then(LoadingSceneController.Instance.LoadingBaseStarterBundles(), () => done = true));
-                Frames.RunUntil(() => done);
+                LoadStarterBundles();
                 Assert.Equal(5, Count(requested, "AsteroidsBase" + q));
                 Assert.False(LoadingSceneController.IsBaseStarterAvailable);
 
                 // The login scene after a sign-out inits the content again and loads the starter set.
                 lock (requested) missing.Clear();
                 DLC.Instance.Init();
-                done = false;
-                MonoBehaviourInstance.Instance.StartCoroutine(Then(LoadingSceneController.Instance.LoadingBaseStarterBundles(), () => done = true));
-                Frames.RunUntil(() => done);
+                LoadStarterBundles();
                 Assert.Equal(6, Count(requested, "AsteroidsBase" + q));
                 Assert.True(LoadingSceneController.IsBaseStarterAvailable);
             }
@@ -125,6 +111,24 @@ namespace AstroLords.Tests
             {
                 AppGlobalVariables.OverridenQualityLevel = set;
             }
+        }
+
+        // The content's start (DLC.Init): both checksums asked for, and their answers read.
+        static void InitContent(List<string> requested)
+        {
+            new GameObject("main").AddComponent<MonoBehaviourInstance>();
+            new GameObject("DLC").AddComponent<DLC>().Init();
+            Frames.RunUntil(() => Count(requested, "checksums") == 2);
+            DateTime answered = DateTime.UtcNow.AddSeconds(0.5);
+            Frames.RunUntil(() => DateTime.UtcNow > answered);
+        }
+
+        // The loading scene's download of the base's starter bundles, run to its end.
+        static void LoadStarterBundles()
+        {
+            bool done = false;
+            MonoBehaviourInstance.Instance.StartCoroutine(Then(LoadingSceneController.Instance.LoadingBaseStarterBundles(), () => done = true));
+            Frames.RunUntil(() => done);
         }
 
         static System.Collections.IEnumerator Then(System.Collections.IEnumerator loading, Action after)
