@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using AstroLords.Observers;
 using AstroLords.Quests;
 using Astrolords.Datatypes;
@@ -168,7 +167,6 @@ namespace AstroLords.Tests
         [Fact]
         public void AnAdvisorNoticeQueuedOnTheBaseIsShownByTheAdvisorPanel()
         {
-            FieldInfo loggedIn = typeof(Assets.Scripts.Base.Logic.BaseModel).GetField("_loggedIn", BindingFlags.NonPublic | BindingFlags.Static);
             SignedInServer.Windows(data =>
             {
                 try
@@ -177,7 +175,7 @@ namespace AstroLords.Tests
                     // mission's notice (MissionsModel.cs:1332) reaches the panel in the game controller's next update.
                     SignedInServer.LoadBase();
                     SignedInServer.InitPremiumServices(data);
-                    loggedIn.SetValue(null, true);
+                    SignedInServer.SetLoggedIn(true);
                     AdvisorNotificationController.Instance.OnMissionDepartured();
                     PlayerLoop.RunFrame();
 
@@ -187,7 +185,7 @@ namespace AstroLords.Tests
                 }
                 finally
                 {
-                    loggedIn.SetValue(null, false);
+                    SignedInServer.SetLoggedIn(false);
                 }
             });
         }

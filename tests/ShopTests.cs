@@ -154,7 +154,6 @@ namespace AstroLords.Tests
         [Fact]
         public void TheDailyPrizeRollsStopsIsRolledAgainMovedToTheNextDayMultipliedAndCollected()
         {
-            FieldInfo loggedIn = typeof(Assets.Scripts.Base.Logic.BaseModel).GetField("_loggedIn", BindingFlags.NonPublic | BindingFlags.Static);
             SignedInServer.Windows(data =>
             {
                 try
@@ -176,9 +175,9 @@ namespace AstroLords.Tests
 
                     // The sign-in hands the server's first day, with a prize in each slot, to the daily prize (BaseModel.cs:881-882), which
                     // is made once the player is logged in (DailyPrizeController.2.cs:45).
-                    loggedIn.SetValue(null, true);
+                    SignedInServer.SetLoggedIn(true);
                     DailyPrizeController.Instance.DeserializeDailyBonus(data.GetCommandData("dailyGiftSlotContent"));
-                    loggedIn.SetValue(null, false);
+                    SignedInServer.SetLoggedIn(false);
                     Frames.RunUntil(() => DailyPrizeView.Instance != null);
                     DailyPrizeView view = DailyPrizeView.Instance;
                     Assert.Equal("DailyPrize/DailyPrizePopup", PopUpController.Instance.getLastActivePopUp().name);
@@ -215,7 +214,7 @@ namespace AstroLords.Tests
                 }
                 finally
                 {
-                    loggedIn.SetValue(null, false);
+                    SignedInServer.SetLoggedIn(false);
                     DailyPrizeController.OnLogout();
                 }
             });
@@ -286,7 +285,6 @@ namespace AstroLords.Tests
         [Fact]
         public void TheShopIsAskedForItsAssortmentAgainAfterAnUpdateThatFailed()
         {
-            FieldInfo loggedIn = typeof(Assets.Scripts.Base.Logic.BaseModel).GetField("_loggedIn", BindingFlags.NonPublic | BindingFlags.Static);
             SignedInServer.Windows(data =>
             {
                 try
@@ -296,7 +294,7 @@ namespace AstroLords.Tests
                     SignedInServer.LoadBase();
                     ALNetwork.Disconnect();
                     SignedInServer.InitPremiumServices(data);
-                    loggedIn.SetValue(null, true);
+                    SignedInServer.SetLoggedIn(true);
                     ServerData.Answer(ServerCommand.ShopGet, answer =>
                     {
                         answer.SetBool("success", false);
@@ -309,7 +307,7 @@ namespace AstroLords.Tests
                 }
                 finally
                 {
-                    loggedIn.SetValue(null, false);
+                    SignedInServer.SetLoggedIn(false);
                 }
             }, player => player.GetCommandData("shop").SetLong("lastUpdateTime", AppGlobalVariables.ServerTick - ShopConfig.Instance.AssortmentUpdateInterval - 1));
         }

@@ -228,6 +228,13 @@ namespace AstroLords.Tests
                 .Invoke(null, new object[] { data });
         }
 
+        /// <summary>The player logged in or out as BaseModel.OnLogin and OnLogout leave it (BaseModel._loggedIn).</summary>
+        public static void SetLoggedIn(bool loggedIn)
+        {
+            typeof(Assets.Scripts.Base.Logic.BaseModel).GetField("_loggedIn", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .SetValue(null, loggedIn);
+        }
+
         public void Dispose()
         {
             AppGlobalVariables.isUseModuleSystem = false;
