@@ -213,10 +213,15 @@ public class NetworkCommands
 
     public void Send(CommandData data, params SendToServerResponseDelegate[] onResponse)
     {
+        SendThrottled(() => SendNoTimeouts(data, onResponse));
+    }
+
+    private void SendThrottled(Action send)
+    {
         // Sends are throttled: each waits until at least _minDelayBetweenSending has passed since
         // the last send, so the actual send happens later and on the game loop.
         GameController.ExecuteAfterConditionSatisfied(() => ALNetwork.RealtimeSinceStartup > _lastSendingTime + _minDelayBetweenSending,
-            () => SendNoTimeouts(data, onResponse));
+            send);
     }
 
     public static void HidePassword(CommandData data)
@@ -401,13 +406,12 @@ public class NetworkCommands
         // The flag is set around the throttled send itself, so SendNoTimeouts sees it and the
         // new id gets no second waiter; this one keeps tracking it.
         var sentData = waiter.SentData;
-        GameController.ExecuteAfterConditionSatisfied(() => ALNetwork.RealtimeSinceStartup > _lastSendingTime + _minDelayBetweenSending,
-            () =>
-            {
-                _isResending = true;
-                SendNoTimeouts(sentData);
-                _isResending = false;
-            });
+        SendThrottled(() =>
+        {
+            _isResending = true;
+            SendNoTimeouts(sentData);
+            _isResending = false;
+        });
         waiter.EndWaitingTime = Time.time + _timeout;
 
         List<SendToServerResponseDelegate> handlers;
