@@ -566,12 +566,18 @@ namespace AstroLords.Player
             if (Entity.IsUserStorable(type))
                 return _playerStorableResources.GetQuantityInEntityType(type);
 
-            IReadonlyBaseModel baseModel = GetBaseModel(baseId == -1 ? GetBaseIdByIndex(0) : baseId);
+            IReadonlyBaseModel baseModel = GetBaseModelOrFirst(baseId);
             // An unknown base id gives 0 instead of throwing; -1 stands for the first base.
             if (baseModel != null)
                 return baseModel.EntitiesCountOnBase(type);
             else
                 return 0;
+        }
+
+        // -1 stands for the first base.
+        private IReadonlyBaseModel GetBaseModelOrFirst(long baseId)
+        {
+            return GetBaseModel(baseId == -1 ? GetBaseIdByIndex(0) : baseId);
         }
 
         public IEnumerable<EntityType> PlayersCountableEntities()
@@ -584,7 +590,7 @@ namespace AstroLords.Player
         /// </summary>
         public int EntitiesCount(EntityType type)
         {
-            return EntitiesCount(type, GetBaseIdByIndex(0));
+            return EntitiesCount(type, -1);
         }
 
         /// <summary>
@@ -608,7 +614,7 @@ namespace AstroLords.Player
                 return _playerStorableResources.GetQuantityInEntityType(type);
             }
             else
-                return (GetBaseModel(baseId == -1 ? GetBaseIdByIndex(0) : baseId) as Base.BaseModel2).AddToEntitiesCountOnBase(type, addition);
+                return (GetBaseModelOrFirst(baseId) as Base.BaseModel2).AddToEntitiesCountOnBase(type, addition);
         }
 
         /// <summary>
@@ -616,7 +622,7 @@ namespace AstroLords.Player
         /// </summary>
         public int AddToEntitiesCount(EntityType type, int addition)
         {
-            return AddToEntitiesCount(type, addition, GetBaseIdByIndex(0));
+            return AddToEntitiesCount(type, addition, -1);
         }
 
         /// <summary>
@@ -637,7 +643,7 @@ namespace AstroLords.Player
             }
             else
             {
-                BaseModel2 baseModel = GetBaseModel(baseId == -1 ? GetBaseIdByIndex(0) : baseId) as Base.BaseModel2;
+                BaseModel2 baseModel = GetBaseModelOrFirst(baseId) as Base.BaseModel2;
                 if(baseModel == null)
                 {
                     UnityEngine.Debug.Log("hi");
@@ -674,7 +680,7 @@ namespace AstroLords.Player
                 return _playerStorableResources.GetQuantityInEntityType(type);
             }
             else
-                return (GetBaseModel(baseId == -1 ? GetBaseIdByIndex(0) : baseId) as Base.BaseModel2).SubtractEntitiesCountOnBase(type, subtraction);
+                return (GetBaseModelOrFirst(baseId) as Base.BaseModel2).SubtractEntitiesCountOnBase(type, subtraction);
         }
 
         /// <summary>
