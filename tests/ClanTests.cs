@@ -95,8 +95,8 @@ namespace AstroLords.Tests
             },
             data =>
             {
-                // A clan known from an earlier sign-in in this process keeps the limits read for that sign-in's player (ClansModel.2.cs:27-33,
-                // 66-75 keep the known clan, whose limits ClansModel.cs:91-94 bound to that player's id): the clans are read as a run's first sign-in reads them.
+                // A clan known from an earlier sign-in in this process keeps the limits read for that sign-in's player (ClansModel.cs:27-33,
+                // 66-75 keep the known clan, whose limits ClanModel.cs:91-94 bound to that player's id): the clans are read as a run's first sign-in reads them.
                 typeof(ClansModel).GetProperty("Instance").SetValue(null, null);
                 CommandData pilot = ServerData.Account("pilot");
                 data.SetCommandData("clan", pilot.GetCommandData("clan"));

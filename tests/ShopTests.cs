@@ -174,7 +174,7 @@ namespace AstroLords.Tests
                     };
 
                     // The sign-in hands the server's first day, with a prize in each slot, to the daily prize (BaseModel.cs:881-882), which
-                    // is made once the player is logged in (DailyPrizeController.2.cs:45).
+                    // is made once the player is logged in (DailyPrizeController.cs:45).
                     SignedInServer.SetLoggedIn(true);
                     DailyPrizeController.Instance.DeserializeDailyBonus(data.GetCommandData("dailyGiftSlotContent"));
                     SignedInServer.SetLoggedIn(false);

@@ -28,7 +28,7 @@ namespace EnginePlayer
             // PaymentMethodSelection.cs:60 opens the converter; its input tells it of typing through an
             // InputChangedRouter (TritiumConverter.cs:59-62).
             { "DeuteriumExchangeGUI/TritiumConverterPopup", TritiumConverterPopup },
-            // DailyPrizeController.2.cs:72-75 shows the prizes through DailyPrizeView.Instance.
+            // DailyPrizeController.cs:72-75 shows the prizes through DailyPrizeView.Instance.
             { "DailyPrize/DailyPrizePopup", DailyPrizePopup },
             // HireLordView.cs:88/94 open it with data, which reaches its observer (PopUpController.cs:305).
             { "Arena/HireLordView", HireLordPopup },

@@ -1,195 +1,143 @@
-using Astrolords.Datatypes;
+using System;
 using System.Collections.Generic;
-using AstroLords.Buffs;
 using AstroLords.Observers;
 using AstroLords.Player;
 
+namespace AstroLords.Clans {    
+    /// <summary>
+    /// Singleton holding the current clan, every clan seen so far and both invite lists; each
+    /// mutation notifies observers so open popups redraw.
+    /// </summary>
+    public class ClansModel : Observable {
+        public static ClansModel Instance { get; private set; }
+        /// <summary>
+        /// Looked up by name on every read, so it is null whenever the player's clan name is not
+        /// among the known clans.
+        /// </summary>
+        public ClanModel CurrClan { get { return GetClan(PlayerModel.CurrPlayer.ClanName); } }
+        private List<string> _invitesIncoming;
+        public ReadonlyList<string> InvitesIncoming { get; private set; }
+        private List<string> _invitesOutcoming;
+        public ReadonlyList<string> InvitesOutcoming { get; private set; }
+        
+        /// <summary>
+        /// The first call creates the instance; later calls merge into it so registered observers
+        /// stay attached.
+        /// </summary>
+        public static void UpdateClans(ClanModel currClan, List<string> invitesIncoming, List<string> invitesOutcoming) {
+            if (Instance == null) {
+                Instance = new ClansModel(currClan, invitesIncoming, invitesOutcoming);
+            } else {
+                Instance.UpdateFrom(currClan, invitesIncoming, invitesOutcoming);
+            }
+        }
+        
+        /// <summary>
+        /// Null invite lists leave the backing fields null, and the add, withdraw and reject
+        /// methods then fail on them.
+        /// </summary>
+        private ClansModel(ClanModel currClan, List<string> invitesIncoming, List<string> invitesOutcoming) {
+            if (invitesIncoming != null) {
+                _invitesIncoming = invitesIncoming;
+            }
+            if (invitesOutcoming != null) {
+                _invitesOutcoming = invitesOutcoming;
+            }
+            _knownClans = new List<ClanModel>();
+            if (currClan != null) {
+                _knownClans.Add(currClan);
+            }
+            UpdateReadonlyLists();
+        }
 
-namespace AstroLords.Clans
-{
-	/// <summary>
-	/// Observers are notified when a member's name or role is overwritten from a server update.
-	/// </summary>
-	public class ClanMemberModel : Observable
-	{
-		public ClanMemberModel(string name, string role)
-		{
-			Name = name;
-			Role = role;
-		}
+        /// <summary>
+        /// Wrappers are rebuilt because the backing lists are replaced wholesale on update, not
+        /// edited in place.
+        /// </summary>
+        private void UpdateReadonlyLists() {
+            InvitesIncoming = new ReadonlyList<string>(_invitesIncoming);
+            InvitesOutcoming = new ReadonlyList<string>(_invitesOutcoming);
+            KnownClans = new ReadonlyList<ClanModel>(_knownClans);
+        }
 
-		public string Name { get; private set; }
-		public string Role { get; private set; }
-		public string LocalizedRole
-		{
-			get { return AstroLordsLocalization.getFormat("CLAN_ROLE_{0}_TITLE", Role); }
-		}
+        /// <summary>
+        /// A clan already known by name is updated in place so views holding that object keep
+        /// seeing current data; an unknown one is appended.
+        /// </summary>
+        public void UpdateFrom(ClanModel updatedModel, List<string> updatedInvitesIncoming, List<string> updatedInvitesOutcoming) {
+            if (updatedModel != null) {
+                ClanModel currModel = GetClan(updatedModel.Name);
+                if (currModel == null) {
+                    if (updatedModel != null) {
+                        _knownClans.Add(updatedModel);
+                    }
+                } else if (updatedModel != null) {
+                    currModel.UpdateFrom(updatedModel);
+                }
+            }
+            // Invite lists are replaced even when null, unlike the constructor which skips null.
+            _invitesIncoming = updatedInvitesIncoming;
+            _invitesOutcoming = updatedInvitesOutcoming;
+            UpdateReadonlyLists();
+            NotifyObservers();
+        }
+        
+        public void AddIncomingInvite(string clanName) {
+            AppUtils.Assert(!string.IsNullOrEmpty(clanName), "Clan name cant be empty");
+            // Duplicates are not filtered, so the same clan can appear twice.
+            _invitesIncoming.Add(clanName);
+            NotifyObservers();
+        }
+        
+        public void AddOutcomingInvite(string playerName) {
+            AppUtils.Assert(!string.IsNullOrEmpty(playerName), "PlayerName name cant be empty");
+            _invitesOutcoming.Add(playerName);
+            NotifyObservers();
+        }
 
-		public void UpdateFrom(ClanMemberModel member)
-		{
-			Name = member.Name;
-			Role = member.Role;
-			NotifyObservers();
-		}
-	}
+        public void WithdrawOutcomingInvite(string playerName) {
+            // Unknown names are ignored without notifying observers.
+            if (!_invitesOutcoming.Contains(playerName)) {
+                return;
+            }
+            _invitesOutcoming.Remove(playerName);
+            NotifyObservers();
+        }
 
-	public class ClanModel : Observable
-	{
-		readonly List<ClanMemberModel> _members;
-		readonly Dictionary<string, int> _skills;
+        public void RejectInvite(string clanName) {
+            // Unlike withdraw, rejecting an absent invite trips the assert before removal.
+            AppUtils.Assert(_invitesIncoming.Contains(clanName), "Invite should exist");
+            _invitesIncoming.Remove(clanName);
+            NotifyObservers();
+        }
 
-		/// <summary>
-		/// The skills dictionary built first is replaced by the argument; a null skills argument
-		/// would make later skill lookups throw.
-		/// </summary>
-		public ClanModel(string name, List<ClanMemberModel> members, Dictionary<string, int> skills)
-		{
-			_skills = new Dictionary<string, int>();
-			InitBuffables();
+        public ReadonlyList<ClanModel> KnownClans { get; private set; }
+        private List<ClanModel> _knownClans;
+        public void AddKnownClan(ClanModel clan) {
+            _knownClans.Add(clan);
+            NotifyObservers();
+        }
+        /// <summary>
+        /// Linear search by exact, case-sensitive name; returns the first match or null.
+        /// </summary>
+        public ClanModel GetClan(string text) {
+            foreach (var clan in _knownClans) {
+                if (clan.Name == text) {
+                    return clan;
+                }
+            }
+            return null;
+        }
 
-			Name = name;
-			// With null members, _members and Members stay null and member operations throw.
-			if(members != null)
-			{
-				_members = members;
-				Members = new ReadonlyList<ClanMemberModel>(_members);
-			}
-			_skills = skills;
-		}
-
-		public string Name { get; private set; }
-		public ReadonlyList<ClanMemberModel> Members { get; private set; }
-
-		public int GetSkillLevel(string skillName)
-		{
-			int level;
-			if (_skills.TryGetValue(skillName, out level))
-			{
-				return level;
-			}
-			return 0;
-		}
-
-		public IEnumerable<string> Skills
-		{
-			get { return _skills.Keys; }
-		}
-
-
-		BuffableInt _maxCapacity;
-		public int MembersCapacity
-		{
-			get { return _maxCapacity.Value; }
-		}
-
-		BuffableInt _maxInvites;
-		public int MaxInvites
-		{
-			get { return _maxInvites.Value; }
-		}
-
-		void InitBuffables()
-		{
-			_maxCapacity = new BuffableInt(ClanConfig.Instance.MaxMembers, "CLAN/MAX_MEMBERS", PlayerModel.CurrPlayer.Id, new PredicatesCollection());
-			_maxInvites = new BuffableInt(ClanConfig.Instance.MaxInvites, "CLAN/MAX_INVITES", PlayerModel.CurrPlayer.Id, new PredicatesCollection());
-		}
-
-
-
-
-		public string LeaderName
-		{
-			get
-			{
-				foreach (var member in _members)
-				{
-					if(member.Role == ClanConfig.Instance.LeaderRole)
-					{
-						return member.Name;
-					}
-				}
-				return string.Empty;
-			}
-		}
-		public ClanMemberModel GetMember(string name)
-		{
-			foreach (var member in _members)
-			{
-				if(member.Name == name)
-				{
-					return member;
-				}
-			}
-			return null;
-		}
-
-		/// <summary>
-		/// Merges in place so existing member objects and their observers survive: matching members
-		/// are updated, new ones added, missing ones removed, then skills are copied.
-		/// </summary>
-		public void UpdateFrom(ClanModel updatedClan)
-		{
-			Name = updatedClan.Name;
-			foreach(ClanMemberModel updatedClanMember in updatedClan.Members)
-			{
-				var currClanMember = GetMember(updatedClanMember.Name);
-				if(currClanMember != null)
-				{
-					currClanMember.UpdateFrom(updatedClanMember);
-				}
-				else
-				{
-					_members.Add(updatedClanMember);
-				}
-			}
-			// Iterates backwards so RemoveAt does not skip the element after a removed one.
-			for (int i = _members.Count - 1; i >= 0; i--)
-			{
-				if(updatedClan.GetMember(_members[i].Name) == null)
-				{
-					_members.RemoveAt(i);
-				}
-			}
-
-			_skills.Clear();
-			foreach (var keyValuePair in updatedClan._skills)
-			{
-				_skills.Add(keyValuePair.Key, keyValuePair.Value);
-			}
-			NotifyObservers();
-		}
-
-		public void RemoveMember(string name)
-		{
-			// Removes every member with this name, not only the first.
-			for (var i = _members.Count - 1; i >= 0; i--)
-			{
-				if(_members[i].Name == name)
-				{
-					_members.RemoveAt(i);
-				}
-			}
-			NotifyObservers();
-		}
-
-		public void AddMember(string name)
-		{
-			var member = new ClanMemberModel(name, ClanConfig.Instance.DefaultClanRole);
-			_members.Add(member);
-			NotifyObservers();
-		}
-
-		public void IncSkill(string name)
-		{
-			if(_skills.ContainsKey(name))
-			{
-				_skills[name]++;
-			}
-			else
-			{
-				_skills.Add(name, 1);
-			}
-			NotifyObservers();
-		}
-	}
+        public void DismissOwnClan() {
+            if (CurrClan == null) {
+                return;
+            }
+            // Removal happens before the player's clan name is cleared, since CurrClan resolves
+            // through that name.
+            _knownClans.Remove(CurrClan);
+            PlayerModel.CurrPlayer.UpdateClan(string.Empty);
+            NotifyObservers();
+        }
+    }
 }

@@ -1,217 +1,396 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
-using Assets.Scripts.Misc;
-using AstroLords.Configs;
-using AstroLords.Domain;
-using AstroLords.Services;
-using Astrolords.Datatypes;
-using AstroLords.Utilities;
-using Facebook.MiniJSON;
-using ICSharpCode.SharpZipLib.Zip;
 using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using Astrolords.Datatypes;
+using AstroLords.Domain;
+using AstroLords.Player;
 
 namespace AstroLords.UI.DailyPrize
 {
     /// <summary>
-    /// Base for one possible gift in a daily reward slot; subclasses say whether the gift is a
-    /// quantity range or a pick from named items.
+    /// Client state for the daily login reward; it exists only while logged in and is dropped on
+    /// logout.
     /// </summary>
-    public abstract class GiftGenerationConfig
+    public class DailyPrizeController
     {
-        public readonly EntityType GivenEntity;
+        private static DailyPrizeController _instance;
 
-        public GiftGenerationConfig(EntityType givenEntity)
-        {
-            this.GivenEntity = givenEntity;
-        }
-    }
+        public static event Action<List<DailyPrizeView.Prize>> OnRollPrizesReceived;
+        public static event Action<List<DailyPrizeView.Prize>> OnRerollPrizesReceived;
+        public static event Action OnNotEnoughResourcesForRoll;
+        public static event Action OnBonusCollected;
+        public static event Action<List<DailyPrizeView.Prize>> OnNextDayActivated;
+        public static event Action OnNotEnoughResourcesForActivateNextDay;
 
-    /// <summary>
-    /// Gift given as a quantity of GivenEntity between Minimum and Maximum; the bounds are stored
-    /// exactly as the server sent them, unchecked.
-    /// </summary>
-    public class EnumeratedGiftGenerationConfig : GiftGenerationConfig
-    {
-        public readonly int Minimum;
-        public readonly int Maximum;
-
-        public EnumeratedGiftGenerationConfig(EntityType givenEntity, int min, int max) : base(givenEntity)
-        {
-            this.Minimum = min;
-            this.Maximum = max;
-        }
-    }
-
-    /// <summary>
-    /// Gift chosen from a list of named items of GivenEntity; the list is kept by reference, not
-    /// copied.
-    /// </summary>
-    public class IdentifiableGiftGenerationConfig : GiftGenerationConfig
-    {
-        public readonly List<string> Names;
-        public IdentifiableGiftGenerationConfig(EntityType givenEntity, List<string> names) : base(givenEntity)
-        {
-            this.Names = names;
-        }
-    }
-
-
-    /// <summary>
-    /// Daily reward wheel settings: per-day open and rotate prices in deuterium, per-day per-slot
-    /// possible gifts, and optional price multipliers.
-    /// </summary>
-    public class DailyRewardConfig : BaseDataConfigInfo
-    {
-        public static DailyRewardConfig Instance;
-
-        public System.Collections.ObjectModel.ReadOnlyCollection<int> DayOpenPrice;
-        public System.Collections.ObjectModel.ReadOnlyCollection<int> RotationPrice;
+        List<DailyPrizeView.Prize> _currentPrizes;
         /// <summary>
-        /// Indexed [day - 1][slot - 1][gift]; day and slot keys in the data start at 1.
+        /// -1 means no day is active, either nothing was deserialized yet or the prize was
+        /// collected.
         /// </summary>
-        private List<List<List<GiftGenerationConfig>>> daySlotGifts;
-        private List<int> _multipliers;
-        private List<EntityContainer> _multipliersPrice;
+        int _currentDay = -1;
+        bool _dailyBonusDeserialized;
+        public bool InitialRollPerformed;
 
-        public DailyRewardConfig(CommandData data) : base(data)
+        int _currMultiplierInd;
+        int _currAccessMultipliersCount;//if enabled multiplier and have got next access
+
+        public static DailyPrizeController Instance
         {
-            var openPrices = new List<int>();
-            var rotationPrices = new List<int>();
-            daySlotGifts = new List<List<List<GiftGenerationConfig>>>();
-
-            CommandData dailyGiftConfigs = data.GetCommandData("dailyGiftConfigs");
-            // Exactly five days are read; a missing day key fails here rather than shortening the
-            // lists.
-            for (int i = 1; i <= 5; i++)
+            get
             {
-                List<List<GiftGenerationConfig>> currentDayGifts = new List<List<GiftGenerationConfig>>();
-                daySlotGifts.Add(currentDayGifts);
-                CommandData dayGiftConfig = dailyGiftConfigs.GetCommandData(i.ToString());
-
-                CommandData openPriceData = dayGiftConfig.GetCommandData("openPrice");
-                EntityContainer openPrice = new EntityContainer(openPriceData);
-                // Only deuterium is kept, so any other resource in the price is logged and then
-                // dropped, not charged.
-                if (openPrice.GetSumQuantity() > openPrice.Deuterium)
-                    Debug.LogError("configDailyGifts -> activate next day price should contain only deuterium");
-                openPrices.Add(openPrice.Deuterium);
-
-                CommandData rotationPriceData = dayGiftConfig.GetCommandData("rotatePrice");
-                EntityContainer rotationPrice = new EntityContainer(rotationPriceData);
-                if(rotationPrice.GetSumQuantity() > rotationPrice.Deuterium)
-                    Debug.LogError("configDailyGifts -> rotate again price should contain only deuterium");
-                rotationPrices.Add(rotationPrice.Deuterium);
-
-                CommandData giftSlotsData = dayGiftConfig.GetCommandData("giftSlotConfigs");
-                // Slots are read from "1" upward until the first missing key, so a gap in
-                // numbering cuts off all later slots.
-                for (int j = 1; giftSlotsData.ContainsKey(j.ToString()); j++)
+                if (_instance == null)
                 {
-                    List<GiftGenerationConfig> currentSlotGifts = new List<GiftGenerationConfig>();
-                    currentDayGifts.Add(currentSlotGifts);
+					// Returns null before login, so callers must check the result.
+					if (!Assets.Scripts.Base.Logic.BaseModel.LoggedIn)
+						return null;
 
-                    // Declared per slot, so a later config object in the same slot without one of
-                    // these keys reuses the previous one and adds its gifts again.
-                    CommandData enumeratedSlotGifts = null;
-                    CommandData nonEnumeratedSlotGifts = null;
-
-                    System.Collections.ArrayList currentSlotGiftsConfigs = giftSlotsData.GetArray(j.ToString());
-                    foreach (CommandData slotGiftConfig in currentSlotGiftsConfigs)
-                    {
-                        if (slotGiftConfig.ContainsKey("enumeratedGifts"))
-                            enumeratedSlotGifts = slotGiftConfig.GetCommandData("enumeratedGifts");
-                        if (slotGiftConfig.ContainsKey("nonEnumeratedGifts"))
-                            nonEnumeratedSlotGifts = slotGiftConfig.GetCommandData("nonEnumeratedGifts");
-
-                        Array entities = Enum.GetValues(typeof (EntityType));
-                        // Gifts are added in EntityType enum order, not in data order; data names
-                        // with no matching entity are skipped silently.
-                        foreach (EntityType entity in entities)
-                        {
-                            string entityName = Entity.EntityTypeToName(entity);
-                            if (enumeratedSlotGifts != null && enumeratedSlotGifts.ContainsKey(entityName))
-                            {
-                                CommandData giftEntity = enumeratedSlotGifts.GetCommandData(entityName);
-                                int entityMinimum = giftEntity.GetInt("minimum");
-                                int entityMaximum = giftEntity.GetInt("maximum");
-                                var rewardEntityConfig = new EnumeratedGiftGenerationConfig(entity, entityMinimum, entityMaximum);
-                                currentSlotGifts.Add(rewardEntityConfig);
-                            }
-
-                            if (nonEnumeratedSlotGifts != null && nonEnumeratedSlotGifts.ContainsKey(entityName))
-                            {
-                                System.Collections.ArrayList giftEntities = nonEnumeratedSlotGifts.GetArray(entityName);
-                                List<string> giftNames = new List<string>();
-                                foreach (string giftEntity in giftEntities)
-                                    giftNames.Add(giftEntity);
-                                var rewardEntityConfig = new IdentifiableGiftGenerationConfig(entity, giftNames);
-                                currentSlotGifts.Add(rewardEntityConfig);
-                            }
-                        }
-                    }                
+                    _instance = new DailyPrizeController();
                 }
+
+                return _instance;
+            }
+        }
+
+        /// <summary>
+        /// The constructor subscribes to network responses; a new instance after logout subscribes
+        /// again unless UnsubscribeHandlers was called.
+        /// </summary>
+        DailyPrizeController()
+        {
+            DailyRewardConfig.Init();
+
+            SubscribeHandlers();
+        }
+
+        void ShowDailyPrizeWindow()
+        {
+            // Opens the pop-up only if it is closed, then refreshes it with the current prizes and
+            // day.
+            if (!DailyPrizeView.Opened)
+            {
+                PopUpController.Instance.showPopUp("DailyPrize/DailyPrizePopup");
             }
 
-            DayOpenPrice = openPrices.AsReadOnly();
-            RotationPrice = rotationPrices.AsReadOnly();
-            DeserializeMultipliers(data);
+            DailyPrizeView.Instance.Show(_currentPrizes, _currentDay);
         }
 
-        public static void Init()
+        public static void OnLogout()
         {
-            Instance = ConfigController.Instance.getConfig<DailyRewardConfig>();
+            _instance = null;
         }
 
-        /// <summary>
-        /// Day is 1-based and slot is 0-based here; out-of-range values return null rather than
-        /// throwing.
-        /// </summary>
-        public System.Collections.ObjectModel.ReadOnlyCollection<GiftGenerationConfig> GetPossibleGifts(int day, int slot)
+        public void SendDailyBonusRerollRequest()
         {
-            day--;
-            if (0 <= day && day < daySlotGifts.Count && 0 <= slot && slot < daySlotGifts[day].Count)
-                return daySlotGifts[day][slot].AsReadOnly();
-            return null;
+            Assets.Scripts.AstroLords.Net.NetworkCommandsProcessor.Instance.SendDailyBonusRerollRequest();
         }
 
-        public int MultipliersCount
+        public void SendDailyBonusCollectRequest(NetworkCommands.SendToServerResponseDelegate onResponse)
         {
-            get { return _multipliers.Count; }
+            Assets.Scripts.AstroLords.Net.NetworkCommandsProcessor.Instance.SendDailyBonusCollectRequest(onResponse);
         }
 
-        /// <summary>
-        /// No bounds check; ind must be below MultipliersCount.
-        /// </summary>
-        public int GetMultiplier(int ind)
+        public void SendDailyBonusActivateNextDayRequest()
         {
-            return _multipliers[ind];
+            Assets.Scripts.AstroLords.Net.NetworkCommandsProcessor.Instance.SendDailyBonusActivateNextDayRequest();
         }
 
-        public EntityContainer GetMultiplierPrice(int ind)
+        void SubscribeHandlers()
         {
-            return _multipliersPrice[ind];
+            Assets.Scripts.AstroLords.Net.NetworkCommandsProcessor.Instance.OnGetDailyBonusRerollResponse += OnGetDailyBonusRerollResponse;
+            Assets.Scripts.AstroLords.Net.NetworkCommandsProcessor.Instance.OnGetDailyBonusCollectResponse += OnGetDailyBonusCollectResponse;
+            Assets.Scripts.AstroLords.Net.NetworkCommandsProcessor.Instance.OnGetDailyBonusActivateNextDayResponse += OnGetDailyBonusActivateNextDayResponse;
+            Assets.Scripts.AstroLords.Net.NetworkCommandsProcessor.Instance.OnGetDailyBonusAddDaysDebugResponse += OnGetDailyBonusAddDaysDebugResponse;
         }
 
-        /// <summary>
-        /// Multipliers and their prices are parallel lists with matching indices; when
-        /// "multipliers" is absent both stay empty.
-        /// </summary>
-        private void DeserializeMultipliers(CommandData data)
+        public void UnsubscribeHandlers()
         {
-            _multipliers = new List<int>();
-            _multipliersPrice = new List<EntityContainer>();
+            Assets.Scripts.AstroLords.Net.NetworkCommandsProcessor.Instance.OnGetDailyBonusRerollResponse -= OnGetDailyBonusRerollResponse;
+            Assets.Scripts.AstroLords.Net.NetworkCommandsProcessor.Instance.OnGetDailyBonusCollectResponse -= OnGetDailyBonusCollectResponse;
+            Assets.Scripts.AstroLords.Net.NetworkCommandsProcessor.Instance.OnGetDailyBonusActivateNextDayResponse -= OnGetDailyBonusActivateNextDayResponse;
+            Assets.Scripts.AstroLords.Net.NetworkCommandsProcessor.Instance.OnGetDailyBonusAddDaysDebugResponse -= OnGetDailyBonusAddDaysDebugResponse;
+        }
 
-            if (data.ContainsKey("multipliers"))
+        public void DeserializeDailyBonus(Astrolords.Datatypes.CommandData data)
+        {
+            // An empty payload leaves the current state unchanged and shows no window.
+            if (data.GetKeys().Length == 0)
+                return;
+
+            _currentDay = data.GetInt("day");
+            _currentPrizes = ParsePrizes(data);
+            ParseMultipliers(data);
+
+            // The deserialized flag stays set once a real day arrives; a later -1 does not clear
+            // it.
+            if (_currentDay != -1)
             {
-                var rawMultipliersData = data.GetArray("multipliers");
-                for (int i = 0; i < rawMultipliersData.Count; i++)
+                _dailyBonusDeserialized = true;
+            }
+
+            DelayAndShowDailyPrizeWindow();
+        }
+
+        void DelayAndShowDailyPrizeWindow()
+        {
+            GameController.Instance.WaitForPopupsInitedAndCall(() =>
+            {
+                ShowDailyPrizeWindow();
+            });
+        }
+
+        void OnGetDailyBonusRerollResponse(CommandData data)
+        {
+            bool success = data.GetBool("success");
+
+            if (!success)
+            {
+                if (data.ContainsKey("error"))
                 {
-                    // A non-object array element becomes null and throws on the next line.
-                    CommandData rawMultiplierData = rawMultipliersData[i] as CommandData;
-                    _multipliers.Add(rawMultiplierData.GetInt("multiplier"));
-                    _multipliersPrice.Add(new EntityContainer(rawMultiplierData.GetCommandData("price")));
+                    string error = data.GetString("error");
+                    PopUpController.Instance.showAlertWithMessageKey(error);
+                    Debug.Log("GetDailyBonusRerollResponse returned error = " + error);
                 }
+
+                // Fires on any failed reroll, with or without an error key.
+                if (OnNotEnoughResourcesForRoll != null)
+                {
+                    OnNotEnoughResourcesForRoll();
+                }
+            }
+            else
+            {
+                _currentPrizes = ParsePrizes(data);
+
+                if (OnRerollPrizesReceived != null)
+                {
+                    OnRerollPrizesReceived(_currentPrizes);
+                }
+            }
+        }
+
+        void OnGetDailyBonusCollectResponse(CommandData data)
+        {
+            bool success = data.GetBool("success");
+
+            // The error is only logged here; success alone decides whether prizes are granted.
+            if (data.ContainsKey("error"))
+            {
+                string error = data.GetString("error");
+                Debug.Log("GetDailyBonusCollectResponse returned error = " + error);
+            }
+
+            if (success)
+            {
+                if (_currentPrizes != null)
+                {
+                    foreach (var prize in _currentPrizes)
+                    {
+                        // Each prize is granted locally with the multiplier, so it must run before
+                        // the state is cleared below.
+                        prize.GiveToPlayer(TotalMultiplier);
+                    }
+                }
+
+                if (OnBonusCollected != null)
+                {
+                    OnBonusCollected();
+                }
+                // Clearing prizes and day stops a second response from granting the same prizes
+                // twice.
+                _currentPrizes = null;
+                _currentDay = -1;
+            }
+        }
+
+        void OnGetDailyBonusActivateNextDayResponse(CommandData data)
+        {
+            bool success = data.GetBool("success");
+
+            if (!success)
+            {
+                if (data.ContainsKey("error"))
+                {
+                    string error = data.GetString("error");
+                    PopUpController.Instance.showAlertWithMessageKey(error);
+                    Debug.Log("GetDailyBonusActivateNextDayResponse returned error = " + error);
+                }
+
+                if (OnNotEnoughResourcesForActivateNextDay != null)
+                {
+                    OnNotEnoughResourcesForActivateNextDay();
+                }
+            }
+            else
+            {
+                // DeserializeDailyBonus already schedules a window show; the direct call below
+                // shows it at once as well.
+                DeserializeDailyBonus(data);
+
+                if (OnNextDayActivated != null)
+                {
+                    OnNextDayActivated(_currentPrizes);
+                }
+
+                ShowDailyPrizeWindow();
+            }
+
+            Debug.Log("GetDailyBonusActivateNextDayResponse");
+        }
+
+        void OnGetDailyBonusAddDaysDebugResponse(CommandData data)
+        {
+            bool success = data.GetBool("success");
+            Debug.Log("daily bonus prizes = \n" + data.ToJson());
+
+            if (data.ContainsKey("error"))
+            {
+                string error = data.GetString("error");
+                Debug.Log("GetDailyBonusAddDaysDebugResponse returned error = " + error);
+            }
+            else
+            {
+                Debug.Log("debug open next day success = " + success);
+            }
+        }
+
+        /// <summary>
+        /// Each slot must hold exactly one prize. Extra prizes are logged and the last one wins; an
+        /// empty slot adds null to the list.
+        /// </summary>
+        List<DailyPrizeView.Prize> ParsePrizes(CommandData data)
+        {
+            ArrayList slots = data.GetArray("dailyGiftSlots");
+            List<DailyPrizeView.Prize> result = new List<DailyPrizeView.Prize>();
+
+            int i = 0;
+            foreach (CommandData slot in slots)
+            {
+                CommandData resourcedata = slot.GetCommandData("resources");
+
+                EntityContainer resource = new EntityContainer(resourcedata, true);
+
+                DailyPrizeView.Prize parsedPrize = null;
+
+                foreach (var type in resource.Quantities.Keys)
+                {
+                    if (parsedPrize != null)
+                    {
+                        Debug.LogError("Received multiple daily prizes per slot from server, this is not allowed");
+                    }
+
+                    parsedPrize = new DailyPrizeView.EnumeratedPrize(type, resource.GetQuantityInEntityType(type));
+                }
+
+                foreach (var nonEnumerated in resource.Identifiables)
+                {
+                    if (parsedPrize != null)
+                    {
+                        Debug.LogError("Received multiple daily prizes per slot from server, this is not allowed");
+                    }
+
+                    parsedPrize = new DailyPrizeView.IdentifiablePrize(nonEnumerated);
+                }
+
+                if (parsedPrize == null)
+                {
+                    Debug.LogError("Daily prize not found");
+                }
+
+                result.Add(parsedPrize);
+                i++;
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Multipliers stack by power: a factor of 2 with count 3 gives 2^3 = 8, rounded to an int.
+        /// A count of 0 or less gives 1.
+        /// </summary>
+        public int TotalMultiplier
+        {
+            get
+            {
+                if (_currAccessMultipliersCount <= 0)
+                    return 1;
+                return Mathf.RoundToInt(Mathf.Pow(DailyRewardConfig.Instance.GetMultiplier(_currMultiplierInd), _currAccessMultipliersCount));
+            }
+        }
+
+        public int CurrMultiplierInd { get { return _currMultiplierInd; } }
+        public int MultiplierCount { get { return _currAccessMultipliersCount; } }
+
+        /// <summary>
+        /// Without "index" the multiplier is reset to none: index -1, count 0.
+        /// </summary>
+        void ParseMultipliers(CommandData data)
+        {
+            if (data.ContainsKey("index"))
+            {
+                _currMultiplierInd = data.GetInt("index");
+                _currAccessMultipliersCount = data.GetInt("count");
+            }
+            else
+            {
+                _currMultiplierInd = -1;
+                _currAccessMultipliersCount = 0;
+            }
+        }
+
+        /// <summary>
+        /// Once a multiplier has a count above zero, only that same index can be raised. The
+        /// request asks for count + 1.
+        /// </summary>
+        public void MultiplyPrize(int ind, Action<bool, bool> onMultiplyResponse)
+        {
+            if (_currAccessMultipliersCount > 0 && ind != _currMultiplierInd)
+            {
+                Debug.LogError("Cant switch multipliers when one is activated");
+                onMultiplyResponse(false, false);
+                return;
+            }
+
+            // Set before the reply so OnMultiplyResponse can look up the price of this index.
+            _currMultiplierInd = ind;
+
+            var sendData = new CommandData(ServerCommand.DailyGiftMultiply);
+            sendData.SetInt("index", ind);
+            sendData.SetInt("count", _currAccessMultipliersCount + 1);
+
+            Assets.Scripts.AstroLords.Net.NetworkCommandsProcessor.SendToServer(sendData, (responseData, requestData) => OnMultiplyResponse(responseData, requestData, onMultiplyResponse));
+        }
+
+        void OnMultiplyResponse(CommandData responseData, CommandData requestData, Action<bool, bool> onMultiplyResponse)
+        {
+            if (Assets.Scripts.AstroLords.Net.NetworkCommandsProcessor.ShowErrorIfExists(responseData))
+            {
+                if (onMultiplyResponse != null)
+                    onMultiplyResponse(false, false);
+
+                return;
+            }
+
+            // The deuterium price is taken locally after any response without an error, whether or
+            // not the multiplication happened.
+            int price = DailyRewardConfig.Instance.GetMultiplierPrice(_currMultiplierInd).Deuterium;
+            PlayerModel.CurrPlayer.SubtractFromEntitiesCount(EntityType.Deuterium, price);
+
+            bool multiplied = responseData.GetBool("multiplied");
+
+            if (multiplied)
+            {
+                _currAccessMultipliersCount++;
+            }
+            else
+            {
+                // A failed roll resets the stack to zero, so the next request can pick any index.
+                _currAccessMultipliersCount = 0;
+            }
+
+            if (onMultiplyResponse != null)
+            {
+                onMultiplyResponse(multiplied, true);
             }
         }
     }
