@@ -7,6 +7,7 @@ using AstroLords.Player;
 using AstroLords.Services;
 using Astrolords.Datatypes;
 using Battle;
+using Battle.BattleEvents;
 using Battle.TrajectoryMath;
 using UnityEngine;
 using Xunit;
@@ -17,9 +18,9 @@ namespace AstroLords.Tests
     public class BattleTests
     {
         // A battle event at the server's present time, as the server pushes it.
-        static void Event(int type, string fields)
+        static void Event(BattleEventType type, string fields)
         {
-            ServerData.Push(ServerCommand.BattleEvent, "{\"event\":{\"type\":" + type + ",\"time\":" + AppGlobalVariables.ServerTick + "," + fields + "}}");
+            ServerData.Push(ServerCommand.BattleEvent, "{\"event\":{\"type\":" + (int)type + ",\"time\":" + AppGlobalVariables.ServerTick + "," + fields + "}}");
         }
 
         static string Line(int x, int dx)
@@ -91,14 +92,14 @@ namespace AstroLords.Tests
             InBattle(ships =>
             {
                 ShipBase rival = ships.GetShip(2);
-                Event(5, "\"shipId\":2,\"angle\":0,\"deviceId\":0,\"trajectory\":" + Line(500, -100));
-                Event(0, "\"deviceId\":1,\"shell\":{\"id\":7,\"ownerId\":1,\"shellType\":" + (int)EntityType.Bazooka + ",\"trajectory\":" + Line(0, 100) + "}");
-                Event(6, "\"shipId\":2,\"hp\":40,\"shield\":0,\"epicenter\":{\"x\":500,\"y\":0},\"damagerId\":1");
+                Event(BattleEventType.SHIP_MOVE, "\"shipId\":2,\"angle\":0,\"deviceId\":0,\"trajectory\":" + Line(500, -100));
+                Event(BattleEventType.SHIP_SHOOT, "\"deviceId\":1,\"shell\":{\"id\":7,\"ownerId\":1,\"shellType\":" + (int)EntityType.Bazooka + ",\"trajectory\":" + Line(0, 100) + "}");
+                Event(BattleEventType.SHIPS_HIT, "\"shipId\":2,\"hp\":40,\"shield\":0,\"epicenter\":{\"x\":500,\"y\":0},\"damagerId\":1");
                 Frames.RunUntil(() => rival.CurrHP == 40);
                 Assert.NotEqual(500f, rival.Position.x);
-                Event(6, "\"shipId\":2,\"hp\":0,\"shield\":0,\"epicenter\":{\"x\":500,\"y\":0},\"damagerId\":1,\"destroy\":true,\"canBeRespawned\":true");
+                Event(BattleEventType.SHIPS_HIT, "\"shipId\":2,\"hp\":0,\"shield\":0,\"epicenter\":{\"x\":500,\"y\":0},\"damagerId\":1,\"destroy\":true,\"canBeRespawned\":true");
                 Frames.RunUntil(() => rival.IsDestroyed);
-                Event(13, "\"shipId\":2,\"hp\":100,\"position\":{\"x\":-300,\"y\":50}");
+                Event(BattleEventType.RESPAWN, "\"shipId\":2,\"hp\":100,\"position\":{\"x\":-300,\"y\":50}");
                 Frames.RunUntil(() => !rival.IsDestroyed);
                 Assert.Equal(100, rival.CurrHP);
 
@@ -121,12 +122,12 @@ namespace AstroLords.Tests
             InBattle(ships =>
             {
                 ShipBase rival = ships.GetShip(2);
-                Event(6, "\"shipId\":2,\"hp\":100,\"shield\":20,\"epicenter\":{\"x\":500,\"y\":0},\"damagerId\":1");
+                Event(BattleEventType.SHIPS_HIT, "\"shipId\":2,\"hp\":100,\"shield\":20,\"epicenter\":{\"x\":500,\"y\":0},\"damagerId\":1");
                 Frames.RunUntil(() => rival.CurrShieldHP == 20);
                 var shown = new HashSet<UnityEngine.Object>(UnityEngine.Object.FindObjectsOfType(typeof(DamageNotificationView)));
 
                 // The server heals the rival's shield from 20 to 35 and leaves its HP out, which stays.
-                Event(19, "\"shipId\":2,\"shield\":35");
+                Event(BattleEventType.HEAL, "\"shipId\":2,\"shield\":35");
                 Frames.RunUntil(() => rival.CurrShieldHP == 35);
                 Assert.Equal(100, rival.CurrHP);
                 var healed = Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(DamageNotificationView)), view => !shown.Contains(view));
@@ -143,8 +144,8 @@ namespace AstroLords.Tests
             InBattle(ships =>
             {
                 // The player's ship is destroyed and the server asks whether to respawn it.
-                Event(6, "\"shipId\":1,\"hp\":0,\"shield\":0,\"epicenter\":{\"x\":0,\"y\":0},\"damagerId\":2,\"destroy\":true,\"canBeRespawned\":true");
-                Event(14, "\"shipId\":1,\"minibotCurrent\":0");
+                Event(BattleEventType.SHIPS_HIT, "\"shipId\":1,\"hp\":0,\"shield\":0,\"epicenter\":{\"x\":0,\"y\":0},\"damagerId\":2,\"destroy\":true,\"canBeRespawned\":true");
+                Event(BattleEventType.ASK_FOR_RESPAWN, "\"shipId\":1,\"minibotCurrent\":0");
                 Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<RespawnWindow>() != null);
                 var window = UnityEngine.Object.FindObjectOfType<RespawnWindow>();
                 PlayerLoop.RunFrame();
