@@ -102,7 +102,7 @@ namespace AstroLords.Tests
                 CaptainWindow(data);
 
                 Assert.Equal(3, ((UITabControl)Frames.Part(CaptainPopup.Instance, "_tabButtons")).SelectedTabInd);
-            }, data => ((CommandData)data.GetArray("lords")[0]).GetCommandData("position").SetInt("type", 4));
+            }, data => ((CommandData)data.GetArray("lords")[0]).GetCommandData("position").SetInt("type", (int)BaseLordLocation.LordsPositionType.MISSION));
         }
 
         [Fact]
