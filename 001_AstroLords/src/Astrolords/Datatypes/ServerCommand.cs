@@ -5,7 +5,7 @@ namespace Astrolords.Datatypes
     /// under "cmd", both in a request and in the answer to it; notifications from the server carry
     /// one too. The numbers are this build's own, the members counted from 1 in alphabetical order,
     /// except SetFakeData, which takes the number that SetFakeDataCommand sends; a server that
-    /// speaks with this client (the game server stand-in) must use the same numbers.
+    /// speaks with this client must use the same numbers.
     /// </summary>
     public enum ServerCommand
     {
