@@ -76,8 +76,7 @@ namespace Assets.Scripts.Utilities
             try
             {
                 var reader = new Reader(json);
-                var value = reader.ReadDocument();
-                return value;
+                return reader.ReadDocument();
             }
             catch (FormatException ex)
             {
