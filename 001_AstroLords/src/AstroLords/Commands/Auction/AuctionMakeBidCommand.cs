@@ -27,7 +27,7 @@ namespace AstroLords.Commands.Auction
         public AuctionMakeBidCommand(string lotId, int lotBid) : base(1981) {
 
             this.lotId = lotId;
-            this.lotBid = (int) lotBid;
+            this.lotBid = lotBid;
         }
 
         protected override void DoPrepareRequest(CommandData data)
