@@ -13,8 +13,7 @@ namespace AstroLords.Commands
 
 		public ProfileChangeUserNameResponse(Command command, CommandData data) : base(command, data)
 		{
-			var data2 = data.GetCommandData("data");
-			deuterium = data2.GetLong("deuterium");
+			deuterium = data.GetCommandData("data").GetLong("deuterium");
 			// Assumes the command is a ProfileChangeUserName; any other command makes this
 			// dereference null.
 			changedName = (command as ProfileChangeUserName).name;
