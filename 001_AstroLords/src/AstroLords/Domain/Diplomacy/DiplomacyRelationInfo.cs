@@ -374,9 +374,9 @@ namespace AstroLords.Domain.Diplomacy
 				return;
 			}
 
-			foreach(int baseId2 in currentBaseIds)
+			foreach(int staleBaseId in currentBaseIds)
 			{
-				_basesMap.Remove(baseId2);
+				_basesMap.Remove(staleBaseId);
 			}
 		}
 
