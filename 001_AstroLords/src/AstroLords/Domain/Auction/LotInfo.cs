@@ -49,14 +49,14 @@ namespace AstroLords.Domain.Auction {
 		}
 
 		private string getParticipantNameById(string id) {
-			string s = string.Empty;
+			string participantName = string.Empty;
 			for(int i = 0; i < _users.Count; i++) {
 				CommandData data = (CommandData)_users[i];
 				if(data.GetString("key").Equals(id) || id.Equals(string.Empty)) {
-					s = data.GetString("name");
+					participantName = data.GetString("name");
 				}
 			}   
-			return s;
+			return participantName;
 		}
 
 		public long expireAt {
@@ -115,34 +115,34 @@ namespace AstroLords.Domain.Auction {
 		/// Price is the last bid when present, otherwise the starting cost.
 		/// </summary>
 		private int SortByPrice() {
-			int i = 0;
-			int j = 0;
+			int priceX = 0;
+			int priceY = 0;
 			if(_x.lastBid != null) {
-				i = _x.lastBid.bid;
+				priceX = _x.lastBid.bid;
 			} else {
-				i = _x.initionalCost;
+				priceX = _x.initionalCost;
 			}
 			if(_y.lastBid != null) {
-				j = _y.lastBid.bid;
+				priceY = _y.lastBid.bid;
 			} else {
-				j = _y.initionalCost;
+				priceY = _y.initionalCost;
 			}
-			return i.CompareTo(j);
+			return priceX.CompareTo(priceY);
 		}
 
 		/// <summary>
 		/// Lots without a bid sort as an empty name, ahead of any bidder.
 		/// </summary>
 		private int SortByName() {
-			string i = string.Empty;
-			string j = string.Empty;
+			string nameX = string.Empty;
+			string nameY = string.Empty;
 			if(_x.lastBid != null) {
-				i = _x.lastBid.participant.Name;
+				nameX = _x.lastBid.participant.Name;
 			}
 			if(_y.lastBid != null) {
-				j = _y.lastBid.participant.Name;
+				nameY = _y.lastBid.participant.Name;
 			}
-			return i.CompareTo(j);
+			return nameX.CompareTo(nameY);
 		}
 
 		private int SortByLeftTime() {
