@@ -146,7 +146,7 @@ namespace AstroLords.Domain.Diplomacy
 			get
 			{
 				// The hangar is barred below access level 2.
-				return (int)obtainedAccessLevel < 2;
+				return obtainedAccessLevel < ObtainedAccessLevel.HANGAR_AND_RESOURCES;
 			}
 		}
 
