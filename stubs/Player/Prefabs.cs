@@ -150,7 +150,7 @@ namespace EnginePlayer
             { "EventsQuests/EventsQuests", Root(typeof(EventsQuestsView)) },
             // FractionConfigView.cs:222-238 opens it (a fraction's OnClick); the window lists the fraction's allies and enemies in fixed
             // slots, one for each of the most that a fraction of the fractions config has (FractionConfigView.cs:24, 30, 118-157;
-            // FractionsConfig.cs:97-122).
+            // FractionsConfig.cs:96-121).
             { "Fractions/FractionInfoPopup", FractionInfoPopup },
             // ProfileComponentBehaviour.cs:347 opens the gift choice; ChooseGiftView's OnEnable fills tab 0 (:350-356), and its tabs
             // are the friends', the enemies' and the holiday gifts, shown in its one table (:370-382, 393-401).

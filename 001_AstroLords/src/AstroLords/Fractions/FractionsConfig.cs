@@ -31,8 +31,7 @@ namespace AstroLords.Fractions
 			// the change price, duration and allowed targets.
 			foreach (CommandData item in scienceReqs)
 			{
-				var e = new ScienceRequirements(item);
-				FractionMaturityReguirements.Add(e);
+				FractionMaturityReguirements.Add(new ScienceRequirements(item));
 			}
 
 			_matureChangingSettings = new ChangingSettings(fractionMaturityData.GetCommandData("satisfied"));
