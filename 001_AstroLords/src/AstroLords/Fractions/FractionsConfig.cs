@@ -106,8 +106,8 @@ namespace AstroLords.Fractions
 			public Fraction(string name, CommandData data)
 			{
 				Name = name;
-				MaxBonuses = (int)data.GetInt("maxDifferentFractionBonuses");
-				MaxPenalties = (int)data.GetInt("maxDifferentFractionPenalties");
+				MaxBonuses = data.GetInt("maxDifferentFractionBonuses");
+				MaxPenalties = data.GetInt("maxDifferentFractionPenalties");
 
 				var wars = new List<string>();
 				War = new ReadonlyList<string>(wars);
