@@ -195,8 +195,8 @@ namespace AstroLords.Fractions
 				Duration = data.GetLong("duration");
 				var tmpFractions = new List<string>();
 
-				var f = data.GetArray("allowedFractionTypes");
-				foreach (string item in f)
+				var allowedFractionsData = data.GetArray("allowedFractionTypes");
+				foreach (string item in allowedFractionsData)
 				{
 					tmpFractions.Add(item);
 				}
