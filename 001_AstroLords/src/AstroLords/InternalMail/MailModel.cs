@@ -209,8 +209,7 @@ namespace AstroLords.InternalMail
                     contacts.Add(member.Name);
                 }
             }
-            ReadonlyList<string> clanContacts = new ReadonlyList<string>(contacts);
-            return clanContacts;
+            return new ReadonlyList<string>(contacts);
         }
 
         public ReadonlyList<string> GetContactsByType(ContactListType type)
