@@ -59,9 +59,9 @@ namespace AstroLords.News
         return;
       }
 
-      ArrayList array = datatypes.GetCommandData(((int)MailBoxType.NEWS).ToString()).GetArray("items");
+      ArrayList newsItems = datatypes.GetCommandData(((int)MailBoxType.NEWS).ToString()).GetArray("items");
 
-      foreach (CommandData data in array)
+      foreach (CommandData data in newsItems)
       {
         string theme = data.GetString("theme");
         // Only letters whose theme is exactly "News" go into the feed. Other letters in the same
