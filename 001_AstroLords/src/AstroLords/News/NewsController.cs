@@ -299,8 +299,7 @@ namespace AstroLords.News
       else
         spriteURL = null;
 
-      var icon = new ConfigurableSprite(spriteName, spriteAtlas, spriteURL);
-      return icon;
+      return new ConfigurableSprite(spriteName, spriteAtlas, spriteURL);
     }
 
     static void OnNewsReceivedFromMail()
