@@ -316,22 +316,22 @@ namespace AstroLords.News
     {
       for (int i = EventService.instance.Events.Count - 1; i >= 0; i--)
       {
-        var iData = EventService.instance.Events[i] as IncomingRobberyEventInfo;
-        if (iData == null)
+        var robberyEvent = EventService.instance.Events[i] as IncomingRobberyEventInfo;
+        if (robberyEvent == null)
           continue;
 
-        var eventItemData = EventsController.getEventItemDataByItem(iData);
+        var eventItemData = EventsController.getEventItemDataByItem(robberyEvent);
 
         var text = eventItemData.localizationInfo.Description;
         var title = eventItemData.localizationInfo.Title;
-        // The read state is looked up by eventInfo.id, but the item stores iData.id. These are
+        // The read state is looked up by eventInfo.id, but the item stores robberyEvent.id. These are
         // assumed to be the same value.
         bool isViewed = GetViewed(eventItemData.eventInfo.id);
-        var id = iData.id;
-        var date = iData.time;
-        var replayId = iData.battleId;
+        var id = robberyEvent.id;
+        var date = robberyEvent.time;
+        var replayId = robberyEvent.battleId;
 
-        var newsItemModel = new NewsItemModel(text, title, date, isViewed, id, new List<string> { string.Empty }, new List<string> { replayId }, new List<string> { string.Empty }, new ConfigurableSprite("military", "MainGUIAtlas", string.Empty), null, new ConfigurableSprite("news_events", "MissionsAtlas", string.Empty), iData.username);
+        var newsItemModel = new NewsItemModel(text, title, date, isViewed, id, new List<string> { string.Empty }, new List<string> { replayId }, new List<string> { string.Empty }, new ConfigurableSprite("military", "MainGUIAtlas", string.Empty), null, new ConfigurableSprite("news_events", "MissionsAtlas", string.Empty), robberyEvent.username);
         NewsModel.Instance.Add(newsItemModel, false);
       }
     }
