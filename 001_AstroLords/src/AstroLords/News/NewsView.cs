@@ -346,10 +346,10 @@ namespace AstroLords.News
 			_eventsToShow.Clear();
 			for (int i = EventService.instance.Events.Count - 1; i >= 0; i--)
 			{
-				IncomingRobberyEventInfo eventInfo1 = EventService.instance.Events[i] as IncomingRobberyEventInfo;
-				if(eventInfo1 == null)
+				IncomingRobberyEventInfo robberyEvent = EventService.instance.Events[i] as IncomingRobberyEventInfo;
+				if(robberyEvent == null)
 					continue;
-				_eventsToShow.Add(eventInfo1);
+				_eventsToShow.Add(robberyEvent);
 			}
 			// The sort sets the final order, so the reversed loop above only affects the order of
 			// equal times.
