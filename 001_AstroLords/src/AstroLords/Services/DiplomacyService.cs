@@ -1253,8 +1253,8 @@ namespace AstroLords.Services
 		/// </summary>
 		public static Buffs.BuffableInt CalcUnionsCapacityBuffable()
         {
-            var BV = Player.BaseView2.ShownPlayer;
-            var buffable = new Buffs.BuffableInt(DiplomacyConfig.Instance.unionsNumLimit, "DIPLOMACY/UNION_SLOT_LIMIT", BV.Id,
+            var shownPlayer = Player.BaseView2.ShownPlayer;
+            var buffable = new Buffs.BuffableInt(DiplomacyConfig.Instance.unionsNumLimit, "DIPLOMACY/UNION_SLOT_LIMIT", shownPlayer.Id,
 				new Buffs.PredicatesCollection()
 			);
             return buffable;
@@ -1262,8 +1262,8 @@ namespace AstroLords.Services
 
 		public static Buffs.BuffableInt CalcPirateRaidsCapacityBuffable()
         {
-            var BV = Player.BaseView2.ShownPlayer;
-            var buffable = new Buffs.BuffableInt(DiplomacyConfig.Instance.raidSlotsLimit, "DIPLOMACY/PIRATE_RAID_SLOT_LIMIT", BV.Id,
+            var shownPlayer = Player.BaseView2.ShownPlayer;
+            var buffable = new Buffs.BuffableInt(DiplomacyConfig.Instance.raidSlotsLimit, "DIPLOMACY/PIRATE_RAID_SLOT_LIMIT", shownPlayer.Id,
 				new Buffs.PredicatesCollection()
 			);
             return buffable;
@@ -1271,12 +1271,12 @@ namespace AstroLords.Services
 
 		public static Buffs.BuffableInt CalcEspionagesCapacityBuffable()
         {
-            var BV = Player.BaseView2.ShownPlayer;
+            var shownPlayer = Player.BaseView2.ShownPlayer;
             // Extra purchased war slots are added before buffs are applied; e.g. 2 extra and a
             // limit of 5 gives a base of 7.
             var buffable = new Buffs.BuffableInt(
                 DiplomacyService.instance.extraWarSlots + DiplomacyConfig.Instance.warSlotsLimit,
-				"DIPLOMACY/WAR_SLOT_LIMIT", BV.Id,
+				"DIPLOMACY/WAR_SLOT_LIMIT", shownPlayer.Id,
 				new Buffs.PredicatesCollection()
 			);
 			
