@@ -1254,19 +1254,17 @@ namespace AstroLords.Services
 		public static Buffs.BuffableInt CalcUnionsCapacityBuffable()
         {
             var shownPlayer = Player.BaseView2.ShownPlayer;
-            var buffable = new Buffs.BuffableInt(DiplomacyConfig.Instance.unionsNumLimit, "DIPLOMACY/UNION_SLOT_LIMIT", shownPlayer.Id,
+            return new Buffs.BuffableInt(DiplomacyConfig.Instance.unionsNumLimit, "DIPLOMACY/UNION_SLOT_LIMIT", shownPlayer.Id,
 				new Buffs.PredicatesCollection()
 			);
-            return buffable;
 		}
 
 		public static Buffs.BuffableInt CalcPirateRaidsCapacityBuffable()
         {
             var shownPlayer = Player.BaseView2.ShownPlayer;
-            var buffable = new Buffs.BuffableInt(DiplomacyConfig.Instance.raidSlotsLimit, "DIPLOMACY/PIRATE_RAID_SLOT_LIMIT", shownPlayer.Id,
+            return new Buffs.BuffableInt(DiplomacyConfig.Instance.raidSlotsLimit, "DIPLOMACY/PIRATE_RAID_SLOT_LIMIT", shownPlayer.Id,
 				new Buffs.PredicatesCollection()
 			);
-            return buffable;
         }
 
 		public static Buffs.BuffableInt CalcEspionagesCapacityBuffable()
@@ -1274,13 +1272,11 @@ namespace AstroLords.Services
             var shownPlayer = Player.BaseView2.ShownPlayer;
             // Extra purchased war slots are added before buffs are applied; e.g. 2 extra and a
             // limit of 5 gives a base of 7.
-            var buffable = new Buffs.BuffableInt(
+            return new Buffs.BuffableInt(
                 DiplomacyService.instance.extraWarSlots + DiplomacyConfig.Instance.warSlotsLimit,
 				"DIPLOMACY/WAR_SLOT_LIMIT", shownPlayer.Id,
 				new Buffs.PredicatesCollection()
 			);
-			
-            return buffable;
 		}
 
         /// <summary>
