@@ -180,7 +180,7 @@ namespace AstroLords.UI.Rating
                 _pageRequests.Remove(messageGuid);
                 // On error, subscribers still receive a null page, and that null also becomes
                 // lastReceivedPage and goes into the cache.
-                OnRatingPageReceivedHandler2(null);
+                DeliverReceivedPage(null);
                 return;
             }
 
@@ -189,10 +189,10 @@ namespace AstroLords.UI.Rating
 
             // The previous page is passed in, presumably as context for building the new one.
             RatingPage page = new RatingPage(data, pageState, lastReceivedPage, RatingView.Instance.PageSize);
-            OnRatingPageReceivedHandler2(page);
+            DeliverReceivedPage(page);
         }
 
-        private void OnRatingPageReceivedHandler2(RatingPage receivedPage)
+        private void DeliverReceivedPage(RatingPage receivedPage)
         {
             if (OnRatingPageReceived != null)
                 OnRatingPageReceived.Invoke(receivedPage);
