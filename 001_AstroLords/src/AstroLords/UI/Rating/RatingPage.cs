@@ -156,8 +156,7 @@ namespace AstroLords.UI.Rating
         {
             // A page becomes outdated once more than 30 real seconds have passed since it was
             // received.
-            bool output = _receivingTime + _cachedPageLifeDuration < Time.realtimeSinceStartup;
-            return output;
+            return _receivingTime + _cachedPageLifeDuration < Time.realtimeSinceStartup;
         }}
     }
 
