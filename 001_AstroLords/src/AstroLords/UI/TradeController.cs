@@ -154,20 +154,20 @@ namespace AstroLords.UI
         return;
 
       List<string> spriteNames = new List<string>();
-      List<string> spriteNames2 = new List<string>();
+      List<string> secondarySpriteNames = new List<string>();
       List<string> labels = new List<string>();
       List<Func<string>> counts = new List<Func<string>>();
 
       // Entry 0 is "ALL", with no icons. Entries from 1 on follow the order of lotConfigs.Keys,
       // which OnProductFilterChanged depends on.
       spriteNames.Add(string.Empty);
-      spriteNames2.Add(string.Empty);
+      secondarySpriteNames.Add(string.Empty);
       labels.Add(AstroLordsLocalization.getValue("ALL"));
       AddLotsCount(counts, EntityType.None);
       foreach (EntityType type in Domain.MarketConfig.Instance.lotConfigs.Keys)
       {
         spriteNames.Add(AtlasManager.GetEntityPicName(type));
-        spriteNames2.Add(AtlasManager.GetWeaponBubblePicName(type));
+        secondarySpriteNames.Add(AtlasManager.GetWeaponBubblePicName(type));
         labels.Add(AstroLordsLocalization.GetCountableTitle(type));
         AddLotsCount(counts, type);
       }
@@ -176,7 +176,7 @@ namespace AstroLords.UI
       // keep the current selection.
       if (initial)
       {
-        _productsFilterCombobox.SetItems(spriteNames, spriteNames2, labels, counts, 0);
+        _productsFilterCombobox.SetItems(spriteNames, secondarySpriteNames, labels, counts, 0);
       }
       else
       {
