@@ -208,7 +208,6 @@ public class ChangePersonalInfoView : MonoBehaviour
     /// </summary>
     static bool EmailValid(string email)
     {
-        bool result = Regex.Match(email, ConfigController.Instance.getConfig<ProfileConfig>().emailPattern).Success;
-        return result;
+        return Regex.Match(email, ConfigController.Instance.getConfig<ProfileConfig>().emailPattern).Success;
     }
 }
