@@ -141,9 +141,7 @@ public class ChangeAvatarController
             }
             else
             {
-                bool result = data.GetBool("result");
-
-                if (result)
+                if (data.GetBool("result"))
                 {
                     if (data.ContainsKey("guid"))
                     {
