@@ -347,8 +347,7 @@ public static class ChatController
 	public static long ToUnixTime(DateTime date)
 	{
 	    DateTime unixStartDate = new DateTime(1970, 1, 1, 0, 0, 0);
-	    long unixTime = System.Convert.ToInt64((date - unixStartDate).TotalMilliseconds);
-	    return unixTime;
+	    return System.Convert.ToInt64((date - unixStartDate).TotalMilliseconds);
 	}
     //-------------------------------------------------------------------
     private static void AddMessageToAllChannels(ChatMessage mes)
