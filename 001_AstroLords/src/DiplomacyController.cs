@@ -190,13 +190,13 @@ public class DiplomacyModel: IBindable, IModelBindable, IDealloc
                         "DIPLOMACY/WAR_SLOT_LIMIT", 
                         BaseView2.ShownPlayer.Id,
                         new AstroLords.Buffs.PredicatesCollection());
-            int v = buffable.Value;
+            int limit = buffable.Value;
 
             // The buffable is destroyed right after reading so a new one built on each get does
             // not linger.
             buffable.Destroy();
 
-            return v;
+            return limit;
         }
         set
         {
