@@ -335,8 +335,7 @@ public class DiplomacyController : BaseTypeSceneController<DiplomacyModel, Diplo
         }
         else
         {
-            string message = "ALERT_NO_AGRESSIONS";
-            PopUpController.Instance.showAlertWithMessageKey(message);
+            PopUpController.Instance.showAlertWithMessageKey("ALERT_NO_AGRESSIONS");
         }
     }
 
@@ -566,8 +565,7 @@ public class DiplomacyController : BaseTypeSceneController<DiplomacyModel, Diplo
 
     public void OnAddPirateRaidSlotsClick(GameObject sender)
     {
-        string message = AstroLordsLocalization.getValue("PREMIUM_BUY_ACCOUNT_FOR_RAIDS");
-        PremiumServicesView.ShowBuyPremiumAccountProposition(message, null);
+        PremiumServicesView.ShowBuyPremiumAccountProposition(AstroLordsLocalization.getValue("PREMIUM_BUY_ACCOUNT_FOR_RAIDS"), null);
     }
 
     public void OnUnionCounterEspionageClick(string userName)

@@ -101,7 +101,7 @@ namespace EnginePlayer
                 "_asteroidSelections", Parts<PremiumAsteroidView>(popup.transform, "Asteroid", 3)) },
             // Opened with data, which reaches their observer: GeneralLevelUpPopup.cs:24, BuyPremiumShipButton.cs:46,
             // ChatManageUI.cs:64, PopUpController.cs:682/686 (the message, shown only by StringAlertPopup.2.cs:12-13),
-            // DiplomacyController.cs:334 and :352, PirateRaidController.cs:107 (EspionageArrivedPopUpObserver.cs:16, the
+            // DiplomacyController.cs:334 and :351, PirateRaidController.cs:107 (EspionageArrivedPopUpObserver.cs:16, the
             // espionage result popup) and :85 (the raid in progress, which SendSpiesInProgressObserver.cs:36-39 closes once it
             // has a result), OortUiController.cs:250, ShopItemInfoPopup.cs:124-149.
             { "Battle/LevelUpPopup", Root(typeof(GeneralLevelUpPopup)) },
@@ -117,7 +117,7 @@ namespace EnginePlayer
             { "Shop/ShopItemInfoPopup", Root(typeof(ShopItemInfoPopup)) },
             // DiplomacyPopup.cs:18 opens it (the diplomacy buttons, SceneButtonsView.cs:122-124, ControlPanel.cs:200): its controller,
             // DiplomacyController, whose model the binding assembly makes (BaseTypeSceneController.cs:18) and whose OnDiplomacyClose
-            // closes it (DiplomacyController.cs:619-622), and the relations screen, DiplomacyRelationsView, which no other window holds.
+            // closes it (DiplomacyController.cs:617-620), and the relations screen, DiplomacyRelationsView, which no other window holds.
             { "Diplomacy/DiplomacyPopup", DiplomacyPopup },
             // AccountSettingsView2.cs:20 opens it (the profile's settings and avatar buttons, ProfileView2.cs:565, :638) on a tab of its
             // TabButtonsView, whose tabs follow AccountSettingsView2.Tabs (:21-30): the login and password (ChangePersonalInfoView), the
@@ -267,7 +267,7 @@ namespace EnginePlayer
             // read the player's own membership (ClanView.cs:86-119).
             { typeof(AvatarView), avatar => ClanBadge((Component)Scenes.Get(avatar, "_clanView")) },
             // The diplomacy window's fractions part, which its controller covers while the configs keep fractions under development
-            // (DiplomacyController.cs:626-633), shows the player's fraction, its attack aftereffects and its change button, the only
+            // (DiplomacyController.cs:624-631), shows the player's fraction, its attack aftereffects and its change button, the only
             // opener of the change window (FractionView.cs:14-15, 53-132; ChangeFractionView.cs:26-28); no code makes it.
             { typeof(DiplomacyController), controller => Part<AstroLords.Fractions.FractionView>(controller, "Fraction") },
         };
