@@ -648,9 +648,7 @@ public class DiplomacyRelationsView : MonoBehaviour, AstroLords.Observers.IObser
     /// </summary>
     private bool CalcCanBuyUnionsLimit()
     {
-        bool result = CanBuyIncreasingUnionsLimit();
-
-        return result;
+        return CanBuyIncreasingUnionsLimit();
     }
 
     public static bool CanBuyIncreasingUnionsLimit()
