@@ -672,8 +672,8 @@ public class DiplomacyRelationsView : MonoBehaviour, AstroLords.Observers.IObser
         Premium.PremiumServicesConfig.PremiumServiceConfig servConfig;
         if (config.TryGetValue(Premium.PremiumServicesConfig.IncreaseEspionageSlotsLimit, out servConfig))
         {
-            int unionCount = BaseModel.PremiumServices.GetServices(Premium.PremiumServicesConfig.IncreaseEspionageSlotsLimit).Count;
-            result = unionCount < servConfig.MaxQuantity;
+            int boughtSlotsCount = BaseModel.PremiumServices.GetServices(Premium.PremiumServicesConfig.IncreaseEspionageSlotsLimit).Count;
+            result = boughtSlotsCount < servConfig.MaxQuantity;
         }
         return result;
     }
