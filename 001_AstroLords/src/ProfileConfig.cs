@@ -92,10 +92,10 @@ public class ProfileConfig : AstroLords.Domain.BaseDataConfigInfo
 
     private void ParseForEnemy(CommandData gifts)
     {
-        CommandData data = gifts.GetCommandData("FOR_ENEMY");
-        CommandData data3 = data.GetCommandData("gifts");
+        CommandData categoryData = gifts.GetCommandData("FOR_ENEMY");
+        CommandData giftsData = categoryData.GetCommandData("gifts");
         // Only the values are used, and each must be a CommandData or the cast throws.
-        Dictionary<string, object> copyOfDictonary = data3.GetCopyOfDictonary();
+        Dictionary<string, object> copyOfDictonary = giftsData.GetCopyOfDictonary();
         foreach (KeyValuePair<string, object> pair in copyOfDictonary)
         {
             this._giftsForEnemy.Add(new ProfileConfigGiftInfo((CommandData) pair.Value, GiftCategory.FOR_ENEMY));
@@ -107,9 +107,9 @@ public class ProfileConfig : AstroLords.Domain.BaseDataConfigInfo
 
     private void ParseForFriend(CommandData gifts)
     {
-        CommandData data = gifts.GetCommandData("FOR_FRIEND");
-        CommandData data3 = data.GetCommandData("gifts");
-        Dictionary<string, object> copyOfDictonary = data3.GetCopyOfDictonary();
+        CommandData categoryData = gifts.GetCommandData("FOR_FRIEND");
+        CommandData giftsData = categoryData.GetCommandData("gifts");
+        Dictionary<string, object> copyOfDictonary = giftsData.GetCopyOfDictonary();
         foreach (KeyValuePair<string, object> pair in copyOfDictonary)
         {
             this._giftsForFriend.Add(new ProfileConfigGiftInfo((CommandData) pair.Value, GiftCategory.FOR_FRIEND));
@@ -125,9 +125,9 @@ public class ProfileConfig : AstroLords.Domain.BaseDataConfigInfo
         {
             return;
         }
-        CommandData data = gifts.GetCommandData("FOR_HOLIDAY");
-        CommandData data3 = data.GetCommandData("gifts");
-        Dictionary<string, object> copyOfDictonary = data3.GetCopyOfDictonary();
+        CommandData categoryData = gifts.GetCommandData("FOR_HOLIDAY");
+        CommandData giftsData = categoryData.GetCommandData("gifts");
+        Dictionary<string, object> copyOfDictonary = giftsData.GetCopyOfDictonary();
         foreach (KeyValuePair<string, object> pair in copyOfDictonary)
         {
             this._giftsForHoliday.Add(new ProfileConfigGiftInfo((CommandData) pair.Value, GiftCategory.FOR_HOLIDAY));
