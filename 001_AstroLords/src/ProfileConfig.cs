@@ -74,13 +74,13 @@ public class ProfileConfig : AstroLords.Domain.BaseDataConfigInfo
         this.emailPattern = data.GetString("emailPattern");
         // Both avatar arrays are required, and each element is cast to string, so a non-string
         // entry throws.
-        foreach (string str in data.GetArray("standardAvatars"))
+        foreach (string standardAvatar in data.GetArray("standardAvatars"))
         {
-            this._standartAvatars.Add(str);
+            this._standartAvatars.Add(standardAvatar);
         }
-        foreach (string str2 in data.GetArray("premiumAvatars"))
+        foreach (string premiumAvatar in data.GetArray("premiumAvatars"))
         {
-            this._premiumAvatars.Add(str2);
+            this._premiumAvatars.Add(premiumAvatar);
         }
         // Friend and enemy categories are required; the holiday category is optional.
         CommandData gifts = data.GetCommandData("giftCategories");
