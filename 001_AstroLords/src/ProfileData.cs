@@ -18,31 +18,31 @@ public class ProfileData
     // Upper-cased to match the contact list used by IsInContacts.
     PlayerName = playerName.ToUpper();
     CommandData commandData = data.GetCommandData("data");
-    CommandData commandData1 = commandData.GetCommandData("statistics");
-    var overall = commandData1.GetFloat("overall");
-    var arenaWins = commandData1.GetInt("arenaWins");
-    var baseSuccessfulDefenses = commandData1.GetInt("baseSuccessfulDefenses");
-    var enemyBaseSuccessfulAttacks = commandData1.GetInt("enemyBaseSuccessfulAttacks");
-    var destroyedAlienBases = commandData1.GetInt("destroyedAlienBases");
-    var capturedAsteroids = commandData1.GetInt("capturedAsteroids");
+    CommandData statisticsData = commandData.GetCommandData("statistics");
+    var overall = statisticsData.GetFloat("overall");
+    var arenaWins = statisticsData.GetInt("arenaWins");
+    var baseSuccessfulDefenses = statisticsData.GetInt("baseSuccessfulDefenses");
+    var enemyBaseSuccessfulAttacks = statisticsData.GetInt("enemyBaseSuccessfulAttacks");
+    var destroyedAlienBases = statisticsData.GetInt("destroyedAlienBases");
+    var capturedAsteroids = statisticsData.GetInt("capturedAsteroids");
     // Server index is 0-based; place is 1-based, so index 0 becomes place 1.
-    int playerPlace = commandData1.GetInt("index") + 1;
+    int playerPlace = statisticsData.GetInt("index") + 1;
     string clanName = string.Empty;
-    if (commandData1.ContainsKey("clanName"))
+    if (statisticsData.ContainsKey("clanName"))
     {
-      clanName = commandData1.GetString("clanName");
+      clanName = statisticsData.GetString("clanName");
     }
     _statistics = new ProfileStatistics(playerPlace, arenaWins, baseSuccessfulDefenses, enemyBaseSuccessfulAttacks, destroyedAlienBases, capturedAsteroids, clanName);
     _awards = new List<ProfileAward>();
-    foreach (CommandData commandDatum in commandData.GetArray("awards"))
+    foreach (CommandData awardData in commandData.GetArray("awards"))
     {
       // Inserting at 0 reverses server order, matching AddAward, which puts new awards first.
-      _awards.Insert(0, new ProfileAward(commandDatum));
+      _awards.Insert(0, new ProfileAward(awardData));
     }
     _gifts = new List<ProfileGift>();
-    foreach (CommandData commandDatum in commandData.GetArray("gifts"))
+    foreach (CommandData giftData in commandData.GetArray("gifts"))
     {
-      _gifts.Add(new ProfileGift(commandDatum));
+      _gifts.Add(new ProfileGift(giftData));
     }
     if (!isMyProfile)
     {
@@ -54,9 +54,9 @@ public class ProfileData
       {
         lordInfo.SetUseOnlyCaptainCalculatedBuffs();
       }
-      CommandData commandData2 = commandData.GetCommandData("union");
+      CommandData unionData = commandData.GetCommandData("union");
       // Union status is read only for other players; for the own profile it keeps its default.
-      _unionStatus = (UnionStatus) commandData2.GetInt("status");
+      _unionStatus = (UnionStatus) unionData.GetInt("status");
     }
     else
     {
@@ -78,7 +78,7 @@ public class ProfileData
     {
       ChangeAvatarModel.InitCustomAvatars(ListUtils.convertArrayListToList<string>(commandData.GetArray("customAvatars")));
       // Rank defaults to 0 if the reply omits it.
-      int rank = commandData1.GetInt("rank", 0);
+      int rank = statisticsData.GetInt("rank", 0);
       PlayerShortInfoManager.UpdateOwnRank(rank);
     }
   }
