@@ -170,8 +170,8 @@ public class ProfileView2 : MonoBehaviour, IObserver
 		// Set before the popup is created so that anything reading IsOwnProfile while the popup
 		// starts up already sees the new player.
 		ProfileView2.ShownPlayer = playerName.ToUpper();
-		ProfileView2 component = PopUpController.Instance.showPopUp("Profile/ProfilePopup").GetComponent<ProfileView2>();
-		component.Init(playerName, openReplays);
+		ProfileView2 profileView = PopUpController.Instance.showPopUp("Profile/ProfilePopup").GetComponent<ProfileView2>();
+		profileView.Init(playerName, openReplays);
 	}
 
 	public static void Show(string playerName)
