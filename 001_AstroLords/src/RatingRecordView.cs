@@ -66,8 +66,7 @@ public class RatingRecordView : MonoBehaviour
         }
 
         // The longitude is passed before the latitude.
-        string coord = BaseLocationInfo.GetLocationString(record.Longitude, record.Lattitude);
-        _coordinates.text = coord;
+        _coordinates.text = BaseLocationInfo.GetLocationString(record.Longitude, record.Lattitude);
 
         _highlightSprite.SetActive(highlighted);
         // Rows alternate between two alpha values based on the displayed position. The defaults
