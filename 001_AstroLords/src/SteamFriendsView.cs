@@ -99,8 +99,7 @@ public class SteamFriendsView : SocialFriendsView {
         bool isOnline = IsOnline(steamId);
         int pictureParam = SteamFriends.GetMediumFriendAvatar(steamId);
         bool isAppUser = GetIsAppUser(friendId);
-        SocialFriendModel friendModel = new SteamFriendModel(friendId, name, isAppUser, isOnline, GetSteamPlayerAvatar(pictureParam), -1, AuthType.STEAM);
-        return friendModel;
+        return new SteamFriendModel(friendId, name, isAppUser, isOnline, GetSteamPlayerAvatar(pictureParam), -1, AuthType.STEAM);
     }
 
     /// <summary>
