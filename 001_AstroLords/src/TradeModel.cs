@@ -359,11 +359,11 @@ public class TradeModel : IBindable, IModelBindable, IDealloc
 	/// </summary>
 	public void ApplyDataToMarkets(Astrolords.Datatypes.CommandData commandData)
 	{
-		var array = commandData.GetArray("data");
+		var marketsData = commandData.GetArray("data");
 
 		MarketData currMarket;
 
-		foreach(Astrolords.Datatypes.CommandData marketData in array)
+		foreach(Astrolords.Datatypes.CommandData marketData in marketsData)
 		{
 			currMarket = getMarketByBase(marketData.GetInt("baseId"));
 			if(currMarket != null)
