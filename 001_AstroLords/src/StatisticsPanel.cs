@@ -138,9 +138,7 @@ public class StatisticsPanel : MonoBehaviour
             {
                 continue;
             }
-            BuffConfigAndDescriptorPair buffConfigAndDescriptorPair =
-                new BuffConfigAndDescriptorPair(buff.Config, buff.Descriptor);
-            res.Add(buffConfigAndDescriptorPair);
+            res.Add(new BuffConfigAndDescriptorPair(buff.Config, buff.Descriptor));
         }
         return res;
     }
