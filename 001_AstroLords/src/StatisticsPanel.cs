@@ -72,7 +72,7 @@ public class StatisticsPanel : MonoBehaviour
         // calls.
         if (_buffsCategories == null)
         {
-            _buffsCategories = (NGUITools.AddChild(_statisticsTopTable.gameObject, _buffsCategoriesPrefab.gameObject, true) as GameObject).GetComponent<BuffsCategoriesView>();
+            _buffsCategories = NGUITools.AddChild(_statisticsTopTable.gameObject, _buffsCategoriesPrefab.gameObject, true).GetComponent<BuffsCategoriesView>();
         }
 
         List<BuffConfigAndDescriptorPair> buffViewList;
