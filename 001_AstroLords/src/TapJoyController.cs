@@ -121,7 +121,7 @@ public class TapJoyController : MonoBehaviour {
 	{
 		Debug.Log ("C#: HandleViewClosed of view type " + viewType);
 		
-		if (viewType == TapjoyViewType.OffersView) {
+		if (viewType == TapjoyViewType.OFFERWALL) {
 			// The gain is read on the next base load rather than at close.
 			BaseModel.OnLoadBases -= OnLoadBases;
 			BaseModel.OnLoadBases += OnLoadBases;

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// <summary>The kind of Tapjoy view that opened or closed.</summary>
 public enum TapjoyViewType
 {
-    OffersView
+    OFFERWALL
 }
 
 public static class TapjoyPlugin
