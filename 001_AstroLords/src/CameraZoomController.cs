@@ -41,7 +41,7 @@ public class CameraZoomController : MonoBehaviour
 			x += AstroInput.GetAxis("Mouse X") * xSpeed * distance * 0.02f;
 			y -= AstroInput.GetAxis("Mouse Y") * ySpeed * 0.02f;
 			y = ClampAngle(y, yMinLimit, yMaxLimit);
-			Quaternion quaternion = Quaternion.Euler(y, x, 0f);
+			Quaternion rotation = Quaternion.Euler(y, x, 0f);
 			distance = Mathf.Clamp(distance - AstroInput.GetAxis("Mouse ScrollWheel") * 5f, distanceMin, distanceMax);
 			// Any collider between the target and the camera pulls the camera in to the hit
 			// distance. This runs after the clamp, so distance can drop below distanceMin.
@@ -49,10 +49,10 @@ public class CameraZoomController : MonoBehaviour
 			{
 				distance = hitInfo.distance;
 			}
-			Vector3 position = new Vector3(0f, 0f, 0f - distance);
-			Vector3 position2 = quaternion * position + target.position;
-			base.transform.rotation = quaternion;
-			base.transform.position = position2;
+			Vector3 offset = new Vector3(0f, 0f, 0f - distance);
+			Vector3 cameraPosition = rotation * offset + target.position;
+			base.transform.rotation = rotation;
+			base.transform.position = cameraPosition;
 		}
 	}
 
