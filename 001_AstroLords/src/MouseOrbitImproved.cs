@@ -48,11 +48,11 @@ public class MouseOrbitImproved : MonoBehaviour
 		Vector3 eulerAngles = base.transform.eulerAngles;
 		x = eulerAngles.y;
 		y = eulerAngles.x;
-		Quaternion quaternion = Quaternion.Euler(y, x, 0f);
-		Vector3 position = new Vector3(0f, 0f, 0f - distance);
-		Vector3 position2 = quaternion * position + target.position;
-		base.transform.rotation = quaternion;
-		base.transform.position = position2;
+		Quaternion rotation = Quaternion.Euler(y, x, 0f);
+		Vector3 offset = new Vector3(0f, 0f, 0f - distance);
+		Vector3 cameraPosition = rotation * offset + target.position;
+		base.transform.rotation = rotation;
+		base.transform.position = cameraPosition;
 	}
 
 	public void resetDistance()
@@ -99,18 +99,18 @@ public class MouseOrbitImproved : MonoBehaviour
 				// Marks the last drag, delaying auto-rotation by stopTime.
 				lastShotTime = Time.time;
 			}
-			Quaternion quaternion = Quaternion.Euler(y, x, 0f);
+			Quaternion rotation = Quaternion.Euler(y, x, 0f);
 			if (!InertialCameraManager.IsCursorOverInterfaces())
 			{
 				distance = Mathf.Clamp(distance - AstroInput.GetAxis("Mouse ScrollWheel") * scrollSpeed, distanceMin, distanceMax);
 			}
-			Vector3 position = new Vector3(0f, 0f, 0f - distance);
-			Vector3 position2 = quaternion * position + target.position;
+			Vector3 offset = new Vector3(0f, 0f, 0f - distance);
+			Vector3 cameraPosition = rotation * offset + target.position;
 			// Raises the target to half the camera distance above targetY. The camera position was
 			// computed from the previous target height, so this change shows on the next frame.
 			target.position = new Vector3(target.position.x, targetY + distance / 2f, target.position.z);
-			base.transform.rotation = quaternion;
-			base.transform.position = position2;
+			base.transform.rotation = rotation;
+			base.transform.position = cameraPosition;
 		}
 	}
 
