@@ -176,44 +176,44 @@ public class NGUIUtils  {
             return new Bounds(root.position, Vector3.zero);
         }
 
-        Vector3 vector = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
-        Vector3 vector2 = new Vector3(float.MinValue, float.MinValue, float.MinValue);
+        Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
+        Vector3 max = new Vector3(float.MinValue, float.MinValue, float.MinValue);
         Matrix4x4 worldToLocalMatrix = root.worldToLocalMatrix;
         for (int i = 0, imax = widgets.Length; i < imax; ++i)
         {
             UIWidget widget = widgets[i];
-            Vector2 vector3 = widget.relativeSize;
-            Vector2 vector4 = widget.pivotOffset;
-            Transform trans2 = widget.cachedTransform;
+            Vector2 size = widget.relativeSize;
+            Vector2 pivotOffset = widget.pivotOffset;
+            Transform widgetTransform = widget.cachedTransform;
             // Centre of the widget rectangle, taken from the NGUI pivot offset.
-            float num = ((vector4.x + 0.5f) * vector3.x);
-            float num2 = ((vector4.y - 0.5f) * vector3.y);
-            vector3 *= 0.5f;
+            float centerX = ((pivotOffset.x + 0.5f) * size.x);
+            float centerY = ((pivotOffset.y - 0.5f) * size.y);
+            size *= 0.5f;
             // The four corners are each moved into root space, so rotated children still give an
             // axis-aligned box.
-            Vector3 point = new Vector3(num - vector3.x, num2 - vector3.y, 0f);
-            point = trans2.TransformPoint(point);
+            Vector3 point = new Vector3(centerX - size.x, centerY - size.y, 0f);
+            point = widgetTransform.TransformPoint(point);
             point = worldToLocalMatrix.MultiplyPoint3x4(point);
-            vector2 = Vector3.Max(point, vector2);
-            vector = Vector3.Min(point, vector);
-            point = new Vector3(num - vector3.x, num2 + vector3.y, 0f);
-            point = trans2.TransformPoint(point);
+            max = Vector3.Max(point, max);
+            min = Vector3.Min(point, min);
+            point = new Vector3(centerX - size.x, centerY + size.y, 0f);
+            point = widgetTransform.TransformPoint(point);
             point = worldToLocalMatrix.MultiplyPoint3x4(point);
-            vector2 = Vector3.Max(point, vector2);
-            vector = Vector3.Min(point, vector);
-            point = new Vector3(num + vector3.x, num2 - vector3.y, 0f);
-            point = trans2.TransformPoint(point);
+            max = Vector3.Max(point, max);
+            min = Vector3.Min(point, min);
+            point = new Vector3(centerX + size.x, centerY - size.y, 0f);
+            point = widgetTransform.TransformPoint(point);
             point = worldToLocalMatrix.MultiplyPoint3x4(point);
-            vector2 = Vector3.Max(point, vector2);
-            vector = Vector3.Min(point, vector);
-            point = new Vector3(num + vector3.x, num2 + vector3.y, 0f);
-            point = trans2.TransformPoint(point);
+            max = Vector3.Max(point, max);
+            min = Vector3.Min(point, min);
+            point = new Vector3(centerX + size.x, centerY + size.y, 0f);
+            point = widgetTransform.TransformPoint(point);
             point = worldToLocalMatrix.MultiplyPoint3x4(point);
-            vector2 = Vector3.Max(point, vector2);
-            vector = Vector3.Min(point, vector);
+            max = Vector3.Max(point, max);
+            min = Vector3.Min(point, min);
         }
-        Bounds result = new Bounds(vector, Vector3.zero);
-        result.Encapsulate(vector2);
+        Bounds result = new Bounds(min, Vector3.zero);
+        result.Encapsulate(max);
         return result;
     }
 
