@@ -75,8 +75,7 @@ public class DataListObserverBehaviour : BaseRecursiveDataTypeObserverBehaviour<
         if (data != null)
         {
             // The data must be enumerable, and anything else throws here.
-            IEnumerable listeners = (IEnumerable)data;
-            foreach (object itemData in listeners)
+            foreach (object itemData in (IEnumerable)data)
             {
                 // Children are created only when the list grows. Existing ones are reused and
                 // given the new value.
