@@ -39,8 +39,7 @@ public sealed class DataListWithFreeSlotsObserverBehaviour : DataListObserverBeh
 
         if (data != null)
         {
-            IEnumerable listeners = (IEnumerable)data;
-            foreach (object itemData in listeners)
+            foreach (object itemData in (IEnumerable)data)
             {
                 if(_items.Count <= dataInd)
                 {
