@@ -27,8 +27,7 @@ public sealed class ExtendedDataListObserverBehaviour : DataListObserverBehaviou
 
         if (data != null)
         {
-            var listeners = (IEnumerable)data;
-            foreach (var itemData in listeners)
+            foreach (var itemData in (IEnumerable)data)
             {
                 if (_items.Count <= dataInd)
                 {
