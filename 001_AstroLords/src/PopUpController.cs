@@ -692,8 +692,7 @@ public class PopUpController : BaseBehaviour
         {
             return null;
         }
-        AlertWithButton script = popup.GetComponent<AlertWithButton>();
-        return script;
+        return popup.GetComponent<AlertWithButton>();
     }
 
     public void showAlertWithMessageKey(string messageKey, params object[] arg0)
