@@ -26,8 +26,7 @@ namespace UnitTest {
             // while loading.
             var key = (KeyCode) Enum.Parse(typeof(KeyCode), data.GetString("Key"));
             var keyDownOrUp = data.GetBool("KeyDownOrUp");
-            var instance = new KeyInputAction(key, keyDownOrUp, timeStamp);
-            return instance;
+            return new KeyInputAction(key, keyDownOrUp, timeStamp);
         }
 
         public override CommandData Serialize() {
