@@ -24,8 +24,7 @@ namespace UnitTest {
 
         public static TakeScreenshotAction Deserialize(CommandData data, long timeStamp) {
             var screenName = data.GetString("ScreenName");
-            var instance = new TakeScreenshotAction(screenName, timeStamp);
-            return instance;
+            return new TakeScreenshotAction(screenName, timeStamp);
         }
 
         public override CommandData Serialize() {
