@@ -17,8 +17,7 @@ namespace UnitTest {
         }
 
         public static TerminatorAction Deserialize(CommandData data, long timeStamp) {
-            var instance = new TerminatorAction(timeStamp);
-            return instance;
+            return new TerminatorAction(timeStamp);
         }
 
         public override CommandData Serialize() {
