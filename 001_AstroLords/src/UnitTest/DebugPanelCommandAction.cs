@@ -29,9 +29,8 @@ namespace UnitTest {
         public static DebugPanelCommandAction Deserialize(CommandData data, long timeStamp) {
             var cmdData = data.GetCommandData("Data");
             var sendOrReceive = data.GetBool("SendOrReceive");
-            var instance = new DebugPanelCommandAction(cmdData, sendOrReceive, timeStamp);
 
-            return instance;
+            return new DebugPanelCommandAction(cmdData, sendOrReceive, timeStamp);
         }
 
         public override CommandData Serialize() {
