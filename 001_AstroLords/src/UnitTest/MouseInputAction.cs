@@ -30,9 +30,8 @@ namespace UnitTest {
             // save, e.g. 120.7 is saved as 120.
             mousePos.x = data.GetInt("X");
             mousePos.y = data.GetInt("Y");
-            var instance = new MouseInputAction(button, mouseDownOrUp, mousePos, timeStamp);
 
-            return instance;
+            return new MouseInputAction(button, mouseDownOrUp, mousePos, timeStamp);
         }
 
         public override CommandData Serialize() {
