@@ -74,16 +74,14 @@ public class ListUtils
     
     public static List<T> convertArrayListToList<T>(T[] array)
     {
-        var list = new List<T>(array); 
-        return list;
+        return new List<T>(array);
     }
     
     public static List<T> convertArrayListToList<T>(ArrayList list)
     {
         var enumerableArray = ArrayUtils.convertArrayListTo<T>(list);
 
-        var convertedList = new List<T>(enumerableArray);
-        return convertedList;
+        return new List<T>(enumerableArray);
     }
 
     public static void addRange<T, T1>(List<T> sourceList, List<T1> list) where T1 : T
