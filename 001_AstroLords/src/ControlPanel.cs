@@ -503,8 +503,7 @@ public class ControlPanel : MonoBehaviour
 		var timeLeft = expiredBaseModel.ExpirationTime - AppGlobalVariables.ServerTick;
 		var timeString = timeLeft.ToDayHourMinutesSecondsString(3);
 		var format = AstroLordsLocalization.getValue("GAME_ASTEROID_EXPIRATION_TOP_PANEL_ALERT");
-		var text = string.Format(format, expiredBaseModel.Name, timeString);
-		return text;
+		return string.Format(format, expiredBaseModel.Name, timeString);
 	}
 
 	long GetSoonExpiredBaseId()
