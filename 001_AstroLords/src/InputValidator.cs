@@ -102,8 +102,7 @@ public class InputValidator : MonoBehaviour {
 			return text; // no further check required , return  same text
 		}
 		
-		string final = text.Length > this.maxLength ? text.Substring(0, this.maxLength) : text;
-		return final;
+		return text.Length > this.maxLength ? text.Substring(0, this.maxLength) : text;
 	}
 	
 	/// <summary>
