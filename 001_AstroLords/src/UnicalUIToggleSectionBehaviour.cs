@@ -96,8 +96,7 @@ public class UnicalUIToggleSectionBehaviour : BaseBehaviour
         }
         if (_isScrolledToFirst)
         {
-            UIScrollBar[] me = gameObject.GetComponentsInChildren<UIScrollBar>();
-            foreach(UIScrollBar scrollBar in me)
+            foreach(UIScrollBar scrollBar in gameObject.GetComponentsInChildren<UIScrollBar>())
             {
                 scrollBar.scrollValue = 0.0f;
             }
