@@ -50,7 +50,7 @@ public class UnicalUIToggleSectionBehaviour : BaseBehaviour
         if (null != section.GetComponent<UIButtonMessage>() &&
             section.GetComponent<UIButtonMessage>().functionName != "onUnicalSectionClick" || null == section.GetComponent<UIButtonMessage>())
         {
-            UIButtonMessage temporal = section.AddComponent<UIButtonMessage>() as UIButtonMessage;
+            UIButtonMessage temporal = section.AddComponent<UIButtonMessage>();
             temporal.target = gameObject;
             temporal.functionName = "onUnicalSectionClick";
             temporal.trigger = UIButtonMessage.Trigger.OnClick;
