@@ -50,10 +50,10 @@ public class UnicalUIToggleSectionBehaviour : BaseBehaviour
         if (null != section.GetComponent<UIButtonMessage>() &&
             section.GetComponent<UIButtonMessage>().functionName != "onUnicalSectionClick" || null == section.GetComponent<UIButtonMessage>())
         {
-            UIButtonMessage temporal = section.AddComponent<UIButtonMessage>();
-            temporal.target = gameObject;
-            temporal.functionName = "onUnicalSectionClick";
-            temporal.trigger = UIButtonMessage.Trigger.OnClick;
+            UIButtonMessage buttonMessage = section.AddComponent<UIButtonMessage>();
+            buttonMessage.target = gameObject;
+            buttonMessage.functionName = "onUnicalSectionClick";
+            buttonMessage.trigger = UIButtonMessage.Trigger.OnClick;
         }
 
         UIButtonTween tween = section.GetComponent<UIButtonTween>();
