@@ -17,18 +17,18 @@ public class UIColorSelection : MonoBehaviour {
 	/// method silently breaks its binding.
 	/// </summary>
 	void Start () {
-        UIButtonMessage temporal = this.gameObject.AddComponent<UIButtonMessage>() as UIButtonMessage;
+        UIButtonMessage temporal = this.gameObject.AddComponent<UIButtonMessage>();
         temporal.target = this.gameObject;
         // This name must match the method below exactly, since the message is sent by string.
         temporal.functionName = "OnUnicalUIColorSelection";
         temporal.trigger = UIButtonMessage.Trigger.OnClick;
 
-        temporal = this.gameObject.AddComponent<UIButtonMessage>() as UIButtonMessage;
+        temporal = this.gameObject.AddComponent<UIButtonMessage>();
         temporal.target = this.gameObject;
         temporal.functionName = "OnHover";
         temporal.trigger = UIButtonMessage.Trigger.OnMouseOver;
 
-        temporal = this.gameObject.AddComponent<UIButtonMessage>() as UIButtonMessage;
+        temporal = this.gameObject.AddComponent<UIButtonMessage>();
         temporal.target = this.gameObject;
         temporal.functionName = "OnOut";
         temporal.trigger = UIButtonMessage.Trigger.OnMouseOut;
