@@ -17,21 +17,21 @@ public class UIColorSelection : MonoBehaviour {
 	/// method silently breaks its binding.
 	/// </summary>
 	void Start () {
-        UIButtonMessage temporal = this.gameObject.AddComponent<UIButtonMessage>();
-        temporal.target = this.gameObject;
+        UIButtonMessage buttonMessage = this.gameObject.AddComponent<UIButtonMessage>();
+        buttonMessage.target = this.gameObject;
         // This name must match the method below exactly, since the message is sent by string.
-        temporal.functionName = "OnUnicalUIColorSelection";
-        temporal.trigger = UIButtonMessage.Trigger.OnClick;
+        buttonMessage.functionName = "OnUnicalUIColorSelection";
+        buttonMessage.trigger = UIButtonMessage.Trigger.OnClick;
 
-        temporal = this.gameObject.AddComponent<UIButtonMessage>();
-        temporal.target = this.gameObject;
-        temporal.functionName = "OnHover";
-        temporal.trigger = UIButtonMessage.Trigger.OnMouseOver;
+        buttonMessage = this.gameObject.AddComponent<UIButtonMessage>();
+        buttonMessage.target = this.gameObject;
+        buttonMessage.functionName = "OnHover";
+        buttonMessage.trigger = UIButtonMessage.Trigger.OnMouseOver;
 
-        temporal = this.gameObject.AddComponent<UIButtonMessage>();
-        temporal.target = this.gameObject;
-        temporal.functionName = "OnOut";
-        temporal.trigger = UIButtonMessage.Trigger.OnMouseOut;
+        buttonMessage = this.gameObject.AddComponent<UIButtonMessage>();
+        buttonMessage.target = this.gameObject;
+        buttonMessage.functionName = "OnOut";
+        buttonMessage.trigger = UIButtonMessage.Trigger.OnMouseOut;
 	}
 
     public void OnUnicalUIColorSelection(GameObject section)
