@@ -14,13 +14,13 @@ public class CameraEffectsOptimization : MonoBehaviour
             return;
         }
 
-        MonoBehaviour effectBML = (MonoBehaviour)gameObject.GetComponent<BloomAndLensFlares>();
+        MonoBehaviour effectBML = gameObject.GetComponent<BloomAndLensFlares>();
         if (effectBML != null)
         {
             effectBML.enabled = false;
         }
 
-        MonoBehaviour effectSunShaft = (MonoBehaviour)gameObject.GetComponent<SunShafts>();
+        MonoBehaviour effectSunShaft = gameObject.GetComponent<SunShafts>();
         if (effectSunShaft != null)
         {
             effectSunShaft.enabled = false;
