@@ -407,10 +407,10 @@ namespace UnitTest
                 {
                     // Nested CommandData is substituted recursively, and other values are copied
                     // as they are.
-                    object rd = data.GetRawValue(key, null);
-                    if (rd is CommandData)
-                        rd = GetSubstitutedData(rd as CommandData);
-                    newData.SetObject(key, rd);
+                    object rawValue = data.GetRawValue(key, null);
+                    if (rawValue is CommandData)
+                        rawValue = GetSubstitutedData(rawValue as CommandData);
+                    newData.SetObject(key, rawValue);
                 }
             }
             return newData;
