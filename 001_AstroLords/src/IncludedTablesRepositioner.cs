@@ -92,11 +92,11 @@ public class IncludedTablesRepositioner : MonoBehaviour
         for (int i = repositionedPanels.Count - 1; i >= 0; i--)
         {
             // The list is copied to a local so that each delayed closure keeps its own level.
-            List<UITable> currLevel2 = repositionedPanels[i];
+            List<UITable> tablesOfLevel = repositionedPanels[i];
 
             MonoBehaviourInstance.ExecuteAfterDelay((repositionedPanels.Count - i) * 0.02f, () => {
 
-                foreach (var table in currLevel2)
+                foreach (var table in tablesOfLevel)
                 {
                     table.Reposition();
                 }
