@@ -95,12 +95,12 @@ public class DataButtonObserverBehaviour : BaseDataObserverBehaviour
 				: target;
 		
 		// Passes the bound data as the argument, or this GameObject when there is none.
-		object obj = Data == null ? gameObject : Data;
+		object argument = Data == null ? gameObject : Data;
 		// Messages go up the hierarchy when forced to, or when there is no target and no facade to
 		// fall back to.
 		if ((null == _target && !AppFacade.isExistFacade) || isOnlyUpwards)
 		{
-			SendMessageUpwards(functionName, obj, SendMessageOptions.DontRequireReceiver);
+			SendMessageUpwards(functionName, argument, SendMessageOptions.DontRequireReceiver);
 			return;
 		}
 		
@@ -108,6 +108,6 @@ public class DataButtonObserverBehaviour : BaseDataObserverBehaviour
 		{
 			_target = AppFacade.UiSendMessageReceiver;
 		}
-		_target.SendMessage(functionName, obj, SendMessageOptions.DontRequireReceiver);
+		_target.SendMessage(functionName, argument, SendMessageOptions.DontRequireReceiver);
 	}
 }
