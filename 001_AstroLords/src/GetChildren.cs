@@ -11,12 +11,12 @@ public static class GetChildren
         Transform aObj, ref List<T> aList)
         where T : Component
     {
-        var temp = aObj.GetComponent<T>();
+        var component = aObj.GetComponent<T>();
 
-        if (temp != null)
+        if (component != null)
         {
             // Only the first component of type T on each object is collected.
-            aList.Add(temp);
+            aList.Add(component);
         }
 
         foreach (Transform transform in aObj)
