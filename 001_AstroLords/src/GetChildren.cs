@@ -29,21 +29,21 @@ public static class GetChildren
     public static T[] GetAllChilds<T>(this Transform aObj) 
         where T : Component
     {
-        var arr = new List<T>();
+        var components = new List<T>();
 
-        ProcessChild(aObj, ref arr);
+        ProcessChild(aObj, ref components);
 
-        return arr.ToArray();
+        return components.ToArray();
     }
 
     public static T[] GetAllChilds<T>(this GameObject aObj) 
         where T : Component
     {
-        var arr = new List<T>();
+        var components = new List<T>();
 
         // Works the same as the Transform overload, starting at the GameObject's transform.
-        ProcessChild(aObj.transform, ref arr);
+        ProcessChild(aObj.transform, ref components);
 
-        return arr.ToArray();
+        return components.ToArray();
     }
 }
