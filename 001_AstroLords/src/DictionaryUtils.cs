@@ -59,7 +59,7 @@ public static class DictionaryUtils
 
 	public static List<T> filterToListByType<T>(IDictionary dictionary)
 	{
-		var temp = new List<T>();
+		var result = new List<T>();
 
 		foreach (var value in dictionary.Values)
 		{
@@ -68,23 +68,23 @@ public static class DictionaryUtils
 			{
 				continue;
 			}
-			temp.Add((T)value);
+			result.Add((T)value);
 		}
 
-		return temp;
+		return result;
 	}
 
 	public static List<T> convertFromDictToList<T1, T>(IEnumerable<T1> iterator)
 		where T1 : T
 	{
-		var temp = new List<T>();
+		var result = new List<T>();
 
 		foreach (var value in iterator)
 		{
-			temp.Add(value);
+			result.Add(value);
 		}
 
-		return temp;
+		return result;
 	}
 
 	public static void removeAllValues<T1, T2>(this Dictionary<T1, T2> dictionary, T2 value)
