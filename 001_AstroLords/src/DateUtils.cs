@@ -29,14 +29,12 @@ public static class DateUtils
     public static double totalSecondsFromMilliseconds(long milliseconds)
     {
         // Milliseconds times 10,000 ticks can overflow a long for very large values.
-        var date = new TimeSpan(milliseconds * TimeSpan.TicksPerMillisecond);
-        return date.TotalSeconds;
+        return new TimeSpan(milliseconds * TimeSpan.TicksPerMillisecond).TotalSeconds;
     }
 
     public static double totalDaysFromMilliseconds(long milliseconds)
     {
-        var date = new TimeSpan(milliseconds * TimeSpan.TicksPerMillisecond);
-        return date.TotalDays;
+        return new TimeSpan(milliseconds * TimeSpan.TicksPerMillisecond).TotalDays;
     }
 
     /// <summary>
@@ -44,20 +42,17 @@ public static class DateUtils
     /// </summary>
     public static double totalMillisecondsFromHours(double hours)
     {
-        var date = TimeSpan.FromHours(hours);
-        return date.TotalMilliseconds;
+        return TimeSpan.FromHours(hours).TotalMilliseconds;
     }
 
     public static double totalHoursFromMilliseconds(long milliseconds)
     {
-        var date = new TimeSpan(milliseconds * TimeSpan.TicksPerMillisecond);
-        return date.TotalHours;
+        return new TimeSpan(milliseconds * TimeSpan.TicksPerMillisecond).TotalHours;
     }
 
     public static double totalMinutesFromMilliseconds(long milliseconds)
     {
-        var date = new TimeSpan(milliseconds * TimeSpan.TicksPerMillisecond);
-        return date.TotalMinutes;
+        return new TimeSpan(milliseconds * TimeSpan.TicksPerMillisecond).TotalMinutes;
     }
 
     /// <summary>
