@@ -53,13 +53,11 @@ namespace AstroLords.Tutorial
 		}
 		public void HideArrowAndFinger()
 		{
-			bool flag = this._arrow != null;
-			if (flag)
+			if (this._arrow != null)
 			{
 				this._arrow.Hide();
 			}
-			bool flag2 = this._finger != null;
-			if (flag2)
+			if (this._finger != null)
 			{
 				this._finger.Hide();
 			}
@@ -69,16 +67,14 @@ namespace AstroLords.Tutorial
 		}
 		public void HideFinger()
 		{
-			bool flag = this._finger != null;
-			if (flag)
+			if (this._finger != null)
 			{
 				this._finger.Hide();
 			}
 		}
 		public void HideArrow()
 		{
-			bool flag = this._arrow != null;
-			if (flag)
+			if (this._arrow != null)
 			{
 				this._arrow.Hide();
 			}
@@ -86,8 +82,7 @@ namespace AstroLords.Tutorial
 		}
 		private void HideBuildingSelection()
 		{
-			bool flag = BuildingStateVisualizationView.Instance != null;
-			if (flag)
+			if (BuildingStateVisualizationView.Instance != null)
 			{
 				BuildingStateVisualizationView.Instance.RemoveSelectionView();
 			}
@@ -99,8 +94,7 @@ namespace AstroLords.Tutorial
 		public void ShowArrow(int tutorialControlId, string tutorialControlName, HighlightSettings highlightSettings)
 		{
 			TutorialControl control = TutorialControlsModel.Instance.GetControl(tutorialControlId, tutorialControlName);
-			bool flag = control == null;
-			if (!flag)
+			if (control != null)
 			{
 				this.ShownTutorialControlId = tutorialControlId;
 				// Left or right arrows are offset by half the control's width, top or bottom ones
@@ -135,16 +129,14 @@ namespace AstroLords.Tutorial
 			this.ShownTransform = targetPos;
 			this._arrow.Show3D(targetPos, Tutorial2DArrow.ArrowDirection.Top);
 			// A buildingId of -1 means no building selection is shown.
-			bool flag = buildingId != -1L && BuildingStateVisualizationView.Instance != null;
-			if (flag)
+			if (buildingId != -1L && BuildingStateVisualizationView.Instance != null)
 			{
 				BuildingStateVisualizationView.Instance.AddOrReplaceSelectionView(buildingId);
 			}
 		}
 		public void ShowFinger(UnityEngine.Transform sourceTransform, UnityEngine.Vector2 dragVector, UnityEngine.Vector2 dragShift)
 		{
-			bool flag = this._finger == null;
-			if (!flag)
+			if (this._finger != null)
 			{
 				this.ShownTutorialControlId = -1;
 				this.ShownTransform = sourceTransform;
@@ -157,25 +149,22 @@ namespace AstroLords.Tutorial
 		{
 			// A missing transform, or no UICamera under its root, gives the zero position instead
 			// of throwing.
-			bool flag = sourceTransform == null || sourceTransform.root == null;
 			UnityEngine.Vector2 result;
-			if (flag)
+			if (sourceTransform == null || sourceTransform.root == null)
 			{
 				result = UnityEngine.Vector2.zero;
 			}
 			else
 			{
 				UICamera componentInChildren = sourceTransform.root.GetComponentInChildren<UICamera>();
-				bool flag2 = componentInChildren == null;
-				if (flag2)
+				if (componentInChildren == null)
 				{
 					result = UnityEngine.Vector2.zero;
 				}
 				else
 				{
 					// Converts the source position into the UI camera's local space.
-					UnityEngine.Vector2 vector = componentInChildren.transform.InverseTransformPoint(sourceTransform.parent.TransformPoint(sourceTransform.localPosition));
-					result = vector;
+					result = componentInChildren.transform.InverseTransformPoint(sourceTransform.parent.TransformPoint(sourceTransform.localPosition));
 				}
 			}
 			return result;
