@@ -99,7 +99,7 @@ namespace AstroLords.Tutorial
 				this.ShownTutorialControlId = tutorialControlId;
 				// Left or right arrows are offset by half the control's width, top or bottom ones
 				// by half its height.
-				bool flag2 = highlightSettings.ArrowDirection == Tutorial2DArrow.ArrowDirection.Left || highlightSettings.ArrowDirection == Tutorial2DArrow.ArrowDirection.Right;
+				bool isHorizontalArrow = highlightSettings.ArrowDirection == Tutorial2DArrow.ArrowDirection.Left || highlightSettings.ArrowDirection == Tutorial2DArrow.ArrowDirection.Right;
 				UnityEngine.Vector2 highlightCenterShift;
 				bool isRound;
 				if (!highlightSettings.TutorialControlParamsOverriden)
@@ -118,7 +118,7 @@ namespace AstroLords.Tutorial
 				}
 				// Example: a control 100 wide with a Left arrow and ArrowShift 10 gives an offset
 				// of 60.
-				float arrowShift = ((!flag2) ? (control.GetSize().y * 0.5f) : (control.GetSize().x * 0.5f)) + highlightSettings.ArrowShift;
+				float arrowShift = ((!isHorizontalArrow) ? (control.GetSize().y * 0.5f) : (control.GetSize().x * 0.5f)) + highlightSettings.ArrowShift;
 				// GetSize is passed as a delegate so the arrow can follow later size changes.
 				this._arrow.Show(control, highlightSettings, arrowShift, new Func<UnityEngine.Vector2>(control.GetSize), highlightCenterShift, isRound, control.CanMove);
 			}
@@ -156,15 +156,15 @@ namespace AstroLords.Tutorial
 			}
 			else
 			{
-				UICamera componentInChildren = sourceTransform.root.GetComponentInChildren<UICamera>();
-				if (componentInChildren == null)
+				UICamera uiCamera = sourceTransform.root.GetComponentInChildren<UICamera>();
+				if (uiCamera == null)
 				{
 					result = UnityEngine.Vector2.zero;
 				}
 				else
 				{
 					// Converts the source position into the UI camera's local space.
-					result = componentInChildren.transform.InverseTransformPoint(sourceTransform.parent.TransformPoint(sourceTransform.localPosition));
+					result = uiCamera.transform.InverseTransformPoint(sourceTransform.parent.TransformPoint(sourceTransform.localPosition));
 				}
 			}
 			return result;
