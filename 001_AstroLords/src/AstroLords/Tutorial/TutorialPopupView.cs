@@ -18,8 +18,7 @@ namespace AstroLords.Tutorial
 		/// </summary>
 		public static void Show(TutorialShowPopupStep.TutorialPopupType type, string titleKey, string textKey)
 		{
-			bool popupOpened = TutorialPopupView._popupOpened;
-			if (!popupOpened)
+			if (!TutorialPopupView._popupOpened)
 			{
 				string popupResource;
 				switch (type)
@@ -52,18 +51,15 @@ namespace AstroLords.Tutorial
 		}
 		private void Init(string titleKey, string textKey)
 		{
-			bool flag = this._title != null;
-			if (flag)
+			if (this._title != null)
 			{
 				this._title.text = this.GetLocalizedText(titleKey);
 			}
-			bool flag2 = this._text != null;
-			if (flag2)
+			if (this._text != null)
 			{
 				this._text.text = this.GetLocalizedText(textKey);
 			}
-			bool flag3 = this._panel != null;
-			if (flag3)
+			if (this._panel != null)
 			{
 				// Scrolls the text panel back to its start for each new popup.
 				this._panel.ResetPosition();
