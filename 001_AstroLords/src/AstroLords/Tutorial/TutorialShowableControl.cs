@@ -22,11 +22,9 @@ namespace AstroLords.Tutorial
 			{
 				// Re-registration only happens on a real change, so the model entry always matches
 				// the current default.
-				bool flag = this._shownByDefault == value;
-				if (!flag)
+				if (this._shownByDefault != value)
 				{
-					bool flag2 = TutorialHideableButtonsModel.ShowableExists(this.ShowableName);
-					if (flag2)
+					if (TutorialHideableButtonsModel.ShowableExists(this.ShowableName))
 					{
 						// The old entry is removed first so AddShowable below starts clean for
 						// this name.
@@ -44,8 +42,7 @@ namespace AstroLords.Tutorial
 		protected virtual void OnDestroy()
 		{
 			// Controls that never got a name are skipped when unregistering.
-			bool flag = !string.IsNullOrEmpty(this.ShowableName);
-			if (flag)
+			if (!string.IsNullOrEmpty(this.ShowableName))
 			{
 				TutorialHideableButtonsModel.RemoveShowable(this.ShowableName);
 			}
@@ -53,8 +50,7 @@ namespace AstroLords.Tutorial
 		public void SetShowableName(string name)
 		{
 			// Renaming drops the entry under the old name before registering under the new one.
-			bool flag = TutorialHideableButtonsModel.ShowableExists(this.ShowableName);
-			if (flag)
+			if (TutorialHideableButtonsModel.ShowableExists(this.ShowableName))
 			{
 				TutorialHideableButtonsModel.RemoveShowable(this.ShowableName);
 			}
@@ -64,8 +60,7 @@ namespace AstroLords.Tutorial
 		public virtual void Hide()
 		{
 			this._hidden = true;
-			bool flag = this._objToShow != null;
-			if (flag)
+			if (this._objToShow != null)
 			{
 				this._objToShow.SetActive(false);
 			}
@@ -73,8 +68,7 @@ namespace AstroLords.Tutorial
 		public virtual void Show()
 		{
 			this._hidden = false;
-			bool flag = this._objToShow != null;
-			if (flag)
+			if (this._objToShow != null)
 			{
 				this._objToShow.SetActive(true);
 			}
