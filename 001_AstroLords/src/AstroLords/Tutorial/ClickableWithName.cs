@@ -8,8 +8,7 @@ namespace AstroLords.Tutorial
 		public void Init(string name)
 		{
 			TutorialButtonControl component = base.GetComponent<TutorialButtonControl>();
-			bool flag = component != null;
-			if (flag)
+			if (component != null)
 			{
 				component.Name = name;
 			}
