@@ -42,8 +42,8 @@ namespace AstroLords.Tutorial
 				default:
 					throw new UnityEngine.UnityException("TutorialPopupView.Show error");
 				}
-				TutorialPopupView component = PopUpController.Instance.showPopUp(popupResource).GetComponent<TutorialPopupView>();
-				component.Init(titleKey, textKey);
+				TutorialPopupView popupView = PopUpController.Instance.showPopUp(popupResource).GetComponent<TutorialPopupView>();
+				popupView.Init(titleKey, textKey);
 				// Set only after Init, so a failure while loading or initializing leaves further
 				// popups allowed.
 				TutorialPopupView._popupOpened = true;
