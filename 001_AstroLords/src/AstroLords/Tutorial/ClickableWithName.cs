@@ -7,10 +7,10 @@ namespace AstroLords.Tutorial
 		/// </summary>
 		public void Init(string name)
 		{
-			TutorialButtonControl component = base.GetComponent<TutorialButtonControl>();
-			if (component != null)
+			TutorialButtonControl buttonControl = base.GetComponent<TutorialButtonControl>();
+			if (buttonControl != null)
 			{
-				component.Name = name;
+				buttonControl.Name = name;
 			}
 		}
 		public void OnClick()
