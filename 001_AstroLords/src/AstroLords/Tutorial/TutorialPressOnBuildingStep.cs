@@ -61,8 +61,7 @@ namespace AstroLords.Tutorial {
 		/// </summary>
 		public Transform GetTargetTransform() {
 			IReadonlyBuildingModel target = GetTargetBuilding();
-            Transform transform = BaseView2.ShownBaseAsteroidModel.GetBuildingView(target.Id).transform;
-            return transform;
+            return BaseView2.ShownBaseAsteroidModel.GetBuildingView(target.Id).transform;
 		}
 		
 		/// <summary>
