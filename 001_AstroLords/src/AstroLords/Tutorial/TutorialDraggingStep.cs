@@ -21,11 +21,11 @@ namespace AstroLords.Tutorial
 
             int draggedControlId;
             string draggedName;
-            Vector2 vector;
+            Vector2 dragVector;
             HighlightSettings highlightSettings;
-            TutorialStepWithFingerSerializer.DeserializeFingerParams(data, out vector, out draggedControlId, out draggedName,out highlightSettings);
+            TutorialStepWithFingerSerializer.DeserializeFingerParams(data, out dragVector, out draggedControlId, out draggedName,out highlightSettings);
             return new TutorialDraggingStep(name, isMilestone, isOptional, isFacultative, highlightSettings, onCurrentTipKey, onCurrentTipAdvisor,
-                                            vector, draggedControlId, draggedName,
+                                            dragVector, draggedControlId, draggedName,
                                             seenAfterDrag, seenName, duration);
         }
 
