@@ -115,8 +115,7 @@ namespace AstroLords.Tutorial {
 			if (fittingHexModel == null) {
 				return null;
 			}
-			RadarHexView result = OortView2.Instance.GetRadarHexView(fittingHexModel.Index);
-			return result;
+			return OortView2.Instance.GetRadarHexView(fittingHexModel.Index);
 		}
 		
 		/// <summary>
