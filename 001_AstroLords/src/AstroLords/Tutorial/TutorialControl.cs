@@ -117,8 +117,8 @@ namespace AstroLords.Tutorial
             Vector3 center, size;
             if (_collider != null)
             {
-                center = (Vector3) _collider.center;
-                size = (Vector3) _collider.size;
+                center = _collider.center;
+                size = _collider.size;
             }
             else
             {
@@ -148,7 +148,7 @@ namespace AstroLords.Tutorial
             	Vector3 size;
             	if (_collider != null)
             	{
-                	size = (Vector3)_collider.size;
+                	size = _collider.size;
             	}
                 else
                 {
