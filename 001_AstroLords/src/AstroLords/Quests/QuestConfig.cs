@@ -30,8 +30,7 @@ namespace AstroLords.Quests
             {
                 if (this._data.ContainsKey("buffs"))
                 {
-                    ArrayList array = this._data.GetArray("buffs");
-                    foreach (CommandData data in array)
+                    foreach (CommandData data in this._data.GetArray("buffs"))
                     {
                         if (this._buffs == null)
                         {
@@ -53,8 +52,7 @@ namespace AstroLords.Quests
             {
                 return new QuestReward();
             }
-            QuestReward reward = new QuestReward(this._data);
-            return reward;
+            return new QuestReward(this._data);
         }
 
         /// <summary>
@@ -70,9 +68,7 @@ namespace AstroLords.Quests
             {
                 return null;
             }
-            CommandData data = this._data.GetCommandData("failPrice");
-            EntityContainer container = new EntityContainer(data);
-            return container;
+            return new EntityContainer(this._data.GetCommandData("failPrice"));
         }
 
         public EntityContainer GetQuestFinishNowDeuteriumPrice()
@@ -85,9 +81,7 @@ namespace AstroLords.Quests
             {
                 return null;
             }
-            CommandData data = this._data.GetCommandData("completePrice");
-            EntityContainer container = new EntityContainer(data);
-            return container;
+            return new EntityContainer(this._data.GetCommandData("completePrice"));
         }
 
         /// <summary>
