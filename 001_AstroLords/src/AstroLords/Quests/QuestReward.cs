@@ -25,8 +25,7 @@ namespace AstroLords.Quests
             if (rewardData.ContainsKey("reward"))
             {
                 CommandData rewardContent = rewardData.GetCommandData("reward");
-                EntityContainer rewardContainer = new EntityContainer(rewardContent, true, false);
-                Entities = rewardContainer;
+                Entities = new EntityContainer(rewardContent, true, false);
             }
             else
             {
@@ -100,8 +99,7 @@ namespace AstroLords.Quests
         {
             // The entity container is cloned. The other values are either strings or value types
             // and are passed as they are.
-            QuestReward result = new QuestReward(Entities.Clone(), Award, RewardBaseType, PremiumServiceName, PremiumServiceDuration);
-            return result;
+            return new QuestReward(Entities.Clone(), Award, RewardBaseType, PremiumServiceName, PremiumServiceDuration);
         }
     }
 }
