@@ -45,10 +45,9 @@ public class QuestModel : Observers.Observable, IQuestModelControllable {
     }
 
     void IQuestModelControllable.ApplyCommandData(Astrolords.Datatypes.CommandData questData) {
-        var updateResult = Update(questData);
         // Observers are notified only when identity, status, start time or data cells differ. A
         // change to Viewed alone raises no notification.
-        if (updateResult) {
+        if (Update(questData)) {
             NotifyObservers();
         }
     }
@@ -118,8 +117,7 @@ public class QuestModel : Observers.Observable, IQuestModelControllable {
     /// </summary>
     public bool TryGetDataCellStringValue(string key, out string val) {
         object obj;
-        var hasKey = DataCells.TryGetValue(key, out obj);
-        if (hasKey) {
+        if (DataCells.TryGetValue(key, out obj)) {
             val = obj.ToString();
             return true;
         } else {
@@ -135,14 +133,12 @@ public class QuestModel : Observers.Observable, IQuestModelControllable {
     public int GetIntCellData(string key)
 	{
 		object obj;
-		var hasKey = DataCells.TryGetValue(key, out obj);
-		if (!hasKey)
+		if (!DataCells.TryGetValue(key, out obj))
 		{
 			return -1;
 		}
-		var str = obj.ToString();
 		int result;
-		if (int.TryParse(str, out result))
+		if (int.TryParse(obj.ToString(), out result))
 		{
 			return result;
 		}
@@ -177,8 +173,7 @@ public class QuestModel : Observers.Observable, IQuestModelControllable {
     }
 
     public static QuestStatus DeserializeStatus(Astrolords.Datatypes.CommandData questData) {
-        var resultStatus = (QuestStatus) questData.GetInt("state");
-        return resultStatus;
+        return (QuestStatus) questData.GetInt("state");
     }
 
     /// <summary>
