@@ -116,9 +116,9 @@ public class QuestModel : Observers.Observable, IQuestModelControllable {
     /// an empty string and false is returned.
     /// </summary>
     public bool TryGetDataCellStringValue(string key, out string val) {
-        object obj;
-        if (DataCells.TryGetValue(key, out obj)) {
-            val = obj.ToString();
+        object cellValue;
+        if (DataCells.TryGetValue(key, out cellValue)) {
+            val = cellValue.ToString();
             return true;
         } else {
             val = string.Empty;
@@ -132,13 +132,13 @@ public class QuestModel : Observers.Observable, IQuestModelControllable {
     /// </summary>
     public int GetIntCellData(string key)
 	{
-		object obj;
-		if (!DataCells.TryGetValue(key, out obj))
+		object cellValue;
+		if (!DataCells.TryGetValue(key, out cellValue))
 		{
 			return -1;
 		}
 		int result;
-		if (int.TryParse(obj.ToString(), out result))
+		if (int.TryParse(cellValue.ToString(), out result))
 		{
 			return result;
 		}
