@@ -118,10 +118,10 @@ namespace AstroLords.Quests
 		{
 			// A known id is removed and remembered as closed, so it does not return on the next
 			// login or scan.
-			int num = QuestNotificationsManager._quests.IndexOf(id);
-			if (num != -1)
+			int index = QuestNotificationsManager._quests.IndexOf(id);
+			if (index != -1)
 			{
-				QuestNotificationsManager._quests.RemoveAt(num);
+				QuestNotificationsManager._quests.RemoveAt(index);
 				QuestNotificationsManager.SaveRemovingQuestOnClient(id);
 				QuestNotificationsManager._observable.NotifyObservers();
 			}
@@ -154,7 +154,7 @@ namespace AstroLords.Quests
 				return;
 			}
 			QuestNotificationsManager._checkAddingQuestsRemainingTime = QuestNotificationsManager.CheckAddingExpiringQuestsDuration;
-			bool flag = false;
+			bool questsAdded = false;
 			foreach (QuestModel questModel in QuestsModel.Instance.ActiveQuests)
 			{
 				// Reads the closed list from PlayerPrefs on each scan rather than using the cached
@@ -162,10 +162,10 @@ namespace AstroLords.Quests
 				if (questModel.Visible && QuestNotificationsManager.TimeIsRunningOut(questModel) && !QuestNotificationsManager._quests.Contains(questModel.Id) && !QuestNotificationsManager.GetSavedClosedQuestNotifications().Contains(questModel.Id))
 				{
 					QuestNotificationsManager._quests.Insert(0, questModel.Id);
-					flag = true;
+					questsAdded = true;
 				}
 			}
-			if (flag)
+			if (questsAdded)
 			{
 				QuestNotificationsManager._observable.NotifyObservers();
 			}
