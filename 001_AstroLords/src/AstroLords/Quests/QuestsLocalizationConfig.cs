@@ -221,10 +221,10 @@ namespace AstroLords.Quests
                     CommandData questScienceData = questData.GetCommandData("associatedScience");
                     // Category, name and level are all required once "associatedScience" is
                     // present.
-                    TreeScienceType TreeScienceType = (TreeScienceType) Enum.Parse(typeof (TreeScienceType), questScienceData.GetString("category"));
+                    TreeScienceType scienceCategory = (TreeScienceType) Enum.Parse(typeof (TreeScienceType), questScienceData.GetString("category"));
                     string scienceName = questScienceData.GetString("name");
                     int scienceLevel = questScienceData.GetInt("level");
-                    scienceData = new PointerToScience(TreeScienceType, scienceName, scienceLevel);
+                    scienceData = new PointerToScience(scienceCategory, scienceName, scienceLevel);
                 }
 
                 PointerToBuilding buildingData = null;
