@@ -56,17 +56,14 @@ namespace AstroLords.Premium
             CommandData data2 = data.GetCommandData("intervals");
             foreach (string str in data2.GetKeys())
             {
-                long num = data2.GetLong(str);
-                this.Intervals.Add(str, num);
+                this.Intervals.Add(str, data2.GetLong(str));
             }
             this.ServiceNames = new List<string>();
             this.Configs = new Dictionary<string, PremiumServiceConfig>();
             CommandData data3 = data.GetCommandData("services");
             foreach (string str2 in data3.GetKeys())
             {
-                CommandData commandData = data3.GetCommandData(str2);
-                PremiumServiceConfig config = new PremiumServiceConfig(str2, commandData);
-                this.Configs.Add(str2, config);
+                this.Configs.Add(str2, new PremiumServiceConfig(str2, data3.GetCommandData(str2)));
                 this.ServiceNames.Add(str2);
             }
             // If several services share a type, the last one enumerated sets the static name.
@@ -252,9 +249,7 @@ namespace AstroLords.Premium
                         {
                             Debug.LogError(string.Format("configPremiumServices.json is wrong, service {0} has interval {1}, which is not allowed", this.Name, str));
                         }
-                        EntityContainer container2 = new EntityContainer(commandData.GetCommandData(str));
-                        int deuterium = container2.Deuterium;
-                        this._pricesPerIntervals.Add(str, deuterium);
+                        this._pricesPerIntervals.Add(str, new EntityContainer(commandData.GetCommandData(str)).Deuterium);
                         // Keeps the shortest interval as the auto-prolong choice; on a tie the
                         // first one read wins, and with no prices the name stays null.
                         long num3 = PremiumServicesConfig.Instance.Intervals[str];
@@ -268,8 +263,7 @@ namespace AstroLords.Premium
                 // Only the deuterium part of the price is kept.
                 if (data.ContainsKey("price"))
                 {
-                    EntityContainer container3 = new EntityContainer(data.GetCommandData("price"));
-                    this._price = container3.Deuterium;
+                    this._price = new EntityContainer(data.GetCommandData("price")).Deuterium;
                 }
             }
 
