@@ -53,29 +53,29 @@ namespace AstroLords.Premium
         {
             Instance = this;
             this.Intervals = new Dictionary<string, long>();
-            CommandData data2 = data.GetCommandData("intervals");
-            foreach (string str in data2.GetKeys())
+            CommandData intervalsData = data.GetCommandData("intervals");
+            foreach (string intervalName in intervalsData.GetKeys())
             {
-                this.Intervals.Add(str, data2.GetLong(str));
+                this.Intervals.Add(intervalName, intervalsData.GetLong(intervalName));
             }
             this.ServiceNames = new List<string>();
             this.Configs = new Dictionary<string, PremiumServiceConfig>();
-            CommandData data3 = data.GetCommandData("services");
-            foreach (string str2 in data3.GetKeys())
+            CommandData servicesData = data.GetCommandData("services");
+            foreach (string serviceName in servicesData.GetKeys())
             {
-                this.Configs.Add(str2, new PremiumServiceConfig(str2, data3.GetCommandData(str2)));
-                this.ServiceNames.Add(str2);
+                this.Configs.Add(serviceName, new PremiumServiceConfig(serviceName, servicesData.GetCommandData(serviceName)));
+                this.ServiceNames.Add(serviceName);
             }
             // If several services share a type, the last one enumerated sets the static name.
-            foreach (PremiumServiceConfig config2 in this.Configs.Values)
+            foreach (PremiumServiceConfig config in this.Configs.Values)
             {
-                if (config2.Type == PremiumServiceType.PREMIUM_SUBSCRIPTION)
+                if (config.Type == PremiumServiceType.PREMIUM_SUBSCRIPTION)
                 {
-                    PremiumSubscriptionServiceName = config2.Name;
+                    PremiumSubscriptionServiceName = config.Name;
                 }
-                if (config2.Type == PremiumServiceType.PREMIUM_ACCOUNT)
+                if (config.Type == PremiumServiceType.PREMIUM_ACCOUNT)
                 {
-                    PremiumAccountName = config2.Name;
+                    PremiumAccountName = config.Name;
                 }
             }
         }
@@ -137,21 +137,21 @@ namespace AstroLords.Premium
             // Ordinal comparison; a null static name never matches a non-null argument.
             if (string.CompareOrdinal(serviceName, PremiumSubscriptionServiceName) == 0)
             {
-                foreach (string str in Instance.Configs.Keys)
+                foreach (string name in Instance.Configs.Keys)
                 {
-                    if (Instance.Configs[str].IsInPremiumSubscription)
+                    if (Instance.Configs[name].IsInPremiumSubscription)
                     {
-                        list.Add(str);
+                        list.Add(name);
                     }
                 }
             }
             else if (string.CompareOrdinal(serviceName, PremiumAccountName) == 0)
             {
-                foreach (string str2 in Instance.Configs.Keys)
+                foreach (string name in Instance.Configs.Keys)
                 {
-                    if (Instance.Configs[str2].IsInPremiumAccount)
+                    if (Instance.Configs[name].IsInPremiumAccount)
                     {
-                        list.Add(str2);
+                        list.Add(name);
                     }
                 }
             }
@@ -236,27 +236,27 @@ namespace AstroLords.Premium
                     this.IsInPremiumAccount = data.GetBool("inPremiumAccount");
                 }
                 // Starts at the long maximum so the first interval read always counts as shortest.
-                long num = 0x7fffffffffffffffL;
+                long shortestInterval = 0x7fffffffffffffffL;
                 this._pricesPerIntervals = new Dictionary<string, int>();
                 if (data.ContainsKey("pricesPerIntervals"))
                 {
-                    CommandData commandData = data.GetCommandData("pricesPerIntervals");
-                    foreach (string str in commandData.GetKeys())
+                    CommandData pricesData = data.GetCommandData("pricesPerIntervals");
+                    foreach (string intervalName in pricesData.GetKeys())
                     {
                         // An unknown interval is only logged here, and the Intervals lookup below
                         // then throws KeyNotFoundException.
-                        if (!PremiumServicesConfig.Instance.Intervals.ContainsKey(str))
+                        if (!PremiumServicesConfig.Instance.Intervals.ContainsKey(intervalName))
                         {
-                            Debug.LogError(string.Format("configPremiumServices.json is wrong, service {0} has interval {1}, which is not allowed", this.Name, str));
+                            Debug.LogError(string.Format("configPremiumServices.json is wrong, service {0} has interval {1}, which is not allowed", this.Name, intervalName));
                         }
-                        this._pricesPerIntervals.Add(str, new EntityContainer(commandData.GetCommandData(str)).Deuterium);
+                        this._pricesPerIntervals.Add(intervalName, new EntityContainer(pricesData.GetCommandData(intervalName)).Deuterium);
                         // Keeps the shortest interval as the auto-prolong choice; on a tie the
                         // first one read wins, and with no prices the name stays null.
-                        long num3 = PremiumServicesConfig.Instance.Intervals[str];
-                        if (num3 < num)
+                        long interval = PremiumServicesConfig.Instance.Intervals[intervalName];
+                        if (interval < shortestInterval)
                         {
-                            num = num3;
-                            this.AutoProlongIntervalName = str;
+                            shortestInterval = interval;
+                            this.AutoProlongIntervalName = intervalName;
                         }
                     }
                 }
@@ -294,15 +294,15 @@ namespace AstroLords.Premium
                 {
                     return -1;
                 }
-                int num = 0x7fffffff;
-                foreach (int num2 in this._pricesPerIntervals.Values)
+                int minimalPrice = 0x7fffffff;
+                foreach (int price in this._pricesPerIntervals.Values)
                 {
-                    if (num > num2)
+                    if (minimalPrice > price)
                     {
-                        num = num2;
+                        minimalPrice = price;
                     }
                 }
-                return num;
+                return minimalPrice;
             }
 
             /// <summary>
@@ -326,9 +326,9 @@ namespace AstroLords.Premium
             public List<string> GetAllowedIntervalNames()
             {
                 List<string> list = new List<string>();
-                foreach (string str in this._pricesPerIntervals.Keys)
+                foreach (string intervalName in this._pricesPerIntervals.Keys)
                 {
-                    list.Add(str);
+                    list.Add(intervalName);
                 }
                 return list;
             }
@@ -336,9 +336,9 @@ namespace AstroLords.Premium
             public List<string> GetLocalisedAllowedIntervalNames()
             {
                 List<string> list = new List<string>();
-                foreach (string str in this.GetAllowedIntervalNames())
+                foreach (string intervalName in this.GetAllowedIntervalNames())
                 {
-                    list.Add(AstroLordsLocalization.getFormat("PREMIUM_INTERVALS_{0}", new object[] { str }));
+                    list.Add(AstroLordsLocalization.getFormat("PREMIUM_INTERVALS_{0}", new object[] { intervalName }));
                 }
                 return list;
             }
@@ -354,13 +354,13 @@ namespace AstroLords.Premium
             /// </summary>
             public string GetLocalizedIcon()
             {
-                string str = string.Format("PREMIUM_SERVICES_{0}_PICTURE", this.Name);
-                string str2 = AstroLordsLocalization.getValue(str);
-                if (string.CompareOrdinal(str, str2) == 0)
+                string pictureKey = string.Format("PREMIUM_SERVICES_{0}_PICTURE", this.Name);
+                string picture = AstroLordsLocalization.getValue(pictureKey);
+                if (string.CompareOrdinal(pictureKey, picture) == 0)
                 {
                     return "no pic in localization";
                 }
-                return str2;
+                return picture;
             }
 
             public string GetLocalizedTitle()
