@@ -236,7 +236,7 @@ namespace AstroLords.Premium
                     this.IsInPremiumAccount = data.GetBool("inPremiumAccount");
                 }
                 // Starts at the long maximum so the first interval read always counts as shortest.
-                long shortestInterval = 0x7fffffffffffffffL;
+                long shortestInterval = long.MaxValue;
                 this._pricesPerIntervals = new Dictionary<string, int>();
                 if (data.ContainsKey("pricesPerIntervals"))
                 {
@@ -294,7 +294,7 @@ namespace AstroLords.Premium
                 {
                     return -1;
                 }
-                int minimalPrice = 0x7fffffff;
+                int minimalPrice = int.MaxValue;
                 foreach (int price in this._pricesPerIntervals.Values)
                 {
                     if (minimalPrice > price)
@@ -320,7 +320,7 @@ namespace AstroLords.Premium
                 {
                     return this._pricesPerIntervals[premiumServiceIntervalName];
                 }
-                return 0x7fffffff;
+                return int.MaxValue;
             }
 
             public List<string> GetAllowedIntervalNames()
