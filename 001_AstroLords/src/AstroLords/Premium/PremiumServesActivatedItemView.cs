@@ -92,7 +92,7 @@ public class PremiumServiceActivatedItemView: MonoBehaviour, IObserver {
 		}
 		// Server ticks are milliseconds; a TimeSpan tick is 100 ns, so multiply by 10000. Example:
 		// 90061000 ms shows 0001:01:01:01.
-		var remainingTimeSpan = new TimeSpan(remainingTicks * 10000);
+		var remainingTimeSpan = new TimeSpan(remainingTicks * TimeSpan.TicksPerMillisecond);
 		_timer.text = string.Format("{0}:{1}:{2}:{3}",
 		                                   remainingTimeSpan.Days.ToString("0000"),
 		                                   remainingTimeSpan.Hours.ToString("00"),
