@@ -495,12 +495,12 @@ namespace AstroLords.Premium {
 			int pilotsCountPrev;
 			var pilotsCount = PlayerModel.CurrPlayer.GetBaseModel(resourceObservable.BaseId).EntitiesCountOnBase(EntityType.Pilot);
 			// A base not yet recorded counts as having had zero pilots.
-			if (_prevUpdatePilots.ContainsKey((long)resourceObservable.BaseId)) {
-				pilotsCountPrev = _prevUpdatePilots[(long)resourceObservable.BaseId];
+			if (_prevUpdatePilots.ContainsKey(resourceObservable.BaseId)) {
+				pilotsCountPrev = _prevUpdatePilots[resourceObservable.BaseId];
 			} else {
 				pilotsCountPrev = 0;
 			}
-			_prevUpdatePilots[(long)resourceObservable.BaseId] = pilotsCount;
+			_prevUpdatePilots[resourceObservable.BaseId] = pilotsCount;
 			// Syncs only when the count crosses up to the required number. Example: required 5,
 			// previous 4, now 6 means sync; previous 5, now 7 does not.
 			if(pilotsCountPrev < service.Pilots && service.Pilots <= pilotsCount) {
@@ -518,12 +518,12 @@ namespace AstroLords.Premium {
 			}
 			int spiesCountPrev;
 			var spiesCount = PlayerModel.CurrPlayer.GetBaseModel(resourceObservable.BaseId).EntitiesCountOnBase(EntityType.Spy);
-			if (_prevUpdateSpies.ContainsKey((long)resourceObservable.BaseId)) {
-				spiesCountPrev = _prevUpdateSpies[(long)resourceObservable.BaseId];
+			if (_prevUpdateSpies.ContainsKey(resourceObservable.BaseId)) {
+				spiesCountPrev = _prevUpdateSpies[resourceObservable.BaseId];
 			} else {
 				spiesCountPrev = 0;
 			}
-			_prevUpdateSpies[(long)resourceObservable.BaseId] = spiesCount;
+			_prevUpdateSpies[resourceObservable.BaseId] = spiesCount;
 			if(spiesCountPrev < service.Spies && service.Spies <= spiesCount) {
 				SyncCommand.SendAnticipateNotifications();
 			}
