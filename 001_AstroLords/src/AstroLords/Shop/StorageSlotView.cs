@@ -169,16 +169,16 @@ namespace AstroLords.Shop
 				_parent = base.transform.parent;
 				// Every lot that is not countable is cast to ShopCardLot. A lot of any other type
 				// arrives as null and fails inside ShowIdentifyable.
-				bool flag = lot is ShopCountableLot;
+				bool isCountable = lot is ShopCountableLot;
 				if (_countableParent != null)
 				{
-					_countableParent.SetActive(flag);
+					_countableParent.SetActive(isCountable);
 				}
 				if (_identifyableParent != null)
 				{
-					_identifyableParent.SetActive(!flag);
+					_identifyableParent.SetActive(!isCountable);
 				}
-				if (flag)
+				if (isCountable)
 				{
 					ShowCountable(lot as ShopCountableLot);
 				}
@@ -266,14 +266,14 @@ namespace AstroLords.Shop
 			_draggingInProcess = false;
 			base.transform.localPosition = new Vector3(base.transform.localPosition.x, base.transform.localPosition.y, 0f);
 			AppUtils.Assert(_draggingEnabled, "Drag drop shouldnt occur, dragging disabled");
-			bool flag = true;
+			bool dragged = true;
 			// A squared length under 1 (total movement under 1 unit) counts as a click. The slot
 			// then snaps back instead of completing a drop.
 			if (Vector3.SqrMagnitude(_totalDrag) < 1f)
 			{
-				flag = false;
+				dragged = false;
 			}
-			if (flag)
+			if (dragged)
 			{
 				// Unsubscribes before the object is destroyed, because OnDisable may run during
 				// DestroyImmediate.
