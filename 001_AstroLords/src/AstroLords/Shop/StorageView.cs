@@ -420,7 +420,7 @@ namespace AstroLords.Shop
             {
                 return;
             }
-            _shownMinibots.SetTargetValue((int)GetEntitiesCount(EntityType.Minibot), _observedBaseChangedCurrLoop);
+            _shownMinibots.SetTargetValue(GetEntitiesCount(EntityType.Minibot), _observedBaseChangedCurrLoop);
 
             OneResourceObservable resourceData = data as OneResourceObservable;
 
