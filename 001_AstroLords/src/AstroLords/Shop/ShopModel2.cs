@@ -237,7 +237,7 @@ namespace AstroLords.Shop
             foreach (CommandData data in lotsSectorData)
             {
                 // Sector 1 means permanent; every other value goes to the dynamic list.
-                ShopSector sector = (ShopSector)(data.GetInt("sector") == 1 ? ShopSector.PERMANENT : ShopSector.DYNAMIC);
+                ShopSector sector = data.GetInt("sector") == 1 ? ShopSector.PERMANENT : ShopSector.DYNAMIC;
 
                 var lotsArr = data.GetArray("lots");
 
