@@ -83,11 +83,11 @@ namespace AstroLords.Shop
 		{
             IsBuyingShopLot = true;
 
-            CommandData getShopBuyResponse = new CommandData(ServerCommand.ShopBuy);
-            getShopBuyResponse.SetLong("baseId", asteroidId);
-            getShopBuyResponse.SetLong("lotId", lot.Id);
-            getShopBuyResponse.SetString("currency", currencyType.ToString());
-            NetworkCommandsProcessor.SendToServer(getShopBuyResponse, OnBuyResponse, (responseData, requestData) =>
+            CommandData shopBuyRequest = new CommandData(ServerCommand.ShopBuy);
+            shopBuyRequest.SetLong("baseId", asteroidId);
+            shopBuyRequest.SetLong("lotId", lot.Id);
+            shopBuyRequest.SetString("currency", currencyType.ToString());
+            NetworkCommandsProcessor.SendToServer(shopBuyRequest, OnBuyResponse, (responseData, requestData) =>
             {
                 if (onComplete != null)
                     onComplete(NetworkCommandsProcessor.GetSuccess(responseData));
@@ -100,20 +100,20 @@ namespace AstroLords.Shop
             // reply both use the adjusted amount.
             count = SpoilingController.PreSpoil(count, type, baseId);
 
-            CommandData getShopSellResponse = new CommandData(ServerCommand.ShopSell);
-            getShopSellResponse.SetLong("baseId", baseId);
-            getShopSellResponse.SetString("type", Entity.EntityTypeToName(type));
+            CommandData shopSellRequest = new CommandData(ServerCommand.ShopSell);
+            shopSellRequest.SetLong("baseId", baseId);
+            shopSellRequest.SetString("type", Entity.EntityTypeToName(type));
             // Unnamed items and surprises are sold by quantity ("value"); named items are sold by
             // name and id. OnSellResponse picks its branch by checking for "value".
             if (string.IsNullOrEmpty(name) || type == EntityType.Surprise)
-                getShopSellResponse.SetInt("value", count);
+                shopSellRequest.SetInt("value", count);
             else
             {
-                getShopSellResponse.SetString("name", name);
-                getShopSellResponse.SetLong("id", id);
+                shopSellRequest.SetString("name", name);
+                shopSellRequest.SetLong("id", id);
             }
-            getShopSellResponse.SetString("currency", currencyType.ToString());
-            NetworkCommandsProcessor.SendToServer(getShopSellResponse, OnSellResponse, onSellResponse);
+            shopSellRequest.SetString("currency", currencyType.ToString());
+            NetworkCommandsProcessor.SendToServer(shopSellRequest, OnSellResponse, onSellResponse);
         }
 
 		private void OnUpdateResponse(CommandData responseData, CommandData requestData)
