@@ -277,7 +277,7 @@ public class MissionView2 : MonoBehaviour
 		ExplorationMissionInfo explorationMissionInfo = _missionInfo as ExplorationMissionInfo;
 		// The icon shows only when the exploration found something other than NOTHING.
 		bool active = explorationMissionInfo != null && explorationMissionInfo.result != null && explorationMissionInfo.result.type != OortEntityType.NOTHING;
-		((Component)_explorationResultIco).gameObject.SetActive(active);
+		_explorationResultIco.gameObject.SetActive(active);
 		if (active)
 		{
 			_explorationResultIco.spriteName = OortEntityModel.GetIcoByType(explorationMissionInfo.result.type);
@@ -303,11 +303,11 @@ public class MissionView2 : MonoBehaviour
 			// A null or empty icon name hides the icon instead of showing an empty sprite.
 			if (string.IsNullOrEmpty(destinationIco))
 			{
-				((Component)_destinationIco).gameObject.SetActive(false);
+				_destinationIco.gameObject.SetActive(false);
 			}
 			else
 			{
-				((Component)_destinationIco).gameObject.SetActive(true);
+				_destinationIco.gameObject.SetActive(true);
 				_destinationIco.spriteName = destinationIco;
 			}
 		}
@@ -394,7 +394,7 @@ public class MissionView2 : MonoBehaviour
 			if (_missionInfo.IsFinished)
 			{
 				_timeBeforeUpdate.text = _missionInfo.nextUpdateDate.ToDateTimeString();
-				((Component)_timeBeforeUpdate).gameObject.SetActive(true);
+				_timeBeforeUpdate.gameObject.SetActive(true);
 			}
 			else
 			{
@@ -405,7 +405,7 @@ public class MissionView2 : MonoBehaviour
 					// hidden, though its text still updates.
 					active = robberyMissionInfo.status != RobberyMissionStatus.WAITING_IN_BATTLE_QUEUE && robberyMissionInfo.status != RobberyMissionStatus.WAITING_FOR_BATTLE_RESULTS;
 				}
-				((Component)_timeBeforeUpdate).gameObject.SetActive(active);
+				_timeBeforeUpdate.gameObject.SetActive(active);
 				// Clamped at zero so an overdue mission never shows a negative countdown. Called
 				// each frame from Update.
 				_timeBeforeUpdate.text = MathHlp.Max(0L, _missionInfo.RemainingTime).ToDayHourMinutesSecondsString(3);
@@ -445,12 +445,12 @@ public class MissionView2 : MonoBehaviour
 			// Lords are shown without WINNER/LOSER labels until a result exists.
 			if (missionWithResult == null || missionWithResult.result == null)
 			{
-				((Component)_sourceLordStatus).gameObject.SetActive(false);
-				((Component)_destinationLordStatus).gameObject.SetActive(false);
+				_sourceLordStatus.gameObject.SetActive(false);
+				_destinationLordStatus.gameObject.SetActive(false);
 				return;
 			}
-			((Component)_sourceLordStatus).gameObject.SetActive(true);
-			((Component)_destinationLordStatus).gameObject.SetActive(true);
+			_sourceLordStatus.gameObject.SetActive(true);
+			_destinationLordStatus.gameObject.SetActive(true);
 			// These labels follow the attacker flag alone and do not flip for incoming attacks;
 			// the source lord is the attacker side.
 			if (missionWithResult.result.attacker.isWin)
