@@ -232,9 +232,9 @@ public class MissionView2 : MonoBehaviour
 
 	private void UpdateWinLoose()
 	{
-		// flag drives the win marker and flag2 the loss marker; with no result both stay off.
-		bool flag = false;
-		bool flag2 = false;
+		// showWin drives the win marker and showLoss the loss marker; with no result both stay off.
+		bool showWin = false;
+		bool showLoss = false;
 		// Only missions that carry a battle result can show win or loss.
 		MissionWithResult missionWithResult = _missionInfo as MissionWithResult;
 		if (missionWithResult != null && missionWithResult.result != null)
@@ -245,29 +245,29 @@ public class MissionView2 : MonoBehaviour
 			{
 				if (missionWithResult.result.attacker.isWin)
 				{
-					flag = true;
+					showWin = true;
 				}
 				else
 				{
-					flag2 = true;
+					showLoss = true;
 				}
 			}
 			else if (missionWithResult.result.attacker.isWin)
 			{
-				flag2 = true;
+				showLoss = true;
 			}
 			else
 			{
-				flag = true;
+				showWin = true;
 			}
 		}
 		if (_winParent != null)
 		{
-			_winParent.SetActive(flag);
+			_winParent.SetActive(showWin);
 		}
 		if (_loseParent != null)
 		{
-			_loseParent.SetActive(flag2);
+			_loseParent.SetActive(showLoss);
 		}
 		// Without an exploration icon nothing more is done here.
 		if (!(_explorationResultIco != null))
@@ -313,75 +313,75 @@ public class MissionView2 : MonoBehaviour
 		}
 		_flightForwardParent.SetActive(_missionInfo.isMovingToDestination);
 		_flightBackwardParent.SetActive(_missionInfo.isReturning);
-		GameObject gameObject = null;
+		GameObject missionBack = null;
 		switch (_missionInfo.type)
 		{
 		case MissionType.PIRATE_RAID:
-			gameObject = _pirateRaidBack;
+			missionBack = _pirateRaidBack;
 			break;
 		case MissionType.ESPIONAGE:
-			gameObject = _espionageBack;
+			missionBack = _espionageBack;
 			break;
 		case MissionType.ROBBERY:
 		case MissionType.CAPTURE:
 			switch (_missionInfo.accessory)
 			{
 			case MissionAccessory.OWN:
-				gameObject = _robberyOwnBack;
+				missionBack = _robberyOwnBack;
 				break;
 			case MissionAccessory.UNION:
-				gameObject = _robberyAlliedBack;
+				missionBack = _robberyAlliedBack;
 				break;
 			case MissionAccessory.INCOMING_ATTACK:
-				gameObject = _robberyIncomingBack;
+				missionBack = _robberyIncomingBack;
 				break;
 			}
 			break;
 		case MissionType.ATTACK_ASSISTANCE:
-			gameObject = _assistBack;
+			missionBack = _assistBack;
 			break;
 		case MissionType.SUPPORT:
-			gameObject = _supportBack;
+			missionBack = _supportBack;
 			break;
 		case MissionType.COUNTER_ESPIONAGE_ON_ALLY:
-			gameObject = _counterEspionageBack;
+			missionBack = _counterEspionageBack;
 			break;
 		case MissionType.CAPTURE_EMPTY_ASTEROID:
-			gameObject = _captureEmptyBack;
+			missionBack = _captureEmptyBack;
 			break;
 		case MissionType.EXPLORATION:
-			gameObject = _explorationBack;
+			missionBack = _explorationBack;
 			break;
 		case MissionType.CYBORGS_TRANSPORTATION:
-			gameObject = _cyborgsTransportBack;
+			missionBack = _cyborgsTransportBack;
 			break;
 		case MissionType.LORDS_RELOCATION:
-			gameObject = _captainRelocationBack;
+			missionBack = _captainRelocationBack;
 			break;
 		case MissionType.SPIES_EVACUATION:
-			gameObject = _spiesEvacuationBack;
+			missionBack = _spiesEvacuationBack;
 			break;
 		case MissionType.ESCAPE:
-			gameObject = _escapeBack;
+			missionBack = _escapeBack;
 			break;
 		}
 		// Every background is switched off except the chosen one, so reusing the view for another
 		// mission type leaves no stale background. Robbery or capture with an accessory not listed
-		// leaves gameObject null and all of them off.
-		_robberyOwnBack.SetActive(_robberyOwnBack == gameObject);
-		_robberyAlliedBack.SetActive(_robberyAlliedBack == gameObject);
-		_robberyIncomingBack.SetActive(_robberyIncomingBack == gameObject);
-		_pirateRaidBack.SetActive(_pirateRaidBack == gameObject);
-		_espionageBack.SetActive(_espionageBack == gameObject);
-		_assistBack.SetActive(_assistBack == gameObject);
-		_supportBack.SetActive(_supportBack == gameObject);
-		_counterEspionageBack.SetActive(_counterEspionageBack == gameObject);
-		_captureEmptyBack.SetActive(_captureEmptyBack == gameObject);
-		_explorationBack.SetActive(_explorationBack == gameObject);
-		_cyborgsTransportBack.SetActive(_cyborgsTransportBack == gameObject);
-		_captainRelocationBack.SetActive(_captainRelocationBack == gameObject);
-		_spiesEvacuationBack.SetActive(_spiesEvacuationBack == gameObject);
-		_escapeBack.SetActive(_escapeBack == gameObject);
+		// leaves missionBack null and all of them off.
+		_robberyOwnBack.SetActive(_robberyOwnBack == missionBack);
+		_robberyAlliedBack.SetActive(_robberyAlliedBack == missionBack);
+		_robberyIncomingBack.SetActive(_robberyIncomingBack == missionBack);
+		_pirateRaidBack.SetActive(_pirateRaidBack == missionBack);
+		_espionageBack.SetActive(_espionageBack == missionBack);
+		_assistBack.SetActive(_assistBack == missionBack);
+		_supportBack.SetActive(_supportBack == missionBack);
+		_counterEspionageBack.SetActive(_counterEspionageBack == missionBack);
+		_captureEmptyBack.SetActive(_captureEmptyBack == missionBack);
+		_explorationBack.SetActive(_explorationBack == missionBack);
+		_cyborgsTransportBack.SetActive(_cyborgsTransportBack == missionBack);
+		_captainRelocationBack.SetActive(_captainRelocationBack == missionBack);
+		_spiesEvacuationBack.SetActive(_spiesEvacuationBack == missionBack);
+		_escapeBack.SetActive(_escapeBack == missionBack);
 		UpdateTime();
 	}
 
@@ -480,14 +480,14 @@ public class MissionView2 : MonoBehaviour
 			return;
 		}
 		_cancelButton.SetActive(_missionInfo.CanBeCanceled);
-		bool flag = _missionInfo.accessory == MissionAccessory.INCOMING_ATTACK;
+		bool canCounterAttack = _missionInfo.accessory == MissionAccessory.INCOMING_ATTACK;
 		DiplomacyRelationInfo relation = BaseService<DiplomacyService>.instance.getRelation(_missionInfo.FlightSourceUsername, PlayerType.USER);
 		// Counter-attack is offered only against a known user who still owns at least one base.
 		if (relation == null || relation.basesCount == 0)
 		{
-			flag = false;
+			canCounterAttack = false;
 		}
-		_counterAttackButton.SetActive(flag);
+		_counterAttackButton.SetActive(canCounterAttack);
 		DiplomacyBaseInfo diplomacyBaseInfo = null;
 		// Attack and Inspect need the target base to be known to the diplomacy service; otherwise
 		// both stay hidden even for a finished espionage or robbery.
@@ -499,9 +499,9 @@ public class MissionView2 : MonoBehaviour
 				diplomacyBaseInfo = @base;
 			}
 		}
-		bool flag2 = (_missionInfo.type == MissionType.ESPIONAGE || _missionInfo.type == MissionType.ROBBERY) && _missionInfo.IsFinished;
-		_attackButton.SetActive(flag2 && diplomacyBaseInfo != null);
-		_inspectButton.SetActive(flag2 && diplomacyBaseInfo != null);
+		bool canAttackOrInspect = (_missionInfo.type == MissionType.ESPIONAGE || _missionInfo.type == MissionType.ROBBERY) && _missionInfo.IsFinished;
+		_attackButton.SetActive(canAttackOrInspect && diplomacyBaseInfo != null);
+		_inspectButton.SetActive(canAttackOrInspect && diplomacyBaseInfo != null);
 		if (_createNewPirateRaidButton != null)
 		{
 			_createNewPirateRaidButton.SetActive(_missionInfo.IsFinished && _missionInfo.type == MissionType.PIRATE_RAID);
@@ -520,17 +520,17 @@ public class MissionView2 : MonoBehaviour
 			_saveReplayButton.SetActive(value: false);
 		}
 		RobberyMissionInfo robberyMissionInfo = _missionInfo as RobberyMissionInfo;
-		long num = _missionInfo.nextUpdateDate - _missionInfo.previousUpdateDate;
+		long legDuration = _missionInfo.nextUpdateDate - _missionInfo.previousUpdateDate;
 		// The join window is a percentage of the current flight leg. Example: leg 1000 ticks,
-		// config 20 gives 200; 150 ticks after departure num3 is 50 and Join shows, at 250 ticks
-		// num3 is -50 and it hides.
-		long num2 = (long)(MissionConfig.Instance.DeniedTimeIntervalInPercentageForAssistMission / 100f * (float)num);
-		// ServerTick minus previousUpdateDate is the time already spent on this leg; num3 is what
+		// config 20 gives 200; 150 ticks after departure joinTimeLeft is 50 and Join shows, at 250 ticks
+		// joinTimeLeft is -50 and it hides.
+		long joinWindow = (long)(MissionConfig.Instance.DeniedTimeIntervalInPercentageForAssistMission / 100f * (float)legDuration);
+		// ServerTick minus previousUpdateDate is the time already spent on this leg; joinTimeLeft is what
 		// remains of the join window.
-		long num3 = num2 - (Assets.Scripts.AstroLords.Config.AppGlobalVariables.ServerTick - _missionInfo.previousUpdateDate);
-		// Join is offered only for an allied robbery still flying out, and only while num3 stays
+		long joinTimeLeft = joinWindow - (Assets.Scripts.AstroLords.Config.AppGlobalVariables.ServerTick - _missionInfo.previousUpdateDate);
+		// Join is offered only for an allied robbery still flying out, and only while joinTimeLeft stays
 		// positive.
-		_joinButton.SetActive(robberyMissionInfo != null && robberyMissionInfo.accessory == MissionAccessory.UNION && robberyMissionInfo.status == RobberyMissionStatus.MOVING_TO_DESTINATION && num3 > 0);
+		_joinButton.SetActive(robberyMissionInfo != null && robberyMissionInfo.accessory == MissionAccessory.UNION && robberyMissionInfo.status == RobberyMissionStatus.MOVING_TO_DESTINATION && joinTimeLeft > 0);
 		if (_resizer != null)
 		{
 			_resizer.Resize();
@@ -602,24 +602,24 @@ public class MissionView2 : MonoBehaviour
 
 	public void OnAttackPressed()
 	{
-		string text = string.Empty;
+		string targetUserName = string.Empty;
 		if (_missionInfo.accessory == MissionAccessory.OWN)
 		{
-			text = _missionInfo.FlightDestinationUsername;
+			targetUserName = _missionInfo.FlightDestinationUsername;
 		}
 		else if (_missionInfo.accessory == MissionAccessory.INCOMING_ATTACK)
 		{
-			text = _missionInfo.FlightSourceUsername;
+			targetUserName = _missionInfo.FlightSourceUsername;
 		}
 		else if (BaseService<DiplomacyService>.instance.getRelation(_missionInfo.FlightSourceUsername, PlayerType.USER)?.relationship == DiplomacyRelationship.UNION)
 		{
-			text = _missionInfo.FlightDestinationUsername;
+			targetUserName = _missionInfo.FlightDestinationUsername;
 		}
 		else
 		{
-			text = _missionInfo.FlightSourceUsername;
+			targetUserName = _missionInfo.FlightSourceUsername;
 		}
-		DiplomacyRelationInfo relation = BaseService<DiplomacyService>.instance.getRelation(text, PlayerType.USER);
+		DiplomacyRelationInfo relation = BaseService<DiplomacyService>.instance.getRelation(targetUserName, PlayerType.USER);
 		// No relation means no attack popup opens.
 		if (relation != null)
 		{
@@ -675,9 +675,9 @@ public class MissionView2 : MonoBehaviour
 			RobberyMissionInfo robberyMissionInfo = _missionInfo as RobberyMissionInfo;
 			// The battle start time shows only while a robbery is flying to its target, where
 			// nextUpdateDate is the arrival.
-			bool flag = robberyMissionInfo != null && robberyMissionInfo.status == RobberyMissionStatus.MOVING_TO_DESTINATION;
-			_battleStartTimeParent.SetActive(flag);
-			if (flag)
+			bool isFlyingToTarget = robberyMissionInfo != null && robberyMissionInfo.status == RobberyMissionStatus.MOVING_TO_DESTINATION;
+			_battleStartTimeParent.SetActive(isFlyingToTarget);
+			if (isFlyingToTarget)
 			{
 				_battleStartTime.text = robberyMissionInfo.nextUpdateDate.ToDateTimeString();
 			}
