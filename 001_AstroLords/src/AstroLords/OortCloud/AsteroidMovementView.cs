@@ -811,7 +811,7 @@ namespace AstroLords.OortCloud
             
             // Math.Max keeps the remaining time at zero or above; a maneuver whose end time has
             // passed but which the movement model has not cleared yet shows zero.
-            DateTime remainingTime = AppUtils.timeByTimestampWithoutZone((long) Math.Max(
+            DateTime remainingTime = AppUtils.timeByTimestampWithoutZone(Math.Max(
                 OortUtils.getManeuverTime(OwnSelectedBase.Movement.CurrManeur, OortCloudConfig.Instance) - deltaTime, 0));
             
             _currManeurRemainingTimeLabel.Value = remainingTime;
@@ -969,7 +969,7 @@ namespace AstroLords.OortCloud
                 null
             ));
 
-            DateTime maneuverTime = AppUtils.timeByTimestampWithoutZone((long) Math.Max(OortUtils.getManeuverTime(plannedManeuver, OortCloudConfig.Instance), 0));
+            DateTime maneuverTime = AppUtils.timeByTimestampWithoutZone(Math.Max(OortUtils.getManeuverTime(plannedManeuver, OortCloudConfig.Instance), 0));
             plannedManeurDurationInDateTime = maneuverTime;
             plannedManeurNeededEnergy = plannedManeuver.EnergyConsumption;
 
