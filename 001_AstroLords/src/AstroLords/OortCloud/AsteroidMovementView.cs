@@ -589,10 +589,10 @@ namespace AstroLords.OortCloud
         
         public void OnBearingInput()
         {
-            int text;
-            if (!Int32.TryParse(_angleInput.text, out text)) return;
+            int angle;
+            if (!Int32.TryParse(_angleInput.text, out angle)) return;
             
-            SetPlannedAnglePrivate(text);
+            SetPlannedAnglePrivate(angle);
         }
 
         void UpdateAngleLabel()
