@@ -87,7 +87,7 @@ namespace AstroLords.OortCloud
 				{
 					if (BaseModel == null)
 					{
-						UnityEngine.Debug.Log((object)"hi");
+						UnityEngine.Debug.Log("hi");
 					}
 				}
 				return BaseModel.ShownLocation;
