@@ -269,7 +269,7 @@ namespace AstroLords.UI.Oort
 			if(DiplomacyRelationship.NEUTRAL == swbe_.baseInfo.relationship.relationship)
 			{
 				List<BaseInfo> basesInfoResult_ = ListUtils.convertListTo<BaseInfo>(swbe_.baseInfo.relationship.diplomacyBases);
-				mapui_ = new MissionAttackPopUpInfo(swbe_.baseInfo.relationship.getUserName, GoalInfo.RobberyGoal, basesInfoResult_, PlayerType.USER, BasesService.instance.CurrentBase, (BaseInfo)(swbe_.baseInfo as BaseInfo));
+				mapui_ = new MissionAttackPopUpInfo(swbe_.baseInfo.relationship.getUserName, GoalInfo.RobberyGoal, basesInfoResult_, PlayerType.USER, BasesService.instance.CurrentBase, (swbe_.baseInfo as BaseInfo));
 			}
 			SendMissionWithCaptainsPopup.Show(mapui_);
 		}
