@@ -21,8 +21,8 @@ namespace AstroLords.Domain.OortCloud
 
             // Each later assignment overrides the earlier one only on its own match, so a
             // relationship that is none of OWN, ENEMY, UNION or NEUTRAL leaves the type at -1,
-            // which is not a named value.
-            type = baseInfo.relationship.relationship == DiplomacyRelationship.OWN ? OortEntityType.USER_ASTEROID : (OortEntityType)(-1);
+            // which is UNKNOWN.
+            type = baseInfo.relationship.relationship == DiplomacyRelationship.OWN ? OortEntityType.USER_ASTEROID : OortEntityType.UNKNOWN;
             type = baseInfo.relationship.relationship == DiplomacyRelationship.ENEMY ? OortEntityType.ENEMY_ASTEROID : type;
             type = baseInfo.relationship.relationship == DiplomacyRelationship.UNION ? OortEntityType.ALLY_ASTEROID : type;
             type = baseInfo.relationship.relationship == DiplomacyRelationship.NEUTRAL ? OortEntityType.NEUTRAL_ASTEROID : type;
