@@ -64,8 +64,7 @@ namespace AstroLords.Domain.OortCloud
                 }
                 else
                 {
-                    var tempTitle = baseInfo.relationship.userName + " " + baseInfo.name;
-                    return tempTitle;
+                    return baseInfo.relationship.userName + " " + baseInfo.name;
                 }
             }
         }
