@@ -56,23 +56,23 @@ namespace AstroLords.Domain
             {
                 this.oortUpdateTimeInSeconds = commandData.GetLong("clientOortUpdateTimeInSeconds");
             }
-            CommandData data = commandData.GetCommandData("asteroidMovement");
-            CommandData data3 = data.GetCommandData("maneuver");
-            this.maneuverSpeedChangingPricePerUnitInMinerals = data3.GetInt("speedChangingPricePerUnitInMinerals");
-            this.maneuverSpeedChangingPricePerUnitInEnergy = data3.GetInt("speedChangingPricePerUnitInEnergy");
-            this.maneuverDegreeChangingPricePerUnitInMinerals = data3.GetInt("degreeChangingPricePerUnitInMinerals");
-            this.maneuverDegreeChangingPricePerUnitInEnergy = data3.GetInt("degreeChangingPricePerUnitInEnergy");
-            this.acceleratedManeuverSpeedChangingTimeInterval = data3.GetLong("acceleratedSpeedChangingTimeInterval");
-            this.acceleratedManeuverDegreeChangingTimeInterval = data3.GetLong("acceleratedDegreeChangingTimeInterval");
-            this.maneuverAccelerationPriceInDeuterium = data3.GetInt("accelerationPriceInDeuterium");
+            CommandData asteroidMovementData = commandData.GetCommandData("asteroidMovement");
+            CommandData maneuverData = asteroidMovementData.GetCommandData("maneuver");
+            this.maneuverSpeedChangingPricePerUnitInMinerals = maneuverData.GetInt("speedChangingPricePerUnitInMinerals");
+            this.maneuverSpeedChangingPricePerUnitInEnergy = maneuverData.GetInt("speedChangingPricePerUnitInEnergy");
+            this.maneuverDegreeChangingPricePerUnitInMinerals = maneuverData.GetInt("degreeChangingPricePerUnitInMinerals");
+            this.maneuverDegreeChangingPricePerUnitInEnergy = maneuverData.GetInt("degreeChangingPricePerUnitInEnergy");
+            this.acceleratedManeuverSpeedChangingTimeInterval = maneuverData.GetLong("acceleratedSpeedChangingTimeInterval");
+            this.acceleratedManeuverDegreeChangingTimeInterval = maneuverData.GetLong("acceleratedDegreeChangingTimeInterval");
+            this.maneuverAccelerationPriceInDeuterium = maneuverData.GetInt("accelerationPriceInDeuterium");
             // Read from the root object, not from "asteroidMovement" like the neighbouring fields.
             this.oortCloudRadius = commandData.GetInt("oortCloudRadius");
-            this.maxAsteroidSpeed = data.GetInt("maxSpeed");
+            this.maxAsteroidSpeed = asteroidMovementData.GetInt("maxSpeed");
             // The server sends whole numbers here even though the fields are floats.
-            this.speedChangingValue = data3.GetInt("speedChangingValue");
-            this.speedChangingTimeInterval = data3.GetLong("speedChangingTimeInterval");
-            this.degreeChangingValue = data3.GetInt("degreeChangingValue");
-            this.degreeChangingTimeInterval = data3.GetLong("degreeChangingTimeInterval");
+            this.speedChangingValue = maneuverData.GetInt("speedChangingValue");
+            this.speedChangingTimeInterval = maneuverData.GetLong("speedChangingTimeInterval");
+            this.degreeChangingValue = maneuverData.GetInt("degreeChangingValue");
+            this.degreeChangingTimeInterval = maneuverData.GetLong("degreeChangingTimeInterval");
             // The Kuiper limits keep their 40 and 15 defaults unless the server sends these keys.
             if (commandData.ContainsKey("MaxNubesInKuiper"))
             {
@@ -82,12 +82,12 @@ namespace AstroLords.Domain
             {
                 this._maxNubesInKuiperLowQuality = commandData.GetInt("MaxNubesInKuiperLowQuality");
             }
-            this.driftSpeedInSpeedUnit = data.GetFloat("driftSpeedInSpeedUnit");
-            this.initialAsteroidSpeed = data.GetInt("initialSpeed");
-            this.daysSpentInDriftNeededForFullTurnAroundCloud = data.GetInt("daysSpentInDriftNeededForFullTurnAroundCloud");
-            CommandData data4 = data.GetCommandData("scienceRequirement");
-            this.scienceRequirementForAsteroidMovement = new ScienceInfo(data4);
-            this.scienceCategoryRequirementForAsteroidMovement = EnumUtils.parse<TreeScienceType>(data4.GetString("category"));
+            this.driftSpeedInSpeedUnit = asteroidMovementData.GetFloat("driftSpeedInSpeedUnit");
+            this.initialAsteroidSpeed = asteroidMovementData.GetInt("initialSpeed");
+            this.daysSpentInDriftNeededForFullTurnAroundCloud = asteroidMovementData.GetInt("daysSpentInDriftNeededForFullTurnAroundCloud");
+            CommandData scienceRequirementData = asteroidMovementData.GetCommandData("scienceRequirement");
+            this.scienceRequirementForAsteroidMovement = new ScienceInfo(scienceRequirementData);
+            this.scienceCategoryRequirementForAsteroidMovement = EnumUtils.parse<TreeScienceType>(scienceRequirementData.GetString("category"));
             // The parameter is reassigned to the "nebulas" object, so root keys can't be read
             // after this line.
             commandData = commandData.GetCommandData("nebulas");
