@@ -47,20 +47,20 @@ namespace AstroLords.Commands.OortCloud
             commandData = data;
             // A missing "data" block leaves the output fields untouched; the raw response stays
             // available in commandData.
-            CommandData data1 = data.GetCommandDataOrNull("data");
-            if (data1 != null)
+            CommandData slotData = data.GetCommandDataOrNull("data");
+            if (slotData != null)
             {
                 // The id is read as an int into a long field.
-                slotId = data1.GetInt("id");
-                type = EnumUtils.parse<EntityType>(data1.GetInt("type"));
-                quantity = data1.GetLong("quantity");
-                pricePerUnit = data1.GetFloat("price");
-                purchasedQuantity = data1.GetInt("purchasedQuantity");
-                if (data1.ContainsKey("lastSellerUserName"))
+                slotId = slotData.GetInt("id");
+                type = EnumUtils.parse<EntityType>(slotData.GetInt("type"));
+                quantity = slotData.GetLong("quantity");
+                pricePerUnit = slotData.GetFloat("price");
+                purchasedQuantity = slotData.GetInt("purchasedQuantity");
+                if (slotData.ContainsKey("lastSellerUserName"))
                 {
                     // The seller name is upper-cased only when the key exists; otherwise it keeps
                     // its earlier value.
-                    lastSellerUserName = data1.GetString("lastSellerUserName").ToUpper();
+                    lastSellerUserName = slotData.GetString("lastSellerUserName").ToUpper();
                 }
             }
             return new Response(this, data);
