@@ -38,10 +38,10 @@ namespace AstroLords.Commands.OortCloud
         {
             // The raw response is kept so callers can read fields that are not parsed here.
             commandData = data;
-            CommandData data1 = data.GetCommandDataOrNull("data");
-            if (data1 != null)
+            CommandData lotData = data.GetCommandDataOrNull("data");
+            if (lotData != null)
             {
-                lotId = data1.GetLong("lotId");
+                lotId = lotData.GetLong("lotId");
             }
             return new Response(this, data);
         }
