@@ -267,9 +267,9 @@ namespace AstroLords.Domain
             var result = new List<ScienceQueueInfo>();
             foreach (var item in data.GetArray("queue"))
             {
-                var data1 = (CommandData)item;
+                var queuedScienceData = (CommandData)item;
                 // Every queued key must exist in the map, or the lookup throws.
-                var science = _sciencesMap[string.Concat((TreeScienceType)data1.GetInt("category"), "_", data1.GetString("name"))];
+                var science = _sciencesMap[string.Concat((TreeScienceType)queuedScienceData.GetInt("category"), "_", queuedScienceData.GetString("name"))];
                 result.Add(new ScienceQueueInfo(science, science.level+1));
             }
             return result;
