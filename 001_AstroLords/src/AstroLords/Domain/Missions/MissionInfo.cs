@@ -493,9 +493,9 @@ namespace AstroLords.Domain.Missions
         /// </summary>
         public bool MultiplayerMission {
             get {
-                string u1 = FlightSourceUsername;
-                string u2 = FlightDestinationUsername;
-                if (u1 == u2 || string.IsNullOrEmpty(u2)) {
+                string sourceUsername = FlightSourceUsername;
+                string destinationUsername = FlightDestinationUsername;
+                if (sourceUsername == destinationUsername || string.IsNullOrEmpty(destinationUsername)) {
                     return false;
                 }
                 return true; 
