@@ -217,7 +217,7 @@ namespace AstroLords.Domain.Missions
       }
     }
 
-    private List<LordInfo> _lords2 = new List<LordInfo>();
+    private List<LordInfo> _cachedLords = new List<LordInfo>();
     public IList getLords
     {
       get { return _lords; }
@@ -232,10 +232,10 @@ namespace AstroLords.Domain.Missions
     {
       get
       {
-        _lords2.Clear();
+        _cachedLords.Clear();
         foreach (ExtendedLordInfo info in _lords)
-          _lords2.Add(info);
-        return _lords2;
+          _cachedLords.Add(info);
+        return _cachedLords;
       }
     }
 
