@@ -1164,8 +1164,7 @@ namespace AstroLords.OortCloud
             }
 
             // Maps the hit location to the nearest radar hex, or -1 when none qualifies.
-            var hexInd2 = GeometryUtils.GetClosestHexInd(OortView2.Instance._radar.ShownLocation, coo, BaseView2.ShownBase.Starbase.RadarContents.HexesCount, 0.2f);
-            return hexInd2;
+            return GeometryUtils.GetClosestHexInd(OortView2.Instance._radar.ShownLocation, coo, BaseView2.ShownBase.Starbase.RadarContents.HexesCount, 0.2f);
         }
 		
         public void OnNextHexPressed()
