@@ -1267,8 +1267,7 @@ namespace AstroLords.OortCloud
             float angle = UnityEngine.Random.Range(0, 360);
             float height = UnityEngine.Random.Range(-1f, 1f);
             float rad = UnityEngine.Random.Range(4f, 8f);
-            var res = Quaternion.AngleAxis(angle, Vector3.up) * new Vector3(rad, height, 0);
-            return res;
+            return Quaternion.AngleAxis(angle, Vector3.up) * new Vector3(rad, height, 0);
         }
 
         private void UpdateVisualShifts()
