@@ -52,8 +52,7 @@ namespace AstroLords.UI.Oort{
 		}
 
 		private int SortByCount<U>(U first, U second) where U : BaseTradeLotInfo {
-			var result = first.quantity.CompareTo(second.quantity);
-			return result;
+			return first.quantity.CompareTo(second.quantity);
 		}
 
 		private int SortByPricePerUnit<U>(U first, U second) where U : BaseTradeLotInfo {
