@@ -34,8 +34,7 @@ public class StarSphereUV_oort_cloud : MonoBehaviour {
             if (_lineThickness <= 0) {
                 gameObject.SetActive(false);
             }
-            float value1 = Mathf.Clamp01(_lineThickness);
-            renderer.material.SetFloat("_LineThickness", value1);
+            renderer.material.SetFloat("_LineThickness", Mathf.Clamp01(_lineThickness));
         }
         if (_labelsIterator == null) return;
         foreach (UILabel label in _labelsIterator) {
