@@ -278,8 +278,8 @@ public class SendMissionWithCaptainsPopup : MonoBehaviour
         {
             if (!string.IsNullOrEmpty(_destination.relationship.userName))
             {
-                IEnumerable<DiplomacyBaseInfo> src1 = _destination.relationship.diplomacyBases;
-                foreach (DiplomacyBaseInfo relBaseInfo in src1)
+                IEnumerable<DiplomacyBaseInfo> destinationBases = _destination.relationship.diplomacyBases;
+                foreach (DiplomacyBaseInfo relBaseInfo in destinationBases)
                 {
                     // A relocation cannot target its own departure base, so that base is left out
                     // of the destination list.
