@@ -40,9 +40,7 @@ namespace AstroLords.Commands{
 			foreach (var resource in resources) {
 				var data2 = new CommandData();
 				data2.SetInt("type", (int)resource.type);
-				// Quantities are cast to int before sending, so a larger quantity type would lose
-				// its fractional part or overflow.
-				data2.SetInt("quantity", (int)resource.quantity);
+				data2.SetInt("quantity", resource.quantity);
 				array.Add(data2);
 			}
 			data.SetArray("resources", array);
