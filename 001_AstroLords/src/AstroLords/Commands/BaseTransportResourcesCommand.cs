@@ -36,14 +36,14 @@ namespace AstroLords.Commands{
 			data.SetLong("destinationBaseId", destinationBaseId);
 			data.SetBool("improved", improved);
 
-			var array = new ArrayList();
+			var resourcesArray = new ArrayList();
 			foreach (var resource in resources) {
-				var data2 = new CommandData();
-				data2.SetInt("type", (int)resource.type);
-				data2.SetInt("quantity", resource.quantity);
-				array.Add(data2);
+				var resourceData = new CommandData();
+				resourceData.SetInt("type", (int)resource.type);
+				resourceData.SetInt("quantity", resource.quantity);
+				resourcesArray.Add(resourceData);
 			}
-			data.SetArray("resources", array);
+			data.SetArray("resources", resourcesArray);
 		}
 
 		protected override Response DoProcessResponse(CommandData data) {
