@@ -9,7 +9,7 @@ namespace AstroLords.Commands
 	public sealed class SetFakeDataCommand : TimeoutCommand
 	{
 
-		public SetFakeDataCommand() : base(4903)
+		public SetFakeDataCommand() : base((int)ServerCommand.SetFakeData)
 		{
 		}
 
