@@ -19,7 +19,7 @@ namespace AstroLords.Configs
             : base(assetStruct, jsonData)
         {
             _eventsViewSettings = new Dictionary<int, QuestViewConfig>();
-            CommandData data = CommandDataConverter.FromJsonStringToCommandData((string)jsonData, assetStruct.ConfigName);
+            CommandData data = CommandDataConverter.FromJsonStringToCommandData(jsonData, assetStruct.ConfigName);
             System.Collections.ArrayList resLine = data.GetArray("events");
             foreach (CommandData el in resLine)
             {
