@@ -100,8 +100,8 @@ public class NetworkConnection
 
             // init connection
             _connection = new TcpClient();
-            _connection.SendTimeout = (int) 1000;
-            _connection.ReceiveTimeout = (int)1000;
+            _connection.SendTimeout = 1000;
+            _connection.ReceiveTimeout = 1000;
             _connection.NoDelay = true;
             _sslStream = null;
 
