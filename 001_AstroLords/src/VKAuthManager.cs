@@ -22,7 +22,7 @@ public class VKAuthManager : AuthTypeManager
 			return false;
 
 		// On a failure only the callback is called, and no login command is sent.
-		StandaloneVKController.Login( (System.Action<bool,string>)delegate(bool success, string token)
+		StandaloneVKController.Login( delegate(bool success, string token)
 		{
 			if( success )
 			{
