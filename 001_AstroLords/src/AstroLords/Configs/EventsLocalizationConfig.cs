@@ -82,22 +82,22 @@ namespace AstroLords.Configs
 
                     // Buildings are matched by entity name, while bullets below use the enum
                     // member name directly, so the two "type" fields differ in format.
-                    EntityType scienceType = Entity.NameToEntityType(associatedBuildingData.GetString("type"));
-                    int scienceLevel = associatedBuildingData.GetInt("level");
+                    EntityType buildingType = Entity.NameToEntityType(associatedBuildingData.GetString("type"));
+                    int buildingLevel = associatedBuildingData.GetInt("level");
 
-                    associatedBuilding = new PointerToBuilding(scienceType, scienceLevel);
+                    associatedBuilding = new PointerToBuilding(buildingType, buildingLevel);
                 }
 
                 PointerToBullet associatedBullet = null;
                 if (el.ContainsKey("associatedBullet"))
                 {
-                    CommandData associatedBuildingData = el.GetCommandData("associatedBullet");
+                    CommandData associatedBulletData = el.GetCommandData("associatedBullet");
 
-                    EntityType scienceType =
+                    EntityType bulletType =
                         (EntityType)
-                            System.Enum.Parse(typeof(EntityType), associatedBuildingData.GetString("type"));
+                            System.Enum.Parse(typeof(EntityType), associatedBulletData.GetString("type"));
 
-                    associatedBullet = new PointerToBullet(scienceType);
+                    associatedBullet = new PointerToBullet(bulletType);
                 }
 
                 System.Collections.ArrayList substitutableStringFields = null;
