@@ -135,7 +135,7 @@ public class ConfigGeneralVisualization : BaseDataConfigInfo
         var missionsData = data.GetCommandDataOrNull("Missions");
         if (missionsData != null)
         {
-            var durationArray = (ArrayList)missionsData.GetArray("SupportDurations", null);
+            var durationArray = missionsData.GetArray("SupportDurations", null);
             if (durationArray != null)
             {
                 foreach (var val in durationArray)
@@ -177,7 +177,7 @@ public class ConfigGeneralVisualization : BaseDataConfigInfo
 
 
         var showablePilotingSkillconfigs = new List<ShowablePilotingSkillConfig>();
-        var showablePilotingSkillValues = (ArrayList)data.GetArray("ShowablePilotingSkills", null);
+        var showablePilotingSkillValues = data.GetArray("ShowablePilotingSkills", null);
         if (showablePilotingSkillValues != null)
         {
             foreach (CommandData skillConfigData in showablePilotingSkillValues)
@@ -222,7 +222,7 @@ public class ConfigGeneralVisualization : BaseDataConfigInfo
         // The buff list is static, so the last constructed config decides what BuffShownInSeconds
         // reports for the whole app.
         _buffNamesToShowInSeconds = new List<string>();
-        var valuesArray = (ArrayList)data.GetArray("BuffNamesToShowInSeconds", null);
+        var valuesArray = data.GetArray("BuffNamesToShowInSeconds", null);
         if (valuesArray != null)
             foreach (string val in valuesArray)
                 _buffNamesToShowInSeconds.Add(val);
@@ -233,7 +233,7 @@ public class ConfigGeneralVisualization : BaseDataConfigInfo
         // The order of "EarthFleetTitles" is significant: GetEFTitleInd returns the position in
         // this list.
         _EFTitleQuests = new List<string>();
-        valuesArray = (ArrayList)data.GetArray("EarthFleetTitles", null);
+        valuesArray = data.GetArray("EarthFleetTitles", null);
         if (valuesArray != null)
             foreach (string val in valuesArray)
                 _EFTitleQuests.Add(val);
@@ -510,7 +510,7 @@ public class ConfigGeneralVisualization : BaseDataConfigInfo
 
             // Without intervals the constructor returns before ShowWhenOpensIn is read, leaving it
             // 0.
-            var intervals = (ArrayList)data.GetArray("ShownIntervals", null);
+            var intervals = data.GetArray("ShownIntervals", null);
             if (intervals == null)
                 return;
 
@@ -733,7 +733,7 @@ public class ConfigGeneralVisualization : BaseDataConfigInfo
         var timedBattles = new List<TimedBattleTypeConfig>();
         TimedBattles = new ReadonlyList<TimedBattleTypeConfig>(timedBattles);
 
-        var timedBattleData = (ArrayList)data.GetArray("TimedBattleModes", null);
+        var timedBattleData = data.GetArray("TimedBattleModes", null);
 
         if (timedBattleData == null)
             return;
@@ -751,7 +751,7 @@ public class ConfigGeneralVisualization : BaseDataConfigInfo
     {
         _battleTypesWithHiddenPlayers = new List<BattleType>();
         
-        var battleTypesWithHiddenPlayers = (ArrayList)data.GetArray("HideRealPlayer", null);
+        var battleTypesWithHiddenPlayers = data.GetArray("HideRealPlayer", null);
         if (battleTypesWithHiddenPlayers == null)
             return;
 
