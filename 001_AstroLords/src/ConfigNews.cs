@@ -13,7 +13,7 @@ public class ConfigNews : AstroLords.Domain.BaseDataConfigInfo
     public ConfigNews(CommandData data) : base(data)
     {
         Instance = this;
-        var valuesArray = (ArrayList)data.GetArray("News", null);
+        var valuesArray = data.GetArray("News", null);
         _newsData = new List<CommandData>();
         // The list is created before the early return, so GetNewsDatas never returns null.
         if (valuesArray == null)
