@@ -140,8 +140,7 @@ public class ConfigGeneralVisualization : BaseDataConfigInfo
             {
                 foreach (var val in durationArray)
                 {
-                    long d = Convert.ToInt64(val);
-                    supportDurations.Add(d);
+                    supportDurations.Add(Convert.ToInt64(val));
                 }
             }
         }
