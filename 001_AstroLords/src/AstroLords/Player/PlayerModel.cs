@@ -221,7 +221,7 @@ namespace AstroLords.Player
             {
                 // The incoming base is stored as a clone, so later changes by the caller do not
                 // reach the stored copy. It must be a BaseModel2.
-                _bases.Add(baseModel.Id, (IReadonlyBaseModel)(baseModel as BaseModel2).Clone());
+                _bases.Add(baseModel.Id, (baseModel as BaseModel2).Clone());
             }
             else
             {
