@@ -156,9 +156,9 @@ public class AppFacade
     
     public AppFacade (object dataBindingModel, GameObject popup)
     {
-        BaseSceneController temp = popup.GetComponent<BaseSceneController>();
+        BaseSceneController sceneController = popup.GetComponent<BaseSceneController>();
         // A popup is used as the receiver only when it has a scene controller.
-        _uiSendMessageReceiver = null != temp ? popup : null;
+        _uiSendMessageReceiver = null != sceneController ? popup : null;
         addInstance();
         _dataBindingModel = dataBindingModel;
         BaseSingletonController<DataBindingController>.instance.addModel(dataBindingModel, popup);
