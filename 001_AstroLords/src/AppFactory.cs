@@ -53,8 +53,7 @@ public class AppFactory
         tmp.transform.parent = parent;
 		tmp.transform.localScale = Vector3.one;
         tmp.transform.localPosition = Vector3.zero;
-        T temp = tmp.GetComponent<T>();
-        return temp;
+        return tmp.GetComponent<T>();
     }
 
     public virtual void Dealloc()
@@ -70,8 +69,7 @@ public class AppFactory
 	{
 		// NGUITools.AddChild parents the copy and sets its layer the NGUI way, unlike the
 		// Instantiate-based overloads.
-		GameObject tmpObject = NGUITools.AddChild(parent, prefab);
-		return tmpObject;
+		return NGUITools.AddChild(parent, prefab);
 	}
 
     public Transform createPrefab(Transform prefab, Transform parent)
