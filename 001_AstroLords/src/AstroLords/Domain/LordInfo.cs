@@ -1279,8 +1279,7 @@ namespace AstroLords.Domain
             }
 
             string missionId = position.BaseMissionId;
-            MissionInfo mos = BaseView2.ShownPlayer.Missions.getMissionById(missionId);
-            return mos;
+            return BaseView2.ShownPlayer.Missions.getMissionById(missionId);
         }
 
         public int GetVolleyFireLevel(EntityType shell)
