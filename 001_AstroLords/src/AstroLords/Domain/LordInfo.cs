@@ -414,10 +414,10 @@ namespace AstroLords.Domain
             PremiumShips = new List<ShipType>();
             if (data.ContainsKey("premiumShips"))
             {
-                ArrayList skills = data.GetArray("premiumShips");
-                foreach (int skillType in skills)
+                ArrayList premiumShipTypes = data.GetArray("premiumShips");
+                foreach (int shipType in premiumShipTypes)
                 {
-                    PremiumShips.Add((ShipType)skillType);
+                    PremiumShips.Add((ShipType)shipType);
                 }
             }
 
@@ -1197,9 +1197,9 @@ namespace AstroLords.Domain
             isLordHungryPrev = IsHungry;
 
             PremiumShips = new List<ShipType>();
-            foreach (ShipType skill in updatedLordInfo.PremiumShips)
+            foreach (ShipType shipType in updatedLordInfo.PremiumShips)
             {
-                PremiumShips.Add(skill);
+                PremiumShips.Add(shipType);
             }
 
             if (updatedLordInfo.Training != null)
