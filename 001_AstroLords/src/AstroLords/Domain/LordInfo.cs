@@ -1285,15 +1285,15 @@ namespace AstroLords.Domain
         public int GetVolleyFireLevel(EntityType shell)
         {
             // -1 marks "not on a base" and is cast to int for the base predicate.
-            long a = -1;
+            long baseId = -1;
             if (position.Type == BaseLordLocation.LordsPositionType.BASE)
             {
-                a = position.BaseId;
+                baseId = position.BaseId;
             }
 
 			var config = WeaponConfigInfo.GetWeaponConfig(shell);
 
-			PredicatesCollection predicates = new PredicatesCollection().AddBaseId((int)a).AddLordId(Id).AddLordType(type).AddShipType(_ship.shipType).AddWeaponSectorIndex(config.sector).AddWeaponCategory(config.category).AddWeaponType(shell);
+			PredicatesCollection predicates = new PredicatesCollection().AddBaseId((int)baseId).AddLordId(Id).AddLordType(type).AddShipType(_ship.shipType).AddWeaponSectorIndex(config.sector).AddWeaponCategory(config.category).AddWeaponType(shell);
 			// The buffable is temporary and destroyed right after it is read, so no buff
 			// subscription outlives this call.
 			var value = new BuffableInt(config.GetIntProperty(WeaponConfigProperty.bulletFactor), "BULLET_FACTOR", AstroLords.Player.BaseView2.ShownPlayer.Id, predicates);
