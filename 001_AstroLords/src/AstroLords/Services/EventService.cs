@@ -158,14 +158,14 @@ namespace AstroLords.Services
         public List<BaseEventInfo> getEventsByTime(long time)
         {
             var list = new List<BaseEventInfo>();
-            foreach (var v2 in this.Events)
+            foreach (var eventInfo in this.Events)
             {
-                if (v2.time < time)
+                if (eventInfo.time < time)
                 {
                 }
                 else
                 {
-                    list.Add(v2);
+                    list.Add(eventInfo);
                 }
             }
             return list;
