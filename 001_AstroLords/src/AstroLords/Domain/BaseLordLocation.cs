@@ -89,8 +89,7 @@ namespace AstroLords.Domain
 
         public static BaseLordLocation CreateMissionLocation(string missionId)
         {
-            var baseLordLocation = new BaseLordLocation(LordsPositionType.MISSION, -1, missionId);
-            return baseLordLocation;
+            return new BaseLordLocation(LordsPositionType.MISSION, -1, missionId);
         }
 
         public LordsPositionType Type
