@@ -443,9 +443,7 @@ public class SteamController : MonoBehaviour
             return;
         }
 
-        bool ret = SteamUserStats.SetAchievement(achi);
-
-        if (ret)
+        if (SteamUserStats.SetAchievement(achi))
         {
             Instance.StoreStats();
             Instance.localSendedDictionary.Add(achi, 1);
@@ -455,8 +453,7 @@ public class SteamController : MonoBehaviour
 
     private void StoreStats()
     {
-        bool ret = SteamUserStats.StoreStats();
-        print("StoreStats() - " + ret);
+        print("StoreStats() - " + SteamUserStats.StoreStats());
     }
 
     void OnUserAchievementStored(UserAchievementStored_t pCallback)
