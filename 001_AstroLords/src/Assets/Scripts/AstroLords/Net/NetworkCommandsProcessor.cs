@@ -1026,8 +1026,7 @@ namespace Assets.Scripts.AstroLords.Net
             commandData.SetInt("version", UpdaterLogic.StringVersionToObsoleteInt(AppGlobalVariables.VersionNumber));
             commandData.SetString("platform", Application.platform.ToString());
 
-            var duration = LoginDuration;
-            commandData.SetInt("duration", duration);
+            commandData.SetInt("duration", LoginDuration);
 
             SendToServer(commandData, onResponse);
         }
@@ -1185,8 +1184,7 @@ namespace Assets.Scripts.AstroLords.Net
             commandData.SetInt("version", UpdaterLogic.StringVersionToObsoleteInt(AppGlobalVariables.VersionNumber));
             commandData.SetString("platform", Application.platform.ToString());
             commandData.SetInt("type", (int)type);
-            var duration = LoginDuration;
-            commandData.SetInt("duration", duration);
+            commandData.SetInt("duration", LoginDuration);
 
             SendToServer(commandData);
         }
@@ -1868,8 +1866,7 @@ namespace Assets.Scripts.AstroLords.Net
             if (!commandData.ContainsKey("messageId"))
                 commandData.SetString("messageId", Guid.NewGuid().ToString());
 
-            var duration = LoginDuration;
-            commandData.SetInt("duration", duration);
+            commandData.SetInt("duration", LoginDuration);
 
             return commandData;
         }
