@@ -348,8 +348,7 @@ namespace Assets.Scripts.AstroLords.Net
             bool success = data.GetBool("success");
             if (!success)
             {
-                string error = data.GetString("error");
-                return error;
+                return data.GetString("error");
             }
 
             return AppGlobalConstants.ErrorCodes.None;
@@ -1342,20 +1341,17 @@ namespace Assets.Scripts.AstroLords.Net
 
         public static CommandData GetSendSetFakeDataCommand()
         {
-            CommandData data = new CommandData(ServerCommand.SetFakeData);
-            return data;
+            return new CommandData(ServerCommand.SetFakeData);
         }
 
         public static CommandData GetSendSetNewBaseCommand()
         {
-            CommandData data = new CommandData(ServerCommand.SetNewBase);
-            return data;
+            return new CommandData(ServerCommand.SetNewBase);
         }
 
         public static CommandData GetSendSetFakeDataForPublishersCommand()
         {
-            CommandData data = new CommandData(ServerCommand.SetFakeDataForPublishers);
-            return data;
+            return new CommandData(ServerCommand.SetFakeDataForPublishers);
         }
 
         /// <summary>
