@@ -93,7 +93,7 @@ public abstract class AssetBundleLoader
                {
                   DLC.ChangeDLCServer();      
                }
-               if (tryInd >= 5) { Debug.Log("Tried to download checksums for bundles at path " + RemotePath + " " + tryInd + " times with no luck");   yield break;     }
+               if (tryInd >= AppGlobalConstants.DLCChecksumesDownloadTryCount) { Debug.Log("Tried to download checksums for bundles at path " + RemotePath + " " + tryInd + " times with no luck");   yield break;     }
            }
 
        }
@@ -233,7 +233,7 @@ public abstract class AssetBundleLoader
                             AssetBundleLoadedEvent(assetBundleName);
                     }
                     tryInd++;
-                    if (tryInd >= 5) { Debug.LogError("Tried to download bundle " + assetBundleName + " " + tryInd + " times with no success"); LoadingAssetBundles.Remove(assetBundleName); break; }
+                    if (tryInd >= AppGlobalConstants.BundleDownloadTryCount) { Debug.LogError("Tried to download bundle " + assetBundleName + " " + tryInd + " times with no success"); LoadingAssetBundles.Remove(assetBundleName); break; }
                 }
             }
         }
