@@ -204,7 +204,7 @@ namespace Assets.Scripts.Client
                 currUrlInd = (currUrlInd + 1) % urls.Count;
                 // The cap of 5 is checked before the error, so a fifth attempt that succeeds is
                 // still reported as a failure.
-                if (tryInd >= 5)
+                if (tryInd >= AppGlobalConstants.MasterConfigDownloadTryCount)
                 {
                     string error = "MASTER_CONFIG_DOWNLOAD_TRIES_COUNT_EXCEEDED";
                     Debug.Log("Tried to download master config " + tryInd + " times with no luck");
