@@ -383,7 +383,7 @@ public class LoginClient : MonoBehaviour
     }
 
     public static void LoadCurrAuthType() {
-        AppGlobalVariables.authType = (AuthType)PlayerPrefs.GetInt("AuthType", -1);
+        AppGlobalVariables.authType = (AuthType)PlayerPrefs.GetInt("AuthType", (int)AuthType.UNKNOWN);
     
     }
 
