@@ -247,12 +247,12 @@ public class ConfigMaster
 		var linkingAllowedAuthTypeArray = masterConfigData.GetArray("LinkingAllowedAuthTypes", null); 
 		if (linkingAllowedAuthTypeArray != null)
 		{
-			foreach (string flag in linkingAllowedAuthTypeArray)
+			foreach (string authTypeName in linkingAllowedAuthTypeArray)
 			{
 				// Enum.Parse throws on a name that is not an AuthType member, which aborts the
 				// whole parse.
-				var e = (Assets.Scripts.AstroLords.Config.AuthType)Enum.Parse(typeof(Assets.Scripts.AstroLords.Config.AuthType), flag);
-				linkingAllowedAuthTypes.Add(e);
+				var authType = (Assets.Scripts.AstroLords.Config.AuthType)Enum.Parse(typeof(Assets.Scripts.AstroLords.Config.AuthType), authTypeName);
+				linkingAllowedAuthTypes.Add(authType);
 			}
 		}
 
