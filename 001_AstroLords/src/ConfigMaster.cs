@@ -426,9 +426,9 @@ public class ConfigMaster
 		var tasks = masterConfigData.GetArray("MainTask", null);
 		if (tasks != null)
 		{
-			foreach (string idx in tasks)
+			foreach (string task in tasks)
 			{
-				MainTask.Add(idx);
+				MainTask.Add(task);
 			}
 		}
 
