@@ -33,12 +33,12 @@ public class RateGameController
 	private static float iOSVersion
 	{ 
 		get { 
-			float v = -1f;
+			float version = -1f;
 			string strVer = UnityEngine.SystemInfo.operatingSystem.Replace("iPhone OS ", string.Empty);
-			// Only the first character is parsed: "iPhone OS 7.1" gives 7. TryParse overwrites v,
+			// Only the first character is parsed: "iPhone OS 7.1" gives 7. TryParse overwrites version,
 			// so a non-digit gives 0, not -1.
-			float.TryParse(strVer.Substring(0,1), out v);
-			return v;
+			float.TryParse(strVer.Substring(0,1), out version);
+			return version;
 		}
 	}
 	
