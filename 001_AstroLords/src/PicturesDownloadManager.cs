@@ -97,14 +97,14 @@ public static class PicturesDownloadManager
 
             IsDownloading = false;
             Pic = texture;
-            string temp = string.Empty;
+            string viewNames = string.Empty;
 
             foreach (UITexture view in _views)
             {
                 if (view != null)
                 {
                     view.mainTexture = texture;
-                    temp += view.GetFullName() + " ";
+                    viewNames += view.GetFullName() + " ";
                     view.gameObject.SetActive(true);
                 }
             }
@@ -132,14 +132,14 @@ public static class PicturesDownloadManager
 
             IsDownloading = false;
             Pic = null;
-            string temp = string.Empty;
+            string viewNames = string.Empty;
 
             foreach (UITexture view in _views)
             {
                 if (view != null)
                 {
                     view.mainTexture = null;
-                    temp += view.GetFullName() + " ";
+                    viewNames += view.GetFullName() + " ";
                     view.gameObject.SetActive(false);
                 }
             }
