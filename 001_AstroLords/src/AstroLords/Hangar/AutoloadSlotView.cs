@@ -56,38 +56,32 @@ namespace AstroLords.Hangar
 		/// </summary>
 		private void Awake()
 		{
-			bool flag = this._quantityToAddAvailableBackground != null;
-			if (flag)
+			if (this._quantityToAddAvailableBackground != null)
 			{
 				this._quantityToAddAvailableBackground.gameObject.SetActive(false);
 			}
-			bool flag2 = this._quantityToAddNotAvailable != null;
-			if (flag2)
+			if (this._quantityToAddNotAvailable != null)
 			{
 				this._quantityToAddNotAvailable.gameObject.SetActive(false);
 			}
-			bool flag3 = this._quantityToAddNotAvailableBackground != null;
-			if (flag3)
+			if (this._quantityToAddNotAvailableBackground != null)
 			{
 				this._quantityToAddNotAvailableBackground.gameObject.SetActive(false);
 			}
 		}
 		public void Show(EntityType shellType, int quantity, int quantityAvailable, int quantityNotAvailable, int slotIndex, bool invisible, Action<DragDropContainer, int> OnSlotItemDropped)
 		{
-			bool flag = this._parent != null;
-			if (flag)
+			if (this._parent != null)
 			{
 				// Invisible slots show the locked variant in place of the normal one.
 				this._parent.SetActive(!invisible);
 			}
-			bool flag2 = this._parentLocked != null;
-			if (flag2)
+			if (this._parentLocked != null)
 			{
 				this._parentLocked.SetActive(invisible);
 			}
 			// An empty slot shows no shell type and no pending additions, whatever was passed in.
-			bool flag3 = quantity == 0;
-			if (flag3)
+			if (quantity == 0)
 			{
 				shellType = EntityType.None;
 				quantityNotAvailable = 0;
@@ -101,17 +95,14 @@ namespace AstroLords.Hangar
 			this.ShellType = shellType;
 			this.SlotIndex = slotIndex;
 			bool flag4 = quantityAvailable + quantityNotAvailable > 0;
-			bool flag5 = this._quantity != null;
-			if (flag5)
+			if (this._quantity != null)
 			{
 				// The count is hidden only when the slot is empty and nothing is waiting to be
 				// added; with additions pending, a zero count still shows.
-				bool flag6 = quantity <= 0 && !flag4;
-				if (flag6)
+				if (quantity <= 0 && !flag4)
 				{
 					this._quantity.text = string.Empty;
-					bool flag7 = this._quantityBackground != null;
-					if (flag7)
+					if (this._quantityBackground != null)
 					{
 						this._quantityBackground.gameObject.SetActive(false);
 					}
@@ -120,19 +111,16 @@ namespace AstroLords.Hangar
 				else
 				{
 					this._quantity.text = quantity.ToString();
-					bool flag8 = this._quantityBackground != null;
-					if (flag8)
+					if (this._quantityBackground != null)
 					{
 						this._quantityBackground.gameObject.SetActive(true);
 					}
 					this._quantity.gameObject.SetActive(true);
 				}
 			}
-			bool flag9 = this._quantityToAddAvailable != null;
-			if (flag9)
+			if (this._quantityToAddAvailable != null)
 			{
-				bool flag10 = quantityAvailable == 0;
-				if (flag10)
+				if (quantityAvailable == 0)
 				{
 					this._quantityToAddAvailable.text = string.Empty;
 					// When this label exists its background must be assigned too, or this line
@@ -148,11 +136,9 @@ namespace AstroLords.Hangar
 					this._quantityToAddAvailable.gameObject.SetActive(true);
 				}
 			}
-			bool flag11 = this._quantityToAddNotAvailable != null;
-			if (flag11)
+			if (this._quantityToAddNotAvailable != null)
 			{
-				bool flag12 = quantityNotAvailable == 0;
-				if (flag12)
+				if (quantityNotAvailable == 0)
 				{
 					this._quantityToAddNotAvailable.text = string.Empty;
 					this._quantityToAddNotAvailableBackground.gameObject.SetActive(false);
@@ -165,11 +151,9 @@ namespace AstroLords.Hangar
 					this._quantityToAddNotAvailable.gameObject.SetActive(true);
 				}
 			}
-			bool flag13 = this._weaponIcon != null;
-			if (flag13)
+			if (this._weaponIcon != null)
 			{
-				bool flag14 = shellType != EntityType.None;
-				if (flag14)
+				if (shellType != EntityType.None)
 				{
 					this._weaponIcon.spriteName = AtlasManager.GetShellIcon(shellType);
 					this._weaponIcon.gameObject.SetActive(true);
@@ -179,15 +163,13 @@ namespace AstroLords.Hangar
 					this._weaponIcon.gameObject.SetActive(false);
 				}
 			}
-			bool flag15 = this._weaponBubble != null;
-			if (flag15)
+			if (this._weaponBubble != null)
 			{
 				this._weaponBubble.spriteName = AtlasManager.GetWeaponBubblePicName(slotIndex);
 			}
 			// The drop handler is subscribed only once, so repeated Show calls don't fire the
 			// callback more than once.
-			bool flag16 = this._draggingItem != null && !this._draggingInited;
-			if (flag16)
+			if (this._draggingItem != null && !this._draggingInited)
 			{
 				this._draggingItem.OnDrop += new Action<DragDropContainer>(this.OnDropped);
 				this._draggingInited = true;
@@ -195,8 +177,7 @@ namespace AstroLords.Hangar
 		}
 		private void OnDropped(DragDropContainer target)
 		{
-			bool flag = this._onSlotItemDropped != null;
-			if (flag)
+			if (this._onSlotItemDropped != null)
 			{
 				// Reports the slot index current at drop time, so a slot reused with a new index
 				// reports the new one.
@@ -205,8 +186,7 @@ namespace AstroLords.Hangar
 		}
 		public void EnableDragging(bool enable)
 		{
-			bool flag = this._draggingItem != null;
-			if (flag)
+			if (this._draggingItem != null)
 			{
 				this._draggingItem.enabled = enable;
 			}
