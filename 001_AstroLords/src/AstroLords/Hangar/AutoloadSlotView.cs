@@ -94,12 +94,12 @@ namespace AstroLords.Hangar
 			this.Quantity = quantity;
 			this.ShellType = shellType;
 			this.SlotIndex = slotIndex;
-			bool flag4 = quantityAvailable + quantityNotAvailable > 0;
+			bool hasPendingAdditions = quantityAvailable + quantityNotAvailable > 0;
 			if (this._quantity != null)
 			{
 				// The count is hidden only when the slot is empty and nothing is waiting to be
 				// added; with additions pending, a zero count still shows.
-				if (quantity <= 0 && !flag4)
+				if (quantity <= 0 && !hasPendingAdditions)
 				{
 					this._quantity.text = string.Empty;
 					if (this._quantityBackground != null)
