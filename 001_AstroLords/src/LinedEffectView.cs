@@ -29,32 +29,32 @@ public class LinedEffectView : PoolItemWithAftereffect
 		_start = start;
 		_end = end;
 		Length = Vector3.Distance(_start, _end);
-		foreach (LineRenderer item in _linesFromStartToEnd)
+		foreach (LineRenderer line in _linesFromStartToEnd)
 		{
-			item.SetPosition(0, start);
-			item.SetPosition(1, end);
+			line.SetPosition(0, start);
+			line.SetPosition(1, end);
 		}
-		foreach (Transform item2 in _meshesFromStartToEnd)
+		foreach (Transform mesh in _meshesFromStartToEnd)
 		{
 			// Meshes are assumed unit length along local Z: centred between the ends and stretched
 			// to Length.
-			item2.position = (start + end) * 0.5f;
-			item2.LookAt(end, Vector3.forward);
-			item2.localScale = new Vector3(1f, 1f, Length);
+			mesh.position = (start + end) * 0.5f;
+			mesh.LookAt(end, Vector3.forward);
+			mesh.localScale = new Vector3(1f, 1f, Length);
 		}
-		foreach (LineRendererTweener item3 in _lineTweenersFromStartToEnd)
+		foreach (LineRendererTweener tweener in _lineTweenersFromStartToEnd)
 		{
-			item3.StartTween(start, end);
+			tweener.StartTween(start, end);
 		}
-		foreach (GameObject item4 in _onEnd)
+		foreach (GameObject endObject in _onEnd)
 		{
-			item4.transform.position = end;
-			item4.transform.LookAt(start, Vector3.forward);
+			endObject.transform.position = end;
+			endObject.transform.LookAt(start, Vector3.forward);
 		}
-		foreach (GameObject item5 in _onStart)
+		foreach (GameObject startObject in _onStart)
 		{
-			item5.transform.position = start;
-			item5.transform.LookAt(end, Vector3.forward);
+			startObject.transform.position = start;
+			startObject.transform.LookAt(end, Vector3.forward);
 		}
 	}
 }
