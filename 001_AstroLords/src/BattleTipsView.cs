@@ -60,8 +60,7 @@ public class BattleTipsView : MonoBehaviour
 		this._prevTipButton.SetActive(this._currentTip > 0);
 		this._nextTipButton.SetActive(false);
 		this._finalTipButton.SetActive(false);
-		bool flag = this._tipParents != null;
-		if (flag)
+		if (this._tipParents != null)
 		{
 			for (int i = 0; i < this._tipParents.Count; i++)
 			{
@@ -73,8 +72,7 @@ public class BattleTipsView : MonoBehaviour
 		// The last tip swaps the next button for the final button, which closes the popup.
 		this._nextTipButton.SetActive(this._currentTip != this._tipsClips.Count - 1);
 		this._finalTipButton.SetActive(this._currentTip == this._tipsClips.Count - 1);
-		bool flag2 = this._disabledOnChangeAnimation != null;
-		if (flag2)
+		if (this._disabledOnChangeAnimation != null)
 		{
 			foreach (GameObject current in this._disabledOnChangeAnimation)
 			{
