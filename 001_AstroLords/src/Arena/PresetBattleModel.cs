@@ -45,8 +45,7 @@ namespace Arena
             Respawnable = RespawnableMode.Both;
             if (data.ContainsKey("respawnable"))
             {
-                bool res = data.GetBool("respawnable");
-                if (res)
+                if (data.GetBool("respawnable"))
                 {
                     Respawnable = RespawnableMode.True;
                 }
