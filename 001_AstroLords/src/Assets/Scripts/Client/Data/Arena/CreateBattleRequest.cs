@@ -24,8 +24,7 @@ namespace Assets.Scripts.Client.Data.Arena
 
 		public CommandData ToCommandData()
 		{
-			CommandData result = new CommandData(Astrolords.Datatypes.ServerCommand.CreateTeam);
-			return AddBattleData(result);
+			return AddBattleData(new CommandData(Astrolords.Datatypes.ServerCommand.CreateTeam));
 		}
 
 		private CommandData AddBattleData(CommandData result)
