@@ -1129,8 +1129,7 @@ public static class ArenaController
             _playersToPutInTeam.Add(player);
         }
 
-        var result = CreatingTeamsPossibleRecursive();
-        return result;
+        return CreatingTeamsPossibleRecursive();
     }
 
     #region test enough players
