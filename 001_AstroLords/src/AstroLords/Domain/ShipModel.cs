@@ -165,10 +165,8 @@ namespace AstroLords.Domain
                 weaponsPreset.Add(weapon.Clone());
             }
 
-            ShipModel shipModel = new ShipModel(shipType, _baseId, _lordId, _playerId,
+            return new ShipModel(shipType, _baseId, _lordId, _playerId,
                 _lordType, _totalMinibotsInShip, weapons, weaponsPreset);
-
-            return shipModel;
         }
 
         public override int minibotLimit { get { return _maxShipHP.Value; } }
