@@ -156,8 +156,7 @@ namespace Battle.BattleEvents{
 		public static BattleEvent CreateSingleEvent(long inTime, Type inEventType, CommandData inData){
 			// Argument order must match the (CommandData, long) constructor; a type lacking it
 			// fails at run time, not at compile time.
-			var evt = (BattleEvent)Activator.CreateInstance(inEventType, inData, inTime);
-			return evt;
+			return (BattleEvent)Activator.CreateInstance(inEventType, inData, inTime);
 		}
 
 
