@@ -52,9 +52,7 @@ namespace Battle.BattleEvents{
 			// Linear scan against every queued event; a duplicate by Equals is silently ignored.
 			for (int i = _eventList.Count- 1; i >= 0; --i) {
 				var e  = _eventList[i];
-				bool eventEquals = evt.Equals(e);
-
-				if (eventEquals)
+				if (evt.Equals(e))
 				{
 					return;
 				}			
