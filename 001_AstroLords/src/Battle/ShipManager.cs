@@ -242,8 +242,7 @@ namespace Battle
 				return null;
 			}
 			
-			ShipBase result = _shipsDeadAndAlive[shipId];
-			return result;
+			return _shipsDeadAndAlive[shipId];
 		}
 		
 		public void Destroy()
