@@ -206,8 +206,7 @@ namespace Battle.TrajectoryMath
 			{
 				points[i] = ControlPoints[i];
 			}
-			SplineTrajectory splineTrajectory = new SplineTrajectory(TravelDuration, points, StartServerTime, Id);
-			return splineTrajectory;
+			return new SplineTrajectory(TravelDuration, points, StartServerTime, Id);
 		}
 	}
 
