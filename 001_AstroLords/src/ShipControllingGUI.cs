@@ -336,8 +336,7 @@ public class ShipControllingGUI : ShipGUI
 		if (wpn == null || wpn.Type == EntityType.None)
 			return false;
 
-		bool draggable = Battle.Weapons.ShellConfig.WeaponShootingIsDraggable(wpn.Type);
-		return draggable;
+		return Battle.Weapons.ShellConfig.WeaponShootingIsDraggable(wpn.Type);
 	}
 
 	void OnSlotPressEnd(int slotInd, bool overInterfaces)
@@ -615,26 +614,20 @@ public class ShipControllingGUI : ShipGUI
 	{
 		Vector3 p1 = GuiPanelAutoPosition.TransformWorldPosToGUIPos(Vector3.zero, 0f);
 		Vector3 p2 = GuiPanelAutoPosition.TransformWorldPosToGUIPos(new Vector3(worldDist, 0, 0), 0f);
-		float result = Mathf.Abs(p1.x - p2.x);
-
-		return result;
+		return Mathf.Abs(p1.x - p2.x);
 	}
 
 	float ScreenToWorldDistance(float screenDist)
 	{
 		Vector3 worldPoint1 = ScreenToWorldPoint(Vector3.zero);
 		Vector3 worldPoint2 = ScreenToWorldPoint(new Vector3(screenDist, 0f, 0f));
-		float result = Mathf.Abs(worldPoint1.x - worldPoint2.x);
-
-		return result;
+		return Mathf.Abs(worldPoint1.x - worldPoint2.x);
 	}
 
 	Vector3 ScreenToWorldPoint(Vector3 screenPos)
 	{
 		var rayIn3dWorld = BattleCameraController.Instance.BattleSceneCamera.ScreenPointToRay(screenPos);
-		var result = BattleCameraController.Get0ZPoint(rayIn3dWorld);
-
-		return result;
+		return BattleCameraController.Get0ZPoint(rayIn3dWorld);
 	}
 
 
@@ -646,8 +639,7 @@ public class ShipControllingGUI : ShipGUI
 		touchPoint.z = 0;
 		shipPos.z = 0;
 
-		float result = Vector3.Distance(shipPos, touchPoint);
-		return result;
+		return Vector3.Distance(shipPos, touchPoint);
 	}
 
 	float CalcMaxMoveDist()
@@ -656,9 +648,7 @@ public class ShipControllingGUI : ShipGUI
 		// The move range is Velocity * 1000 * PowerMultiply * 0.1. Example: velocity 0.02 and
 		// multiplier 5 give 0.02 * 1000 * 0.5 = 10 world units.
 		float powerMult = conf.PowerMultiply * 0.1f;
-		float result = conf.Velocity * 1000 * powerMult;
-
-		return result;
+		return conf.Velocity * 1000 * powerMult;
 	}
 
 	int CalcMinPower()
