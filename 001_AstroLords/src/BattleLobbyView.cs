@@ -1678,8 +1678,7 @@ public class BattleLobbyView : MonoBehaviour, IObserver
 
 			return GetCaptainIdAtShift(shift > 0 ? shift + 1 : shift - 1);
 		}
-		long res = PlayerModel.CurrPlayer.GetGeneralByInd(currInd).Id;
-		return res;
+		return PlayerModel.CurrPlayer.GetGeneralByInd(currInd).Id;
 	}
 
 	/// <summary>
