@@ -41,8 +41,7 @@ public class OtherShipsGui : MonoBehaviour
 	{
 		Transform t = _healthBar.gameObject.transform;
 		Transform p = t.parent;
-		Vector3 v = p.InverseTransformPoint(t.position);
-		return v;
+		return p.InverseTransformPoint(t.position);
 	}
 
 	private void Update()
