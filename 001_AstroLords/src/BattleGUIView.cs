@@ -186,8 +186,7 @@ public class BattleGUIView : MonoBehaviour, AstroLords.Observers.IObserver
 
         // Truncating toward zero means the label shows 0 during the last second, and the countdown
         // hides once the value goes negative.
-        int rTimeInt = (int)_preAwakeRemainingTime;
-        _battleWaitingLabel.text = rTimeInt.ToString();
+        _battleWaitingLabel.text = ((int)_preAwakeRemainingTime).ToString();
     }
 
     public void OnExitBattle()
