@@ -71,8 +71,7 @@ public class RefreshButtonOnArena : MonoBehaviour
             }
 			// The refresh is retried every frame until UpdateBattles returns true, and only then
 			// does the cooldown start from zero.
-			bool isTimeOut = ArenaController.UpdateBattles();
-            if (isTimeOut)
+            if (ArenaController.UpdateBattles())
             {
                 _shouldRefresh = false;
                 canTap = false;
