@@ -347,8 +347,7 @@ public class WeaponTransactionView : MonoBehaviour
 
         // TryParse writes 0 to quantity when parsing fails, so the fallback below must overwrite
         // it.
-        bool success = int.TryParse(_input.text, out _transaction.quantity);
-        if (!success)
+        if (!int.TryParse(_input.text, out _transaction.quantity))
         {
             _input.text = MaxQuantity.ToString();
             _transaction.quantity = MaxQuantity;
