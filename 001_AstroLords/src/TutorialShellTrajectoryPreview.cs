@@ -98,9 +98,7 @@ public class TutorialShellTrajectoryPreview : MonoBehaviour
 
 		// Times are in ms: gravity term divides t squared by 2 and 1,000,000, speed term by 1000,
 		// so units are per second.
-		Vector2 shifting = gravity * elapsedTime * elapsedTime / 2 / 1000000 + startPosition + speed * elapsedTime / 1000;
-
-		return shifting;
+		return gravity * elapsedTime * elapsedTime / 2 / 1000000 + startPosition + speed * elapsedTime / 1000;
 	}
 
 	public void ShowTrajectoryForShootTip()
