@@ -130,9 +130,7 @@ public class BattleMapConfigEditor : MonoBehaviour
 		float coeff = -ray.origin.z / ray.direction.z;
 
 		// The cast to Vector2 drops z, which is about 0 at this point.
-		var get = (Vector2) ray.GetPoint(coeff);
-
-		_mousePos = get;
+		_mousePos = (Vector2) ray.GetPoint(coeff);
 	}
 
 	#endregion
