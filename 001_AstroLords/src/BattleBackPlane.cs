@@ -44,8 +44,7 @@ public class BattleBackPlane : MonoBehaviour
         // Distortion fades from 1 to 0 over about one second of frames, then stops updating.
         if (_distortUV > 0.0f)
         {
-            float deltaTime = Time.deltaTime;
-            updateUVdistort(deltaTime);
+            updateUVdistort(Time.deltaTime);
         }
 
         _curFOV = _cam.fieldOfView;
