@@ -47,8 +47,7 @@ namespace Battle.Weapons
 			_particles = ((Component)base.transform).GetComponentsInChildren<ParticleSystem>();
 			_particlesStartScales = new float[_particles.Length];
 			int num = 0;
-			ParticleSystem[] particles = _particles;
-			foreach (ParticleSystem particleSystem in particles)
+			foreach (ParticleSystem particleSystem in _particles)
 			{
 				_particlesStartScales[num] = particleSystem.startSize;
 				num++;
@@ -63,8 +62,7 @@ namespace Battle.Weapons
 			base.transform.LookAt(base.transform.position + new Vector3(1f, 0f, 0f), Vector3.up);
 			_radius = radius;
 			int num = 0;
-			ParticleSystem[] particles = _particles;
-			foreach (ParticleSystem particleSystem in particles)
+			foreach (ParticleSystem particleSystem in _particles)
 			{
 				// Clear removes particles left from an earlier pooled use before resizing.
 				particleSystem.Clear();
