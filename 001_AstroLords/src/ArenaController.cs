@@ -278,7 +278,7 @@ public static class ArenaController
     /// </summary>
     public static bool UpdateBattles(Action OnResponse = null)
     {
-        if (ArenaModel.LastArenaBattlesUpdateTime + 9793L > AppGlobalVariables.ServerTick)
+        if (ArenaModel.LastArenaBattlesUpdateTime + ArenaModel.ArenaBattlesUpdateInterval > AppGlobalVariables.ServerTick)
         {
             if (OnResponse != null) OnResponse();
             return false;
