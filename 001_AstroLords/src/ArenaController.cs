@@ -1278,11 +1278,11 @@ public static class ArenaController
 
     public static bool CantainIsReady(long id)
     {
-        var joinedBattle = ArenaModel.GetPlayer(PlayerModel.CurrPlayerName);
-        if (joinedBattle == null)
+        var player = ArenaModel.GetPlayer(PlayerModel.CurrPlayerName);
+        if (player == null)
         {
             return false;
         }
-        return joinedBattle.LordId == id && joinedBattle.Status == BattleLobbyPlayerModel.StatusInBattle.Ready;
+        return player.LordId == id && player.Status == BattleLobbyPlayerModel.StatusInBattle.Ready;
     }
 }
