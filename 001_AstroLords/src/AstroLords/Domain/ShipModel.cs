@@ -114,11 +114,11 @@ namespace AstroLords.Domain
             if (ShipsConfig.ShipConfig.IsShipPremium(_shipType))
                 return;
             
-            foreach (var z in SkillConfig.Instance.GetSkillsByCategory(TreeSkillCategory.PILOT).skillConfigs)
+            foreach (var skill in SkillConfig.Instance.GetSkillsByCategory(TreeSkillCategory.PILOT).skillConfigs)
             {
-                if (z.Value.ShipConfig.DefaultShipType == _shipType)
+                if (skill.Value.ShipConfig.DefaultShipType == _shipType)
                 {
-                    _shipType = z.Value.ShipConfig.PremiumShipType;
+                    _shipType = skill.Value.ShipConfig.PremiumShipType;
                     return;
                 }
             }
@@ -196,12 +196,12 @@ namespace AstroLords.Domain
                 if (!ConfigSlot13.ShipHasSlotWithImprove(shipType))
                     return false;
 
-                LordInfo la = Owner;
-                if (la == null)
+                LordInfo owner = Owner;
+                if (owner == null)
                     return false;
 
-                foreach (var c in la.CardsHolder)
-                    if (ConfigSlot13.CardActivates(c.name))
+                foreach (var card in owner.CardsHolder)
+                    if (ConfigSlot13.CardActivates(card.name))
                         return true;
 
                 return false;
