@@ -28,7 +28,7 @@ namespace AstroLords.Domain
             // for.
             if (data.ContainsKey("unique") && data.GetBool("unique"))
             {
-                sector = 5;
+                sector = (int)WeaponSector.Unique;
             }
         }
 
@@ -50,7 +50,7 @@ namespace AstroLords.Domain
         /// True only when sector equals 5, either set by the unique flag or parsed from the sector
         /// name.
         /// </summary>
-        public bool unique { get { return sector == 5; } }
+        public bool unique { get { return sector == (int)WeaponSector.Unique; } }
 
         #endregion
 
