@@ -643,8 +643,8 @@ namespace AstroLords.Hangar
 
 		public void OnWeaponSlotClicked(GameObject sender)
 		{
-			var refs = sender.GetComponent<AutoloadSlotView>();
-			OnWeaponSlotClicked(refs.SlotIndex);
+			var slotView = sender.GetComponent<AutoloadSlotView>();
+			OnWeaponSlotClicked(slotView.SlotIndex);
 		}
 
 		public void OnWeaponSlotClicked(int slotInd)
@@ -732,9 +732,9 @@ namespace AstroLords.Hangar
 			iTween.ScaleFrom(ship.gameObject, Vector3.one * 0.2f, 0.5f);
 			iTween.MoveTo(fakeShip, iTween.Hash("position", Vector3.right * -800, "time", 1.0f, "islocal", true));
 
-			var fas = fakeShip.AddComponent<TweenAlpha>();
-			fas.to = 0;
-			fas.duration = 0.2f;
+			var fadeTween = fakeShip.AddComponent<TweenAlpha>();
+			fadeTween.to = 0;
+			fadeTween.duration = 0.2f;
 
 			StartCoroutine(DestroyPrevShip(fakeShip));
 		}
