@@ -19,8 +19,8 @@ public class PopUpLordTraining : PopupNoParameters
 
 	public static void Show(long lordId)
 	{
-		var po = PopUpController.Instance.showPopUp("Hangar/GeneralTrainingPopup").GetComponent<PopUpLordTraining>();
-		po._lordId = lordId; 		po.UpdateData();
+		var popup = PopUpController.Instance.showPopUp("Hangar/GeneralTrainingPopup").GetComponent<PopUpLordTraining>();
+		popup._lordId = lordId; 		popup.UpdateData();
 	}
 
 	/// <summary>
