@@ -32,11 +32,11 @@ public class PopUpTrainingLordInProgress : PopupNoParameters, IObserver
 	
 	public static void Show(long lordId)
 	{
-		var po = PopUpController.Instance.showPopUp("Hangar/GeneralTrainingInProgressPopup").GetComponent<PopUpTrainingLordInProgress>();
+		var popup = PopUpController.Instance.showPopUp("Hangar/GeneralTrainingInProgressPopup").GetComponent<PopUpTrainingLordInProgress>();
 		// Registers as observer before the first update so training changes reach this popup; it
 		// is removed again in OnDisable.
-		po._lordId = lordId; 		po._lord.Training.AddObserver(po);
-		po.UpdateData(null);
+		popup._lordId = lordId; 		popup._lord.Training.AddObserver(popup);
+		popup.UpdateData(null);
 	}
 	
 	private LordInfo _lord
@@ -118,8 +118,8 @@ public class PopUpTrainingLordInProgress : PopupNoParameters, IObserver
 	public void OnCancelTrainPressed()
 	{
 		// Cancelling is confirmed against the payback amount from the training.
-		int val = _lord.Training.CancelPayback;
-		SpendingConfirmationPopup.Show(OnCancelTrainConfirmed, AstroLordsLocalization.getValue(cancelTrainingQuestionKey), val, CurrencyType.DEUTERIUM);
+		int payback = _lord.Training.CancelPayback;
+		SpendingConfirmationPopup.Show(OnCancelTrainConfirmed, AstroLordsLocalization.getValue(cancelTrainingQuestionKey), payback, CurrencyType.DEUTERIUM);
 	}
 	
 	public void OnCancelTrainConfirmed(bool confirmed)
