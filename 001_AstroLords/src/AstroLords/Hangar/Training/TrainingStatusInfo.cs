@@ -44,8 +44,8 @@ namespace AstroLords.Hangar.Training
 
         public int GetTargetExp()
         {
-            var training = PlayerModel.CurrPlayer.GetGeneralById(LordId, false);
-            return ConfigLordExperience.Training.GetTrainingExp(training.level, training.Training.IntervalsCount);
+            var lord = PlayerModel.CurrPlayer.GetGeneralById(LordId, false);
+            return ConfigLordExperience.Training.GetTrainingExp(lord.level, lord.Training.IntervalsCount);
         }
 
         public float TrainingProgress
@@ -61,10 +61,10 @@ namespace AstroLords.Hangar.Training
             {
                 // Reads the training data stored on the shown player's lord, not these fields, so
                 // it reflects whatever that lord holds now.
-                var training = BaseView2.ShownPlayer.GetGeneralById(LordId, false);
+                var lord = BaseView2.ShownPlayer.GetGeneralById(LordId, false);
                 // Remaining time rounded to whole seconds, then turned back into milliseconds for
                 // formatting.
-                var seconds = UnityEngine.Mathf.RoundToInt((training.Training.IntervalsCount * ConfigLordExperience.Training.interval + training.Training.StartTime - AppGlobalVariables.ServerTick) / 1000f);
+                var seconds = UnityEngine.Mathf.RoundToInt((lord.Training.IntervalsCount * ConfigLordExperience.Training.interval + lord.Training.StartTime - AppGlobalVariables.ServerTick) / 1000f);
                 return (seconds*1000L).ToDayHourMinutesSecondsString(3);
             }
         }
