@@ -68,7 +68,7 @@ namespace Battle
 
             if (data.ContainsKey("waitingForRespawnTime"))
             {
-                WaitingForRespawnTime = (int)data.GetInt("waitingForRespawnTime");
+                WaitingForRespawnTime = data.GetInt("waitingForRespawnTime");
                 // The server sends milliseconds; this converts to whole seconds with integer
                 // division, so 15500 becomes 15.
                 WaitingForRespawnTime = WaitingForRespawnTime / 1000;
