@@ -78,7 +78,7 @@ namespace Battle.BattleEvents{
 			// Counted before the type lookup, so unknown types are still counted, and
 			// InitBattleEventSpeedCounting must have run first or the add fails on a null list.
 			CountBattleEventCreation();
-			var types = new List<BattleEvent>();
+			var events = new List<BattleEvent>();
 
 			Type concreateType;
 			var typeId = (BattleEventType)inData.GetInt("type");
@@ -93,8 +93,8 @@ namespace Battle.BattleEvents{
 				if (isEventPool){
 					return CreateEventPool(time, concreateType, inData);
 				}else{
-					types.Add(CreateSingleEvent(time, concreateType, inData));
-					return types;
+					events.Add(CreateSingleEvent(time, concreateType, inData));
+					return events;
 				}
 			}
 			Debug.LogError(String.Format("Cannot create Battle event for type: " + typeId));
@@ -143,14 +143,14 @@ namespace Battle.BattleEvents{
 
 		//to use only once, in events compact form. 
 		public static List<BattleEvent> CreateEventPool(long serverBattleTime, Type inEventType, CommandData inData){
-			var types = new List<BattleEvent>();
+			var events = new List<BattleEvent>();
 			
 			foreach (CommandData evtData in inData.GetArray("eventsArray"))
 			{				
-				types.Add(CreateSingleEvent(serverBattleTime, inEventType, evtData));
+				events.Add(CreateSingleEvent(serverBattleTime, inEventType, evtData));
 			}
 			
-			return types;
+			return events;
 		}
 		
 		public static BattleEvent CreateSingleEvent(long inTime, Type inEventType, CommandData inData){
