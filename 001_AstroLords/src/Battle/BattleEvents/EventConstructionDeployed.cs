@@ -46,8 +46,8 @@ namespace Battle.BattleEvents
             // fields.
             if (data.ContainsKey("constructionsCreated"))
             {
-                var array = data.GetArray("constructionsCreated");
-                foreach (CommandData item in array)
+                var constructions = data.GetArray("constructionsCreated");
+                foreach (CommandData item in constructions)
                 {
                     var desc = new ConstructionDescription(item);
                     _constructionDescriptions.Add(desc);
