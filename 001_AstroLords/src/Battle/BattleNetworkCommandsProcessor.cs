@@ -156,15 +156,15 @@ namespace Battle
         /// </summary>
         public static void SendBattleSyncronize(NetworkCommands.SendToServerResponseDelegate OnSyncronizeResponse)
         {
-            var act = new CommandData(ServerCommand.BattleSyncronize);
+            var command = new CommandData(ServerCommand.BattleSyncronize);
             if (!BattleRepeatController.ReplayIsPlaying)
             {
-                act.SetString("battleId", BattleClient.EnteredBattleId);
+                command.SetString("battleId", BattleClient.EnteredBattleId);
             }
 
             if (!BattleRepeatController.ReplayIsPlaying)
             {
-                NetworkCommandsProcessor.SendToServer(act, OnSyncronizeResponse);
+                NetworkCommandsProcessor.SendToServer(command, OnSyncronizeResponse);
             }
         }
     }
