@@ -258,13 +258,13 @@ namespace Battle
         {
             var sqrNearObjDist = nearObjDist * nearObjDist;
             var nearObject = Vector2.zero;
-            foreach (var point in BattleClient.Instance.asteroidManager.Asteroids)
+            foreach (var asteroid in BattleClient.Instance.asteroidManager.Asteroids)
             {
-                var sqrmMagnitude = Vector3.SqrMagnitude(point.Position - position);
+                var sqrmMagnitude = Vector3.SqrMagnitude(asteroid.Position - position);
                 if (sqrmMagnitude < sqrNearObjDist)
                 {
                     sqrNearObjDist = sqrmMagnitude;
-                    nearObject = point.Position;
+                    nearObject = asteroid.Position;
                 }
             }
 
