@@ -298,7 +298,7 @@ namespace Battle
         {
             get
             {
-                return UserTeam == ((BattleInstance)BattleInstance.Instance).shipManager.PlayerTeam;
+                return UserTeam == BattleInstance.Instance.shipManager.PlayerTeam;
             }
         }
 
@@ -701,7 +701,7 @@ namespace Battle
             }
             // The lord id comes from the manager's current ship, not this ship.
             NetworkCommandsProcessor.Instance.SendShoot(AppGlobalVariables.ServerTick, slotIndex, angle, power,
-                ((BattleInstance)BattleInstance.Instance).shipManager.CurrentShip.LordId);
+                BattleInstance.Instance.shipManager.CurrentShip.LordId);
             BattleClient.Instance.SaveLastActionTime();
 
             if (type != EntityType.Move)
@@ -1216,8 +1216,8 @@ namespace Battle
             {
                 return false;
             }
-            if (((BattleInstance)BattleInstance.Instance).Type != BattleType.Capture
-                && ((BattleInstance)BattleInstance.Instance).Type != BattleType.Robbery)
+            if (BattleInstance.Instance.Type != BattleType.Capture
+                && BattleInstance.Instance.Type != BattleType.Robbery)
             {
                 return false;
             }
