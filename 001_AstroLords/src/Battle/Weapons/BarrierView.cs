@@ -18,8 +18,8 @@ namespace Battle.Weapons
 		private void InitBarrier(long id, long parentShellId, Vector3 pos, Vector3 dir, int barrierSize)
 		{
 			Init(id, parentShellId, pos, dir);
-			int num = 150;
-			base.transform.localScale = Vector3.one * (float)barrierSize / (float)num;
+			int unitScaleBarrierSize = 150;
+			base.transform.localScale = Vector3.one * (float)barrierSize / (float)unitScaleBarrierSize;
 		}
 	}
 }
