@@ -46,11 +46,11 @@ namespace Battle.Weapons
 		{
 			_particles = ((Component)base.transform).GetComponentsInChildren<ParticleSystem>();
 			_particlesStartScales = new float[_particles.Length];
-			int num = 0;
+			int index = 0;
 			foreach (ParticleSystem particleSystem in _particles)
 			{
-				_particlesStartScales[num] = particleSystem.startSize;
-				num++;
+				_particlesStartScales[index] = particleSystem.startSize;
+				index++;
 			}
 		}
 
@@ -61,15 +61,15 @@ namespace Battle.Weapons
 			// Overrides the orientation set by Init so the view faces +X with Y up.
 			base.transform.LookAt(base.transform.position + new Vector3(1f, 0f, 0f), Vector3.up);
 			_radius = radius;
-			int num = 0;
+			int index = 0;
 			foreach (ParticleSystem particleSystem in _particles)
 			{
 				// Clear removes particles left from an earlier pooled use before resizing.
 				particleSystem.Clear();
 				// Scales by radius relative to _defaultRadius: radius 150 with the default 300
 				// halves sizes.
-				particleSystem.startSize = _particlesStartScales[num] * (float)_radius / _defaultRadius;
-				num++;
+				particleSystem.startSize = _particlesStartScales[index] * (float)_radius / _defaultRadius;
+				index++;
 			}
 			if ((UnityEngine.Object)_colorTweener != (UnityEngine.Object)null)
 			{
@@ -116,10 +116,10 @@ namespace Battle.Weapons
 			BattleInstance.Instance.constructionManager.AddConstruction(blackHoleView);
 			Color teamColor = AppGlobalConstants.GetTeamColor(team);
 			blackHoleView.SetColor(teamColor);
-			TutorialShipArrowShowableControl componentInChildren = blackHoleView.GetComponentInChildren<TutorialShipArrowShowableControl>();
+			TutorialShipArrowShowableControl arrowControl = blackHoleView.GetComponentInChildren<TutorialShipArrowShowableControl>();
 			// The name index is the count before adding, so markers are numbered 0, 1, 2 in
 			// creation order.
-			componentInChildren.SetShowableName("QUEST_PORTAL_" + _questMarkerViews.Count);
+			arrowControl.SetShowableName("QUEST_PORTAL_" + _questMarkerViews.Count);
 			_questMarkerViews.Add(blackHoleView);
 		}
 
@@ -136,14 +136,14 @@ namespace Battle.Weapons
 
 		private void SetColor(Color color)
 		{
-			EffectColorTweener component = GetComponent<EffectColorTweener>();
-			if ((UnityEngine.Object)component == (UnityEngine.Object)null)
+			EffectColorTweener colorTweener = GetComponent<EffectColorTweener>();
+			if ((UnityEngine.Object)colorTweener == (UnityEngine.Object)null)
 			{
 				Debug.LogError(base.gameObject.name + " can't perform SetColor");
 			}
 			else
 			{
-				component.SetColor(color);
+				colorTweener.SetColor(color);
 			}
 		}
 
