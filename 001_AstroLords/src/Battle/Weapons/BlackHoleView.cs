@@ -44,7 +44,7 @@ namespace Battle.Weapons
 		/// </summary>
 		protected virtual void Awake()
 		{
-			_particles = ((Component)base.transform).GetComponentsInChildren<ParticleSystem>();
+			_particles = base.transform.GetComponentsInChildren<ParticleSystem>();
 			_particlesStartScales = new float[_particles.Length];
 			int index = 0;
 			foreach (ParticleSystem particleSystem in _particles)
@@ -71,7 +71,7 @@ namespace Battle.Weapons
 				particleSystem.startSize = _particlesStartScales[index] * (float)_radius / _defaultRadius;
 				index++;
 			}
-			if ((UnityEngine.Object)_colorTweener != (UnityEngine.Object)null)
+			if (_colorTweener != null)
 			{
 				_colorTweener.SetColor(AppGlobalConstants.GetTeamColor(team));
 			}
@@ -137,7 +137,7 @@ namespace Battle.Weapons
 		private void SetColor(Color color)
 		{
 			EffectColorTweener colorTweener = GetComponent<EffectColorTweener>();
-			if ((UnityEngine.Object)colorTweener == (UnityEngine.Object)null)
+			if (colorTweener == null)
 			{
 				Debug.LogError(base.gameObject.name + " can't perform SetColor");
 			}
