@@ -74,9 +74,9 @@ namespace Battle.Weapons
 		/// shortens it at once.
 		/// </summary>
 		private void UpdatePositions() {
-			var res = startPos + Direction * radius;
-			res = GetBlockedRayEnd(startPos, res);
-			_view.UpdateView(startPos, res);
+			var rayEnd = startPos + Direction * radius;
+			rayEnd = GetBlockedRayEnd(startPos, rayEnd);
+			_view.UpdateView(startPos, rayEnd);
 		}
 
 		/// <summary>
