@@ -251,9 +251,9 @@ namespace Battle.TrajectoryMath
 
 		public Vector2 GetDerivativeAtElapsedTimeNormalized(long ms)
 		{
-			var trajectory = GetDerivativeAtElapsedTimeNotNormalized(ms);
-			trajectory.Normalize();
-			return trajectory;
+			var direction = GetDerivativeAtElapsedTimeNotNormalized(ms);
+			direction.Normalize();
+			return direction;
 		}
 
 		public Vector2 GetDerivativeAtServerTime()
