@@ -111,12 +111,12 @@ namespace Battle.Weapons
 
 		protected void SetColor(PoolItem inGameObject, WeaponSector sector)
 		{
-			EffectColorTweener etw = inGameObject.GetComponent<EffectColorTweener>();
-			if (etw == null)
+			EffectColorTweener colorTweener = inGameObject.GetComponent<EffectColorTweener>();
+			if (colorTweener == null)
 			{
 				return;
 			}
-			etw.SetColor(sector);
+			colorTweener.SetColor(sector);
 		}
 
 		protected void SetShellColor(GameObject shellView) {
@@ -167,11 +167,11 @@ namespace Battle.Weapons
 			ShellTrajectory = trajectory;
 		}
 
-		private static void SetVisible(PoolItem obj, bool val)
+		private static void SetVisible(PoolItem shell, bool visible)
 		{
-			Renderer[] l_rendererChilds = obj.GetComponentsInChildren<Renderer>();
-			foreach( var r in l_rendererChilds) {
-				r.enabled = val;
+			Renderer[] renderers = shell.GetComponentsInChildren<Renderer>();
+			foreach( var r in renderers) {
+				r.enabled = visible;
 			}
 		}
 
