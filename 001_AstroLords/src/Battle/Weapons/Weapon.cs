@@ -113,9 +113,9 @@ namespace Battle.Weapons
 		/// </summary>
 		public void Swap(Weapon weapon)
 		{
-			Weapon weapon2 = new Weapon(this);
+			Weapon copy = new Weapon(this);
 			Set(weapon);
-			weapon.Set(weapon2);
+			weapon.Set(copy);
 		}
 
 		public CommandData Serialize()
@@ -190,13 +190,13 @@ namespace Battle.Weapons
 				{
 					return int.MaxValue;
 				}
-				BattleConfig instance = BattleConfig.Instance;
-				if (instance == null)
+				BattleConfig battleConfig = BattleConfig.Instance;
+				if (battleConfig == null)
 				{
 					Debug.Log("EnergyCost cant be found for " + _type);
 					return int.MaxValue;
 				}
-				WeaponBattleConfig weaponBattleConfig = instance.GetWeaponBattleConfig(_type);
+				WeaponBattleConfig weaponBattleConfig = battleConfig.GetWeaponBattleConfig(_type);
 				if (weaponBattleConfig == null)
 				{
 					Debug.Log("EnergyCost cant be found for " + _type);
