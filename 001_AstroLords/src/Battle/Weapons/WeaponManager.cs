@@ -20,14 +20,14 @@ namespace Battle.Weapons
 				Debug.LogError("no devices received from server!");
 				return;
 			}
-			foreach (CommandData weaponsDatum in weaponsData)
+			foreach (CommandData weaponData in weaponsData)
 			{
-				if (weaponsDatum == null)
+				if (weaponData == null)
 				{
 					// Null entries throw here, while Weapon.Deserialize logs and skips them.
 					throw new ArgumentNullException("weapon");
 				}
-				Weapon weapon = new Weapon(weaponsDatum);
+				Weapon weapon = new Weapon(weaponData);
 				// Weapons without a slot are dropped; on duplicate slots the later entry wins.
 				if (weapon.IsInUse())
 				{
@@ -113,11 +113,11 @@ namespace Battle.Weapons
 
 		public Weapon GetWeapon(EntityType type)
 		{
-			foreach (Weapon value in _weapons.Values)
+			foreach (Weapon weapon in _weapons.Values)
 			{
-				if (value != null && value.Type == type)
+				if (weapon != null && weapon.Type == type)
 				{
-					return value;
+					return weapon;
 				}
 			}
 			return null;
@@ -125,11 +125,11 @@ namespace Battle.Weapons
 
 		public Weapon GetWeapon(int weaponId)
 		{
-			foreach (Weapon value in _weapons.Values)
+			foreach (Weapon weapon in _weapons.Values)
 			{
-				if (value != null && value.Id == weaponId)
+				if (weapon != null && weapon.Id == weaponId)
 				{
-					return value;
+					return weapon;
 				}
 			}
 			// Unlike GetWeapon by type, which returns null, a missing id throws.
