@@ -54,16 +54,16 @@ public class BattleAimGoToDestination : BattleAim
     {
         this.Destination = data.GetVector2("coords");
 
-        List<ShipType> temp = new List<ShipType>();
+        List<ShipType> shipTypeList = new List<ShipType>();
         var ships = data.GetArray("shipTypes", null);
         if (ships != null)
         {
             // Each entry must be a ShipType name; Enum.Parse throws otherwise.
-            foreach (string bla in ships)
-                temp.Add((ShipType)Enum.Parse(typeof(ShipType), bla));
+            foreach (string shipTypeName in ships)
+                shipTypeList.Add((ShipType)Enum.Parse(typeof(ShipType), shipTypeName));
         }
         // Null when shipTypes is absent, so any ship type fits.
-        this.ShipTypes = ships != null ? new ReadonlyList<ShipType>(temp) : null;
+        this.ShipTypes = ships != null ? new ReadonlyList<ShipType>(shipTypeList) : null;
     }
 
     public bool ShipFits(Battle.ShipBase ship)
