@@ -15,8 +15,8 @@ public class BattleBackPlane : MonoBehaviour
     private Material _myMat;
     private float _distortUV;
 
-    private float pos;
-    private float h;
+    private float _nearClipForCotangents;
+    private float _height;
     
     void Awake()
     {
@@ -84,9 +84,9 @@ public class BattleBackPlane : MonoBehaviour
 
         if (!Application.isEditor)
         {
-            pos = _cam.nearClipPlane + 0.01f;
-            h = Mathf.Tan(_cam.fov * Mathf.Deg2Rad * 0.5f) * pos * 2.0f;
-            _backPlane.transform.localScale = new Vector3(h * _cam.aspect, h * _cam.aspect, 1.0f);
+            _nearClipForCotangents = _cam.nearClipPlane + 0.01f;
+            _height = Mathf.Tan(_cam.fov * Mathf.Deg2Rad * 0.5f) * _nearClipForCotangents * 2.0f;
+            _backPlane.transform.localScale = new Vector3(_height * _cam.aspect, _height * _cam.aspect, 1.0f);
         }
     }
     
