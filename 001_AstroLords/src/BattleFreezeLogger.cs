@@ -109,10 +109,10 @@ public class BattleFreezeLogger : ProblemLogger
         base.Update();
 
         // checking for freeze
-        int graphicLvl = Assets.Scripts.Client.NetworkClient.Instance.CalcLag();
+        int lag = Assets.Scripts.Client.NetworkClient.Instance.CalcLag();
 
         // A freeze is lag strictly above the threshold; a value equal to it is not a freeze.
-        if (ConfigGeneralVisualization.Instance.FreezeTreshold < graphicLvl)
+        if (ConfigGeneralVisualization.Instance.FreezeTreshold < lag)
         {
             if (!_freezedNow)
             {
@@ -139,7 +139,7 @@ public class BattleFreezeLogger : ProblemLogger
                 _freezes.Add(_currFreeze);
             }
             // Runs every frame of the freeze, so Duration ends up as the largest lag value seen.
-            _currFreeze.Duration = Mathf.Max(graphicLvl, _currFreeze.Duration);
+            _currFreeze.Duration = Mathf.Max(lag, _currFreeze.Duration);
         }
         else
         {
