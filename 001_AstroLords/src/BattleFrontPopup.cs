@@ -8,20 +8,20 @@ public class BattleFrontPopup : MonoBehaviour {
     [SerializeField]
     private RenderedObjectTexture _rendObj;
     
-    GameObject obj;
+    GameObject _asteroid;
     /// <summary>
     /// The battle-front asteroid is rendered into the popup's texture, and the scene copy is hidden
     /// while the popup is up; OnDisable shows it again.
     /// </summary>
     void Start() {
-        obj = GameObject.Find("AsteroidInBattleFront(Clone)");
-        _rendObj.Show(obj.transform);
-        obj.SetActive(false);
+        _asteroid = GameObject.Find("AsteroidInBattleFront(Clone)");
+        _rendObj.Show(_asteroid.transform);
+        _asteroid.SetActive(false);
     }
 
     void OnDisable() {
         _rendObj.Hide();
-        obj.SetActive(true);
+        _asteroid.SetActive(true);
     }
     
     /// <summary>
