@@ -125,14 +125,14 @@ public class BattleLobbyPlayerView : MonoBehaviour
         }
         // True once the player's captain is settled: ready, local, destroyed or in battle. Only
         // then is the captain view filled.
-        var isServer = shownPlayer.IsReady || 
+        var showCaptain = shownPlayer.IsReady || 
             shownPlayer.IsCurrent || 
             shownPlayer.Destroyed ||
             shownPlayer.InBattle;
         if (_captainView != null)
         {
-            _captainView.gameObject.SetActive(isServer);
-            if (isServer)
+            _captainView.gameObject.SetActive(showCaptain);
+            if (showCaptain)
             {
                 _captainView.UpdateView(shownPlayer);
             }
