@@ -143,7 +143,7 @@ public class BattleLobbyPlayerView : MonoBehaviour
             _kickingProcessParent.SetActive(shownPlayer.Kicked);
             // Kick countdown runs 15 s from KickedAt, in ms like ServerTick; e.g. KickedAt 100000
             // gives an end of 115000.
-            _kickingEndTime = shownPlayer.KickedAt + 15 * 1000;
+            _kickingEndTime = shownPlayer.KickedAt + ArenaController.KickingTimeout;
         }
         // Runs even when the kick parent is absent, so the label shows the remaining seconds at
         // once rather than on the next frame.
