@@ -954,8 +954,8 @@ public class BattleLobbyView : MonoBehaviour, IObserver
 	
 	List<EntityContainer> GetAvailableBets()
 	{
-		int foo;
-		return GetAvailableBets(out foo);
+		int minLevelForBet;
+		return GetAvailableBets(out minLevelForBet);
 	}
 
 	/// <summary>
@@ -1857,7 +1857,7 @@ public class BattleLobbyView : MonoBehaviour, IObserver
 			return;
 		}
 	   
-		int error = 0;
+		int loading = 0;
 		int ready = 0;
 		// Players with status Loading are counted as waiting for a slot.
 		foreach (BattleLobbyPlayerModel player in ArenaModel.Players)
@@ -1870,7 +1870,7 @@ public class BattleLobbyView : MonoBehaviour, IObserver
 		   
 			if (player.Status == BattleLobbyPlayerModel.StatusInBattle.Loading)
 			{
-				++error;
+				++loading;
 			}
 			if (player.Status == BattleLobbyPlayerModel.StatusInBattle.Ready)
 			{
@@ -1878,7 +1878,7 @@ public class BattleLobbyView : MonoBehaviour, IObserver
 			}
 		}
 	   
-		if (error == 0)
+		if (loading == 0)
 		{
 			_maxPlayersInBattleParent.SetActive(false);
 			return;
@@ -1889,7 +1889,7 @@ public class BattleLobbyView : MonoBehaviour, IObserver
 		// Example: max 10, ready 7 leaves 3, so with 5 loading players the label shows 3.
 		int maxPlayers = ConfigGeneralVisualization.Instance.GetMaxPlayersInBattle(ArenaModel.JoinedBattle.Type == BattleType.BossFight, hasTritiumBets) - ready;
 		
-		int waiting = Mathf.Min(maxPlayers, error);
+		int waiting = Mathf.Min(maxPlayers, loading);
 		
 		// maxPlayers can go negative when ready exceeds the configured maximum; waiting is then
 		// not positive and the panel hides.
