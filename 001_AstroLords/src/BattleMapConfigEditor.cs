@@ -43,7 +43,7 @@ public class BattleMapConfigEditor : MonoBehaviour
 	private int _objTypeInd;
 
 	private List<AsteroidLine> _asteroids = new List<AsteroidLine>();
-	private int count;
+	private int _linesCount;
 	private List<int> _asteroidSizes = new List<int>{15, 22, 35};
 
 	/// <summary>
@@ -277,14 +277,14 @@ public class BattleMapConfigEditor : MonoBehaviour
 		GUILayout.Label("Team " + team + " points count = " +  spawnPoints.Count);
 		// Setting the count lower drops points from the end, and setting it higher adds points at
 		// the origin. A negative count clears the list.
-		var val = spawnPoints.Count;
-		DebugPanel.NumericTextField(ref val);
-		while (spawnPoints.Count > val && spawnPoints.Count > 0)
+		var pointsCount = spawnPoints.Count;
+		DebugPanel.NumericTextField(ref pointsCount);
+		while (spawnPoints.Count > pointsCount && spawnPoints.Count > 0)
 		{
 			spawnPoints.RemoveAt(spawnPoints.Count - 1);
 		}
 		
-		while (spawnPoints.Count < val)
+		while (spawnPoints.Count < pointsCount)
 		{
 			spawnPoints.Add(new Vector2(0, 0));
 		}
@@ -381,15 +381,15 @@ public class BattleMapConfigEditor : MonoBehaviour
 
 		GUILayout.BeginHorizontal();
 		GUILayout.Label("Lines count = ");
-		DebugPanel.NumericTextField(ref count);
+		DebugPanel.NumericTextField(ref _linesCount);
 		// Works like the spawn point count: the list is trimmed from the end or padded with empty
 		// lines, which start with zero asteroids.
-		while (_asteroids.Count > count && _asteroids.Count > 0)
+		while (_asteroids.Count > _linesCount && _asteroids.Count > 0)
 		{
 			_asteroids.RemoveAt(_asteroids.Count - 1);
 		}
 
-		while (_asteroids.Count < count)
+		while (_asteroids.Count < _linesCount)
 		{
 			_asteroids.Add(new AsteroidLine());
 		}
