@@ -116,11 +116,11 @@ public class BattleRepeatSlot : MonoBehaviour
 
         if (_tween != null)
         {
-            var tuation = _tween.GetComponent<AstroLords.Tutorial.TutorialControl>();
-            if (tuation != null)
+            var tutorialControl = _tween.GetComponent<AstroLords.Tutorial.TutorialControl>();
+            if (tutorialControl != null)
             {
                 // Tutorial name is built as "WIN " or "LOSE " plus the battle type.
-                tuation.Name = (data.isWin ? "WIN" : "LOSE") + " " + data.type.ToString();
+                tutorialControl.Name = (data.isWin ? "WIN" : "LOSE") + " " + data.type.ToString();
             }
         }
 
@@ -137,24 +137,24 @@ public class BattleRepeatSlot : MonoBehaviour
 
         // Fresh lists on every Build, because ReplayTeamView.Show removes the starbase or boss
         // from the list it gets. Any team other than "RED" goes to blue.
-        var _red = new List<RepeatInfo.Ship>();
-        var _blue = new List<RepeatInfo.Ship>();
+        var redShips = new List<RepeatInfo.Ship>();
+        var blueShips = new List<RepeatInfo.Ship>();
         foreach (var ship in data.Ships)
         {
             if (ship.TeamName == "RED")
             {
-                _red.Add(ship);
+                redShips.Add(ship);
             }
             else
             {
-                _blue.Add(ship);
+                blueShips.Add(ship);
             }
         }
 
         // The spoiled flag decides whether destroyed-ship markers are shown.
-        var _spoiled = BattleRepliesPopupView.Instance.GetReplaySpoiled(_data.id);
-        _redTeam.Show(_red, _spoiled);
-        _blueTeam.Show(_blue, _spoiled);
+        var spoiled = BattleRepliesPopupView.Instance.GetReplaySpoiled(_data.id);
+        _redTeam.Show(redShips, spoiled);
+        _blueTeam.Show(blueShips, spoiled);
     }
 
     private bool OwnSavedReplayShown
