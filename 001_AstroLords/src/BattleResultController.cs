@@ -82,7 +82,7 @@ public class BattleResultController : MonoBehaviour
             if (BattleClient.BattleEntered && battleId == BattleClient.EnteredBattleId)
             	BattleClient.OnBattleUnawaken();
         }
-        ArrayList array = data.GetArray("data");
+        ArrayList players = data.GetArray("data");
         if (!_isReplayFinishBattle)
         {
             bool starbaseWasDestroyedByMe = false;
@@ -91,7 +91,7 @@ public class BattleResultController : MonoBehaviour
             // against an upper-cased username. A starbase entry owned by the current player that
             // did not win sets the "by me" flag. Any other player's starbase sets the "by others"
             // flag, whatever the outcome.
-            foreach (CommandData item in array)
+            foreach (CommandData item in players)
             {
                 if (item.ContainsKey("lordType") && StarbaseModel.IsStarbase(Entity.NameToEntityType(item.GetString("lordType"))))
                 {
