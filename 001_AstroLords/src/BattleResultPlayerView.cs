@@ -110,9 +110,9 @@ public class BattleResultPlayerView : MonoBehaviour
         if (_noRewardsParent != null)
             _noRewardsParent.SetActive(model.Reward.Quantities.Count == 0);
         int i = 0;
-        foreach (var res in model.Reward.Quantities)
+        foreach (var reward in model.Reward.Quantities)
         {
-            _shownRewards[i].Init(res.Key, res.Value);
+            _shownRewards[i].Init(reward.Key, reward.Value);
             i++;
         }
 
