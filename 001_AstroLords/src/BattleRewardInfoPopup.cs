@@ -120,11 +120,11 @@ public class BattleRewardInfoPopup : MonoBehaviour {
 		// The empty-reward tip is shown only when the container holds no quantities.
 		_emptyRewardTip.SetActive(container.Quantities.Count == 0);
 
-		foreach (var cT in container.Quantities.Keys) {
+		foreach (var rewardType in container.Quantities.Keys) {
 			GameObject countable = NGUITools.AddChild(_countablesGrid, _countableRewardPrefab, false);
 			countable.SetActive(true);
-			var countableComp = countable.GetComponent<RewardItemView>();
-			countableComp.ShowEnumerableReward(cT, container.GetQuantityInEntityType(cT));
+			var rewardView = countable.GetComponent<RewardItemView>();
+			rewardView.ShowEnumerableReward(rewardType, container.GetQuantityInEntityType(rewardType));
 		}
 		// The grid is repositioned once, after all children exist.
 		_countablesGrid.GetComponent<UIGrid>().repositionNow = true;
