@@ -95,12 +95,12 @@ public class BattleTypeConfig
 		foreach (string key in betsCommand.GetKeys())
 		{
 			// Bet keys must be integer strings; int.Parse throws on anything else.
-			int minLevel = int.Parse(key);
-			int betSum = betsCommand.GetInt(key);
+			int amount = int.Parse(key);
+			int minLevel = betsCommand.GetInt(key);
 			// With ReadLowBet off, the entries keyed 300 and 700 are dropped.
-			if (!ReadLowBet && (minLevel == 300 || minLevel == 700)) continue;
+			if (!ReadLowBet && (amount == 300 || amount == 700)) continue;
 			// The key is passed as Amount and the value as MinLevel, in that argument order.
-			var newBet = new Bet(minLevel, betSum);
+			var newBet = new Bet(amount, minLevel);
 			Bets.Add(newBet);
 		}
 	}
