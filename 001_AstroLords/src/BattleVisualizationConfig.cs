@@ -39,9 +39,9 @@ public class BattleVisualizationConfig : BaseDataConfigInfo {
         }
         
         if (data.ContainsKey("QuestBattles")) {
-            CommandData botPresetsData = data.GetCommandData("QuestBattles");
-            foreach (string key in botPresetsData.GetKeys()) {
-                CommandData presetData = botPresetsData.GetCommandData(key);
+            CommandData questBattlesData = data.GetCommandData("QuestBattles");
+            foreach (string key in questBattlesData.GetKeys()) {
+                CommandData presetData = questBattlesData.GetCommandData(key);
                 QuestBattleVisualization visualization = new QuestBattleVisualization(presetData);
                 _questBattleVisualizations.Add(key, visualization);
             }
