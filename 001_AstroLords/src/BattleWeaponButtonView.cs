@@ -246,24 +246,24 @@ using AstroLords.Tutorial;
                 return;
             }
 
-            // Despite the name, this is the ticks left until the cooldown ends: positive while
-            // cooling, negative once it has passed.
-            long sinceCoolDownEnd = _weapon.CooldownEnd - Assets.Scripts.AstroLords.Config.AppGlobalVariables.ServerTick;
+            // Ticks left until the cooldown ends: positive while cooling, negative once it has
+            // passed.
+            long ticksToCooldownEnd = _weapon.CooldownEnd - Assets.Scripts.AstroLords.Config.AppGlobalVariables.ServerTick;
             // The fill grows from 0 to 1 as the cooldown runs out. With Cooldown 100 and 25 ticks
             // left, scale is 1 - 0.25 = 0.75. Once the end tick has passed, the value is clamped
             // to 1.
-            float scale = Mathf.Clamp01(1 - sinceCoolDownEnd / (float)_weapon.Cooldown);
+            float scale = Mathf.Clamp01(1 - ticksToCooldownEnd / (float)_weapon.Cooldown);
             _cooldownScalableParent.localScale = Vector3.Lerp(Vector3.zero, Vector3.one, scale);
 
             // The bubble appears only after the end tick has passed. On the end tick itself (0)
             // the weapon still counts as not ready.
-            _weaponBubble.gameObject.SetActive(sinceCoolDownEnd < 0);
+            _weaponBubble.gameObject.SetActive(ticksToCooldownEnd < 0);
             if (_weaponBubble2 != null)
             {
-                _weaponBubble2.gameObject.SetActive(sinceCoolDownEnd < 0);
+                _weaponBubble2.gameObject.SetActive(ticksToCooldownEnd < 0);
             }
             
-			bool isNotReady = sinceCoolDownEnd >= 0;
+			bool isNotReady = ticksToCooldownEnd >= 0;
             bool isNotActive = BattleInstance.CurrentShip == null || !BattleInstance.CurrentShip.CanUseWeaponByEnergy(_weapon.SlotIndex);
             // The cooldown overlay also covers a ready weapon when there is no current ship or it
             // lacks energy for this slot.
