@@ -80,14 +80,14 @@ public class CurrShipGuiAnim : MonoBehaviour {
         int i = 0;
         foreach (var item in firstSlots)
         {
-            var f = Battle.BattleInstance.CurrentShip.WeaponManager.IsEmptySlot(i);
-            if (!f && item != null)
+            var slotIsEmpty = Battle.BattleInstance.CurrentShip.WeaponManager.IsEmptySlot(i);
+            if (!slotIsEmpty && item != null)
             {
                 item.SetActive(true);
                 iTween.ScaleFrom(item, iTween.Hash("time", 0.1, "scale", Vector3.zero));
             }
             yield return new WaitForSeconds(0.055f);
-            if (!f)
+            if (!slotIsEmpty)
             {
                 slots[i].SetActive(true);
                 iTween.ScaleFrom(slots[i], iTween.Hash("time", 0.2, "scale", Vector3.zero));
