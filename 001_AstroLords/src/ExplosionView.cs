@@ -30,17 +30,17 @@ public class ExplosionView : TimeoutPoolItemDestructor
 			DisableCollider();
 			return;
 		}
-		Vector2 normalized = (nearObjPos - pos).normalized;
+		Vector2 toNearObject = (nearObjPos - pos).normalized;
 		// Places the collider 5 units from the centre toward the nearby object, with its up vector
 		// pointing back at the explosion.
-		_colliderTransform.position = pos + normalized * 5f;
-		SetUpVector(-normalized);
+		_colliderTransform.position = pos + toNearObject * 5f;
+		SetUpVector(-toNearObject);
 	}
 
 	private void SetUpVector(Vector2 up)
 	{
-		Vector2 vector = up.Rotate90();
-		_colliderTransform.LookAt(_colliderTransform.position + (Vector3)vector, up);
+		Vector2 forward = up.Rotate90();
+		_colliderTransform.LookAt(_colliderTransform.position + (Vector3)forward, up);
 	}
 
 	private void DisableCollider()
