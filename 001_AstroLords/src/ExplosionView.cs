@@ -11,7 +11,7 @@ public class ExplosionView : TimeoutPoolItemDestructor
 	/// </summary>
 	public override void Activate()
 	{
-		if ((Object)_colliderTransform != (Object)null)
+		if (_colliderTransform != null)
 		{
 			DisableCollider();
 		}
@@ -21,7 +21,7 @@ public class ExplosionView : TimeoutPoolItemDestructor
 	public void Init(Vector2 pos, bool nearObjExists, Vector2 nearObjPos)
 	{
 		base.transform.position = pos;
-		if ((Object)_colliderTransform == (Object)null)
+		if (_colliderTransform == null)
 		{
 			return;
 		}
