@@ -10,11 +10,11 @@ public class EventInBattleUI : MonoBehaviour {
 	public static EventInBattleUI CreateEventUI(string body, GameObject prefab, GameObject parent, Color color)
 	{
 		// The template prefab is inactive, so the copy must be activated before it shows.
-		GameObject list = NGUITools.AddChild(parent, prefab);
-		list.SetActive(true);
-        list.GetComponent<EventInBattleUI>()._name.text = body;
-        list.GetComponent<EventInBattleUI>()._name.color = color;
-        return list.GetComponent<EventInBattleUI>();
+		GameObject eventObject = NGUITools.AddChild(parent, prefab);
+		eventObject.SetActive(true);
+        eventObject.GetComponent<EventInBattleUI>()._name.text = body;
+        eventObject.GetComponent<EventInBattleUI>()._name.color = color;
+        return eventObject.GetComponent<EventInBattleUI>();
 	}
 	public void Show(string message)
 	{
