@@ -101,16 +101,16 @@ public class HangarView : MonoBehaviour, IObserver {
         // This may change the selected captain, so the ship type is read after it.
         RestrictSelectedCapToPositionedOnShownBase();
 
-        ShipType cType = ShipType.NONE;
+        ShipType shipType = ShipType.NONE;
         if (_cap != null)
         {
-            cType = _cap.ship.shipType;
+            shipType = _cap.ship.shipType;
         }
-        if (_shownShipType == cType)
+        if (_shownShipType == shipType)
         {
             return;
         }
-        _shownShipType = cType;
+        _shownShipType = shipType;
         if (_shownShip != null)
         {
             Destroy(_shownShip);
@@ -182,12 +182,12 @@ public class HangarView : MonoBehaviour, IObserver {
             return;
         }
         List<LordInfo> lords = PlayerModel.CurrPlayer.OwnLords;
-        foreach (var l in lords)
+        foreach (var lord in lords)
         {
-            if (l.position.Type == BaseLordLocation.LordsPositionType.BASE && l.position.BaseId == BaseView2.ShownBaseId)
+            if (lord.position.Type == BaseLordLocation.LordsPositionType.BASE && lord.position.BaseId == BaseView2.ShownBaseId)
             {
                 _programmaticalChange = true;
-                ArenaModel.SetGeneralForBattle(l.Id);
+                ArenaModel.SetGeneralForBattle(lord.Id);
                 _programmaticalChange = false;
                 UpdateShownCap();
                 return;
