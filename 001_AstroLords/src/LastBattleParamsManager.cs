@@ -212,14 +212,14 @@ public static class LastBattleParamsManager
       return;
 
     BattleTypeConfig createWithParams = ConfigAutoJoinBattle.GetBattleCreationConfig(withAliens, battleType);
-    EntityContainer Bet = new EntityContainer(false);
-    Bet.Add(EntityType.Credits, createWithParams.Bets[betInd].Amount);
+    EntityContainer bet = new EntityContainer(false);
+    bet.Add(EntityType.Credits, createWithParams.Bets[betInd].Amount);
 
     PresetBattleModel invite = LastBattleParamsManager.GetInvite(battleType, withAliens, betInd);
     // Joining an existing matching invitation is preferred over creating a new battle.
     if (invite == null)
     {
-      ArenaController.CreateBattle(battleType, Bet, withAliens, true, battleCreated => 
+      ArenaController.CreateBattle(battleType, bet, withAliens, true, battleCreated => 
       {
         if (battleCreated == false)
         {
