@@ -167,13 +167,13 @@ public class MissionBattleLobbyView : MonoBehaviour
     public void OnSelectionChanged(LordInfo selectedCap)
     {
         this._selectedCap = selectedCap;
-        foreach (var v in _shownAttackerCaps)
+        foreach (var capView in _shownAttackerCaps)
         {
-            v.SetSelection(v.ShownCapId == selectedCap.Id);
+            capView.SetSelection(capView.ShownCapId == selectedCap.Id);
         }
-        foreach (var v in _shownDefenderCaps)
+        foreach (var capView in _shownDefenderCaps)
         {
-            v.SetSelection(v.ShownCapId == selectedCap.Id);
+            capView.SetSelection(capView.ShownCapId == selectedCap.Id);
         }
     }
     
