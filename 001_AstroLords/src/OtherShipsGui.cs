@@ -27,11 +27,11 @@ public class OtherShipsGui : MonoBehaviour
 	private void Start()
 	{
 		// Labels are found by child object name, so children must be named "name" and "hp".
-		UILabel[] labes = this.GetComponentsInChildren<UILabel>();
-		foreach (UILabel l in labes)
+		UILabel[] labels = this.GetComponentsInChildren<UILabel>();
+		foreach (UILabel label in labels)
 		{
-			if (l.gameObject.name == "name") _userName = l;
-			if (l.gameObject.name == "hp") _hpLabel = l;
+			if (label.gameObject.name == "name") _userName = label;
+			if (label.gameObject.name == "hp") _hpLabel = label;
 		}
 
 		InitIfNeeded();
