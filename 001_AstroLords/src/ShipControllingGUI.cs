@@ -131,7 +131,7 @@ public class ShipControllingGUI : ShipGUI
 			return;
 		// Starts a short blink of the not-enough-energy indicator. UpdateAlert counts it down
 		// every frame.
-		_instanceWithWeaponSlots._energyAlertRemainingTime = 0.1f;
+		_instanceWithWeaponSlots._energyAlertRemainingTime = BattleWeaponButtonView.AlertBlinkDuration;
 	}
 
 	public static void OnShootPressedFailByCooldown(int slotIndex)
