@@ -49,10 +49,10 @@ public class ShipView : MonoBehaviour, IValidatable
 		get { return _outerShield; }
 	}
 	
-	private void InitHP(int _initialHP)
+	private void InitHP(int initialHP)
 	{
 		// HP on screen moves toward the target at rate 2.2 instead of jumping.
-		_currVisualHP = new IndissolubleNumber(2.2f, _initialHP);
+		_currVisualHP = new IndissolubleNumber(2.2f, initialHP);
 	}
 	
 	public virtual void SetHP(int hp)
@@ -77,9 +77,9 @@ public class ShipView : MonoBehaviour, IValidatable
 		}
 	}
 	
-	private void InitShield(int _initialSize)
+	private void InitShield(int initialSize)
 	{
-		_currShieldVisualSize = new IndissolubleNumber(1.3f, _initialSize);
+		_currShieldVisualSize = new IndissolubleNumber(1.3f, initialSize);
 	}
 	
 	public virtual void SetShieldSize(int size)
