@@ -88,11 +88,11 @@ public class StarBaseCannonItemUI : MonoBehaviour
 
             _repairTimeLabel.text = (_endRepairingTime - AppGlobalVariables.ServerTick).ToDayHourMinutesSecondsString(3);
 
-            var progress1 = AppGlobalVariables.ServerTick - _startRepairingTime;
-            var progress2 = _endRepairingTime - _startRepairingTime;
+            var elapsed = AppGlobalVariables.ServerTick - _startRepairingTime;
+            var duration = _endRepairingTime - _startRepairingTime;
             // Elapsed time is divided by the total duration and clamped to the range 0 to 1; for
             // example, start 100, end 300 and tick 200 give 0.5.
-            float percentageProgress = Mathf.Clamp01((float)progress1 / (float)progress2);
+            float percentageProgress = Mathf.Clamp01((float)elapsed / (float)duration);
             _repairProgressbar.sliderValue = percentageProgress;
         }
         else
