@@ -84,9 +84,9 @@ public class StarBaseRadarItemUI : MonoBehaviour
 
             _repairTimeLabel.text = (_endRepairingTime - AppGlobalVariables.ServerTick).ToDayHourMinutesSecondsString(3);
 
-            var progress1 = AppUtils.serverTick - _startRepairingTime;
-            var progress2 = _endRepairingTime - _startRepairingTime;
-            float percentageProgress = Mathf.Clamp01((float)progress1 / (float)progress2);
+            var elapsed = AppUtils.serverTick - _startRepairingTime;
+            var duration = _endRepairingTime - _startRepairingTime;
+            float percentageProgress = Mathf.Clamp01((float)elapsed / (float)duration);
             _repairProgressbar.sliderValue = percentageProgress;
         }
         else
