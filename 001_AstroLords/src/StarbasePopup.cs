@@ -177,12 +177,12 @@ public class StarbasePopup : MonoBehaviour, IObserver {
       return;
     }
     
-    var shipInd = PlayerModel.CurrPlayer.GetBaseIndById(_starbase.BaseId);
+    var baseInd = PlayerModel.CurrPlayer.GetBaseIndById(_starbase.BaseId);
     // Adding BasesCount keeps the sum non-negative so % wraps both ways. Example: index 0, 3
     // bases, shift -1 gives 2.
-    shipInd = (shipInd + PlayerModel.CurrPlayer.BasesCount + shift) % PlayerModel.CurrPlayer.BasesCount;
+    baseInd = (baseInd + PlayerModel.CurrPlayer.BasesCount + shift) % PlayerModel.CurrPlayer.BasesCount;
     _starbase.RemoveObserver(this);
-    SetStarbase(PlayerModel.CurrPlayer.GetBaseIdByIndex(shipInd));
+    SetStarbase(PlayerModel.CurrPlayer.GetBaseIdByIndex(baseInd));
     _starbase.AddObserver(this);
 
     // After a switch the armory tab reopens and loads the new starbase.
