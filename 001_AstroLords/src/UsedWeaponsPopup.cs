@@ -46,14 +46,14 @@ public class UsedWeaponsPopup : MonoBehaviour
 			Destroy(child.gameObject);
 		}
 
-		foreach (EntityType ship in container.Quantities.Keys)
+		foreach (EntityType weaponType in container.Quantities.Keys)
 		{
-			GameObject prefab = NGUITools.AddChild(_table, _weaponItemPrefab, false);
-			ShopSlotView view = prefab.GetComponent<ShopSlotView>();
-			int quantityInEntityType = container.GetQuantityInEntityType(ship);
+			GameObject row = NGUITools.AddChild(_table, _weaponItemPrefab, false);
+			ShopSlotView view = row.GetComponent<ShopSlotView>();
+			int quantityInEntityType = container.GetQuantityInEntityType(weaponType);
 
 			// Clicking a row opens the item info popup for that lot.
-			view.Init(new ShopCountableLot(ship, quantityInEntityType), false, null,
+			view.Init(new ShopCountableLot(weaponType, quantityInEntityType), false, null,
 				(ShopLot lot) => { ShopItemInfoPopup.ShowInfoPopup(lot); });
 		}
 		// Asks the table to lay out the new rows.
