@@ -333,10 +333,10 @@ public class WeaponTransactionView : MonoBehaviour
             return;
 
         // The slider index is zero-based, and quantities start at 1.
-        int skippedStates = _slider.IntValue() + 1;
-        if (skippedStates == _transaction.quantity) return;
+        int sliderQuantity = _slider.IntValue() + 1;
+        if (sliderQuantity == _transaction.quantity) return;
 
-        _transaction.quantity = GetCountConsideringVolleyFire(skippedStates);
+        _transaction.quantity = GetCountConsideringVolleyFire(sliderQuantity);
         UpdateCounts();
     }
 
