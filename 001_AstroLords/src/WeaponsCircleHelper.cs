@@ -31,8 +31,8 @@ public class WeaponsCircleHelper : MonoBehaviour
     {
         // Slots sit 30 degrees apart with a 15 degree offset, so none is straight up. With r =
         // 220, slot 0 lands at about (57, 213).
-        float i2 = (2f * Mathf.PI) / 12f;
-        float o1 = (Mathf.PI * 2f) / 24f;
-        return new Vector3(r * Mathf.Sin(i2 * index + o1), r * Mathf.Cos(i2 * index + o1), 0);
+        float angleStep = (2f * Mathf.PI) / 12f;
+        float angleOffset = (Mathf.PI * 2f) / 24f;
+        return new Vector3(r * Mathf.Sin(angleStep * index + angleOffset), r * Mathf.Cos(angleStep * index + angleOffset), 0);
     }
 }
