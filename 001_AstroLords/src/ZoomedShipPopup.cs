@@ -28,9 +28,9 @@ public class ZoomedShipPopup : MonoBehaviour
 
 	public static void Show(SkillInfo skill, long lordId, EntityType lordType)
 	{
-		GameObject zsGo = PopUpController.Instance.showPopUp("Hangar/ZoomedShipPopup");
-		ZoomedShipPopup vZsPopup = zsGo.GetComponent<ZoomedShipPopup>();
-		vZsPopup.Init(skill, lordId, lordType);
+		GameObject popupObject = PopUpController.Instance.showPopUp("Hangar/ZoomedShipPopup");
+		ZoomedShipPopup popup = popupObject.GetComponent<ZoomedShipPopup>();
+		popup.Init(skill, lordId, lordType);
 	}
 
 	#endregion
