@@ -821,17 +821,17 @@ public class ArrayUtils
 
     public static T[] sortByInt<T>(T[] array, Func<T, int> orderBy)
     {
-        return LinqTools.Enumerable.ToArray(LinqTools.Enumerable.OrderBy(array, orderBy));
+        return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.OrderBy(array, orderBy));
     }
 
     public static T[] sortByString<T>(T[] array, Func<T, string> orderBy)
     {
-        return LinqTools.Enumerable.ToArray(LinqTools.Enumerable.OrderBy(array, orderBy));
+        return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.OrderBy(array, orderBy));
     }
 
     private static T[] sortBy<T, TKey>(T[] array, Func<T, TKey> orderBy)
     {
-        return LinqTools.Enumerable.ToArray(LinqTools.Enumerable.OrderBy(array, orderBy));
+        return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.OrderBy(array, orderBy));
     }
 
 

@@ -8,7 +8,7 @@ using AstroLords.Domain;
 using AstroLords.Domain.Improves;
 using AstroLords.Domain.Missions;
 using AstroLords.Quests;
-using LinqTools;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>

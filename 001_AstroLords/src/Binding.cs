@@ -1,5 +1,5 @@
 using System;
-using LinqTools;
+using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;

@@ -3,7 +3,7 @@ using AstroLords.Buffs;
 using AstroLords.Client.Buildings;
 using AstroLords.Domain.Account;
 using Astrolords.Datatypes;
-using LinqTools;
+using System.Linq;
 using UnityEngine;
 
 [Obsolete]

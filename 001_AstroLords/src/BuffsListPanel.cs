@@ -10,7 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using UnityEngine;
-using LinqTools;
+using System.Linq;
 
 /// <summary>
 /// Builds the list of buff rows for a building, pairing each current-level buff with its next-level
@@ -97,7 +97,7 @@ public class BuffsListPanel : MonoBehaviour
                     {
                         continue;
                     }
-                    BuffConfig existing = LinqTools.Enumerable.FirstOrDefault(
+                    BuffConfig existing = System.Linq.Enumerable.FirstOrDefault(
                         list, (BuffConfig xx) => (xx != null) && (xx.FullPredicate == item2.FullPredicate));
                     if (existing != null)
                     {

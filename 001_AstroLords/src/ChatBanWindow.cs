@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using LinqTools;
+using System.Linq;
 using Astrolords.Datatypes;
 using AstroLords.Player;
 using AstroLords.UI.SocialMediaWindows;

@@ -139,17 +139,17 @@ public partial class DLCDownloader
         {
             // Bundles that are also on the load list are left out here, because their size is
             // counted once under loading. A null load list subtracts nothing.
-            IEnumerable<string> scenesToCache = LinqTools.Enumerable.Except<string>(sceneBundlesToCache, sceneBundlesToLoad ?? new List<string>());
-            total += LinqTools.Enumerable.Sum<string>(
-                LinqTools.Enumerable.Where<string>(scenesToCache, s => !DLC.IsSceneBundleCached(s)),
+            IEnumerable<string> scenesToCache = System.Linq.Enumerable.Except<string>(sceneBundlesToCache, sceneBundlesToLoad ?? new List<string>());
+            total += System.Linq.Enumerable.Sum<string>(
+                System.Linq.Enumerable.Where<string>(scenesToCache, s => !DLC.IsSceneBundleCached(s)),
                 s => DLC.GetSceneBundleSize(s));
         }
 
         if (assetBundlesToCache != null)
         {
-            IEnumerable<string> assetsToCache = LinqTools.Enumerable.Except<string>(assetBundlesToCache, assetBundlesToLoad ?? new List<string>());
-            total += LinqTools.Enumerable.Sum<string>(
-                LinqTools.Enumerable.Where<string>(assetsToCache, a => !DLC.IsAssetBundleCached(a)),
+            IEnumerable<string> assetsToCache = System.Linq.Enumerable.Except<string>(assetBundlesToCache, assetBundlesToLoad ?? new List<string>());
+            total += System.Linq.Enumerable.Sum<string>(
+                System.Linq.Enumerable.Where<string>(assetsToCache, a => !DLC.IsAssetBundleCached(a)),
                 a => DLC.GetAssetBundleSize(a));
         }
 
@@ -157,15 +157,15 @@ public partial class DLCDownloader
         // available add 7.
         if (sceneBundlesToLoad != null)
         {
-            total += LinqTools.Enumerable.Sum<string>(
-                LinqTools.Enumerable.Where<string>(sceneBundlesToLoad, s => !DLC.IsSceneAvailable(s)),
+            total += System.Linq.Enumerable.Sum<string>(
+                System.Linq.Enumerable.Where<string>(sceneBundlesToLoad, s => !DLC.IsSceneAvailable(s)),
                 s => DLC.GetSceneBundleSize(s));
         }
 
         if (assetBundlesToLoad != null)
         {
-            total += LinqTools.Enumerable.Sum<string>(
-                LinqTools.Enumerable.Where<string>(assetBundlesToLoad, a => !DLC.IsAvailable(a)),
+            total += System.Linq.Enumerable.Sum<string>(
+                System.Linq.Enumerable.Where<string>(assetBundlesToLoad, a => !DLC.IsAvailable(a)),
                 a => DLC.GetAssetBundleSize(a));
         }
 

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using LinqTools;
+using System.Linq;
 
 /// <summary>
 /// Вспомогательный класс для работы со списками

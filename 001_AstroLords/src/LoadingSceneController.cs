@@ -4,7 +4,7 @@ using AstroLords.UI;
 using Assets.Scripts.AstroLords.Config;
 using UnityEngine;
 using System;
-using LinqTools;
+using System.Linq;
 
 public class LoadingSceneController
 {

@@ -1,4 +1,4 @@
-using LinqTools;
+using System.Linq;
 using UnityEngine;
 
 public class ProductSelectionView  : MonoBehaviour {

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using LinqTools;
+using System.Linq;
 
 public class SpriteObserverBehaviour : DataObserverBehaviour
 {

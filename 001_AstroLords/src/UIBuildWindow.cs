@@ -11,7 +11,7 @@ using Assets.Scripts.Clean.Configuration;
 using Assets.Scripts.Common;
 using Assets.Scripts.Datatypes;
 using BaseLogic;
-using LinqTools;
+using System.Linq;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,7 +1,7 @@
 using Assets.Scripts.Clean.Configuration;
 using AstroLords.Services;
 using BaseLogic;
-using LinqTools;
+using System.Linq;
 using System.Collections.Generic;
 using AstroLords.Player;
 using UnityEngine;

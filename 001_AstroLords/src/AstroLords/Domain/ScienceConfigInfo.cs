@@ -109,7 +109,7 @@ namespace AstroLords.Domain
 			Dictionary<string, object> levelsData = data.GetCommandData("levels").GetCopyOfDictonary();
 			// Level keys are JSON strings. They are converted to int and then back to string for
 			// lookup, so a key such as "01" would not be found again.
-			IEnumerable<int> levelNumbers = LinqTools.Enumerable.Select<string, int>(LinqTools.Enumerable.ToList<string>(levelsData.Keys), levelKey => Convert.ToInt32(levelKey));
+			IEnumerable<int> levelNumbers = System.Linq.Enumerable.Select<string, int>(System.Linq.Enumerable.ToList<string>(levelsData.Keys), levelKey => Convert.ToInt32(levelKey));
 			foreach (int level in levelNumbers)
 			{
 				levels.Add(new ScienceLevelConfigInfo((CommandData)levelsData[level.ToString()], name, level));

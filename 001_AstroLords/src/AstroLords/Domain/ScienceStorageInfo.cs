@@ -5,7 +5,7 @@ using Astrolords.Datatypes;
 using AstroLords.Commands;
 using AstroLords.Configs;
 using GM.BindableAttributes;
-using Ext = LinqTools.Enumerable;
+using Ext = System.Linq.Enumerable;
 
 namespace AstroLords.Domain
 {

@@ -12,7 +12,7 @@ using AstroLords.Base;
 
 using Battle.Weapons;
 
-using LinqTools;
+using System.Linq;
 
 using UnityEngine;
 

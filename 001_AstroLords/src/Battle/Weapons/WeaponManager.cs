@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Astrolords.Datatypes;
-using LinqTools;
+using System.Linq;
 using UnityEngine;
 
 namespace Battle.Weapons

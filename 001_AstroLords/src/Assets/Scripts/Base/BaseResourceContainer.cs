@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Assets.Scripts.Clean.Configuration;
 using Assets.Scripts.Clean.Extensions;
 using AstroLords.Base.Buildings;
-using LinqTools;
+using System.Linq;
 using UnityEngine;
 
 namespace Assets.Scripts.Base

@@ -16,7 +16,7 @@ using UnityEngine;
 using AstroLords;
 using Assets.Scripts.AstroLords.Util;
 using AstroLords.Observers;
-using LinqTools;
+using System.Linq;
 
 
 namespace Assets.Scripts.Base

@@ -20,7 +20,7 @@ namespace Assets.Scripts.AstroLords.Net
     using Server;
     using ServerException;
     using Shop;
-    using LinqTools;
+    using System.Linq;
 
     /// <summary>
     /// Singleton hub that turns incoming CommandData into typed events and builds outgoing
