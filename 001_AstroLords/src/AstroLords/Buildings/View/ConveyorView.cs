@@ -272,8 +272,7 @@ namespace AstroLords.Buildings.View
 
 		private void UpdateButtons()
 		{
-			ObtainedAccessLevel accessLevel = BaseView2.ShownBase.AccessLevel;
-			bool flag = accessLevel == ObtainedAccessLevel.FULL_CONTROLL;
+			bool flag = BaseView2.ShownBase.AccessLevel == ObtainedAccessLevel.FULL_CONTROLL;
 			// A running order locks input; pause and instant controls appear only with full
 			// control and when not queued.
 			if (this._conveyor.IsAssigned && !this._conveyor.IsCompleted)
@@ -393,8 +392,7 @@ namespace AstroLords.Buildings.View
 
 		private void UpdateInput()
 		{
-			ObtainedAccessLevel accessLevel = BaseView2.ShownBase.AccessLevel;
-			bool flag = accessLevel == ObtainedAccessLevel.FULL_CONTROLL;
+			bool flag = BaseView2.ShownBase.AccessLevel == ObtainedAccessLevel.FULL_CONTROLL;
 			if (this._conveyor.IsAssigned && !this._conveyor.IsCompleted)
 			{
 				if (this._orderInput != null)
@@ -470,8 +468,7 @@ namespace AstroLords.Buildings.View
 			int num = -1;
 			// Unparsable text keeps the previous count and leaves it unmarked as entered; the
 			// price still refreshes.
-			bool flag = int.TryParse(this._orderInput.text, out num);
-			if (flag)
+			if (int.TryParse(this._orderInput.text, out num))
 			{
 				this._orderedCount = num;
 				this._valueEntered = true;
@@ -646,13 +643,12 @@ namespace AstroLords.Buildings.View
 			int freeCapacity = this.GetFreeCapacity();
 			// The largest order is the smallest of three caps: the conveyor's limit, what current
 			// resources pay for, and free storage; e.g. min(50, 12, 30) = 12.
-			int num = Mathf.Min(new int[]
+			return Mathf.Min(new int[]
 			{
 				maxOrderCount,
 				b,
 				freeCapacity
 			});
-			return num;
 		}
 
 		private int GetFreeCapacity()
@@ -764,7 +760,6 @@ namespace AstroLords.Buildings.View
 
 		public void OrderButtonClick()
 		{
-			int num = 0;
 			// A count above the conveyor limit is cut down silently; capacity and resources are
 			// then checked against the cut value and refuse with an alert rather than shrinking
 			// further.
@@ -782,8 +777,7 @@ namespace AstroLords.Buildings.View
 				PopUpController.Instance.showAlertWithMessageKey("NOT_ENOUGH_RESOURCES", new object[0]);
 				return;
 			}
-			num = this._orderedCount;
-			this.OrderCount(num, this._orderCountWaiting);
+			this.OrderCount(this._orderedCount, this._orderCountWaiting);
 		}
 
 		public void OrderMaxButtonClick()
