@@ -272,19 +272,19 @@ namespace AstroLords.Buildings.View
 
 		private void UpdateButtons()
 		{
-			bool flag = BaseView2.ShownBase.AccessLevel == ObtainedAccessLevel.FULL_CONTROLL;
+			bool hasFullControl = BaseView2.ShownBase.AccessLevel == ObtainedAccessLevel.FULL_CONTROLL;
 			// A running order locks input; pause and instant controls appear only with full
 			// control and when not queued.
 			if (this._conveyor.IsAssigned && !this._conveyor.IsCompleted)
 			{
-				bool flag2 = this._conveyor.IsInQueue;
+				bool isInQueue = this._conveyor.IsInQueue;
 				if (this._pauseResumeButton != null)
 				{
-					this._pauseResumeButton.SetActive(flag && !flag2);
+					this._pauseResumeButton.SetActive(hasFullControl && !isInQueue);
 				}
 				if (this._instantButton != null)
 				{
-					this._instantButton.SetActive(flag && !flag2);
+					this._instantButton.SetActive(hasFullControl && !isInQueue);
 				}
 				if (this._orderButton != null)
 				{
@@ -325,27 +325,27 @@ namespace AstroLords.Buildings.View
 				}
 				if (this._orderButton != null)
 				{
-					this._orderButton.SetActive(true && flag);
+					this._orderButton.SetActive(true && hasFullControl);
 				}
 				if (this._maxOrderButton != null)
 				{
-					this._maxOrderButton.SetActive(true && flag);
+					this._maxOrderButton.SetActive(true && hasFullControl);
 				}
 				if (this._plusButton != null)
 				{
-					this._plusButton.SetActive(true && flag);
+					this._plusButton.SetActive(true && hasFullControl);
 				}
 				if (this._minusButton != null)
 				{
-					this._minusButton.SetActive(true && flag);
+					this._minusButton.SetActive(true && hasFullControl);
 				}
 				if (this._orderInput != null)
 				{
-					this._orderInput.enabled = (true && flag);
+					this._orderInput.enabled = (true && hasFullControl);
 				}
 				if (!AppGlobalVariables.MobileUI)
 				{
-					if (flag)
+					if (hasFullControl)
 					{
 						// Shows the hint only when the player has typed nothing and the field is
 						// not focused, so typing is not wiped by a refresh.
@@ -383,16 +383,16 @@ namespace AstroLords.Buildings.View
 			}
 			if (this._enableInNotAssigned != null)
 			{
-				foreach (GameObject current2 in this._enableInNotAssigned)
+				foreach (GameObject current in this._enableInNotAssigned)
 				{
-					current2.SetActive(!this._conveyor.IsAssigned);
+					current.SetActive(!this._conveyor.IsAssigned);
 				}
 			}
 		}
 
 		private void UpdateInput()
 		{
-			bool flag = BaseView2.ShownBase.AccessLevel == ObtainedAccessLevel.FULL_CONTROLL;
+			bool hasFullControl = BaseView2.ShownBase.AccessLevel == ObtainedAccessLevel.FULL_CONTROLL;
 			if (this._conveyor.IsAssigned && !this._conveyor.IsCompleted)
 			{
 				if (this._orderInput != null)
@@ -401,7 +401,7 @@ namespace AstroLords.Buildings.View
 				}
 				this.SetTweenEnabled(false);
 			}
-			else if (flag)
+			else if (hasFullControl)
 			{
 				this.SetTweenEnabled(false);
 			}
@@ -465,12 +465,12 @@ namespace AstroLords.Buildings.View
 
 		public void OnInputChanged()
 		{
-			int num = -1;
+			int enteredCount = -1;
 			// Unparsable text keeps the previous count and leaves it unmarked as entered; the
 			// price still refreshes.
-			if (int.TryParse(this._orderInput.text, out num))
+			if (int.TryParse(this._orderInput.text, out enteredCount))
 			{
-				this._orderedCount = num;
+				this._orderedCount = enteredCount;
 				this._valueEntered = true;
 			}
 			this.UpdateCount();
@@ -559,33 +559,33 @@ namespace AstroLords.Buildings.View
 
 		private void UpdatePrice()
 		{
-			int num = this._orderedCount;
+			int shownCount = this._orderedCount;
 			// Until the player enters a value, or while it is 0, price and duration show one unit
 			// so the panel is never empty: a 30-second product with 0 ordered shows 30 seconds.
-			if (num == 0 || !this._valueEntered)
+			if (shownCount == 0 || !this._valueEntered)
 			{
-				num = 1;
+				shownCount = 1;
 			}
 			if (this._requiredDuration != null)
 			{
-				this._requiredDuration.UpdateDurationRequirement(this._conveyor.DurationPerOneProduct * num);
+				this._requiredDuration.UpdateDurationRequirement(this._conveyor.DurationPerOneProduct * shownCount);
 			}
 			EntityContainer price = this._conveyor.Price;
-			int num2 = 0;
+			int requirementIndex = 0;
 			foreach (EntityType current in price.Quantities.Keys)
 			{
-				if (num2 >= this._requiredResources.Count)
+				if (requirementIndex >= this._requiredResources.Count)
 				{
 					break;
 				}
-				int num3 = price.GetQuantityInEntityType(current) * num;
-				BaseView2.ShownBase.EnoughResources(current, num3);
-				this._requiredResources[num2].UpdateResourceRequirement(current, num3, BaseView2.ShownBaseId);
-				num2++;
+				int quantity = price.GetQuantityInEntityType(current) * shownCount;
+				BaseView2.ShownBase.EnoughResources(current, quantity);
+				this._requiredResources[requirementIndex].UpdateResourceRequirement(current, quantity, BaseView2.ShownBaseId);
+				requirementIndex++;
 			}
 			// Slots left after the last resource are blanked so they do not keep a previous
 			// product's cost.
-			for (int i = num2; i < this._requiredResources.Count; i++)
+			for (int i = requirementIndex; i < this._requiredResources.Count; i++)
 			{
 				this._requiredResources[i].UpdateRequirement(string.Empty, true, false);
 			}
@@ -594,7 +594,7 @@ namespace AstroLords.Buildings.View
 				// Cloned before multiplying so the conveyor's per-unit price is not scaled in
 				// place.
 				price = price.Clone();
-				price.Multiply((float)num, true);
+				price.Multiply((float)shownCount, true);
 				this._notEnoughResources.gameObject.SetActive(BaseView2.ShownBase.FullControl && !BaseView2.ShownBase.EnoughResources(price));
 			}
 			if (this._energyPriceLabel != null)
@@ -622,8 +622,8 @@ namespace AstroLords.Buildings.View
 				return;
 			}
 			int freeCapacity = this.GetFreeCapacity();
-			EntityContainer arg = this._conveyor.Price.Clone();
-			arg.Multiply((float)this._orderedCount, true);
+			EntityContainer orderPrice = this._conveyor.Price.Clone();
+			orderPrice.Multiply((float)this._orderedCount, true);
 			// Shown when the order exceeds free storage, and also when storage is already full
 			// even with nothing ordered.
 			if (freeCapacity < this._orderedCount || freeCapacity == 0)
@@ -639,14 +639,14 @@ namespace AstroLords.Buildings.View
 		private int GetMaxOrder()
 		{
 			int maxOrderCount = this._conveyor.MaxOrderCount;
-			int b = this._conveyor.MaxOrderSizeByPrice();
+			int maxOrderByPrice = this._conveyor.MaxOrderSizeByPrice();
 			int freeCapacity = this.GetFreeCapacity();
 			// The largest order is the smallest of three caps: the conveyor's limit, what current
 			// resources pay for, and free storage; e.g. min(50, 12, 30) = 12.
 			return Mathf.Min(new int[]
 			{
 				maxOrderCount,
-				b,
+				maxOrderByPrice,
 				freeCapacity
 			});
 		}
@@ -655,10 +655,10 @@ namespace AstroLords.Buildings.View
 		{
 			EntityCategory entityCategory = Entity.EntityTypeToCategory(this._conveyor.ResultType);
 			EntityContainer price = this._conveyor.Price;
-			var list = Entity.ReturnAllEntityTypeByCategory(entityCategory);
+			var categoryTypes = Entity.ReturnAllEntityTypeByCategory(entityCategory);
 			// If the price consumes any entity of the product's own category, storage is taken as
 			// unlimited and int.MaxValue is returned, so storage never caps that order.
-			foreach (EntityType key in list)
+			foreach (EntityType key in categoryTypes)
 			{
 				if (price.Quantities.ContainsKey(key))
 				{
@@ -669,14 +669,14 @@ namespace AstroLords.Buildings.View
 				}
 			}
 			int storageCapacity = BaseView2.ShownBase.GetStorageCapacity(entityCategory);
-			int num = BaseView2.ShownPlayer.EntitiesCountByCategoryOnBase(entityCategory, BaseView2.ShownBaseId);
+			int storedCount = BaseView2.ShownPlayer.EntitiesCountByCategoryOnBase(entityCategory, BaseView2.ShownBaseId);
 			// Storage already over capacity gives 0 rather than a negative free space.
-			int num2 = storageCapacity - num;
-			if (num2 < 0)
+			int freeCapacity = storageCapacity - storedCount;
+			if (freeCapacity < 0)
 			{
 				return 0;
 			}
-			return num2;
+			return freeCapacity;
 		}
 
 		private void DisableWaiting()
@@ -703,10 +703,10 @@ namespace AstroLords.Buildings.View
 		{
 			this.UpdateButtons();
 			// Building products pause through a separate controller from unit products.
-			bool flag = Entity.EntityTypeToCategory(this._conveyor.ResultType) != EntityCategory.Building;
+			bool isUnitProduct = Entity.EntityTypeToCategory(this._conveyor.ResultType) != EntityCategory.Building;
 			long buildingId = this._conveyor.BuildingId;
 			this._pauseWaiting.ShowWaiting();
-			if (flag)
+			if (isUnitProduct)
 			{
 				// The current paused state is sent so the server can flip it; the label updates
 				// when the model notifies its observers.
@@ -886,10 +886,10 @@ namespace AstroLords.Buildings.View
 			if (this._upgradeProgress != null && this._upgradeProcessCountdown != null && this._conveyor != null)
 			{
 				this._upgradeProgress.sliderValue = this._conveyor.Progress;
-				string text = "[FFB300]";
-				string text2 = "[-]";
+				string colorStart = "[FFB300]";
+				string colorEnd = "[-]";
 				// Priority for the status text: queued, then paused, then the time left.
-				this._upgradeProcessCountdown.text = ((!this._conveyor.IsInQueue) ? ((!this._conveyor.IsPaused) ? (text + AstroLordsLocalization.getValue("CURRENTBUILDING_PRODUCTION_COMPLETED_IN") + text2 + this._conveyor.TimeLeft) : AstroLordsLocalization.getValue("CONVEYOR_PAUSED")) : AstroLordsLocalization.getValue("CURRENTBUILDING_PRODUCTION_IN_QUEUE"));
+				this._upgradeProcessCountdown.text = ((!this._conveyor.IsInQueue) ? ((!this._conveyor.IsPaused) ? (colorStart + AstroLordsLocalization.getValue("CURRENTBUILDING_PRODUCTION_COMPLETED_IN") + colorEnd + this._conveyor.TimeLeft) : AstroLordsLocalization.getValue("CONVEYOR_PAUSED")) : AstroLordsLocalization.getValue("CURRENTBUILDING_PRODUCTION_IN_QUEUE"));
 			}
 			if (this._upgradeProgressLabel != null && this._conveyor != null)
 			{
