@@ -161,11 +161,11 @@ namespace EnginePlayer
         // bundle by the path itself (StreamedAssetLoader.cs:22-28, 36-50, 59-67).
         static readonly Dictionary<string, Action<GameObject>> PrefabsByPath = new Dictionary<string, Action<GameObject>>
         {
-            // BaseResourceContainer.cs:319-326: a building's workers, each a copy of the single worker, which plays a clip of the list of
+            // BaseResourceContainer.cs:318-325: a building's workers, each a copy of the single worker, which plays a clip of the list of
             // its state and footprint (WorkersBunchView.cs:16-25, 57-109), one each; a worker's animation is its active child's
             // (WorkerHolderView.cs:9-13, WorkerView.cs:7).
             { "Buildings/Other/WorkersBunchHolder", WorkersBunchHolder },
-            // BaseResourceContainer.cs:264-284: the scaffolding of a building under construction or upgrade, by its footprint,
+            // BaseResourceContainer.cs:263-283: the scaffolding of a building under construction or upgrade, by its footprint,
             // which its Awake requires (ConstructionScaffoldingView.cs:21-27).
             { "Buildings/Other/Scaffolding1Hex", Scaffolding(BaseLogic.BuildingPositionType.SingleHex) },
             { "Buildings/Other/Scaffolding3Hex", Scaffolding(BaseLogic.BuildingPositionType.TripleHex) },

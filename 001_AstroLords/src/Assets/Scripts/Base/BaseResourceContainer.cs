@@ -257,8 +257,7 @@ namespace Assets.Scripts.Base
 
         public HexHighlightView GetHexHighlightInstance()
         {
-            HexHighlightView go = ClassUtils.Instantiate(_hexHighlightPrefab, true) as HexHighlightView;
-            return go;
+            return ClassUtils.Instantiate(_hexHighlightPrefab, true) as HexHighlightView;
         }
 
         public ConstructionScaffoldingView GetConstructionScaffolding(BaseLogic.BuildingPositionType type)
