@@ -870,7 +870,7 @@ namespace Assets.Scripts.Base
 					up /= 3;
 
 					// Adjust concrete rotation
-					var yAngle = (int) Mathf.RoundToInt(transform.eulerAngles.y);
+					var yAngle = Mathf.RoundToInt(transform.eulerAngles.y);
 					if (_concrete != null)
 					{
 						// The concrete is turned 180 degrees when the yaw is close to 0, 120, 240
@@ -906,7 +906,7 @@ namespace Assets.Scripts.Base
 					up /= 7;
 
 					// Adjust concrete rotation
-					var yAngle = (int) Mathf.RoundToInt(transform.eulerAngles.y);
+					var yAngle = Mathf.RoundToInt(transform.eulerAngles.y);
 					if (_concrete != null)
 					{
 						if ((yAngle >= -5 && yAngle <= 5) ||
