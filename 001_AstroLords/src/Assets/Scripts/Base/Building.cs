@@ -572,10 +572,10 @@ namespace Assets.Scripts.Base
             localPos.y += 0.35f + _productionProgressBars.Count * 0.4f;
             producationProgressBar.transform.localPosition = localPos;
 
-            var component = producationProgressBar.GetComponent<ProductionProgressBar>();
-            component.gameObject.SetActive(false);
+            var progressBar = producationProgressBar.GetComponent<ProductionProgressBar>();
+            progressBar.gameObject.SetActive(false);
 
-            _productionProgressBars.Add(component);
+            _productionProgressBars.Add(progressBar);
         }
 
         private void SetConstructionProgressLabel(bool isSalvage)
