@@ -163,8 +163,7 @@ namespace Assets.Scripts.Base
             }
 
             // Returns null if the loaded prefab has no BaseAsteroid component, without logging.
-            var asteroidController = prefab.GetComponent<BaseAsteroid>();
-            return asteroidController;
+            return prefab.GetComponent<BaseAsteroid>();
         }
 
         public static GameObject GetSunPrefab()
@@ -434,8 +433,7 @@ namespace Assets.Scripts.Base
             var weaponController = prefab.GetComponent<StarbaseWeaponView>();
             // This older variant always loads the large hangar model and passes false to
             // Instantiate, unlike the index-based overload.
-            var weapon = ClassUtils.Instantiate(weaponController, false) as StarbaseWeaponView;
-            return weapon;
+            return ClassUtils.Instantiate(weaponController, false) as StarbaseWeaponView;
         }
 
         public static StarbaseWeaponView CreateStarbaseWeapon(int weaponIndex, bool isSmall, bool isAlien)
@@ -451,8 +449,7 @@ namespace Assets.Scripts.Base
             }
 
             var weaponController = prefab.GetComponent<StarbaseWeaponView>();
-            var weapon = ClassUtils.Instantiate(weaponController, true) as StarbaseWeaponView;
-            return weapon;
+            return ClassUtils.Instantiate(weaponController, true) as StarbaseWeaponView;
         }
 
         /// <summary>
@@ -509,8 +506,7 @@ namespace Assets.Scripts.Base
             string path = "StarbaseWeapons/Common/Destroyed_Riffle";
             // A missing asset is not checked here, so a failed load throws instead of returning
             // null.
-            StarbaseWeaponView weapon = (ClassUtils.Instantiate(DLC.Load(path, "StarbaseWeaponsCommon"), false) as GameObject).GetComponent<StarbaseWeaponView>();
-            return weapon;
+            return (ClassUtils.Instantiate(DLC.Load(path, "StarbaseWeaponsCommon"), false) as GameObject).GetComponent<StarbaseWeaponView>();
         }
         // ================================= HANGARS ====================================================
 
@@ -580,8 +576,7 @@ namespace Assets.Scripts.Base
                     return null;
             }
 
-            var prefab = DLC.Load(path, "ShipsHangar") as GameObject;
-            return prefab;
+            return DLC.Load(path, "ShipsHangar") as GameObject;
         }
 
         public static GameObject CreateHangarShip(ShipType type)
@@ -594,9 +589,7 @@ namespace Assets.Scripts.Base
                 return null;
             }
             // The direct cast throws if Instantiate returns something other than a GameObject.
-            var go = (GameObject)ClassUtils.Instantiate(prefab, false);
-
-            return go;
+            return (GameObject)ClassUtils.Instantiate(prefab, false);
         }
     }
 }
