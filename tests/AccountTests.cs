@@ -55,7 +55,7 @@ namespace AstroLords.Tests
         {
             SignedInServer.Windows(data =>
             {
-                // The sign-in's premium services and, at each sign-in, its avatar model (BaseModel.cs:804); the tab reads the player's
+                // The sign-in's premium services and, at each sign-in, its avatar model (BaseModel.cs:803); the tab reads the player's
                 // profile from the server.
                 SignedInServer.InitPremiumServices(data);
                 Func<ChangeAvatarView> signInAndOpenTab = () =>
@@ -114,7 +114,7 @@ namespace AstroLords.Tests
             SignedInServer.Windows(data =>
             {
                 // The profile window reads the player's personal data and profile from the server before its settings button
-                // opens the account window (ProfileController2.GetRecentModel; the sign-in's models, BaseModel.cs:804, :829).
+                // opens the account window (ProfileController2.GetRecentModel; the sign-in's models, BaseModel.cs:803, :828).
                 SignedInServer.SignInAsPilot();
                 ChangeAvatarController.OnLogin();
                 ProfileController2.OnLogin();

@@ -192,7 +192,7 @@ namespace AstroLords.Tests
         {
             SignedInServer.Pilot(data =>
             {
-                // The connection signed in as the pilot, and what the sign-in reads before the bases show (BaseModel.cs:840, 887).
+                // The connection signed in as the pilot, and what the sign-in reads before the bases show (BaseModel.cs:839, 886).
                 SignedInServer.SignInAsPilot();
                 BaseService<DiplomacyService>.instance.UpdateDiplomacy(data.GetCommandData("diplomacy"));
                 OortModel2.OnLogin();

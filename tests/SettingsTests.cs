@@ -39,7 +39,7 @@ namespace AstroLords.Tests
             {
                 try
                 {
-                    // The quality levels' names and the player's portal, as the sign-in reads them (BaseModel.cs:810, :891), and the engine at
+                    // The quality levels' names and the player's portal, as the sign-in reads them (BaseModel.cs:809, :890), and the engine at
                     // quality 1, which the window's list shows first (GraphicsSettingBehaviour.cs:154); the hangar's currency bar's settings
                     // button opens the window (CurrenciesView.cs:63).
                     GraphicsSettingBehaviour.OnLogin();

@@ -54,7 +54,7 @@ namespace AstroLords.Tests
         [Fact]
         public void ThePremiumWindowShowsItsTabsSuspendsAndResumesAServiceFromItsItemAndTheReplaysLimitOffersItsService()
         {
-            // The pilot with the sign-in's premium services (BaseModel.cs:876), on the base, whose UI camera the interval list takes
+            // The pilot with the sign-in's premium services (BaseModel.cs:875), on the base, whose UI camera the interval list takes
             // (PopupListWithIcons.cs:417); the client's commands then wait for the test's answers.
             SignedInServer.Pilot(data =>
             {
@@ -173,7 +173,7 @@ namespace AstroLords.Tests
                         confirmation.OnOkPressed();
                     };
 
-                    // The sign-in hands the server's first day, with a prize in each slot, to the daily prize (BaseModel.cs:881-882), which
+                    // The sign-in hands the server's first day, with a prize in each slot, to the daily prize (BaseModel.cs:880-881), which
                     // is made once the player is logged in (DailyPrizeController.cs:45).
                     SignedInServer.SetLoggedIn(true);
                     DailyPrizeController.Instance.DeserializeDailyBonus(data.GetCommandData("dailyGiftSlotContent"));

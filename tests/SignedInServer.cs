@@ -240,7 +240,7 @@ namespace AstroLords.Tests
             AppGlobalVariables.isUseModuleSystem = false;
             ALNetwork.OnDataAsResponseReceived -= NetworkClient.Instance.OnCommandDataReceivedFromServer;
             ALNetwork.Disconnect();
-            // The client's commands that wait for this server's answer go with it (as a sign-out drops them, BaseModel.cs:952).
+            // The client's commands that wait for this server's answer go with it (as a sign-out drops them, BaseModel.cs:951).
             ServerData.Waiting().Clear();
             _server.Dispose();
             if (_changedData != null)

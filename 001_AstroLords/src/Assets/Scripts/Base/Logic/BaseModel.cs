@@ -714,8 +714,7 @@ namespace Assets.Scripts.Base.Logic
             byte[] gzipData = Convert.FromBase64String(encoded);
             byte[] data = AstrolordsArchivator.UnGZipByteArray(gzipData);
             string jsonData = System.Text.Encoding.UTF8.GetString(data);
-            CommandData result = CommandDataConverter.FromJsonStringToCommandData(jsonData, "Error while unzipping");
-            return result;
+            return CommandDataConverter.FromJsonStringToCommandData(jsonData, "Error while unzipping");
         }
 
         private static void OnShipEquipped(CommandData data)
