@@ -562,8 +562,8 @@ namespace Assets.Scripts.Base.Logic
             foreach (CommandData currBaseData in basesDescriptions)
             {
                 var baseModel = BaseView2.ShownPlayer.GetBaseModel(BaseView2.ShownPlayer.GetBaseIdByIndex(j++));
-                BaseLocationInfo bores = new BaseLocationInfo(baseModel.Location.Longitude, baseModel.Location.Latitude);
-                BasesService.instance.AddBase(currBaseData, baseModel.Id, playerId, baseModel.Index, baseModel.Name, baseModel.Type, bores);
+                BaseLocationInfo location = new BaseLocationInfo(baseModel.Location.Longitude, baseModel.Location.Latitude);
+                BasesService.instance.AddBase(currBaseData, baseModel.Id, playerId, baseModel.Index, baseModel.Name, baseModel.Type, location);
             }
 
             IsInBaseSceneAndLoaded = true;
