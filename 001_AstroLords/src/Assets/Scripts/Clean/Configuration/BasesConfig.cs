@@ -356,16 +356,16 @@ namespace Assets.Scripts.Clean.Configuration
             foreach (var categoryKey in spoilOrder.GetKeys())
             {
                 var category = Entity.NameToEntityCategory(categoryKey);
-                var list = new List<EntityType>();
+                var categorySpoilOrder = new List<EntityType>();
                 ArrayList spoilOrderArray = spoilOrder.GetArray(categoryKey);
 
                 foreach (var buildingKey in spoilOrderArray)
                 {
                     var buildingEntity = Entity.NameToEntityType((string) buildingKey);
-                    list.Add(buildingEntity);
+                    categorySpoilOrder.Add(buildingEntity);
                 }
                 
-                _spoilOrder.Add(category, list);
+                _spoilOrder.Add(category, categorySpoilOrder);
             }
 
             var buildingConfigs = inBuildingsConfig.GetCommandData("buildingConfigs");
