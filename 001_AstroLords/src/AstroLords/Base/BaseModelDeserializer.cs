@@ -128,7 +128,7 @@ namespace AstroLords.Base {
             }
                 
 
-            BaseModel2 model = new BaseModel2 (id,
+            return new BaseModel2 (id,
                 playerId,
                 index,
                 name,
@@ -146,9 +146,6 @@ namespace AstroLords.Base {
                 spoilRewards,
                 spoilLastUpdateTime
             );
-
-            
-            return model;
         }
 
 
@@ -193,7 +190,7 @@ namespace AstroLords.Base {
             long expTime    = long.MaxValue;
             long servt      = -1;
 
-            BaseModel2 model = new BaseModel2(id,
+            return new BaseModel2(id,
                     playerId,
                     index,
                     name,
@@ -211,8 +208,6 @@ namespace AstroLords.Base {
                     null,                                           // SpoilRewards
                     0L                                              // SpoilLastUpdateTime
                     );
-            
-            return model;
         }
 
 
@@ -257,7 +252,7 @@ namespace AstroLords.Base {
             // Copies the coordinates into a new model, so later changes to the passed location do
             // not reach this base.
             OortLocationModel oortLocation = new OortLocationModel(location.Longitude, location.Latitude);
-            BaseModel2 model = new BaseModel2(AIBaseId,
+            return new BaseModel2(AIBaseId,
                     AIPlayerId,
                     index,
                     name,
@@ -275,8 +270,6 @@ namespace AstroLords.Base {
                     null,                                           // SpoilRewards
                     0L                                              // SpoilLastUpdateTime
                     );
-
-            return model;
         }
 
 
