@@ -348,9 +348,7 @@ namespace AstroLords.Base.Buildings
             {
                 conveyorModel = _currProcessConveyor.Clone();
             }
-            BuildingModel buildingModel = new BuildingModel(Id, _baseId, _playerId, _buildingType, _positions, _level, _currProcessType, conveyorModel);
-
-            return buildingModel;
+            return new BuildingModel(Id, _baseId, _playerId, _buildingType, _positions, _level, _currProcessType, conveyorModel);
         }
 
         public static Buff SolveMacrosForBuilding(IReadonlyBuildingModel building, BuffConfig config)
@@ -369,9 +367,7 @@ namespace AstroLords.Base.Buildings
             macrosValues.Add(BuffConfig.MacrosPredicate.BUILDING_ID, buildingId);
             macrosValues.Add(BuffConfig.MacrosPredicate.BUILDING_TYPE, (long)buildingType);
 
-            Buff buildingBonusBuff = new Buff(config, macrosValues, null);
-
-            return buildingBonusBuff;
+            return new Buff(config, macrosValues, null);
         }
     }
 }
