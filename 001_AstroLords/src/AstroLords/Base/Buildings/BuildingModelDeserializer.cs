@@ -80,17 +80,16 @@ namespace AstroLords.Base.Buildings
 					var coord = GetHexCoo(posData.GetCommandData("first"));
 					return new[] { coord };
 				case BuildingPositionType.TripleHex:
-					var arr = new[] 
+					return new[] 
 					{
 						GetHexCoo(posData.GetCommandData("first")),
 						GetHexCoo(posData.GetCommandData("second")),
 						GetHexCoo(posData.GetCommandData("third"))
 					};
-					return arr;
 				// The "seventh" hex goes first as the main hex and "first" takes the last slot, so
 				// index 0 always holds the main hex.
 				case BuildingPositionType.SevenHex:
-					var arrr = new[]
+					return new[]
 					{
 						GetHexCoo(posData.GetCommandData("seventh")), //main hex
 						GetHexCoo(posData.GetCommandData("second")),
@@ -100,7 +99,6 @@ namespace AstroLords.Base.Buildings
 						GetHexCoo(posData.GetCommandData("sixth")),
 						GetHexCoo(posData.GetCommandData("first"))
 					};
-					return arrr;
 			}
 			return null;
 		}
