@@ -126,12 +126,12 @@ namespace AstroLords.Base.Buildings
             // order they were given.
             CommandData position = new CommandData();
             command.SetCommandData("position", position);
-            ArrayList arr = new ArrayList();
-            position.SetArray("hexes", arr);
+            ArrayList hexes = new ArrayList();
+            position.SetArray("hexes", hexes);
             // The positions array must not be null. An empty array is sent as an empty "hexes"
             // list.
             foreach (HexCoo p in positions)
-                arr.Add(HexCooSerializer.Serialize(p));
+                hexes.Add(HexCooSerializer.Serialize(p));
 
             NetworkCommandsProcessor.SendToServer(command, delegate (CommandData responseData, CommandData requestData)
             {
@@ -178,10 +178,10 @@ namespace AstroLords.Base.Buildings
             command.SetLong("buildingId", buildingId);
             CommandData position = new CommandData();
             command.SetCommandData("newPosition", position);
-            ArrayList arr = new ArrayList();
-            position.SetArray("hexes", arr);
+            ArrayList hexes = new ArrayList();
+            position.SetArray("hexes", hexes);
             foreach (HexCoo p in positions)
-                arr.Add(HexCooSerializer.Serialize(p));
+                hexes.Add(HexCooSerializer.Serialize(p));
 
             NetworkCommandsProcessor.SendToServer(command, delegate (CommandData responseData, CommandData requestData)
             {
