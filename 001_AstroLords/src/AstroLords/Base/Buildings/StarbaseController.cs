@@ -106,10 +106,9 @@ namespace AstroLords.Base.Buildings
                 {
                     CommandData data = responseData.GetCommandData("data");
                     // The "startDate" value is passed as StartRepairing's first argument and
-                    // "endDate" as its second, matching that call's order whatever the local names
-                    // say.
-                    long endRepairTime = data.GetLong("startDate");
-                    long repaitTime= data.GetLong("endDate");
+                    // "endDate" as its second, matching that call's order.
+                    long repairStartDate = data.GetLong("startDate");
+                    long repairEndDate= data.GetLong("endDate");
                     BaseModel2 baseModel = PlayerModel.GetPlayer(playerId).GetBaseModel(baseId) as BaseModel2;
                     StarbaseModel starbaseModel = baseModel.Starbase as StarbaseModel;
 
@@ -117,7 +116,7 @@ namespace AstroLords.Base.Buildings
                         (StarbaseEquipmentModel)starbaseModel.GetCannonByIndex(equipmentIndex) :
                         (StarbaseEquipmentModel)starbaseModel.GetRadarByIndex(equipmentIndex);
 
-                    equipmentModel.StartRepairing(endRepairTime, repaitTime);
+                    equipmentModel.StartRepairing(repairStartDate, repairEndDate);
                     // Repair costs come from the equipment's own requirement info. They are
                     // subtracted locally only after the server accepts the repair.
                     baseModel.SubtractEntitiesCountOnBase(EntityType.Credits, equipmentModel.repairRequirementInfo.credits);
