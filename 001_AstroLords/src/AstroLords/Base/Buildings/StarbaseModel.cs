@@ -696,8 +696,7 @@ namespace AstroLords.Base.Buildings
             get
             {
                 // 98 and 99 are ship type codes chosen by alien or not.
-                var type = (ShipType)(PlayerModel.GetPlayer(PlayerId).IsAlien ? 98 : 99);
-                return type;
+                return (ShipType)(PlayerModel.GetPlayer(PlayerId).IsAlien ? 98 : 99);
             }
         }
         public void UpdateRadar(CommandData radarData, long serverTick)
