@@ -695,8 +695,8 @@ namespace AstroLords.Base.Buildings
         {
             get
             {
-                // 98 and 99 are ship type codes chosen by alien or not.
-                return (ShipType)(PlayerModel.GetPlayer(PlayerId).IsAlien ? 98 : 99);
+                // The station's ship type is chosen by whether its owner is an alien.
+                return PlayerModel.GetPlayer(PlayerId).IsAlien ? ShipType.ALIEN_STARBASE : ShipType.STARBASE;
             }
         }
         public void UpdateRadar(CommandData radarData, long serverTick)
