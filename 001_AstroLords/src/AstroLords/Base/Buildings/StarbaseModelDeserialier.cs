@@ -17,11 +17,9 @@ namespace AstroLords.Base.Buildings
 			List<StarbaseCannonModel> cannons, List<StarbaseRadarModel> radars,
 			CardsHolder cards, StarbaseSwitch switchModel, int overridenHP, RadarModel radarContents)
 		{
-            var result = new StarbaseModel(id, baseId, playerId, type, level, processType, buildingModificationConveyor,
+            return new StarbaseModel(id, baseId, playerId, type, level, processType, buildingModificationConveyor,
                 cannons, radars, cards, switchModel, overridenHP, type, radarContents   
             );
-
-            return result;
 		}
         /// <summary>
         /// Alien stations come with id -1, no cards, no conveyor and no radar contents. The hp from
@@ -82,9 +80,7 @@ namespace AstroLords.Base.Buildings
 		    }
 
             // -1 for the HP override, so the health limit comes from buffs.
-            var model = Create(id, baseId, baseInd, playerId, type, level, processType, processConveyor, cannons, radars, cards, switchModel, -1, radarModel);
-
-			return model;
+            return Create(id, baseId, baseInd, playerId, type, level, processType, processConveyor, cannons, radars, cards, switchModel, -1, radarModel);
 		}
 
 		/// <summary>
