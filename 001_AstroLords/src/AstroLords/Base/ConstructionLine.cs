@@ -133,9 +133,9 @@ namespace AstroLords.Base {
 			if (bModel != null) {
 				// The building's conveyor is told it has left the queue so its own state matches
 				// the line.
-				var cd = bModel.CurrProcessConveyor as ConveyorModel;
-				if (cd != null) {
-					cd.ReturnFromQueue();
+				var conveyor = bModel.CurrProcessConveyor as ConveyorModel;
+				if (conveyor != null) {
+					conveyor.ReturnFromQueue();
 				}
 			}
 
