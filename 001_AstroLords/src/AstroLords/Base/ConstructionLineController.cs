@@ -71,7 +71,7 @@ namespace AstroLords.Base {
 		public static void SendSwapItemsInQueue(int ind1, int ind2, long baseId, long playerId, NetworkCommands.SendToServerResponseDelegate onResponse = null) {
 			var bm = PlayerModel.GetPlayer(playerId).GetBaseModel(baseId);
 			var cl = bm.ConstructionLine as ConstructionLine;
-			var at = new System.Collections.ArrayList();
+			var queue = new System.Collections.ArrayList();
 			for (var i = 0; i < cl.BuildingsInQueueCount; i++) {
 				var bId = cl.GetBuildingInQueue(i);
 				if (i == ind1) {
@@ -81,12 +81,12 @@ namespace AstroLords.Base {
 				}
 				// Throws if a queued id has no building or conveyor.
 				var convId = bm.GetBuildingById(bId).CurrProcessConveyor.Id;
-				at.Add(convId);
+				queue.Add(convId);
 			}
 
 			var cmd = new CommandData(ServerCommand.ChangeBuildingQueue);
 			cmd.SetLong("baseId", baseId);
-			cmd.SetArray("queue", at);
+			cmd.SetArray("queue", queue);
 			NetworkCommandsProcessor.SendToServer(cmd, new NetworkCommands.SendToServerResponseDelegate((CommandData responseData, CommandData requestData) => {
 				if (NetworkCommandsProcessor.GetSuccess(responseData)) {
 					// The indices are applied to the queue as it is when the reply arrives; if the
