@@ -232,8 +232,7 @@ namespace AstroLords.Base
 				}
 				// Example: 1000 points left at a performance of 50 gives 20 seconds.
 				long seconds = (long)((float)(RequiredPoints - CompletedPoints) / (float)Performance);
-				string result = seconds.ToDayHourMinutesSecondsString(3);
-				return result;
+				return seconds.ToDayHourMinutesSecondsString(3);
 			}
 		}
 
@@ -436,8 +435,7 @@ namespace AstroLords.Base
 		{
 			// Buffables are rebuilt by Init, so the clone does not share them or custom buffs with
 			// this instance.
-			ConveyorModel conveyorModel = new ConveyorModel(_id, _baseId, _playerId, _buildingId, _resultType, _processType, OrderedCount, _lastUpdateTime, _manualPaused, _autoPaused, _completedPointsBeforeLastUpdateTime, _parentBuildingType, _parentBuildingLevel, IsInQueue);
-			return conveyorModel;
+			return new ConveyorModel(_id, _baseId, _playerId, _buildingId, _resultType, _processType, OrderedCount, _lastUpdateTime, _manualPaused, _autoPaused, _completedPointsBeforeLastUpdateTime, _parentBuildingType, _parentBuildingLevel, IsInQueue);
 		}
 
 		public void UpdateFrom(ConveyorModel otherConveyor)
