@@ -535,14 +535,14 @@ namespace AstroLords.Base
 
 		public static BuffableLong GetConstractionPerformanceBuffable(long playerId, long baseId, long buildingId, EntityType parentBuildingType, int parentBuildingLevel, EntityType productType)
 		{
-			long data = GetConstractionPerformanceStartValue(parentBuildingType, parentBuildingLevel, productType);
+			long startValue = GetConstractionPerformanceStartValue(parentBuildingType, parentBuildingLevel, productType);
 			if (Entity.EntityTypeToCategory(productType) == EntityCategory.Building)
 			{
 				parentBuildingType = EntityType.MainBuilding;
 			}
 			PredicatesCollection predicates = new PredicatesCollection().AddBaseId(baseId).AddBuildingId(buildingId).AddBuildingType(parentBuildingType)
 				.AddProductType(productType);
-			return new BuffableLong(data, "CONSTRUCTION_SLOT/PERFORMANCE", playerId, predicates);
+			return new BuffableLong(startValue, "CONSTRUCTION_SLOT/PERFORMANCE", playerId, predicates);
 		}
 
 		public void Order(long id, long startTime, int productCount)
@@ -681,23 +681,23 @@ namespace AstroLords.Base
 		{
 			// A price with no entries allows int.MaxValue.
 			int maxSize = int.MaxValue;
-			foreach (EntityType quantity in Price.Quantities.Keys)
+			foreach (EntityType priceType in Price.Quantities.Keys)
 			{
-				maxSize = UnityEngine.Mathf.Min(maxSize, MaxOrderSizeByType(quantity));
+				maxSize = UnityEngine.Mathf.Min(maxSize, MaxOrderSizeByType(priceType));
 			}
 			return maxSize;
 		}
 
 		public EntityType GetMaterialType()
 		{
-			foreach (EntityType quantity in Price.Quantities.Keys)
+			foreach (EntityType priceType in Price.Quantities.Keys)
 			{
-				EntityCategory entityCategory = Entity.EntityTypeToCategory(quantity);
+				EntityCategory entityCategory = Entity.EntityTypeToCategory(priceType);
 				// Returns the first price entry that is neither currency nor resource, or None if
 				// there is none.
 				if (entityCategory != EntityCategory.Currency && entityCategory != EntityCategory.Resource)
 				{
-					return quantity;
+					return priceType;
 				}
 			}
 			return EntityType.None;
