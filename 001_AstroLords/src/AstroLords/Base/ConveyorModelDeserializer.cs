@@ -85,17 +85,17 @@ namespace AstroLords.Base
 
 		public static ConveyorModel GetBuildingConveyorFromMainBuildingConveyors(CommandData mainBuildingConveyorsData, long buildingId, long baseId, int baseInd, long playerId, EntityType parentBuildingType, int parentBuildingLevel, out bool inQueue, out int ind)
 		{
-			ArrayList arrayList = null;
+			ArrayList entries = null;
 			CommandData commandData = null;
 			inQueue = false;
 			ind = -1;
 			if (mainBuildingConveyorsData.ContainsKey("constructionLine"))
 			{
-				arrayList = mainBuildingConveyorsData.GetArray("constructionLine");
+				entries = mainBuildingConveyorsData.GetArray("constructionLine");
 				// The line index starts at -1, so the first line entry reports -1 and later ones
 				// are offset by one from queue indexes, which start at 0.
 				int lineIndex = -1;
-				foreach (CommandData lineData in arrayList)
+				foreach (CommandData lineData in entries)
 				{
 					if (lineData.ContainsKey("buildingId") && lineData.GetLong("buildingId") == buildingId)
 					{
@@ -111,9 +111,9 @@ namespace AstroLords.Base
 			// building.
 			if (mainBuildingConveyorsData.ContainsKey("constructionQueue"))
 			{
-				arrayList = mainBuildingConveyorsData.GetArray("constructionQueue");
+				entries = mainBuildingConveyorsData.GetArray("constructionQueue");
 				int queueIndex = 0;
-				foreach (CommandData queueData in arrayList)
+				foreach (CommandData queueData in entries)
 				{
 					if (queueData.ContainsKey("buildingId") && queueData.GetLong("buildingId") == buildingId)
 					{
@@ -136,30 +136,30 @@ namespace AstroLords.Base
 
 		public static List<ConveyorModel> GetFactoryConveyors(CommandData conveyorsData, long buildingId, long baseId, int baseInd, long playerId, EntityType parentBuildingType, int parentBuildingLevel)
 		{
-			ArrayList arrayList = null;
-			List<ConveyorModel> list = new List<ConveyorModel>();
+			ArrayList entries = null;
+			List<ConveyorModel> conveyors = new List<ConveyorModel>();
 			if (conveyorsData != null && conveyorsData.ContainsKey("constructionLine"))
 			{
-				arrayList = conveyorsData.GetArray("constructionLine");
-				foreach (object item in arrayList)
+				entries = conveyorsData.GetArray("constructionLine");
+				foreach (object item in entries)
 				{
 					CommandData data = (CommandData)item;
 					// Every factory line entry counts as not queued.
 					ConveyorModel conveyor = Create(data, baseId, baseInd, playerId, parentBuildingType, parentBuildingLevel, buildingId, false);
-					list.Add(conveyor);
+					conveyors.Add(conveyor);
 				}
 			}
-			return list;
+			return conveyors;
 		}
 
 		public static ConveyorModel GetFactoryConveyorOfType(EntityType type, CommandData conveyorsData, long buildingId, long baseId, int baseInd, long playerId, EntityType buildingType, int buildingLevel)
 		{
-			ArrayList arrayList = null;
+			ArrayList entries = null;
 			List<ConveyorModel> list = new List<ConveyorModel>();
 			if (conveyorsData != null && conveyorsData.ContainsKey("constructionLine"))
 			{
-				arrayList = conveyorsData.GetArray("constructionLine");
-				foreach (object item in arrayList)
+				entries = conveyorsData.GetArray("constructionLine");
+				foreach (object item in entries)
 				{
 					CommandData commandData = (CommandData)item;
 					// Entries without a "type" key are skipped; the first matching entry wins.
