@@ -55,7 +55,7 @@ namespace AstroLords.Base {
             IReadonlyConveyorModel conv = factory.GetProducingConveyor(conveyorId);
             (PlayerModel.GetPlayer(factory.PlayerId).GetBaseModel(factory.BaseId) as BaseModel2).
                 AddToEntitiesCountOnBase(conv.ResultType, conv.OrderedCount);
-            (factory as FactoryBuildingModel).OnProducingFinished(conv.Id);
+            factory.OnProducingFinished(conv.Id);
 
             // The view is touched only when a base is shown and that base has a view for this
             // factory.
