@@ -7,10 +7,9 @@ namespace AstroLords.Base {
     public static class ManeurPhaseModelDeserializer {
 
         public static ManeurPhaseModel Create(CommandData data, int initialSpeed, int initialBearing) {
-            // The "bearing" key is read into speed and the "speed" key into bearing; this pairing
-            // then goes on through the constructor call below.
-            int speed = Mathf.RoundToInt(data.GetFloat("bearing"));
-            int bearing = Mathf.RoundToInt(data.GetFloat("speed"));
+            // The "bearing" and "speed" keys hold the phase's end bearing and end speed.
+            int endBearing = Mathf.RoundToInt(data.GetFloat("bearing"));
+            int endSpeed = Mathf.RoundToInt(data.GetFloat("speed"));
             long endTime = 0;
             if (data.ContainsKey("endTime")) {
                 endTime = data.GetLong("endTime");
@@ -54,7 +53,7 @@ namespace AstroLords.Base {
                 }
                 steps[i] = new ManeurPhaseModel.Step(tmpSpeed, tmpBearing, steps[i].Time);
             }
-            return new ManeurPhaseModel(initialBearing, initialSpeed, speed, bearing, endTime, steps);
+            return new ManeurPhaseModel(initialBearing, initialSpeed, endBearing, endSpeed, endTime, steps);
         }
     }
 }
