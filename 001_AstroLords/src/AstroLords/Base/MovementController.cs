@@ -39,7 +39,7 @@ namespace AstroLords.Base {
             NetworkCommandsProcessor.SendToServer (
                 commandData,
                 (CommandData responseData, CommandData requestData) => {
-                    ManeurModel.ManeurToSpecificPointPrice ret = null;
+                    ManeurModel.ManeurToSpecificPointPrice price = null;
                     if (NetworkCommandsProcessor.GetSuccess(responseData)) {
                         long serverTime = responseData.GetLong("servt"); // in seconds
                         CommandData data = responseData.GetCommandData("data");
@@ -51,11 +51,11 @@ namespace AstroLords.Base {
                         int energy = data.GetInt("energy");
                         int minerals = data.GetInt("minerals");
 
-                        ret = new ManeurModel.ManeurToSpecificPointPrice(duration, energy, minerals);
+                        price = new ManeurModel.ManeurToSpecificPointPrice(duration, energy, minerals);
                     }
 
                     if (onPriceReceived != null) {
-                        onPriceReceived(ret);
+                        onPriceReceived(price);
                     }
                 }
                 );
