@@ -100,8 +100,7 @@ namespace AstroLords.Buffs
 								// subtraction assumes the suffix sits right before the closing
 								// "/".
 								string val = text.Substring(num5, num4 - ").)*".Length - num5);
-								long num6 = Buff.ConvertMacrosPredicateToInt(current, val);
-								this._macrosValues[num2] = num6;
+								this._macrosValues[num2] = Buff.ConvertMacrosPredicateToInt(current, val);
 								this._macrosTypes[num2] = Buff.MacrosType.NotEquals;
 							}
 							else
