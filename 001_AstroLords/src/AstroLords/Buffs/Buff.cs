@@ -50,73 +50,73 @@ namespace AstroLords.Buffs
 			this._macrosTypes = new Buff.MacrosType[this.Config.PredicatesCount];
 			if (data.ContainsKey("name"))
 			{
-				string text = data.GetString("name");
-				int num = 1;
-				int num2 = 0;
+				string name = data.GetString("name");
+				int lastValueEnd = 1;
+				int slot = 0;
 				foreach (BuffConfig.MacrosPredicate current in this.Config.MacrosPredicates)
 				{
 					// Requires Init to have run, because the lookup throws if the table is missing
 					// or lacks this predicate. Values are filled in the order of
 					// Config.MacrosPredicates, which must match the index order that GetPredicate
 					// and GetPredicateInd use.
-					int num3 = text.IndexOf(Buff.MacrosPredicateToString[current]);
-					// A predicate missing from the name is logged and does not advance num2. Its
+					int valueStart = name.IndexOf(Buff.MacrosPredicateToString[current]);
+					// A predicate missing from the name is logged and does not advance slot. Its
 					// slot, and the slots after it, keep the defaults 0 and Equals.
-					if (num3 == -1)
+					if (valueStart == -1)
 					{
-						Debug.LogError("ERROR parsing buff " + text);
+						Debug.LogError("ERROR parsing buff " + name);
 					}
 					else
 					{
-						// Skip the macro tag and the one separator character after it, so num3
+						// Skip the macro tag and the one separator character after it, so valueStart
 						// points at the first character of the value. For example, "/LEVEL" is 6
 						// characters, so the value starts 7 past the tag's index.
-						num3 += Buff.MacrosPredicateToString[current].Length + 1;
+						valueStart += Buff.MacrosPredicateToString[current].Length + 1;
 						// The value ends at the next "/", so each predicate section in the name
-						// must be closed by a slash. If none follows, num4 is -1 and the Substring
+						// must be closed by a slash. If none follows, valueEnd is -1 and the Substring
 						// below throws.
-						int num4 = text.IndexOf("/", num3);
-						if (num < num4 + 1)
+						int valueEnd = name.IndexOf("/", valueStart);
+						if (lastValueEnd < valueEnd + 1)
 						{
-							num = num4 + 1;
+							lastValueEnd = valueEnd + 1;
 						}
-						string text2 = text.Substring(num3, num4 - num3);
+						string value = name.Substring(valueStart, valueEnd - valueStart);
 						// "*" matches any value. -1 is stored only as a placeholder, because Any
 						// ignores the value in every comparison.
-						if (text2 == "*")
+						if (value == "*")
 						{
-							this._macrosValues[num2] = -1L;
-							this._macrosTypes[num2] = Buff.MacrosType.Any;
+							this._macrosValues[slot] = -1L;
+							this._macrosTypes[slot] = Buff.MacrosType.Any;
 						}
 						else
 						{
 							// A negative-lookahead pattern marks an excluded value, so it becomes
 							// NotEquals rather than Equals.
-							if (text2.Contains("((?!"))
+							if (value.Contains("((?!"))
 							{
-								int num5 = num3 + "((?!".Length;
+								int excludedStart = valueStart + "((?!".Length;
 								// Drops the "((?!" prefix and the ").)*" suffix of a
 								// negative-lookahead pattern, leaving only the excluded value. The
 								// subtraction assumes the suffix sits right before the closing
 								// "/".
-								string val = text.Substring(num5, num4 - ").)*".Length - num5);
-								this._macrosValues[num2] = Buff.ConvertMacrosPredicateToInt(current, val);
-								this._macrosTypes[num2] = Buff.MacrosType.NotEquals;
+								string val = name.Substring(excludedStart, valueEnd - ").)*".Length - excludedStart);
+								this._macrosValues[slot] = Buff.ConvertMacrosPredicateToInt(current, val);
+								this._macrosTypes[slot] = Buff.MacrosType.NotEquals;
 							}
 							else
 							{
-								long num7 = Buff.ConvertMacrosPredicateToInt(current, text2);
-								if (num7 == -1L)
+								long parsedValue = Buff.ConvertMacrosPredicateToInt(current, value);
+								if (parsedValue == -1L)
 								{
-									Debug.LogError("wrong buff's FullPredicate = " + text);
+									Debug.LogError("wrong buff's FullPredicate = " + name);
 								}
-								this._macrosValues[num2] = num7;
-								this._macrosTypes[num2] = Buff.MacrosType.Equals;
+								this._macrosValues[slot] = parsedValue;
+								this._macrosTypes[slot] = Buff.MacrosType.Equals;
 							}
 						}
-						// num2 moves only on a parsed predicate, so later values shift down one
+						// slot moves only on a parsed predicate, so later values shift down one
 						// slot after any missing predicate.
-						num2++;
+						slot++;
 					}
 				}
 				return;
