@@ -805,8 +805,8 @@ namespace AstroLords.Buffs
 			{
 				if (multiplier != 0)
 					sb.Append(" ");
-				var n = Mathf.Abs(addition - Mathf.RoundToInt(addition));
-				var format = n < 0.01f ? "{0}{1:f0}" : "{0}{1:f2}";
+				var fraction = Mathf.Abs(addition - Mathf.RoundToInt(addition));
+				var format = fraction < 0.01f ? "{0}{1:f0}" : "{0}{1:f2}";
 				sb.AppendFormat(format, StringUtils.signByValue(addition), addition);
 			}
 
