@@ -123,8 +123,7 @@ namespace AstroLords.Buffs
         /// </summary>
         public long GetPredicateValue(BuffConfig.MacrosPredicate predicate)
         {
-            long res = _predicatesValues[predicate];
-            return res;
+            return _predicatesValues[predicate];
         }
 
         public bool GetPredicateValueExists(BuffConfig.MacrosPredicate predicate)
