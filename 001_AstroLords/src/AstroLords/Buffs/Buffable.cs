@@ -154,7 +154,7 @@ namespace AstroLords.Buffs
         {
             if (this.Owner != null)
             {
-                this.Owner.RemoveBuffable(this as Buffable);
+                this.Owner.RemoveBuffable(this);
             }
         }
 
