@@ -450,16 +450,16 @@ namespace AstroLords.Buffs
         /// </summary>
         public bool PredicateAndNameEquals(object obj)
         {
-            var obj2 = obj as Buffable;
-            if (obj2 == null)
+            var other = obj as Buffable;
+            if (other == null)
             {
                 return false;
             }
-            if (obj2.Name != Name)
+            if (other.Name != Name)
             {
                 return false;
             }
-            if (_predicatesValues.Count != obj2._predicatesValues.Count)
+            if (_predicatesValues.Count != other._predicatesValues.Count)
             {
                 return false;
             }
@@ -467,13 +467,13 @@ namespace AstroLords.Buffs
             foreach (var k in _predicatesValues.Keys)
             {
                 // Проверяем, что интересующий нас предикат существует в нашей коллекции
-                if (!obj2._predicatesValues.ContainsKey(k))
+                if (!other._predicatesValues.ContainsKey(k))
                 {
                     return false;
                 }
 
                 // Проверяем, что значения предикатов совпадают
-                if (obj2._predicatesValues[k] != _predicatesValues[k])
+                if (other._predicatesValues[k] != _predicatesValues[k])
                 {
                     return false;
                 }
