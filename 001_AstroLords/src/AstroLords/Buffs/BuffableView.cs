@@ -114,13 +114,13 @@ namespace AstroLords.Buffs {
             _initialValue.text = string.Format("{0:f0}", initial);
             _initialValueParent.name = order.ToString("D4") + " Initial";
             order++;
-            List<Buff> list = _buffable.CalcAppliedBuffs();
+            List<Buff> appliedBuffs = _buffable.CalcAppliedBuffs();
             List<Buff> addBuffsList = new List<Buff>();
             List<Buff> multBuffsList = new List<Buff>();
             List<Buff> mult3BuffsList = new List<Buff>();
             // Buffs with any order other than First, Second or Third are not shown and do not
             // count toward the total.
-            foreach (var item in list) {
+            foreach (var item in appliedBuffs) {
                 switch (item.Config.Order) {
                     case BuffApplyOrder.First:
                     addBuffsList.Add(item);
