@@ -20,8 +20,7 @@ namespace AstroLords.Buffs {
         }
 
         private static void DeserializeBuffsDataZipped(CommandData data, long playerId) {
-            ArrayList dataArray = GetBuffsArray(data);
-            DeserializeBuffsDataUnzipped(dataArray, playerId);
+            DeserializeBuffsDataUnzipped(GetBuffsArray(data), playerId);
         }
 
         /// <summary>
@@ -39,8 +38,7 @@ namespace AstroLords.Buffs {
             if (AppGlobalVariables.LoggingNetworkEnabled) {
                 Debug.Log("unzipped buffs = \n" + unzippedData.ToJson());
             }
-            ArrayList dataArray = unzippedData.GetArray("buffs");
-            return dataArray;
+            return unzippedData.GetArray("buffs");
         }
     }
 }
