@@ -63,7 +63,7 @@ namespace AstroLords.Buffs {
             // Every element must be a CommandData, or the foreach cast throws partway through and
             // leaves the list half rebuilt.
             foreach (CommandData curBuffData in buffsData) {
-                var commandData = new BuffsContainer(curBuffData, false);
+                var buffsContainer = new BuffsContainer(curBuffData, false);
                 model.AddBuff(new Buff(curBuffData));
             }
             EndBatchChange();
