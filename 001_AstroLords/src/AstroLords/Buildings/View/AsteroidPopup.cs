@@ -152,11 +152,9 @@ namespace AstroLords.Buildings.View
                     text = text + container.GetLocalizedBuffView();
                 }
             }
-            object previous = text;
-            text = string.Concat(new object[] { previous, "[FFFFFF]", AstroLordsLocalization.getValue("RESOURCE_HEXES_COUNT_TITLE"), "[-] [00B4FF]", BasesConfig.Instance.GetBaseConfig(baseType).GetResourcePositions().Count, "\n" });
-            previous = text;
+            text = string.Concat(new object[] { text, "[FFFFFF]", AstroLordsLocalization.getValue("RESOURCE_HEXES_COUNT_TITLE"), "[-] [00B4FF]", BasesConfig.Instance.GetBaseConfig(baseType).GetResourcePositions().Count, "\n" });
             // The hex count is derived from mapMaxLines, used as the radius.
-            text = string.Concat(new object[] { previous, "[FFFFFF]", AstroLordsLocalization.getValue("HEXES_COUNT_TITLE"), "[-] [00B4FF]", HexBuilder.GetHexesCountByRadius(BasesConfig.Instance.GetBaseConfig(baseType).mapMaxLines), "\n" });
+            text = string.Concat(new object[] { text, "[FFFFFF]", AstroLordsLocalization.getValue("HEXES_COUNT_TITLE"), "[-] [00B4FF]", HexBuilder.GetHexesCountByRadius(BasesConfig.Instance.GetBaseConfig(baseType).mapMaxLines), "\n" });
             return text;
         }
 
@@ -277,8 +275,7 @@ namespace AstroLords.Buildings.View
                 }
                 else
                 {
-                    string newName = name;
-                    MonoSingleton<BaseClient>.Instance.SendChangeAsteroidName(newName, BaseView2.ShownBaseId, onResponse);
+                    MonoSingleton<BaseClient>.Instance.SendChangeAsteroidName(name, BaseView2.ShownBaseId, onResponse);
                 }
             }
         }
