@@ -83,8 +83,8 @@ namespace AstroLords.Buildings.View
         /// </summary>
         public static void Show()
         {
-            AsteroidPopup component = PopUpController.Instance.showPopUp("Base/Buildings/AsteroidPopup").GetComponent<AsteroidPopup>();
-            component.UpdateView();
+            AsteroidPopup popup = PopUpController.Instance.showPopUp("Base/Buildings/AsteroidPopup").GetComponent<AsteroidPopup>();
+            popup.UpdateView();
         }
 
         public void UpdateData(IObservable data)
@@ -142,20 +142,20 @@ namespace AstroLords.Buildings.View
         {
             // Builds NGUI colour-coded text: a "[FFFFFF]" title, then "[-]" to end that colour,
             // then a "[00B4FF]" value. The buff lines come first.
-            string text = string.Empty;
+            string info = string.Empty;
             List<BuffsContainer> buffs = BasesConfig.Instance.GetBaseConfig(baseType).Buffs;
             // If there are no configured buffs, only the two count lines are written.
             if (buffs != null)
             {
                 foreach (BuffsContainer container in buffs)
                 {
-                    text = text + container.GetLocalizedBuffView();
+                    info = info + container.GetLocalizedBuffView();
                 }
             }
-            text = string.Concat(new object[] { text, "[FFFFFF]", AstroLordsLocalization.getValue("RESOURCE_HEXES_COUNT_TITLE"), "[-] [00B4FF]", BasesConfig.Instance.GetBaseConfig(baseType).GetResourcePositions().Count, "\n" });
+            info = string.Concat(new object[] { info, "[FFFFFF]", AstroLordsLocalization.getValue("RESOURCE_HEXES_COUNT_TITLE"), "[-] [00B4FF]", BasesConfig.Instance.GetBaseConfig(baseType).GetResourcePositions().Count, "\n" });
             // The hex count is derived from mapMaxLines, used as the radius.
-            text = string.Concat(new object[] { text, "[FFFFFF]", AstroLordsLocalization.getValue("HEXES_COUNT_TITLE"), "[-] [00B4FF]", HexBuilder.GetHexesCountByRadius(BasesConfig.Instance.GetBaseConfig(baseType).mapMaxLines), "\n" });
-            return text;
+            info = string.Concat(new object[] { info, "[FFFFFF]", AstroLordsLocalization.getValue("HEXES_COUNT_TITLE"), "[-] [00B4FF]", HexBuilder.GetHexesCountByRadius(BasesConfig.Instance.GetBaseConfig(baseType).mapMaxLines), "\n" });
+            return info;
         }
 
         public static string GetLocalizedRemainingTime(long expirationTime)
@@ -196,12 +196,12 @@ namespace AstroLords.Buildings.View
 
         public static void ShowExtendLifeTimePrompt(Action<bool> onResponse)
         {
-            string text = AstroLordsLocalization.getValue("EXPIRE_SECONDARY_ASTEROID_QUESTION");
+            string question = AstroLordsLocalization.getValue("EXPIRE_SECONDARY_ASTEROID_QUESTION");
             // The placeholder is filled only if the localized text contains one, so translations
             // without it are still shown unchanged.
-            if (text.Contains("{0}"))
+            if (question.Contains("{0}"))
             {
-                text = string.Format(text, BasesConfig.Instance.ExtendedLifeTime.ToDayHourMinutesSecondsString(3));
+                question = string.Format(question, BasesConfig.Instance.ExtendedLifeTime.ToDayHourMinutesSecondsString(3));
             }
             SpendingConfirmationPopup.Show(delegate (bool confirmed) {
                 if (confirmed)
@@ -214,15 +214,15 @@ namespace AstroLords.Buildings.View
                 {
                     onResponse(false);
                 }
-            }, text, BasesConfig.Instance.ExtendedLifeTimePrice.Deuterium, CurrencyType.DEUTERIUM);
+            }, question, BasesConfig.Instance.ExtendedLifeTimePrice.Deuterium, CurrencyType.DEUTERIUM);
         }
 
         public static void ShowRejectAsteroidPrompt(Action<bool> onResponse)
         {
-            string text = AstroLordsLocalization.getValue("MAIN_DESTROY_ASTER_CONFIRMATION");
-            if (text.Contains("{0}"))
+            string question = AstroLordsLocalization.getValue("MAIN_DESTROY_ASTER_CONFIRMATION");
+            if (question.Contains("{0}"))
             {
-                text = string.Format(text, BasesConfig.Instance.RejectedAsteroidLifeTime.ToDayHourMinutesSecondsString(3));
+                question = string.Format(question, BasesConfig.Instance.RejectedAsteroidLifeTime.ToDayHourMinutesSecondsString(3));
             }
             SpendingConfirmationPopup.Show(delegate (bool confirmed) {
                 if (confirmed)
@@ -233,7 +233,7 @@ namespace AstroLords.Buildings.View
                 {
                     onResponse(false);
                 }
-            }, text, BasesConfig.Instance.RejectAsteroidPrice);
+            }, question, BasesConfig.Instance.RejectAsteroidPrice);
         }
 
         public static void ShowChangeAsteroidNamePrompt(string name, Action<bool> onResponse)
