@@ -217,7 +217,7 @@ namespace EnginePlayer
             // 71, 111-129).
             { typeof(ChangePersonalInfoView), view => Pages(view, "_contentSlider", "Overview", "SetLogin", "ChangePass", "ChangeMail") },
             // Building buffs and a card's shown without a predicate (UIBuildWindow.cs:229, SwitchableBuildingView.cs:266,
-            // SetUnsetCardPopup.cs:120) have no total limit line, which is read from the predicate (BuffsView.cs:99-105) and which
+            // SetUnsetCardPopup.cs:120) have no total limit line, which is read from the predicate (BuffsView.cs:99-104) and which
             // none gives (BuffConfig.cs:678-680). The build window's production item expands through its button tween's target,
             // which holds a tweener (UIBuildWindow.cs:176-181); the code names no kind of it: it is the UI kit's scale tween.
             { typeof(UIBuildWindow), BuildWindow },

@@ -101,13 +101,11 @@ namespace AstroLords.Buildings.View
                 // The limits come from a config built from the predicate alone, not from the
                 // listed buffs.
                 var config = new BuffConfig(predicate);
-                var limits = BuffConfig.GetLocalizedBuffLimitsForBuff(config);
-                _totalLimit.text = limits;
+                _totalLimit.text = BuffConfig.GetLocalizedBuffLimitsForBuff(config);
             }
             if (_totalValue != null)
             {
-                var totalVal = BuffConfig.GetShownTotalValue(buffs);
-                _totalValue.text = totalVal;
+                _totalValue.text = BuffConfig.GetShownTotalValue(buffs);
             }
         }
     }
