@@ -326,11 +326,11 @@ namespace AstroLords.Buildings.View
 		void UpdateScienceRequirement()
 		{
 			var r = ScienceRequirement;
-			string text = string.Empty;
+			string requirementText = string.Empty;
 			if (r!=null)
-				text = AstroLordsLocalization.getFormat("sciences_{0}_title", r.Name) + string.Format(" {0} ", AstroLordsLocalization.getValue("SHORT_LEVEL_TITLE")) + r.Level;
+				requirementText = AstroLordsLocalization.getFormat("sciences_{0}_title", r.Name) + string.Format(" {0} ", AstroLordsLocalization.getValue("SHORT_LEVEL_TITLE")) + r.Level;
 			
-			_scienceRequirementView.UpdateRequirement(text, ScienceRequirementFulfilled, r!=null);
+			_scienceRequirementView.UpdateRequirement(requirementText, ScienceRequirementFulfilled, r!=null);
 		}
 
 
@@ -382,10 +382,10 @@ namespace AstroLords.Buildings.View
 			if (_buildingRequirementView == null)
 				return;// this call can occur after destroy because of calback system
 			ProductConfig.BuildingRequirementForProduct r = BuildingRequirement;
-			string text = string.Empty;
+			string requirementText = string.Empty;
 			if (r!=null)
 			{
-				text = GetBuildRequiredBuildingText(r);
+				requirementText = GetBuildRequiredBuildingText(r);
 				_buildingRequirementView.UpdateBuildingRequirement(r.BuildingType, r.Level, BaseId);
 			}
 			else
