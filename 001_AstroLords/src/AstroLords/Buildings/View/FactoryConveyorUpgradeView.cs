@@ -106,8 +106,7 @@ namespace AstroLords.Buildings.View
                     {
                         return null;
                     }
-                    ConveyorModel result = CreateConveyorFromConfig(config, buildingType, level);
-                    return result;
+                    return CreateConveyorFromConfig(config, buildingType, level);
 
                 }
                 counter++;
