@@ -140,10 +140,10 @@ namespace AstroLords.Buildings.View
             // values.
             List<BuffConfig> conveyorBufs = buildingConfig.GetLevelConfig(level).GetBuffConfigsCopy();
             List<Buff> customCoveyorBufs = new List<Buff>();
-            foreach (BuffConfig bufc in conveyorBufs)
+            foreach (BuffConfig buffConfig in conveyorBufs)
             {
-                Buff town = BuildingModel.SolveMacrosForBuilding(PlayerModel.CurrPlayer.Id, BaseView2.ShownBaseId, -1, buildingType, bufc);
-                customCoveyorBufs.Add(town);
+                Buff conveyorBuff = BuildingModel.SolveMacrosForBuilding(PlayerModel.CurrPlayer.Id, BaseView2.ShownBaseId, -1, buildingType, buffConfig);
+                customCoveyorBufs.Add(conveyorBuff);
             }
             model.ApplyCustomBuffsSet(customCoveyorBufs);
             return model;
