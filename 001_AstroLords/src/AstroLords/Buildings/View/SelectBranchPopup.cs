@@ -88,8 +88,7 @@ namespace AstroLords.Buildings.View
         /// </summary>
         public void OnBuildingClick(GameObject sender)
         {
-            var btn = sender;
-            BaseLogic.BuildingConfig cfg = btn.transform.parent.GetComponent<UIBuildingPreview>().BranchConfiguration;
+            BaseLogic.BuildingConfig cfg = sender.transform.parent.GetComponent<UIBuildingPreview>().BranchConfiguration;
             UpgradeBuildingView.Show(_buildingId, cfg.BuildingType, _baseId);
         }
     }
