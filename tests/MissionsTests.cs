@@ -251,7 +251,7 @@ namespace AstroLords.Tests
             SignedInServer.Windows(data =>
             {
                 // Signed in as the pilot, the sign-in's mail and profile (BaseModel.cs:827-828) read the pilot's news. The news window (its
-                // button, MainBuildingPopupView.cs:878) lists the battles of the news from its replay button; a row's save button asks for
+                // button, MainBuildingPopupView.cs:877) lists the battles of the news from its replay button; a row's save button asks for
                 // a name and sends the replay's save under it.
                 SignedInServer.SignInAsPilot();
                 AstroLords.InternalMail.MailController.OnLogin();

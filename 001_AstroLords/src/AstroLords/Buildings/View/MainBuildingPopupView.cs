@@ -649,8 +649,7 @@ namespace AstroLords.Buildings.View
             // Runs each frame so the countdown stays current while the popup is open.
             if (BaseModel.isShowExpireAtByAsteroidTime(Player.BaseView2.ShownBase.ExpirationTime) && _labelLifeTime != null)
             {
-                long timeForDie = (long) Player.BaseView2.ShownBase.ExpirationTime;
-                _labelLifeTime.text = AsteroidPopup.GetLocalizedRemainingTime(timeForDie);
+                _labelLifeTime.text = AsteroidPopup.GetLocalizedRemainingTime(Player.BaseView2.ShownBase.ExpirationTime);
             }
         }
 
