@@ -546,21 +546,21 @@ namespace AstroLords.Buildings.View
             var buff = new Buff(new BuffConfig(FullPredicate), new Dictionary<BuffConfig.MacrosPredicate, long>(), null);
 
             float procent = Player.BaseView2.ShownPlayer.Buffs.GetMultipliersSumm(buff);
-            float num = Player.BaseView2.ShownPlayer.Buffs.GetAdditionsSumm(buff);
+            float additionSum = Player.BaseView2.ShownPlayer.Buffs.GetAdditionsSumm(buff);
 
-            string strnum = string.Empty;
-            if (num != 0)
+            string summingText = string.Empty;
+            if (additionSum != 0)
             {
-                strnum = string.Format("+{0}", num);
+                summingText = string.Format("+{0}", additionSum);
             }
 
             if (procent != 0)
             {
-                strnum += string.Format("+{0}%",
+                summingText += string.Format("+{0}%",
                     procent);
             }
 
-            return strnum;
+            return summingText;
         }
 
         private void FillBuffsOnMainPage()
