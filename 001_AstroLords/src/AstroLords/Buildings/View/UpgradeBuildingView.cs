@@ -720,52 +720,52 @@ namespace AstroLords.Buildings.View
                 var starBase = building as IReadonlyStarbaseModel;
                 if (starBase != null)
                 {
-                    int currWeaponsNumber = StarbaseBase.GetStarbaseWeaponsCountByLevel(starBase.Level, starBase.BuildingType);
-                    int nextWeaponsMinLevel = StarbaseBase.GetStarbaseWeaponsCountByLevel(starBase.Level + 1, selectedBranch);
-                    string predicate = AstroLords.Base.Buildings.Starbase.StarbaseCannonModel.GetPicName(0);
+                    int currNumber = StarbaseBase.GetStarbaseWeaponsCountByLevel(starBase.Level, starBase.BuildingType);
+                    int nextNumber = StarbaseBase.GetStarbaseWeaponsCountByLevel(starBase.Level + 1, selectedBranch);
+                    string spriteName = AstroLords.Base.Buildings.Starbase.StarbaseCannonModel.GetPicName(0);
 
                     nextName = AstroLordsLocalization.getValue("STARBASE_CANNONS_NAME");
                     parameters.Add(new ParameterUpgradeView.Data(
-                        nextName, currWeaponsNumber.ToString(), nextWeaponsMinLevel.ToString(),
-                        currColor, nextColor, predicate,
+                        nextName, currNumber.ToString(), nextNumber.ToString(),
+                        currColor, nextColor, spriteName,
                         AppGlobalVariables.MobileUI ? "MobileIconsAtlas" : "MainGUIAtlas"));
 
-                    currWeaponsNumber = StarbaseBase.GetStarbaseRadarCountByLevel(starBase.Level, starBase.BuildingType);
-                    nextWeaponsMinLevel = StarbaseBase.GetStarbaseRadarCountByLevel(starBase.Level + 1, selectedBranch);
-                    predicate = StarbaseRadarModel.GetPicName();
+                    currNumber = StarbaseBase.GetStarbaseRadarCountByLevel(starBase.Level, starBase.BuildingType);
+                    nextNumber = StarbaseBase.GetStarbaseRadarCountByLevel(starBase.Level + 1, selectedBranch);
+                    spriteName = StarbaseRadarModel.GetPicName();
                     nextName = AstroLordsLocalization.getValue("HANGAR_STARBASE_RADARS");
                     parameters.Add(new ParameterUpgradeView.Data(
-                        nextName, currWeaponsNumber.ToString(), nextWeaponsMinLevel.ToString(),
-                        currColor, nextColor, predicate,
+                        nextName, currNumber.ToString(), nextNumber.ToString(),
+                        currColor, nextColor, spriteName,
                         AppGlobalVariables.MobileUI ? "MobileIconsAtlas" : "MainGUIAtlas"));
 
-                    currWeaponsNumber = StarBaseInfo.CalcStarbaseShellsLimit(playerBase.Id,
+                    currNumber = StarBaseInfo.CalcStarbaseShellsLimit(playerBase.Id,
                         AstroLords.Player.BaseView2.ShownPlayer.Id);
-                    nextWeaponsMinLevel = UpgradeStarbaseView.GetNextLevelAmmo(starBase, selectedBranch);
-                    predicate = AtlasManager.WeaponLimitSpriteName;
+                    nextNumber = UpgradeStarbaseView.GetNextLevelAmmo(starBase, selectedBranch);
+                    spriteName = AtlasManager.WeaponLimitSpriteName;
                     nextName = AstroLordsLocalization.getValue("STARBASE_CAPACITY");
                     parameters.Add(new ParameterUpgradeView.Data(
-                        nextName, currWeaponsNumber.ToString(), nextWeaponsMinLevel.ToString(),
-                        currColor, nextColor, predicate,
+                        nextName, currNumber.ToString(), nextNumber.ToString(),
+                        currColor, nextColor, spriteName,
                         AppGlobalVariables.MobileUI ? "MobileAtlas" : "MainGUIAtlas"));
 
-                    currWeaponsNumber = StarBaseInfo.CalcStarbaseHealthLimit(playerBase.Id,
+                    currNumber = StarBaseInfo.CalcStarbaseHealthLimit(playerBase.Id,
                         AstroLords.Player.BaseView2.ShownPlayer.Id);
-                    nextWeaponsMinLevel = UpgradeStarbaseView.GetNextLevelHp(starBase, selectedBranch);
-                    predicate = AtlasManager.StarbaseHPSpriteName;
+                    nextNumber = UpgradeStarbaseView.GetNextLevelHp(starBase, selectedBranch);
+                    spriteName = AtlasManager.StarbaseHPSpriteName;
                     nextName = AstroLordsLocalization.getValue("STARBASE_HP_NAME");
                     parameters.Add(new ParameterUpgradeView.Data(
-                        nextName, currWeaponsNumber.ToString(), nextWeaponsMinLevel.ToString(),
-                        currColor, nextColor, predicate,
+                        nextName, currNumber.ToString(), nextNumber.ToString(),
+                        currColor, nextColor, spriteName,
                         AppGlobalVariables.MobileUI ? "MobileAtlas" : "MainGUIAtlas"));
 
-                    currWeaponsNumber = StarbaseConfig.Instance.GetRadarRadius(starBase.Level);
-                    nextWeaponsMinLevel = StarbaseConfig.Instance.GetRadarRadius(starBase.Level + 1);
-                    predicate = AtlasManager.RadarRadiusSpriteName;
+                    currNumber = StarbaseConfig.Instance.GetRadarRadius(starBase.Level);
+                    nextNumber = StarbaseConfig.Instance.GetRadarRadius(starBase.Level + 1);
+                    spriteName = AtlasManager.RadarRadiusSpriteName;
                     nextName = AstroLordsLocalization.getValue("STARBASE_RADIUS");
                     parameters.Add(new ParameterUpgradeView.Data(
-                        nextName, currWeaponsNumber.ToString(), nextWeaponsMinLevel.ToString(),
-                        currColor, nextColor, predicate,
+                        nextName, currNumber.ToString(), nextNumber.ToString(),
+                        currColor, nextColor, spriteName,
                         AppGlobalVariables.MobileUI ? "MobileAtlas" : "MainGUIAtlas"));
                 }
             }
