@@ -95,10 +95,9 @@ namespace AstroLords.Domain.Account
             {
                 // Translated building name, translated level word and the level, for example
                 // "Mine. Level: 3".
-                string result = string.Format("{0}. {1}: {2}",
+                return string.Format("{0}. {1}: {2}",
                     AstroLordsLocalization.getFormat("CURRENTBUILDING_{0}_TITLE", Entity.EntityTypeToName(BuildingType)),
                     AstroLordsLocalization.getValue("CURRENTBUILDING_LEVEL"), _buildingLevel);
-                return result;
             }
         }
     }
