@@ -56,9 +56,9 @@ namespace AstroLords.Domain.Account
         {
             get
             {
-                foreach (var i in (BaseView2.ShownPlayer.Bases))
+                foreach (var baseModel in (BaseView2.ShownPlayer.Bases))
                 {
-                    var currBuilding = i.GetBuildingById(BuildingId);
+                    var currBuilding = baseModel.GetBuildingById(BuildingId);
                     if (currBuilding != null)
                     {
                         return currBuilding.BuildingType;
