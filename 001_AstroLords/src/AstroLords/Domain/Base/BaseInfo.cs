@@ -178,16 +178,16 @@ namespace AstroLords.Domain.Base
         {
             get
             {
-                CommandData s = new CommandData();
-                s.SetString("name", name);
-                s.SetLong("id", id);
-                s.SetInt("type", (int)Type);
+                CommandData data = new CommandData();
+                data.SetString("name", name);
+                data.SetLong("id", id);
+                data.SetInt("type", (int)Type);
                 if (locationInfo != null)
                 {
-                    s.SetCommandData("location", locationInfo.commandData);
+                    data.SetCommandData("location", locationInfo.commandData);
                 }
 
-                return s;
+                return data;
             }
         }
 
