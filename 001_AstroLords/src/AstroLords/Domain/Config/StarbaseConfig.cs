@@ -64,8 +64,7 @@ namespace AstroLords.Domain.Config
         {
             // An interval of zero makes this division yield infinity or NaN.
             var intervalsCount = duration/(float)interval;
-            var price = Mathf.CeilToInt(pricePerInterval*intervalsCount);
-            return price;
+            return Mathf.CeilToInt(pricePerInterval*intervalsCount);
         }
 
         public List<StarbaseLevelInfo> Levels
