@@ -239,11 +239,11 @@ namespace AstroLords.Domain.Config
             _starbaseCollidersByWeaponsCount = new List<List<global::StarbaseView.StarbaseCollider>>();
 
             var allColliders = data.GetArray("starbaseColliders");
-            foreach (ArrayList c in allColliders)
+            foreach (ArrayList collidersData in allColliders)
             {
                 var colliders = new List<global::StarbaseView.StarbaseCollider>();
 
-                foreach (CommandData collider in c)
+                foreach (CommandData collider in collidersData)
                 {
                     global::StarbaseView.StarbaseCollider col = null;
                     var type = collider.GetString("type");
