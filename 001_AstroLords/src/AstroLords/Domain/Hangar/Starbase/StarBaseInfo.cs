@@ -170,12 +170,12 @@ namespace AstroLords.Domain.Hangar.Starbase {
             // Assumes existing cannons sit at the first indices of the model; each is cloned so
             // edits here don't reach the live model.
             for (int i = 0; i < _cannonCount; i++) {
-                cannons[i] = (starbase.GetCannonByIndex(i) as StarbaseCannonModel).Clone() as StarbaseCannonModel;
+                cannons[i] = (starbase.GetCannonByIndex(i) as StarbaseCannonModel).Clone();
             }
 
             radars = new List<IReadonlyStarbaseRadarModel>();
             for (int i = 0; i < starbase.RadarsCount; i++) {
-                radars.Add((starbase.GetRadarByIndex(i) as StarbaseRadarModel).Clone() as StarbaseRadarModel);
+                radars.Add((starbase.GetRadarByIndex(i) as StarbaseRadarModel).Clone());
             }
    
             isUpgrading = starbase.CurrentProcessType == ProcessType.UPGRADE;
