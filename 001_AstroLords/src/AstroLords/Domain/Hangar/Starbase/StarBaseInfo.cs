@@ -107,22 +107,22 @@ namespace AstroLords.Domain.Hangar.Starbase {
             // without their own key checks, and the slot maps and buffs exist only on this path.
             if (data.ContainsKey("officers")) {
                 _officers = new List<OfficerModel>();
-                var officersData = data.GetCommandData("officers");
-                foreach (CommandData officerData in officersData.GetArray("data")) {
+                var cardsData = data.GetCommandData("officers");
+                foreach (CommandData officerData in cardsData.GetArray("data")) {
                     _officers.Add(new OfficerModel(officerData, true));
                 }
                 
                 _artefacts = new List<ArtefactModel>();
-                officersData = data.GetCommandData("artifacts");
-                foreach (CommandData artefactData in officersData.GetArray("data")) {
+                cardsData = data.GetCommandData("artifacts");
+                foreach (CommandData artefactData in cardsData.GetArray("data")) {
                     // Goes through the artefacts property, which adds to _artefacts only when no
                     // live model is resolved; otherwise the new list is discarded.
                     artefacts.Add(new ArtefactModel(artefactData));
                 }
                 
                 _improves = new List<ImproveModel>();
-                officersData = data.GetCommandData("improves");
-                foreach (CommandData improveData in officersData.GetArray("data")) {
+                cardsData = data.GetCommandData("improves");
+                foreach (CommandData improveData in cardsData.GetArray("data")) {
                     improves.Add(new ImproveModel(improveData, true));
                 }
                 // cards slots init
