@@ -652,7 +652,7 @@ namespace AstroLords.Domain.Hangar.Starbase {
             }else{
                 weaponLimit = ConfigController.Instance.getConfig<ShipsConfig>().Ships[ShipType.STARBASE].WeaponLimit;
             }
-            BuffableInt WEAPONLIMITBuf = new BuffableInt(weaponLimit,
+            return new BuffableInt(weaponLimit,
                 "WEAPON_LIMIT",
                 playerId,
                 new PredicatesCollection()
@@ -660,7 +660,6 @@ namespace AstroLords.Domain.Hangar.Starbase {
                     .AddLordId(baseId)
                     .AddLordType(lordType)
                     .AddShipType(ShipType.STARBASE));
-		    return WEAPONLIMITBuf;
         }
 		
 	    public static int CalcStarbaseShellsLimit(long baseId, long playerId) {
@@ -681,7 +680,7 @@ namespace AstroLords.Domain.Hangar.Starbase {
             }else{
                 healthLimit = ConfigController.Instance.getConfig<ShipsConfig>().Ships[ShipType.STARBASE].Health;
             }
-            BuffableInt HealthLimitBuf = new BuffableInt(healthLimit,
+            return new BuffableInt(healthLimit,
                 "HEALTH_LIMIT",
                 playerId,
                 new PredicatesCollection()
@@ -689,8 +688,6 @@ namespace AstroLords.Domain.Hangar.Starbase {
                     .AddLordId(baseId)
                     .AddLordType(lordType)
                     .AddShipType(ShipType.STARBASE));
-            
-            return HealthLimitBuf;
         }
         
         public static int CalcStarbaseHealthLimit(long baseId, long playerId) {
