@@ -535,18 +535,18 @@ namespace AstroLords.Domain.Hangar.Starbase {
         /// repaired counts and cannon limit.
         /// </summary>
         public void CalculateStatistics(long baseId) {
-            float tmp = 0;
+            float radiusSum = 0;
             foreach (StarbaseRadarModel radar in radars) {
                 if(radar.broken)
                     continue;
 
                 statistics.repairedRadarsCount++;
-                tmp += radar.radarRadius;
+                radiusSum += radar.radarRadius;
 
             }
             // Radius is the summed radius of working radars, then buffed; the buffable is
             // destroyed straight after reading so it stays registered no longer than needed.
-            var radarBuff = new BuffableFloat(tmp, "STARBASE/RADAR/RANGE", BaseView2.ShownPlayer.Id, new PredicatesCollection().AddBaseId(baseId));
+            var radarBuff = new BuffableFloat(radiusSum, "STARBASE/RADAR/RANGE", BaseView2.ShownPlayer.Id, new PredicatesCollection().AddBaseId(baseId));
             statistics.radarRadius =
                 Mathf.RoundToInt(radarBuff.Value);
             radarBuff.Destroy();
@@ -596,8 +596,8 @@ namespace AstroLords.Domain.Hangar.Starbase {
             }
 	        // One BuffableInt is reused per card type; each is destroyed before the next is made
 	        // and after the last, so no buffable outlives this call.
-	        BuffableInt i = new BuffableInt(artefactSlotsCapacity, effect, BaseView2.ShownPlayer.Id, lordSpecificPredicates);
-            artefactsCapacity = i.Value;
+	        BuffableInt capacityBuffable = new BuffableInt(artefactSlotsCapacity, effect, BaseView2.ShownPlayer.Id, lordSpecificPredicates);
+            artefactsCapacity = capacityBuffable.Value;
 	        
 	        int improveSlotsCapacity = 0;
             if (AppGlobalVariables.getUIStrategy.isAlienBaseShowed) {
@@ -607,9 +607,9 @@ namespace AstroLords.Domain.Hangar.Starbase {
             }
             
 	        lordSpecificPredicates = basicPredicates.Copy().AddCardType(EntityType.Improve);
-	        i.Destroy();
-	        i = new BuffableInt(improveSlotsCapacity, effect, BaseView2.ShownPlayer.Id, lordSpecificPredicates);
-	        improvesCapacity = i.Value;
+	        capacityBuffable.Destroy();
+	        capacityBuffable = new BuffableInt(improveSlotsCapacity, effect, BaseView2.ShownPlayer.Id, lordSpecificPredicates);
+	        improvesCapacity = capacityBuffable.Value;
 
 	        int officerSlotsCapacity = 0;
             if (AppGlobalVariables.getUIStrategy.isAlienBaseShowed) {
@@ -619,10 +619,10 @@ namespace AstroLords.Domain.Hangar.Starbase {
             }
         
 	        lordSpecificPredicates = basicPredicates.Copy().AddCardType(EntityType.Officer);
-	        i.Destroy();
-	        i = new BuffableInt(officerSlotsCapacity, effect, BaseView2.ShownPlayer.Id, lordSpecificPredicates);
-            officersCapacity = i.Value;
-	        i.Destroy();
+	        capacityBuffable.Destroy();
+	        capacityBuffable = new BuffableInt(officerSlotsCapacity, effect, BaseView2.ShownPlayer.Id, lordSpecificPredicates);
+            officersCapacity = capacityBuffable.Value;
+	        capacityBuffable.Destroy();
    
 
         }
