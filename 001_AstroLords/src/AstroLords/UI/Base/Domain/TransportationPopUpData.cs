@@ -196,8 +196,7 @@ namespace AstroLords.UI.Base.Domain
                 // Walks backwards so RemoveAt does not shift entries not yet checked.
                 for (int i = list.Count - 1; i >= 0; i--)
                 {
-                    ResourceInfo current = list[i];
-                    if (current.quantity <= 0)
+                    if (list[i].quantity <= 0)
                     {
                         list.RemoveAt(i);
                     }
@@ -231,9 +230,7 @@ namespace AstroLords.UI.Base.Domain
             // Half the circumference of the Oort cloud circle. Tax grows linearly with distance up
             // to this value, then stays at transportationTax.
             var sectorRadius = Mathf.PI * OortCloudConfig.Instance.oortCloudRadius;
-            var resultTax = Mathf.Clamp01(distance / sectorRadius) * MissionConfig.Instance.transportationTax;
-
-            return resultTax;
+            return Mathf.Clamp01(distance / sectorRadius) * MissionConfig.Instance.transportationTax;
         }
 
         /// <summary>
