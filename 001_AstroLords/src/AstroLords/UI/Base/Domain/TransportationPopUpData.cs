@@ -28,25 +28,25 @@ namespace AstroLords.UI.Base.Domain
             get
             {
                 // Copy, so removing the source base leaves AllBases unchanged.
-                List<IReadonlyBaseModel> list = new List<IReadonlyBaseModel>(AllBases);
+                List<IReadonlyBaseModel> destinationBases = new List<IReadonlyBaseModel>(AllBases);
 
-                foreach (var b in list)
+                foreach (var b in destinationBases)
                 {
                     if (CurrentSourceBase.Id == b.Id)
                     {
-                        list.Remove(b);
+                        destinationBases.Remove(b);
                         // Break right after Remove is required; continuing the foreach after
                         // changing the list would throw.
                         break;
                     }
                 }
 
-                if (!list.Contains(CurrentDestinationBase))
+                if (!destinationBases.Contains(CurrentDestinationBase))
                 {
                     // Needs at least one base besides the source, or indexing the list throws.
-                    CurrentDestinationBase = list[0];
+                    CurrentDestinationBase = destinationBases[0];
                 }
-                return list;
+                return destinationBases;
             }
         }
 
@@ -97,29 +97,29 @@ namespace AstroLords.UI.Base.Domain
         {
             AllBases = allBases;
 
-            IReadonlyBaseModel prev = null, cur = null;
+            IReadonlyBaseModel sourceBase = null, destinationBase = null;
             foreach (var readonlyBaseModel in allBases)
             {
                 // Source is the base currently shown; if several match, the last one wins.
                 if (readonlyBaseModel.Id == BaseView2.ShownBaseId)
                 {
-                    prev = readonlyBaseModel;
+                    sourceBase = readonlyBaseModel;
                 }                
             }
 
             foreach (var readonlyBaseModel in allBases)
             {
                 // Destination is the last base that is not the source.
-                if (readonlyBaseModel != prev)
+                if (readonlyBaseModel != sourceBase)
                 {
-                    cur = readonlyBaseModel;
+                    destinationBase = readonlyBaseModel;
                 }                
             }
 
-            if (null != prev && null != cur)
+            if (null != sourceBase && null != destinationBase)
             {
-                CurrentSourceBase = prev;
-                CurrentDestinationBase = cur;
+                CurrentSourceBase = sourceBase;
+                CurrentDestinationBase = destinationBase;
             }
             else
             {
@@ -191,17 +191,17 @@ namespace AstroLords.UI.Base.Domain
         {
             get
             {
-                List<ResourceInfo> list = isTransportCyborgs ? GetCyborgsToSend() : GetResourcesToSend();
+                List<ResourceInfo> sendingResources = isTransportCyborgs ? GetCyborgsToSend() : GetResourcesToSend();
 
                 // Walks backwards so RemoveAt does not shift entries not yet checked.
-                for (int i = list.Count - 1; i >= 0; i--)
+                for (int i = sendingResources.Count - 1; i >= 0; i--)
                 {
-                    if (list[i].quantity <= 0)
+                    if (sendingResources[i].quantity <= 0)
                     {
-                        list.RemoveAt(i);
+                        sendingResources.RemoveAt(i);
                     }
                 }
-                return list;
+                return sendingResources;
             }
         }
 
