@@ -347,8 +347,7 @@ namespace AstroLords.UI.Base {
             var stringList = new List<string>();
             var itemList = new ArrayList();
 
-            var sourceBasesSelectedInd = _sourceBasesCombobox.SelectedInd;
-            var sourceBasesSelectedInd1 = sourceBasesSelectedInd;
+            var sourceBasesSelectedInd1 = _sourceBasesCombobox.SelectedInd;
             var isSourceListInited = false;
             foreach (var baseModel in GetData.AllBases) {
                 stringList.Add(baseModel.Name);
@@ -634,8 +633,7 @@ namespace AstroLords.UI.Base {
             }
 
             // Slider position maps back to a whole amount. Example: 0.333 of 100 gives 33.
-            var val = Mathf.RoundToInt(sliderValue * resourceData.sourceQuantity);
-            resourceData.currentQuantity = val;
+            resourceData.currentQuantity = Mathf.RoundToInt(sliderValue * resourceData.sourceQuantity);
             DataHasChanged(string.Empty, GetData);
         }
     }
