@@ -347,7 +347,7 @@ namespace AstroLords.UI.Base {
             var stringList = new List<string>();
             var itemList = new ArrayList();
 
-            var sourceBasesSelectedInd1 = _sourceBasesCombobox.SelectedInd;
+            var sourceBasesSelectedInd = _sourceBasesCombobox.SelectedInd;
             var isSourceListInited = false;
             foreach (var baseModel in GetData.AllBases) {
                 stringList.Add(baseModel.Name);
@@ -357,10 +357,10 @@ namespace AstroLords.UI.Base {
                 // keep the current index. Only the first base with a matching name is used.
                 if (!isSourceListInited && baseModel.Name == BaseView2.ShownBase.Name && initOrUpdate) {
                     isSourceListInited = true;
-                    sourceBasesSelectedInd1 = stringList.Count-1;
+                    sourceBasesSelectedInd = stringList.Count-1;
                 }
             }            
-            _sourceBasesCombobox.SetItems(atlasNames, null, stringList, null, sourceBasesSelectedInd1, itemList);
+            _sourceBasesCombobox.SetItems(atlasNames, null, stringList, null, sourceBasesSelectedInd, itemList);
             // The chosen destination is kept by id, not index, since the destination list can
             // change with the source; -1 means none, falling back to the first entry.
             long selectedDestBaseId = -1;
