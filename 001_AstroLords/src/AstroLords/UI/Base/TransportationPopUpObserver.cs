@@ -509,7 +509,7 @@ namespace AstroLords.UI.Base {
             foreach (var resourceInfo in resources) {
                 var currResourceQuantity = PlayerModel.CurrPlayer.GetBaseModel(sourceBaseId).EntitiesCountOnBase(resourceInfo.type);
                 AppUtils.changeEntitiesCountOnBase(sourceBaseId, resourceInfo.type,
-                    (int) (currResourceQuantity - resourceInfo.quantity));
+                    currResourceQuantity - resourceInfo.quantity);
             }
         }
 
