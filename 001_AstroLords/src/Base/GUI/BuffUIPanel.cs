@@ -65,8 +65,8 @@ namespace Base.GUI
                     this._description.text = AstroLordsLocalization.getFormat("predicate_{0}_title", new object[] { inFutureBuff.FullPredicate });
                 }
             }
-            string str = string.Empty;
-            string text = string.Empty;
+            string currentValueText = string.Empty;
+            string futureValueText = string.Empty;
             // Format: Addition with sign, then Multiplier as percent. Addition 5, Multiplier 0.1
             // gives "+5 +10%"; Multiplier only gives " +10%" with a leading space. Negatives keep
             // their own minus sign.
@@ -76,18 +76,18 @@ namespace Base.GUI
                 {
                     if (inCurrentBuff.Addition > 0f)
                     {
-                        str = "+";
+                        currentValueText = "+";
                     }
-                    str = str + inCurrentBuff.Addition;
+                    currentValueText = currentValueText + inCurrentBuff.Addition;
                 }
                 if (Mathf.Abs(inCurrentBuff.Multiplier) > float.Epsilon)
                 {
-                    str = str + " ";
+                    currentValueText = currentValueText + " ";
                     if (inCurrentBuff.Multiplier > 0f)
                     {
-                        str = str + "+";
+                        currentValueText = currentValueText + "+";
                     }
-                    str = str + (inCurrentBuff.Multiplier * 100f) + "%";
+                    currentValueText = currentValueText + (inCurrentBuff.Multiplier * 100f) + "%";
                 }
                 if (this._currBuffIcon != null)
                 {
@@ -104,18 +104,18 @@ namespace Base.GUI
                 {
                     if (inFutureBuff.Addition > 0f)
                     {
-                        text = "+";
+                        futureValueText = "+";
                     }
-                    text = text + inFutureBuff.Addition;
+                    futureValueText = futureValueText + inFutureBuff.Addition;
                 }
                 if (Mathf.Abs(inFutureBuff.Multiplier) > float.Epsilon)
                 {
-                    text = text + " ";
+                    futureValueText = futureValueText + " ";
                     if (inFutureBuff.Multiplier > 0f)
                     {
-                        text = text + "+";
+                        futureValueText = futureValueText + "+";
                     }
-                    text = text + (inFutureBuff.Multiplier * 100f) + "%";
+                    futureValueText = futureValueText + (inFutureBuff.Multiplier * 100f) + "%";
                 }
                 if ((this._futureBuffIcon != null) && (inFutureBuff != null))
                 {
@@ -124,11 +124,11 @@ namespace Base.GUI
             }
             if (this._currentValue != null)
             {
-                this._currentValue.text = str;
+                this._currentValue.text = currentValueText;
             }
             if (this._futureValue != null)
             {
-                this._futureValue.text = text;
+                this._futureValue.text = futureValueText;
             }
         }
 
