@@ -73,9 +73,7 @@ namespace Base.GUI
         {
             get
             {
-                IReadonlyBuildingModel b = BaseView2.ShownBase != null ? BaseView2.ShownBase.GetBuildingById(_buildingId) : null;
-                
-                return b;
+                return BaseView2.ShownBase != null ? BaseView2.ShownBase.GetBuildingById(_buildingId) : null;
             }
         }
 
