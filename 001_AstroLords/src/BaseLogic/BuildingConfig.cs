@@ -210,8 +210,7 @@ public class BuildingConfig
 	public static int GetInstantCompletionPrice(long remainingDuration)
 	{
 		var pricePerInterval = _instantCompletionPricePerInterval.Deuterium;
-		var result = Mathf.CeilToInt((float)(pricePerInterval * remainingDuration) / (float)_instantCompletionPriceInterval);
-		return result;
+		return Mathf.CeilToInt((float)(pricePerInterval * remainingDuration) / (float)_instantCompletionPriceInterval);
 	}
 	
 	public static BuildingPositionType StringToBuildPositionType(string inPositionType)
@@ -280,11 +279,9 @@ public class BuildingConfig
 	
 	public override string ToString()
 	{
-		string res = "[Building config] Type: "+Name
+		return "[Building config] Type: "+Name
 			+", position: "+BuildPositionTypeToString(PositionType) 
 				+", levels: ["+MinLevel+".."+MaxLevel+"]";
-		
-		return res;
 	}
 	
 	public string ToString(bool inShowLevels, bool inShowConveyors)
