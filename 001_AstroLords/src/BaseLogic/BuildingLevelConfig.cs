@@ -201,10 +201,8 @@ namespace BaseLogic
 		
 		public override string ToString()
 		{
-			string res = "[Building Level config]  Workers: "+WorkersConsumption+", energy: "+EnergyConsumption
+			return "[Building Level config]  Workers: "+WorkersConsumption+", energy: "+EnergyConsumption
 					+", capacities (L/Q/T): "+LineCapacity+"/"+QueueCapacity+"/"+TotalCapacity;
-			
-			return res;
 		}
 		
 		public string ToString(bool inShowConveyors)
