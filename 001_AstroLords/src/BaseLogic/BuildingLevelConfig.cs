@@ -57,14 +57,14 @@ namespace BaseLogic
         public BuildingLevelConfig(int inLevel, BuildingConfig inBuilding, CommandData inBuildingLevels, CommandData inConveyorLevels, CommandData inLifeCycleLevels, BuildingLevelConfig inPreviousLevel)
         {
 			Level=inLevel;
-			string ind = inLevel.ToString();
+			string levelKey = inLevel.ToString();
 			// Without a previous level, inheritance starts from a zero config, so missing values
 			// become 0 instead of -1.
 			if (inPreviousLevel == null) inPreviousLevel = new BuildingLevelConfig(0, 0, 0, 0, 0, inBuilding);
 			ParentBuilding = inBuilding;
-			if (inBuildingLevels.ContainsKey(ind))
+			if (inBuildingLevels.ContainsKey(levelKey))
 			{
-				inBuildingLevels = inBuildingLevels.GetCommandData(ind);
+				inBuildingLevels = inBuildingLevels.GetCommandData(levelKey);
 				WorkersConsumption = inBuildingLevels.ContainsKey("workersConsumption") ? inBuildingLevels.GetInt("workersConsumption") : inPreviousLevel.WorkersConsumption; 
 				EnergyConsumption = inBuildingLevels.ContainsKey("energyConsumption") ? inBuildingLevels.GetInt("energyConsumption") : inPreviousLevel.EnergyConsumption;
 				_branches = new List<EntityType>();
@@ -102,27 +102,27 @@ namespace BaseLogic
 			}
 			if (inConveyorLevels != null)
 			{
-				if (inConveyorLevels.ContainsKey(ind))
+				if (inConveyorLevels.ContainsKey(levelKey))
 				{
-					inConveyorLevels = inConveyorLevels.GetCommandData(ind);
+					inConveyorLevels = inConveyorLevels.GetCommandData(levelKey);
 					LineCapacity = inConveyorLevels.ContainsKey("constructionLineCapacity") ? inConveyorLevels.GetInt("constructionLineCapacity") : inPreviousLevel.LineCapacity; 
 					QueueCapacity = inConveyorLevels.ContainsKey("waitingQueueCapacity") ? inConveyorLevels.GetInt("waitingQueueCapacity") : inPreviousLevel.QueueCapacity; 
 					TotalCapacity = inConveyorLevels.ContainsKey("capacity") ? inConveyorLevels.GetInt("capacity") : inPreviousLevel.TotalCapacity; 
 					CommandData conveyors = inConveyorLevels.GetCommandData("conveyerConstructionSlotConfigs");
 					var keys = conveyors.GetCopyOfDictonary();
-					foreach (string ce in keys.Keys)
+					foreach (string productName in keys.Keys)
 					{
-						var product = Entity.NameToEntityType(ce);
+						var product = Entity.NameToEntityType(productName);
 						// A product already present at the previous level extends that slot; a new
 						// product starts its slot at this level and is counted among this level's
 						// new productions.
 						if (inPreviousLevel.ConveyorSlots.ContainsKey(product)) ConveyorSlots[product] =
-							new ConveyorSlotConfig(ProductConfig.GetConfig(product), conveyors.GetCommandData(ce), inPreviousLevel.ConveyorSlots[product]);
+							new ConveyorSlotConfig(ProductConfig.GetConfig(product), conveyors.GetCommandData(productName), inPreviousLevel.ConveyorSlots[product]);
 						else 
 						{
 							_buildingProductions.Add(product);
 							ConveyorSlots[product] =
-							new ConveyorSlotConfig(ProductConfig.GetConfig(product), conveyors.GetCommandData(ce), inLevel);
+							new ConveyorSlotConfig(ProductConfig.GetConfig(product), conveyors.GetCommandData(productName), inLevel);
 							
 						}
 					}
@@ -140,9 +140,9 @@ namespace BaseLogic
 			{
 				if (!ConveyorSlots.ContainsKey(product)) ConveyorSlots[product] = inPreviousLevel.ConveyorSlots[product];
 			}
-			if (inLifeCycleLevels.ContainsKey(ind))
+			if (inLifeCycleLevels.ContainsKey(levelKey))
 			{
-				inLifeCycleLevels = inLifeCycleLevels.GetCommandData(ind).GetCommandData("processDescription");
+				inLifeCycleLevels = inLifeCycleLevels.GetCommandData(levelKey).GetCommandData("processDescription");
 				if (inLifeCycleLevels.ContainsKey("CONSTRUCTION")) ProcessCosts[ProcessType.CONSTRUCTION] = 
 						new ProductConfig(EntityType.None, 0, inLifeCycleLevels.GetCommandData("CONSTRUCTION").GetCommandData("requirement"));
 				if (inLifeCycleLevels.ContainsKey("UPGRADE")) ProcessCosts[ProcessType.UPGRADE] = 
