@@ -49,15 +49,13 @@ namespace BaseLogic
                 productName = Entity.EntityTypeToName(Product.ProductType);
             }
 
-            var result = "[Conveyor Slot config] Product: " + productName
+            return "[Conveyor Slot config] Product: " + productName
                 + ", since level: " + OpensAtLevel
                 + ", perfomance: " + Performance
                 + ", workers: " + WorkersConsumption
                 + ", energy: " + EnergyConsumption
                 + ", max order: " + MaxOrderCount
                 + ", simultaniosity: " + SimultaneousNumber;
-
-            return result;
         }
     }
 
@@ -317,12 +315,11 @@ namespace BaseLogic
 
         public override string ToString()
         {
-            var res = "[Product config] Type: " + Entity.EntityTypeToName(ProductType)
+            return "[Product config] Type: " + Entity.EntityTypeToName(ProductType)
                 + ", points: " + Points
                 + ", workers: " + WorkersConsumption
                 + ", energy: " + EnergyConsumption
                 + ", " + PriceToString();
-            return res;
         }
 		
 		public int GetPriceForEntity(EntityType inType)
