@@ -27,12 +27,12 @@ namespace BaseLogic
             {
                 if (commandData.ContainsKey(type.ToString()))
                 {
-                    List<BuildingLevelModel> list = new List<BuildingLevelModel>();
+                    List<BuildingLevelModel> levelModels = new List<BuildingLevelModel>();
                     foreach (CommandData subdata in commandData.GetArray(type.ToString()))
                     {
-                        list.Add(new BuildingLevelModel(subdata));
+                        levelModels.Add(new BuildingLevelModel(subdata));
                     }
-                    LevelsModel.Add(type, list );
+                    LevelsModel.Add(type, levelModels );
                 }
             }
         }
@@ -51,15 +51,15 @@ namespace BaseLogic
             
             // Starts from the first entry so a level below every breakpoint still gets a sprite;
             // the loop keeps the last entry whose level is not above the requested one.
-            string str = modelList[0].SpriteName;
+            string spriteName = modelList[0].SpriteName;
             foreach (BuildingLevelModel model in modelList)
             {
                 if (model.Level <= level)
                 {
-                    str = model.SpriteName;
+                    spriteName = model.SpriteName;
                 }
             }
-            return str;
+            return spriteName;
 
            
         }
