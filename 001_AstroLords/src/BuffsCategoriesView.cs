@@ -23,7 +23,7 @@ public class BuffsCategoriesView : MonoBehaviour
     {
         // The prefab is hidden so only the copies made from it show in the table.
         this._itemPrefab.gameObject.SetActive(false);
-        Dictionary<string, List<BuffConfigAndDescriptorPair>> dictionary = new Dictionary<string, List<BuffConfigAndDescriptorPair>>();
+        Dictionary<string, List<BuffConfigAndDescriptorPair>> buffsByCategory = new Dictionary<string, List<BuffConfigAndDescriptorPair>>();
         foreach (BuffConfigAndDescriptorPair pair in buffs)
         {
             if (!AstroLordsLocalization.BuffIsVisible(pair.Config.FullPredicate))
@@ -32,14 +32,14 @@ public class BuffsCategoriesView : MonoBehaviour
             }
             // Buffs are grouped by category name. Each group keeps the order in which the buffs
             // arrived.
-            if (!dictionary.ContainsKey(pair.Config.statisticsCategory.name))
+            if (!buffsByCategory.ContainsKey(pair.Config.statisticsCategory.name))
             {
-                dictionary.Add(pair.Config.statisticsCategory.name, new List<BuffConfigAndDescriptorPair>());
+                buffsByCategory.Add(pair.Config.statisticsCategory.name, new List<BuffConfigAndDescriptorPair>());
             }
-            dictionary[pair.Config.statisticsCategory.name].Add(pair);
+            buffsByCategory[pair.Config.statisticsCategory.name].Add(pair);
         }
-        List<string> list = new List<string>();
-        foreach (KeyValuePair<string, List<BuffConfigAndDescriptorPair>> category in dictionary)
+        List<string> limitOnlyCategories = new List<string>();
+        foreach (KeyValuePair<string, List<BuffConfigAndDescriptorPair>> category in buffsByCategory)
         {
             bool hasNonLimitBuff = false;
             foreach (BuffConfigAndDescriptorPair buff in category.Value)
@@ -53,19 +53,19 @@ public class BuffsCategoriesView : MonoBehaviour
             // A category whose buffs are all Limit-order is dropped, so it gets no row of its own.
             if (!hasNonLimitBuff)
             {
-                list.Add(category.Key);
+                limitOnlyCategories.Add(category.Key);
             }
         }
         // Removals happen after the loop, because removing from a dictionary while enumerating it
         // throws.
-        foreach (string key in list)
+        foreach (string key in limitOnlyCategories)
         {
-            dictionary.Remove(key);
+            buffsByCategory.Remove(key);
         }
         // Creates or removes rows until there is exactly one per remaining category.
-        AppUtils.AdjustViewsCount<BuffsCategoryView>(this._items, this._table.gameObject, this._itemPrefab, dictionary.Count, true, 0);
+        AppUtils.AdjustViewsCount<BuffsCategoryView>(this._items, this._table.gameObject, this._itemPrefab, buffsByCategory.Count, true, 0);
         int index = 0;
-        foreach (KeyValuePair<string, List<BuffConfigAndDescriptorPair>> category in dictionary)
+        foreach (KeyValuePair<string, List<BuffConfigAndDescriptorPair>> category in buffsByCategory)
         {
             // Every remaining category name must be a key in BuffTypeNameToType, or this lookup
             // throws.
