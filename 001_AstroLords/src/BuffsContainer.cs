@@ -87,8 +87,7 @@ public class BuffsContainer
 		// parsing the name.
 		try
 		{
-			int val = (int)data.GetRawValue("applyingOrder", null);
-			ApplyOrder = (BuffApplyOrder)val;
+			ApplyOrder = (BuffApplyOrder)(int)data.GetRawValue("applyingOrder", null);
 		}
 		catch (InvalidCastException)
 		{
@@ -116,8 +115,7 @@ public class BuffsContainer
 	public void UpdateFullPredicate()
 	{
 		FullPredicate = "/";
-		string[] buffStrings = BuffStrings;
-		foreach (string text in buffStrings)
+		foreach (string text in BuffStrings)
 		{
 			FullPredicate = FullPredicate + text + "/";
 		}
@@ -178,9 +176,8 @@ public class BuffsContainer
 		{
 			return FullPredicate.Equals(anotherObj.FullPredicate);
 		}
-		bool flag = FullPredicate.Equals(anotherObj.FullPredicate) && Descriptor.Equals(anotherObj.Descriptor);
 		// Only a BuildingDescriptor can match; any other descriptor type gives false.
-		return flag && (anotherObj.Descriptor as BuildingDescriptor)?.descriptorType == EntityType.MainBuilding;
+		return FullPredicate.Equals(anotherObj.FullPredicate) && Descriptor.Equals(anotherObj.Descriptor) && (anotherObj.Descriptor as BuildingDescriptor)?.descriptorType == EntityType.MainBuilding;
 	}
 
 	public static string ApplyOrderToString(BuffApplyOrder inOrder)
@@ -225,8 +222,7 @@ public class BuffsContainer
 
 	public static string GetLocalizedBuffTitle(string name)
 	{
-		string text = AstroLordsLocalization.getFormat("predicate_{0}_title", new object[] { name });
-		return text;
+		return AstroLordsLocalization.getFormat("predicate_{0}_title", new object[] { name });
 	}
 
 	/// <summary>
@@ -254,7 +250,6 @@ public class BuffsContainer
 		string localizedValue = GetLocalizedValue(additionExists, addition, multiplierExists, multiplier);
 		// The bracketed hex codes are colour tags: title in white, value in blue, "[-]" closing
 		// each.
-		string text = $"[FFFFFF]{localizedBuffTitle}[-]  [00B4FF]{localizedValue}[-]\n";
-		return text;
+		return $"[FFFFFF]{localizedBuffTitle}[-]  [00B4FF]{localizedValue}[-]\n";
 	}
 }
