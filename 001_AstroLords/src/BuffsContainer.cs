@@ -115,9 +115,9 @@ public class BuffsContainer
 	public void UpdateFullPredicate()
 	{
 		FullPredicate = "/";
-		foreach (string text in BuffStrings)
+		foreach (string buffString in BuffStrings)
 		{
-			FullPredicate = FullPredicate + text + "/";
+			FullPredicate = FullPredicate + buffString + "/";
 		}
 	}
 
@@ -136,16 +136,16 @@ public class BuffsContainer
 	/// </summary>
 	public static string GetValue(float multiplier, float addition)
 	{
-		string text = string.Empty;
+		string valueText = string.Empty;
 		if ((double)multiplier != 0.0)
 		{
-			text += $"{StringUtils.signByValue(multiplier)}{multiplier * 100f:f0}% ";
+			valueText += $"{StringUtils.signByValue(multiplier)}{multiplier * 100f:f0}% ";
 		}
 		if ((double)addition != 0.0)
 		{
-			text += $"{StringUtils.signByValue(addition)}{addition:f0}";
+			valueText += $"{StringUtils.signByValue(addition)}{addition:f0}";
 		}
-		return text;
+		return valueText;
 	}
 
 	/// <summary>
@@ -156,16 +156,16 @@ public class BuffsContainer
 	{
 		get
 		{
-			float num = 0f;
+			float value = 0f;
 			if ((double)Multiplier != 0.0)
 			{
-				num = Multiplier * 100f;
+				value = Multiplier * 100f;
 			}
 			if ((double)Addition != 0.0)
 			{
-				num = Addition;
+				value = Addition;
 			}
-			return num;
+			return value;
 		}
 	}
 
@@ -232,16 +232,16 @@ public class BuffsContainer
 	/// </summary>
 	public static string GetLocalizedValue(bool additionExists, float addition, bool multiplierExists, float multiplier)
 	{
-		string text = string.Empty;
+		string valueText = string.Empty;
 		if (additionExists)
 		{
-			text = ((!(addition < 1f) || !(addition > -1f)) ? (text + addition.ToString("+0.##;-0.##;+0.##")) : (text + (addition * 100f).ToString("+0;-0;+0") + "%"));
+			valueText = ((!(addition < 1f) || !(addition > -1f)) ? (valueText + addition.ToString("+0.##;-0.##;+0.##")) : (valueText + (addition * 100f).ToString("+0;-0;+0") + "%"));
 		}
 		if (multiplierExists)
 		{
-			text = text + (multiplier * 100f).ToString("+0;-0;+0") + "%";
+			valueText = valueText + (multiplier * 100f).ToString("+0;-0;+0") + "%";
 		}
-		return text;
+		return valueText;
 	}
 
 	public static string GetLocalizedBuffView(string name, bool additionExists, float addition, bool multiplierExists, float multiplier)
