@@ -90,8 +90,7 @@ public class BuffsListPanel : MonoBehaviour
             }
             if (config2 != null)
             {
-                List<BuffConfig> list3 = config2.GetBuffConfigsCopy();
-                foreach (BuffConfig item2 in list3)
+                foreach (BuffConfig item2 in config2.GetBuffConfigsCopy())
                 {
                     if (!AstroLordsLocalization.BuffIsVisible(item2.FullPredicate))
                     {
@@ -132,8 +131,7 @@ public class BuffsListPanel : MonoBehaviour
                 Buff buff = new Buff(config4, predicateMap, null);
                 // Starbase models show no rows at all; max order count and points buffs are never
                 // shown as rows.
-                bool flag = (inBuilding.BuildingModel is IReadonlyStarbaseModel) || ((buff.Config.Name == "CONSTRUCTION_SLOT/MAX_ORDER_COUNT") || (buff.Config.Name == "POINTS"));
-                if (!flag)
+                if (!((inBuilding.BuildingModel is IReadonlyStarbaseModel) || ((buff.Config.Name == "CONSTRUCTION_SLOT/MAX_ORDER_COUNT") || (buff.Config.Name == "POINTS"))))
                 {
                     UnityEngine.Object obj3 = ClassUtils.Instantiate(this._buffPanelPrefab, base.transform.position, Quaternion.identity, false);
                     // Rows are named by pair index, so skipped pairs leave gaps in the names.
@@ -189,8 +187,7 @@ public class BuffsListPanel : MonoBehaviour
                         continue;
                     }
                     Buff candidate = new Buff(item, predicateMap, null);
-                    bool flag = candidate.IsSubsetOf(this.pointsBuff);
-                    if (!flag)
+                    if (!candidate.IsSubsetOf(this.pointsBuff))
                     {
                         UnityEngine.Object obj3 = ClassUtils.Instantiate(this._buffPanelPrefab, base.transform.position, Quaternion.identity, false);
                         obj3.name = index.ToString();
