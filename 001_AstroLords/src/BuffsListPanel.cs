@@ -32,7 +32,7 @@ public class BuffsListPanel : MonoBehaviour
 
     public void TangleToBuilding(Building inBuilding, bool isConstruction, bool isUpgrade)
     {
-        // Only logged; execution continues, and config then holds the current level and config2
+        // Only logged; execution continues, and currentConfig then holds the current level and nextConfig
         // the next level.
         if (isConstruction && isUpgrade)
         {
@@ -51,96 +51,96 @@ public class BuffsListPanel : MonoBehaviour
         {
             // Old rows are hidden before Destroy because Destroy takes effect only at the end of
             // the frame.
-            foreach (UnityEngine.GameObject obj2 in this._buffPanels)
+            foreach (UnityEngine.GameObject oldPanel in this._buffPanels)
             {
-                obj2.SetActive(false);
-                UnityEngine.Object.Destroy(obj2);
+                oldPanel.SetActive(false);
+                UnityEngine.Object.Destroy(oldPanel);
             }
             this._buffPanels.Clear();
-            // list holds pairs [current, next]; a null in either slot means that side has no
+            // buffPairs holds pairs [current, next]; a null in either slot means that side has no
             // matching buff.
-            List<BuffConfig> list = new List<BuffConfig>();
-            BuildingLevelConfig config = isConstruction ? null : inBuilding.GetCurrentConfig();
-            BuildingLevelConfig config2 = isUpgrade ? inBuilding.GetNextConfig(ProcessType.UPGRADE) : (isConstruction ? inBuilding.GetCurrentConfig() : null);
-            BuildingLevelConfig config3 = inBuilding.GetPrevLevelConfig();
-            List<BuffConfig> list2 = new List<BuffConfig>();
-            if (config != null)
+            List<BuffConfig> buffPairs = new List<BuffConfig>();
+            BuildingLevelConfig currentConfig = isConstruction ? null : inBuilding.GetCurrentConfig();
+            BuildingLevelConfig nextConfig = isUpgrade ? inBuilding.GetNextConfig(ProcessType.UPGRADE) : (isConstruction ? inBuilding.GetCurrentConfig() : null);
+            BuildingLevelConfig prevConfig = inBuilding.GetPrevLevelConfig();
+            List<BuffConfig> currentBuffs = new List<BuffConfig>();
+            if (currentConfig != null)
             {
                 if (inBuilding.GetProcessType() == ProcessType.CONSTRUCTION)
                 {
                     // While constructing, the buffs in effect are those of the previous level;
-                    // config is non-null only when isConstruction is false.
-                    list2 = (config3 != null) ? config3.GetBuffConfigsCopy() : new List<BuffConfig>();
+                    // currentConfig is non-null only when isConstruction is false.
+                    currentBuffs = (prevConfig != null) ? prevConfig.GetBuffConfigsCopy() : new List<BuffConfig>();
                 }
                 else
                 {
-                    list2 = inBuilding.GetCurrentConfig().GetBuffConfigsCopy();
+                    currentBuffs = inBuilding.GetCurrentConfig().GetBuffConfigsCopy();
                 }
-                foreach (BuffConfig current in list2)
+                foreach (BuffConfig currentBuff in currentBuffs)
                 {
-                    if (!AstroLordsLocalization.BuffIsVisible(current.FullPredicate))
+                    if (!AstroLordsLocalization.BuffIsVisible(currentBuff.FullPredicate))
                     {
                         continue;
                     }
-                    list.Add(current);
+                    buffPairs.Add(currentBuff);
                     // Placeholder for the next-level buff, filled in below when a next-level buff
                     // has the same predicate.
-                    list.Add(null);
+                    buffPairs.Add(null);
                 }
             }
-            if (config2 != null)
+            if (nextConfig != null)
             {
-                foreach (BuffConfig item2 in config2.GetBuffConfigsCopy())
+                foreach (BuffConfig nextBuff in nextConfig.GetBuffConfigsCopy())
                 {
-                    if (!AstroLordsLocalization.BuffIsVisible(item2.FullPredicate))
+                    if (!AstroLordsLocalization.BuffIsVisible(nextBuff.FullPredicate))
                     {
                         continue;
                     }
                     BuffConfig existing = System.Linq.Enumerable.FirstOrDefault(
-                        list, (BuffConfig xx) => (xx != null) && (xx.FullPredicate == item2.FullPredicate));
+                        buffPairs, (BuffConfig xx) => (xx != null) && (xx.FullPredicate == nextBuff.FullPredicate));
                     if (existing != null)
                     {
                         // Puts the next-level buff into the slot right after its matching current
                         // buff.
-                        list[list.IndexOf(existing) + 1] = item2;
+                        buffPairs[buffPairs.IndexOf(existing) + 1] = nextBuff;
                     }
                     else
                     {
                         // A buff new at the next level gets an empty current slot.
-                        list.Add(null);
-                        list.Add(item2);
+                        buffPairs.Add(null);
+                        buffPairs.Add(nextBuff);
                     }
                 }
             }
             Dictionary<BuffConfig.MacrosPredicate, long> predicateMap = new Dictionary<BuffConfig.MacrosPredicate, long>();
             predicateMap.Add(BuffConfig.MacrosPredicate.BASE_ID, BaseView2.ShownBaseId);
             predicateMap.Add(BuffConfig.MacrosPredicate.BUILDING_ID, inBuilding.Id);
-            for (int i = 0; i < (list.Count / 2); i++)
+            for (int i = 0; i < (buffPairs.Count / 2); i++)
             {
                 // The next-level config takes precedence for building the Buff, but both sides are
                 // still passed to the row.
-                BuffConfig config4 = null;
-                if (list[i * 2] != null)
+                BuffConfig rowConfig = null;
+                if (buffPairs[i * 2] != null)
                 {
-                    config4 = list[i * 2];
+                    rowConfig = buffPairs[i * 2];
                 }
-                if (list[(i * 2) + 1] != null)
+                if (buffPairs[(i * 2) + 1] != null)
                 {
-                    config4 = list[(i * 2) + 1];
+                    rowConfig = buffPairs[(i * 2) + 1];
                 }
-                Buff buff = new Buff(config4, predicateMap, null);
+                Buff buff = new Buff(rowConfig, predicateMap, null);
                 // Starbase models show no rows at all; max order count and points buffs are never
                 // shown as rows.
                 if (!((inBuilding.BuildingModel is IReadonlyStarbaseModel) || ((buff.Config.Name == "CONSTRUCTION_SLOT/MAX_ORDER_COUNT") || (buff.Config.Name == "POINTS"))))
                 {
-                    UnityEngine.Object obj3 = ClassUtils.Instantiate(this._buffPanelPrefab, base.transform.position, Quaternion.identity, false);
+                    UnityEngine.Object rowObject = ClassUtils.Instantiate(this._buffPanelPrefab, base.transform.position, Quaternion.identity, false);
                     // Rows are named by pair index, so skipped pairs leave gaps in the names.
-                    obj3.name = i.ToString();
-                    UnityEngine.GameObject item = (UnityEngine.GameObject) obj3;
-                    item.transform.parent = base.transform;
-                    item.transform.localScale = Vector3.one;
-                    item.GetComponent<Base.GUI.BuffUIPanel>().TangleToBuffs(list[i * 2], list[(i * 2) + 1]);
-                    this._buffPanels.Add(item);
+                    rowObject.name = i.ToString();
+                    UnityEngine.GameObject row = (UnityEngine.GameObject) rowObject;
+                    row.transform.parent = base.transform;
+                    row.transform.localScale = Vector3.one;
+                    row.GetComponent<Base.GUI.BuffUIPanel>().TangleToBuffs(buffPairs[i * 2], buffPairs[(i * 2) + 1]);
+                    this._buffPanels.Add(row);
                 }
             }
             if (base.GetComponent<UIGrid>())
