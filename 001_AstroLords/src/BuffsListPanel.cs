@@ -163,12 +163,12 @@ public class BuffsListPanel : MonoBehaviour
         }
         else
         {
-            foreach (UnityEngine.GameObject obj2 in this._buffPanels)
+            foreach (UnityEngine.GameObject oldPanel in this._buffPanels)
             {
-                UnityEngine.Object.Destroy(obj2);
+                UnityEngine.Object.Destroy(oldPanel);
             }
             this._buffPanels.Clear();
-            List<BuffConfig> list = inConfig.GetBuffConfigsCopy();
+            List<BuffConfig> buffConfigs = inConfig.GetBuffConfigsCopy();
             // Counts only created rows, so names stay 0, 1, 2 without gaps.
             int index = 0;
             Dictionary<BuffConfig.MacrosPredicate, long> predicateMap = new Dictionary<BuffConfig.MacrosPredicate, long> {
@@ -177,25 +177,25 @@ public class BuffsListPanel : MonoBehaviour
                     BaseView2.ShownBaseId
                 }
             };
-            using (List<BuffConfig>.Enumerator enumerator = list.GetEnumerator())
+            using (List<BuffConfig>.Enumerator enumerator = buffConfigs.GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
-                    BuffConfig item = enumerator.Current;
-                    if (!AstroLordsLocalization.BuffIsVisible(item.FullPredicate))
+                    BuffConfig buffConfig = enumerator.Current;
+                    if (!AstroLordsLocalization.BuffIsVisible(buffConfig.FullPredicate))
                     {
                         continue;
                     }
-                    Buff candidate = new Buff(item, predicateMap, null);
+                    Buff candidate = new Buff(buffConfig, predicateMap, null);
                     if (!candidate.IsSubsetOf(this.pointsBuff))
                     {
-                        UnityEngine.Object obj3 = ClassUtils.Instantiate(this._buffPanelPrefab, base.transform.position, Quaternion.identity, false);
-                        obj3.name = index.ToString();
-                        UnityEngine.GameObject gameObject = (UnityEngine.GameObject) obj3;
-                        gameObject.transform.parent = base.transform;
-                        gameObject.transform.localScale = Vector3.one;
-                        gameObject.GetComponent<Base.GUI.BuffUIPanel>().TangleToBuffs(item, null);
-                        this._buffPanels.Add(gameObject);
+                        UnityEngine.Object rowObject = ClassUtils.Instantiate(this._buffPanelPrefab, base.transform.position, Quaternion.identity, false);
+                        rowObject.name = index.ToString();
+                        UnityEngine.GameObject row = (UnityEngine.GameObject) rowObject;
+                        row.transform.parent = base.transform;
+                        row.transform.localScale = Vector3.one;
+                        row.GetComponent<Base.GUI.BuffUIPanel>().TangleToBuffs(buffConfig, null);
+                        this._buffPanels.Add(row);
                         index++;
                     }
                 }
