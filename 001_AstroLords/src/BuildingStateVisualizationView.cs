@@ -46,18 +46,18 @@ public class BuildingStateVisualizationView : IObserver {
 	/// </summary>
 	private void AddOrReplaceScaffoldingView(BuildingStateVisualizationModel model) {
 		RemoveScaffoldingView(model);
-		var buildingModel = AstroLords.Player.BaseView2.ShownBaseAsteroidModel.GetBuildingView(model.BuildingId);
-		if (buildingModel == null) {
+		var buildingView = AstroLords.Player.BaseView2.ShownBaseAsteroidModel.GetBuildingView(model.BuildingId);
+		if (buildingView == null) {
 			return;
 		}
-		var constructionPlace = buildingModel.GetScaffoldingParent();
-		var obj = BaseResourceContainer.Instance.GetConstructionScaffolding(buildingModel.Configuration.PositionType);
-		if (obj == null) {
+		var constructionPlace = buildingView.GetScaffoldingParent();
+		var scaffolding = BaseResourceContainer.Instance.GetConstructionScaffolding(buildingView.Configuration.PositionType);
+		if (scaffolding == null) {
 			return;
 		}
-		obj.gameObject.SetParent(constructionPlace.gameObject);
-		obj.InitBuildingAnimation(model);
-		_scaffoldingViews.Add(obj);
+		scaffolding.gameObject.SetParent(constructionPlace.gameObject);
+		scaffolding.InitBuildingAnimation(model);
+		_scaffoldingViews.Add(scaffolding);
 	}
 	
 	private void RemoveScaffoldingView(BuildingStateVisualizationModel model) {
@@ -79,17 +79,17 @@ public class BuildingStateVisualizationView : IObserver {
 
 	public void AddOrReplaceSelectionView(long buildingId) {
 		RemoveSelectionView();
-		var buildingModel = AstroLords.Player.BaseView2.ShownBaseAsteroidModel.GetBuildingView(buildingId);
-		if (buildingModel == null) {
+		var buildingView = AstroLords.Player.BaseView2.ShownBaseAsteroidModel.GetBuildingView(buildingId);
+		if (buildingView == null) {
 			return;
 		}
-		var constructionPlace = buildingModel.GetScaffoldingParent();
-		var obj = BaseResourceContainer.Instance.GetConstructionSelection(buildingModel.Configuration.PositionType);
-		if (obj == null) {
+		var constructionPlace = buildingView.GetScaffoldingParent();
+		var selection = BaseResourceContainer.Instance.GetConstructionSelection(buildingView.Configuration.PositionType);
+		if (selection == null) {
 			return;
 		}
-		obj.gameObject.SetParent(constructionPlace.gameObject);
-		_selection = obj;
+		selection.gameObject.SetParent(constructionPlace.gameObject);
+		_selection = selection;
 	}
 	
 	public void RemoveSelectionView() {
@@ -125,19 +125,19 @@ public class BuildingStateVisualizationView : IObserver {
 
 	public void AddOrReplaceWorkerView(BuildingStateVisualizationModel model) {
 		RemoveWorkerView(model.BuildingId);
-		var buildingModel = AstroLords.Player.BaseView2.ShownBaseAsteroidModel.GetBuildingView(model.BuildingId);
-		if (buildingModel == null) {
+		var buildingView = AstroLords.Player.BaseView2.ShownBaseAsteroidModel.GetBuildingView(model.BuildingId);
+		if (buildingView == null) {
 			return;
 		}
-		var constructionPlace = buildingModel.GetScaffoldingParent();
-		var obj = BaseResourceContainer.Instance.CreateWorkerView();
-		if (obj == null) {
+		var constructionPlace = buildingView.GetScaffoldingParent();
+		var workersView = BaseResourceContainer.Instance.CreateWorkerView();
+		if (workersView == null) {
 			Debug.Log("No prefab for worker ");
 			return;
 		}
 
-		obj.InitAnimation(model, constructionPlace);
-		_workerViews.Add(obj);
+		workersView.InitAnimation(model, constructionPlace);
+		_workerViews.Add(workersView);
 	}
 	
 	/// <summary>
@@ -248,8 +248,8 @@ public class BuildingStateVisualizationView : IObserver {
 				continue;
 			}
 			
-			var scaffoldingView = GetWorkerView(model.BuildingId);
-			if (scaffoldingView != null) {
+			var workersView = GetWorkerView(model.BuildingId);
+			if (workersView != null) {
 				continue;
 			}
 			AddOrReplaceWorkerView(model);
