@@ -29,18 +29,18 @@ public class ChangeAsteroidNamePopup : MonoBehaviour
 	void OnChangeNamePressed()
 	{
 	    var newName = AsteroidNameLabel.text.Trim();
-	    var isCurrentAsteroid = true;
+	    var isNameUnused = true;
 
-	    foreach (var base2 in PlayerModel.CurrPlayer.Bases)
+	    foreach (var baseModel in PlayerModel.CurrPlayer.Bases)
 	    {
-	        if (base2.Name == newName)
+	        if (baseModel.Name == newName)
 	        {
-	            isCurrentAsteroid = false;
+	            isNameUnused = false;
 	            break;
 	        }
 	    }
 
-	    if (newName == string.Empty || !isCurrentAsteroid)
+	    if (newName == string.Empty || !isNameUnused)
 	    {
             PopUpController.Instance.showAlertWithMessageKey("BAD_ASTEROID_NAME");
             return;
