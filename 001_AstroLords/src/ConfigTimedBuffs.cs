@@ -72,11 +72,11 @@ public class ConfigTimedBuffs : BaseDataConfigInfo
 	/// </summary>
 	public static IEnumerable<Buff> GetBuffsForTime(long time)
 	{
-		var enumerable = new List<Buff>();
+		var buffs = new List<Buff>();
 		// Needs an instance to have been built first, since _instance is dereferenced here.
 		if (_instance._items == null)
 		{
-			return enumerable;
+			return buffs;
 		}
 		foreach (TimedBuffsItem item in _instance._items)
 		{
@@ -88,10 +88,10 @@ public class ConfigTimedBuffs : BaseDataConfigInfo
 				{
 					// Every call builds new Buff objects with no macro values and no owner
 					// descriptor.
-					enumerable.Add(new Buff(itemBuff, new Dictionary<BuffConfig.MacrosPredicate, long>(), (BuffableDescriptor)null));
+					buffs.Add(new Buff(itemBuff, new Dictionary<BuffConfig.MacrosPredicate, long>(), (BuffableDescriptor)null));
 				}
 			}
 		}
-		return enumerable;
+		return buffs;
 	}
 }
