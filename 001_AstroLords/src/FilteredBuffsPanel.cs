@@ -103,10 +103,10 @@ public class FilteredBuffsPanel : FilteredPanel
             // carries it so the building label shows base plus buffs.
             if (buffConfig.Name == "CAPACITY")
             {
-                Dictionary<EntityCategory, int> dict = Assets.Scripts.Clean.Configuration.BasesConfig.Instance.GetBaseConfig(BaseView2.ShownBase.Type).MaxCapacityDictionary;
+                Dictionary<EntityCategory, int> capacities = Assets.Scripts.Clean.Configuration.BasesConfig.Instance.GetBaseConfig(BaseView2.ShownBase.Type).MaxCapacityDictionary;
                 // The CATEGORY constant is parsed by name into EntityCategory; an unknown name
                 // throws, and a category missing from the base config throws KeyNotFoundException.
-                constValue = dict[(EntityCategory)Enum.Parse(typeof (EntityCategory), buffConfig.GetConstantValue(BuffConfig.MacrosPredicate.CATEGORY).ToString())];
+                constValue = capacities[(EntityCategory)Enum.Parse(typeof (EntityCategory), buffConfig.GetConstantValue(BuffConfig.MacrosPredicate.CATEGORY).ToString())];
             }
             if (buffConfig.Name == "RESEARCH_POINTS_GENERATION")
                 constValue = Assets.Scripts.Clean.Configuration.BasesConfig.Instance.GetBaseConfig(BaseView2.ShownBase.Type).ResearchPointsGeneration;
@@ -159,7 +159,7 @@ public class FilteredBuffsPanel : FilteredPanel
         {
             // Builds a synthetic buff for the base's own energy generation so the asteroid shows
             // up as a source row.
-            BuffsContainer cont = new BuffsContainer(
+            BuffsContainer asteroidEnergyBuff = new BuffsContainer(
                 "/BASE_ID/${BASE_ID}/ENERGY_GENERATION/",
                 Assets.Scripts.Clean.Configuration.BasesConfig.Instance.GetBaseConfig(BaseView2.ShownBase.Type)
                     .EnergyGeneration,
@@ -171,7 +171,7 @@ public class FilteredBuffsPanel : FilteredPanel
                 }));
             Dictionary<BuffConfig.MacrosPredicate, long> predicatesAsteroid = new Dictionary<BuffConfig.MacrosPredicate, long>();
             predicatesAsteroid.Add(BuffConfig.MacrosPredicate.BASE_ID, BaseView2.ShownBaseId);
-            Buff checkedBuff = new Buff(cont, predicatesAsteroid);
+            Buff checkedBuff = new Buff(asteroidEnergyBuff, predicatesAsteroid);
             ShowBuff(checkedBuff, showedBuffs);
 
         }
