@@ -132,8 +132,7 @@ public class FilteredCyborgsTypePanel : FilteredPanel
             {
                 if (explorationMissionInfo.isInProgress)
                 {
-                    ExplorationMissionInfo em = missionInfo as ExplorationMissionInfo;
-                    pilots += em.pilots;
+                    pilots += explorationMissionInfo.pilots;
                 }
             }
         }
