@@ -32,9 +32,9 @@ public abstract class FilteredPanel : MonoBehaviour
     /// </summary>
     public void SpawnPanel(BuffableDescriptor descriptor, string description, string orderValue, string productionValue, string displayedEntityType, UIAtlas atlas, out bool addedToExistingPanel)
     {
-        foreach (BuildingBuffView prefab in _items)
+        foreach (BuildingBuffView existingPanel in _items)
         {
-            var buildingBuffView = prefab.GetComponent<BuildingBuffView>();
+            var buildingBuffView = existingPanel.GetComponent<BuildingBuffView>();
             if (buildingBuffView.Descriptor.Equals(descriptor))
             {
                 buildingBuffView.AddBuffInfo(descriptor, productionValue, displayedEntityType, atlas);
@@ -42,16 +42,16 @@ public abstract class FilteredPanel : MonoBehaviour
                 return;
             }
         }
-        GameObject prefab2 = NGUITools.AddChild(gameObject, _panelPrefab.gameObject);
-        BuildingBuffView buildingBuffView2 = prefab2.GetComponent<BuildingBuffView>();
-        buildingBuffView2.Show(descriptor, description, orderValue, productionValue, displayedEntityType, atlas);
+        GameObject panelObject = NGUITools.AddChild(gameObject, _panelPrefab.gameObject);
+        BuildingBuffView newPanel = panelObject.GetComponent<BuildingBuffView>();
+        newPanel.Show(descriptor, description, orderValue, productionValue, displayedEntityType, atlas);
         // Parent, position and scale are reset so the row starts at the origin and the grid or
         // table can place it.
-        prefab2.transform.parent = transform;
-        prefab2.transform.localPosition = Vector3.zero;
-        prefab2.transform.localScale = Vector3.one;
+        panelObject.transform.parent = transform;
+        panelObject.transform.localPosition = Vector3.zero;
+        panelObject.transform.localScale = Vector3.one;
         
-        _items.Add(buildingBuffView2);
+        _items.Add(newPanel);
         addedToExistingPanel = false;
     }
 
