@@ -341,32 +341,32 @@ public class Hexagon : MonoBehaviour
     
     public void UpdateHexCrystals()
     {
-        HexVisualization v;
+        HexVisualization visualization;
         // Crystals appear only on resource hexes that have no building. Otherwise any existing
         // visual is removed.
         if (Type != AsteroidHexTypes.RESOURCE || IsBuildingOnHex())
         {
-            v = HexVisualization.None;
+            visualization = HexVisualization.None;
         }
         else
         {
-            // In this flag, "opened" means the hex's opening level is above the current main
+            // isLocked is true while the hex's opening level is above the current main
             // building level. For example, level 5 against a main building at level 3 is true, so
             // the non-available crystal variant is shown.
-            bool isOpened = ResourcePositionOpeningLevel > BaseView2.ShownBase.MainBuilding.Level;
-            bool isTerr = BaseService<ScienceService>.instance.Storage.IsScienceStudied("teraforming", 1);
+            bool isLocked = ResourcePositionOpeningLevel > BaseView2.ShownBase.MainBuilding.Level;
+            bool isTerraformed = BaseService<ScienceService>.instance.Storage.IsScienceStudied("teraforming", 1);
 
-            if (isTerr)
-                v = isOpened ? HexVisualization.SmallCrystal : HexVisualization.AvailableSmallCrystalForMine;
+            if (isTerraformed)
+                visualization = isLocked ? HexVisualization.SmallCrystal : HexVisualization.AvailableSmallCrystalForMine;
             else
-                v = isOpened ? HexVisualization.BigCrystal : HexVisualization.AvailableBigCrystalForMine;
+                visualization = isLocked ? HexVisualization.BigCrystal : HexVisualization.AvailableBigCrystalForMine;
         }
 
         // The visual is rebuilt only when its type changes. This stops the random rotation from
         // changing on every refresh.
-        if (_currVisualizationType != v)
+        if (_currVisualizationType != visualization)
         {
-            SetVisualization(v);            
+            SetVisualization(visualization);            
         }
     }
 
