@@ -7,7 +7,7 @@ public class MineView : PoolItemByName
 	{
 		// Fetching the explosion prefab is expected to activate it; only its position is set here.
 		PoolItem mineExplosionGameObject = BattleResourceContainer.Instance.GetMineExplosionGameObject();
-		((Component)mineExplosionGameObject).transform.position = base.transform.position;
+		mineExplosionGameObject.transform.position = base.transform.position;
 		// The mine returns to the pool right after the explosion is placed.
 		Pool.Instance.Push(this);
 	}
