@@ -122,20 +122,20 @@ public class ResourceInfoPopupButton : MonoBehaviour, IObserver
             _count.color = Color.white;
             return;
         }
-        string s;
-        Color c;
+        string countText;
+        Color countColor;
         EntityCategory category;
 
         if (_resource == EntityType.Energy)
         {
             // Energy is shown as free energy, clamped at 0, over generation, for example 0/120
             // when usage exceeds generation, and is never checked against storage.
-            s = Mathf.Max(0, GetCount()).ToResourceString() + "/" + AstroLords.Player.BaseView2.ShownBase.EnergyGeneration.ToResourceString();
+            countText = Mathf.Max(0, GetCount()).ToResourceString() + "/" + AstroLords.Player.BaseView2.ShownBase.EnergyGeneration.ToResourceString();
             category = EntityCategory.NotRelatedToAnyStorage;
         }
         else
         {
-            s = GetCount().ToResourceString();
+            countText = GetCount().ToResourceString();
             if (_resource != EntityType.None)
             {
                 category = Entity.EntityTypeToCategory(_resource);
@@ -148,10 +148,10 @@ public class ResourceInfoPopupButton : MonoBehaviour, IObserver
         // Red marks a storage category that is over its limit.
         bool overLimit = category != EntityCategory.NotRelatedToAnyStorage
             && AstroLords.Player.BaseView2.ShownBase.IsOverlimit(category);
-        c = overLimit ? Color.red : Color.white;
+        countColor = overLimit ? Color.red : Color.white;
 
-        _count.text = s;
-        _count.color = c;
+        _count.text = countText;
+        _count.color = countColor;
     }
 
     int GetCount()
