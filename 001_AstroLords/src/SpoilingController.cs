@@ -63,8 +63,7 @@ public class SpoilingController
     private static float GetDeltaSpoiled(int overlimit, float spoilCoefficient, int cycles, float preSpoiled)
     {
         float spoiled = overlimit * Mathf.Pow(1-spoilCoefficient, cycles);
-        float deltaSpoiled = overlimit - spoiled + preSpoiled;
-        return deltaSpoiled;
+        return overlimit - spoiled + preSpoiled;
     }
 
     private static void SpoilAmount(EntityCategory category, int amount, BaseModel2 baseModel)
