@@ -458,8 +458,7 @@ public class UIBuildWindow : MonoBehaviour
 
     public static UIBuildWindow Show()
     {
-        var w = PopUpController.Instance.showPopUp("Base/Buildings/BuildBuilding").GetComponent<UIBuildWindow>();
-        return w;
+        return PopUpController.Instance.showPopUp("Base/Buildings/BuildBuilding").GetComponent<UIBuildWindow>();
     }
 
     public void OnCancelPressed()
