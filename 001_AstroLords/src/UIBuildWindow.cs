@@ -273,26 +273,26 @@ public class UIBuildWindow : MonoBehaviour
 
     private GameObject CreateProductionItem(IReadonlyConveyorModel conveyor)
     {
-        var obj = ClassUtils.Instantiate(_itemPrefabProduction, false) as ConveyorView;
-        obj.gameObject.SetActive(true);
-        obj.Init(conveyor, false);
+        var productionItem = ClassUtils.Instantiate(_itemPrefabProduction, false) as ConveyorView;
+        productionItem.gameObject.SetActive(true);
+        productionItem.Init(conveyor, false);
 
         if (_itemsContainerProduction != null)
         {
-            obj.transform.parent = _itemsContainerProduction;
+            productionItem.transform.parent = _itemsContainerProduction;
 
-            if (!Assets.Scripts.AstroLords.Config.AppGlobalVariables.MobileUI && obj.gameObject.GetComponent<UIButtonMessage>() == null)
+            if (!Assets.Scripts.AstroLords.Config.AppGlobalVariables.MobileUI && productionItem.gameObject.GetComponent<UIButtonMessage>() == null)
             {
-                UIButtonMessage uiButtonMessage = (obj.gameObject.AddComponent<UIButtonMessage>());
+                UIButtonMessage uiButtonMessage = (productionItem.gameObject.AddComponent<UIButtonMessage>());
                 uiButtonMessage.target = _itemsContainerProduction.gameObject;
                 uiButtonMessage.functionName = "onUnicalSectionClick";
                 uiButtonMessage.trigger = UIButtonMessage.Trigger.OnClick;
             }
         }
 
-        obj.transform.localScale = Vector3.one;
-        obj.transform.localPosition = Vector3.zero;
-        return obj.gameObject;
+        productionItem.transform.localScale = Vector3.one;
+        productionItem.transform.localPosition = Vector3.zero;
+        return productionItem.gameObject;
     }
 
     public void OnBuildClick()
