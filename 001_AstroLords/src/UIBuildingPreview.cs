@@ -165,10 +165,10 @@ public class UIBuildingPreview : MonoBehaviour
             _scienceRequirementsView.gameObject.SetActive(true);
             for (int j = 0; j < _scienceRequirementsView.transform.childCount; j++)
             {
-                UILabel component = _scienceRequirementsView.transform.GetChild(j).GetComponent<UILabel>();
-                if (component != null)
+                UILabel label = _scienceRequirementsView.transform.GetChild(j).GetComponent<UILabel>();
+                if (label != null)
                 {
-                    component.text = string.Format("{0} {1}", AstroLordsLocalization.getValue("CONSTRUCTION_RESEARCH_SCIENCE_REQUIREMENT"), scienceNeeded.GetScienceInfo().GetLocalizedTitleWithLevel());
+                    label.text = string.Format("{0} {1}", AstroLordsLocalization.getValue("CONSTRUCTION_RESEARCH_SCIENCE_REQUIREMENT"), scienceNeeded.GetScienceInfo().GetLocalizedTitleWithLevel());
                 }
             }
         }
