@@ -72,31 +72,31 @@ public class WorkersVisualizationSettings : MonoBehaviour
         }
         else
         {
-            EntityType type = EntityType.None;
+            EntityType oneType = EntityType.None;
 
             // A building not found on the shown base keeps type None, which has no entry and so
             // ranks 0.
             Assets.Scripts.Base.Building building = AstroLords.Player.BaseView2.ShownBaseAsteroidModel.GetBuildingView(one.Model.BuildingId);
             if (building != null)
             {
-                type = building.BuildingType;
+                oneType = building.BuildingType;
             }
 
-            EntityType onetype = EntityType.None;
+            EntityType anotherType = EntityType.None;
 
             building = AstroLords.Player.BaseView2.ShownBaseAsteroidModel.GetBuildingView(another.Model.BuildingId);
             if (building != null)
             {
-                onetype = building.BuildingType;
+                anotherType = building.BuildingType;
             }
 
-            if (prioritiesByBuildings.ContainsKey(type))
+            if (prioritiesByBuildings.ContainsKey(oneType))
             {
-                onePriority = prioritiesByBuildings[type];
+                onePriority = prioritiesByBuildings[oneType];
             }
-            if (prioritiesByBuildings.ContainsKey(onetype))
+            if (prioritiesByBuildings.ContainsKey(anotherType))
             {
-                anotherPriority = prioritiesByBuildings[onetype];
+                anotherPriority = prioritiesByBuildings[anotherType];
             }
         }
 
