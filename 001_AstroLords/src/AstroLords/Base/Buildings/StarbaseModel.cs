@@ -735,29 +735,29 @@ namespace AstroLords.Base.Buildings
         /// </summary>
         public List<BuffConfigAndDescriptorPair> CalcBuffsFromStarbase()
         {
-            var list = new List<BuffConfigAndDescriptorPair>();
+            var starbaseBuffs = new List<BuffConfigAndDescriptorPair>();
             foreach (var card in CardsHolder)
             {
                 foreach (var config in card.config.BuffsConfig)
                 {
                     var buffPair = new BuffConfigAndDescriptorPair(config, new CardDescriptor(card.EnhancementCardType, card.name, BaseView2.ShownBase.Name, card.id));
-                    list.Add(buffPair);
+                    starbaseBuffs.Add(buffPair);
                 }
             }
             // Walks backwards so RemoveAt does not shift entries that have not been checked yet.
-            for (int i = list.Count - 1; i >= 0; i--)
+            for (int i = starbaseBuffs.Count - 1; i >= 0; i--)
             {
-                var shipTypeLong = list[i].Config.GetConstantValue(BuffConfig.MacrosPredicate.SHIP_TYPE);
+                var shipTypeLong = starbaseBuffs[i].Config.GetConstantValue(BuffConfig.MacrosPredicate.SHIP_TYPE);
                 if (shipTypeLong != -1)
                 {
                     var shipType = (ShipType) shipTypeLong;
                     if (!ShipBase.IsStarbase(shipType))
                     {
-                        list.RemoveAt(i);
+                        starbaseBuffs.RemoveAt(i);
                     }
                 }
             }
-            return list;
+            return starbaseBuffs;
         }
 	}	
 }
