@@ -99,8 +99,8 @@ namespace AstroLords.Buffs
 								// negative-lookahead pattern, leaving only the excluded value. The
 								// subtraction assumes the suffix sits right before the closing
 								// "/".
-								string val = name.Substring(excludedStart, valueEnd - ").)*".Length - excludedStart);
-								this._macrosValues[slot] = Buff.ConvertMacrosPredicateToInt(current, val);
+								string excludedValue = name.Substring(excludedStart, valueEnd - ").)*".Length - excludedStart);
+								this._macrosValues[slot] = Buff.ConvertMacrosPredicateToInt(current, excludedValue);
 								this._macrosTypes[slot] = Buff.MacrosType.NotEquals;
 							}
 							else
