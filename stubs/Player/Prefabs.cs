@@ -56,11 +56,11 @@ namespace EnginePlayer
                 "EventName", "lots") },
             // Opened plain, each runs by itself (its OnEnable, Start or Update) or through its Instance:
             // SkillInfoView.cs:248 asks for its generic base (Popup2Parameters.cs:72-75); UIConstructionWindow.cs:282, its
-            // previews' clicks read its Instance (UIBuildingPreview.cs:190); GraphicsSettingBehaviour.cs:83, OnEnable fills
-            // the settings (:237-240), its quality list sending its selection to the window's OnSelectionChange (PopupListWithIcons.cs:
-            // 19-21, 360-362; GraphicsSettingBehaviour.cs:45, 451-454); LeaveBattlePopup.cs:35, OnEnable picks the retreat buttons
+            // previews' clicks read its Instance (UIBuildingPreview.cs:190); GraphicsSettingBehaviour.cs:84, OnEnable fills
+            // the settings (:241-244), its quality list sending its selection to the window's OnSelectionChange (PopupListWithIcons.cs:
+            // 19-21, 362-364; GraphicsSettingBehaviour.cs:45, 455-458); LeaveBattlePopup.cs:35, OnEnable picks the retreat buttons
             // (:81-104); RespawnWindow.cs:27, Update counts down (:48-61); ChatView.cs:49, OnEnable
-            // makes it the visible chat (:57-58); OortSettingsTabView.cs:31, OnEnable shows the saved layers (:43-56);
+            // makes it the visible chat (:57-59); OortSettingsTabView.cs:31, OnEnable shows the saved layers (:43-56);
             // OfferwallView.cs:23, OnEnable lists the offers (:32-38); PaymentMethodSelection.cs:32, its buttons (:35-41, 51-56);
             // InventoryPopup.cs:26, OnEnable shows the cards (:29-40); PremiumServicesController.cs:469, whose check
             // BuySubscriptionPopup.cs:95 runs again to bring it back, OnEnable picks its texts (BuySubscriptionPopup.cs:24-39).
@@ -100,7 +100,7 @@ namespace EnginePlayer
             { "Base/PremiumAsteroidsPopUp", popup => Scenes.Set(Placeholders.AddFilled(popup, typeof(BuyPremiumAsteroidView)),
                 "_asteroidSelections", Parts<PremiumAsteroidView>(popup.transform, "Asteroid", 3)) },
             // Opened with data, which reaches their observer: GeneralLevelUpPopup.cs:24, BuyPremiumShipButton.cs:46,
-            // ChatManageUI.cs:64, PopUpController.cs:682/686 (the message, shown only by StringAlertPopup.2.cs:12-13),
+            // ChatManageUI.cs:64, PopUpController.cs:685/689 (the message, shown only by StringAlertPopup.2.cs:12-13),
             // DiplomacyController.cs:334 and :351, PirateRaidController.cs:107 (EspionageArrivedPopUpObserver.cs:16, the
             // espionage result popup) and :85 (the raid in progress, which SendSpiesInProgressObserver.cs:36-39 closes once it
             // has a result), OortUiController.cs:250, ShopItemInfoPopup.cs:124-149.
@@ -116,7 +116,7 @@ namespace EnginePlayer
             { "Missions/Explorers/send_explorers_popup", Root(typeof(SendExplorersPopUpDataBehaviour)) },
             { "Shop/ShopItemInfoPopup", Root(typeof(ShopItemInfoPopup)) },
             // DiplomacyPopup.cs:18 opens it (the diplomacy buttons, SceneButtonsView.cs:122-124, ControlPanel.cs:200): its controller,
-            // DiplomacyController, whose model the binding assembly makes (BaseTypeSceneController.cs:18) and whose OnDiplomacyClose
+            // DiplomacyController, whose model the binding assembly makes (BaseTypeSceneController.cs:19) and whose OnDiplomacyClose
             // closes it (DiplomacyController.cs:617-620), and the relations screen, DiplomacyRelationsView, which no other window holds.
             { "Diplomacy/DiplomacyPopup", DiplomacyPopup },
             // AccountSettingsView2.cs:20 opens it (the profile's settings and avatar buttons, ProfileView2.cs:565, :638) on a tab of its
@@ -144,7 +144,7 @@ namespace EnginePlayer
             // (ForceLoginPassUpdatePopupView.cs:14-28).
             { "Profile/ForceLinkUpdatePopup", Root(typeof(ForceLoginPassUpdatePopupView)) },
             { "Profile/ForceLoginPassUpdatePopup", Root(typeof(ForceLoginPassUpdatePopupView)) },
-            // EventsQuestsView.cs:454 opens it; its events tab's controller takes the window's Instance when the tab is enabled
+            // EventsQuestsView.cs:458 opens it; its events tab's controller takes the window's Instance when the tab is enabled
             // (EventsController.cs:61-75), which the window sets in its own OnEnable (EventsQuestsView.cs:116-117), so the
             // window's behaviour is at its root.
             { "EventsQuests/EventsQuests", Root(typeof(EventsQuestsView)) },
@@ -152,8 +152,8 @@ namespace EnginePlayer
             // slots, one for each of the most that a fraction of the fractions config has (FractionConfigView.cs:24, 30, 118-157;
             // FractionsConfig.cs:96-121).
             { "Fractions/FractionInfoPopup", FractionInfoPopup },
-            // ProfileComponentBehaviour.cs:347 opens the gift choice; ChooseGiftView's OnEnable fills tab 0 (:350-356), and its tabs
-            // are the friends', the enemies' and the holiday gifts, shown in its one table (:370-382, 393-401).
+            // ProfileComponentBehaviour.cs:351 opens the gift choice; ChooseGiftView's OnEnable fills tab 0 (:354-360), and its tabs
+            // are the friends', the enemies' and the holiday gifts, shown in its one table (:374-386, 397-405).
             { "Profile/ProfileChooseGiftPopUp", popup => TabButtons((Component)Scenes.Get(Placeholders.AddFilled(popup, typeof(ChooseGiftView)), "_tabs"), 3) },
         };
 
@@ -161,11 +161,11 @@ namespace EnginePlayer
         // bundle by the path itself (StreamedAssetLoader.cs:22-28, 36-50, 59-67).
         static readonly Dictionary<string, Action<GameObject>> PrefabsByPath = new Dictionary<string, Action<GameObject>>
         {
-            // BaseResourceContainer.cs:318-325: a building's workers, each a copy of the single worker, which plays a clip of the list of
+            // BaseResourceContainer.cs:321-329: a building's workers, each a copy of the single worker, which plays a clip of the list of
             // its state and footprint (WorkersBunchView.cs:16-25, 57-109), one each; a worker's animation is its active child's
             // (WorkerHolderView.cs:9-13, WorkerView.cs:7).
             { "Buildings/Other/WorkersBunchHolder", WorkersBunchHolder },
-            // BaseResourceContainer.cs:263-283: the scaffolding of a building under construction or upgrade, by its footprint,
+            // BaseResourceContainer.cs:263-290: the scaffolding of a building under construction or upgrade, by its footprint,
             // which its Awake requires (ConstructionScaffoldingView.cs:21-27).
             { "Buildings/Other/Scaffolding1Hex", Scaffolding(BaseLogic.BuildingPositionType.SingleHex) },
             { "Buildings/Other/Scaffolding3Hex", Scaffolding(BaseLogic.BuildingPositionType.TripleHex) },
@@ -175,7 +175,7 @@ namespace EnginePlayer
         // What a part holds wherever a prefab has it, by its type.
         static readonly Dictionary<Type, Action<Component>> PartsByType = new Dictionary<Type, Action<Component>>
         {
-            // A ship's "fixed 13 weapon slots" each go under their own parent (ShipViewNotBattle.cs:496-507).
+            // A ship's "fixed 13 weapon slots" each go under their own parent (ShipViewNotBattle.cs:501-510).
             { typeof(ShipViewNotBattle), ship => Scenes.Set(ship, "_slotViewParents", Children(ship, "Slot", 13)) },
             // The shop shows its storage with isInShop (ShopView2.cs:266), whose slots are ShopSlotViews (StorageView.cs:1008-1014).
             { typeof(ShopView2), ShopStorage },
@@ -199,9 +199,9 @@ namespace EnginePlayer
             { typeof(CaptainPopup), popup => Panels((Component)Scenes.Get(popup, "_tabButtons"), 4) },
             // Sliders that hold a page for each of their indices, in order: the missions' headers and details
             // (MissionsPopup.cs:15-16, 537, 569), the quests' lists and the quest, event and text details (EventsQuestsView.cs:22-25,
-            // 558, 581, 598); a slide reads both pages (ContentSlider.cs:129-130). The events tab holds the events' controller, which
+            // 562, 585, 602); a slide reads both pages (ContentSlider.cs:129-130). The events tab holds the events' controller, which
             // takes the window's Instance as it is enabled, lists the player's events and writes the window's total
-            // (EventsController.cs:61-86, 143-208; EventsQuestsView.cs:54, 243-248). The quest details tell the window's quests tab
+            // (EventsController.cs:61-86, 143-212; EventsQuestsView.cs:54, 247-253). The quest details tell the window's quests tab
             // of their toggle, as the list's quests do (QuestView.cs:77, 917; EventsQuestsView.cs:55, 71).
             { typeof(MissionsPopup), popup => Pages(popup, "_slider", "Headers", "Details") },
             { typeof(EventsQuestsView), view =>
@@ -211,20 +211,20 @@ namespace EnginePlayer
                     Holder((Component)Scenes.Get(view, "_questDetails"), "QuestsTabViewObject", ((EventsQuestsView)view).QuestsTab);
                 } },
             // A quest's progress bars, one for each that its data gives, the rest disabled (QuestView.cs:121, 1118-1139; QuestModel.cs:
-            // 247-283); its layout marks three (QuestView.cs:302).
+            // 242-279); its layout marks three (QuestView.cs:302).
             { typeof(QuestView), view => Scenes.Set(view, "_progessbars", Parts<ProgressbarView>(view, "Progressbar", 3)) },
             // The login and password view slides between its four contents in the order of its ContentTypes (ChangePersonalInfoView.cs:13-19,
             // 71, 111-129).
             { typeof(ChangePersonalInfoView), view => Pages(view, "_contentSlider", "Overview", "SetLogin", "ChangePass", "ChangeMail") },
             // Building buffs and a card's shown without a predicate (UIBuildWindow.cs:229, SwitchableBuildingView.cs:266,
             // SetUnsetCardPopup.cs:120) have no total limit line, which is read from the predicate (BuffsView.cs:99-104) and which
-            // none gives (BuffConfig.cs:678-680). The build window's production item expands through its button tween's target,
+            // none gives (BuffConfig.cs:679-681). The build window's production item expands through its button tween's target,
             // which holds a tweener (UIBuildWindow.cs:176-181); the code names no kind of it: it is the UI kit's scale tween.
             { typeof(UIBuildWindow), BuildWindow },
             { typeof(AstroLords.Buildings.View.SwitchableBuildingView), BuffsWithoutTotalLimit },
             { typeof(SetUnsetCardPopup), popup => NoPart((Component)Scenes.Get(popup, "_buffs"), "_totalLimit") },
             // A drop-down list's items open in a tweener, which its Awake and its opening move (PopupListWithIcons.cs:70-73,
-            // 430-434, which names the TweenPosition), unless it opens the selection popup instead.
+            // 432-436, which names the TweenPosition), unless it opens the selection popup instead.
             { typeof(PopupListWithIcons), ListTweener },
             { typeof(BitwisePopupList), ListTweener },
             // Parts that refer to the object that holds them: the desktop chat's view opens and closes it (ChatView.cs:119-125,
@@ -247,8 +247,8 @@ namespace EnginePlayer
             // starbase's health and weapon bonuses that the starbase support shows (StarbaseSupportFilteredBuffsPanel.cs:50-71).
             { typeof(AstroLords.Buildings.View.BuildingBuffView), BuffRow },
             // A factory shows a product and a conveyor for each conveyor slot of its last level and a level lock for each slot
-            // after the first (FactoryView.cs:19-21, 45-75, 89-98): as many as the most slots of a production building of the
-            // buildings config (BuildingModelDeserializer.cs:46-52). Its detail buttons are optional (FactoryView.cs:71, 94).
+            // after the first (FactoryView.cs:19-21, 45-75, 85-94): as many as the most slots of a production building of the
+            // buildings config (BuildingModelDeserializer.cs:46-52). Its detail buttons are optional (FactoryView.cs:70, 90).
             { typeof(AstroLords.Buildings.View.FactoryView), FactorySlots },
             // The branch chooser: a button and a title for each of its three branch clicks, in their order (BuildingChooseBranchView.cs:
             // 31-33, 109-137, 140-151; the building and at most two branches, BuildingUpgradeIcons.cs:11-21); a title's parent shows it
@@ -296,7 +296,7 @@ namespace EnginePlayer
         }
 
         // The login tab holds the list of sign-in methods to link, which no line places: it is the account window's (its controller,
-        // AccountSettingsController, and the link and unlink of its items, AuthTypeLinkingView.cs:42, 71). Its item is the one method
+        // AccountSettingsController, and the link and unlink of its items, AuthTypeLinkingView.cs:42, 72). Its item is the one method
         // that the linking takes, STEAM (AccountSettingsController.cs:414-420), shown where the master config allows it
         // (AuthTypesLinkingView.cs:40-55).
         static void AccountSettingsPopup(GameObject popup)
@@ -600,7 +600,7 @@ namespace EnginePlayer
         }
 
         // A drop-down list of the view's that sends its selection to a method of the view's, by its name (PopupListWithIcons.cs:
-        // 19-21, 360-362).
+        // 19-21, 362-364).
         static void ListReceiver(Component view, string list, string method)
         {
             var popupList = (Component)Scenes.Get(view, list);
