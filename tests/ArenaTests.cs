@@ -95,7 +95,7 @@ namespace AstroLords.Tests
             SignedInServer.Windows(data =>
             {
                 // The arena read as the sign-in reads it, its list not asked for yet as at the program's start (the sign-in's reset leaves
-                // the last list's time, ArenaModel.cs:364-384), at the server's time, which every answer carries (NetworkClient.cs:395)
+                // the last list's time, ArenaModel.cs:366-386), at the server's time, which every answer carries (NetworkClient.cs:395)
                 // and the battles' ends and the list's refresh are counted in (BattleIconInArena.cs:84, ArenaController.cs:281).
                 ArenaController.OnLogin();
                 ArenaModel.LastArenaBattlesUpdateTime = 0;

@@ -128,7 +128,7 @@ namespace AstroLords.Tests
 
         // On the base, whose list of missions waiting for battle shows the pilot's robbery with its target's clan badge (AvatarView.cs:
         // 296-301), the pilot dismisses its clan from the clan window and accepts the scout's invitation to NADIR (the sign-in's
-        // "clanInvites", ClanController.cs:322-329) from the invitations window; the test answers the dismissal, the acceptance and the
+        // "clanInvites", ClanController.cs:324-332) from the invitations window; the test answers the dismissal, the acceptance and the
         // clan's update that follows it (ClanController.cs:198) as the server would. The pilot is NADIR's member, with the acceptance's alert.
         [Fact]
         public void OnTheBaseThePilotDismissesItsClanAndJoinsTheScoutsByItsInvitation()

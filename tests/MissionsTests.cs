@@ -120,9 +120,9 @@ namespace AstroLords.Tests
                 SignedInServer.SignInAsPilot();
 
                 // With fractions in the general visualization config, the send asks the server for Ranger's fraction
-                // (SendMissionWithCaptainsPopup.cs:554), through the short info's update that the game controller runs each frame after
+                // (SendMissionWithCaptainsPopup.cs:555), through the short info's update that the game controller runs each frame after
                 // the sign-in (GameController.cs:98); Ranger is NEUTRAL as the pilot, so the attack on the own fraction is confirmed
-                // first (:560-575), and then the robbery's create is sent.
+                // first (:559-585), and then the robbery's create is sent.
                 // The enemy's attack button (DiplomacyController.OnAttackBtn) opens the robbery window, which reckons the travel times
                 // and the captain's ship level from the server's configs and shows the captain's row with its ship.
                 SendMissionWithCaptainsPopup.Show(new MissionAttackPopUpInfo("Ranger", PlayerType.USER));
@@ -210,13 +210,13 @@ namespace AstroLords.Tests
                 row.OnJoinBattleClick();
                 // Read before a frame runs: the stand-in refuses the lobby's captains request, and the refusal closes it (MissionBattleLobbyView.cs:228-231).
                 Assert.Equal("Missions/MissionBattleLobbyPopup", PopUpController.Instance.getLastActivePopUp().name);
-                // The row counts down the seconds to the battle (WaitingMissionBattleView.cs:101), the lobby its minutes (MissionBattleLobbyView.cs:149-155).
+                // The row counts down the seconds to the battle (WaitingMissionBattleView.cs:106), the lobby its minutes (MissionBattleLobbyView.cs:149-155).
                 Assert.InRange(int.Parse(((UILabel)Frames.Part(row, "_timer")).text), 1, 600);
                 Assert.Matches(@"^0\d:\d\d\.\d\d$", ((UILabel)Frames.Part(MissionBattleLobbyView.Instance, "_remainingTime")).text);
 
                 // The row's avatar asks its target's short info, which the logged-in game controller sends (GameController.cs:98); back on
                 // the base, a new row takes it at once (AvatarView.cs:266-301), and the list, adding every two seconds
-                // (WaitingMissionBattlesView.cs:114-119), shows the robbery once.
+                // (WaitingMissionBattlesView.cs:117-122), shows the robbery once.
                 Frames.RunUntil(() => { PlayerShortInfoManager.Update(); return PlayerShortInfoManager.GetIfAlreadyDownloaded("Ranger") != null; });
                 Frames.LeaveScene();
                 SignedInServer.LoadBase();
@@ -232,7 +232,7 @@ namespace AstroLords.Tests
             SignedInServer.Windows(data =>
             {
                 // The list keeps its rows while hidden (WaitingMissionBattlesView.cs:38-46); shown again, its next adding pass, every two
-                // seconds (:114-119), finds the robbery's row and adds none.
+                // seconds (:117-122), finds the robbery's row and adds none.
                 SignedInServer.SignInAsPilot();
                 SignedInServer.LoadBase();
                 WaitingMissionBattlesView list = WaitingMissionBattlesView.Instance;

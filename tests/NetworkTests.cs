@@ -82,7 +82,7 @@ namespace AstroLords.Tests
         }
 
         // A command whose answer is late is sent again under a new message id, after the pause between sends that the configs set
-        // (BaseModel.cs:800), and the answer to that copy ends its waiting: it is not sent once more (NetworkCommands.cs:401-410).
+        // (BaseModel.cs:800), and the answer to that copy ends its waiting: it is not sent once more (NetworkCommands.cs:406-414).
         [Fact]
         public void ACommandAnsweredAfterItIsSentAgainIsNotSentOnceMore()
         {

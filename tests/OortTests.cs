@@ -87,8 +87,8 @@ namespace AstroLords.Tests
                     Assert.Equal(1, started.EndSpeed);
                     Assert.Equal(90, started.EndBearing);
 
-                    // Its acceleration asks the Oort cloud config's price in deuterium (AsteroidMovementView.cs:1123) and, confirmed
-                    // and answered, takes it (AsteroidMovementView.cs:1091).
+                    // Its acceleration asks the Oort cloud config's price in deuterium (AsteroidMovementView.cs:1126) and, confirmed
+                    // and answered, takes it (AsteroidMovementView.cs:1095).
                     AsteroidMovementView.AccelerateManeurAfterConfirmation(null);
                     var confirmation = PopUpController.Instance.getLastActivePopUp().GetComponent<SpendingConfirmationPopup>();
                     Assert.Equal("5", ((UILabel)Frames.Part(confirmation, "_price")).text);

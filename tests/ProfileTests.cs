@@ -85,7 +85,7 @@ namespace AstroLords.Tests
             {
                 SignedInServer.InitDiplomacy(data);
                 int deuterium = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium);
-                // On the base, whose UI camera the change window's list takes (PopupListWithIcons.cs:417); the change then waits for
+                // On the base, whose UI camera the change window's list takes (PopupListWithIcons.cs:419); the change then waits for
                 // the test's answer, given as the server would.
                 SignedInServer.LoadBase();
                 ALNetwork.Disconnect();

@@ -40,7 +40,7 @@ namespace AstroLords.Tests
                 try
                 {
                     // The quality levels' names and the player's portal, as the sign-in reads them (BaseModel.cs:809, :890), and the engine at
-                    // quality 1, which the window's list shows first (GraphicsSettingBehaviour.cs:154); the hangar's currency bar's settings
+                    // quality 1, which the window's list shows first (GraphicsSettingBehaviour.cs:155); the hangar's currency bar's settings
                     // button opens the window (CurrenciesView.cs:63).
                     GraphicsSettingBehaviour.OnLogin();
                     AstroLords.AccountSettings.AccountSettingsController.OnLogin();

@@ -55,7 +55,7 @@ namespace AstroLords.Tests
         public void ThePremiumWindowShowsItsTabsSuspendsAndResumesAServiceFromItsItemAndTheReplaysLimitOffersItsService()
         {
             // The pilot with the sign-in's premium services (BaseModel.cs:875), on the base, whose UI camera the interval list takes
-            // (PopupListWithIcons.cs:417); the client's commands then wait for the test's answers.
+            // (PopupListWithIcons.cs:419); the client's commands then wait for the test's answers.
             SignedInServer.Pilot(data =>
             {
                 SignedInServer.LoadBase();
@@ -158,7 +158,7 @@ namespace AstroLords.Tests
             {
                 try
                 {
-                    // The base, whose UI camera the window's sounds take (SoundController.cs:537); the client's commands then wait for the
+                    // The base, whose UI camera the window's sounds take (SoundController.cs:545); the client's commands then wait for the
                     // test's answers, given as the server would (the reroll and the next day come as the server's messages).
                     SignedInServer.LoadBase();
                     ALNetwork.Disconnect();

@@ -159,7 +159,7 @@ namespace AstroLords.Tests
 
         /// <summary>
         /// Runs a test of windows (Windows) with the server's account pilot as the player: its data as the sign-in gives it, the
-        /// player made from it, its bases registered (BaseModel.cs:558-567) and its premium services set up (:876) as the sign-in does them.
+        /// player made from it, its bases registered (BaseModel.cs:558-567) and its premium services set up (:875) as the sign-in does them.
         /// The test is given the data.
         /// </summary>
         public static void Pilot(Action<CommandData> test)

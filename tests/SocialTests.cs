@@ -146,7 +146,7 @@ namespace AstroLords.Tests
                 Assert.Empty(shownAt(0));
 
                 // The union ends (the server's diplomacy without it): its item shows the incoming offer, and a click on it opens the
-                // offer's proposal (DiplomacyRelationView.cs:130-141, 526-529), not the union.
+                // offer's proposal (DiplomacyRelationView.cs:130-142, 527-530), not the union.
                 var unionItem = itemsBySize[1].Single(item => item.gameObject.activeSelf
                     && (Frames.Part(item, "_relation") as DiplomacyRelationInfo)?.userName == "VANGUARD");
                 CommandData diplomacy = data.GetCommandData("diplomacy");
@@ -157,7 +157,7 @@ namespace AstroLords.Tests
                 Assert.Equal("ENVOY", Frames.Part(proposal, "_player"));
                 Assert.True((bool)Frames.Part(proposal, "_incoming"));
             },
-            // The server's pilot's diplomacy: a union with a base (an item shows its first, DiplomacyRelationView.cs:317-324) and
+            // The server's pilot's diplomacy: a union with a base (an item shows its first, DiplomacyRelationView.cs:318-325) and
             // an offer in and one out; and a raided player with a base.
             data =>
             {
