@@ -62,10 +62,6 @@ namespace AstroLords.Tests
             return waiting.Keys.Cast<string>().Single(id => waiting[id] is T);
         }
 
-        // The requests answered, which the connection may keep among those it waits for (those whose answers go to the command
-        // processor, NetworkCommands.cs:130-141).
-        static readonly System.Collections.Generic.HashSet<string> answered = new System.Collections.Generic.HashSet<string>();
-
         /// <summary>
         /// Waits for the request to be sent (the connection stays closed) and hands the answer to
         /// the connection's commands through their own emulation entry.
@@ -74,13 +70,12 @@ namespace AstroLords.Tests
         {
             var deadline = DateTime.UtcNow.AddSeconds(10);
             CommandData request;
-            while ((request = ALNetwork.CommandsUnderWaiting.FirstOrDefault(c => c.GetServerCommand() == command && !answered.Contains(c.GetString("messageId")))) == null)
+            while ((request = ALNetwork.CommandsUnderWaiting.FirstOrDefault(c => c.GetServerCommand() == command)) == null)
             {
                 Assert.True(DateTime.UtcNow < deadline, "not sent");
                 PlayerLoop.RunFrame();
                 Thread.Sleep(5);
             }
-            answered.Add(request.GetString("messageId"));
             var answer = new CommandData(command);
             answer.SetString("messageId", request.GetString("messageId"));
             answer.SetBool("success", true);
