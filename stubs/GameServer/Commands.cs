@@ -444,7 +444,7 @@ namespace GameServer
         /// lists (ProfileData.cs:70-83). (The profile shows the
         /// player's own clan from the sign-in's, ProfileView2.cs:399, and its clan button opens the clan's window,
         /// ProfileView2.cs:434-440, as the general visualization config has a "Clans" section, without which clans are
-        /// under development, ConfigGeneralVisualization.cs:625-632.)
+        /// under development, ConfigGeneralVisualization.cs:624-631.)
         /// </summary>
         JsonData AnswerProfileData(Session session)
         {

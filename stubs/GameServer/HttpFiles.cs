@@ -179,7 +179,7 @@ namespace GameServer
         /// of the picture ("avatar_file") and the player's name ("name"). The picture is kept while the server runs under a new
         /// id, served under the download address with the id after it (PlayerShortInfoManager.GetAvatarTextureById), and the
         /// id is added to the player's "customAvatars", which its profile lists (AnswerProfileData, ProfileData.cs:76-79). The
-        /// answer is the id ("guid") with "result" true (ChangeAvatarController.cs:135-151); a form without the picture or
+        /// answer is the id ("guid") with "result" true (ChangeAvatarController.cs:135-149); a form without the picture or
         /// for no player is not found, which the client shows as a failed upload.
         /// </summary>
         byte[] UploadAvatar(string form)

@@ -96,7 +96,7 @@ namespace GameServer
         /// e-mail) from its account, each mission's "nextUpdateIn" (milliseconds after the answer) given as its
         /// "nextUpdateDate", the time that a waiting mission's timer counts down (WaitingMissionBattleView.cs:101),
         /// and its "buffs" packed as the client reads them: "buffsCompressed",
-        /// base64 of their gzipped JSON (BuffsDeserializer.cs:31-43).
+        /// base64 of their gzipped JSON (BuffsDeserializer.cs:30-41).
         /// </summary>
         public JsonData GetServerReadyData(PlayerRecord player)
         {
@@ -136,7 +136,7 @@ namespace GameServer
         /// The player's mail storage: "mail" in its data, with "contactLists" (the "COMMON" and
         /// "IGNORE" names) and "mailBoxes" (letters by the number of the client's MailBoxType);
         /// when it has none, empty lists and an empty archive, the box whose list the client keeps only when it comes
-        /// (MailController.cs:104-113, read by MailModel.cs:175, 295).
+        /// (MailController.cs:104-113, read by MailModel.cs:175, 294).
         /// </summary>
         public JsonData GetMail(PlayerRecord player)
         {
