@@ -18,9 +18,7 @@ namespace AstroLords.Tests
         public void LinkedSignInMethodsAreReadUnderTheServersNamesAndALinkedLoginJoinsThem()
         {
             PlayerLoop.Reset();
-            if (MonoBehaviourInstance.Instance == null)
-                new GameObject("loop").AddComponent<MonoBehaviourInstance>();
-            new ALNetwork(new List<string> { "127.0.0.1" }, 9, 9, false);
+            ServerData.ClosedNetwork();
             AuthMethodsModel.ResetCurrPlayerInstance();
             AuthMethodsModel model = AuthMethodsModel.CurrPlayerInstance;
             try

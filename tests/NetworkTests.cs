@@ -87,9 +87,7 @@ namespace AstroLords.Tests
         public void ACommandAnsweredAfterItIsSentAgainIsNotSentOnceMore()
         {
             PlayerLoop.Reset();
-            if (MonoBehaviourInstance.Instance == null)
-                new GameObject("network").AddComponent<MonoBehaviourInstance>();
-            new ALNetwork(new List<string> { "127.0.0.1" }, 9, 9, false);
+            ServerData.ClosedNetwork();
             try
             {
                 ALNetwork.SetWaitingCommandsTimeout(0.3f);

@@ -42,6 +42,17 @@ namespace AstroLords.Tests
             NetworkCommandsProcessor.Instance.ProcessServerCommand(data, null);
         }
 
+        /// <summary>
+        /// The client's network with its connection closed (an unused port), so that a sent command waits for its answer,
+        /// and the loop's instance that runs its waits.
+        /// </summary>
+        public static void ClosedNetwork()
+        {
+            if (MonoBehaviourInstance.Instance == null)
+                new GameObject("loop").AddComponent<MonoBehaviourInstance>();
+            new ALNetwork(new System.Collections.Generic.List<string> { "127.0.0.1" }, 9, 9, false);
+        }
+
         /// <summary>The client's commands that wait for their answers, by message id (CommandProcessor).</summary>
         public static System.Collections.IDictionary Waiting()
         {

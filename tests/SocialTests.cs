@@ -62,9 +62,7 @@ namespace AstroLords.Tests
             // Their bases come as the radar brings them.
             service.getRelation("ally").ApplyBase(new DiplomacyBaseInfo(7));
             service.getRelation("foe").ApplyBase(new WarBaseInfo(8));
-            if (MonoBehaviourInstance.Instance == null)
-                new GameObject("loop").AddComponent<MonoBehaviourInstance>();
-            new ALNetwork(new List<string> { "127.0.0.1" }, 9, 9, false);
+            ServerData.ClosedNetwork();
             try
             {
                 Assert.Equal(ObtainedAccessLevel.SECONDARY_ASTEROIDS, service.GetBase("ally", 7).AccessLevel);
