@@ -55,6 +55,29 @@ namespace AstroLords.Tests
             }
         }
 
+        // Two answers in one write, the first 1024 bytes long, both reach their handlers: a read that ends with the first leaves
+        // the second to the TLS stream, not the socket, and it is read too (NetworkConnection.cs:272-292).
+        [Fact]
+        public void TwoAnswersInOneWriteBothReachTheirHandlers()
+        {
+            PlayerLoop.Reset();
+            using (var server = new TestServer(false))
+            {
+                AppGlobalVariables.ZIP_TRAFFIC = false;
+                if (MonoBehaviourInstance.Instance == null)
+                    new GameObject("network").AddComponent<MonoBehaviourInstance>();
+                new ALNetwork(new List<string> { "127.0.0.1" }, server.Port, server.Port, false);
+                bool connected = false;
+                ALNetwork.Connect(success => connected = success);
+                Frames.RunUntil(() => connected);
+
+                int answers = 0;
+                NetworkCommandsProcessor.SendToServer(new CommandData(ServerCommand.ServerReady), (answer, request) => answers++);
+                NetworkCommandsProcessor.SendToServer(new CommandData(ServerCommand.ProfileGetPersonalData), (answer, request) => answers++);
+                Frames.RunUntil(() => answers == 2, 5);
+            }
+        }
+
         // A server that closes the connection in the TLS handshake: the connect answers that it failed (NetworkConnection.cs:136-152).
         [Fact]
         public void AConnectionClosedInTheHandshakeIsReportedFailed()
@@ -112,7 +135,7 @@ namespace AstroLords.Tests
 
         /// <summary>
         /// A server on 127.0.0.1 that speaks the client's wire format: TLS, then one deflate stream
-        /// each way, each message JSON text ended by "\r\n". It answers each command with its cmd and
+        /// each way (or plain text), each message JSON text ended by "\r\n". It answers each command with its cmd and
         /// messageId, success and the server time. Its certificate (for 127.0.0.1) is trusted for the
         /// test's run through Mono's user trust folder.
         /// </summary>
@@ -126,9 +149,11 @@ namespace AstroLords.Tests
             readonly string _trustFile;
             readonly Thread _thread;
             public readonly List<CommandData> Received = new List<CommandData>();
+            readonly bool _zip;
 
-            public TestServer()
+            public TestServer(bool zip = true)
             {
+                _zip = zip;
                 string trustFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono", "new-certs", "Trust");
                 Directory.CreateDirectory(trustFolder);
                 _trustFile = Path.Combine(trustFolder, TrustFileName);
@@ -157,14 +182,20 @@ namespace AstroLords.Tests
                         var deflater = new Deflater();
                         var buffer = new byte[65536];
                         var text = new StringBuilder();
+                        CommandData held = null;
                         int read;
                         while ((read = tls.Read(buffer, 0, buffer.Length)) > 0)
                         {
-                            inflater.SetInput(buffer, 0, read);
-                            var plain = new byte[65536];
-                            int length;
-                            while ((length = inflater.Inflate(plain)) > 0)
-                                text.Append(Encoding.UTF8.GetString(plain, 0, length));
+                            if (_zip)
+                            {
+                                inflater.SetInput(buffer, 0, read);
+                                var plain = new byte[65536];
+                                int length;
+                                while ((length = inflater.Inflate(plain)) > 0)
+                                    text.Append(Encoding.UTF8.GetString(plain, 0, length));
+                            }
+                            else
+                                text.Append(Encoding.UTF8.GetString(buffer, 0, read));
 
                             string all = text.ToString();
                             int end;
@@ -179,7 +210,23 @@ namespace AstroLords.Tests
                                 answer.SetString("messageId", request.GetString("messageId"));
                                 answer.SetBool("success", true);
                                 answer.SetLong("servt", (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds);
-                                Write(tls, deflater, answer);
+                                if (_zip)
+                                {
+                                    Write(tls, deflater, answer);
+                                    continue;
+                                }
+                                // Plain, two answers go in one write, the first padded to 1024 bytes.
+                                if (held == null)
+                                {
+                                    held = answer;
+                                    continue;
+                                }
+                                held.SetString("pad", "");
+                                held.SetString("pad", new string('-', 1024 - Encoding.UTF8.GetByteCount(held.ToJson() + "\r\n")));
+                                byte[] both = Encoding.UTF8.GetBytes(held.ToJson() + "\r\n" + answer.ToJson() + "\r\n");
+                                tls.Write(both, 0, both.Length);
+                                tls.Flush();
+                                held = null;
                             }
                             text.Length = 0;
                             text.Append(all);

@@ -21,6 +21,9 @@ public class NetworkConnection
 
     // io
     private const int MaxReceivedBytes = 1024*1024*5;
+    // The most plain text one TLS record carries: each read asks for at least this much, so the TLS
+    // stream keeps none of a record back once the socket is read empty.
+    private const int MaxTlsRecordBytes = 16384;
 
     private TcpClient _connection;
     private SslStream _sslStream;
@@ -267,12 +270,13 @@ public class NetworkConnection
             return;
 
         // Polled each frame; returns at once so an idle frame does not block on the read timeout.
+        // Reads take whole records (MaxTlsRecordBytes), so what the socket holds is all that waits.
         if (_connection.Available == 0)
             return;
 
         int decompressedLength = 0;
         int compressedLength = 0;
-        byte[] readByteArray = new byte[1024];
+        byte[] readByteArray = new byte[MaxTlsRecordBytes*2];
         int position = 0;
         int zeroCounter = 0;
 
@@ -282,7 +286,7 @@ public class NetworkConnection
             int currentDecompressedLength;
             try
             {
-                if (position == readByteArray.Length)
+                if (readByteArray.Length - position < MaxTlsRecordBytes)
                     readByteArray = UpByteArray(readByteArray);
 
                 compressedLength = _sslStream.Read(readByteArray, position, readByteArray.Length - position);
