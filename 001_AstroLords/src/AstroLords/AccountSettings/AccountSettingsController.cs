@@ -476,10 +476,14 @@ namespace AstroLords.AccountSettings
                         if (!steamAuthTokenRenewed)
                         {
                             Debug.Log("Renewing steam auth token failed.");
-                            if (onResponse != null)
-                            {
-                                onResponse(false);
-                            }
+                            // The new connection is signed in to no account, so the original session is
+                            // taken back before the failure is reported.
+                            NetworkCommandsProcessor.Instance.SendLoginViaWeb(sessionId, (CommandData restoredData, CommandData restoredRequest) => {
+                                if (onResponse != null)
+                                {
+                                    onResponse(false);
+                                }
+                            });
                             return;
                         }
                         NetworkCommandsProcessor.Instance.SendLoginViaSteam(AppGlobalVariables.AuthTokenSteam, (CommandData responseData, CommandData requestData) => {
@@ -488,10 +492,14 @@ namespace AstroLords.AccountSettings
                             if (!success)
                             {
                                 Debug.Log("Login via steam for unlinking existing steam account failed.");
-                                if (onResponse != null)
-                                {
-                                    onResponse(false);
-                                }
+                                // The new connection is signed in to no account, so the original session is
+                                // taken back before the failure is reported.
+                                NetworkCommandsProcessor.Instance.SendLoginViaWeb(sessionId, (CommandData restoredData, CommandData restoredRequest) => {
+                                    if (onResponse != null)
+                                    {
+                                        onResponse(false);
+                                    }
+                                });
                                 return;
                             }
 
@@ -499,15 +507,10 @@ namespace AstroLords.AccountSettings
                                 if (!steamUnlinked)
                                 {
                                     Debug.Log("Cant unlink steam auth from existing steam acc.");
-                                    if (onResponse != null)
-                                    {
-                                        onResponse(false);
-                                    }
-                                    return;
                                 }
 
                                 // A second reconnect is needed to leave the Steam-owned account
-                                // before restoring the original one.
+                                // before restoring the original one, unlinked or not.
                                 ALNetwork.Disconnect();
                                 LoginClient.ClearCurrAuthType();
                                 Assets.Scripts.Client.NetworkClient.Instance.Connect((bool connectedsuccessfully2, string connectionError2) => {
@@ -525,6 +528,14 @@ namespace AstroLords.AccountSettings
                                         if (!success2)
                                         {
                                             Debug.Log("Login via session id back failed.");
+                                            if (onResponse != null)
+                                            {
+                                                onResponse(false);
+                                            }
+                                            return;
+                                        }
+                                        if (!steamUnlinked)
+                                        {
                                             if (onResponse != null)
                                             {
                                                 onResponse(false);
