@@ -156,6 +156,7 @@ public static class Binding
             }
 
             model.propertyName = properties[0].propertyName != null? properties[0].propertyName : propertyInfo.Name;
+            model.property = propertyInfo;
 
             overrideProperty(model);
         }
@@ -213,12 +214,12 @@ public static class Binding
             Debug.LogError("property " + model.propertyName + " has been virtual");
         }
 
-        model.methodBuilder = model.myTypeBuilder.DefineMethod("set_" + model.propertyName, method.Attributes, method.CallingConvention,
+        model.methodBuilder = model.myTypeBuilder.DefineMethod("set_" + model.property.Name, method.Attributes, method.CallingConvention,
             typeof(void), new System.Type[] { propertyType });
 
         // Only a marked property whose type is itself IBindable takes part in the parent chain.
-        bool isReferenceType = model.parentType.GetProperty(model.propertyName).PropertyType.isImplementInterface<IBindable>()
-        && model.parentType.GetProperty(model.propertyName).GetCustomAttributes(typeof(Bindable), true).Length > 0;
+        bool isReferenceType = model.property.PropertyType.isImplementInterface<IBindable>()
+        && model.property.GetCustomAttributes(typeof(Bindable), true).Length > 0;
 
         ILGenerator ilGenerator = model.methodBuilder.GetILGenerator();
 

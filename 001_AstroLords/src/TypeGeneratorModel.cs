@@ -12,24 +12,24 @@ public class TypeGeneratorModel
     public FieldBuilder parentField;
     public FieldBuilder propertyNameField;
     public string propertyName; // name of current property in cycle
+    public PropertyInfo property; // current property in cycle
     public MethodBuilder methodBuilder;
 
     /// <summary>
-    /// Looked up by the accessor name on parentType, so a property name supplied through Bindable
-    /// must match a real property name.
+    /// The current property's own accessors, whatever name Bindable gives it.
     /// </summary>
     public MethodInfo getter
     {
         get
         {
-            return parentType.GetMethod("get_" + propertyName);
+            return property.GetGetMethod();
         }
     }
     public MethodInfo setter
     {
         get
         {
-            return parentType.GetMethod("set_" + propertyName);
+            return property.GetSetMethod();
         }
     }
 }
