@@ -517,6 +517,43 @@ namespace AstroLords.Tests
             });
         }
 
+        [Fact]
+        public void AStarbaseSwitchThatHasEndedHasTheBasesAskedForOnceThePlayersOwnBaseIsShown()
+        {
+            SignedInServer.Windows(data =>
+            {
+                try
+                {
+                    // On the base, signed in as BaseModel.OnLogin leaves it, with a neighbour's base shown, whose answer would not be read
+                    // (BaseModel.cs:452-457): the frames ask for nothing.
+                    SignedInServer.LoadBase();
+                    SignedInServer.InitPremiumServices(data);
+                    SignedInServer.SetLoggedIn(true);
+                    PlayerModel.AddPlayer("neighbour", false, false);
+                    SignedInServer.Show("NEIGHBOUR", 5);
+                    PlayerLoop.RunFrame();
+                    PlayerLoop.RunFrame();
+                    Assert.DoesNotContain(ALNetwork.CommandsUnderWaiting, c => c.GetServerCommand() == ServerCommand.LoadBasesData);
+
+                    // The player's own base shown again, the bases are asked for; the server's answer, the switch done, is read.
+                    SignedInServer.Show(PlayerModel.CurrPlayerName, 1);
+                    CommandData done = ServerData.Json(File.ReadAllText(Path.Combine(GameServer.Server.DefaultDataFolder, "newPlayer.json")));
+                    ServerData.Answer(ServerCommand.LoadBasesData, a =>
+                    {
+                        foreach (string key in new[] { "bases", "resources", "shop" })
+                            a.SetObject(key, done.GetRawValue(key));
+                    });
+                    Assert.Equal(0, PlayerModel.CurrPlayer.GetBaseModel(1).Starbase.Switch.SwitchingEndTime);
+                }
+                finally
+                {
+                    SignedInServer.SetLoggedIn(false);
+                }
+            },
+            // The new player's starbase, whose switch ended a moment after the epoch.
+            data => ((CommandData)((CommandData)data.GetArray("bases")[0]).GetArray("buildings")[0]).SetCommandData("switching", ServerData.Json("{\"endDate\":1,\"accelerated\":false}")));
+        }
+
         // The asteroid window that the outpost's main building's window opens, with its extend, change and abandon parts shown.
         static AsteroidPopup ShowAsteroidWindow()
         {

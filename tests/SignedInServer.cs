@@ -126,6 +126,12 @@ namespace AstroLords.Tests
             typeof(PlayerModel).Assembly.GetType("AstroLords.Player.BaseView2").GetMethod("SetShownPlayer").Invoke(null, new object[] { PlayerModel.CurrPlayerName, 1L });
         }
 
+        /// <summary>The base of the player shown (BaseView2.SetShownPlayer), as an inspection shows another player's and leaving it the player's own.</summary>
+        public static void Show(string player, long baseId)
+        {
+            typeof(PlayerModel).Assembly.GetType("AstroLords.Player.BaseView2").GetMethod("SetShownPlayer").Invoke(null, new object[] { player, baseId });
+        }
+
         /// <summary>
         /// Runs a test of windows behind the sign-in: the desktop UI, as the program's settings give it (player.settings), the
         /// server's configs read (its data changed first when asked), the state that a sign-in leaves for the scenes, the

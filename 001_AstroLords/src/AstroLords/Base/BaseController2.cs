@@ -120,7 +120,13 @@ namespace AstroLords.Base
        || switchingEndTime >= AppGlobalVariables.ServerTick)
         return;
 
+      // A full sync's answer is not read in battle or while another player's bases are shown, so
+      // none is sent then: each answer would clear the flag and send the next at once.
+      if (BattleClient.BattleEntered || BaseView2.ShownPlayer != PlayerModel.CurrPlayer)
+        return;
+
       _loadBaseDataSent = true;
+      SyncCommand.Send(OnResponse);
     }
 
     private static void OnResponse(Astrolords.Datatypes.CommandData responseData, Astrolords.Datatypes.CommandData requestData)
