@@ -173,6 +173,34 @@ namespace AstroLords.Tests
         }
 
         [Fact]
+        public void ASalesProfitGoesToThePlayersCreditsWhileNoBaseOfTheirsIsShown()
+        {
+            SignedInServer.Pilot(data =>
+            {
+                try
+                {
+                    // Signed in as BaseModel.OnLogin leaves it (its trade service and the notices' handlers, BaseModel.cs:824, :870), with a
+                    // neighbour shown whose bases the client doesn't hold yet, so that no base is shown, the server tells of a sale of 5 at
+                    // 2 credits.
+                    SignedInServer.SetLoggedIn(true);
+                    BaseService<TradeService>.instance.OnLogin();
+                    AstroLords.Notifications.NotificationManager.RegisterHandlers();
+                    int credits = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Credits);
+                    PlayerModel.AddPlayer("neighbour", false, false);
+                    SignedInServer.Show("NEIGHBOUR", 5);
+                    ServerData.Push(ServerCommand.TradeNotificationSale, "{\"data\":{\"lotId\":9,\"price\":2,\"quantity\":5,\"lastBuyerUserName\":\"buyer\"}}");
+
+                    Assert.Equal(credits + 10, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Credits));
+                }
+                finally
+                {
+                    SignedInServer.SetLoggedIn(false);
+                    AstroLords.Notifications.NotificationManager.UnRegisterHandlers();
+                }
+            });
+        }
+
+        [Fact]
         public void TheAuctionWindowTakesTheLotsAndSendsABid()
         {
             SignedInServer.Windows(data =>

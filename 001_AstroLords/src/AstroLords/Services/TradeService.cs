@@ -46,9 +46,7 @@ namespace AstroLords.Services
                 // notification type. Otherwise the access below throws.
                 TradeSaleNotification tradeSaleNotification = notification as TradeSaleNotification;
 
-                // Sale profit always goes to the base currently shown, not to any base named in
-                // the notification.
-                PlayerModel.CurrPlayer.AddToEntitiesCount(EntityType.Credits,  tradeSaleNotification.Profit, BaseView2.ShownBase.Id);
+                PlayerModel.CurrPlayer.AddToEntitiesCount(EntityType.Credits,  tradeSaleNotification.Profit);
 
                 if  (OnTradeSaleNotificationRecieved != null)
                 {
