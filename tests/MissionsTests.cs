@@ -24,6 +24,14 @@ namespace AstroLords.Tests
                 ",\"spies\":5,\"status\":" + status + (result == null ? "" : ",\"result\":" + result) + "}", "mission"));
         }
 
+        // status as for a raid; result: whether the asteroid was taken.
+        private static CaptureEmptyAsteroidInfo Capture(int status, bool result)
+        {
+            return new CaptureEmptyAsteroidInfo(CommandDataConverter.FromJsonStringToCommandData(
+                "{\"id\":\"c1\",\"type\":7,\"accelerated\":false,\"canceled\":false,\"lords\":[],\"status\":" + status +
+                ",\"result\":" + (result ? "true" : "false") + "}", "mission"));
+        }
+
         [Fact]
         public void PirateRaidFromServerReportsItsProgressAndResult()
         {
@@ -48,6 +56,14 @@ namespace AstroLords.Tests
         {
             Assert.Equal(MissionResultStatus.IN_PROGRESS, Raid(1, true, null).resultStatus);
             Assert.Equal(MissionResultStatus.RESULT_FAULT, Raid(2, true, null).resultStatus);
+        }
+
+        [Fact]
+        public void CaptureOfAnEmptyAsteroidReportsTheServersResultOnceFinished()
+        {
+            Assert.Equal(MissionResultStatus.IN_PROGRESS, Capture(0, false).resultStatus);
+            Assert.Equal(MissionResultStatus.RESULT_SUCCESS, Capture(2, true).resultStatus);
+            Assert.Equal(MissionResultStatus.RESULT_FAULT, Capture(2, false).resultStatus);
         }
 
         [Fact]

@@ -4,8 +4,7 @@ using Astrolords.Datatypes;
 namespace AstroLords.Domain.Missions
 {
     /// <summary>
-    /// Mission to capture an empty asteroid; every finished state counts as success whatever the
-    /// result flag says.
+    /// Mission to capture an empty asteroid; once finished, the result flag tells success from failure.
     /// </summary>
     public class CaptureEmptyAsteroidInfo : MissionWithBaseDestination
     {
@@ -61,13 +60,11 @@ namespace AstroLords.Domain.Missions
         {
             get
             {
-                // Any status other than MOVING_TO_DESTINATION or RETURNING reports success, even when result is
-                // false.
                 if (status == CaptureEmptyAsteroidStatus.MOVING_TO_DESTINATION || status == CaptureEmptyAsteroidStatus.RETURNING)
                 {
                     return MissionResultStatus.IN_PROGRESS;
                 }
-                return MissionResultStatus.RESULT_SUCCESS;
+                return result ? MissionResultStatus.RESULT_SUCCESS : MissionResultStatus.RESULT_FAULT;
             }
         }
 
