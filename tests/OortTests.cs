@@ -106,6 +106,35 @@ namespace AstroLords.Tests
         }
 
         [Fact]
+        public void AnExploredSectorsPanelShowsItsReturnedExplorationAsExplored()
+        {
+            SignedInServer.Windows(data =>
+            {
+                try
+                {
+                    // The radar's explored sector opens its details (OortView2.cs:1141); the pilots that explored it are home.
+                    SignedInServer.LoadOortCloud(data);
+                    AstroLords.Domain.OortCloud.OortEntityUIView.ShowDetails(PlayerModel.CurrPlayer.GetBaseModel(1).Starbase.RadarContents.GetHexById(5).GetExploredItem());
+                    var view = PopUpController.Instance.getLastActivePopUp().GetComponent<AstroLords.Domain.OortCloud.OortEntityUIView>();
+                    Assert.Equal("OORT_EXPLORABLE_STATUS_EXPLORED_TITLE", ((UILabel)Frames.Part(Frames.Part(view, "_explorableView"), "_status")).text);
+                }
+                finally
+                {
+                    OortModel2.OnLogout();
+                }
+            },
+            // A sector of the home base's radar holding asteroid fragments (type 6), and the exploration that found them, finished.
+            data =>
+            {
+                var starbase = (CommandData)((CommandData)data.GetArray("bases")[0]).GetArray("buildings")[0];
+                starbase.SetCommandData("radar", ServerData.Json("{\"slots\":[],\"sectors\":[{\"id\":5,\"index\":0,\"e\":true,\"items\":[{\"type\":6}]}]}"));
+                data.SetArray("missions", new System.Collections.ArrayList { ServerData.Json("{\"id\":\"x1\",\"type\":10,\"accelerated\":false,\"canceled\":false," +
+                    "\"status\":2,\"pilots\":4,\"sourceBase\":{\"id\":1,\"name\":\"Home\"},\"destination\":{\"id\":5,\"index\":0,\"location\":{\"lng\":0,\"lat\":0}}," +
+                    "\"result\":{\"type\":6,\"remainingPilots\":4}}") });
+            });
+        }
+
+        [Fact]
         public void ManeuverStepsFromTheServerAreOrderedByTimeAndCarryTheLastKnownSpeedAndBearing()
         {
             ManeurPhaseModel phase = ManeurPhaseModelDeserializer.Create(ServerData.Json(

@@ -93,7 +93,7 @@ namespace AstroLords.Domain.OortCloud
             }
 
             // No mission gives NotExplored for OortExplorableModel and Explored otherwise; a
-            // mission gives a moving status by direction, even one that has returned.
+            // mission gives a moving status by direction, and Explored once it has returned.
             ExplorationStatus statusModel = ExplorationStatus.NotExplored;
             if (mission == null)
             {
@@ -110,9 +110,13 @@ namespace AstroLords.Domain.OortCloud
             {
                 statusModel = ExplorationStatus.ExplorationMovingForward;
             }
-            else
+            else if (mission.isReturning)
             {
                 statusModel = ExplorationStatus.ExplorationMovingBackward;
+            }
+            else
+            {
+                statusModel = ExplorationStatus.Explored;
             }
             // The enum name builds the key, so renaming a member changes the localization key
             // used.
