@@ -26,5 +26,20 @@ namespace AstroLords.Tests
             PlayerLoop.Run(10);
             Assert.True(timed == null);
         }
+
+        [Fact]
+        public void TheMissionLinesSpeedGoesToTheTexturesOwnMaterialAlone()
+        {
+            PlayerLoop.Reset();
+            var shared = new Material("Lines");
+            var texture = new GameObject("line").AddComponent<UITexture>();
+            texture.material = shared;
+            texture.gameObject.AddComponent<UpdateMissionLinesMaterial>().Speed = 3f;
+
+            PlayerLoop.RunFrame();
+            Assert.NotSame(shared, texture.material);
+            Assert.Equal(3f, texture.material.GetFloat("_Speed"));
+            Assert.Equal(0f, shared.GetFloat("_Speed"));
+        }
     }
 }

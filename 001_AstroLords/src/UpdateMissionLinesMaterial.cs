@@ -22,7 +22,7 @@ public class UpdateMissionLinesMaterial : MonoBehaviour
         // The texture gets its own copy of the material, so tiling changes do not reach other
         // users of the shared one.
         _MyTexture.material = new Material(_MyMaterial);
-		_MyMaterial.SetFloat("_Speed",Speed);
+		_MyTexture.material.SetFloat("_Speed",Speed);
 		_MyMaterial = _MyTexture.material;
     }
 
