@@ -188,6 +188,22 @@ namespace AstroLords.Tests
         }
 
         [Fact]
+        public void AShipFlyingNearTheCameraPunchesItOnceAndTheCameraSettles()
+        {
+            PlayerLoop.Reset();
+            var camera = new GameObject("Main Camera").AddComponent<Camera>();
+            var ship = new GameObject("ship").AddComponent<ShipFlight>();
+            ship.blowtorches = new GameObject[0];
+            ship.moving = false;
+            ship.transform.position = new Vector3(0, 0, 3);
+
+            // Three seconds within 5 units of the camera: the two-second punch has played out.
+            PlayerLoop.Run(90);
+            Assert.Null(camera.GetComponent<iTween>());
+            Assert.Equal(Vector3.zero, camera.transform.localPosition);
+        }
+
+        [Fact]
         public void BallisticTrajectoryFromServerDataFollowsItsStartSpeedAndGravity()
         {
             var data = CommandDataConverter.FromJsonStringToCommandData(

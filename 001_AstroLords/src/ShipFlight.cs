@@ -12,6 +12,8 @@ public class ShipFlight : MonoBehaviour {
 
     private bool _flashing;
 
+    private bool _punching;
+
     public bool moving = true;
 
     private Camera _currentCamera;
@@ -47,8 +49,9 @@ public class ShipFlight : MonoBehaviour {
             iTween.LookUpdate(gameObject, iTween.PointOnPath(path, currentPathPercent + 0.01f), 1f);
         }
 
-        // Restarts a camera punch every frame while the ship is within 5 units.
-        if (Vector3.Distance(transform.position, _currentCamera.transform.position) < 5) {
+        // Starts a camera punch once a pass, when the ship first comes within 5 units.
+        if (!_punching && Vector3.Distance(transform.position, _currentCamera.transform.position) < 5) {
+            _punching = true;
             iTween.PunchPosition(_currentCamera.gameObject, iTween.Hash("time", 2, "amount", new Vector3(3f, 3f, 3f)));
         }
 
@@ -87,6 +90,7 @@ public class ShipFlight : MonoBehaviour {
         // Progress resets to the path start; the ship waits ten seconds before moving again.
         currentPathPercent = 0f;
         _flashing = false;
+        _punching = false;
         moving = false;
         yield return new WaitForSeconds(10f);
         moving = true;
