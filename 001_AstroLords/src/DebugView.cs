@@ -117,14 +117,10 @@ public class DebugView : MonoBehaviour {
 		_lineMaterial.SetPass(0);
 		GL.Color(Color.yellow);
 
-		// DrawRect opens its own GL.LINES block, so this outer Begin/End pair is nested around it.
-		GL.Begin(GL.LINES);
-
+		// DrawRect opens its own GL.LINES block for each rectangle.
 		foreach (var asteroid in _asteroidManager.Asteroids) {
 			DrawRect(asteroid.Position, asteroid.Size, asteroid.Size);
 		}
-
-		GL.End();
 	}
 
 	void DrawAsteroidSplines() {
