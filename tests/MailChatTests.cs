@@ -83,6 +83,7 @@ namespace AstroLords.Tests
             PopUpController.CreateInstance();
             new GameObject("game").AddComponent<GameController>();
             new GameObject("loop").AddComponent<MonoBehaviourInstance>();
+            ServerData.ClosedNetwork();
             // Fresh ids: the read list is kept in PlayerPrefs from run to run.
             string older = Guid.NewGuid().ToString(), newer = Guid.NewGuid().ToString();
             CommandData answer = ServerData.Json("{\"success\":true,\"data\":{\"mailBoxes\":{\"4\":{\"items\":[" +
@@ -96,7 +97,10 @@ namespace AstroLords.Tests
             Assert.Equal("New", NewsModel.Instance.GetNews(0, true).Title);
             Assert.Equal("a", NewsModel.Instance.GetNews(1, true).Text);
 
+            // A letter read is marked so on the server too, in the news mailbox.
             NewsController.SetNewsItemViewed(newer, null);
+            CommandData viewed = ServerData.Answer(ServerCommand.InternalMailSetChecked, a => { });
+            Assert.Equal(new object[] { newer, (int)MailBoxType.NEWS }, new object[] { viewed.GetString("letterId"), viewed.GetInt("mailBoxTypeId") });
             NewsController.OnMailReceived(answer, null);
             Assert.True(NewsModel.Instance.GetNews(newer).Viewed);
             Assert.False(NewsModel.Instance.GetNews(older).Viewed);

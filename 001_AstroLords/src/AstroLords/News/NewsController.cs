@@ -461,6 +461,9 @@ namespace AstroLords.News
         request.SetArray("events", idsList);
       }
 
+      NetworkCommandsProcessor.SendToServer(request, new NetworkCommands.SendToServerResponseDelegate(
+        (responseData, requestData) => NetworkCommandsProcessor.ShowErrorIfExists(responseData)));
+
       // The read state is updated locally in PlayerPrefs and in the model. OnComplete is only
       // called when an unread item was found.
       SetViewed(id);
