@@ -209,6 +209,40 @@ namespace AstroLords.Tests
         }
 
         [Fact]
+        public void TheIgnoreTabsDeletionTakesTheSelectedNamesOffTheIgnoreList()
+        {
+            SignedInServer.Windows(data =>
+            {
+                // The server's pilot adds Wingman to its contacts and to its ignore list from his dialog page (MailDialogView).
+                MailOf("pilot");
+                MailPopupView.Show();
+                MailPopupView window = MailPopupView.Instance;
+                window.OnShowDialogPressed("WINGMAN");
+                var dialog = (MailDialogView)Frames.Part(window, "_dialogView");
+                dialog.OnAddToContactsPressed();
+                ServerData.Answer(ServerCommand.InternalMailAddContact, answer => { });
+                dialog.OnAddToIgnorePressed();
+                ServerData.Answer(ServerCommand.InternalMailAddContact, answer => { });
+
+                // The contacts page's ignore tab, in its edit mode: Wingman selected and deleted (MailContactsView.OnDeletePressed).
+                window.OnShowContactsPressed();
+                var contacts = (MailContactsView)Frames.Part(window, "_contactsView");
+                ((PopupListWithIcons)Frames.Part(contacts, "_contactsTypeSelection")).SelectedInd = 2;
+                contacts.OnContactTypeComboboxChanged();
+                contacts.OnEditPressed();
+                var rows = (List<MailContactView>)Frames.Part(contacts, "_shownContacts");
+                ((UICheckbox)Frames.Part(rows[0], "_selection")).isChecked = true;
+                contacts.OnDeletePressed();
+
+                // The removal is asked of the ignore list, and Wingman stays in the contacts.
+                CommandData removal = ServerData.Answer(ServerCommand.InternalMailDeleteContact, answer => { });
+                Assert.Equal(1, removal.GetInt("contactListTypeId"));
+                Assert.Empty(MailModel.Instance.IgnoreList);
+                Assert.Equal(new[] { "WINGMAN" }, MailModel.Instance.Contacts);
+            });
+        }
+
+        [Fact]
         public void TheAdministrationCantBeAddedToContacts()
         {
             SignedInServer.Windows(data =>

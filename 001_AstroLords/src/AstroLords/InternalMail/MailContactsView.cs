@@ -231,7 +231,7 @@ namespace AstroLords.InternalMail
 			var nameToDelete = namesToDelete[namesToDelete.Count - 1];
 			namesToDelete.RemoveAt(namesToDelete.Count - 1);
 
-			MailController.RemoveFromContacts(nameToDelete, (bool success) => {
+			MailController.RemoveFromContacts(nameToDelete, this.ShownContactType == ContactListType.COMMON, (bool success) => {
 				RemoveContacts(namesToDelete, onComplete);
 				});
 		}

@@ -482,7 +482,7 @@ namespace AstroLords.InternalMail
             );
         }
 
-        private static void RemoveFromContacts(string player, bool commonOrIgnore, System.Action<bool> onResponse)
+        public static void RemoveFromContacts(string player, bool commonOrIgnore, System.Action<bool> onResponse)
         {
             CommandData request = new CommandData(ServerCommand.InternalMailDeleteContact);
             request.SetInt("contactListTypeId", commonOrIgnore ? 0 : 1); // 0 - common contacts, 1 - ignore list
