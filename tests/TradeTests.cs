@@ -215,11 +215,12 @@ namespace AstroLords.Tests
                     "{\"id\":\"a\",\"tritium\":100,\"initialCost\":300,\"expireAt\":" + (AppGlobalVariables.ServerTick + 60000) + "}]}}"));
                 Frames.RunUntil(() => lots.allLots.Count == 1);
 
-                // The row's bid slot sends the lot's bid.
+                // The row's bid slot raises the bid by a step, the auction config's 5 percent of the lot's cost, and sends it.
+                lots.allLots[0].fullInfSlot.RaiseBid();
                 lots.allLots[0].fullInfSlot.OnApplyClick();
 
                 AuctionMakeBidCommand bid = ServerData.Waiting<AuctionMakeBidCommand>();
-                Assert.Equal(("a", 300), (bid.lotId, bid.lotBid));
+                Assert.Equal(("a", 315), (bid.lotId, bid.lotBid));
             },
             // The server's new player, who has studied the auction.
             player => player.SetCommandData("sciences", ServerData.Json(

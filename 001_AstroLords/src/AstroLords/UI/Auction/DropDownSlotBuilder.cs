@@ -48,9 +48,9 @@ namespace AstroLords.UI.Auction
 			ourBidLabel.text = AstroLordsLocalization.getValue("AUCTION_OURBID_LABEL");  
 			var percent = ConfigController.Instance
 				.auctionConfigByKey ("Auction config info").bidStepMinRatioInPercentage;
-			// The step is the cost divided by the configured value, not cost times a percentage: a
-			// cost of 1000 and a value of 10 gives a step of 100. A value of zero throws.
-			_minBidSteep = info.initionalCost / percent;
+			// The step is the configured percentage of the cost: a cost of 1000 and a value of 10
+			// gives a step of 100.
+			_minBidSteep = info.initionalCost * percent / 100;
             _bidValue = info.initionalCost;
             bidLabel.text = info.initionalCost.ToString();
 
@@ -71,7 +71,7 @@ namespace AstroLords.UI.Auction
                     input.EnableObj();
                     inputLabel.enabled = true;
                 }
-                _minBidSteep = info.lastBid.bid / percent;
+                _minBidSteep = info.lastBid.bid * percent / 100;
                 // With an existing bid, the suggested bid is that bid plus one step: a bid of 500
                 // and a value of 10 gives 550.
                 _bidValue = info.lastBid.bid + _minBidSteep;
