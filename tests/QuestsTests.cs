@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AstroLords.Observers;
 using AstroLords.Quests;
+using AstroLords.Tutorial;
 using Astrolords.Datatypes;
 using UnityEngine;
 using Xunit;
@@ -188,6 +189,28 @@ namespace AstroLords.Tests
                     SignedInServer.SetLoggedIn(false);
                 }
             });
+        }
+
+        [Fact]
+        public void TheTutorialsDragFingerStartsBeforeItsTargetAndIsShownAgainAfterADragOfNoLength()
+        {
+            // The tutorial's view as a scene fills it; its target has no UI camera above it, so it is at zero.
+            PlayerLoop.Reset();
+            var view = Placeholders.AddFilled<TutorialView>(new GameObject("tutorial"));
+            var finger = (TutorialFinger)Frames.Part(view, "_finger");
+            Transform target = new GameObject("target").transform;
+
+            // The finger starts 40 before the drag's start, the target shifted by (100, 0).
+            view.ShowFinger(target, new Vector2(120, 0), new Vector2(100, 0));
+            Assert.True(view.FingerShown);
+            Assert.Equal(new Vector3(60, 0, -3200), finger.transform.localPosition);
+
+            // A drag of no length shows no finger; the next drag shows it again.
+            view.HideFinger();
+            view.ShowFinger(target, Vector2.zero, Vector2.zero);
+            Assert.False(view.FingerShown);
+            view.ShowFinger(target, new Vector2(120, 0), Vector2.zero);
+            Assert.True(view.FingerShown);
         }
     }
 }

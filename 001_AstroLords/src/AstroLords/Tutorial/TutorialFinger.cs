@@ -37,8 +37,9 @@ namespace AstroLords.Tutorial
 		public void Show(Func<Vector2> getStartPos, Vector2 dragVector, Vector2 dragStartShift, bool loop)
         {
             Vector2 startPos, endPos;
-            // Runs before the new start delegate, drag vector and shift are stored, so the NaN
-            // check here sees the values from the previous Show call.
+		    _dragVector = dragVector;
+		    _dragStartShift = dragStartShift;
+            _getStartPos = getStartPos;
             CalcStartEndPositions(out startPos, out endPos);
 
             if (float.IsNaN(startPos.x + startPos.y))
@@ -46,9 +47,6 @@ namespace AstroLords.Tutorial
                 return;
             }
 
-		    _dragVector = dragVector;
-		    _dragStartShift = dragStartShift;
-            _getStartPos = getStartPos;
 			gameObject.SetActive(true);
 			IsHidden = false;
 
