@@ -64,7 +64,7 @@ public class DataObserverBehaviour : BaseDataObserverBehaviour
 
 		fieldValue = fieldValue.Replace("lbl", string.Empty);
 		// The text is left alone when nothing in the name matched a member.
-		if (listener.name.ToLower().Equals(fieldValue))
+		if (listener.name.ToLower().Replace("lbl", string.Empty).Equals(fieldValue))
 		{
 			return;
 		}
