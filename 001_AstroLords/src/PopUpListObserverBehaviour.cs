@@ -23,8 +23,6 @@ public class PopUpListObserverBehaviour : BaseDataObserverBehaviour
 
     public override void Init()
     {
-        base.Init();
-
         _list = GetComponent<UIPopupList>();
         var keys = new List<string>(_configValuesKey.Split('.'));
         object data = AppFacade.ConfigController.valueByKey(keys[0]);
@@ -37,6 +35,8 @@ public class PopUpListObserverBehaviour : BaseDataObserverBehaviour
         // _selectedIndex is 0 here because nothing has been assigned yet, so the first item is
         // shown.
         _list.selection = _list.items.Count == 0 ? string.Empty : _list.items[_selectedIndex];
+
+        base.Init();
     }
 
     public override void Dealloc()
@@ -50,8 +50,7 @@ public class PopUpListObserverBehaviour : BaseDataObserverBehaviour
     {
         base.DataHasChanged(key, data);
 
-        // If no value matches, i ends equal to the value count, and _list.items[i] then needs that
-        // many or more items.
+        // If no value matches, i ends equal to the value count and the selection is left as it is.
         int i = 0;
         foreach (var v in _values)
         {
@@ -62,7 +61,7 @@ public class PopUpListObserverBehaviour : BaseDataObserverBehaviour
             i++;
         }
 
-        if (i == _selectedIndex)
+        if (i == _values.Length || i == _selectedIndex)
         {
             return;
         }
