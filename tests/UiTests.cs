@@ -138,9 +138,9 @@ namespace AstroLords.Tests
                 var list = field.AddComponent<UIPopupList>();
 #pragma warning disable 618
                 var observer = Observe<PopUpListObserverBehaviour>(field, "selectedResourceSpriteName");
-#pragma warning restore 618
                 typeof(PopUpListObserverBehaviour).GetField("_localizationKey", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(observer, "First,Second");
                 typeof(PopUpListObserverBehaviour).GetField("_configValuesKey", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(observer, "OTHER.predicates");
+#pragma warning restore 618
                 var errors = new System.Collections.Generic.List<ObserverException>();
                 System.Action<ObserverException> onError = errors.Add;
                 DataBindingController.OnError += onError;
