@@ -123,7 +123,7 @@ namespace AstroLords.Tests
             AstroLords.Clans.ClanController.OnLogin(data);
             typeof(PlayerModel).Assembly.GetType("AstroLords.Player.PlayerModelDeserializer").GetMethod("CreateOrUpdatePlayer").Invoke(null, new object[] {
                 PlayerModel.CurrPlayerName, data, 0L, true });
-            typeof(PlayerModel).Assembly.GetType("AstroLords.Player.BaseView2").GetMethod("SetShownPlayer").Invoke(null, new object[] { PlayerModel.CurrPlayerName, 1L });
+            Show(PlayerModel.CurrPlayerName, 1);
         }
 
         /// <summary>The base of the player shown (BaseView2.SetShownPlayer), as an inspection shows another player's and leaving it the player's own.</summary>
