@@ -226,6 +226,12 @@ namespace AstroLords.Tests
         {
             SignedInServer.Windows(data =>
             {
+                // The idle main building, at its max level with no branch, gets the alert, not the popup.
+                GameObject shown = PopUpController.Instance.getLastActivePopUp();
+                UpgradeBuildingView.Show(PlayerModel.CurrPlayer.GetBaseModel(1).GetBuildingByType(EntityType.MainBuilding).Id, 1);
+                Assert.Equal(AstroLordsLocalization.insertFormattedText("GAME_BUILDING_CANT_UPGRADE_MAX_LEVEL"), AlertsManager.GetTopAlert());
+                Assert.Same(shown, PopUpController.Instance.getLastActivePopUp());
+
                 // The warehouse's upgrade popup and its upgrade button.
                 UpgradeBuildingView.Show(3, 1);
                 ((BuildingModificationView)Frames.Part(UpgradeBuildingView.Instance, "_buildingModificationView")).OnUpgradeButtonClick();

@@ -49,14 +49,14 @@ namespace AstroLords.Buildings.View
         }
 
         /// <summary>
-        /// An existing building at or above its max level that is already upgrading gets an alert
-        /// instead of the popup. A max-level building in any other process still opens it.
+        /// An idle building at or above its max level, with no branch to change to, gets an alert
+        /// instead of the popup. A max-level building in a process still opens it.
         /// </summary>
         public static void Show(long id, EntityType selectedBranch, long baseId)
         {
             var building = AstroLords.Player.BaseView2.ShownPlayer.GetBaseModel(baseId).GetBuildingById(id);
             if (building.Level >= building.Configuration.MaxLevel
-                && building.CurrentProcessType == ProcessType.UPGRADE)
+                && building.CurrentProcessType == ProcessType.NORMAL && building.CurrLevelConfig.BranchesCount == 0)
             {
                 PopUpController.Instance.showAlertWithMessageKey(
                 "GAME_BUILDING_CANT_UPGRADE_MAX_LEVEL");
