@@ -754,27 +754,8 @@ public class UILabelExtended : MonoBehaviour{
 	}
 	
 	public void SetCaratTo (int line, int pos){
-		string text = GetFormattedText(GetText(),false);
-		string[] split = text.Split(mSplit, System.StringSplitOptions.None);
-		
-		beforeCarat = new StringBuilder();
-		afterCarat = new StringBuilder();
-		
-		// The wrapped lines are joined again with "\n". Every line except the last gets one, so
-		// the buffers match the formatted text.
-		for(int i = 0; i < line; i++)
-			beforeCarat.Append(split[i] + "\n");
-		beforeCarat.Append(split[line].Substring(0,pos));
-		
-		afterCarat.Append(split[line].Substring(pos));
-		if(line < split.Length-1)
-			afterCarat.Append("\n");
-		
-		for(int i = line + 1, e = split.Length; i < e; i++){
-			afterCarat.Append(split[i]);
-			if(i < split.Length-1)
-				afterCarat.Append("\n");
-		}
+		// The line and position are in the wrapped text; the buffers keep the label's own text.
+		SetCaratTo(LinePosToStringPos(line, pos, false));
 	}
 	
 	public void SetCaratTo (int pos){
@@ -836,11 +817,12 @@ public class UILabelExtended : MonoBehaviour{
 	
 	int LinePosToStringPos (int line, int pos, bool splitBySpace){
 		
-		string text = GetFormattedText(GetText(),true);
+		string text = GetFormattedText(GetText(),false);
 		string[] split = text.Split(splitBySpace ? mSplitSpace : mSplit, splitBySpace ? System.StringSplitOptions.RemoveEmptyEntries : System.StringSplitOptions.None);
 		int returnPos = pos;
-		// Each earlier line adds its length plus one for the separator dropped by Split. With line
-		// lengths of 5 and 3, position 2 on line 2 becomes 5+1+3+1+2 = 12.
+		// The lines are the wrapped lines that WorldToTextPos counts; a wrap puts its line break in
+		// place of a space, so each earlier line adds its length plus one for the separator dropped
+		// by Split. With line lengths of 5 and 3, position 2 on line 2 becomes 5+1+3+1+2 = 12.
 		for(int i = 0; i < line; i++)
 			returnPos += split[i].Length+1;
 		return returnPos;
