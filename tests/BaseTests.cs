@@ -222,7 +222,7 @@ namespace AstroLords.Tests
         }
 
         [Fact]
-        public void UpgradeAnswerTakesThePriceAndPutsTheBuildingOnTheConstructionLine()
+        public void UpgradeAnswerTakesThePriceAndPutsTheBuildingOnTheConstructionLineAndAnIdleBuildingAtItsMaxLevelGetsTheAlert()
         {
             SignedInServer.Windows(data =>
             {

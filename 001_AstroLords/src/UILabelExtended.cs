@@ -819,13 +819,18 @@ public class UILabelExtended : MonoBehaviour{
 		
 		string text = GetFormattedText(GetText(),false);
 		string[] split = text.Split(splitBySpace ? mSplitSpace : mSplit, splitBySpace ? System.StringSplitOptions.RemoveEmptyEntries : System.StringSplitOptions.None);
-		int returnPos = pos;
-		// The lines are the wrapped lines that WorldToTextPos counts; a wrap puts its line break in
-		// place of a space, so each earlier line adds its length plus one for the separator dropped
-		// by Split. With line lengths of 5 and 3, position 2 on line 2 becomes 5+1+3+1+2 = 12.
-		for(int i = 0; i < line; i++)
-			returnPos += split[i].Length+1;
-		return returnPos;
+		string ownText = GetText();
+		int returnPos = 0;
+		// The lines are the wrapped lines that WorldToTextPos counts. Each earlier line adds its
+		// length, plus one for the space or line break of the text that its break stands in for; a
+		// break that cuts a long word stands for none. With line lengths of 5 and 3 broken at
+		// spaces, position 2 on line 2 becomes 5+1+3+1+2 = 12.
+		for(int i = 0; i < line; i++){
+			returnPos += split[i].Length;
+			if(returnPos < ownText.Length && (ownText[returnPos] == ' ' || ownText[returnPos] == '\n'))
+				returnPos++;
+		}
+		return returnPos + pos;
 	}
 	
 	void UpdatesOnTextChanged (){
