@@ -817,9 +817,9 @@ public class UILabelExtended : MonoBehaviour{
 	
 	int LinePosToStringPos (int line, int pos, bool splitBySpace){
 		
-		string text = GetFormattedText(GetText(),false);
-		string[] split = text.Split(splitBySpace ? mSplitSpace : mSplit, splitBySpace ? System.StringSplitOptions.RemoveEmptyEntries : System.StringSplitOptions.None);
 		string ownText = GetText();
+		string text = GetFormattedText(ownText,false);
+		string[] split = text.Split(splitBySpace ? mSplitSpace : mSplit, splitBySpace ? System.StringSplitOptions.RemoveEmptyEntries : System.StringSplitOptions.None);
 		int returnPos = 0;
 		// The lines are the wrapped lines that WorldToTextPos counts. Each earlier line adds its
 		// length, plus one for the space or line break of the text that its break stands in for; a

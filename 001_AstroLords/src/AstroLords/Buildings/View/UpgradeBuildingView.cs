@@ -56,7 +56,8 @@ namespace AstroLords.Buildings.View
         {
             var building = AstroLords.Player.BaseView2.ShownPlayer.GetBaseModel(baseId).GetBuildingById(id);
             if (building.Level >= building.Configuration.MaxLevel
-                && building.CurrentProcessType == ProcessType.NORMAL && building.CurrLevelConfig.BranchesCount == 0)
+                && building.CurrentProcessType == ProcessType.NORMAL
+                && building.CurrLevelConfig.BranchesCount == 0)
             {
                 PopUpController.Instance.showAlertWithMessageKey(
                 "GAME_BUILDING_CANT_UPGRADE_MAX_LEVEL");
